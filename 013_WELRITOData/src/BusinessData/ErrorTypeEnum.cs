@@ -1,0 +1,46 @@
+using System;
+
+namespace WELRITO.Data.BusinessData
+{
+    /// <summary>
+    /// 错误类型
+    /// </summary>
+    public enum ErrorTypeEnum
+    {
+        /// <summary>
+        /// Succeed is 0, so a default value reads as success.
+        /// </summary>
+        Succeed = 0,
+        CannotEmpty = 1,
+        OverMax = 2,
+        Exist = 3,
+        OverLength = 4,
+        UnknowError = 5,
+        ValueError = 6
+    }
+
+    /// <summary>
+    /// 功能类型
+    /// </summary>
+    public enum FuncType
+    {
+        GetUserIdByAirID_Func = 0,
+        GetCPSXSchedules = 1,
+        DialIdIsUseable = 2,
+        FuncReturn = 3
+    }
+
+    /// <summary>
+    /// UI格式类型
+    /// </summary>
+    [Serializable]
+    public enum UiFormatType
+    {
+        /// <summary>
+        /// None is 0, the default. Serializable lets the value be saved with serialized objects.
+        /// </summary>
+        None = 0,
+        IntComplement = 1,
+        DecComplement = 2
+    }
+}

@@ -1,0 +1,25 @@
+namespace WELRITO.Data.DialService
+{
+    /// <summary>
+    /// 拨号ID类型
+    /// </summary>
+    public enum DialIdType
+    {
+        Private = 0,            //---> P2P normal call
+        Group = 1,
+        NormalAll = 2,          //---> 0100 1010 1011 1010 
+        PSTN = 3,               //---> N/A N/A
+        PABX = 4,               //---> N/A N/A
+        Alter = 5,              //---> 0x55 = 0101 0101
+        EmergencyAll = 6,       //---> 0x25 = 0010 0101
+        PriorityAll = 7,        //---> 0x26 = 0010 0110
+        CrossTeamGroup = 8,     //---> DRANONO Cross Team Group Call
+        RadioIDGroup = 9,       //---> Radio ID Group Call
+        /// <summary>
+        /// NoneGroup and None take the top byte values, 254 and 255, apart from 0 to 9.
+        /// </summary>
+        NoneGroup = 254,        //---> NoneGroup
+        None = 255,             //---> None                       
+    }
+    
+}

@@ -1,0 +1,25 @@
+namespace WELRITO.Data.ParamDocument
+{
+    /// <summary>
+    /// Per-parameter documentation texts, in CN and EN pairs, with a second full set of pairs
+    /// ending in Lorbeno. All values are stored as given without checks.
+    /// </summary>
+    public class ParamDocument
+    {
+        public int ParamID { get; set; }
+        public string ParamNameCN { get; set; }
+        public string ParamNameEN { get; set; }
+        public string DescriptionCN { get; set; }
+        public string DescriptionEN { get; set; }
+        public string NoticeCN { get; set; }
+        public string NoticeEN { get; set; }
+        public string DeclareCN { get; set; }
+        public string DeclareEN { get; set; }
+        public string DescriptionCNLorbeno { get; set; }
+        public string DescriptionENLorbeno { get; set; }
+        public string NoticeCNLorbeno { get; set; }
+        public string NoticeENLorbeno { get; set; }
+        public string DeclareCNLorbeno { get; set; }
+        public string DeclareENLorbeno { get; set; }
+    }
+}

@@ -1,0 +1,73 @@
+using CommonBase.BaseDefine;
+using CommonBase.CommonLinkServer.BaseImplement;
+using WELRITO.Data.BusinessData;
+using G2CPS.DataManager;
+using G2CPS.DBService.IDataAccessService;
+using Sharp.Common;
+using CommonBase.CommonLinkServer.Conditions;
+using WELRITO.Controls;
+
+namespace CommonBase.CommonLinkServer.Setters
+{
+    /// <summary>
+    /// 通用设置属性
+    /// </summary>
+    public class AccordingConditionSetterImpl : BaseSetterImplement
+    {
+        /// <summary>
+        /// Compare side of the pair. Whichever side of the matched equality condition changed
+        /// decides whether ParamId/Property or CmpParamId/CmpProperty is read.
+        /// </summary>
+        public int CmpParamId
+        {
+            get;
+            set;
+        }
+
+        public string CmpProperty
+        {
+            get;
+            set;
+        }
+
+        public override void ApplySetter(TemplateBase template, BaseSourceArgs args)
+        {
+            if (args == null && IsInit == false)
+            {
+                return;
+            }
+            // Only args that carry a current parameter are handled.
+            if (args is IAffectedParamBase == false)
+            {
+                return;
+            }
+            ParamBase curParam = (args as IAffectedParamBase).CurrentParamBase;
+            int curParamId = 0;
+            string curProperty = string.Empty;
+            // Finds this link's item in the config by LinkIndex, then takes the first of its
+            // conditions that currently holds.
+            var cond = Config.CommonLinkItems.Find(x => x.LinkId == LinkIndex).MultiConditions.MultiConditions.Find(x => x.CheckCondition(template, args));
+            if (cond is CommonParamEqualCondition)
+            {
+                var temp = cond as CommonParamEqualCondition;
+                // If the changed parameter matches neither side, curParamId stays 0 and
+                // curProperty stays empty.
+                if (temp.ParamId == curParam.Id)
+                {
+                    curParamId = ParamId;
+                    curProperty = Property;
+                }
+                else if (temp.CmpParamId == curParam.Id)
+                {
+                    curParamId = CmpParamId;
+                    curProperty = CmpProperty;
+                }
+                ParamBase sourceParam = template.GetParamBase(curParamId);
+                Value = InstanceBase<ClassHelper>.Instance.GetPropertyValue(sourceParam, curProperty).ToString();
+                // The property value read above is written back as the UI value of that same
+                // parameter.
+                sourceParam.SetUIValue(Value);
+            }
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Threading.Tasks;
+using DotNet.Language;
+using DotNet.Log4Net.LogBuilder;
+using WELRITO.Config;
+using G2CPS.DataManager;
+using WELRITO.PlugFrame;
+
+namespace WELRITO.Starter {
+    /// <summary>
+    /// 启动Config/DB/File/DataTranslate
+    /// </summary>
+    public class ConfigStarter : IPlugStarter {
+        /// <summary>
+        /// Same Index, 1, as CPSPlugStarter.
+        /// </summary>
+        public int Index {
+            get {
+                return 1;
+            }
+        }
+
+        public bool IsExistsIfFail {
+            get {
+                return false;
+            }
+        }
+
+        public bool IsExistsIfRun {
+            get {
+                return false;
+            }
+        }
+
+        public string Name {
+            get {
+                return "ConfigFile".FindKey();
+            }
+        }
+
+        /// <summary>
+        /// Returns at once. OnStatusChanged is raised from the worker task after LoadData.
+        /// </summary>
+        public void Start() {
+            Status = StarterStatus.IsWaiting;
+            Task.Factory.StartNew(() => {
+                LoadData();
+
+                if (OnStatusChanged != null)
+                    OnStatusChanged(this, new StarterEventArgs(Status));
+            });
+        }
+
+        private void LoadData() {
+            Status = StarterStatus.IsLoading;
+            try {
+                var res = SerializeConfig.Instance.IsSuccessLoaded;
+                // A false result sets no status, so Status stays IsLoading, and that is what
+                // OnStatusChanged reports. Only an exception sets IsFail.
+                if (res) Status = StarterStatus.IsSuccess;
+            }
+            catch (Exception ex) {
+                Logger.Error("LoadData error : " + ex.Message,ex);
+                Status = StarterStatus.IsFail;
+            }
+        }
+
+        public StarterStatus Status {
+            get; protected set;
+        }
+
+        public void Stop() {
+        }
+
+        public string Key {
+            get {
+                return "20160623";
+            }
+        }
+
+        public event EventHandler<StarterEventArgs> OnStatusChanged;
+
+        public bool IsNoLoadIfRun {
+            get {
+                return false;
+            }
+        }
+    }
+}

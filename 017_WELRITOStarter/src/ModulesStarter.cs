@@ -1,0 +1,75 @@
+using System;
+using DotNet.Language;
+using DotNet.Log4Net.LogBuilder;
+using WELRITO.ModuleManager;
+using WELRITO.PlugFrame;
+
+namespace WELRITO.Starter {
+    public class ModulesStarter : IPlugStarter {
+        public int Index {
+            get {
+                return 7;
+            }
+        }
+
+        public bool IsExistsIfFail {
+            get {
+                return false;
+            }
+        }
+
+        public bool IsExistsIfRun {
+            get {
+                return false;
+            }
+        }
+
+        public bool IsNoLoadIfRun {
+            get {
+                return false;
+            }
+        }
+
+        public string Key {
+            get {
+                return "20171013";
+            }
+        }
+
+        public string Name {
+            get {
+                return "LoadingModules".FindKey();
+            }
+        }
+
+        public StarterStatus Status {
+            get; protected set;
+        }
+
+        public event EventHandler<StarterEventArgs> OnStatusChanged;
+
+        /// <summary>
+        /// Unlike the other steps, this runs on the caller's thread. Start returns only after
+        /// LoadModules ends, and OnStatusChanged is raised on that thread. Status never passes
+        /// through IsLoading.
+        /// </summary>
+        public void Start() {
+            Status = StarterStatus.IsWaiting;
+            try {
+                // An exception from LoadModules is logged and reported as IsFail.
+                ModuleManager.ModuleManager.Instance.LoadModules();
+
+                Status = StarterStatus.IsSuccess;
+            }
+            catch (Exception ex) {
+                Logger.Error("Start error : " + ex.Message,ex);
+                Status = StarterStatus.IsFail;
+            }
+            if (OnStatusChanged != null)
+                OnStatusChanged(this,new StarterEventArgs(Status));
+        }
+
+        public void Stop() {
+        }
+    }
+}

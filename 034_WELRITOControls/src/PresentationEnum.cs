@@ -1,0 +1,62 @@
+namespace WELRITO.Controls
+{
+    /// <summary>
+    /// Outcome of validating an input value against its range, format, emptiness and step.
+    /// </summary>
+    public enum ValidationResult
+    {
+        Succeed,    //成功
+        OverMin,    //小于最小
+        OverMax,    //大于最大
+        ErrorFormat,//格式错误
+        CanNotEmpty,//不能为空
+        UnKnowError,//未知错误
+        ErrorStep,  //步长错误
+    }
+
+    /// <summary>
+    /// MessageBox的返回按钮
+    /// </summary>
+    public enum CMessageBoxResult
+    {
+        None,
+        OK,
+        Cancel,
+        Yes,
+        No
+    }
+
+    /// <summary>
+    /// MessageBox的图片
+    /// </summary>
+    public enum CMessageBoxImage
+    {
+        None,
+        OK,
+        Error,
+        Question,
+        Warning,
+    }
+
+    /// <summary>
+    /// MessageBox的显示的按钮
+    /// </summary>
+    public enum CMessageBoxButton
+    {
+        OK,
+        OKCancel,
+        YesNO,
+        YesNoCancel,
+    }
+
+    /// <summary>
+    /// DateTimeSelectControl的可视类型
+    /// </summary>
+    public enum ViewType
+    {
+        Day,
+        Month,
+        Year,
+        YearRange,
+    }
+}

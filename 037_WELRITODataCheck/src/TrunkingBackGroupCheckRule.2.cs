@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using WELRITO.Config;
+using WELRITO.Data;
+using WELRITO.Data.BusinessData;
+using G2CPS.DataManager;
+using WELRITO.InterActionData;
+using WELRITO.Data.DialService;
+
+namespace WELRITO.DataCheck
+{
+    /// <summary>
+    /// Check rule 2007 for fallback groups; same conversion as rule 2006, on its own block.
+    /// </summary>
+    public class TrunkingBackGroupCheckRule : CheckRuleBase
+    {
+        #region Override Methods
+
+        public override int Rule
+        {
+            get { return 2007; }
+        }
+
+        protected override void ApplyCheckRule(TemplateBase template, TableInformation table, DataCheckRule rule, CheckResult result)
+        {
+            if (template == null || table == null || rule == null || rule.CheckParamCollection == null)
+            {
+                return;
+            }
+
+            // An invalid rule type ends the check with no table result added.
+            if (!result.IsValidRuleType)
+            {
+                return;
+            }
+            var blockId = rule.BlockId;
+            var datablock = BlockDataFactory.Instance.FindBlockData(blockId, template, false);
+            // Check parameter 0 is the group contact column; append parameter 3 gives the
+            // template's dial rule type.
+            var contactParamId = rule.CheckParamCollection.FirstOrDefault(x => x.Index == 0).ParamId;
+            var normalCallParadigmTypeParamId = rule.AppendParamCollection.FirstOrDefault(x => x.Index == 3).ParamId;
+            var normalCallParadigmTypeParam = template.FindParamBase(new List<int> { normalCallParadigmTypeParamId }).FirstOrDefault();
+
+            if (datablock == null || normalCallParadigmTypeParam == null)
+            {
+                return;
+            }
+
+            var templateRow = datablock.Table.DataTemplate;
+            var ruleType = normalCallParadigmTypeParam.Value.AnalyzingDialRuleType();
+
+            if (templateRow == null)
+            {
+                return;
+            }
+
+            var tableInfo = new TableInfo(blockId, table.Name);
+
+            foreach (DataRow row in table.TableData.Rows)
+            {
+                if (row == null)
+                {
+                    continue;
+                }
+
+                RowItemParam tempRowItem = null;
+                // The imported rule type wins over the template's when the import changed it.
+                if (result.RuleTypeIsChanged)
+                {
+                    tempRowItem = DataRowToRowItem(row, datablock, templateRow, result.ImportRuleType, contactParamId);
+                }
+                else
+                {
+                    tempRowItem = DataRowToRowItem(row, datablock, templateRow, ruleType, contactParamId);
+                }
+
+                if (tempRowItem != null)
+                {
+                    tableInfo.Rows.Add(tempRowItem);
+                }
+            }
+
+            result.TableResult.Add(tableInfo);
+        }
+
+        #endregion
+
+        #region Exclusive Method
+
+        private RowItemParam DataRowToRowItem(DataRow row, BlockData block, RowItemParam templateRow, DialRuleType ruleType, int groupContactId)
+        {
+            var result = new RowItemParam(block.ID, templateRow);
+            for (int i = 0; i < row.Table.Columns.Count; i++)
+            {
+                // Column names must be numeric parameter ids, otherwise int.Parse throws.
+                var columnIndex = int.Parse(row.Table.Columns[i].ToString());
+                var paramBase = result.GetParamByParamId(columnIndex);
+                if (paramBase == null)
+                {
+                    continue;
+                }
+
+                //修改呼び番业务种别的相关数据为对应的mapping表数据格式
+
+                if (paramBase.Id == groupContactId)
+                {
+                    // Dial types go in before the value is set, so the value is read as a group
+                    // number under this rule type.
+                    paramBase.DialRuleType = ruleType;
+                    paramBase.DialIdType = DialIdType.Group;
+                }
+
+                paramBase.SetUIValueWithoutLink(row[i].ToString().Trim());
+            }
+            return result;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace WELRITO.ParamControls
+{
+    public partial class UIPageBusinessStructSelectCtl : UserControl
+    {
+        public UIPageBusinessStructSelectCtl()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using CommonBase.BaseDefine;
+using WELRITO.Data;
+using G2CPS.DBService.DBData;
+using WELRITO.Service;
+
+namespace WELRITO.ParamControls.ViewModels
+{
+    /// <summary>
+    /// PrevAndNext equals Prev | Next, so the values combine bitwise.
+    /// </summary>
+    public enum PrevNextShowable
+    {
+        None = 0, Prev = 1, Next = 2, PrevAndNext = 3
+    }
+}

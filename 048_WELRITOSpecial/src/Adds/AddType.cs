@@ -1,0 +1,7 @@
+namespace WELRITO.Special.Adds
+{
+    public enum AddType
+    {
+        ScanList = 835,
+    }
+}

@@ -1,0 +1,7 @@
+namespace WELRITO.Special.Checks
+{
+    public enum CheckType
+    {
+        CanAdd=0,
+    }
+}

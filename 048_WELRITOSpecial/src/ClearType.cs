@@ -1,0 +1,10 @@
+namespace WELRITO.Special
+{
+    public enum ClearType
+    {
+        /// <summary>
+        /// GCK
+        /// </summary>
+        GCK = 12,
+    }
+}

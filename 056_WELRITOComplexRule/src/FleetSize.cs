@@ -1,0 +1,11 @@
+namespace WELRITO.ComplexRule
+{
+    /// <summary>
+    /// Fleet size choice; the member names stand as used elsewhere.
+    /// </summary>
+    enum FleetSize
+    {
+        big = 0,
+        samll = 1
+    }
+}

@@ -1,0 +1,32 @@
+using DBService.Common;
+
+namespace DBService.DBData
+{
+	/// <summary>
+	/// 分组类型
+	/// </summary>
+	public enum GroupType
+	{
+		/// <summary>
+		/// Values are implicit from 0 in declaration order, so inserting a member shifts every
+		/// later value.
+		/// </summary>
+		[Display("基本组")]
+		Basic,
+		[Display("一维组")]
+		Table,
+		[Display("二维组")]
+		Table2D,
+		[Display("表显示组")]
+		TableColoum,
+		[Display("双击弹出组")]
+		Popup,
+		[Display("附属组")]
+		AttachParams,
+		/// <summary>
+		/// 双击弹出组 + 表显示组
+		/// </summary>
+		[Display("双击弹出组 + 表显示组")]
+		TablePopupColoum//一组双击组下面必须只有一个TableColoum组
+	}
+}

@@ -1,0 +1,13 @@
+using System.Collections.ObjectModel;
+
+namespace DBService.Services.ModelNumberServices
+{
+    public interface IModelNumberInput
+    {
+        /// <summary>
+        /// Returns an ObservableCollection, which raises change notifications when items are added
+        /// or removed.
+        /// </summary>
+        ObservableCollection<string> GetModelNumbers();
+    }
+}

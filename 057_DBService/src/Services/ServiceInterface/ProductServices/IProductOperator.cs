@@ -1,0 +1,29 @@
+using System.Collections.ObjectModel;
+using DBService.DBData;
+
+namespace DBService.Services.ServiceInterface.ProductServices
+{
+    internal interface IProductOperator
+    {
+        int AddProduct(DBProduct dbProduct);
+
+        /// <summary>
+        /// A product can be looked up by its own id, by a file id or by a block id.
+        /// </summary>
+        DBProduct FindProduct(int productId);
+
+        DBProduct FindProductByFileId(int fileId);
+
+        DBProduct FindProductByBlockId(int blockId);
+
+        int DeleteProduct(int productId);
+
+        int UpdateProduct(DBProduct dbProduct);
+
+        int LoadProducts();
+
+        int LoadProducts(DBFolder dbFolder);
+
+        ObservableCollection<DBProduct> GetProducts();
+    }
+}

@@ -1,0 +1,15 @@
+using WELRITO.ParamTemplateBiz.Models.TemplateFunctionModel;
+using GalaSoft.MvvmLight;
+
+namespace WELRITO.ParamTemplateBiz.Models
+{
+    /// <summary>
+    /// Has no members besides an empty constructor.
+    /// </summary>
+    internal class DeviceModel
+    {
+        public DeviceModel()
+        {
+        }
+    }
+}
