@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using System;
 using System.Collections.Generic;
 namespace WELRITO.PlugFrame

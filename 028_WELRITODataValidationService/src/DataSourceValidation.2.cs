@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.DataValidationService
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;

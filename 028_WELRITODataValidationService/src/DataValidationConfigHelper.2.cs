@@ -1,4 +1,4 @@
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.Data.DialService;
 using System;
 using System.Collections.Generic;

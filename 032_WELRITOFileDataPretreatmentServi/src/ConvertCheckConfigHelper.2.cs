@@ -4,7 +4,7 @@ namespace WELRITO.FileDataPretreatmentService
     using System.Collections.Generic;
     using System.IO;
 
-    using DotNet.Log4Net;
+    using LogBuilder = DotNet.Log4Net.LogBuilder;
     
     using WELRITO.FileDataDefine;
 

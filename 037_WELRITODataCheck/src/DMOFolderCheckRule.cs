@@ -8,7 +8,7 @@ using WELRITO.InterActionData;
 using DotNet.Language;
 using System.Data;
 using G2CPS.DataManager;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.DataCheck
 {

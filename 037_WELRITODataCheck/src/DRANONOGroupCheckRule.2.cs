@@ -6,7 +6,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using G2CPS.DataManager;
 using WELRITO.InterActionData;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.DataCheck
 {

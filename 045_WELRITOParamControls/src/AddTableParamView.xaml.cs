@@ -3,7 +3,7 @@ using System.Windows;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;

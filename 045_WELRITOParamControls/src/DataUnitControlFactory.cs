@@ -23,7 +23,7 @@ using Microsoft.Win32;
 using WELRITO.Data.DialService;
 using System.Text.RegularExpressions;
 using DotNet.Language;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using ItemsControl = System.Windows.Controls.ItemsControl;
 using WELRITO.Controls.DialingInput;
 using WELRITO.MessageManager;

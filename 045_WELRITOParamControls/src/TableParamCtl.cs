@@ -1,7 +1,7 @@
 using CommonBase.BaseDefine;
 using CommonBase.CommonLib;
 using CommonBase.SourceLinkServer;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using DotNet.Language;
 using WELRITO.Archives;
 using G2CPS.CommonControls.BusyIndicatorCtrl;

@@ -1,5 +1,5 @@
 using CommonBase.CommonLib;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.DataBaseService;
 using System;
 using System.IO;

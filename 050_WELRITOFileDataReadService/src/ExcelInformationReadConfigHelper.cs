@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.FileDataDefine;
 
 namespace WELRITO.FileDataReadService

@@ -1,6 +1,6 @@
 using CommonBase.BaseDefine;
 using DotNet.Language;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using DotNet.Language;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using WELRITO.Config;
 using WELRITO.Data;

@@ -1,5 +1,5 @@
 using System;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.ComplexRule.Helpers;

@@ -6,7 +6,7 @@ using G2CPS.DataManager;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using WELRITO.Config;
 using WELRITO.DataBaseService;

@@ -8,7 +8,7 @@ using CommonBase.BaseDefine;
 using G2CPS.DataManager;
 using WELRITO.Data.Language;
 using DotNet.Language;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.ComplexRule
 {

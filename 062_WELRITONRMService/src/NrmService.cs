@@ -2,7 +2,7 @@ using DBService;
 using DBService.Common;
 using DBService.DBData;
 using DotNet.Language;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using DotNet.Utility;
 using WELRITO.Archives;
 using WELRITO.ComplexRule;
@@ -160,7 +160,7 @@ namespace WELRITO.NRMService
             // The logger config is expected to sit directly in the working directory as
             // "log4net.config".
             string log4NetConfigPath = System.IO.Path.Combine(directory, "log4net.config");
-            LogBuilder.InitLogger(log4NetConfigPath, "MainLogger", true);
+            LogBuilder.Logger.InitLogger(log4NetConfigPath, "MainLogger", true);
 
             return true;
         }

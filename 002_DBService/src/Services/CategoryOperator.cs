@@ -4,7 +4,7 @@ using System.Linq;
 using DBService.DBData;
 using DBService.Entities;
 using System.Threading.Tasks;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 namespace DBService.Services
 {
     

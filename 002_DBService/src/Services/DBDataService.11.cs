@@ -8,7 +8,7 @@ using System.Data.Objects;
 using System.Data.EntityClient;
 using System.Data.SqlClient;
 using System.Data.Entity;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace DBService.Services
 {

@@ -6,7 +6,7 @@ using System.Collections.ObjectModel;
 using DBService.DBData;
 using DBService.Entities;
 using DBService.Common;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using DBService.Services.ServiceInterface;
 using DBService.Services.ServiceInterface.ProductServices;
 using DBService.Services.ServiceInterface.ParamServices;

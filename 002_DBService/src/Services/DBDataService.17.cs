@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using DBService.Common;
 using DBService.Entities;
 using DBService.Services.ServiceInterface.BlockOperator;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using Linq = System.Linq.Enumerable;
 using Block = DBService.Entities.BlockEntity;
 using DBBlock = DBService.DBData.DBBlock;

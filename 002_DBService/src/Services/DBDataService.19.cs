@@ -10,7 +10,7 @@ using DBService.DBData.LinkRelationFullInfo;
 using DBService.Common;
 using System.Data.Entity;
 using DBService.DBData.ModelNumber;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace DBService.Services
 {

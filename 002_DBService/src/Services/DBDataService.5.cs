@@ -17,7 +17,7 @@ using DBService.DBData.Production;
 using System.Linq.Expressions;
 using WELRITO.LanguageLib;
 using System.Windows.Forms;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace DBService.Services
 {

@@ -10,7 +10,7 @@ using DBService.Services.ServiceCommon;
 using DBService.Services.ServiceInterface;
 using DBService.Services.ServiceInterface.RelationServices;
 using DBService.Services.ServiceInterface.VersionServices;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using System.IO;
 using WELRITO.LanguageLib;
 
@@ -209,7 +209,7 @@ namespace DBService.Services
         {
             // Version changes are on from the start.
             BlModifyVersions = true;
-            LogBuilder.InitLogger("XmlStudioLogger", true);
+            LogBuilder.Logger.InitLogger("XmlStudioLogger", true);
         }
 
         /// <summary>

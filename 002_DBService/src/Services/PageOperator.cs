@@ -6,7 +6,7 @@ using DBService.DBData;
 using System.Threading.Tasks;
 using DBService.Entities;
 using DBService.Common;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using System.Collections;
 
 namespace DBService.Services

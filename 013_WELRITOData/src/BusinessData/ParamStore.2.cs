@@ -15,7 +15,7 @@ using Rcdb2CLR;
 
 namespace WELRITO.Data.BusinessData
 {
-    using DotNet.Log4Net;
+    using LogBuilder = DotNet.Log4Net.LogBuilder;
     using System.Collections.Generic;
     using System.Xml.Serialization;
 

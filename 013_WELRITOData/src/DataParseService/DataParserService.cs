@@ -6,7 +6,7 @@ using WELRITO.Data.BusinessData;
 using DBService.DBData;
 using Rcdb2CLR;
 using WELRITO.Data.ProductDataService;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using System.Xml.Linq;
 using WELRITO.Data.DataParseService;
 using System.Xml.XPath;

@@ -1,6 +1,6 @@
 using System;
 using WELRITO.DataBaseService;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.Data.DialService
 {

@@ -1,5 +1,5 @@
 using System;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.Data.DialService
 {

@@ -13,7 +13,7 @@ using WELRITO.Data.Helpers;
 using WELRITO.DBService.Common.EnumsDefine;
 using WELRITO.Data.ProductDataService;
 using WELRITO.DBService.DBData;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 #endregion
 

@@ -6,7 +6,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.BusinessData;
 using WELRITO.DataValidationService;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using System.Collections.Concurrent;
 using WELRITO.Data;
 

@@ -1,4 +1,4 @@
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using NPOI.HSSF.Converter;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using GalaSoft.MvvmLight.Threading;
 using WELRITO.Controls;
 using WELRITO.Data.Language;
@@ -30,7 +30,7 @@ namespace WELRITO.BaseMain
         {
             LoadResource("pack://application:,,,/WELRITO.Controls;component/Style/Resources.xaml");
             LoadResource("pack://application:,,,/WELRITO.ParamControls;component/Style/Generic.xaml");
-            LogBuilder.InitLogger("MainLogger", true);
+            LogBuilder.Logger.InitLogger("MainLogger", true);
             Application.Current.Startup += Current_Startup;
             Application.Current.DispatcherUnhandledException += App_DispatcherUnhandledException;
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;

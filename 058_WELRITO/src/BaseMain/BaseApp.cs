@@ -31,7 +31,7 @@ namespace WELRITO.BaseMain
             // entry.
             LoadResource("pack://application:,,,/G2CPS.Controls;component/Style/Resources.xaml");
             LoadResource("pack://application:,,,/G2CPS.ParamControls;component/Style/Generic.xaml");
-            DotNet.Log4Net.LogBuilder.InitLogger("MainLogger", true);
+            DotNet.Log4Net.LogBuilder.Logger.InitLogger("MainLogger", true);
             Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
             Application.Current.Startup += new StartupEventHandler(this.Current_Startup);
             Application.Current.DispatcherUnhandledException += new System.Windows.Threading.DispatcherUnhandledExceptionEventHandler(this.App_DispatcherUnhandledException);

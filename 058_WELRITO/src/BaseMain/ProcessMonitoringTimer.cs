@@ -1,6 +1,6 @@
 #region Using Derectives
 
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using System;
 using System.Diagnostics;
 using System.Linq;

@@ -1,6 +1,6 @@
 using System;
 using DBService.Common;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace DBService.DBData.LinkRelationOnly
 {

@@ -6,7 +6,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using DotNet.Language;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX

@@ -6,7 +6,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using DotNet.Log4Net;
+using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using DotNet.Language;
 using WELRITO.DataManager;
