@@ -50,7 +50,9 @@ namespace DotNet.Log4Net.LogBuilder
             log = LogManager.GetLogger(loggerName);
         }
 
-        public static void InitLogger(string loggerName, bool enabled) => InitLogger(null, loggerName, enabled);
+        /// <summary>The program's start (BaseApp): log4net.config beside the program, as the NRM host names it, when it is there.</summary>
+        public static void InitLogger(string loggerName, bool enabled) =>
+            InitLogger(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config"), loggerName, enabled);
 
         public static void Debug(object message) => log.Debug(message);
         public static void Debug(object message, Exception ex) => log.Debug(message, ex);
