@@ -57,7 +57,7 @@ namespace DotNet.Language
         {
             var app = System.Windows.Application.Current;
             if (app == null) return;
-            app.Dispatcher.Invoke(new Action(() =>
+            Action swap = () =>
             {
                 var dictionary = new System.Windows.ResourceDictionary();
                 lock (texts)
@@ -67,7 +67,9 @@ namespace DotNet.Language
                 if (appDictionary != null) app.Resources.MergedDictionaries.Remove((System.Windows.ResourceDictionary)appDictionary);
                 app.Resources.MergedDictionaries.Add(dictionary);
                 appDictionary = dictionary;
-            }));
+            };
+            if (app.Dispatcher.CheckAccess()) swap();
+            else app.Dispatcher.BeginInvoke(swap);
         }
 
         public static string FindKey(string key)
