@@ -22,11 +22,7 @@ namespace DotNet.Language
         private static bool loaded;
         private static object appDictionary;
 
-        public static string CurrentLanguageType
-        {
-            get { return currentLanguageType; }
-            set { SetLanguage(value); }
-        }
+        public static string CurrentLanguageType => currentLanguageType;
 
         public static void SetLanguage(string languageType)
         {
