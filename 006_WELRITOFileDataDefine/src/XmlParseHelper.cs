@@ -141,7 +141,7 @@ namespace WELRITO.FileDataDefine
             object[] customAttributesIgnore = propertyInfo.GetCustomAttributes(typeof(XmlIgnoreAttribute), true);
             if (null != customAttributesIgnore && customAttributesIgnore.Any())
             {
-                ThrowParseConfigError(XmlParseErrorType.PropertyIgnoreParseError, "LoadElementWithFindedProperty", element);
+                ThrowParseConfigError(XmlParseErrorType.XmlElementTargetIsIgnoreProperty, "LoadElementWithFindedProperty", element);
             }
 
             //Parse Collection
@@ -227,14 +227,14 @@ namespace WELRITO.FileDataDefine
 
             if (null == targetProperty)
             {
-                ThrowParseConfigError(XmlParseErrorType.ElementNotFindedPropertyNotDefinedMethod, "LoadElementWithoutFindedProperty", element);
+                ThrowParseConfigError(XmlParseErrorType.NotFindPropertyInTargetType, "LoadElementWithoutFindedProperty", element);
             }      
       
             //XmlIgnore
             object[] customAttributesIgnore = targetProperty.GetCustomAttributes(typeof(XmlIgnoreAttribute), true);
             if (null != customAttributesIgnore && customAttributesIgnore.Any())
             {
-                ThrowParseConfigError(XmlParseErrorType.PropertyIgnoreParseError, "LoadElementWithoutFindedProperty", element);
+                ThrowParseConfigError(XmlParseErrorType.XmlElementTargetIsIgnoreProperty, "LoadElementWithoutFindedProperty", element);
             }
 
             object listData = targetProperty.GetValue(fatherObject, null);
@@ -280,7 +280,7 @@ namespace WELRITO.FileDataDefine
                 }
                 catch
                 {
-                    ThrowParseConfigError(XmlParseErrorType.ElementValueError, "ParseElement", element);
+                    ThrowParseConfigError(XmlParseErrorType.DataConvertError, "ParseElement", element);
                 }
 
                 return newObject;
@@ -333,21 +333,21 @@ namespace WELRITO.FileDataDefine
 
                 if (null == newObjectType)
                 {
-                    ThrowParseConfigError(XmlParseErrorType.ElementWithTypeNameNotDefinedClass, "CreatTargetType", element);
+                    ThrowParseConfigError(XmlParseErrorType.NotFindType, "CreatTargetType", element);
                 }
 
                 if (targetType.IsInterface)
                 {
                     if (!newObjectType.GetInterfaces().Select(x => x.Name).Contains(targetType.Name))
                     {
-                        ThrowParseConfigError(XmlParseErrorType.ElementTypeNameNotMatchTypeDefine, "CreatTargetType", element);
+                        ThrowParseConfigError(XmlParseErrorType.ConfigTypeNameError, "CreatTargetType", element);
                     }
                 }
                 else if (!newObjectType.IsSubclassOf(targetType))
                 {
                     // IsSubclassOf is false for the type itself, so a TypeName naming the declared
                     // class is rejected.
-                    ThrowParseConfigError(XmlParseErrorType.ElementTypeNameNotMatchTypeDefine, "CreatTargetType", element);
+                    ThrowParseConfigError(XmlParseErrorType.ConfigTypeNameError, "CreatTargetType", element);
                 }
             }
 
@@ -389,7 +389,7 @@ namespace WELRITO.FileDataDefine
                 PropertyInfo targetProperty = targetType.GetProperty(attribute.Name.LocalName);
                 if (null == targetProperty)
                 {
-                    ThrowParseConfigError(XmlParseErrorType.ElementNotFindedPropertyNotDefinedMethod, "ParseElementAttributes", attribute);
+                    ThrowParseConfigError(XmlParseErrorType.NotFindPropertyInTargetType, "ParseElementAttributes", attribute);
                 }
 
                 try
@@ -419,7 +419,7 @@ namespace WELRITO.FileDataDefine
                 }
                 catch
                 {
-                    ThrowParseConfigError(XmlParseErrorType.ElementValueError, "ParseElementAttributes", attribute);
+                    ThrowParseConfigError(XmlParseErrorType.DataConvertError, "ParseElementAttributes", attribute);
                 }
             }
         }

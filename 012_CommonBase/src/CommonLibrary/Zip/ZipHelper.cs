@@ -333,10 +333,10 @@ namespace CommonLibrary.Zip
         /// <returns>压缩结果对象</returns>
         public static ZipResult CreateZipFile(List<string> filesPath, string zipFilePath, string password = null, string encoding = "gbk")
         {
-            // DefaultCodePage is static in SharpZipLib, so this sets entry-name encoding for every
+            // ZipStrings.CodePage is static in SharpZipLib, so this sets entry-name encoding for every
             // later zip operation in the process. An unknown encoding name throws here, outside
             // the try, rather than returning a ZipResult.
-            ZipConstants.DefaultCodePage = System.Text.Encoding.GetEncoding(encoding).CodePage;
+            ZipStrings.CodePage = System.Text.Encoding.GetEncoding(encoding).CodePage;
             ZipResult result = new ZipResult();
             try
             {
