@@ -100,7 +100,9 @@ namespace EncryptService
             // wrapper's outData.Length >= input length rule.
             byte[] outData = new byte[Math.Max(162, sourceFcrData.Length)];
             int outDataLen = 0;
-           KeyEncrypSDK.DecryptFileDataFcrSDK(sourceFcrData, sourceFcrData.Length, outData, ref outDataLen);
+            // On success only the decrypted bytes are returned (the caller checks their length).
+            if (KeyEncrypSDK.DecryptFileDataFcrSDK(sourceFcrData, sourceFcrData.Length, outData, ref outDataLen))
+                Array.Resize(ref outData, outDataLen);
 
             return outData;
         }

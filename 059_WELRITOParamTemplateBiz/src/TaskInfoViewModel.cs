@@ -4,7 +4,7 @@ using DotNet.Log4Net.LogBuilder;
 using DotNet.Serialize;
 using DotNet.Utility;
 using EncryptService;
-using EncryptService.CommonData;
+using static EncryptService.CommonData;
 using WELRITO.Archives;
 using WELRITO.ComplexRule;
 using WELRITO.Controls;
@@ -1077,18 +1077,18 @@ namespace WELRITO.ParamTemplateBiz
                         var keyValueParam = rowParam.GetParamList().FirstOrDefault(x => x.Id == 6185);
                         var keyParam = rowParam.GetParamList().FirstOrDefault(x => x.Id == 6132);
                         var isExist = rowParam.GetParamList().FirstOrDefault(x => x.Id == 6135);
-                        KeyBitLength keyBitLength = KeyBitLength.AES128;
+                        KeyBitLength keyBitLength = KeyBitLength.MinValue;
                         // Any value other than 0, 1 or 2 keeps AES128.
                         switch (keyValueParam.Value)
                         {
                             case "0":
-                                keyBitLength = KeyBitLength.AES128;
+                                keyBitLength = KeyBitLength.MinValue;
                                 break;
                             case "1":
-                                keyBitLength = KeyBitLength.AES192;
+                                keyBitLength = KeyBitLength.NormalLength;
                                 break;
                             case "2":
-                                keyBitLength = KeyBitLength.AES256;
+                                keyBitLength = KeyBitLength.MaxLength;
                                 break;
                         }
                         //加密

@@ -13,7 +13,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DataConvertService;
 using WELRITO.DataBaseService;
 using G2CPS.DataManager;
-using G2CPS.EncryptService;
+using EncryptService;
 using WELRITO.Service.DeviceService;
 using Rcdb2CLR;
 using WELRITO.Data.DataParseService;
