@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Serialization;
+using EncryptService;
+using NPOI.XSSF.UserModel;
+using Sharp.Common;
+using WELRITO.ErrorService;
+using WELRITO.LanguageLib;
+using Xunit;
+
+namespace WELRITO.Tests
+{
+    public class BasePartsTests
+    {
+        public class LinkConfig
+        {
+            public class Link
+            {
+                [XmlAttribute] public int BlockId { get; set; }
+                [XmlAttribute] public string Name { get; set; }
+            }
+
+            public List<Link> Links { get; set; } = new List<Link>();
+        }
+
+        private class LinkConfigFile : SerializeBase<LinkConfig>
+        {
+            public LinkConfigFile(string file, string directory) : base(file, ref directory) { }
+        }
+
+        [Fact]
+        public void ConfigFileRoundTripsThroughSerializeBase()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var config = new LinkConfig();
+                config.Links.Add(new LinkConfig.Link { BlockId = 12, Name = "Channel" });
+                using (var writer = new StreamWriter(Path.Combine(dir, "Link.config")))
+                    new XmlSerializer(typeof(LinkConfig), typeof(LinkConfig).GetNestedTypes()).Serialize(writer, config);
+
+                var link = new LinkConfigFile("Link.config", dir).Config.Links.Single();
+                Assert.Equal(12, link.BlockId);
+                Assert.Equal("Channel", link.Name);
+
+                File.WriteAllText(Path.Combine(dir, "Dtd.config"), "<!DOCTYPE LinkConfig [<!ENTITY e \"x\">]><LinkConfig />");
+                Assert.Equal(0x100001, Assert.Throws<ErrorCodeException>(() => new LinkConfigFile("Dtd.config", dir)).ErrorCode);
+                Assert.Equal(0x100001, Assert.Throws<ErrorCodeException>(() => new LinkConfigFile("Missing.config", dir)).ErrorCode);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void TransmitEncryptionDependsOnChallengeAndReverses()
+        {
+            var helper = KeyEncryptHelper.GetInstance;
+            byte[] plain = Enumerable.Range(0, 194).Select(i => (byte)i).ToArray();
+            byte[] challengeA = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, challengeB = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 11 };
+
+            byte[] a = helper.EncryptData(challengeA, (byte[])plain.Clone(), 194);
+            byte[] b = helper.EncryptData(challengeB, (byte[])plain.Clone(), 194);
+            Assert.NotEqual(plain, a);
+            Assert.NotEqual(a, b);
+            Assert.Equal(plain, helper.EncryptData(challengeA, a, 194));
+
+            Assert.NotEqual(helper.GetEncryptSecurityRandomValue(challengeA, 10), helper.GetEncryptSecurityRandomValue(challengeB, 10));
+            Assert.Null(helper.GetEncryptSecurityRandomValue(new byte[4], 10));
+
+            var key1 = KeyEncrypSDK.DPS_EncryptOneKey(new byte[16], EncryptService.CommonData.KeyBitLength.MinValue, 100);
+            var key2 = KeyEncrypSDK.DPS_EncryptOneKey(Enumerable.Repeat((byte)0x5A, 16).ToArray(), EncryptService.CommonData.KeyBitLength.MinValue, 100);
+            Assert.True(key1.Item1 && key2.Item1);
+            Assert.Equal(32, key1.Item2.Length);
+            Assert.NotEqual(key1.Item2, key2.Item2);
+        }
+
+        [Fact]
+        public void LicenceFileDecryptsToItsPayloadLength()
+        {
+            // The licence write (008) takes a 285-byte file and needs exactly 162 decrypted bytes.
+            var file = new byte[285];
+            new Random(7).NextBytes(file);
+            file[16] = 162;
+            file[17] = 0;
+            Assert.Equal(162, KeyEncryptHelper.GetInstance.DecryptFCRData(file, 285).Length);
+
+            file[17] = 1; // a payload longer than the file: decryption fails, the whole buffer comes back
+            Assert.Equal(285, KeyEncryptHelper.GetInstance.DecryptFCRData(file, 285).Length);
+
+            Assert.Equal(0xFB26, KeyEncryptHelper.GetInstance.CalcSecureCheckSum(new byte[] { 0x01, 0x02 }, 2));
+        }
+
+        [Fact]
+        public void LanguageTextsComeFromTheWorkbookAndThenFromItsJsonDocuments()
+        {
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory, xlsx = Path.Combine(baseDir, "language_En_Cn.xlsx");
+            string document = Path.Combine(baseDir, "Document");
+            try
+            {
+                var workbook = new XSSFWorkbook();
+                AddSheet(workbook, "Param", (3, "101"), (7, "Power"), (8, "功率"));
+                AddSheet(workbook, "Range", (3, "101"), (6, "2"), (9, "High"));
+                AddSheet(workbook, "ModelNumber", (3, "101"), (6, "3"), (9, "M1"));
+                AddSheet(workbook, "Relation", (3, "101"), (6, "4"), (7, "5"), (9, "关"), (10, "Off"));
+                AddSheet(workbook, "UINode", (0, "P1"), (1, "Basic"), (6, "基本"), (7, "Basic"));
+                using (var stream = File.Create(xlsx))
+                    workbook.Write(stream);
+
+                var reader = ExcelReader.Instance;
+                reader.LoadParamSheet();
+                AssertTexts(reader);
+
+                var files = new[] { "Param.json", "Range.json", "ModelNumber.json", "Relation.json", "UINode.json" }.Select(f => Path.Combine(document, f));
+                for (int i = 0; i < 200 && !files.All(f => File.Exists(f) && new FileInfo(f).Length > 0); i++)
+                    Thread.Sleep(100);
+                Thread.Sleep(200);
+                File.Delete(xlsx);
+                reader.LoadParamSheet();
+                AssertTexts(reader);
+            }
+            finally
+            {
+                File.Delete(xlsx);
+                if (Directory.Exists(document)) Directory.Delete(document, true);
+            }
+        }
+
+        private static void AssertTexts(ExcelReader reader)
+        {
+            Assert.Equal("Power", reader.FindCommonData("101", ExcelDataType.ParamData).NameEnCom);
+            Assert.Equal("功率", reader.FindCommonData("101", ExcelDataType.ParamData).NameCnCom);
+            Assert.Equal("High", reader.FindCommonData("2|101", ExcelDataType.RangeData).NameEnCom);
+            Assert.Equal("M1", reader.FindCommonData("3|101", ExcelDataType.ModelNumbeData).NameEnCom);
+            Assert.Equal("Off", reader.FindCommonData("4|101|5", ExcelDataType.RelationData).NameEnCom);
+            Assert.Equal("基本", reader.FindUINodeData("p1", "Basic", UINodeType.Category).NameCnCom);
+        }
+
+        private static void AddSheet(XSSFWorkbook workbook, string name, params (int Column, string Value)[] cells)
+        {
+            var sheet = workbook.CreateSheet(name);
+            var header = sheet.CreateRow(0);
+            for (int c = 0; c <= cells.Max(x => x.Column); c++)
+                header.CreateCell(c).SetCellValue("Column " + c);
+            var row = sheet.CreateRow(1);
+            foreach (var cell in cells)
+                row.CreateCell(cell.Column).SetCellValue(cell.Value);
+        }
+    }
+}
