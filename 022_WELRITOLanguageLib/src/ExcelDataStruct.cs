@@ -78,6 +78,8 @@ namespace WELRITO.LanguageLib
     /// </summary>
     public enum UINodeType
      {
+        // A row whose level columns are all blank (045 looks catalogs up as 列表 first).
+        列表 = 0,
         Category = 1,
         SubCategory = 2,
         Page = 3,
