@@ -372,7 +372,7 @@ namespace WELRITO.FileDataDefine
 
         /// <summary>
         /// Every attribute except TypeName must name a property of the object, or it throws before
-        /// conversion. Conversion failures become ElementValueError. Non-string collections take a
+        /// conversion. Conversion failures become DataConvertError. Non-string collections take a
         /// '|'-separated list, e.g. "1|2|3" for List&lt;int&gt; gives [1, 2, 3].
         /// </summary>
         private void ParseElementAttributes(XElement element, Type targetType, object fatherObject)
