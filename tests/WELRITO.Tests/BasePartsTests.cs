@@ -8,6 +8,7 @@ using EncryptService;
 using NPOI.XSSF.UserModel;
 using Sharp.Common;
 using WELRITO.ErrorService;
+using WELRITO.FileDataDefine;
 using WELRITO.LanguageLib;
 using Xunit;
 
@@ -53,6 +54,46 @@ namespace WELRITO.Tests
             finally
             {
                 Directory.Delete(dir, true);
+            }
+        }
+
+        public enum LinkMode { Slow, Fast }
+
+        public class XLink
+        {
+            public string Name { get; set; }
+            public List<int> Ids { get; set; }
+        }
+
+        public class XSpecialLink : XLink
+        {
+            public LinkMode Mode { get; set; }
+        }
+
+        public class XLinkSet
+        {
+            public List<XLink> Links { get; set; }
+
+            [XmlArrayItem("Item", typeof(XLink))]
+            public List<XLink> Items { get; set; }
+        }
+
+        [Fact]
+        public void LinkConfigIsParsedByXmlParseHelper()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(file, "<XLinkSet><Links><Link Name=\"a\" Ids=\"1|2|0x10\" /><Link TypeName=\"XSpecialLink\" Name=\"b\" Ids=\"3\" Mode=\"Fast\" /></Links>"
+                + "<Unknown /><Item Name=\"c\" Ids=\"4\" /></XLinkSet>");
+            try
+            {
+                var set = XmlParseHelper.Instance.ParseXml<XLinkSet>(file, new List<string> { "WELRITO.Tests" });
+                Assert.Equal(new[] { 1, 2, 16 }, set.Links[0].Ids);
+                Assert.Equal(LinkMode.Fast, Assert.IsType<XSpecialLink>(set.Links[1]).Mode);
+                Assert.Equal("c", set.Items.Single().Name);
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
 
