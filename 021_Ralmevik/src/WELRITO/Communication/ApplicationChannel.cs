@@ -621,7 +621,7 @@ namespace WELRITO.Communication
                 else
                 {
                     Byte[] completedHrcppData = default(Byte[]);
-                    _hrnpp.Decode(_recerviedPackage, ref completedHrcppData);
+                    _hrnpp.Decode(_recerviedPackage, out completedHrcppData);
                     // An empty decode drops the last block and keeps reading rather than returning
                     // an empty message.
                     if (0 == completedHrcppData.Length)
@@ -631,7 +631,7 @@ namespace WELRITO.Communication
                         continue;
                     }
 
-                    _hrcpp.Decode(completedHrcppData, completedHrcppData.Length, ref readData, ref receivedOpcode);
+                    _hrcpp.Decode(completedHrcppData, completedHrcppData.Length, out readData, out receivedOpcode);
                     break;
                 }
             }

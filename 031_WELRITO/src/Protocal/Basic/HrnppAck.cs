@@ -8,7 +8,13 @@ namespace WELRITO.Protocal.Basic
         ERR_LENGTH,
         ERR_CHECKSUM,
         ERR_CONTENT, //Error content
-        ERR_SEQUENCE //Error SN
+        ERR_SEQUENCE, //Error SN
+        // Names the channel (021) uses; Undefined: no check made yet.
+        MessageExceedsMaximumLength = ERR_LENGTH,
+        MessageRejected = ERR_CONTENT,
+        OutOfSequenceNumber = ERR_SEQUENCE,
+        DuplicateSequenceNumber = 5,
+        Undefined = 0xFF
     }
 
     /// <summary>

@@ -46,6 +46,9 @@ namespace WELRITO.Protocal.Basic
         PN_Different = 2,  //PN is not same
         BTN_Different = 3,	//BTN is not same
         BN_Not_Sequential = 4,	//BN is not sequential	
+        // Names the channel (021) uses.
+        OutOfSequenceNumber = BN_Not_Sequential,
+        Undefined = 0xFF,
     }
 
     public enum HrnppOpcode : byte
@@ -61,6 +64,16 @@ namespace WELRITO.Protocal.Basic
         DATA      = 0x00,
         DATA_NO_ACK = 0x01,
         ACK_DATA  = 0x10,
-        ACK_ERROR = 0xFF
+        ACK_ERROR = 0xFF,
+        // Names the channel (021) uses: data with and without ACK, the connect answers, the ACKs;
+        // S_KA_Response (keep-alive answer) and Undefined (nothing read yet) take unused codes.
+        DataReqWithAck = DATA,
+        DataReqWithoutAck = DATA_NO_ACK,
+        S_CN_Response = CN_ACCEPT,
+        S_ConnOrAppFailure = CN_REJECT,
+        DataAck = ACK_DATA,
+        ErrorReport = ACK_ERROR,
+        S_KA_Response = 0xF9,
+        Undefined = 0xF0
     }
 }

@@ -118,7 +118,15 @@ namespace WELRITO.Protocol.AppProtocol
         CommandReadRadioInfo_RCDBBuildTimeError,    //读取RCDBBuildTime失败
         CommandAuthorityRandomError,     //鉴权失败
         CpsChannelNotFound = 0x70000001,  //无法连接设备
-        UnKnownException = int.MaxValue -1  //未知异常
+        UnKnownException = int.MaxValue -1,  //未知异常
+        // Names the channel (021) uses for the same results.
+        HandshakeFailed = ConnectError,
+        WaitResponseTimeOut = NoResponse,
+        ErrorFlowControl = Retry,
+        ErrorUnknown = UnKnownException,
+        EventInfo = ReplyOpcodeError,
+        ErrorAgvNack = Failure,
+        NetworkSystemErrorReserved = ResponseDataError
     }
 
     /// <summary>

@@ -5,6 +5,7 @@ using System.IO.Ports;
 using Ralmevik.Host;
 using System.IO;
 using Ralmevik.Host.Contact;
+using HostSerialPort = Ralmevik.Host.HostSerialPort;
 
 namespace WELRITO.Communication.BasicChannel
 {
