@@ -6,9 +6,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DotNet.Log4Net.LogBuilder;
-using WELRITO.DBService;
-using WELRITO.DBService.DBData;
-using WELRITO.DBService.Services;
+using DBService;
+using DBService.DBData;
+using DBService.Services;
 
 namespace WELRITO.DataBaseService
 {
@@ -163,7 +163,7 @@ namespace WELRITO.DataBaseService
         /// <summary>
         /// 所有参数的联动信息
         /// </summary>
-        public List<LinkRelationOnly.DbLinkRelationMain> LinkRelations
+        public List<DBService.DBData.LinkRelationOnly.DbLinkRelationMain> LinkRelations
         {
             get
             {
@@ -185,6 +185,15 @@ namespace WELRITO.DataBaseService
         #endregion
 
         #region 公共方法
+
+        /// <summary>
+        /// Sets the database file that Load opens: dbFileName (the DataBaseName setting) in the
+        /// program folder, or dbFileName itself when it is a full path.
+        /// </summary>
+        public static void SetDataBasePath(string dbFileName)
+        {
+            Instance.ConnectPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dbFileName);
+        }
 
         /// <summary>
         /// 根据ID获取对应的Block

@@ -35,6 +35,14 @@ namespace DBService
             Query = new SqlCeQueryOp(CeDb);
         }
 
+        /// <summary>
+        /// Connects this instance to the file at path, closing the one connected before.
+        /// </summary>
+        public void Connect(string path)
+        {
+            CeDb.Connect(path);
+        }
+
         public void Dispose()
         {
             if (CeDb != null)

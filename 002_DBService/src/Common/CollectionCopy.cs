@@ -8,7 +8,7 @@ namespace DBService.Common
     /// Copies element references into an existing target, so bindings to the target object stay in
     /// place.
     /// </summary>
-    public class CollectionCopy
+    public static class CollectionCopy
     {
 
         /// <summary>  
@@ -17,7 +17,7 @@ namespace DBService.Common
         /// <typeparam name="T">范型</typeparam>  
         /// <param name="sourceCollection">Source collection to Copy</param>  
         /// <param name="targetCollection">Target collection to Copy</param>  
-        public static void CopyObservableCollection<T>(ObservableCollection<T> sourceCollection, ObservableCollection<T> targetCollection)
+        public static void CopyObservableCollection<T>(this ObservableCollection<T> sourceCollection, ObservableCollection<T> targetCollection)
         {
             // A null source or target leaves the target unchanged rather than throwing.
             if (sourceCollection == null || targetCollection == null)
@@ -37,7 +37,7 @@ namespace DBService.Common
         /// <summary>
         /// Same copy for plain lists; the name is kept for both overloads.
         /// </summary>
-        public static void CopyObservableCollection<T>(List<T> sourceCollection, List<T> targetCollection)
+        public static void CopyObservableCollection<T>(this List<T> sourceCollection, List<T> targetCollection)
         {
             if (sourceCollection == null || targetCollection == null)
             {

@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Reflection;
 using DBService.DBData;
-using EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace DBService.Common
 {

@@ -1,5 +1,4 @@
 using System;
-using WELRITO.LanguageLib;
 
 namespace DBService.Common
 {
@@ -7,7 +6,7 @@ namespace DBService.Common
     /// All enums nested here take 0, 1, 2 and so on in declaration order unless a member sets a
     /// value. Inserting or reordering members renumbers every member after it.
     /// </summary>
-    public class EnumsDefine
+    public partial class EnumsDefine
     {
         /////////////////////////参数联动使用的全局枚举类型////////////////
         //记录联动模块需要使用的枚举参数

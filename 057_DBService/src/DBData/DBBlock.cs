@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using DBService.Common;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace DBService.DBData
 {

@@ -442,7 +442,7 @@ namespace DBService.DBData
         /// <returns>bool</returns>
         public bool IsBit()
         {
-            return DataUnitType == (int) EnumsDefine.DataUnitType.BIT;
+            return DataUnitType == (int) EnumsDefine.DataUnitType.Bit;
         }
 
         /// <summary>
@@ -613,7 +613,7 @@ namespace DBService.DBData
                 }
                     break;
                 // Here Len is the bit-field width and is always written, even when it is 1.
-                case EnumsDefine.DataUnitType.BIT:
+                case EnumsDefine.DataUnitType.Bit:
                 {
                     ret += "\t";
                     ret = ret + paramUnitType +" " +paramName + " : " +count + ";";
@@ -653,7 +653,7 @@ namespace DBService.DBData
                     ret += count == 1 ? ";" : "[" + count + "];";
                 }
                     break;
-                case EnumsDefine.DataUnitType.BIT:
+                case EnumsDefine.DataUnitType.Bit:
                 {
                     ret += rowSpace;
                     ret = ret + paramUnitType +" " +paramName + " : " +count + ";";

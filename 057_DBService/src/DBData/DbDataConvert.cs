@@ -11,7 +11,7 @@ namespace DBService.DBData
     /// <summary>
     /// 数据库中的对象转换为界面中的对象
     /// </summary>
-    public class DbDataConvert
+    public static class DbDataConvert
     {
         /// <summary>
         /// Shared instances taken once when the class is first used. Several conversions below
@@ -198,7 +198,7 @@ namespace DBService.DBData
         /// <summary>
         /// There is no null guard here, so a null entity throws NullReferenceException.
         /// </summary>
-        public static DBBlock Convert(Entity.Block entity)
+        public static DBBlock Convert(this Entity.Block entity)
         {
           var da =  new DBBlock
                 {
@@ -246,7 +246,7 @@ namespace DBService.DBData
             };
         }
 
-        public static DBNote Convert(Entity.NoteProduct entity)
+        public static DBNote Convert(this Entity.NoteProduct entity)
         {
             return new DBNote
             {
@@ -257,7 +257,7 @@ namespace DBService.DBData
             };
         }
 
-        public static DBNote Convert(Entity.NoteFile entity)
+        public static DBNote Convert(this Entity.NoteFile entity)
         {
             return new DBNote
             {
@@ -272,7 +272,7 @@ namespace DBService.DBData
         /// Both aliases must be non-null, or Trim throws. Leading and trailing whitespace is
         /// removed from them, while the default values are copied untouched.
         /// </summary>
-        public static DBParam Convert(Entity.Param entity)
+        public static DBParam Convert(this Entity.Param entity)
         {
             var db = new DBParam
                 {
@@ -304,7 +304,7 @@ namespace DBService.DBData
         /// A lighter file conversion. It does not load notes, folder index or product index. Its
         /// export type depends on the database version mapper.
         /// </summary>
-        internal static DBFile CpsConvert(Entity.File entity)
+        internal static DBFile CpsConvert(this Entity.File entity)
         {
              
                 var db = new DBFile
@@ -336,7 +336,7 @@ namespace DBService.DBData
         /// The full conversion always takes fileexport_type and also fills notes, folder index and
         /// product index. It does this with three table reads per call.
         /// </summary>
-        public static DBFile Convert(Entity.File entity)
+        public static DBFile Convert(this Entity.File entity)
         {
             var db = new DBFile
                 {
@@ -379,7 +379,7 @@ namespace DBService.DBData
             return db;
         }
 
-        public static DBProduct Convert(Entity.Product entity)
+        public static DBProduct Convert(this Entity.Product entity)
         {
                 var da = new DBProduct
                     {
@@ -609,7 +609,7 @@ namespace DBService.DBData
 
             return db;
         }    
-        public static DbVersion Convert(Entity.DBVersion entity)
+        public static DbVersion Convert(this Entity.DBVersion entity)
         {
             if (entity == null)
             {
@@ -632,7 +632,7 @@ namespace DBService.DBData
         /// <summary>
         /// The files, blocks and name parameter are resolved by id from the service's cached lists.
         /// </summary>
-        public static UIDBTableTwoDlink Convert(Entity.TableTwoDLinkData entity)
+        public static UIDBTableTwoDlink Convert(this Entity.TableTwoDLinkData entity)
         {
             if (entity == null)
             {

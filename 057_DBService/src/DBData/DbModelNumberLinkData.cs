@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using XMLStudio.DBService.DAL.Entities;
-using XMLStudio.DBService.UIDB.ViewModels.Model;
 
 namespace DBService.DBData
 {

@@ -1,7 +1,6 @@
 using DBService.Services;
 using System;
 using DBService.Common;
-using DBService.Services.DBDataD2;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 

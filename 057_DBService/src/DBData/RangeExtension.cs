@@ -141,7 +141,7 @@ namespace DBService.DBData
                 {
                     // Only UiPoint ranges whose UI text is not purely numeric or symbolic are
                     // kept. These are the ones that need a person to look at them.
-                    if (paramRangeValue.Type == ParamRangeType.UiPoint && !RegexHelper.IsNumericOrSymbol(paramRangeValue.UiPointValue))
+                    if (paramRangeValue.Type == ParamRangeDetail.RangeType.Point && !RegexHelper.IsNumericOrSymbol(paramRangeValue.UiPointValue))
                     {
                         // Block and folder names come from the error entry. The id, language and
                         // index come from the source range row.

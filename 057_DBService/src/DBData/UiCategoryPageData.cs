@@ -160,6 +160,23 @@ namespace DBService.DBData
                 RaisePropertyChanged(() => Categories);
             }
         }
+
+        /// <summary>
+        /// Pages placed on the model itself, beside its categories (DataBaseAdapter.GetCategory).
+        /// </summary>
+        private ObservableCollection<DbUiPage> _pages = new ObservableCollection<DbUiPage>();
+        public ObservableCollection<DbUiPage> Pages
+        {
+            get
+            {
+                return _pages;
+            }
+            set
+            {
+                _pages = value;
+                RaisePropertyChanged(() => Pages);
+            }
+        }
     }
 
     public class DbUiCategory: UiBaseData

@@ -8,8 +8,6 @@ namespace DBService.Services
     using DBService.Common;
     using DBService.DBData;
     using DotNet.Log4Net.LogBuilder;
-    using WELRITO.DBService.Entity;
-    using WELRITO.DBService.Entity.Convert;
     using XMLStudio.DBService.DAL;
     using XMLStudio.DBService.DAL.Entities;
 
@@ -65,7 +63,7 @@ namespace DBService.Services
                 // every get reads the disk again and returns null.
                 if (_curmodelnumberruletypeinfo == null)
                 {
-                    if (File.Exists(ModelNumberRuleTypeXmlPath))
+                    if (System.IO.File.Exists(ModelNumberRuleTypeXmlPath))
                     {
                         _curmodelnumberruletypeinfo = GetModelNumberRuleTypeInfo();
                     }

@@ -2,10 +2,7 @@ namespace DBService.Services {
     using XMLStudio.DBService.DAL.Entities;
     using DBService.DBData;
     using DBService.DBData.ModelNumber;
-    using DBService.DBData.Static;
-    using DBService.DbDataBase.Data;
     using DBService.Services.ModelNumberServices;
-    using DBService.Static;
     using DotNet.Log4Net.LogBuilder;
     using System;
     using System.Collections.Generic;

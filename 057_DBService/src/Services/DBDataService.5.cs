@@ -2,15 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DBService.Services.ModelNumberServices;
-using DBService.Common.DataProcess;
-using DBService.Common.EnumsDefine;
-using DBService.Common.PermissionDefine;
-using DBService.Common.PermissionService;
+using static DBService.Common.EnumsDefine;
 using DBService.DBData;
-using DBService.DBData.EEQueryHelper;
 using DBService.DBData.ModelNumber;
-using DBService.DBData.SettingData;
-using DBService.Services.PermissionServices.DbOperation;
 using XMLStudio.DBService.DAL.Entities;
 
 namespace DBService.Services
@@ -273,7 +267,7 @@ namespace DBService.Services
             {
                 result = new DbModelNumberLinkData()
                 {
-                    CurrentState = global::DBService.DBData.ModelNumber.DbModelNumberLinkData.ModelNumberDataState.IsStoraged,
+                    CurrentState = global::DBService.DBData.DbModelNumberLinkData.ModelNumberDataState.IsStoraged,
                     ModelNumberGroupId = currentGroupId,
                 };
 
@@ -294,7 +288,7 @@ namespace DBService.Services
             {
                 result = new UiModelNumberLinkData()
                 {
-                    CurrentState = global::DBService.DBData.ModelNumber.DbModelNumberLinkData.ModelNumberDataState.IsStoraged,
+                    CurrentState = global::DBService.DBData.DbModelNumberLinkData.ModelNumberDataState.IsStoraged,
                     ModelNumberGroupId = currentGroupId,
                 };
                 isNew = true;

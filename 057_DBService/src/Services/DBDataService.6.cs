@@ -5,16 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using DBService.Common;
 using DBService.DBData;
-using DBService.DBProxy;
-using DBService.Helpers;
-using DBService.Properties;
 using log4net;
-using XMLStudio.DBService.DAL.Commands;
 using XMLStudio.DBService.DAL.Entities;
-using XMLStudio.DBService.DAL.Helpers;
-using XMLStudio.DBService.DAL.Imports;
-using XMLStudio.DBService.DAL.Querys;
-using XMLStudio.DBService.DAL.DatabaseHelper;
 using System.Collections;
 using System.Windows.Forms;
 

@@ -10,7 +10,6 @@ using XMLStudio.DBService.DAL.Entities;
 using DBService.Services.ServiceInterface;
 using DBService.DBData.LinkRelationOnly;
 using DBService.Services.ServiceInterface.RelationServices;
-using DBService.DBData.LinkRelationDependToDb;
 
 namespace DBService.Services
 {
@@ -72,8 +71,8 @@ namespace DBService.Services
         List<FileFolderLink> _fileFolderLinkEntities = new List<FileFolderLink>();
         List<BlockFolderLink> _blockFolderLinkEntities = new List<BlockFolderLink>();
 
-        private readonly IDbLinkInitiativeParamService _dbLinkInitiativeParamService = new DbLinkInitiativeParamService();
-        private readonly IDbLinkPassivityParamService _dbLinkPassivityParamService = new DbLinkPassivityParamService();
+        private readonly DbLinkInitiativeParamService _dbLinkInitiativeParamService = new DbLinkInitiativeParamService();
+        private readonly DbLinkPassivityParamService _dbLinkPassivityParamService = new DbLinkPassivityParamService();
         private object locker = new object();
 
         /// <summary>
@@ -105,7 +104,18 @@ namespace DBService.Services
             if (!string.IsNullOrEmpty(path))
             {
                 DbOperation.ConnectionPath = path;
+                // The shared DbOperation may have connected before the path was set.
+                DbOperation.GetInstance().Connect(path);
             }
+        }
+
+        /// <summary>
+        /// Closes the database file. DataBaseAdapter.Load calls this before every load, then
+        /// SetDBPath connects again.
+        /// </summary>
+        public void Dispose()
+        {
+            _entities.Dispose();
         }
 
         /// <summary>

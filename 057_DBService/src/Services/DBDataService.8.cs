@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Text.RegularExpressions;
 using XMLStudio.DBService.DAL;
-using XMLStudio.DBService.DAL.CpsEntities;
-using XMLStudio.DBService.DAL.DbOperation.Dal;
 using XMLStudio.DBService.DAL.Entities;
 
 namespace DBService.Services

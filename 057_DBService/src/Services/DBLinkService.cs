@@ -6,7 +6,6 @@ using XMLStudio.DBService.DAL.Entities;
 namespace DBService.Services
 {
     using System.Linq.Expressions;
-    using XMLStudio.DBService.DAL.Comm;
     using File = XMLStudio.DBService.DAL.Entities.File;
     using Product = XMLStudio.DBService.DAL.Entities.Product;
 

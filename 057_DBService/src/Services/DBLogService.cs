@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using DBService.Common;
 using DBService.DBData;
-using DBService.DBData.LogOnly;
 using DBService.Services.ServiceInterface;
 
 namespace DBService.Services

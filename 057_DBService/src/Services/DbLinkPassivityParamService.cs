@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using DBService.Common;
 using DBService.DBData;
 using DBService.DBData.LinkRelationOnly;
-using DBService.DBData.LogOnly;
 using DBService.Services;
 using DBService.Services.ServiceInterface;
 

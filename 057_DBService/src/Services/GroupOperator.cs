@@ -41,6 +41,11 @@ namespace DBService.Services
             return result;
         }
 
+        public DbUiGroup FindGroup(int groupId)
+        {
+            return LoadGroups().FirstOrDefault(x => x.Id == groupId);
+        }
+
         /// <summary>
         /// 判断组是否合法
         /// </summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DBService.DBData;
 using XMLStudio.DBService.DAL.Entities;
 
@@ -28,6 +29,11 @@ namespace DBService.Services
             }
 
             return result;
+        }
+
+        public DbUiPage FindUiPage(int pageId)
+        {
+            return LoadPages().FirstOrDefault(x => x.Id == pageId);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using DBService.DBData.OtherData;
-using DBService.DBData.Power;
 
 namespace DBService.DBData.LinkRelationOnly
 {

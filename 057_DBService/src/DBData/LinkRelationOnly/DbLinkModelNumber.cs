@@ -1,5 +1,5 @@
 using DBService.Common;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace DBService.DBData.LinkRelationOnly
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DBService.Common;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace DBService.DBData.LinkRelationOnly
 {

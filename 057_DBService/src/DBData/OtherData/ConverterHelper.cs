@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DBService.DBData.ParamOnly;
 
 namespace DBService.DBData.OtherData
 {

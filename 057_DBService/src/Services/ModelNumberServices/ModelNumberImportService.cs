@@ -1,7 +1,6 @@
 using DBService.DBData;
 using DBService.Common;
 using DotNet.Log4Net;
-using XMLStudio.DBService.DAL.Comm;
 using XMLStudio.DBService.DAL.Entities;
 
 

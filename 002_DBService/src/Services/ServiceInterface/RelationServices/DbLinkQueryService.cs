@@ -3,7 +3,6 @@ using System.Linq;
 using DBService.DBData;
 using DBService.DBData.LinkRelationOnly;
 using DBService.Entities;
-using DBService.Services.OperatorInterface;
 
 namespace DBService.Services.ServiceInterface.RelationServices
 {

@@ -5,8 +5,6 @@ namespace DBService.Services.ServiceInterface.ProductServices
 {
     internal interface IProductOperator
     {
-        int AddProduct(DBProduct dbProduct);
-
         /// <summary>
         /// A product can be looked up by its own id, by a file id or by a block id.
         /// </summary>
@@ -15,10 +13,6 @@ namespace DBService.Services.ServiceInterface.ProductServices
         DBProduct FindProductByFileId(int fileId);
 
         DBProduct FindProductByBlockId(int blockId);
-
-        int DeleteProduct(int productId);
-
-        int UpdateProduct(DBProduct dbProduct);
 
         int LoadProducts();
 

@@ -14,8 +14,8 @@ namespace DBService.Services.ServiceInterface.RelationServices
     /// </summary>
     public class DbLinkRelationOperator : IDbLinkRelationOperator
     {
-        private readonly IDbLinkInitiativeParamService _dbLinkInitiativeParamService;
-        private readonly IDbLinkPassivityParamService _dbLinkPassivityParamService;
+        private readonly DbLinkInitiativeParamService _dbLinkInitiativeParamService;
+        private readonly DbLinkPassivityParamService _dbLinkPassivityParamService;
         private readonly IDbLinkRecordService _dbLinkRecordService;
         private readonly IDbLinkModelNumberService _dbLinkModelNumberService;
         private readonly List<DbLinkRelationMain> _dbLinkRelations;
