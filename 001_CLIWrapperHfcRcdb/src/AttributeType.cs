@@ -52,6 +52,18 @@ namespace CLIWrapperHfcRcdb
         /// <summary>
         /// Get or set the name of this node
         /// </summary>
-        RGN_AP_RW = 6
+        RGN_AP_RW = 6,
+        /// <summary>
+        /// The name of a block, as GenFile sets it.
+        /// </summary>
+        POINTER = 4,
+        /// <summary>
+        /// Read-only flag of a file for the CPS (byte 0 is 1 when set), from its CpsNoReadFlag.
+        /// </summary>
+        PROG_READONLY_CPS = 7,
+        /// <summary>
+        /// Read-only flag of a file from its ApNoReadFlag (byte 0 is 1 when set).
+        /// </summary>
+        PROG_READONLY_AIO = 8
     }
 }

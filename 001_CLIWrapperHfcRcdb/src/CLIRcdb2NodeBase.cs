@@ -16,8 +16,8 @@ namespace CLIWrapperHfcRcdb
         }
 
         /// <summary>
-        /// Derived node classes have no constructors of their own, so they are built through this
-        /// one and start with this field null.
+        /// The typed node constructors build through this one, so this field stays null there and
+        /// their GetItem gives their own pointer.
         /// </summary>
         public unsafe CLIRcdb2NodeBase()
         {
@@ -31,8 +31,33 @@ namespace CLIWrapperHfcRcdb
         }
 
 
-        public virtual void SetAttribute(AttributeType attri_type, byte[] pData)
+        public virtual unsafe void SetAttribute(AttributeType attri_type, byte[] pData)
         {
+            Rcdb2Native.rcdb2_nb_set_attribute(GetItem(), (int)attri_type, pData);
+        }
+
+        /// <summary>
+        /// The most children the node takes: OEs of a 2D block, IEs of a 1D block or an OE.
+        /// </summary>
+        public unsafe void SetMaxCount(int count)
+        {
+            Rcdb2Native.rcdb2_nb_set_max_count(GetItem(), count);
+        }
+
+        /// <summary>
+        /// Takes a child node out of this node and frees it.
+        /// </summary>
+        public unsafe bool DeleteNode(CLIRcdb2NodeBase pNode)
+        {
+            return Rcdb2Native.rcdb2_nb_delete_child(GetItem(), pNode.GetItem());
+        }
+
+        /// <summary>
+        /// The bytes the node takes once every node below it is filled up to its max count.
+        /// </summary>
+        public unsafe uint GetMaxNodeSize()
+        {
+            return Rcdb2Native.rcdb2_nb_get_max_node_size(GetItem());
         }
 
 

@@ -5,6 +5,14 @@ namespace CLIWrapperHfcRcdb
 
         private unsafe CRCDB2NodeBlock* pItemNodeBlock;
 
+        /// <summary>
+        /// A block node: id is the block id.
+        /// </summary>
+        public unsafe CLIRcdb2NodeBlock(int id, int checkSum, NodeType type, int reserved)
+        {
+            pItemNodeBlock = (CRCDB2NodeBlock*)Rcdb2Native.rcdb2_nb_new((int)type, id);
+        }
+
         ~CLIRcdb2NodeBlock()
         {
             Dispose(false);

@@ -37,6 +37,14 @@ namespace CLIWrapperHfcRcdb
         #region Public methods
 
         /// <summary>
+        /// An IE node (one record) at the given index, holding size bytes of data.
+        /// </summary>
+        public CLIRcdb2NodeIE(uint index, byte[] data, uint size)
+        {
+            this.pItemNodeIE = (CRCDB2NodeIE*)Rcdb2Native.rcdb2_nb_new_ie((int)index, data, (int)size);
+        }
+
+        /// <summary>
         /// Get the native IE node item.
         /// </summary>
         public override CRCDB2NodeBase* GetItem()

@@ -5,6 +5,14 @@ namespace CLIWrapperHfcRcdb
 
         private unsafe CRCDB2NodeOE* pItemNodeOE;
 
+        /// <summary>
+        /// An OE node (a row of a 2D block) at the given index.
+        /// </summary>
+        public unsafe CLIRcdb2NodeOE(int index, int checkSum, NodeType type, int reserved)
+        {
+            pItemNodeOE = (CRCDB2NodeOE*)Rcdb2Native.rcdb2_nb_new((int)type, index);
+        }
+
         ~CLIRcdb2NodeOE()
         {
             Dispose(false);

@@ -109,6 +109,50 @@ namespace CLIWrapperHfcRcdb
             return m_pCurNode;
         }
 
+        /// <summary>
+        /// Starts the tree with its root node, which becomes the root and the current node.
+        /// </summary>
+        public CLIRcdb2NodeBase Create(NodeType type, int checkSum, int reserved, int id)
+        {
+            m_pRootNode = new CLIRcdb2NodeBase(pItemRcdbIBase->Create((int)type, checkSum, reserved, id));
+            m_pCurNode = m_pRootNode;
+            return m_pCurNode;
+        }
+
+        /// <summary>
+        /// Makes the child at index (-1: the last one) of the current node current.
+        /// </summary>
+        public CLIRcdb2NodeBase MoveChild(int index)
+        {
+            m_pCurNode = new CLIRcdb2NodeBase(pItemRcdbIBase->MoveChild(index));
+            return m_pCurNode;
+        }
+
+        /// <summary>
+        /// Makes the parent of the current node current.
+        /// </summary>
+        public CLIRcdb2NodeBase MoveParent()
+        {
+            m_pCurNode = new CLIRcdb2NodeBase(pItemRcdbIBase->MoveParent());
+            return m_pCurNode;
+        }
+
+        /// <summary>
+        /// Writes the tree out as an RCDB region.
+        /// </summary>
+        public bool OutputDb(ref byte[] pData)
+        {
+            int size = pItemRcdbIBase->OutputDb(null, 0);
+            if (0 > size) return false;
+            var data = new byte[size];
+            fixed (byte* p = data)
+            {
+                if (pItemRcdbIBase->OutputDb(p, size) != size) return false;
+            }
+            pData = data;
+            return true;
+        }
+
         #endregion
 
         #region Destructor

@@ -41,5 +41,16 @@ namespace CLIWrapperHfcRcdb
         /// ImnerElem type.
         /// </summary>
         INNER_ELEM = 0x8,
+        /// <summary>
+        /// The names GenFile builds with: the file-info node is the region, and the block kinds and
+        /// the OE are the kinds above.
+        /// </summary>
+        CPS_NODE_TYPE_FILE_INFO_NODE = REGION,
+        BLOCK_TYPE_INVALID = NO_TYPE,
+        BLOCK_TYPE_1D = D1_BLOCK,
+        BLOCK_TYPE_ASCII_1D = D1X_BLOCK,
+        BLOCK_TYPE_2D = D2_BLOCK,
+        BLOCK_TYPE_ASCII_STRING = D2_BLOCK,
+        OE_NODE_TYPE = OUTER_ELEM,
     }
 }
