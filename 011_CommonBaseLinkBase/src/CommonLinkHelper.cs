@@ -60,7 +60,7 @@ namespace CommonBase.LinkBase
                     CheckCurrentRowBeforeSaveArgs temp9 = args as CheckCurrentRowBeforeSaveArgs;
                     trigger = new TableTrigger(TriggerType.TableRowChange, temp9.GetBlockId(), true);
                     break;
-                case UpdateSource.RowValueChange:
+                case UpdateSource.RowValueChanged:
                     RowValueChangedArgs temp10 = args as RowValueChangedArgs;
                     // Cell value edits are keyed by block, parameter id and the fixed property
                     // name Value.

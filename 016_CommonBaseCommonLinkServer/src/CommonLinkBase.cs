@@ -159,8 +159,8 @@ namespace CommonBase.CommonLinkServer
         }
 
         /// <summary>
-        /// Builds follow-up args from the setter's ParamId. ParamSource uses the parameter's
-        /// current value, and RowParamSource uses that parameter in the current row. Null args and
+        /// Builds follow-up args from the setter's ParamId. ValueChanged uses the parameter's
+        /// current value, and RowValueChanged uses that parameter in the current row. Null args and
         /// every other source give null, so nothing is re-triggered.
         /// </summary>
         private BaseSourceArgs ConvetBaseSourceArgs(BaseSourceArgs args, TemplateBase template, ISetter setter)
@@ -174,7 +174,7 @@ namespace CommonBase.CommonLinkServer
             args.GetBlockId();
             switch (args.Source)
             {
-                case UpdateSource.ParamSource:
+                case UpdateSource.ValueChanged:
                     ParamBase pb = template.GetParamBase(paramId);
                     if (pb != null)
                     {
@@ -182,7 +182,7 @@ namespace CommonBase.CommonLinkServer
                         bsa = new ValueChangedArgs(pb, changedValue);
                     }
                     break;
-                case UpdateSource.RowParamSource:
+                case UpdateSource.RowValueChanged:
                     if (args is RowValueChangedArgs)
                     {
                         RowItemParam rip = (args as RowValueChangedArgs).CurrentRow;
@@ -194,16 +194,16 @@ namespace CommonBase.CommonLinkServer
                         }
                     }
                     break;
-                case UpdateSource.ItemSource:
+                case UpdateSource.QueryTableData:
                     break;
 
-                case UpdateSource.AddNewRow:
+                case UpdateSource.AddRow:
                     break;
 
-                case UpdateSource.DelExistingRow:
+                case UpdateSource.DeleteRow:
                     break;
 
-                case UpdateSource.ClearAllRows:
+                case UpdateSource.BatchDeleteRow:
                     break;
 
                 default:

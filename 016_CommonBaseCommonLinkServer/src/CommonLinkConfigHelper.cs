@@ -6,6 +6,7 @@ using System.Linq;
 using System.ComponentModel.Composition;
 using CommonBase.CommonLib;
 using DotNet.Log4Net.LogBuilder;
+using XmlParseHelper = WELRITO.FileDataDefine.XmlParseHelper;
 
 namespace CommonBase.CommonLinkServer
 {

@@ -1,6 +1,6 @@
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -20,8 +20,8 @@ namespace CommonBase.LinkManager
         {
             switch (args.Source)
             {
-                case UpdateSource.ConnectorLinkSourceArgs:
-                case UpdateSource.ParamLinkSourceArgs:
+                case UpdateSource.ValueChanged:
+                case UpdateSource.QueryParamData:
                     // Args with these two sources must implement IAffectedParamBase; otherwise the
                     // cast yields null and the Id access below throws.
                     var affectedParam = (args as IAffectedParamBase).CurrentParamBase;
@@ -32,17 +32,18 @@ namespace CommonBase.LinkManager
                         affected.AffectedParamBases.Add(affectedParam);
                     }
                     break;
-                case UpdateSource.BlockSourceArgs:
-                case UpdateSource.ConnectorSourceArgs:
-                case UpdateSource.GlobalTagSourceArgs:
-                case UpdateSource.InletSourceArgs:
-                case UpdateSource.OutletSourceArgs:
-                case UpdateSource.ParamSourceArgs:
-                case UpdateSource.PositionNodeSourceArgs:
-                case UpdateSource.RackgroundSourceArgs:
-                case UpdateSource.TagSourceArgs:
-                case UpdateSource.EnergyPointSourceArgs:
-                case UpdateSource.NoteSourceArgs:
+                case UpdateSource.RowValueChanged:
+                case UpdateSource.AddRow:
+                case UpdateSource.BatchAddRow:
+                case UpdateSource.DeleteRow:
+                case UpdateSource.BatchDeleteRow:
+                case UpdateSource.AddTable:
+                case UpdateSource.DeleteTable:
+                case UpdateSource.BatchDeleteTable:
+                case UpdateSource.TableMoveUp:
+                case UpdateSource.TableMoveDown:
+                case UpdateSource.Table2DMove:
+                case UpdateSource.RowChanged:
                     int blockId = (args as IAffectedBlockId).GetBlockId();
                     var affectedBlockData = BlockDataFactory.Instance.FindBlockData(blockId, template, false);
                     // Blocks are deduplicated by BlockId, so one refresh covers every change made

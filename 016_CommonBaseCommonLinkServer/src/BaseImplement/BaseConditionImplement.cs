@@ -25,7 +25,7 @@ namespace CommonBase.CommonLinkServer.BaseImplement
         /// </summary>
         public BaseConditionImplement()
         {
-            this.triggerType = TriggerType.CommonParam;
+            this.triggerType = TriggerType.CommonParamPropertyChange;
         }
 
         public BaseConditionImplement(TriggerType type)
@@ -42,6 +42,21 @@ namespace CommonBase.CommonLinkServer.BaseImplement
         }
 
         /// <summary>
+        /// Whether the edit in args is one this condition reacts to. The init pass (null args) and a
+        /// changed parameter always are, and CheckCondition then looks at the parameter; a table
+        /// operation is when its trigger kind is this condition's triggerType.
+        /// </summary>
+        public virtual bool TriggerCondition(BaseSourceArgs args)
+        {
+            if (args == null || args is IAffectedParamBase)
+            {
+                return true;
+            }
+            TriggerBase trigger = CommonLinkHelper.Instance.GetTrigger(args);
+            return trigger != null && trigger.TriggerType == this.triggerType;
+        }
+
+        /// <summary>
         /// Triggers depend on the block type. A 2D table listens to column parameters, the property
         /// and the whole table. A table listens to the parameter property, the row property and the
         /// table property. Other types listen to the plain parameter property. An unknown block
@@ -55,12 +70,12 @@ namespace CommonBase.CommonLinkServer.BaseImplement
             {
                 switch(blockType)
                 {
-                    case BlockType.Table2D:
-                        temp.Triggers.Add(new TableTrigger(TriggerType.BlockColumnParam, this.BlockId));
+                    case BlockType.TwoDimen:
+                        temp.Triggers.Add(new TableTrigger(TriggerType.TablePropertyChange, this.BlockId));
                         temp.Triggers.Add(new TablePropertyTrigger(this.BlockId, this.Property));
-                        temp.Triggers.Add(new TableTrigger(TriggerType.Table2D, this.BlockId));
+                        temp.Triggers.Add(new TableTrigger(TriggerType.TableNumberChange, this.BlockId));
                         break;
-                    case BlockType.Table:
+                    case BlockType.OneDimen:
                         temp.Triggers.Add(new TableParamPropertyTrigger(this.BlockId,this.ParamId,this.Property));
                         temp.Triggers.Add(new TableRowPropertyTrigger(this.BlockId,this.Property));
                         temp.Triggers.Add(new TablePropertyTrigger(this.BlockId, this.Property));

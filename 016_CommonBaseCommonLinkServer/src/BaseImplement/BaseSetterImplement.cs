@@ -118,7 +118,7 @@ namespace CommonBase.CommonLinkServer.BaseImplement
                 }
                 else
                 {
-                    if (blockType.Value == BlockType.Table2D)
+                    if (blockType.Value == BlockType.TwoDimen)
                     {
                         list.Add(new TablePropertyAffect(BlockId, this.Property));
                     }
@@ -161,13 +161,13 @@ namespace CommonBase.CommonLinkServer.BaseImplement
             }
             else
             {
-                var bo = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(this.BlockId, template);
+                var bo = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(this.BlockId, template);
 
                 // Missing block data, table or rows means nothing is changed.
                 if (bo == null || bo.Table == null || bo.Table.RowParams == null)
                     return;
                 //二维表格特殊处理
-                if (bo.BlockType == DBService.Common.EnumsDefine.BlockType.Table2D)
+                if (bo.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
                 {
                     // A 2D block holds several TableParams, and each one's rows and data template
                     // get the same actions.

@@ -8,8 +8,8 @@ using Sharp.Common;
 using CommonBase.LinkBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
-using G2CPS.DBService;
+using WELRITO.DataManager;
+using DBService;
 using CommonBase.CommonLinkServer.BaseImplement;
 
 namespace CommonBase.CommonLinkServer.Conditions
@@ -18,7 +18,7 @@ namespace CommonBase.CommonLinkServer.Conditions
          : AttributeConditionImpl
     {
         public CommonParamCompareConditionImpl()
-            : base(TriggerType.CurrentParam)
+            : base(TriggerType.CommonParamPropertyChange)
         {
 
         }
@@ -142,7 +142,7 @@ namespace CommonBase.CommonLinkServer.Conditions
     public class CommonParamEqualCondition : AttributeConditionImpl
     {
         public CommonParamEqualCondition()
-            : base(TriggerType.CurrentParam)
+            : base(TriggerType.CommonParamPropertyChange)
         {
 
         }
@@ -251,7 +251,7 @@ namespace CommonBase.CommonLinkServer.Conditions
                         currentParam = (args as IAffectedParamBase).CurrentParamBase;
                     }
                     var blockData = BlockDataFactory.Instance.FindBlockData(this.BlockId, template, false);
-                    if (blockData != null && blockData.BlockType != DBService.Common.EnumsDefine.BlockType.Table2D)
+                    if (blockData != null && blockData.BlockType != DBService.Common.EnumsDefine.BlockType.TwoDimen)
                     {
                         if (!blockData.Table.RowParams.Contains(currentParam))
                         {
@@ -314,7 +314,7 @@ namespace CommonBase.CommonLinkServer.Conditions
     public class TableRowParamCompareConditionImpl : AttributeConditionImpl
     {
         public TableRowParamCompareConditionImpl()
-            : base(TriggerType.BlockRowParam)
+            : base(TriggerType.TableParamPropertyChange)
         {
 
         }
@@ -473,7 +473,7 @@ namespace CommonBase.CommonLinkServer.Conditions
     public class RadioTypeParamConditionImpl	: AttributeConditionImpl,IRadioTypeCondition
     {
         public RadioTypeParamConditionImpl()
-            :base(TriggerType.CurrentParam)
+            :base(TriggerType.CommonParamPropertyChange)
         {
             // Must match DefaultValue(true). XmlSerializer omits a true value when writing and
             // does not apply the default when reading, so the constructor supplies it.
@@ -626,7 +626,7 @@ namespace CommonBase.CommonLinkServer.Conditions
                 if (blockData != null)
                 {
                     // A 2D table is processed one TableParam at a time.
-                    if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Table2D)
+                    if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
                     {
                         foreach (TableParam t in blockData.Table2D.TableParams)
                         {

@@ -1,5 +1,4 @@
 using CommonBase.LinkBase;
-using CommonBase.CommonLib.Define;
 using Sharp.Common;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;

@@ -1,5 +1,4 @@
 using CommonBase.LinkBase;
-using CommonBase.CommonLib.Define;
 using Sharp.Common;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
@@ -8,7 +7,7 @@ namespace CommonBase.CommonLinkServer.Conditions
 {
     public class BlockParamAttributeConditionImpl : AttributeConditionImpl
     {
-        public BlockParamAttributeConditionImpl() : base(TriggerType.BlockProperty)
+        public BlockParamAttributeConditionImpl() : base(TriggerType.TablePropertyChange)
         {
         }
         /// <summary>

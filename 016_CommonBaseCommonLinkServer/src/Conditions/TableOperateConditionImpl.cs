@@ -2,7 +2,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using CommonBase.CommonLinkServer.BaseImplement;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using CommonBase.LinkBase;
 using Sharp.Common;
 
@@ -52,25 +52,25 @@ namespace CommonBase.CommonLinkServer.Conditions
             if (args != null)
             {
                 //行操作的事情
-                if (((UpdateSource)args.Source >= UpdateSource.AddItemRow) && ((UpdateSource)args.Source <= UpdateSource.InsertItemRow))
+                if (((UpdateSource)args.Source >= UpdateSource.AddRow) && ((UpdateSource)args.Source <= UpdateSource.BatchAddRow))
                 {
                     // These ranges depend on the declared order of UpdateSource. Every member from
-                    // AddItemRow to InsertItemRow counts as an add, so reordering or inserting
+                    // AddRow to BatchAddRow counts as an add, so reordering or inserting
                     // members changes which flag applies.
                     return this.CanAdd;
                 }
-                if (((UpdateSource)args.Source >= UpdateSource.DeleteSelectRows) && ((UpdateSource)args.Source <= UpdateSource.DeleteCurrentRow))
+                if (((UpdateSource)args.Source >= UpdateSource.DeleteRow) && ((UpdateSource)args.Source <= UpdateSource.BatchDeleteRow))
                 {
                     return this.CanDelete;
                 }
 
                 //页操作的事情
-                if (args.Source == UpdateSource.AddSelectPage)
+                if (args.Source == UpdateSource.AddTable)
                 {
                     return this.CanAddPage;
                 }
-                // Every source after AddSelectPage, up to DeleteCurrentPage, is a page delete.
-                if (((UpdateSource)args.Source > UpdateSource.AddSelectPage) && ((UpdateSource)args.Source <= UpdateSource.DeleteCurrentPage))
+                // Every source after AddTable, up to BatchDeleteTable, is a page delete.
+                if (((UpdateSource)args.Source > UpdateSource.AddTable) && ((UpdateSource)args.Source <= UpdateSource.BatchDeleteTable))
                 {
                     return this.CanDeletePage;
                 }

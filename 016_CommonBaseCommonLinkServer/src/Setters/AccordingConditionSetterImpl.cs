@@ -1,11 +1,9 @@
 using CommonBase.BaseDefine;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
-using G2CPS.DBService.IDataAccessService;
+using WELRITO.DataManager;
 using Sharp.Common;
 using CommonBase.CommonLinkServer.Conditions;
-using WELRITO.Controls;
 
 namespace CommonBase.CommonLinkServer.Setters
 {

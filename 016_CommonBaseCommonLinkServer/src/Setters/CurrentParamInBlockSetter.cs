@@ -2,16 +2,13 @@ using CommonBase.BaseDefine;
 using CommonBase.CommonLinkServer.BaseImplement;
 using CommonBase.CommonLinkServer.Conditions;
 using CommonBase.CommonLinkServer.Defines;
-using CommonBase.CommonLinkServer.Mapper;
-using CommonBase.CommonLib.Define;
 using CommonBase.LinkBase;
 using DotNet.Log4Net.LogBuilder;
-using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
-using G2CPS.DBService;
-using G2CPS.DBService.Common;
+using WELRITO.DataManager;
+using DBService;
+using DBService.Common;
 using Sharp.Common;
 using System;
 using System.Collections.Concurrent;
@@ -39,16 +36,16 @@ namespace CommonBase.CommonLinkServer.Setters
         {
             DicProcessMap = new Dictionary<ParamExistState, Action<RowItemParam, int>>()
             {
-                {ParamExistState.Removed, ParamStateNotExitSetter  },
-                {ParamExistState.NotExist, ParamStateNotExitSetter  },
-                {ParamExistState.Attach, ParamStateAttachSetter  },
-                {ParamExistState.NormalExist, ParamStateNormalSetter  },
-                {ParamExistState.VirtualExist, ParamStateVirtualSetter  },
+                {ParamExistState.ParamStateError, ParamStateNotExitSetter  },
+                {ParamExistState.ParamStateNotExist, ParamStateNotExitSetter  },
+                {ParamExistState.ParamStateAttach, ParamStateAttachSetter  },
+                {ParamExistState.ParamStateNormal, ParamStateNormalSetter  },
+                {ParamExistState.ParamStateVirtual, ParamStateVirtualSetter  },
             };
         }
 
         /// <summary>
-        /// Removed and NotExist rows hold no param to set, so they are left as they are.
+        /// Error and NotExist rows hold no param to set, so they are left as they are.
         /// </summary>
         protected void ParamStateNotExitSetter(RowItemParam rowItem, int index)
         {
@@ -192,7 +189,7 @@ namespace CommonBase.CommonLinkServer.Setters
                 //1.2 如果该参数不参数该块类型的是二维的处理，则从该块类型为附加的参数进行查找
                 //2.之后再从二维结构遍历查找筛选出参数存在的Table
 
-                if (blkData.BlockType.IsBlockTwoDimen())
+                if (BlockTypeBase.IsBlockTwoDimen(blkData.BlockType))
                 {
                     // If the param is not a row column of a two-dimensional block, it is looked up
                     // among the attached params, and then every page table is processed.

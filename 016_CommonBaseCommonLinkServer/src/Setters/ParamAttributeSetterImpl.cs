@@ -1,8 +1,7 @@
 using CommonBase.BaseDefine;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
-using G2CPS.DBService.IDataAccessService;
+using WELRITO.DataManager;
 using Sharp.Common;
 
 namespace CommonBase.CommonLinkServer.Setters

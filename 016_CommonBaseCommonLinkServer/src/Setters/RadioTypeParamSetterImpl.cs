@@ -5,8 +5,8 @@ using CommonBase.LinkBase;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
-using G2CPS.DBService;
+using WELRITO.DataManager;
+using DBService;
 using Sharp.Common;
 using System;
 using System.ComponentModel;
@@ -221,7 +221,7 @@ namespace CommonBase.CommonLinkServer.Setters
 
             if (KeepSpecificTables > 0)
             {
-                if (blockData.BlockType.IsBlockTwoDimen())
+                if (BlockTypeBase.IsBlockTwoDimen(blockData.BlockType))
                 {
                     if (blockData.Table2D != null)
                     {
@@ -245,7 +245,7 @@ namespace CommonBase.CommonLinkServer.Setters
 
             if (KeepSpecificRows > 0)
             {
-                if (blockData.BlockType.IsBlockOneDimen())
+                if (BlockTypeBase.IsBlockOneDimen(blockData.BlockType))
                 {
                     if (blockData.Table != null)
                     {
@@ -271,7 +271,7 @@ namespace CommonBase.CommonLinkServer.Setters
         {
             if (blkData != null)
             {
-                if (blkData.BlockType.IsBlockTwoDimen())
+                if (BlockTypeBase.IsBlockTwoDimen(blkData.BlockType))
                 {
                     foreach (var tbParam in blkData.Table2D.TableParams)
                     {
@@ -293,7 +293,7 @@ namespace CommonBase.CommonLinkServer.Setters
             {
                 // A two-dimensional block gets Property on every page table; any other block type
                 // gets it on its single Table.
-                if (blkData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimensional)
+                if (blkData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
                 {
                     foreach (var tp in blkData.Table2D.TableParams)
                     {
@@ -398,7 +398,7 @@ namespace CommonBase.CommonLinkServer.Setters
             BlockData blkData = BlockDataFactory.Instance.FindBlockData(this.BlockId, template, false);
             if (blkData != null)
             {
-                if (blkData.BlockType.IsBlockTwoDimen())
+                if (BlockTypeBase.IsBlockTwoDimen(blkData.BlockType))
                 {
                     foreach (TableParam tp in blkData.Table2D.TableParams)
                     {

@@ -2,8 +2,7 @@ using CommonBase.BaseDefine;
 using CommonBase.CommonLib;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
-using G2CPS.DBService.IDataAccessService;
+using WELRITO.DataManager;
 using System;
 
 namespace CommonBase.CommonLinkServer.Setters

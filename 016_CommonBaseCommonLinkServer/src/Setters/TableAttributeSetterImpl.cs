@@ -3,8 +3,8 @@ using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using Sharp.Common;
-using DBService.Common.EnumsDefine;
-using G2CPS.DataManager;
+using static DBService.Common.EnumsDefine;
+using WELRITO.DataManager;
 
 namespace CommonBase.CommonLinkServer.Setters
 {
@@ -79,9 +79,9 @@ namespace CommonBase.CommonLinkServer.Setters
             BlockData bd = BlockDataFactory.Instance.FindBlockData(BlockId, template);
             if (bd != null)
             {
-                // IdMapping blocks hold several tables in Table2D, and each one gets the same
+                // TwoDimen blocks hold several tables in Table2D, and each one gets the same
                 // Property and Value. Other blocks have a single Table.
-                if (bd.BlockType == BlockType.IdMapping)
+                if (bd.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
                 {
                     foreach (TableParam tp in bd.Table2D.TableParams)
                     {

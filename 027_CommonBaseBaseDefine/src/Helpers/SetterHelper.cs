@@ -23,7 +23,7 @@ namespace CommonBase.BaseDefine.Helpers
         #region GetAllParams & GetRow
 
         /// <summary>
-        /// Array and ChannelList blocks give their table rows followed by the DataTemplate. Array2D
+        /// OneDimen and FixedOneDimen blocks give their table rows followed by the DataTemplate. TwoDimen
         /// gives the rows of every table, flattened, followed by the DataTemplate. Any other block
         /// type gives an empty list.
         /// </summary>
@@ -31,12 +31,12 @@ namespace CommonBase.BaseDefine.Helpers
         {
             var result = new List<RowItemParam>();
 
-            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Array || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.ChannelList)
+            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.OneDimen || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.FixedOneDimen)
             {
                 result = blockData.Table.RowParams.ToList();
                 result.Add(blockData.Table.DataTemplate);
             }
-            else if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Array2D)
+            else if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
             {
                 result = blockData.Table2D.TableParams.SelectMany(x => x.RowParams).ToList();
                 result.Add(blockData.Table2D.DataTemplate);
