@@ -4,7 +4,6 @@ using System.Linq;
 using CommonBase.CommonLib;
 using CommonBase.LinkBase;
 using WELRITO.Data.BusinessData;
-using WELRITO.DataBaseService.Dac.DocTable2dMultiple;
 using WELRITO.ErrorService;
 
 namespace CommonBase.SourceLinkServer
@@ -45,7 +44,7 @@ namespace CommonBase.SourceLinkServer
             // For a row-type link, the collections come from the link configured for ParamId, not
             // from the parsed LinkItem.
             SourceLinkItem filteredLinkItem = LinkItem;
-            if (SourceLinkType.Row == sourceLinkType)
+            if (SourceLinkType.RowLink == sourceLinkType)
             {
                 filteredLinkItem = InstanceBase<SourceLinkConfigHelper>.Instance.GetParamLinkItem(ParamId);
             }
@@ -56,7 +55,7 @@ namespace CommonBase.SourceLinkServer
             {
                 // For a block-type link the target table itself is skipped. For a row-type link
                 // every table in the block contributes.
-                if (SourceLinkType.Block != sourceLinkType || item != targetTable)
+                if (SourceLinkType.RowLink != sourceLinkType || item != targetTable)
                 {
                     var dataSoourceSets = InstanceBase<ParamLinkItemHelper>.Instance.
                         GetOrientateSourcedData(template, filteredLinkItem, targetTable);
@@ -92,7 +91,7 @@ namespace CommonBase.SourceLinkServer
             LinkItem = sourceLinkItem;
 
             // ParamId must name a table-type parameter, whatever the link type.
-            if (InstanceBase<ParamHelper>.Instance.GetParamType(ParamId) != ParamType.Table)
+            if (InstanceBase<ParamHelper>.Instance.GetParamType(ParamId) != ParamType.TableAttachParam)
             {
                 ThrowParseDataError();
             }
@@ -103,7 +102,7 @@ namespace CommonBase.SourceLinkServer
             {
                 ThrowParseDataError();
             }
-            if (SourceLinkType.Block == sourceLinkType)
+            if (SourceLinkType.RowLink == sourceLinkType)
             {
                 ParseParamSourceLinkData(sourceLinkItem);
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using CommonBase.CommonLib;
 using CommonBase.LinkBase;
 using WELRITO.Data.BusinessData;
-using WELRITO.DataBaseService.Dac.DocTable2dMultiple;
 using WELRITO.ErrorService;
 using System.ComponentModel.Composition;
 
@@ -76,16 +75,16 @@ namespace CommonBase.SourceLinkServer
 
             // The parsed link must come from a parameter other than ParamId and must be
             // block-type.
-            if (sourceLinkItem.ParamId == ParamId || SourceLinkType.Block !=
+            if (sourceLinkItem.ParamId == ParamId || SourceLinkType.RowLink !=
                 InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(sourceLinkItem))
             {
                 ThrowParseDataError();
             }
 
             // Both the linked parameter and ParamId must be table-type parameters.
-            if (ParamType.Table !=
+            if (ParamType.TableAttachParam !=
                 InstanceBase<ParamHelper>.Instance.GetParamType(sourceLinkItem.ParamId.Value)
-                || ParamType.Table != InstanceBase<ParamHelper>.Instance.GetParamType(ParamId))
+                || ParamType.TableAttachParam != InstanceBase<ParamHelper>.Instance.GetParamType(ParamId))
             {
                 ThrowParseDataError();
             }

@@ -165,14 +165,14 @@ namespace CommonBase.SourceLinkServer
                 ThrowParseDataError();
             }
 
-            if (type == SourceLinkType.BlockParam)
+            if (type == SourceLinkType.ParamLink)
             {
                 ParamId = linkItem.ParamId;
                 // For a block parameter link, ParamId comes from the link, and linkItem.ParamId
                 // must not be null.
                 MapParamIds.Add(ParamId.Value);
             }
-            else if (type == SourceLinkType.ParamValue)
+            else if (type == SourceLinkType.RowLink)
             {
                 //如果是参数值来源则校验块ID
                 if (ParamId > 0)

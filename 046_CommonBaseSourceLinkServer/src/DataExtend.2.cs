@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
-using CommonBase.Event;
-using WELRITO.Data.CommBusinessData;
 using CommonBase.LinkBase;
-using WELRITO.Controls.Model;
 
 namespace CommonBase.SourceLinkServer
 {

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using CommonBase.BaseDefine;
 using CommonBase.LinkBase;
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService.PlugStructNew;
 
 namespace CommonBase.SourceLinkServer
 {

@@ -38,7 +38,7 @@ namespace CommonBase.SourceLinkServer
                 ThrowGetDefaultDataError();
             }
 
-            if (sourceLinkType == SourceLinkType.AttachParamLink)
+            if (sourceLinkType == SourceLinkType.ParamLink)
             {
                 var cvc = defaultData as RamUiValueCollection;
                 // ParseData already rejects a negative ExtendIndex, so only the upper bound needs

@@ -57,7 +57,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException(ErrorDefine.DataNotParseError, "GetDefaultData NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetDefaultData NotParseData!");
             }
 
             // The link type decides the shape of the result: a single row for a table source, a
@@ -76,7 +76,7 @@ namespace CommonBase.SourceLinkServer
                 ThrowDefaultDataFromSourceError();
             }
 
-            if (linkType == SourceLinkType.TableSource)
+            if (linkType == SourceLinkType.RowLink)
             {
                 // The row template of the link's block supplies the row structure. The link's
                 // BlockId must have a value here.
@@ -137,7 +137,7 @@ namespace CommonBase.SourceLinkServer
 
             // Row-level orientation needs a row index. A missing one raises the default-value
             // error code rather than the parse error.
-            if (orientateDataType == SourceOrientateDataType.RowData)
+            if (orientateDataType == SourceOrientateDataType.Row)
             {
                 if (RowIndex == null)
                 {
@@ -146,7 +146,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             // Table-level orientation needs a table index.
-            if (orientateDataType == SourceOrientateDataType.TableData)
+            if (orientateDataType == SourceOrientateDataType.Table)
             {
                 if (TableIndex == null)
                 {
@@ -157,9 +157,9 @@ namespace CommonBase.SourceLinkServer
             // Row orientation inside a table-data block also needs a table index to pick the table
             // that holds the row.
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(BlockId);
-            if (orientateDataType == SourceOrientateDataType.RowData)
+            if (orientateDataType == SourceOrientateDataType.Row)
             {
-                if (blockType == BlockType.TableData)
+                if (blockType == BlockType.OneDimen)
                 {
                     if (TableIndex == null)
                     {
@@ -180,13 +180,13 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataParserError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError,
                 "DefaultDataFromSource ParseData error!");
         }
 
         private void ThrowDefaultDataFromSourceError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataTemplateColDefaultValueError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.GetDefaultDataError,
                 "DefaultDataFromSource GetDefaultDataError error!");
         }
 

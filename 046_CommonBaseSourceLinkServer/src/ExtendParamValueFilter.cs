@@ -41,10 +41,10 @@ namespace CommonBase.SourceLinkServer
             var paramType = InstanceBase<ParamHelper>.Instance.GetParamType(ParamId);
             switch (paramType)
             {
-                case ParamType.Common:
+                case ParamType.CommonParam:
                     paramBase = template.GetParamBase(ParamId);
                     break;
-                case ParamType.Table:
+                case ParamType.TableAttachParam:
                     if (targetTable != null)
                     {
                         paramBase =
@@ -113,13 +113,13 @@ namespace CommonBase.SourceLinkServer
             {
                 // For Ram links, Common and Table params get a value trigger. Other param kinds
                 // get none.
-                case SourceLinkType.Ram:
+                case SourceLinkType.ParamLink:
                     switch (paramType)
                     {
-                        case ParamType.Common:
+                        case ParamType.CommonParam:
                             this.Triggers.Add(new CommonParamPropertyTrigger(ParamId, "Value"));
                             break;
-                        case ParamType.Table:
+                        case ParamType.TableAttachParam:
                             this.Triggers.Add(new TableParamPropertyTrigger(blockid.Value, ParamId, "Value"));
                             break;
                     }
@@ -127,7 +127,7 @@ namespace CommonBase.SourceLinkServer
                 default:
                     switch (paramType)
                     {
-                        case ParamType.Common:
+                        case ParamType.CommonParam:
                             this.Triggers.Add(new CommonParamPropertyTrigger(ParamId, "Value"));
                             break;
                         default:
@@ -139,7 +139,7 @@ namespace CommonBase.SourceLinkServer
                                 ThrowParseDataError();
                             }
                             var block = InstanceBase<CommonBase.LinkBase.TemplateHelper>.Instance.GetBlockType(sourceBlockId.Value);
-                            if (!block.HasValue || block.Value == CommonBase.LinkBase.BlockType.TemplateHead || sourceBlockId.Value != blockid.Value)
+                            if (!block.HasValue || block.Value == CommonBase.LinkBase.BlockType.Common || sourceBlockId.Value != blockid.Value)
                             {
                                 ThrowParseDataError();
                             }
@@ -173,12 +173,12 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException((int)BusErrInfo.Canstar_Filter_ParseDataError, "ParamSpecialValueFilter ParseData error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "ParamSpecialValueFilter ParseData error!");
         }
 
         private void ThrowFilterDataError()
         {
-            throw new ErrorCodeException((int)BusErrInfo.Canstar_Filter_FilterDataError, "ParamSpecialValueFilter FilterData error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.FilterDataError, "ParamSpecialValueFilter FilterData error!");
         }
     }
 }

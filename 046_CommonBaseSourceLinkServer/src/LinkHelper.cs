@@ -23,7 +23,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             //如果commonlinkHelper未能取得trigger，尝试从此处进行扩展
-            if (args.Source == UpdateSource.Interactive)
+            if (args.Source == UpdateSource.ValueChanged)
             {
                 // An interactive update is treated as a ValueChangedArgs.
                 var iaargs = args as ValueChangedArgs;

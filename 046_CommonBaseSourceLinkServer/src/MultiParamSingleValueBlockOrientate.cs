@@ -52,7 +52,7 @@ namespace CommonBase.SourceLinkServer
                 ParamBase param = null;
                 // Table-attached and row parameters are read only when the matching target is
                 // passed; without it the parameter stays null and an error is raised.
-                if (ParamType.GeneralParam == pType)//通用参数
+                if (ParamType.CommonParam == pType)//通用参数
                 {
                     param = template.GetParamBase(paramId, false);
                 }

@@ -36,10 +36,10 @@ namespace CommonBase.SourceLinkServer
             {
                 // Common params have no per-table or per-row value to compare, so they are
                 // rejected.
-                case ParamType.Common:
+                case ParamType.CommonParam:
                     ThrowFilterDataError();
                     break;
-                case ParamType.Table:
+                case ParamType.TableAttachParam:
                     // A Table param requires a table collection. Any other non-common kind
                     // requires a row collection.
                     if (dataCollection.DataType != CollectionDataType.Table)
@@ -69,7 +69,7 @@ namespace CommonBase.SourceLinkServer
                 ThrowParseDataError();
             }
             // None and OutCollection are rejected for this filter.
-            if (FilterType == ValueFilterType.None ||ValueFilterType.OutCollection==this.FilterType)
+            if (FilterType == ValueFilterType.InCollection ||ValueFilterType.OutCollection==this.FilterType)
             {
                 ThrowParseDataError();
             }
@@ -84,7 +84,7 @@ namespace CommonBase.SourceLinkServer
             var paramType = InstanceBase<ParamHelper>.Instance.GetParamType(ParamId1);
             switch (paramType)
             {
-                case ParamType.Common:
+                case ParamType.CommonParam:
                     ThrowParseDataError();
                     break;
                 default:
@@ -99,7 +99,7 @@ namespace CommonBase.SourceLinkServer
                         ThrowParseDataError();
                     }
                     // Records which collection kind FilterData will receive.
-                    if (paramType == ParamType.Table)
+                    if (paramType == ParamType.TableAttachParam)
                     {
                         this.FilterDataType = CollectionDataType.Table;
                     }
@@ -168,12 +168,12 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException((int)BusErrInfo.Canstar_Filter_ParseDataError, "SourceParamValueCompareFilter ParseData error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "SourceParamValueCompareFilter ParseData error!");
         }
 
         private void ThrowFilterDataError()
         {
-            throw new ErrorCodeException((int)BusErrInfo.Canstar_Filter_FilterDataError, "SourceParamValueCompareFilter FilterData error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.FilterDataError, "SourceParamValueCompareFilter FilterData error!");
         }
     }
 }

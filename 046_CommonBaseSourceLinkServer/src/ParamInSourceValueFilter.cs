@@ -42,12 +42,12 @@ namespace CommonBase.SourceLinkServer
             }
 
             var paramType = ParamHelper.Instance.GetParamType(ParamId);
-            if (paramType == ParamType.Unknown)
+            if (paramType == null)
             {
                 ThrowFilterDataError();
             }
 
-            if (paramType == ParamType.Table)
+            if (paramType == ParamType.TableAttachParam)
             {
                 if (dataCollection.DataType != CollectionDataType.Table)
                 {
@@ -99,7 +99,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             var paramType = ParamHelper.Instance.GetParamType(ParamId);
-            if (paramType == ParamType.Unknown)
+            if (paramType == null)
             {
                 ThrowParseDataError();
             }
@@ -120,7 +120,7 @@ namespace CommonBase.SourceLinkServer
                 ThrowParseDataError();
             }
 
-            if (paramType == ParamType.Table)
+            if (paramType == ParamType.TableAttachParam)
             {
                 FilterDataType = CollectionDataType.Table;
 

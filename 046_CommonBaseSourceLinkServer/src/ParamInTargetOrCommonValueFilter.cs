@@ -67,7 +67,7 @@ namespace CommonBase.SourceLinkServer
             // triggers are set up there.
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException(ErrorDefine.DataNotParseError, "FilterData NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "FilterData NotParseData!");
             }
 
             // Only Normal and TableParam types are handled. Any other type, including an unknown
@@ -76,10 +76,10 @@ namespace CommonBase.SourceLinkServer
             switch (paramType)
             {
                 // A Normal parameter has no per-table value to filter rows by, so it is rejected.
-                case ParamType.Normal:
+                case ParamType.CommonParam:
                     ThrowFilterDataError();
                     break;
-                case ParamType.TableParam:
+                case ParamType.TableAttachParam:
                     // A table-parameter filter works on rows only. Any other collection type is
                     // rejected before the cast below.
                     if (dataCollection.DataType != CollectionDataType.Row)
@@ -116,7 +116,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             // 备注: 如果是集合过滤，则需要拆分过滤值
-            if (FilterType == ValueFilterType.Collection
+            if (FilterType == ValueFilterType.InCollection
                 || FilterType == ValueFilterType.OutCollection)
             {
                 // Only the collection types use the split list, e.g. "A|B|C" gives ["A", "B",
@@ -153,7 +153,7 @@ namespace CommonBase.SourceLinkServer
             }
             
             // 如果当前联动区块是寄存器模板, 则将需要过滤的数据类型修改成行
-            if (paramType == ParamType.TableParam || paramType == ParamType.Normal)
+            if (paramType == ParamType.TableAttachParam || paramType == ParamType.CommonParam)
             {
                 FilterDataType = CollectionDataType.Row;
             }
@@ -210,13 +210,13 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataParserError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError,
                 "ParamSpecialValueFilter ParseData error!");
         }
 
         private void ThrowFilterDataError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataFilterTemplateColLinkError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.FilterDataError,
                 "ParamSpecialValueFilter FilterData error!");
         }
 

@@ -38,7 +38,7 @@ namespace CommonBase.SourceLinkServer
             var linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
             // Only ParamItem links are handled here; any other link type, or none, is reported as
             // a link config error, as in the other public methods.
-            if (!linkType.HasValue || linkType != SourceLinkType.ParamItem)
+            if (!linkType.HasValue || linkType != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "GetOrientateSourcedData");
             }
@@ -130,7 +130,7 @@ namespace CommonBase.SourceLinkServer
                 throw new ArgumentNullException("GetTargetParam Argument null!");
             }
             var linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-            if (!linkType.HasValue || linkType != SourceLinkType.ParamItem)
+            if (!linkType.HasValue || linkType != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "GetTargetParam");
             }
@@ -145,17 +145,17 @@ namespace CommonBase.SourceLinkServer
             ParamBase targetParam = null;
             switch (linkParamType.Value)
             {
-                case ParamType.ModelParam:
+                case ParamType.CommonParam:
                     targetParam = template.GetParamBase(linkItem.ParamId.Value, false);
                     break;
-                case ParamType.TableModelParam:
+                case ParamType.TableAttachParam:
                     if (targetTable != null)
                     {
                         targetParam = targetTable.AttachedData.FirstOrDefault(p => p.Id == linkItem.ParamId);
                     }
                     break;
-                case ParamType.RowInfoModelParam:
-                case ParamType.RowInfoSubParam:
+                case ParamType.RowParam:
+                case ParamType.VirtualParam:
                     if (targetRow != null)
                     {
                         targetParam = targetRow.GetParamByParamId(linkItem.ParamId.Value);
@@ -181,7 +181,7 @@ namespace CommonBase.SourceLinkServer
                 throw new ArgumentNullException("GetSourceData Argument null!");
             }
             var linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-            if (!linkType.HasValue || linkType != SourceLinkType.ParamItem)
+            if (!linkType.HasValue || linkType != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "GetSourceData");
             }
@@ -202,7 +202,7 @@ namespace CommonBase.SourceLinkServer
             // The orientation decides which helper yields the map from param id to data unit type
             // name.
             Dictionary<int, string> paramIdType;
-            if (orientateType == SourceOrientateDataType.TableOrientate)
+            if (orientateType == SourceOrientateDataType.Table)
             {
                 paramIdType = InstanceBase<RowLinkItemHelper>.Instance.GetTableOrientateValue(template,
                     linkItem, sourceDataCode);
@@ -241,7 +241,7 @@ namespace CommonBase.SourceLinkServer
             // Checks run in this order and stop at the first failure; each one returns false
             // rather than throwing.
             var linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-            if (!linkType.HasValue || linkType != SourceLinkType.ParamItem)
+            if (!linkType.HasValue || linkType != SourceLinkType.ParamLink)
             {
                 return false;
             }
@@ -325,7 +325,7 @@ namespace CommonBase.SourceLinkServer
                     var blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(blockItem.BlockId);
                     // Table orientation only applies to Table2DBlock blocks that are also source
                     // blocks of this link.
-                    if (!blockType.HasValue || blockType != BlockType.Table2DBlock)
+                    if (!blockType.HasValue || blockType != BlockType.TwoDimen)
                     {
                         return false;
                     }
@@ -333,8 +333,8 @@ namespace CommonBase.SourceLinkServer
                     {
                         return false;
                     }
-                    // Static block items skip the param checks below.
-                    if (blockItem.OrientateType != SourceOrientateType.Static)
+                    // Index block items skip the param checks below.
+                    if (blockItem.OrientateType != OrientateType.Index)
                     {
                         if (blockItem.ParamIds == null || !blockItem.ParamIds.Any())
                         {
@@ -417,7 +417,7 @@ namespace CommonBase.SourceLinkServer
                     // A Table2DBlock under row orientation also needs a table orientate item for
                     // the same block to pick the table, and that item must not list the link's
                     // ParamId.
-                    if (blockType.Value == BlockType.Table2DBlock)
+                    if (blockType.Value == BlockType.TwoDimen)
                     {
                         if (linkItem.TableOrientateItems == null)
                         {
@@ -476,7 +476,7 @@ namespace CommonBase.SourceLinkServer
             // Table orientation returns the 2D table wrapped with the one source table that the
             // orientate item selects. A null source table means no data for this block, not an
             // error.
-            if (SourceOrientateDataType.TableOrientate == orientateType.Value)
+            if (SourceOrientateDataType.Table == orientateType.Value)
             {
                 var table = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
                 if (table == null)
@@ -503,7 +503,7 @@ namespace CommonBase.SourceLinkServer
             // itself for TableBlock and from the table orientate item for Table2DBlock.
             TableParam subTable = null;
             var blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId);
-            if (BlockType.TableBlock == blockType)
+            if (BlockType.OneDimen == blockType)
             {
                 subTable = InstanceBase<TemplateHelper>.Instance.GetTable(template, sourceBlockId);
                 if (subTable == null)
@@ -512,7 +512,7 @@ namespace CommonBase.SourceLinkServer
                         "GetSourcedData NotFindData! Source Block ID : " + sourceBlockId);
                 }
             }
-            if (BlockType.Table2DBlock == blockType)
+            if (BlockType.TwoDimen == blockType)
             {
                 var table = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
                 if (table == null)

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
 using CommonBase.CommonLib;
 using CommonBase.BaseDefine;
-using CommonBase.Common;
-using CommonBase.Event;
-using CommonBase.Language;
 
 namespace CommonBase.SourceLinkServer
 {

@@ -37,7 +37,7 @@ namespace CommonBase.SourceLinkServer
             }
 
 			SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-			if (linkType == null || linkType.Value != SourceLinkType.FormParamSource2TargetParam)
+			if (linkType == null || linkType.Value != SourceLinkType.ParamLink)
 			{
 				InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "ApplyLink");
 			}
@@ -71,7 +71,7 @@ namespace CommonBase.SourceLinkServer
             }
 
 			SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-			if (linkType == null || linkType.Value != SourceLinkType.FormParamSource2TargetParam)
+			if (linkType == null || linkType.Value != SourceLinkType.ParamLink)
 			{
 				InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "InitData");
 			}
@@ -90,35 +90,35 @@ namespace CommonBase.SourceLinkServer
 
 			switch (args.Source)
 			{
-				case UpdateSource.TableAdd:
+				case UpdateSource.AddTable:
 				{
 					argList = AddTable(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.RowAdd:
-				case UpdateSource.RowBatchAdd:
+				case UpdateSource.AddRow:
+				case UpdateSource.BatchAddRow:
 				{
 					argList = AddRows(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.RowDelete:
+				case UpdateSource.DeleteRow:
 				case UpdateSource.BatchDeleteRow:
 				{
 					argList = DeleteRows(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.DataTableDelete:
-				case UpdateSource.DataBatchTableDelete:
+				case UpdateSource.DeleteTable:
+				case UpdateSource.BatchDeleteTable:
 				{
 					argList = DeleteTables(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.DataTableMove:
+				case UpdateSource.TableMove:
 				{
 					argList = MoveTable(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.DataRowMove:
+				case UpdateSource.RowMove:
 				{
 					argList = MoveRows(template, linkItem, args);
 					break;
@@ -129,7 +129,7 @@ namespace CommonBase.SourceLinkServer
 					argList = ValueChanged(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.RowChange:
+				case UpdateSource.RowChanged:
 				{
 					argList = ChangeRow(template, linkItem, args);
 					break;
@@ -141,7 +141,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> AddTable(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.TableAdd != args.Source )
+			if (UpdateSource.AddTable != args.Source )
 			{
 				return null;
 			}
@@ -184,7 +184,7 @@ namespace CommonBase.SourceLinkServer
 					resultList.Add(valueChangedArgs);
 				}
 			}
-			else if (ParamType.RowParam == targetParamType || ParamType.RowAttachParam == targetParamType)
+			else if (ParamType.RowParam == targetParamType || ParamType.RowParam == targetParamType)
 			{
 				// Each new row carries its own copy of a row target, so each gets its own range
 				// and value sync.
@@ -203,7 +203,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> DeleteTables(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.DataTableDelete != args.Source && UpdateSource.DataBatchTableDelete != args.Source)
+			if (UpdateSource.DeleteTable != args.Source && UpdateSource.BatchDeleteTable != args.Source)
 			{
 				return null;
 			}
@@ -223,20 +223,20 @@ namespace CommonBase.SourceLinkServer
 
 			List<BaseSourceArgs> resultList = new List<BaseSourceArgs>();
 
-			// Finds the orientation entry that names this block. Only an OrientateType.Ko
+			// Finds the orientation entry that names this block. Only an OrientateType.Index
 			// orientation stores positions, so only then are target indices renumbered. They are
 			// renumbered before the range refresh, so the value check in the refresh sees the
 			// shifted indices.
 			OrientateBlockItem orientateBlock = linkItem.TableOrientateItems.FirstOrDefault(p => p.GetOrientateBlockItems().Exists(q => q.BlockId == sourceBlockId)).GetOrientateBlockItems().FirstOrDefault(p => p.BlockId == sourceBlockId);
-			if(orientateBlock.OrientateType == OrientateType.Ko)
+			if(orientateBlock.OrientateType == OrientateType.Index)
 			{
 				List<int> deletedTableIndexs = new List<int>();
-				if (UpdateSource.DataTableDelete == args.Source)
+				if (UpdateSource.DeleteTable == args.Source)
 				{
 					DeleteTableArgs delArgs = args as DeleteTableArgs;
 					deletedTableIndexs.Add(delArgs.DeletedIndex);
 				}
-				else if (UpdateSource.DataBatchTableDelete == args.Source)
+				else if (UpdateSource.BatchDeleteTable == args.Source)
 				{
 					BatchDeleteTableArgs delArgs = args as BatchDeleteTableArgs;
 					deletedTableIndexs.AddRange(delArgs.DeletedIndexs);
@@ -254,7 +254,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> MoveTable(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.DataTableMove != args.Source)
+			if (UpdateSource.TableMove != args.Source)
 			{
 				return null;
 			}
@@ -282,7 +282,7 @@ namespace CommonBase.SourceLinkServer
 			int currentIndex = moveArgs.Table2d.TableParams.IndexOf(moveArgs.MovedTable);
 			int previousIndex = moveArgs.PreviousIndex;
 
-			if (orientateBlock.OrientateType == OrientateType.Ko)
+			if (orientateBlock.OrientateType == OrientateType.Index)
 			{
 				MoveSourceDatas(template, linkItem, sourceBlockId, null, orientateBlock.StartIndex, previousIndex, currentIndex);
 			}
@@ -292,7 +292,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> AddRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.RowAdd != args.Source && UpdateSource.RowBatchAdd != args.Source)
+			if (UpdateSource.AddRow != args.Source && UpdateSource.BatchAddRow != args.Source)
 			{
 				return null;
 			}
@@ -301,13 +301,13 @@ namespace CommonBase.SourceLinkServer
 
 			TableParam addTable = null;
 			List<RowItemParam> addRows = new List<RowItemParam>();
-			if (UpdateSource.RowAdd == args.Source)
+			if (UpdateSource.AddRow == args.Source)
 			{
 				AddRowArgs rowArgs = args as AddRowArgs;
 				addTable = rowArgs.CurrentTable;
 				addRows.Add(rowArgs.CurrentRow);
 			}
-			else if (UpdateSource.RowBatchAdd == args.Source)
+			else if (UpdateSource.BatchAddRow == args.Source)
 			{
 				BatchAddRowArgs rowArgs = args as BatchAddRowArgs;
 				addTable = rowArgs.CurrentTable;
@@ -346,7 +346,7 @@ namespace CommonBase.SourceLinkServer
 
 			ParamType? targetParamType = InstanceBase<ParamHelper>.Instance.GetParamType(linkItem.ParamId.Value);
 
-			if (ParamType.RowParam == targetParamType || ParamType.RowAttachParam == targetParamType)
+			if (ParamType.RowParam == targetParamType || ParamType.RowParam == targetParamType)
 			{
 				foreach (RowItemParam tempRow in addRows)
 				{
@@ -363,7 +363,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> DeleteRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.RowDelete != args.Source && UpdateSource.BatchDeleteRow != args.Source)
+			if (UpdateSource.DeleteRow != args.Source && UpdateSource.BatchDeleteRow != args.Source)
 			{
 				return null;
 			}
@@ -383,7 +383,7 @@ namespace CommonBase.SourceLinkServer
 
 			TableParam sourceTable = null;
 			List<int> deletedRowIndexs = new List<int>();
-			if (UpdateSource.RowDelete == args.Source)
+			if (UpdateSource.DeleteRow == args.Source)
 			{
 				DeleteRowArgs delArgs = args as DeleteRowArgs;
 				deletedRowIndexs.Add(delArgs.DeletedIndex);
@@ -399,7 +399,7 @@ namespace CommonBase.SourceLinkServer
 			List<BaseSourceArgs> resultList = new List<BaseSourceArgs>();
 
 			OrientateBlockItem orientateBlock = linkItem.RowOrientateItems.FirstOrDefault(p => p.GetOrientateBlockItems().Exists( q=> q.BlockId == sourceBlockId)).GetOrientateBlockItems().FirstOrDefault(p => p.BlockId == sourceBlockId);
-			if(orientateBlock.OrientateType == OrientateType.Ko)
+			if(orientateBlock.OrientateType == OrientateType.Index)
 			{
 				resultList.AddRange(DeleteSourceDatas(template, linkItem, sourceBlockId, sourceTable, orientateBlock.StartIndex, deletedRowIndexs));
 			}
@@ -411,7 +411,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> MoveRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.DataRowMove != args.Source)
+			if (UpdateSource.RowMove != args.Source)
 			{
 				return null;
 			}
@@ -437,7 +437,7 @@ namespace CommonBase.SourceLinkServer
 			int currentIndex = moveArgs.Table.RowParams.IndexOf(moveArgs.MovedRow);
 			int previousIndex = moveArgs.PreviousIndex;
 
-			if (orientateBlock.OrientateType == OrientateType.Ko)
+			if (orientateBlock.OrientateType == OrientateType.Index)
 			{
 				MoveSourceDatas(template, linkItem, sourceBlockId, moveArgs.Table, orientateBlock.StartIndex, previousIndex, currentIndex);
 			}
@@ -447,7 +447,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> ChangeRow(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.RowChange != args.Source)
+			if (UpdateSource.RowChanged != args.Source)
 			{
 				return null;
 			}
@@ -494,7 +494,7 @@ namespace CommonBase.SourceLinkServer
 				// aborts with a parse error.
 				if (!int.TryParse(tempTarget.Value, out sourceDataIndex))
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_ParseData_Error, "ChangeRow ParseDataError! Target Param ID : " + tempTarget.Id);
+					throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "ChangeRow ParseDataError! Target Param ID : " + tempTarget.Id);
 				}
 
 				// Targets that pointed at the old orientation value are moved to the new one.
@@ -573,7 +573,7 @@ namespace CommonBase.SourceLinkServer
 			ParamBase source = InstanceBase<ParamLinkItemHelper>.Instance.GetTargetParam(template, linkItem, targetTable, targetRow);
 			if (null == source)
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "UpdataTargetParamRange NotFindData! target Param ID : " + linkItem.ParamId);
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "UpdataTargetParamRange NotFindData! target Param ID : " + linkItem.ParamId);
 			}
 
 			source.SetRange(datas, true);
@@ -644,19 +644,19 @@ namespace CommonBase.SourceLinkServer
 
 			// On a row change, any table-property trigger on a row parameter belonging to another
 			// block also counts as fired.
-			if (UpdateSource.RowChange == args.Source)
+			if (UpdateSource.RowChanged == args.Source)
 			{
 				int sourceBlockId = args.GetBlockId();
 
 				foreach (TriggerBase tempTrigger in filterTriggers)
 				{
-					if (TriggerType.PropertyTableParam == tempTrigger.TriggerType)
+					if (TriggerType.TableParamPropertyChange == tempTrigger.TriggerType)
 					{
 						TableParamPropertyTrigger proTrigger = tempTrigger as TableParamPropertyTrigger;
 						if (proTrigger.BlockId != sourceBlockId )
 						{
 							ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(proTrigger.ParamId);
-							if (ParamType.RowParam == paramType || ParamType.RowAttachParam == paramType)
+							if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
 							{
 								return true;
 							}
@@ -695,7 +695,7 @@ namespace CommonBase.SourceLinkServer
 			}
 
 			ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(paramId);
-			if (ParamType.PublicParam == paramType)
+			if (ParamType.CommonParam == paramType)
 			{
 				SetCommonParamToSourceParam(file, paramId);
 			}
@@ -703,7 +703,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				SetTableAttachParamToSourceParam(file, paramId);
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowAttachParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
 			{
 				SetRowParamToSourceParam(file, paramId);
 			}
@@ -817,7 +817,7 @@ namespace CommonBase.SourceLinkServer
                 ParamBase tableTemplate = table.DataTemplate.GetParamByParamId(paramId);
                 if (null != tableTemplate)
                 {
-                    if (ParamType.RowAttachParam == paramType)
+                    if (ParamType.RowParam == paramType)
                     {
                         // Each row's list is indexed with the template's position, so rows must
                         // keep the same parameter order as their template.
@@ -858,10 +858,10 @@ namespace CommonBase.SourceLinkServer
             }
 
             ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(targetParam.Id);
-            if (ParamType.PublicParam == paramType)
+            if (ParamType.CommonParam == paramType)
             {
                 int? blockId = InstanceBase<ParamHelper>.Instance.GetBlockByParamId(targetParam.Id);
-                foreach (var tempFile in template.ParamStores.SelectMany(p => p.ProductFiles).Where(p => p.GetFileType() == ProductFileType.File && p.GetBlocks().Exists(q => q.Id == blockId)))
+                foreach (var tempFile in template.ParamStores.SelectMany(p => p.ProductFiles).Where(p => p.GetFileType() == ProductFileType.BasicFile && p.GetBlocks().Exists(q => q.Id == blockId)))
                 {
                     SourceParam result = SetCommonParamToSourceParam(tempFile, targetParam);
                     if (null != result)
@@ -874,16 +874,16 @@ namespace CommonBase.SourceLinkServer
             {
                 if (null == targetTable)
                 {
-                    throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "SetParamToSourceParam NotFindData!");
+                    throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "SetParamToSourceParam NotFindData!");
                 }
 
                 return SetTableAttachParamToSourceParam(targetTable, targetParam);
             }
-            else if (ParamType.RowParam == paramType || ParamType.RowAttachParam == paramType)
+            else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
             {
                 if (null == targetRow)
                 {
-                    throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "SetParamToSourceParam NotFindData!");
+                    throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "SetParamToSourceParam NotFindData!");
                 }
 
                 return SetRowParamToSourceParam(targetRow, targetParam);
@@ -993,7 +993,7 @@ namespace CommonBase.SourceLinkServer
 			List<BaseSourceArgs> resultList = new List<BaseSourceArgs>();
 
 			ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(linkItem.ParamId.Value);
-			if (ParamType.PublicParam == paramType)
+			if (ParamType.CommonParam == paramType)
 			{
 				if (TargetParamIsOrientateInSource(template, linkItem, sourceBlockId, sourceTable))
 				{
@@ -1008,7 +1008,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				resultList.AddRange(UpdataAttachTargetParamRange(template, linkItem, updateValue, sourceBlockId, sourceTable));
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowAttachParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
 			{
 				resultList.AddRange(UpdataRowTargetParamRange(template, linkItem, updateValue, sourceBlockId,sourceTable));
 			}
@@ -1061,7 +1061,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             List<TableParam> needCheckTables = new List<TableParam>();
-            if (BlockType.OneDimenTable == blockType)
+            if (BlockType.OneDimen == blockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, blockId.Value);
                 if (null == table)
@@ -1071,7 +1071,7 @@ namespace CommonBase.SourceLinkServer
 
                 needCheckTables.Add(table);
             }
-            else if (BlockType.TwoDimenTable == blockType)
+            else if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, blockId.Value);
                 if (null == table2d)
@@ -1143,21 +1143,21 @@ namespace CommonBase.SourceLinkServer
 			{
 				SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, tempBlockId);
 				BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(tempBlockId);
-				if (BlockType.OneDimenTable == blockType && SourceOrientateDataType.Row == orientateType.Value)
+				if (BlockType.OneDimen == blockType && SourceOrientateDataType.Row == orientateType.Value)
 				{
 					TableParam sourceTable = InstanceBase<TemplateHelper>.Instance.GetTable(template, tempBlockId);
 					if (null == sourceTable)
 					{
-						throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetTargetParamValueRangeFromSource NotFindData! Source Block ID : " + tempBlockId);
+						throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetTargetParamValueRangeFromSource NotFindData! Source Block ID : " + tempBlockId);
 					}
 
 					sourceKeyValues.Add(GetTargetParamValueRangeFromOneDimenSourceRow(template, linkItem, sourceTable, targetTable, targetRow));
 				}
-				else if (BlockType.TwoDimenTable == blockType && SourceOrientateDataType.Table == orientateType.Value)
+				else if (BlockType.TwoDimen == blockType && SourceOrientateDataType.Table == orientateType.Value)
 				{
 					sourceKeyValues.Add(GetTargetParamValueRangeFromTwoDimenSourceTable(template, linkItem, tempBlockId, targetTable, targetRow));
 				}
-				else if (BlockType.TwoDimenTable == blockType && SourceOrientateDataType.Row == orientateType.Value)
+				else if (BlockType.TwoDimen == blockType && SourceOrientateDataType.Row == orientateType.Value)
 				{
 					sourceKeyValues.Add(GetTargetParamValueRangeFromTwoDimenSourceRow(template, linkItem, tempBlockId, targetTable, targetRow));
 				}
@@ -1204,7 +1204,7 @@ namespace CommonBase.SourceLinkServer
 
 			if (!orientateDatas.ContainsKey(linkItem.ParamId.Value))
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetTargetParamValueRangeFromOneDimenSourceRow NotFindData(1)! Param ID : " + linkItem.ParamId);
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetTargetParamValueRangeFromOneDimenSourceRow NotFindData(1)! Param ID : " + linkItem.ParamId);
 			}
 
 			Dictionary<int, List<string>> keyValueCollection = dataMap.GetAllMapParamValues(rowsCollection);
@@ -1215,14 +1215,14 @@ namespace CommonBase.SourceLinkServer
 
 			if (!keyValueCollection.ContainsKey(linkItem.ParamId.Value))
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetTargetParamValueRangeFromOneDimenSourceRow NotFindData(2)! Param ID : " + linkItem.ParamId);
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetTargetParamValueRangeFromOneDimenSourceRow NotFindData(2)! Param ID : " + linkItem.ParamId);
 			}
 
 			// Stored values and display values are paired by position, so both lists must have the
 			// same length.
 			if (orientateDatas[linkItem.ParamId.Value].Count != keyValueCollection[linkItem.ParamId.Value].Count)
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_Index_OutRange, "GetTargetParamValueRangeFromOneDimenSourceRow IndexOutRange!");
+				throw new ErrorCodeException((int)SourceLinkErrorType.IndexOutRange, "GetTargetParamValueRangeFromOneDimenSourceRow IndexOutRange!");
 			}
 
 			List<string> ramValues = new List<string>();
@@ -1230,7 +1230,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				if (null == tempValue)
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_ParseData_Error, "GetTargetParamRamUiValuesFromOneDimenSourceRow ParseDataError!");
+					throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "GetTargetParamRamUiValuesFromOneDimenSourceRow ParseDataError!");
 				}
 
 				ramValues.Add(tempValue);
@@ -1253,7 +1253,7 @@ namespace CommonBase.SourceLinkServer
 			Table2dParam sourceTable = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
 			if (null == sourceTable)
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceTable NotFindData(1)! Source Block ID : " + sourceBlockId);
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceTable NotFindData(1)! Source Block ID : " + sourceBlockId);
 			}
 
 			ITableOrientate tableOrientate = linkItem.TableOrientateItems.FirstOrDefault(p => p.GetOrientateBlockItems().Exists(q => q.BlockId == sourceBlockId));
@@ -1279,18 +1279,18 @@ namespace CommonBase.SourceLinkServer
 
 			if (!orientateDatas.ContainsKey(linkItem.ParamId.Value))
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceTable NotFindData(2)! Param ID : " + linkItem.ParamId);
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceTable NotFindData(2)! Param ID : " + linkItem.ParamId);
 			}
 
 			Dictionary<int, List<string>> keyValueCollection = dataMap.GetAllMapParamValues(tableCollection);
 			if (!keyValueCollection.ContainsKey(linkItem.ParamId.Value))
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceTable NotFindData(3)! Param ID : " + linkItem.ParamId);
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceTable NotFindData(3)! Param ID : " + linkItem.ParamId);
 			}
 
 			if (orientateDatas[linkItem.ParamId.Value].Count != keyValueCollection[linkItem.ParamId.Value].Count)
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_Index_OutRange, "GetTargetParamValueRangeFromTwoDimenSourceTable IndexOutRange!");
+				throw new ErrorCodeException((int)SourceLinkErrorType.IndexOutRange, "GetTargetParamValueRangeFromTwoDimenSourceTable IndexOutRange!");
 			}
 
 			List<string> ramValues = new List<string>();
@@ -1298,7 +1298,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				if (null == tempValue)
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_ParseData_Error, "GetTargetParamValueRangeFromTwoDimenSourceTable ParseDataError!");
+					throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "GetTargetParamValueRangeFromTwoDimenSourceTable ParseDataError!");
 				}
 
 				ramValues.Add(tempValue);
@@ -1329,7 +1329,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				if ((null == targetTable || blockId != targetTable.BlockID))
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceRow NotFindData!");
+					throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetTargetParamValueRangeFromTwoDimenSourceRow NotFindData!");
 				}
 
 				return GetTargetParamValueRangeFromOneDimenSourceRow(template, linkItem, targetTable, targetTable, targetRow);
@@ -1422,7 +1422,7 @@ namespace CommonBase.SourceLinkServer
 					// Only a row-oriented two-dimension source picks one table out of several. If
 					// that table's UniqueId differs from the remembered one, the selection refers
 					// to a different table and must be reset.
-					if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimenTable == blockType)
+					if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimen == blockType)
 					{
 						TableParam sourceTable = linkItem.TableOrientateItems.FirstOrDefault(p => p.GetOrientateBlockItems().Exists(q => q.BlockId == tempBlockId)).GetSourceTable(template, tempBlockId, targetTable, targetRow);
 
@@ -1501,7 +1501,7 @@ namespace CommonBase.SourceLinkServer
 					if (null != tableOrientate)
 					{
 						BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(tempBlockId);
-						if (BlockType.OneDimenTable == blockType)
+						if (BlockType.OneDimen == blockType)
 						{
 							TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, tempBlockId);
 							RowItemParam sourceRow = tableOrientate.GetSourceRow(template, table);
@@ -1539,12 +1539,12 @@ namespace CommonBase.SourceLinkServer
 			}
 
 			ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(linkItem.ParamId.Value);
-			if (ParamType.PublicParam == paramType)
+			if (ParamType.CommonParam == paramType)
 			{
 				ParamBase param = InstanceBase<ParamLinkItemHelper>.Instance.GetTargetParam(template, linkItem);
 				if (null == param)
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Param ID : " + linkItem.ParamId);
+					throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Param ID : " + linkItem.ParamId);
 				}
 
 				if (TargetParamIsOrientateInSource(template, linkItem, sourceBlockId, sourceTable, null))
@@ -1557,7 +1557,7 @@ namespace CommonBase.SourceLinkServer
 				Table2dParam targetTable2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, blockId.Value);
 				if (null == targetTable2d)
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Block ID : " + blockId);
+					throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Block ID : " + blockId);
 				}
 
 				foreach (TableParam table in targetTable2d.TableParams)
@@ -1565,7 +1565,7 @@ namespace CommonBase.SourceLinkServer
 					ParamBase param = InstanceBase<ParamLinkItemHelper>.Instance.GetTargetParam(template, linkItem, table);
 					if (null == param)
 					{
-						throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Param ID : " + linkItem.ParamId);
+						throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Param ID : " + linkItem.ParamId);
 					}
 
 					if (TargetParamIsOrientateInSource(template, linkItem, sourceBlockId, sourceTable, table))
@@ -1574,7 +1574,7 @@ namespace CommonBase.SourceLinkServer
 					}
 				}
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowAttachParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
 			{
 				BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(blockId.Value);
 				if (null == blockType)
@@ -1583,22 +1583,22 @@ namespace CommonBase.SourceLinkServer
 				}
 
 				List<TableParam> needCheckTables = new List<TableParam>();
-				if (BlockType.OneDimenTable == blockType)
+				if (BlockType.OneDimen == blockType)
 				{
 					TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, blockId.Value);
 					if (null == table)
 					{
-						throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Block ID : " + blockId);
+						throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Block ID : " + blockId);
 					}
 
 					needCheckTables.Add(table);
 				}
-				else if(BlockType.TwoDimenTable == blockType)
+				else if(BlockType.TwoDimen == blockType)
 				{
 					Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, blockId.Value);
 					if (null == table2d)
 					{
-						throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Block ID : " + blockId);
+						throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Block ID : " + blockId);
 					}
 
 					needCheckTables.AddRange(table2d.TableParams);
@@ -1615,7 +1615,7 @@ namespace CommonBase.SourceLinkServer
 						ParamBase param = InstanceBase<ParamLinkItemHelper>.Instance.GetTargetParam(template, linkItem, table, row);
 						if (null == param)
 						{
-							throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Param ID : " + linkItem.ParamId);
+							throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetAllTargetParamsOrientateInSource NotFindData! Target Param ID : " + linkItem.ParamId);
 						}
 
 						if (TargetParamIsOrientateInSource(template, linkItem, sourceBlockId, sourceTable, table, row))
@@ -1652,7 +1652,7 @@ namespace CommonBase.SourceLinkServer
 			// a data error rather than "not concerned".
 			if (!linkItem.SourceBlocks.Exists(p => p.BlockId == sourceBlockId ))
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "TargetParamIsOrientateInSource NotFindData!");
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "TargetParamIsOrientateInSource NotFindData!");
 			}
 
 			List<int> sourceBlockIds = InstanceBase<ParamLinkItemHelper>.Instance.GetSourceBlockIds(template, linkItem, targetTable, targetRow);
@@ -1664,7 +1664,7 @@ namespace CommonBase.SourceLinkServer
 			SourceOrientateDataType? sourceType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId.Value);
 			if (null == sourceType)
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "TargetParamIsOrientateInSource NotFindData!");
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "TargetParamIsOrientateInSource NotFindData!");
 			}
 
 			if (SourceOrientateDataType.Table == sourceType.Value)
@@ -1678,7 +1678,7 @@ namespace CommonBase.SourceLinkServer
 			}
 
 			BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId.Value);
-			if (BlockType.TwoDimenTable != blockType)
+			if (BlockType.TwoDimen != blockType)
 			{
 				return true;
 			}
@@ -1744,7 +1744,7 @@ namespace CommonBase.SourceLinkServer
 			}
 
 			BlockType? sourceBlockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId.Value);
-			if (BlockType.TwoDimenTable != sourceBlockType)
+			if (BlockType.TwoDimen != sourceBlockType)
 			{
 				return null;
 			}
@@ -1792,7 +1792,7 @@ namespace CommonBase.SourceLinkServer
 				// As elsewhere, the stored value must be integer text, or the pass aborts.
 				if (!int.TryParse(tempTarget.Value, out sourceDataIndex))
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_ParseData_Error, "SourceTableAttachParamValueChanged ParseDataError! Target Param ID : " + tempTarget.Id);
+					throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "SourceTableAttachParamValueChanged ParseDataError! Target Param ID : " + tempTarget.Id);
 				}
 
 				if (tempTarget.Value == sourceOrientateValue)
@@ -1824,7 +1824,7 @@ namespace CommonBase.SourceLinkServer
 
             ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(linkItem.ParamId.Value);
             ParamType? changedParamType = InstanceBase<ParamHelper>.Instance.GetParamType(changeParam.Id);
-            if (ParamType.PublicParam == changedParamType)
+            if (ParamType.CommonParam == changedParamType)
             {
                 resultList = UpdataAllTargetParamRangeOrientateInSource(template, linkItem, true);
             }
@@ -1843,7 +1843,7 @@ namespace CommonBase.SourceLinkServer
                         resultList.Add(valueChangedArgs);
                     }
                 }
-                else if (ParamType.RowParam == paramType || ParamType.RowAttachParam == paramType)
+                else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
                 {
                     foreach (RowItemParam tempRow in changedTable.RowParams)
                     {
@@ -1890,7 +1890,7 @@ namespace CommonBase.SourceLinkServer
 
             ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(linkItem.ParamId.Value);
             
-			if (ParamType.PublicParam == paramType || ParamType.TableAttachParam == paramType)
+			if (ParamType.CommonParam == paramType || ParamType.TableAttachParam == paramType)
 			{
                  return null;
 			}
@@ -1898,13 +1898,13 @@ namespace CommonBase.SourceLinkServer
 			BlockType? changedBlockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(changedBlockId);
 			if (null == changedBlockType)
 			{
-				throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "TargetOrientateRowParamValueChanged NotFindData(1)!");
+				throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "TargetOrientateRowParamValueChanged NotFindData(1)!");
 			}
 
 			List<BaseSourceArgs> resultList = new List<BaseSourceArgs>();
 
 			TableParam changedTable = null;
-			if (BlockType.OneDimenTable == changedBlockType)
+			if (BlockType.OneDimen == changedBlockType)
 			{
 				changedTable = InstanceBase<TemplateHelper>.Instance.GetTable(template, changedBlockId);
 			}
@@ -1914,7 +1914,7 @@ namespace CommonBase.SourceLinkServer
 				changedTable = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, changedBlockId).TableParams.FirstOrDefault(p => p.RowParams.Any(q => q.UniqueId == rowValueChangedArgs.CurrentRow.UniqueId));
 				if (null == changedTable)
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_NotFindData, "TargetOrientateRowParamValueChanged NotFindData(2)!");
+					throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "TargetOrientateRowParamValueChanged NotFindData(2)!");
 				}
 			}
 
@@ -1948,7 +1948,7 @@ namespace CommonBase.SourceLinkServer
 				// changed.
 				if (!int.TryParse(tempTarget.Value, out sourceDataIndex))
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_ParseData_Error, "DeleteSourceDatas ParseDataError! Target Param ID : " + tempTarget.Id);
+					throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "DeleteSourceDatas ParseDataError! Target Param ID : " + tempTarget.Id);
 				}
 
 				if (deletedIndexs.Exists(p => p + startIndex == sourceDataIndex))
@@ -1992,7 +1992,7 @@ namespace CommonBase.SourceLinkServer
 				int sourceDataIndex = 0;
 				if (!int.TryParse(tempTarget.Value, out sourceDataIndex))
 				{
-					throw new ErrorCodeException(ErrorDefine.Err_Param_ParseData_Error, "MoveSourceDatas ParseDataError! Target Param ID : " + tempTarget.Id);
+					throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "MoveSourceDatas ParseDataError! Target Param ID : " + tempTarget.Id);
 				}
 
 				if (sourceDataIndex == previousIndex + startIndex)

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
 using WELRITO.ErrorService;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 #endregion
 
@@ -36,8 +36,8 @@ namespace CommonBase.SourceLinkServer
             }
             // String and Int values are compared as raw text, so ordering filters are rejected.
             // Example: "5" and "05" are not Equal here.
-            if (DataUnitType.StringType == param.ParamDataUnitType
-                || DataUnitType.IntType == param.ParamDataUnitType)
+            if (DataUnitType.AsciiString == param.ParamDataUnitType
+                || DataUnitType.Int == param.ParamDataUnitType)
             {
                 if (ValueFilterType.MoreThan == filterType
                     || ValueFilterType.MoreThanAndEqual == filterType
@@ -48,7 +48,7 @@ namespace CommonBase.SourceLinkServer
                         "IsMatchCondition1 ParseDataError error(1)!");
                 }
                 // Set membership uses exact, case-sensitive string equality.
-                if (ValueFilterType.Collection == filterType
+                if (ValueFilterType.InCollection == filterType
                     && rangeValues.Contains(param.Value))
                 {
                     return true;
@@ -77,7 +77,7 @@ namespace CommonBase.SourceLinkServer
                     throw new ErrorCodeException(ParseDataErrorCode,
                         "IsMatchCondition1 ParseDataError error(2)!");
                 }
-                if (ValueFilterType.Collection == filterType
+                if (ValueFilterType.InCollection == filterType
                     || ValueFilterType.OutCollection == filterType)
                 {
                     var dRanges = new List<double>();
@@ -95,7 +95,7 @@ namespace CommonBase.SourceLinkServer
                     }
                     // Numbers match by exact double equality. Example: value "1.0" with set ["1",
                     // "2.5"] is in the set.
-                    if (ValueFilterType.Collection == filterType && dRanges.Contains(dValue))
+                    if (ValueFilterType.InCollection == filterType && dRanges.Contains(dValue))
                     {
                         return true;
                     }
@@ -156,7 +156,7 @@ namespace CommonBase.SourceLinkServer
             }
             // Set filters are rejected between two single values, and two parameters of different
             // data types are rejected before any comparison.
-            if (ValueFilterType.Collection == filterType
+            if (ValueFilterType.InCollection == filterType
                 || ValueFilterType.OutCollection == filterType
                 || param1.ParamDataUnitType != param2.ParamDataUnitType)
             {
@@ -164,8 +164,8 @@ namespace CommonBase.SourceLinkServer
                     "IsMatchCondition2 ParseDataError error(1)!");
             }
             // As above, String and Int compare as text, so only Equal and NotEqual are allowed.
-            if (DataUnitType.StringType == param1.ParamDataUnitType
-              || DataUnitType.IntType == param1.ParamDataUnitType)
+            if (DataUnitType.AsciiString == param1.ParamDataUnitType
+              || DataUnitType.Int == param1.ParamDataUnitType)
             {
                 if (ValueFilterType.MoreThan == filterType
                     || ValueFilterType.MoreThanAndEqual == filterType

@@ -200,7 +200,7 @@ namespace CommonBase.SourceLinkServer
             _rows = new List<RowItemParam>();
 
             //获取临期表的行模版
-            var templateRow = InstanceBase<TemplateHelper>.Instance.GetTableDataTemplate(template, LinkItem.BlockId.Value);
+            var templateRow = InstanceBase<CommonBase.LinkBase.TemplateHelper>.Instance.GetTableDataTemplate(template, LinkItem.BlockId.Value);
             if (templateRow == null)
             {
                 ThrowParseDataError();
@@ -258,7 +258,7 @@ namespace CommonBase.SourceLinkServer
                     if (paramRanges.ContainsKey(rowItem.ParamId))
                     {
                         //设置单元格为下拉框展示
-                        param.UiType = ParamUiType.ComboBox;
+                        param.UiType = ParamUiType.UiIntRangesComboxType;
 
                         //是否防止修改集合
                         param.SetRange(paramRanges[rowItem.ParamId], true);

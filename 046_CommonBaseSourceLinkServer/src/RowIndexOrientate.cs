@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using CommonBase.CommonLib;
-using CommonBase.LinkBase.SourceLinkData;
 using WELRITO.Data.BusinessData;
 using WELRITO.ErrorService;
 
@@ -45,7 +44,7 @@ namespace CommonBase.SourceLinkServer
             ParamType? pType = paramHelper.GetParamType(ParamId.Value);
             if (pType == null) ThrowGetSourceRowsError();
             List<ParamBase> sourceParams = new List<ParamBase>();
-            if (ParamType.GeneralParam == pType)//通用参数
+            if (ParamType.CommonParam == pType)//通用参数
             {
                 ParamBase pBase = template.GetParamBase(ParamId.Value, false);
                 if (pBase == null) ThrowGetSourceRowsError();
@@ -136,7 +135,7 @@ namespace CommonBase.SourceLinkServer
             //linkType
             SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(sourceLinkItem);
             if (linkType == null) ThrowParseDataError();
-            if (linkType == SourceLinkType.ColumnLink)
+            if (linkType == SourceLinkType.RowLink)
             {
                 // A configured ParamId is kept; only a column link fills it in from the link item.
                 if (ParamId == null) ParamId = sourceLinkItem.ParamId;

@@ -33,7 +33,7 @@ namespace CommonBase.SourceLinkServer
             // Only row links are valid here, and the source block must have a locating type.
             // Otherwise a configuration error is reported through LinkHelper.
             SourceLinkType? linkType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            if (linkType == null || linkType != SourceLinkType.Row)
+            if (linkType == null || linkType != SourceLinkType.RowLink)
             {
                 LinkHelper.Instance.ThrowLinkConfigError(linkItem, "GetOrientateSourcedData");
             }
@@ -50,7 +50,7 @@ namespace CommonBase.SourceLinkServer
             List<CollectionDataBase> sourceDataList = new List<CollectionDataBase>();
 
             // 二维数据 归位方式为一维的归位, 归位 多张表格 或 多行数据
-            if (SourceOrientateDataType.OneDimen == orientateType && BlockType.TwoDimen == sourceBlockType)
+            if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimen == sourceBlockType)
             {
                 TableCollection sourceTables = this.GetOrientateTablesInTwoDimenSource(template, linkItem, sourceBlockId);
                 if (sourceTables != null)
@@ -59,7 +59,7 @@ namespace CommonBase.SourceLinkServer
                 }
             }
             // 二维数据 归位方式为二维的归位, 归位 多次行数据. 意味着每行与表格配置中的每行对应
-            else if (SourceOrientateDataType.TwoDimen == orientateType && BlockType.TwoDimen == sourceBlockType)
+            else if (SourceOrientateDataType.Table == orientateType && BlockType.TwoDimen == sourceBlockType)
             {
                 //绑定多表格的 映射方式
                 List<RowCollection> rowsList = this.GetOrientateRowsInTwoDimenSource(template, linkItem, sourceBlockId);
@@ -80,7 +80,7 @@ namespace CommonBase.SourceLinkServer
                 }
             }
             // 一维数据  归位方式为二维的归位, 归位  一行数据. 意味着一行数据在一个表格中.
-            else if (SourceOrientateDataType.TwoDimen == orientateType && BlockType.OneDimen == sourceBlockType)
+            else if (SourceOrientateDataType.Table == orientateType && BlockType.OneDimen == sourceBlockType)
             {
                 RowCollection sourceRows = this.GetOrientateRowsInOneDimenSource(template, linkItem, sourceBlockId);
                 if (sourceRows != null)
@@ -161,7 +161,7 @@ namespace CommonBase.SourceLinkServer
                     return null;
                 }
                 int tableIndex = TemplateHelper.Instance.GetTable2d(template, sourceBlockId.Value).TableParams.IndexOf(sourceTable);
-                if (SourceOrientateDataType.OneDimen == sourceOrientate)
+                if (SourceOrientateDataType.Row == sourceOrientate)
                 {
                     // With one-dimensional locating in a two-dimensional block, a whole table is
                     // the unit, so only the table index is coded.
@@ -197,7 +197,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             SourceLinkType? linkType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            if (linkType == null || linkType != SourceLinkType.Row)
+            if (linkType == null || linkType != SourceLinkType.RowLink)
             {
                 LinkHelper.Instance.ThrowLinkConfigError(linkItem, "GetOriginalExtendRows");
             }
@@ -210,9 +210,9 @@ namespace CommonBase.SourceLinkServer
             foreach (IDataExtend item in linkItem.DataExtendItems)
             {
                 CollectionDataBase extendRowCollection = item.GetExtendDatas(template, false);
-                if (extendRowCollection == null || extendRowCollection.DataType != CollectionDataType.RowCollection)
+                if (extendRowCollection == null || extendRowCollection.DataType != CollectionDataType.Row)
                 {
-                    throw new ErrorCodeException((int)LinkErrorCode.SourceLinkTemplateError, "GetOriginalExtendRows GetExtendDataError!");
+                    throw new ErrorCodeException((int)SourceLinkErrorType.GetExtendDataError, "GetOriginalExtendRows GetExtendDataError!");
                 }
                 extendRows.AddRange((extendRowCollection as RowCollection).Rows);
             }
@@ -242,7 +242,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             SourceLinkType? linkType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            if (linkType == null || linkType != SourceLinkType.Row)
+            if (linkType == null || linkType != SourceLinkType.RowLink)
             {
                 LinkHelper.Instance.ThrowLinkConfigError(linkItem, "SetSourceDataToTargetRow");
             }
@@ -252,7 +252,7 @@ namespace CommonBase.SourceLinkServer
             // no data can be read for it.
             if (sourceBlockId == null || !linkItem.SourceBlocks.Exists(p => p.BlockId == sourceBlockId))
             {
-                throw new ErrorCodeException((int)LinkErrorCode.OrientateDataNotFind, "SetSourceDataToTargetRow NotFindData ! Source Block ID : " + sourceBlockId);
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "SetSourceDataToTargetRow NotFindData ! Source Block ID : " + sourceBlockId);
             }
 
             // The order matters. Values are merged in the order block locator, table locator, row
@@ -314,7 +314,7 @@ namespace CommonBase.SourceLinkServer
                 return _rowOrientateParamIds[linkItem.BlockId.Value];
             }
             SourceLinkType? linkType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            if (linkType == null || linkType != SourceLinkType.Row)
+            if (linkType == null || linkType != SourceLinkType.RowLink)
             {
                 return paramIds;
             }
@@ -387,7 +387,7 @@ namespace CommonBase.SourceLinkServer
                 return _rowMapParamIds[linkItem.BlockId.Value];
             }
             SourceLinkType? linkType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            if (linkType == null || linkType != SourceLinkType.Row)
+            if (linkType == null || linkType != SourceLinkType.RowLink)
             {
                 return paramIds;
             }
@@ -586,7 +586,7 @@ namespace CommonBase.SourceLinkServer
                     changedArgs = new TableMoveUpArgs(tableMoveDownArgs.CurrentTable, tableMoveDownArgs.CurrentRow);
 
                     break;
-                case UpdateSource.ParamValue:
+                case UpdateSource.ValueChanged:
 
                     ValueChangedArgs changeargs = args as ValueChangedArgs;
                     // The value is read before it is overwritten; the returned args use it to
@@ -616,16 +616,6 @@ namespace CommonBase.SourceLinkServer
                     changedArgs = new RowChangedArgs(rowChangedArgs.CurrentTable, rowChangedArgs.SourceRow, rowChangedArgs.CurrentRow);
                
                     break;
-                case UpdateSource.ParamIntegerIndex:
-                    break;
-                case UpdateSource.ParamFloatIndex:
-                    break;
-                case UpdateSource.ParamDefine:
-                    break;
-                case UpdateSource.GridRangeChanged:
-                    break;
-                case UpdateSource.TableOperate:
-                    break;
                 default:
                     break;
             }
@@ -642,7 +632,7 @@ namespace CommonBase.SourceLinkServer
             // The checks run in order and stop at the first failure: source blocks, table
             // locators, row locators, then data maps.
             SourceLinkType? linkType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            if (linkType == null || linkType != SourceLinkType.Row)
+            if (linkType == null || linkType != SourceLinkType.RowLink)
             {
                 return false;
             }
@@ -677,7 +667,7 @@ namespace CommonBase.SourceLinkServer
             TableParam sourceTable = TemplateHelper.Instance.GetTable(template, sourceBlockId);
             if (sourceTable == null)
             {
-                throw new ErrorCodeException((int)LinkErrorCode.OrientateDataNotFind, "GetOrientateRowsInOneDimenSource NotFindData! Source Block ID : " + sourceBlockId);
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetOrientateRowsInOneDimenSource NotFindData! Source Block ID : " + sourceBlockId);
             }
             // Source rows are collected over every target row in target order. Rows that locate
             // nothing are skipped, and repeats are kept.
@@ -773,7 +763,7 @@ namespace CommonBase.SourceLinkServer
             Table2dParam sourceTable2d = TemplateHelper.Instance.GetTable2d(template, sourceBlockId);
             if (sourceTable2d == null)
             {
-                throw new ErrorCodeException((int)LinkErrorCode.OrientateDataNotFind, "GetOrientateRowsInTwoDimenSource NotFindData! Source Block ID : " + sourceBlockId);
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotFindData, "GetOrientateRowsInTwoDimenSource NotFindData! Source Block ID : " + sourceBlockId);
             }
             List<RowCollection> rowsList = new List<RowCollection>();
             ITableOrientate tableOrientateItem = linkItem.TableOrientateItems.FirstOrDefault(p => p.GetOrientateBlockItems().Exists(q => q.BlockId == sourceBlockId));
@@ -903,7 +893,7 @@ namespace CommonBase.SourceLinkServer
             // deleted since the code was made raises an out-of-range error.
             if (tableIndex == null || tableIndex < 0 || tableIndex >= sourceTable2d.TableParams.Count)
             {
-                throw new ErrorCodeException((int)LinkErrorCode.TemplateIndexOutRange, "GetTableOrientateValue IndexOutRange!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.IndexOutRange, "GetTableOrientateValue IndexOutRange!");
             }
             // A collection holding only the coded table, so the locator reports values for that
             // one table.
@@ -962,7 +952,7 @@ namespace CommonBase.SourceLinkServer
                 tableIndex = SourceDataCodeHelper.Instance.GetTableIndex(sourceDataCode);
                 if (tableIndex == null || tableIndex < 0 || tableIndex >= sourceTable2d.TableParams.Count)
                 {
-                    throw new ErrorCodeException((int)LinkErrorCode.TemplateIndexOutRange, "GetRowOrientateValue IndexOutRange(1)!");
+                    throw new ErrorCodeException((int)SourceLinkErrorType.IndexOutRange, "GetRowOrientateValue IndexOutRange(1)!");
                 }
                 sourceTable = sourceTable2d.TableParams[tableIndex.Value];
             }
@@ -975,7 +965,7 @@ namespace CommonBase.SourceLinkServer
             // two-dimensional block, or the single table of a one-dimensional block.
             if (rowIndex == null || rowIndex < 0 || rowIndex >= sourceTable.RowParams.Count)
             {
-                throw new ErrorCodeException((int)LinkErrorCode.TemplateIndexOutRange, "GetRowOrientateValue IndexOutRange(2)!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.IndexOutRange, "GetRowOrientateValue IndexOutRange(2)!");
             }
             RowCollection rowsCollection = new RowCollection(sourceTable);
             rowsCollection.Rows.Add(sourceTable.RowParams[rowIndex.Value]);
@@ -1038,13 +1028,13 @@ namespace CommonBase.SourceLinkServer
                 int? tableIndex = SourceDataCodeHelper.Instance.GetTableIndex(sourceDataCode);
                 if (tableIndex == null || tableIndex < 0 || tableIndex >= sourceTable2d.TableParams.Count)
                 {
-                    throw new ErrorCodeException((int)LinkErrorCode.TemplateIndexOutRange, "GetMapValue IndexOutRange(1)!");
+                    throw new ErrorCodeException((int)SourceLinkErrorType.IndexOutRange, "GetMapValue IndexOutRange(1)!");
                 }
                 sourceTable = sourceTable2d.TableParams[tableIndex.Value];
                 // With one-dimensional locating in a two-dimensional block, maps read from the
                 // whole coded table. With two-dimensional locating, the single coded row below
                 // replaces it.
-                if (orientateType == SourceOrientateDataType.OneDimen)
+                if (orientateType == SourceOrientateDataType.Row)
                 {
                     propertyDataCollection = new TableCollection(sourceTable2d) { Tables = { sourceTable } };
                 }
@@ -1053,12 +1043,12 @@ namespace CommonBase.SourceLinkServer
             {
                 sourceTable = TemplateHelper.Instance.GetTable(template, sourceBlockId.Value);
             }
-            if (orientateType == SourceOrientateDataType.TwoDimen)
+            if (orientateType == SourceOrientateDataType.Table)
             {
                 int? rowIndex = SourceDataCodeHelper.Instance.GetRowIndex(sourceDataCode);
                 if (rowIndex == null || rowIndex < 0 || rowIndex >= sourceTable.RowParams.Count)
                 {
-                    throw new ErrorCodeException((int)LinkErrorCode.TemplateIndexOutRange, "GetMapValue IndexOutRange(2)!");
+                    throw new ErrorCodeException((int)SourceLinkErrorType.IndexOutRange, "GetMapValue IndexOutRange(2)!");
                 }
 
                 RowItemParam row = sourceTable.RowParams[rowIndex.Value];
@@ -1104,7 +1094,7 @@ namespace CommonBase.SourceLinkServer
             {
                 BlockType? modelType = TemplateHelper.Instance.GetBlockType(sourceItem.BlockId);
                 // Integer-type blocks cannot serve as source blocks of a row link.
-                if (modelType == BlockType.IntegerType)
+                if (modelType == BlockType.Common)
                 {
                     return false;
                 }
@@ -1167,7 +1157,7 @@ namespace CommonBase.SourceLinkServer
                     {
                         return false;
                     }
-                    if (blockItem.OrientateType == OrientateType.Id)
+                    if (blockItem.OrientateType == OrientateType.Param)
                     {
                         if (blockItem.ParamIds == null || !blockItem.ParamIds.Any())
                         {
@@ -1248,7 +1238,7 @@ namespace CommonBase.SourceLinkServer
                             return false;
                         }
                     }
-                    if (blockItem.OrientateType == OrientateType.Id)
+                    if (blockItem.OrientateType == OrientateType.Param)
                     {
                         if (blockItem.ParamIds == null || !blockItem.ParamIds.Any())
                         {

@@ -53,7 +53,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException((uint)ErrorType.BUSINESS_OTHER, "GetSourceRow NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetSourceRow NotParseData!");
             }
 
             // Only blocks listed in OrientateBlockItems can be searched; any other source block is
@@ -111,7 +111,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException((uint)ErrorType.BUSINESS_OTHER, "GetAllOrientateParamValues NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetAllOrientateParamValues NotParseData!");
             }
 
             Dictionary<int, List<string>> paramValues = new Dictionary<int, List<string>>();
@@ -185,14 +185,14 @@ namespace CommonBase.SourceLinkServer
 
             // For this link type every ParamId must be a row parameter of the link item's own
             // block. Other link types allow exactly one ParamId.
-            if ((int)SourceLinkType.Skip == (int)type)
+            if ((int)SourceLinkType.RowLink == (int)type)
             {
                 ///同一个block，定向参数，即可定向，又可参数值定向的参数ID集合（OrientateParamIds）
                 foreach (int paramId in ParamIds)
                 {
                     //判定参数类型一致
                     ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(paramId);
-                    if (!paramType.HasValue || (int)ParamType.Row != (int)paramType)
+                    if (!paramType.HasValue || (int)ParamType.RowParam != (int)paramType)
                     {
                         ThrowParseDataError();
                     }
@@ -227,7 +227,7 @@ namespace CommonBase.SourceLinkServer
                 {
                     //判定参数类型一致
                     ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(paramId);
-                    if (!paramType.HasValue || (int)ParamType.Row != (int)paramType)
+                    if (!paramType.HasValue || (int)ParamType.RowParam != (int)paramType)
                     {
                         ThrowParseDataError();
                     }
@@ -256,7 +256,7 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException((uint)ErrorType.BUSINESS_PRECONDITION, "RowParamValuesOrientate ParseData error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "RowParamValuesOrientate ParseData error!");
         }
 
         private void ThrowGetSourceRowsError()
@@ -266,7 +266,7 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowGetAllOrientateParamValuesError()
         {
-            throw new ErrorCodeException((uint)ErrorType.BUSINESS_DATA, "RowParamValuesOrientate GetAllOrientateParamValues error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.GetAllOrientateParamValuesError, "RowParamValuesOrientate GetAllOrientateParamValues error!");
         }
 
         //获取目标code
@@ -299,7 +299,7 @@ namespace CommonBase.SourceLinkServer
                     ThrowGetSourceRowsError();
                 }
 
-                if ((int)ParamType.Template == (int)type)
+                if ((int)ParamType.CommonParam == (int)type)
                 {
                     ParamBase param = template.GetParamBase(paramId);
                     if (param == null)
@@ -312,7 +312,7 @@ namespace CommonBase.SourceLinkServer
                         orientateCodes[i] = orientateCodes[i] == null ? param.Value : orientateCodes[i] + _splitStr + param.Value;
                     }
                 }
-                else if ((int)ParamType.Table == (int)type)
+                else if ((int)ParamType.TableAttachParam == (int)type)
                 {
                     // With no target table, a table parameter is skipped rather than treated as an
                     // error, and the keys simply lack that value.
@@ -330,7 +330,7 @@ namespace CommonBase.SourceLinkServer
                         }
                     }
                 }
-                else if ((int)ParamType.Row == (int)type)
+                else if ((int)ParamType.RowParam == (int)type)
                 {
                     // Row values are written slot by slot. With no target rows, the single slot
                     // gets no row value.

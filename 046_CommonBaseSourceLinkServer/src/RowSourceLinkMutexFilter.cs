@@ -34,7 +34,7 @@ namespace CommonBase.SourceLinkServer
                 throw new ErrorCodeException(1179667, "FilterData NotParseData!");
             }
             var sourceLinkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(LinkItem);
-            if (sourceLinkType == null || SourceLinkType.Block == sourceLinkType)
+            if (sourceLinkType == null || SourceLinkType.RowLink == sourceLinkType)
             {
                 ThrowFilterDataError();
             }
@@ -87,7 +87,7 @@ namespace CommonBase.SourceLinkServer
             {
                 ThrowParseDataError();
             }
-            if (SourceLinkType.Block == sourceLinkType)
+            if (SourceLinkType.RowLink == sourceLinkType)
             {
                 ParseParamSourceLinkData(sourceLinkItem);
             }
@@ -146,15 +146,15 @@ namespace CommonBase.SourceLinkServer
             // trigger.
             var filterTablType = InstanceBase<TemplateHelper>.Instance.GetBlockType(BlockId);
             //过滤节点若存在关联链接,则寻找数据集所在区块, 若无关联链接, 则无需追踪数据集
-            if (BlockType.SingleRow == filterTablType)
+            if (BlockType.OneDimen == filterTablType)
             {
-                Triggers.Add(new TableTrigger(TriggerType.DeleteRow, BlockId));
+                Triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, BlockId));
                 return;
             }
-            if (BlockType.MultipleRow == filterTablType)
+            if (BlockType.TwoDimen == filterTablType)
             {
-                Triggers.Add(new TableTrigger(TriggerType.InsertRow, BlockId));
-                Triggers.Add(new TableTrigger(TriggerType.DeleteRow, BlockId));
+                Triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, BlockId));
+                Triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, BlockId));
             }
         }
         #endregion
@@ -198,22 +198,22 @@ namespace CommonBase.SourceLinkServer
 
             var filterTablType = InstanceBase<TemplateHelper>.Instance.GetBlockType(BlockId);
             //过滤节点若存在关联链接,则寻找数据集所在区块, 若无关联链接, 则无需追踪数据集
-            if (BlockType.SingleRow == filterTablType)
+            if (BlockType.OneDimen == filterTablType)
             {
                 // No trigger when the link belongs to BlockId itself. Only rows of another block
                 // are watched.
                 if (BlockId != linkItem.BlockId)
                 {
-                    Triggers.Add(new TableTrigger(TriggerType.DeleteRow, BlockId));
+                    Triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, BlockId));
                 }
             }
-            else if (BlockType.MultipleRow == filterTablType)
+            else if (BlockType.TwoDimen == filterTablType)
             {
                 if (BlockId != linkItem.BlockId)
                 {
                     //监听所过滤节点所指向的表格 的插入和删除行
-                    Triggers.Add(new TableTrigger(TriggerType.InsertRow, BlockId));
-                    Triggers.Add(new TableTrigger(TriggerType.DeleteRow, BlockId));
+                    Triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, BlockId));
+                    Triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, BlockId));
                 }
             }
         }

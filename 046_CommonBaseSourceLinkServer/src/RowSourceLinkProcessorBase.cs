@@ -133,22 +133,22 @@ namespace CommonBase.SourceLinkServer
                         sourceArgs = DeleteTables(template, linkItem, args);
                     }
                     break;
-                case UpdateSource.UpdateTable:
+                case UpdateSource.TableMove:
                     {
                         sourceArgs = MoveTable(template, linkItem, args);
                     }
                     break;
-                case UpdateSource.UpdateRow:
+                case UpdateSource.RowMove:
                     {
                         sourceArgs = MoveRows(template, linkItem, args);
                     }
                     break;
-                case UpdateSource.ValueChange:
+                case UpdateSource.ValueChanged:
                     {
                         sourceArgs = ValueChanged(template, linkItem, args);
                     }
                     break;
-                case UpdateSource.RowChange:
+                case UpdateSource.RowChanged:
                     {
                         sourceArgs = ChangeRow(template, linkItem, args);
                     }
@@ -260,7 +260,7 @@ namespace CommonBase.SourceLinkServer
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
             // Index params are adjusted only when the source block is orientated by table. The
             // row-level case is handled in DeleteRows.
-            if (!orientateType.HasValue || SourceOrientateDataType.OneDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return changes;
             }
@@ -294,7 +294,7 @@ namespace CommonBase.SourceLinkServer
         /// <returns>衍生的作用于目标数据的行为</returns>
         protected virtual List<BaseSourceArgs> MoveTable(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
         {
-            if (UpdateSource.UpdateTable != args.Source)
+            if (UpdateSource.TableMove != args.Source)
             {
                 return null;
             }
@@ -316,7 +316,7 @@ namespace CommonBase.SourceLinkServer
 
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
 
-            if (!orientateType.HasValue || SourceOrientateDataType.OneDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return changes;
             }
@@ -366,7 +366,7 @@ namespace CommonBase.SourceLinkServer
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
             // Index params are adjusted only for row-level (ZeroDimenTable) orientation.
             // Table-level orientation is handled in DeleteTables.
-            if (!orientateType.HasValue || SourceOrientateDataType.ZeroDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return changes;
             }
@@ -397,7 +397,7 @@ namespace CommonBase.SourceLinkServer
         /// <returns>衍生的作用于目标数据的行为</returns>
         protected virtual List<BaseSourceArgs> MoveRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
         {
-            if (UpdateSource.UpdateRow != args.Source)
+            if (UpdateSource.RowMove != args.Source)
             {
                 return null;
             }
@@ -416,7 +416,7 @@ namespace CommonBase.SourceLinkServer
             List<BaseSourceArgs> changes = new List<BaseSourceArgs>();
 
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
-            if (!orientateType.HasValue || SourceOrientateDataType.ZeroDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return changes;
             }
@@ -451,7 +451,7 @@ namespace CommonBase.SourceLinkServer
         /// <returns>衍生的作用于目标数据的行为</returns>
         protected virtual List<BaseSourceArgs> ChangeRow(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
         {
-            if (UpdateSource.RowChange != args.Source)
+            if (UpdateSource.RowChanged != args.Source)
             {
                 return null;
             }
@@ -469,12 +469,12 @@ namespace CommonBase.SourceLinkServer
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId);
             TableParam table = null;
             int? tableIndex = null;
-            if (BlockType.Matrix2d == blockType)
+            if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
                 tableIndex = table2d.TableParams.IndexOf(rowChangedArgs.CurrentTable);
             }
-            else if (BlockType.OneDimenTable == blockType)
+            else if (BlockType.OneDimen == blockType)
             {
                 table = InstanceBase<TemplateHelper>.Instance.GetTable(template, sourceBlockId);
             }
@@ -533,7 +533,7 @@ namespace CommonBase.SourceLinkServer
         /// <returns>衍生的作用于目标数据的行为</returns>
         protected virtual List<BaseSourceArgs> ValueChanged(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
         {
-            if (UpdateSource.ValueChange != args.Source)
+            if (UpdateSource.ValueChanged != args.Source)
             {
                 return null;
             }
@@ -556,7 +556,7 @@ namespace CommonBase.SourceLinkServer
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId.Value);
             // Only params in a 2D source block are handled. Values in 1D sources reach this class
             // as row changes.
-            if (BlockType.Matrix2d != blockType)
+            if (BlockType.TwoDimen != blockType)
             {
                 return null;
             }
@@ -649,7 +649,7 @@ namespace CommonBase.SourceLinkServer
             List<VirtualParam> paramTemplates = GetVirtualParams(virtualParamIds, blockVirtualParamAliasConfig);
 
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(linkItem.BlockId.Value);
-            if (BlockType.OneDimenTable == blockType)
+            if (BlockType.OneDimen == blockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, linkItem.BlockId.Value);
                 if (null == table)
@@ -665,7 +665,7 @@ namespace CommonBase.SourceLinkServer
                     table.RowParams[i] = new SourceRowItemParam(table.RowParams[i], paramTemplates);
                 }
             }
-            else if (BlockType.Matrix2d == blockType)
+            else if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, linkItem.BlockId.Value);
                 if (null == table2d)
@@ -709,7 +709,7 @@ namespace CommonBase.SourceLinkServer
                 param.Id = id;
                 // Virtual params are hidden and have no UI.
                 param.Visiable = false;
-                param.UiType = ParamUiType.None;
+                param.UiType = ParamUiType.NoneDisplayType;
 
                 paramTemplates.Add(param);
 
@@ -733,7 +733,7 @@ namespace CommonBase.SourceLinkServer
         protected virtual void MapAllTargetRowData(TemplateBase template, SourceLinkItem linkItem)
         {
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(linkItem.BlockId.Value);
-            if (BlockType.OneDimenTable == blockType)
+            if (BlockType.OneDimen == blockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, linkItem.BlockId.Value);
                 if (null == table)
@@ -748,7 +748,7 @@ namespace CommonBase.SourceLinkServer
                 }
                 MapTargetRowDataAndGetSourceDataCode(template, linkItem, table);
             }
-            else if (BlockType.Matrix2d == blockType)
+            else if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, linkItem.BlockId.Value);
                 if (null == table2d)
@@ -814,7 +814,7 @@ namespace CommonBase.SourceLinkServer
 
                 BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockIdRow.Key);
                 // Every source type other than OneDimenTable is mapped as a 2D block.
-                if (BlockType.OneDimenTable == blockType.Value)
+                if (BlockType.OneDimen == blockType.Value)
                 {
                     TableParam sourceTable = InstanceBase<TemplateHelper>.Instance.GetTable(template, sourceBlockIdRow.Key);
                     MapOneDimenSourceData(template, linkItem, targetRowCollection, sourceTable);
@@ -924,7 +924,7 @@ namespace CommonBase.SourceLinkServer
             // A 1D source must be orientated by row (ZeroDimenTable), or a configuration error is
             // thrown.
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceTable.BlockID);
-            if (!orientateType.HasValue || SourceOrientateDataType.ZeroDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "MapOneDimenSourceParamData");
             }
@@ -1012,7 +1012,7 @@ namespace CommonBase.SourceLinkServer
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "MapTwoDimenSourceParamData");
             }
 
-            if (SourceOrientateDataType.ZeroDimenTable == orientateType.Value)
+            if (SourceOrientateDataType.Row == orientateType.Value)
             {
                 if (null == linkItem.RowOrientateItems || !linkItem.RowOrientateItems.Any())
                 {
@@ -1068,7 +1068,7 @@ namespace CommonBase.SourceLinkServer
             // With table-level orientation a target row stands for a whole source table and gets
             // the table's code. Otherwise rows are matched to rows inside each table, with that
             // table's index.
-            if (SourceOrientateDataType.OneDimenTable == orientateType.Value)
+            if (SourceOrientateDataType.Row == orientateType.Value)
             {
                 List<IDataMap> mapItems = null;
                 if (null != linkItem.DataMapItems)
@@ -1194,15 +1194,15 @@ namespace CommonBase.SourceLinkServer
         {
             // Only row value, row and param value changes can trigger a source filter. Every other
             // action returns false.
-            if (UpdateSource.RowValueChange == args.Source)
+            if (UpdateSource.RowValueChanged == args.Source)
             {
                 return IsTriggerSourceFilterWhenSourceRowValueChanged(template, linkItem, args as RowValueChangedArgs);
             }
-            else if (UpdateSource.RowChange == args.Source)
+            else if (UpdateSource.RowChanged == args.Source)
             {
                 return IsTriggerSourceFilterWhenSourceRowChanged(template, linkItem, args as RowChangedArgs);
             }
-            else if (UpdateSource.ValueChange == args.Source)
+            else if (UpdateSource.ValueChanged == args.Source)
             {
                 return IsTriggerSourceFilterWhenSourceParamValueChange(template, linkItem, args as ValueChangedArgs);
             }
@@ -1225,7 +1225,7 @@ namespace CommonBase.SourceLinkServer
 
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
             // The row filter path applies only to row-orientated sources.
-            if (!orientateType.HasValue || SourceOrientateDataType.ZeroDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return false;
             }
@@ -1265,7 +1265,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
-            if (!orientateType.HasValue || SourceOrientateDataType.ZeroDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return false;
             }
@@ -1287,13 +1287,13 @@ namespace CommonBase.SourceLinkServer
             {
                 foreach (TriggerBase t in triggers)
                 {
-                    if (TriggerType.TableParamProperty == t.TriggerType)
+                    if (TriggerType.TableParamPropertyChange == t.TriggerType)
                     {
                         TableParamPropertyTrigger tr = t as TableParamPropertyTrigger;
                         if (tr.BlockId != sourceBlockId)
                         {
                             ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(tr.ParamId);
-                            if (ParamType.TableParam == paramType || ParamType.Table2dParam == paramType)
+                            if (ParamType.TableAttachParam == paramType || ParamType.TableAttachParam == paramType)
                             {
                                 return true;
                             }
@@ -1352,7 +1352,7 @@ namespace CommonBase.SourceLinkServer
         private SortedSet<long> GetFilteredSourceDataCodesAferSourceDataChanged(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
         {
             SortedSet<long> dataCodes = new SortedSet<long>();
-            if (UpdateSource.RowValueChange == args.Source)
+            if (UpdateSource.RowValueChanged == args.Source)
             {
                 RowValueChangedArgs rowValueChangedArgs = args as RowValueChangedArgs;
                 long? dataCode = GetFilteredRowCodeAfterSourceRowValueChanged(template, linkItem, rowValueChangedArgs);
@@ -1361,7 +1361,7 @@ namespace CommonBase.SourceLinkServer
                     dataCodes.Add(dataCode.Value);
                 }
             }
-            else if (UpdateSource.RowChange == args.Source)
+            else if (UpdateSource.RowChanged == args.Source)
             {
                 RowChangedArgs rowChangedArgs = args as RowChangedArgs;
                 long? dataCode = GetFilteredRowCodeAfterSourceRowChanged(template, linkItem, rowChangedArgs);
@@ -1370,7 +1370,7 @@ namespace CommonBase.SourceLinkServer
                     dataCodes.Add(dataCode.Value);
                 }
             }
-            else if (UpdateSource.ValueChange == args.Source)
+            else if (UpdateSource.ValueChanged == args.Source)
             {
                 ValueChangedArgs valueChangedArgs = args as ValueChangedArgs;
                 ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(valueChangedArgs.CurrentParamBase.Id);
@@ -1412,7 +1412,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
-            if (!orientateType.HasValue || SourceOrientateDataType.ZeroDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return null;
             }
@@ -1449,7 +1449,7 @@ namespace CommonBase.SourceLinkServer
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId);
             int? parentTableIndex = null;
             // In a 2D block the code also carries the index of the table that holds the row.
-            if (BlockType.Matrix2d == blockType)
+            if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
                 parentTableIndex = table2d.TableParams.IndexOf(table);
@@ -1473,7 +1473,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
-            if (!orientateType.HasValue || SourceOrientateDataType.ZeroDimenTable != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
             {
                 return null;
             }
@@ -1506,7 +1506,7 @@ namespace CommonBase.SourceLinkServer
 
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId);
             int? parentTableIndex = null;
-            if (BlockType.Matrix2d == blockType)
+            if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
                 parentTableIndex = table2d.TableParams.IndexOf(rowChangedArgs.CurrentTable);
@@ -1539,7 +1539,7 @@ namespace CommonBase.SourceLinkServer
             // A table-orientated source filters the one table holding the changed param and
             // reports the table code if the table drops out. Otherwise every row of that table is
             // run through the row filters.
-            if (SourceOrientateDataType.OneDimenTable == orientateType)
+            if (SourceOrientateDataType.Row == orientateType)
             {
                 List<IDataFilter> filterItems = sourceBlock.FilterItems.Where(q => CollectionDataType.Table == q.GetFilterDataType()).ToList();
                 if (null == filterItems || !filterItems.Any())
@@ -1640,7 +1640,7 @@ namespace CommonBase.SourceLinkServer
         {
             SortedSet<long> sourceDataCodes = new SortedSet<long>();
             List<RowItemParam> orgExtendRows = InstanceBase<RowLinkItemHelper>.Instance.GetOriginalExtendRows(template, linkItem);
-            List<RowItemParam> extendRows = (InstanceBase<SourceLinkItemHelper>.Instance.GetExtendDataCollection(template, linkItem) as RowCollection).Rows;
+            List<RowItemParam> extendRows = (InstanceBase<SourceLinkItemHelper>.Instance.GetExtendDataCollection(template, linkItem, true) as RowCollection).Rows;
 
             // With getFilteredCodes true, the result holds codes of original extend rows that are
             // no longer present, for deletion. With false, it holds codes of the current extend
@@ -1701,18 +1701,18 @@ namespace CommonBase.SourceLinkServer
 
             // A row change also triggers when any filter watches a table or 2D table property of a
             // different block.
-            if (UpdateSource.RowChange == args.Source)
+            if (UpdateSource.RowChanged == args.Source)
             {
                 int blockId = args.GetBlockId();
                 foreach (TriggerBase t in ownerTriggers)
                 {
-                    if (TriggerType.TableParamProperty == t.TriggerType)
+                    if (TriggerType.TableParamPropertyChange == t.TriggerType)
                     {
                         TableParamPropertyTrigger tr = t as TableParamPropertyTrigger;
                         if (tr.BlockId != blockId)
                         {
                             ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(tr.ParamId);
-                            if (ParamType.TableParam == paramType || ParamType.Table2dParam == paramType)
+                            if (ParamType.TableAttachParam == paramType || ParamType.TableAttachParam == paramType)
                             {
                                 return true;
                             }
@@ -1739,7 +1739,7 @@ namespace CommonBase.SourceLinkServer
                 // Only three combinations contribute codes: row-orientated 1D, table-orientated 2D
                 // and row-orientated 2D. Any other combination adds nothing. The result is used as
                 // a keep set.
-                if (SourceOrientateDataType.ZeroDimenTable == orientateType && BlockType.OneDimenTable == blockType)
+                if (SourceOrientateDataType.Row == orientateType && BlockType.OneDimen == blockType)
                 {
                     TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, sourceBlock.BlockId);
                     foreach (RowItemParam row in GetOneDimenSourceRowsAfterFilter(template, linkItem, table))
@@ -1748,7 +1748,7 @@ namespace CommonBase.SourceLinkServer
                         filteredDataCodes.Add(rowCode.Value);
                     }
                 }
-                else if (SourceOrientateDataType.OneDimenTable == orientateType && BlockType.Matrix2d == blockType)
+                else if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimen == blockType)
                 {
                     Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlock.BlockId);
                     foreach (TableParam table in GetTwoDimenSourceTablesAfterFilter(template, linkItem, table2d))
@@ -1757,7 +1757,7 @@ namespace CommonBase.SourceLinkServer
                         filteredDataCodes.Add(tableCode.Value);
                     }
                 }
-                else if (SourceOrientateDataType.ZeroDimenTable == orientateType && BlockType.Matrix2d == blockType)
+                else if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimen == blockType)
                 {
                     Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlock.BlockId);
 
@@ -1926,7 +1926,7 @@ namespace CommonBase.SourceLinkServer
             stopLinkRun = false;
             // For a row value change inside one of this link's own source blocks, the minimum
             // check still runs but no target row is deleted here.
-            if (UpdateSource.RowValueChange == args.Source)
+            if (UpdateSource.RowValueChanged == args.Source)
             {
                 if (linkItem.SourceBlocks.Exists(p => p.BlockId == args.GetBlockId()))
                 {
@@ -1963,7 +1963,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             List<TableParam> tables = new List<TableParam>();
-            if (BlockType.Matrix2d == blockType)
+            if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, linkItem.BlockId.Value);
                 if (null == table2d)
@@ -1972,7 +1972,7 @@ namespace CommonBase.SourceLinkServer
                 }
                 tables.AddRange(table2d.TableParams);
             }
-            else if (BlockType.OneDimenTable == blockType)
+            else if (BlockType.OneDimen == blockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, linkItem.BlockId.Value);
                 if (null == table)
@@ -2045,7 +2045,7 @@ namespace CommonBase.SourceLinkServer
             List<TableParam> tables = new List<TableParam>();
 
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(linkItem.BlockId.Value);
-            if (BlockType.Matrix2d == blockType)
+            if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, linkItem.BlockId.Value);
                 if (null == table2d)
@@ -2057,7 +2057,7 @@ namespace CommonBase.SourceLinkServer
                     tables.Add(table);
                 }
             }
-            else if (BlockType.OneDimenTable == blockType)
+            else if (BlockType.OneDimen == blockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, linkItem.BlockId.Value);
                 if (null == table)
@@ -2147,7 +2147,7 @@ namespace CommonBase.SourceLinkServer
         {
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(linkItem.BlockId.Value);
             List<RowItemParam> matchRows = new List<RowItemParam>();
-            if (BlockType.OneDimenTable == blockType)
+            if (BlockType.OneDimen == blockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, linkItem.BlockId.Value);
                 for (int i = 0; i < table.RowParams.Count; i++)
@@ -2167,7 +2167,7 @@ namespace CommonBase.SourceLinkServer
                     }
                 }
             }
-            else if (BlockType.Matrix2d == blockType)
+            else if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, linkItem.BlockId.Value);
                 // Every table of the 2D target block is scanned for rows with the code.
@@ -2217,7 +2217,7 @@ namespace CommonBase.SourceLinkServer
             List<BaseSourceArgs> changes = new List<BaseSourceArgs>();
             List<RowItemParam> targetRows = new List<RowItemParam>();
 
-            if (BlockType.OneDimenTable == blockType)
+            if (BlockType.OneDimen == blockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, linkItem.BlockId.Value);
                 BatchDeleteRowArgs change = DeleteTargetRowsAfterSourceDataDeleted(table, sourceDeletedDataCodes);
@@ -2228,7 +2228,7 @@ namespace CommonBase.SourceLinkServer
                 // Only rows left after the deletion are collected for renumbering.
                 targetRows.AddRange(table.RowParams);
             }
-            else if (BlockType.Matrix2d == blockType)
+            else if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, linkItem.BlockId.Value);
                 for (int i = 0; i < table2d.TableParams.Count; i++)
@@ -2479,7 +2479,7 @@ namespace CommonBase.SourceLinkServer
         /// </summary>
         private void AsynCodeAfterSourceDataMoved(BaseSourceArgs args, List<RowItemParam> targetRows)
         {
-            if (UpdateSource.UpdateRow != args.Source && UpdateSource.UpdateTable != args.Source)
+            if (UpdateSource.RowMove != args.Source && UpdateSource.TableMove != args.Source)
             {
                 return;
             }
@@ -2510,7 +2510,7 @@ namespace CommonBase.SourceLinkServer
                     continue;
                 }
 
-                if (UpdateSource.UpdateTable == args.Source)
+                if (UpdateSource.TableMove == args.Source)
                 {
                     int? tableIndex = InstanceBase<SourceDataCodeHelper>.Instance.GetTableIndex(sourceRowCode.Value);
                     if (!tableIndex.HasValue)
@@ -2538,7 +2538,7 @@ namespace CommonBase.SourceLinkServer
 
                     sourceRow.SourceDataCode = InstanceBase<SourceDataCodeHelper>.Instance.SetTableIndex(sourceRow.SourceDataCode.Value, tableIdx.Value);
                 }
-                else if (UpdateSource.UpdateRow == args.Source)
+                else if (UpdateSource.RowMove == args.Source)
                 {
                     int? rowIndex = InstanceBase<SourceDataCodeHelper>.Instance.GetRowIndex(sourceRowCode.Value);
                     if (!rowIndex.HasValue)
@@ -2718,7 +2718,7 @@ namespace CommonBase.SourceLinkServer
             // For row deletions and row moves in a 2D source, only target rows whose code points
             // at the same source table are selected. Table actions and 1D sources compare the
             // block only.
-            if (BlockType.Matrix2d == blockType)
+            if (BlockType.TwoDimen == blockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, blockId);
                 if (UpdateSource.DeleteRow == args.Source)
@@ -2733,7 +2733,7 @@ namespace CommonBase.SourceLinkServer
                     tableIndex = table2d.TableParams.IndexOf(rowArgs.CurrentTable);
                     checkTableIndex = true;
                 }
-                else if (UpdateSource.UpdateRow == args.Source)
+                else if (UpdateSource.RowMove == args.Source)
                 {
                     RowMoveArgs rowArgs = args as RowMoveArgs;
                     tableIndex = table2d.TableParams.IndexOf(rowArgs.Table);
@@ -2743,7 +2743,7 @@ namespace CommonBase.SourceLinkServer
 
             BlockType? orgblockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(linkItem.BlockId.Value);
             List<RowItemParam> needAsynTargetRows = new List<RowItemParam>();
-            if (BlockType.OneDimenTable == orgblockType)
+            if (BlockType.OneDimen == orgblockType)
             {
                 TableParam table = InstanceBase<TemplateHelper>.Instance.GetTable(template, linkItem.BlockId.Value);
                 for (int i = 0; i < table.RowParams.Count; i++)
@@ -2774,7 +2774,7 @@ namespace CommonBase.SourceLinkServer
                     needAsynTargetRows.Add(table.RowParams[i]);
                 }
             }
-            else if (BlockType.Matrix2d == orgblockType)
+            else if (BlockType.TwoDimen == orgblockType)
             {
                 Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, linkItem.BlockId.Value);
                 for (int j = 0; j < table2d.TableParams.Count; j++)

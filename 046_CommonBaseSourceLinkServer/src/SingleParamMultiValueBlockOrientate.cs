@@ -57,7 +57,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException(ErrorDefine.DataNotParseError, "GetSourceBlockId NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetSourceBlockId NotParseData!");
             }
 
             // An unknown parameter type cannot be resolved to a value, so it is an error.
@@ -73,11 +73,11 @@ namespace CommonBase.SourceLinkServer
             // type, leaves param null and throws below.
             switch (paramType)
             {
-                case ParamType.Normal:
+                case ParamType.CommonParam:
                     param = template.GetParamBase(ParamId, false);
                     break;
     
-                case ParamType.TableParam:
+                case ParamType.TableAttachParam:
                     if (targetTable != null)
                     {
                         param = targetTable.AttachedData.FirstOrDefault(p => p.Id == ParamId);
@@ -126,7 +126,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException(ErrorDefine.DataNotParseError, "GetAllOrientateParamValues NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetAllOrientateParamValues NotParseData!");
             }
 
             // This only checks that at least one requested block is known. The full map of every
@@ -186,19 +186,19 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataParserError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError,
                 "ParamValuesBlockOrientate ParseData error!");
         }
 
         private void ThrowGetSourceBlockIdError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataOrientateColBlockIdError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.GetSourceBlockIdError,
                 "ParamValuesBlockOrientate GetSourceBlockId error!");
         }
 
         private void ThrowGetAllOrientateParamValuesError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataDefaultError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.GetAllOrientateParamValuesError,
                 "ParamValuesBlockOrientate GetAllOrientateParamValues error!");
         }
 

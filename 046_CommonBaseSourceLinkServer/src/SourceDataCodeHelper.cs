@@ -15,7 +15,7 @@ namespace CommonBase.SourceLinkServer
          *  RowIndex 占用 24 bit： 代表表格中的某行。
          * 注意：位数是从低位向高位计算的。 例如： bit：0 到 bit：24 代表 RowIndex。
          */
-        public long? GetSourceDataCode(int? blockId, int? tableIndex, int? rowIndex, bool isSourceData = true)
+        public long? GetSourceDataCode(int? blockId, int? tableIndex, int? rowIndex = null, bool isSourceData = true)
         {
             // Returns null for any negative argument, for a config code without rowIndex, and for
             // a source code without blockId. Example: block 3, table 2, row 5 gives (3 << 40) + (2

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using CommonBase.CommonLib;
 using DotNet.Log4Net.LogBuilder;
+using XmlParseHelper = WELRITO.FileDataDefine.XmlParseHelper;
 
 namespace CommonBase.SourceLinkServer
 {

@@ -45,7 +45,7 @@ namespace CommonBase.SourceLinkServer
             }
             _sourceOrientateTypeItems.Add(blockTypecode.Value, null);
             BlockType? sourceBlockType = TemplateHelper.Instance.GetBlockType(blockId);
-            if (sourceBlockType == null || sourceBlockType.Value == BlockType.None)
+            if (sourceBlockType == null || sourceBlockType.Value == BlockType.Common)
             {
                 return null;
             }
@@ -74,7 +74,7 @@ namespace CommonBase.SourceLinkServer
                     // On a Matrix block, a row orientation only counts when a table orientation
                     // also covers the same block. Otherwise the result is null, and the table
                     // branch is never reached.
-                    if (BlockType.Matrix == sourceBlockType.Value
+                    if (BlockType.TwoDimen == sourceBlockType.Value
                         && !linkItem.TableOrientateItems.Exists(p => p.GetOrientateBlockItems().Exists(q => q.BlockId == blockId)))
                     {
                         return null;
@@ -101,7 +101,7 @@ namespace CommonBase.SourceLinkServer
                 {
                     // Table orientation applies only to Matrix blocks. A non-Matrix block with
                     // only a table orientation falls through to null.
-                    if (BlockType.Matrix == sourceBlockType.Value)
+                    if (BlockType.TwoDimen == sourceBlockType.Value)
                     {
                         if (SourceLinkType.ParamLink == linkType.Value)
                         {
@@ -146,7 +146,7 @@ namespace CommonBase.SourceLinkServer
                 {
                     return null;
                 }
-                else if (BlockType.None == blockType)
+                else if (BlockType.Common == blockType)
                 {
                     return null;
                 }
@@ -396,7 +396,7 @@ namespace CommonBase.SourceLinkServer
         /// <returns>have findinformation</returns>
         public bool GetMoveInformation(BaseSourceArgs args, ref int currentIndex, ref int previousIndex)
         {
-            if (UpdateSource.MoveRow == args.Source)
+            if (UpdateSource.RowMove == args.Source)
             {
                 RowMoveArgs rowMoveArgs = args as RowMoveArgs;
                 // The current index is read from where the moved row sits now, so this must run
@@ -405,7 +405,7 @@ namespace CommonBase.SourceLinkServer
                 currentIndex = rowMoveArgs.Table.RowParams.IndexOf(rowMoveArgs.MovedRow);
                 previousIndex = rowMoveArgs.PreviousIndex;
             }
-            else if (UpdateSource.MoveTable == args.Source)
+            else if (UpdateSource.TableMove == args.Source)
             {
                 TableMoveArgs tableMoveArgs = args as TableMoveArgs;
                 currentIndex = tableMoveArgs.Table2d.TableParams.IndexOf(tableMoveArgs.MovedTable);
@@ -502,8 +502,8 @@ namespace CommonBase.SourceLinkServer
                 BlockType? linkBlockType = TemplateHelper.Instance.GetBlockType(linkItem.BlockId.Value);
                 if (linkBlockType != null)
                 {
-                    triggerInformation.Triggers.Add(new TableTrigger(TriggerType.MatrixType, linkItem.BlockId.Value, false));
-                    triggerInformation.Triggers.Add(new TableTrigger(TriggerType.TableValue, linkItem.BlockId.Value, false));
+                    triggerInformation.Triggers.Add(new TableTrigger(TriggerType.TableNumberChange, linkItem.BlockId.Value, false));
+                    triggerInformation.Triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, linkItem.BlockId.Value, false));
                 }
             }
             foreach (SourceBlock sourceItem in linkItem.SourceBlocks)
@@ -554,7 +554,7 @@ namespace CommonBase.SourceLinkServer
                 {
                     return affectInformation;
                 }
-                else if (paramType == ParamType.Neither)
+                else if (paramType == ParamType.CommonParam)
                 {
                     // A param outside any table is addressed directly. Every other param is
                     // addressed through the block that owns it.
@@ -570,7 +570,7 @@ namespace CommonBase.SourceLinkServer
             {
                 // Reached only for RowLink, because the null case returned above. The whole
                 // content of the target block is affected.
-                affectInformation.Affects.Add(new TableAffect(AffectType.Content, linkItem.BlockId.Value));
+                affectInformation.Affects.Add(new TableAffect(AffectType.TableRowChange, linkItem.BlockId.Value));
             }
             return affectInformation;
         }
@@ -716,7 +716,7 @@ namespace CommonBase.SourceLinkServer
                 return triggers;
             }
             BlockType? sourceBlockType = TemplateHelper.Instance.GetBlockType(sourceItem.BlockId);
-            if (sourceBlockType == null || sourceBlockType.Value == BlockType.None)
+            if (sourceBlockType == null || sourceBlockType.Value == BlockType.Common)
             {
                 return triggers;
             }
@@ -727,7 +727,7 @@ namespace CommonBase.SourceLinkServer
             {
                 return triggers;
             }
-            if (BlockType.Matrix == sourceBlockType.Value)
+            if (BlockType.TwoDimen == sourceBlockType.Value)
             {
                 // A Matrix source block triggers on type and value changes unless this is a param
                 // link orientated by row.
@@ -735,9 +735,9 @@ namespace CommonBase.SourceLinkServer
                     || SourceOrientateDataType.Table == sourceOrientateDataType.Value)
                 {
                     //invalid
-                    triggers.Add(new TableTrigger(TriggerType.MatrixType, sourceItem.BlockId, false));
+                    triggers.Add(new TableTrigger(TriggerType.TableNumberChange, sourceItem.BlockId, false));
                     //value
-                    triggers.Add(new TableTrigger(TriggerType.TableValue, sourceItem.BlockId, false));
+                    triggers.Add(new TableTrigger(TriggerType.TableRowNumberChange, sourceItem.BlockId, false));
                 }
             }
             // A table-orientated source also reacts to orientation index changes, UI selection and
@@ -745,9 +745,9 @@ namespace CommonBase.SourceLinkServer
             if (SourceOrientateDataType.Table == sourceOrientateDataType)
             {
                 //orientate
-                triggers.Add(new TableTrigger(TriggerType.OrientateIndex, sourceItem.BlockId, false));
+                triggers.Add(new TableTrigger(TriggerType.TableRowMove, sourceItem.BlockId, false));
                 //select
-                triggers.Add(new TableTrigger(TriggerType.UiBlockSelect, sourceItem.BlockId, false));
+                triggers.Add(new TableTrigger(TriggerType.TableRowChange, sourceItem.BlockId, false));
                 //move
                 triggers.Add(new TableTrigger(TriggerType.TableMove, sourceItem.BlockId, false));
             }
@@ -808,15 +808,15 @@ namespace CommonBase.SourceLinkServer
             {
                 // A param with an unknown type adds no trigger.
                 ParamType? paramType = ParamHelper.Instance.GetParamType(paramId);
-                if (paramType == ParamType.Neither)
+                if (paramType == ParamType.CommonParam)
                 {
                     triggers.Add(new CommonParamPropertyTrigger(paramId, "Value", false));
                 }
-                else if (paramType == ParamType.TableParam)
+                else if (paramType == ParamType.TableAttachParam)
                 {
                     triggers.Add(new TableParamPropertyTrigger(ParamHelper.Instance.GetBlockByParamId(paramId).Value, paramId, "Value", false));
                 }
-                else if (paramType == ParamType.RowParam || paramType == ParamType.Table2dParam)
+                else if (paramType == ParamType.RowParam || paramType == ParamType.TableAttachParam)
                 {
                     int orientateBlockId = ParamHelper.Instance.GetBlockByParamId(paramId).Value;
                     //if value's in the same block, continue 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CommonBase.CommonLib;
-using CommonBase.LinkBase.Unit;
 
 namespace CommonBase.SourceLinkServer
 {
@@ -50,7 +49,7 @@ namespace CommonBase.SourceLinkServer
             if (linkItem == null) throw new ArgumentNullException("GetRowSourceLinkProcessor Argument null!");
             SourceLinkType? lintType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
             // Links of any other type get null, not the default processor.
-            if (lintType != SourceLinkType.BlockToBlocksh) return default(RowSourceLinkProcessorBase);
+            if (lintType != SourceLinkType.RowLink) return default(RowSourceLinkProcessorBase);
             // BlockId.Value throws if BlockId is null.
             if (_rowSourceLinkProcessors.ContainsKey(linkItem.BlockId.Value))
             {
@@ -62,7 +61,7 @@ namespace CommonBase.SourceLinkServer
         {
             if (linkItem == null) throw new ArgumentNullException("GetParamSourceLinkProcessor Argument null!");
             SourceLinkType? lintType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            if (lintType != SourceLinkType.ParamToParamsh) return default(ParamSourceLinkProcessorBase);
+            if (lintType != SourceLinkType.ParamLink) return default(ParamSourceLinkProcessorBase);
             // ParamId.Value throws if ParamId is null.
             if (_paramSourceLinkProcessors.ContainsKey(linkItem.ParamId.Value))
             {

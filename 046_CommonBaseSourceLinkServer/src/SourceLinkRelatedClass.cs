@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.CommBusinessData;
 using CommonBase.CommonLib;
 using CommonBase.BaseDefine;
 using CommonBase.LinkBase;

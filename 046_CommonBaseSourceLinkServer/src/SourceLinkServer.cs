@@ -198,7 +198,7 @@ namespace CommonBase.SourceLinkServer
             var sourceBlockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(sourceBlockId);
 
             // 源为一维取数行
-            if (BlockType.Block_TableQuc == sourceBlockType && orientateDataType.Value == SourceOrientateDataType.Row)
+            if (BlockType.OneDimen == sourceBlockType && orientateDataType.Value == SourceOrientateDataType.Row)
             {
                 var table = InstanceBase<TemplateHelper>.Instance.GetTable(template, sourceBlockId);
 
@@ -209,7 +209,7 @@ namespace CommonBase.SourceLinkServer
 
                 returnDict = GetTargetParamValuesFromOneDimenSourceRow(template, linkItem, table, targetTable, ref sourceDataCodes);
             }
-            else if (BlockType.Block_TableQuc2d == sourceBlockType && orientateDataType.Value == SourceOrientateDataType.Table)   // 源为二维取数表格
+            else if (BlockType.TwoDimen == sourceBlockType && orientateDataType.Value == SourceOrientateDataType.Table)   // 源为二维取数表格
             {
                 var table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
 
@@ -220,7 +220,7 @@ namespace CommonBase.SourceLinkServer
 
                 returnDict = GetTargetParamValuesFromTwoDimenSourceTable(template, linkItem, table2d, targetTable, ref sourceDataCodes);
             }
-            else if (BlockType.Block_TableQuc2d == sourceBlockType && orientateDataType.Value == SourceOrientateDataType.Row)    // 源为二维取数行
+            else if (BlockType.TwoDimen == sourceBlockType && orientateDataType.Value == SourceOrientateDataType.Row)    // 源为二维取数行
             {
                 returnDict = GetTargetParamValuesFromTwoDimenSourceRow(template, linkItem, sourceBlockId, targetTable, ref sourceDataCodes);
             }

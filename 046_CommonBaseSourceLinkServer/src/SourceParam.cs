@@ -41,7 +41,7 @@ namespace CommonBase.SourceLinkServer
             // The range is loaded through SetRange from the source's values instead of taking over
             // the source's CollectionRange object.
             CollectionRange.SetRange(param.CollectionRange.Values);
-            UiType=ParamUiType.FilterRamType;
+            UiType=ParamUiType.UiStringRangesType;
         }
 
         public List<int> SourceBlockIds { get; set; }

@@ -48,7 +48,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException((uint)ErrorType.BUSINESS_OTHER, "GetTable NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetTable NotParseData!");
             }
 
             if (sourceTableCollection == null || sourceTableCollection.Table2d == null)
@@ -78,18 +78,18 @@ namespace CommonBase.SourceLinkServer
             // row, depending on the parameter type. A missing target table or row leaves it null
             // and raises the error below.
             ParamBase param = null;
-            if ((int)ParamType.Template == (int)type)
+            if ((int)ParamType.CommonParam == (int)type)
             {
                 param = template.GetParamBase((int)ParamId);
             }
-            else if ((int)ParamType.Table == (int)type)
+            else if ((int)ParamType.TableAttachParam == (int)type)
             {
                 if (targetTable != null)
                 {
                     param = targetTable.AttachedData.FirstOrDefault(p => p.Id == (int)ParamId);
                 }
             }
-            else if ((int)ParamType.Row == (int)type)
+            else if ((int)ParamType.RowParam == (int)type)
             {
                 if (targetRow != null)
                 {
@@ -142,7 +142,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException((uint)ErrorType.BUSINESS_OTHER, "GetAllOrientateParamValues NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetAllOrientateParamValues NotParseData!");
             }
 
             Dictionary<int, List<string>> paramValues = new Dictionary<int, List<string>>();
@@ -201,7 +201,7 @@ namespace CommonBase.SourceLinkServer
 
             // An edit link supplies ParamId only when none was set; a value that is already set is
             // kept.
-            if ((int)SourceLinkType.Edit == (int)type &&
+            if ((int)SourceLinkType.ParamLink == (int)type &&
                 !ParamId.HasValue)
             {
                 ParamId = sourceLinkItem.ParamId;
@@ -216,7 +216,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             //定向类型检查
-            if (OrientateBlockItems.Exists(p => (int)p.OrientateType != (int)LinkType.BlockLink))
+            if (OrientateBlockItems.Exists(p => (int)p.OrientateType != (int)OrientateType.Index))
             {
                 ThrowParseDataError();
             }
@@ -224,8 +224,8 @@ namespace CommonBase.SourceLinkServer
             foreach (OrientateBlockItem item in OrientateBlockItems)
             {
                 //blockid有效且block是二维表
-                BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(item.BlockId);
-                if (!blockType.HasValue || (int)BlockType.Table2D != (int)blockType)
+                CommonBase.LinkBase.BlockType? blockType = InstanceBase<CommonBase.LinkBase.TemplateHelper>.Instance.GetBlockType(item.BlockId);
+                if (!blockType.HasValue || (int)CommonBase.LinkBase.BlockType.TwoDimen != (int)blockType)
                 {
                     ThrowParseDataError();
                 }
@@ -240,17 +240,17 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException((uint)ErrorType.BUSINESS_PRECONDITION, "TableIndexOrientate ParseData error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "TableIndexOrientate ParseData error!");
         }
 
         private void ThrowGetSourceTableError()
         {
-            throw new ErrorCodeException((uint)ErrorType.BUSINESS_PRECONDITION, "TableIndexOrientate GetSourceTable error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "TableIndexOrientate GetSourceTable error!");
         }
 
         private void ThrowGetAllOrientateParamValuesError()
         {
-            throw new ErrorCodeException((uint)ErrorType.BUSINESS_DATA, "TableIndexOrientate GetAllOrientateParamValues error!");
+            throw new ErrorCodeException((int)SourceLinkErrorType.GetAllOrientateParamValuesError, "TableIndexOrientate GetAllOrientateParamValues error!");
         }
     }
 }

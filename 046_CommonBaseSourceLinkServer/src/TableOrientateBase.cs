@@ -46,12 +46,12 @@ namespace CommonBase.SourceLinkServer
                 throw new ArgumentNullException("GetSourceTable Argument null!");
             }
 
-            Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
+            Table2dParam table2d = InstanceBase<CommonBase.LinkBase.TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
             if (table2d == null)
             {
                 // A missing block is a precondition error, while an empty block only means no
                 // match.
-                throw new ErrorCodeException((uint)ErrorType.BUSINESS_PRECONDITION, "TableOrientateBase GetSourceTable error!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError, "TableOrientateBase GetSourceTable error!");
             }
 
             // With no tables, null is returned without calling the derived lookup; otherwise all

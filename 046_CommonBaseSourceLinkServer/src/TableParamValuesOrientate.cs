@@ -55,7 +55,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException(ErrorDefine.DataNotParseError, "GetSourceTable NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetSourceTable NotParseData!");
             }
 
             // Table2d is required because its block id selects which source parameter ids to
@@ -90,10 +90,10 @@ namespace CommonBase.SourceLinkServer
                 ParamBase param = null;
                 switch (paramType)
                 {
-                    case ParamType.Normal:
+                    case ParamType.CommonParam:
                         param = template.GetParamBase(paramId, false);
                         break;
-                    case ParamType.TableParam:
+                    case ParamType.TableAttachParam:
                         if (targetTable != null)
                         {
                             param = targetTable.AttachedData.FirstOrDefault(p => p.Id == paramId);
@@ -101,9 +101,9 @@ namespace CommonBase.SourceLinkServer
 
                         break;
                     case ParamType.RowParam:
-                    // Column parameters are read from the target row in the same way as row
+                    // Virtual parameters are read from the target row in the same way as row
                     // parameters.
-                    case ParamType.ColumnParam:
+                    case ParamType.VirtualParam:
                         if (targetRow != null)
                         {
                             param = targetRow.GetParamByParamId(paramId);
@@ -171,7 +171,7 @@ namespace CommonBase.SourceLinkServer
 
             if (!ParseDataRight)
             {
-                throw new ErrorCodeException(ErrorDefine.DataNotParseError, "GetAllOrientateParamValues NotParseData!");
+                throw new ErrorCodeException((int)SourceLinkErrorType.NotParseData, "GetAllOrientateParamValues NotParseData!");
             }
 
             Dictionary<int, List<string>> blockOrientateValues = new Dictionary<int, List<string>>();
@@ -251,12 +251,12 @@ namespace CommonBase.SourceLinkServer
             // 但是在配置里面参数模板和单参数模板都统一被视为参数模板
             // 针对这两中情况需要区分, 规则如下：1.如果是联动区块是参数模板， 则参数编号必须全部为寄存器参数；针对情况2.参数个数有且仅有1个，且为寄存器参数
             // 无法区分的原因给定位项的参数类型统一用了TableOrientateParamInfoItem
-            if (linkType == SourceLinkType.TableSource)
+            if (linkType == SourceLinkType.RowLink)
             {
                 foreach (var paramId in ParamIds)
                 {
                     ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(paramId);
-                    if (paramType == null || paramType != ParamType.TableParam)
+                    if (paramType == null || paramType != ParamType.TableAttachParam)
                     {
                         ThrowParseDataError();
                     }
@@ -294,7 +294,7 @@ namespace CommonBase.SourceLinkServer
                 foreach (var paramId in orientateItem.ParamIds)
                 {
                     ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(paramId);
-                    if (paramType == null || paramType != ParamType.TableParam)
+                    if (paramType == null || paramType != ParamType.TableAttachParam)
                     {
                         ThrowParseDataError();
                     }
@@ -326,19 +326,19 @@ namespace CommonBase.SourceLinkServer
 
         private void ThrowParseDataError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataParserError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError,
                 "TableParamValuesOrientate ParseData error!");
         }
 
         private void ThrowGetSourceTableError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataParserError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.ParseDataError,
                 "TableParamValuesOrientate GetSourceTable error!");
         }
 
         private void ThrowGetAllOrientateParamValuesError()
         {
-            throw new ErrorCodeException(ErrorDefine.DataDefaultError,
+            throw new ErrorCodeException((int)SourceLinkErrorType.GetAllOrientateParamValuesError,
                 "TableParamValuesOrientate GetAllOrientateParamValues error!");
         }
         #endregion
