@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WELRITO.DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace WELRITO.Link.Models
 {   

@@ -1,4 +1,4 @@
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DBService.DBData;
 using DBService.DBData.LinkRelationOnly;
 using WELRITO.Data;
@@ -233,7 +233,7 @@ namespace WELRITO.Link.Services
             // Adjusting relations are excluded here, so every query and ID lookup in this class
             // sees only non-adjusting relations. ToList takes a snapshot of the adapter's current
             // relations.
-            var params1 = modelNumber.Where(a => a.LinkRelationType != (int)LinkRelationType.Adjusting).ToList();
+            var params1 = modelNumber.Where(a => a.LinkRelationType != (int)LinkRelationType.UnionLink).ToList();
             return params1;
         }
 
@@ -306,12 +306,12 @@ namespace WELRITO.Link.Services
             // carry passive-param rules.
             switch ((DBService.Common.EnumsDefine.LinkRelationType)relationMain.LinkRelationType)
             {
-                case DBService.Common.EnumsDefine.LinkRelationType.Basic:
+                case DBService.Common.EnumsDefine.LinkRelationType.Normal:
                     var converted = LinkRelationQueryHelper.ConvertPassivityParamsOfBasic(relationMain.PassivityParams, isConcreteMatched);
                     if (converted != null)
                         passivityParams.AddRange(converted);
                     break;
-                case DBService.Common.EnumsDefine.LinkRelationType.Unbasic:
+                case DBService.Common.EnumsDefine.LinkRelationType.Complex:
                     break;
                 default:
                     return null;
@@ -337,7 +337,7 @@ namespace WELRITO.Link.Services
                             (DBService.Common.EnumsDefine.LinkResultType)a.LinkResultType,
                             a.LinkResult,
                             a.LinkResultCn ?? a.LinkResult,
-                            resultIndex: a.ResultIndex)).ToList();
+                            ruleIndex: a.ResultIndex)).ToList();
                 }
                 else
                 {
@@ -364,12 +364,12 @@ namespace WELRITO.Link.Services
             WELRITO.Data.BusinessData.ParamBase paramBase = new WELRITO.Data.BusinessData.ParamBase(param);
             rules.Add(
                 new WELRITO.Link.Models.LinkRelationRule(
-                    DBService.Common.EnumsDefine.LinkResultType.Enable,
+                    DBService.Common.EnumsDefine.LinkResultType.IsEnable,
                     paramBase.Enable.ToString(),
                     paramBase.Enable.ToString(), 0));
             rules.Add(
                 new WELRITO.Link.Models.LinkRelationRule(
-                    DBService.Common.EnumsDefine.LinkResultType.Visiable,
+                    DBService.Common.EnumsDefine.LinkResultType.IsVisible,
                     paramBase.Visiable.ToString(),
                     paramBase.Visiable.ToString(), 1));
             // The PBType rule is added only when both language settings agree: a zh-CN package
@@ -377,26 +377,26 @@ namespace WELRITO.Link.Services
             // range rule is skipped.
             if ("zh-CN" == DotNet.Language.LanguagePackage.CurrentLanguageType)
             {
-                if (paramBase.PBRanges != null && paramBase.PBRanges.Count > 0 && WELRITO.Data.Language.LanguageSetting.CurrentLanguage == WELRITO.Data.Language.LanguageSetting.Language.Chinese)
+                if (paramBase.PBRanges != null && paramBase.PBRanges.Count > 0 && WELRITO.Data.Language.LanguageSetting.CurrentLanguage == WELRITO.Data.Language.Language.CN)
                 {
                     rules.Add(
                         new WELRITO.Link.Models.LinkRelationRule(
-                            DBService.Common.EnumsDefine.LinkResultType.PBType,
+                            DBService.Common.EnumsDefine.LinkResultType.RangeValue,
                             String.Join(";",paramBase.PBRanges.Select(a => a.Value)),
                             String.Join(";", paramBase.PBRanges.Select(a => a.Value)), 2));
                 }
             }
             else
             {
-                if(paramBase.PBRanges != null && paramBase.PBRanges.Count > 0 && WELRITO.Data.Language.LanguageSetting.CurrentLanguage == WELRITO.Data.Language.LanguageSetting.Language.English)
+                if(paramBase.PBRanges != null && paramBase.PBRanges.Count > 0 && WELRITO.Data.Language.LanguageSetting.CurrentLanguage != WELRITO.Data.Language.Language.CN)
                     rules.Add(
                         new WELRITO.Link.Models.LinkRelationRule(
-                            DBService.Common.EnumsDefine.LinkResultType.PBType,
+                            DBService.Common.EnumsDefine.LinkResultType.RangeValue,
                             String.Join(";", paramBase.PBRanges.Select(a => a.Value)),
                             String.Join(";", paramBase.PBRanges.Select(a => a.Value)), 2));
             }
             // The text value rule is always added, whatever the range and language checks decided.
-            rules.Add(new WELRITO.Link.Models.LinkRelationRule(DBService.Common.EnumsDefine.LinkResultType.TxtValue, paramBase.Value, paramBase.Value, 3));
+            rules.Add(new WELRITO.Link.Models.LinkRelationRule(DBService.Common.EnumsDefine.LinkResultType.PointValue, paramBase.Value, paramBase.Value, 3));
             return rules;
         }
 

@@ -1,4 +1,4 @@
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DBService.DBData.LinkRelationOnly;
 using WELRITO.Data.BusinessData;
 using WELRITO.Link.Models;
@@ -14,7 +14,7 @@ namespace WELRITO.Link.Services
     class DbLinkRelationMainFilterPipeLine : FilterPipelineAbs
     {
         /// <summary>
-        /// Is means all-of across the triggering parameters and Not means any-of. The same rule is
+        /// And means all-of across the triggering parameters and Or means any-of. The same rule is
         /// repeated for the conditions inside each parameter.
         /// </summary>
         private LogicType _logic;
@@ -32,15 +32,15 @@ namespace WELRITO.Link.Services
             }
             _logic = logic;
             this._relationType = relationType;
-            // For ConfigParamEqual relations, each parameter's stored condition logic is replaced
-            // with Not. Any single matching condition then satisfies that parameter.
+            // For Complex relations, each parameter's stored condition logic is replaced
+            // with Or. Any single matching condition then satisfies that parameter.
             _childs = (from a in initiativeParams select
                            new DbLinkInitiativeParamFilterPipeline(a.InitiativeParam,
                                TryAdjustInitiativeParamLogicType(this._relationType, (LogicType)a.ConditionsLogicType),
                                a.Conditions)
                            {
                                // This binds the method group to this instance and is evaluated
-                               // only when a condition matches. As a result, only ConfigParamEqual
+                               // only when a condition matches. As a result, only Complex
                                // relations record a matched condition index.
                                ShouldLogMatchReport = ShouldLogMatchReport
                            }).ToList();
@@ -60,17 +60,17 @@ namespace WELRITO.Link.Services
             foreach (DbLinkInitiativeParamFilterPipeline child in _childs)
             {
                 bool match = child.IsMatch(criteria, ref report);
-                // With Is, the loop returns at the first miss. With Not, it returns at the first
+                // With And, the loop returns at the first miss. With Or, it returns at the first
                 // hit.
-                if (!match && _logic == LogicType.Is)
+                if (!match && _logic == LogicType.And)
                 {
                     return false;
                 }
-                if (match && _logic == LogicType.Not)
+                if (match && _logic == LogicType.Or)
                 {
                     return true;
                 }
-                // With Not and no hit, each miss is ANDed in, so the result ends false. Any other
+                // With Or and no hit, each miss is ANDed in, so the result ends false. Any other
                 // logic value evaluates every child and requires all of them to match.
                 isMatched &= match;
             }
@@ -98,9 +98,9 @@ namespace WELRITO.Link.Services
 
         private static LogicType TryAdjustInitiativeParamLogicType(LinkRelationType relationType, LogicType source)
         {
-            if (relationType == LinkRelationType.ConfigParamEqual)
+            if (relationType == LinkRelationType.Complex)
             {
-                return LogicType.Not;
+                return LogicType.Or;
             }
             else
             {
@@ -110,7 +110,7 @@ namespace WELRITO.Link.Services
 
         private bool ShouldLogMatchReport()
         {
-            if (this._relationType != LinkRelationType.ConfigParamEqual)
+            if (this._relationType != LinkRelationType.Complex)
             {
                 return false;
             }
@@ -120,7 +120,7 @@ namespace WELRITO.Link.Services
         class DbLinkInitiativeParamFilterPipeline : FilterPipelineAbs
         {
             /// <summary>
-            /// Is means all-of over the conditions and Not means any-of.
+            /// And means all-of over the conditions and Or means any-of.
             /// </summary>
             private LogicType _logic;
             private List<DbLinkInitiativeConditionFilterPipeline> _childs;
@@ -158,17 +158,17 @@ namespace WELRITO.Link.Services
                 {
                     bool match = child.IsMatch(criteria, ref report);
                     // Each hit overwrites the index. Under all-of, the last matching condition's
-                    // index remains. Under Not, the loop returns at the first hit, so that hit's
+                    // index remains. Under Or, the loop returns at the first hit, so that hit's
                     // index is kept.
                     if (match && ShouldLogMatchReport != null && ShouldLogMatchReport())
                     {
                         LogMatchReport(ref report, child.ConditionIndex);
                     }
-                    if (!match && _logic == LogicType.Is)
+                    if (!match && _logic == LogicType.And)
                     {
                         return false;
                     }
-                    if (match && _logic == LogicType.Not)
+                    if (match && _logic == LogicType.Or)
                     {
                         return true;
                     }
@@ -216,7 +216,7 @@ namespace WELRITO.Link.Services
                 // this throws when the param is absent.
                 ParamBase crieriaStraightCondition = criteria.AllParams.
                     Where(a => a.ParamId == this._paramId).First();
-                if (this._linkType == LinkType.PointValue)
+                if (this._linkType == LinkType.PointLink)
                 {
                     CommonObject source = crieriaStraightCondition.CurrentObject;
                     // The condition text is parsed again on every call, using the parameter's unit
@@ -224,7 +224,7 @@ namespace WELRITO.Link.Services
                     CommonObject target = ToCommonObject(this._condition, this._paramDataUnitType);
                     return CompareToPointValue(source, target, this._valueLogicType);
                 }
-                else if (this._linkType == LinkType.OnOffValue)
+                else if (this._linkType == LinkType.OnOff)
                 {
                     // Unparsable values become false. Under Is, two unparsable values therefore
                     // match each other.
@@ -232,7 +232,7 @@ namespace WELRITO.Link.Services
                     bool targetValue = ParseToBool(this._condition);
                     return CompareToOnOffValue(sourceValue, targetValue, this._conditionLogic);
                 }
-                else if (this._linkType == LinkType.RangeValue)
+                else if (this._linkType == LinkType.RangeLink)
                 {
                     bool ret = false;
                     CollectionRange collectionRange = null;
@@ -273,15 +273,15 @@ namespace WELRITO.Link.Services
                 {
                     case ValueLogicType.Equal:
                         return st == target;
-                    case ValueLogicType.EdqualOrGreatThan:
+                    case ValueLogicType.EqualOrGreater:
                         return st >= target;
-                    case ValueLogicType.GreatThan:
+                    case ValueLogicType.Greater:
                         return st > target;
-                    case ValueLogicType.EqualOrLessThan:
+                    case ValueLogicType.LessOrEqual:
                         return st <= target;
-                    case ValueLogicType.LessThan:
+                    case ValueLogicType.Smaller:
                         return st < target;
-                    case ValueLogicType.NotEqual:
+                    case ValueLogicType.UnEqual:
                         return st != target;
                     default:
                         // An unknown operator is logged and the comparison falls back to equality
@@ -293,7 +293,7 @@ namespace WELRITO.Link.Services
 
             private static bool CompareToRangeValue(string source, string target, DataUnitType targetDataUnitType, IsOrNotLogic op)
             {
-                if (new DataUnitType[]{DataUnitType.IPInfo,DataUnitType.String}.Contains(targetDataUnitType))
+                if (new DataUnitType[]{DataUnitType.UnicodeString,DataUnitType.AsciiString}.Contains(targetDataUnitType))
                 {
                     return false;
                 }
@@ -324,7 +324,7 @@ namespace WELRITO.Link.Services
             private static CommonObject ToCommonObject(string point, DataUnitType targetDataUnitType)
             {
                 CommonObject sourceObject = null;
-                if (targetDataUnitType == DataUnitType.Double)
+                if (targetDataUnitType == DataUnitType.Float)
                 {
                     double sourceDou;
                     if (!double.TryParse(point, out sourceDou))
@@ -333,7 +333,7 @@ namespace WELRITO.Link.Services
                     }
                     sourceObject = CommonObject.CreateDoubleObject(sourceDou);
                 }
-                else if (targetDataUnitType == DataUnitType.IPInfo || targetDataUnitType == DataUnitType.String)
+                else if (targetDataUnitType == DataUnitType.UnicodeString || targetDataUnitType == DataUnitType.AsciiString)
                 {
                     sourceObject = CommonObject.CreateStringObject(point);
                 }

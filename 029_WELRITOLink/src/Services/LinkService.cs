@@ -471,7 +471,7 @@ namespace WELRITO.Link.Services
             {
                 return ApplyNormalLinkRelationRuleToParam(rule, param);
             }
-            else if (relationType == EnumsDefine.LinkRelationType.Union)
+            else if (relationType == EnumsDefine.LinkRelationType.UnionLink)
             {
                 return ApplyUnionLinkRelationRuleToParam(rule, param);
             }
@@ -489,7 +489,7 @@ namespace WELRITO.Link.Services
         /// <returns></returns>
         private static ParamBase ApplyNormalLinkRelationRuleToParam(LinkRelationRule rule, ParamBase param)
         {
-            if (rule.Type == EnumsDefine.LinkResultType.Visible)
+            if (rule.Type == EnumsDefine.LinkResultType.IsVisible)
             {
                 bool result;
                 // Result must parse as a bool, such as "true" or "False". Any other text leaves
@@ -500,7 +500,7 @@ namespace WELRITO.Link.Services
                 }
                 return param;
             }
-            else if (rule.Type == EnumsDefine.LinkResultType.Enable)
+            else if (rule.Type == EnumsDefine.LinkResultType.IsEnable)
             {
                 bool result;
                 // Same rule as visibility: unparsable text leaves Enable unchanged.
@@ -510,20 +510,20 @@ namespace WELRITO.Link.Services
                 }
                 return param;
             }
-            else if (rule.Type == EnumsDefine.LinkResultType.Value)
+            else if (rule.Type == EnumsDefine.LinkResultType.PointValue)
             {
                 // Value and range rules apply only to params whose DialRuleType is Normal. Other
                 // params are returned unchanged.
-                if (param.DialRuleType == DialRuleType.Normal)
+                if (param.DialRuleType == DialRuleType.None)
                 {
                     param.SetRamValue(rule.Result, false);
                 }
 
                 return param;
             }
-            else if (rule.Type == EnumsDefine.LinkResultType.Range)
+            else if (rule.Type == EnumsDefine.LinkResultType.RangeValue)
             {
-                if (param.DialRuleType == DialRuleType.Normal)
+                if (param.DialRuleType == DialRuleType.None)
                 {
                     // The Chinese range text is used only when the current language is zh-CN.
                     if ("zh-CN" == DotNet.Language.LanguagePackage.CurrentLanguageType)
@@ -557,7 +557,7 @@ namespace WELRITO.Link.Services
         /// <returns></returns>
         private static ParamBase ApplyUnionLinkRelationRuleToParam(LinkRelationRule rule, ParamBase param)
         {
-            if (rule.Type == EnumsDefine.LinkResultType.Value)
+            if (rule.Type == EnumsDefine.LinkResultType.PointValue)
             {
                 int result;
                 if (!int.TryParse(rule.Result, out result))

@@ -1,4 +1,4 @@
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.Link.Models;
 using System;
 using System.Collections.Generic;
@@ -20,18 +20,18 @@ namespace WELRITO.Link.Services
         public override bool IsMatch(LinkRelationCriteria criteria, ref FilterPipelineExcutingReport report)
         {
             // All matches every model and ignores the list.
-            if (_logic == LinkModelNumberIncludeType.All)
+            if (_logic == LinkModelNumberIncludeType.General)
             {
                 return true;
             }
 
             // With MatchTargetOnly, a null list skips this branch and falls through to false.
-            if (_modelNumbers != null && _logic == LinkModelNumberIncludeType.MatchTargetOnly)
+            if (_modelNumbers != null && _logic == LinkModelNumberIncludeType.Include)
             {
                 return _modelNumbers.Contains(criteria.ModelNumber);
             }
 
-            if (_logic == LinkModelNumberIncludeType.MatchOthersNotTargeted)
+            if (_logic == LinkModelNumberIncludeType.Except)
             {
                 // A null list excludes no model, so every model matches.
                 return _modelNumbers == null || !_modelNumbers.Contains(criteria.ModelNumber);
