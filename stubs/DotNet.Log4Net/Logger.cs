@@ -50,22 +50,18 @@ namespace DotNet.Log4Net.LogBuilder
             log = LogManager.GetLogger(loggerName);
         }
 
-        public static void InitLogger(string loggerName, bool enabled) => InitLogger(null, loggerName, enabled);
+        /// <summary>The program's start (BaseApp): log4net.config beside the program, as the NRM host names it, when it is there.</summary>
+        public static void InitLogger(string loggerName, bool enabled) =>
+            InitLogger(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config"), loggerName, enabled);
 
         public static void Debug(object message) => log.Debug(message);
-        public static void Debug(object message, Exception ex) => log.Debug(message, ex);
         public static void DebugFormat(string format, params object[] args) => log.DebugFormat(format, args);
         public static void Info(object message) => log.Info(message);
-        public static void Info(object message, Exception ex) => log.Info(message, ex);
         public static void InfoFormat(string format, params object[] args) => log.InfoFormat(format, args);
         public static void Warn(object message) => log.Warn(message);
-        public static void Warn(object message, Exception ex) => log.Warn(message, ex);
-        public static void WarnFormat(string format, params object[] args) => log.WarnFormat(format, args);
         public static void Error(object message) => log.Error(message);
         public static void Error(object message, Exception ex) => log.Error(message, ex);
         public static void ErrorFormat(string format, params object[] args) => log.ErrorFormat(format, args);
-        public static void Fatal(object message) => log.Fatal(message);
-        public static void Fatal(object message, Exception ex) => log.Fatal(message, ex);
         public static void FatalFormat(string format, params object[] args) => log.FatalFormat(format, args);
     }
 }
