@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using DBService.DBData;
-using static DBService.Common.EnumsDefine;
 using UtilityHelper;
 using DBService.Services;
 using System.IO;

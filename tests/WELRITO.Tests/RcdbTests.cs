@@ -1,5 +1,8 @@
 using CLIWrapperHfcRcdb;
+using DBService.DBData;
+using GenFile;
 using Rcdb2CLR;
+using UtilityHelper;
 using Xunit;
 
 namespace WELRITO.Tests
@@ -46,6 +49,48 @@ namespace WELRITO.Tests
             Assert.True(db.OutputDb(ref data));
             db.Dispose();
             return data;
+        }
+
+        private static DBBlock Block(int id, int blockType, int xLength, params DBParam[] dbParams)
+        {
+            var block = new DBBlock { Id = id, Index = id, BlockType = blockType, XLength = xLength, DefaultDataCount = 1, AliasEn = "Block" + id };
+            foreach (var dbParam in dbParams) block.Params.Add(dbParam);
+            return block;
+        }
+
+        private static DBParam Param(int id, DataUnitType type, string value)
+        {
+            return new DBParam { Id = id, Index = id, DataUnitType = (int)type, Len = 1, DefaultValueEn = value };
+        }
+
+        [Fact]
+        public void GenFileMakesFilesThatLoadBackWithTheirDefaults()
+        {
+            var basicFile = new DBFile { Id = 21 };
+            basicFile.Blocks.Add(Block(100, 0, 1, Param(1, DataUnitType.U8, "7"), Param(2, DataUnitType.U8, "9"), Param(3, DataUnitType.U16, "513")));
+            basicFile.Blocks.Add(Block(101, 0, 1, Param(4, DataUnitType.S32, "-2")));
+            byte[] data = new byte[128];
+            int size = 0;
+            Assert.True(new MakeRcdb().CreateFile(basicFile, ref data, ref size, UserTypeId.RCPS, null));
+
+            var rcdb = new Rcdb2();
+            Assert.Equal(0, rcdb.LoadRcdb(data));
+            Assert.Equal(21, rcdb.GetRegionID());
+            Assert.Equal(0, rcdb.GetBlockType(100));
+            Assert.Equal(4, rcdb.GetBlockData(100, ref data));
+            Assert.Equal(new byte[] { 7, 9, 1, 2 }, data);
+            Assert.Equal(4, rcdb.GetBlockData(101, ref data));
+            Assert.Equal(new byte[] { 0xFE, 0xFF, 0xFF, 0xFF }, data);
+
+            var tableFile = new DBFile { Id = 22 };
+            tableFile.Blocks.Add(Block(200, 1, 3, Param(5, DataUnitType.U16, "258"), Param(6, DataUnitType.U16, "3")));
+            Assert.True(new MakeRcdb().CreateFile(tableFile, ref data, ref size, UserTypeId.RCPS, null));
+            Assert.Equal(0, rcdb.LoadRcdb(data));
+            Assert.Equal(1, rcdb.GetBlockType(200));
+            Assert.Equal(3, rcdb.GetBlockMaxIeCount(200));
+            Assert.Equal(1, rcdb.GetBlockIeCount(200));
+            rcdb.GetBlockIeData(200, 0, ref data);
+            Assert.Equal(new byte[] { 2, 1, 3, 0 }, data);
         }
 
         [Fact]
