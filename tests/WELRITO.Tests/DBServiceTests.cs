@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using DBService.Services;
+using Mono.Data.Sqlite;
+using WELRITO.DataBaseService;
+using XMLStudio.DBService.DAL;
+using Xunit;
+
+namespace WELRITO.Tests
+{
+    /// <summary>
+    /// The model database load (017 DBServiceStarter -> 035 DataBaseAdapter.Load -> DBService),
+    /// on a database made from DBService.Schema.sql. DBService keeps its state in singletons, so
+    /// these tests run one after another (one class).
+    /// </summary>
+    public class DBServiceTests
+    {
+        private static void Insert(SqliteConnection connection, string table, object row)
+        {
+            var fields = row.GetType().GetProperties();
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
+                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
+                    string.Join(", ", fields.Select(f => "@" + f.Name)));
+                foreach (var field in fields)
+                {
+                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// One product with one file, one block and two params, a model-number group that gives
+        /// param 1001 the default 7 for model numbers starting "AB", and the RCDB version given.
+        /// </summary>
+        private static string MakeDatabase(string rcdbVersion)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "dbservice-" + Guid.NewGuid().ToString("N") + ".sdf");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql"));
+                    command.ExecuteNonQuery();
+                }
+                Insert(connection, "db_version", new { dbversion_id = 1, is_current = 1, rcdb_version = rcdbVersion });
+                Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = 1 });
+                Insert(connection, "file", new { file_id = 1, id = 201, name = "Config", file_type = 5, fileexport_type = 7, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Basic", alias_cn = "基本", block_type = 0 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
+                Insert(connection, "param", new { param_id = 1, id = 1001, alias_en = "Volume", alias_cn = "音量", default_value_en = "5", default_value_cn = "5" });
+                Insert(connection, "param", new { param_id = 2, id = 1002, alias_en = "Squelch", alias_cn = "静噪", default_value_en = "1", default_value_cn = "1" });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 1, index = 0 });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 2, index = 1 });
+                Insert(connection, "model_number_type_rule", new { Id = 1, RuleType = 0, ModelRuleType = 0 });
+                Insert(connection, "model_number_main_group", new { model_number_main_group_id = 1, model_number_group_id = 1, start_index = 1, length = 2, value = "AB" });
+                Insert(connection, "model_number_default_group_link", new { model_number_default_group_link_id = 1, model_number_group_id = 1, param_id = 1, default_cn = "7", default_en = "7" });
+            }
+            return path;
+        }
+
+        private static LoadResult Load(string path)
+        {
+            DataBaseAdapter.SetDataBasePath(path);
+            return DataBaseAdapter.Instance.Load();
+        }
+
+        [Fact]
+        public void Load_ReadsBlocksParamsFilesAndModelNumberGroups()
+        {
+            // The model-number rule (read from the program folder): two columns of two characters.
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
+                "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
+            var adapter = DataBaseAdapter.Instance;
+
+            var result = Load(MakeDatabase("V4.0.00.000"));
+
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+            Assert.Equal("V4.0.00.000", adapter.GetCurrentRcdbVersion());
+            var block = Assert.Single(adapter.Blocks);
+            Assert.Equal(new[] { "Volume", "Squelch" }, block.Params.Select(p => p.AliasEn));
+            Assert.Equal(101, adapter.FindBlockByParamId(1002).Id);
+            Assert.Equal("Volume", adapter.FindDbParam(1001).AliasEn);
+            Assert.Equal("Config", adapter.GetFileByBlockId(101).Name);
+            Assert.Equal("Config", Assert.Single(Assert.Single(adapter.Products).Files).Name);
+            var modelParam = Assert.Single(adapter.GetParamsByModelNumber("AB-12"));
+            Assert.Equal(1001, modelParam.Id);
+            Assert.Equal("7", modelParam.DefaultValueEn);
+            Assert.Null(adapter.GetParamsByModelNumber("CD-12"));
+        }
+
+        /// <summary>
+        /// The digits of the RCDB version pick the database generation: below 2501000 V251, below
+        /// 3007000 V250, below 3501000 V36, else V40. Only V251 takes a file's export type from
+        /// file_type; the others read fileexport_type.
+        /// </summary>
+        [Theory]
+        [InlineData("V2.500.999", CpsDbVersionMapperType.V251, 5)]
+        [InlineData("V2.501.000", CpsDbVersionMapperType.V250, 7)]
+        [InlineData("V3.007.000", CpsDbVersionMapperType.V36, 7)]
+        [InlineData("V3.501.000", CpsDbVersionMapperType.V40, 7)]
+        public void Load_MapsRcdbVersionToDatabaseGeneration(string rcdbVersion, CpsDbVersionMapperType expected, int exportFileType)
+        {
+            var result = Load(MakeDatabase(rcdbVersion));
+
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+            Assert.Equal(expected, CommonData.dbVersionMapperType);
+            Assert.Equal(exportFileType, Assert.Single(DataBaseAdapter.Instance.Files).ExportFileType);
+        }
+
+        [Fact]
+        public void Load_ReportsMissingFileOrUnreadableVersion()
+        {
+            var adapter = DataBaseAdapter.Instance;
+            var missing = Path.Combine(Path.GetTempPath(), "no-such-" + Guid.NewGuid().ToString("N") + ".sdf");
+
+            var result = Load(missing);
+
+            Assert.False(result.IsLoadSuccess);
+            Assert.Equal(missing + " SDF not Exist. ", Assert.Single(result.ExceptionDetails).Message);
+            Assert.Equal(missing + " SDF not Exist. " + Environment.NewLine, adapter.AnalysisLoadException(result.ExceptionDetails));
+
+            result = Load(MakeDatabase("no digits"));
+
+            Assert.False(result.IsLoadSuccess);
+            Assert.IsType<FormatException>(Assert.Single(result.ExceptionDetails));
+        }
+    }
+}
