@@ -33,8 +33,9 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
-        /// One product with one file, one block and two params, a model-number group that gives
-        /// param 1001 the default 7 for model numbers starting "AB", and the RCDB version given.
+        /// One product with one file, a one-dimensional table block with two params and its
+        /// two-dimensional partner block, a model-number group that gives param 1001 the default 7
+        /// for model numbers starting "AB", and the RCDB version given.
         /// </summary>
         private static string MakeDatabase(string rcdbVersion)
         {
@@ -51,12 +52,15 @@ namespace WELRITO.Tests
                 Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = 1 });
                 Insert(connection, "file", new { file_id = 1, id = 201, name = "Config", file_type = 5, fileexport_type = 7, visible = 1 });
                 Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
-                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Basic", alias_cn = "基本", block_type = 0 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Channel", alias_cn = "信道", block_type = 1 });
+                Insert(connection, "block", new { block_id = 2, id = 102, alias_en = "Channel 2D", alias_cn = "信道表", block_type = 2 });
                 Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 2, index = 1 });
                 Insert(connection, "param", new { param_id = 1, id = 1001, alias_en = "Volume", alias_cn = "音量", default_value_en = "5", default_value_cn = "5" });
                 Insert(connection, "param", new { param_id = 2, id = 1002, alias_en = "Squelch", alias_cn = "静噪", default_value_en = "1", default_value_cn = "1" });
                 Insert(connection, "block_param_link", new { block_id = 1, param_id = 1, index = 0 });
                 Insert(connection, "block_param_link", new { block_id = 1, param_id = 2, index = 1 });
+                Insert(connection, "table_two_d_link_data", new { table_two_dlink_data_id = 1, one_dimen_file_id = 1, two_dimen_file_id = 1, one_dimen_block_id = 1, two_dimen_block_id = 2, one_dimen_name_param_id = 1 });
                 Insert(connection, "model_number_type_rule", new { Id = 1, RuleType = 0, ModelRuleType = 0 });
                 Insert(connection, "model_number_main_group", new { model_number_main_group_id = 1, model_number_group_id = 1, start_index = 1, length = 2, value = "AB" });
                 Insert(connection, "model_number_default_group_link", new { model_number_default_group_link_id = 1, model_number_group_id = 1, param_id = 1, default_cn = "7", default_en = "7" });
@@ -82,12 +86,15 @@ namespace WELRITO.Tests
 
             Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
             Assert.Equal("V4.0.00.000", adapter.GetCurrentRcdbVersion());
-            var block = Assert.Single(adapter.Blocks);
-            Assert.Equal(new[] { "Volume", "Squelch" }, block.Params.Select(p => p.AliasEn));
+            Assert.Equal(new[] { 101, 102 }, adapter.Blocks.Select(b => b.Id));
+            Assert.Equal(new[] { "Volume", "Squelch" }, adapter.Blocks[0].Params.Select(p => p.AliasEn));
             Assert.Equal(101, adapter.FindBlockByParamId(1002).Id);
             Assert.Equal("Volume", adapter.FindDbParam(1001).AliasEn);
             Assert.Equal("Config", adapter.GetFileByBlockId(101).Name);
             Assert.Equal("Config", Assert.Single(Assert.Single(adapter.Products).Files).Name);
+            var link = Assert.Single(adapter.Table2DLinkDatas);
+            Assert.Equal(new[] { 101, 102 }, new[] { link.OneDimenBlockId, link.TwoDimenBlockId });
+            Assert.Equal(102, adapter.FindRelationBlock(101).Id);
             var modelParam = Assert.Single(adapter.GetParamsByModelNumber("AB-12"));
             Assert.Equal(1001, modelParam.Id);
             Assert.Equal("7", modelParam.DefaultValueEn);
