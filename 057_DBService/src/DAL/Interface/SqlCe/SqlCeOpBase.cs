@@ -9,7 +9,7 @@ namespace XMLStudio.DBService.DAL.Interface.SqlCe
     /// </summary>
     public class SqlCeOpBase : IDisposable
     {
-        public SqlCeConnection Connection { get; private set; }
+        internal SqlCeConnection Connection { get; private set; }
 
         /// <summary>
         /// Closes the file connected before, if any, and connects to the file at path.

@@ -36,7 +36,7 @@ namespace XMLStudio.DBService.DAL.Interface.SqlCe
             return Query<T>(fields);
         }
 
-        public static string TableName(Type type)
+        private static string TableName(Type type)
         {
             return Regex.Replace(type.Name, "(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])", "_").ToLowerInvariant();
         }
