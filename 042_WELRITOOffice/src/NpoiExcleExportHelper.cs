@@ -433,15 +433,15 @@ namespace WELRITO.Office
 
             switch (cell.CellType)
             {
-                case CellType.BLANK:
+                case CellType.Blank:
                     return string.Empty; //Blank (3),
-                case CellType.BOOLEAN:
+                case CellType.Boolean:
                     return cell.BooleanCellValue.ToString(); //Boolean (4),
-                case CellType.ERROR:
+                case CellType.Error:
                     return cell.ErrorCellValue.ToString();//Error (5),
-                case CellType.NUMERIC:
+                case CellType.Numeric:
                     return cell.NumericCellValue.ToString();//Numeric (0),
-                case CellType.STRING:
+                case CellType.String:
                     return cell.StringCellValue.ToString();//String (1),
                 default:
                     return "=" + cell.CellFormula;//Formula (2),

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using WELRITO.Plug.Excle.IService;
+using Table = WELRITO.Plug.Excle.IService.Table;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
@@ -93,7 +94,7 @@ namespace WELRITO.Plug.Excle.Service
             // directly before a two-cell row. Anything else is read as Groups.
             if (isTable2D)
             {
-                sheetData.SheetType = SheetType.Table_2D;
+                sheetData.SheetType = SheetType.Table2D;
                 sheetData.SheetData = ConvertTable2D(rows);
             }
             else if (rows.Any(x => (x != null && x.Length > 2) || lens.Contains("0,1,1") || lens.Contains("0,2") || (lens.Contains("2,2") && !lens.Contains("1,2"))))
@@ -103,7 +104,7 @@ namespace WELRITO.Plug.Excle.Service
             }
             else
             {
-                sheetData.SheetType = SheetType.Groups;
+                sheetData.SheetType = SheetType.Normal;
                 sheetData.SheetData = ConvertGroups(rows);
             }
             return sheetData;
@@ -199,6 +200,7 @@ namespace WELRITO.Plug.Excle.Service
                     var paramInfosList = GetTableParamInfos(tableAndGroup);
                     // A later table block replaces earlier RowItems rather than adding to them.
                     tableWrite.RowItems = paramInfosList;
+                    tableWrite.HeaderItems = GetParamInfos(tableAndGroup[0], tableAndGroup[0], true);
                 }
                 else if (max > min && min == 1 && max == 2)
                 {

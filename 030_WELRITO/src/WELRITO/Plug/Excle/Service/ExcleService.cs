@@ -41,7 +41,7 @@ namespace WELRITO.Plug.Excle.Service
         public string GetTerminalData(string filePath, int terminalDataType, Func<Group, int, string> predicate)
         {
             var list = Import(filePath);
-            var sheetInfos = list.Where(x => x.SheetType == SheetType.Groups);
+            var sheetInfos = list.Where(x => x.SheetType == SheetType.Normal);
             var groups = sheetInfos.SelectMany(x => (x.SheetData as Groups).GroupList);
             foreach(var group in groups)
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using WELRITO.Plug.Excle.IService;
+using Table = WELRITO.Plug.Excle.IService.Table;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -54,13 +55,13 @@ namespace WELRITO.Plug.Excle.Service
             var sheet = hSSFWorkbook.AddSheet(sheetInfo.Name);
             switch (sheetInfo.SheetType)
             {
-                case SheetType.Groups:
+                case SheetType.Normal:
                     sheet.WriteGroups(sheetInfo.SheetData as Groups);
                     break;
                 case SheetType.Table:
                     sheet.WriteTable(sheetInfo.SheetData as Table);
                     break;
-                case SheetType.Table_2D:
+                case SheetType.Table2D:
                     sheet.WriteTable2D(sheetInfo.SheetData as Table2D);
                     break;
                 default:

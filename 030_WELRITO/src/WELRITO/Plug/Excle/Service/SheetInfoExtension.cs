@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NPOI.SS.UserModel;
 using WELRITO.Plug.Excle.IService;
+using Table = WELRITO.Plug.Excle.IService.Table;
 using ExcleOperate.Extiosions;
 using DotNet.Language;
 
