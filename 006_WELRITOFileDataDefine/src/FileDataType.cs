@@ -14,6 +14,12 @@ namespace WELRITO.FileDataDefine
         DMO,
         DRANONO,
         ActiveDirectoryDomain,
+        Common,
+        Table,
+        Table2D,
+        Date,
+        Definition,
+        Data,
     }
 
     public enum LanguageType

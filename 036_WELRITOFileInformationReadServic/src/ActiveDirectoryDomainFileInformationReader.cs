@@ -88,8 +88,8 @@ namespace WELRITO.FileInformationReadService
             //文件为有效文件，返回Excel文件的相关信息。
             return new FileInformation
                 {
-                    GenerationType = FileGenerationType.FromActiveDirectoryDomain,
-                    DataTypes = new List<FileDataType>() { FileDataType.OfflineSearch },
+                    GenerationType = FileGenerationType.OtherFile,
+                    DataTypes = new List<FileDataType>() { FileDataType.ActiveDirectoryDomain },
                     VersionMatchRegex = string.Empty,
                     Version = "V1.0"
                 };

@@ -28,7 +28,7 @@ namespace WELRITO.FileDataReadService
         public ActiveDirectoryDomainFileDataReader()
         {
             SuportFileInformation = new FileInformation();
-            SuportFileInformation.GenerationType = FileGenerationType.FileServer;
+            SuportFileInformation.GenerationType = FileGenerationType.OtherFile;
             SuportFileInformation.DataTypes = new List<FileDataType>() 
                 { 
                     FileDataType.ActiveDirectoryDomain 

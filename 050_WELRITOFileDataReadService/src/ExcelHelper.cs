@@ -40,7 +40,7 @@ namespace WELRITO.FileDataReadService
             }
             catch(Exception ex)
             {
-                throw new ErrorCodeException((int)ErrorCode.FailedToOpenExcelFile, ex.Message);
+                throw new ErrorCodeException((int)ImportOutportErrorType.AnalysisFileFail, ex.Message);
             }
 
             return sheets;

@@ -53,7 +53,7 @@ namespace WELRITO.FileDataReadService
 
             if(reader == null)
             {
-                throw new ErrorCodeException((int)ErrorCode.NotFoundReaderToRead, "");
+                throw new ErrorCodeException((int)ImportOutportErrorType.FileDataReadFail, "");
             }
 
             FileData fileData = reader.GetFileData(filePath, sheets);
@@ -62,13 +62,13 @@ namespace WELRITO.FileDataReadService
             if (fileData.LanguageType == LanguageType.Chinese
                 && LanguagePackage.CurrentLanguageType != "zh-CN")
             {
-                throw new ErrorCodeException((int)ErrorCode.LanguageMismatch, "");
+                throw new ErrorCodeException((int)ImportOutportErrorType.DataLanguageMismatch, "");
             }
 
             if (fileData.LanguageType == LanguageType.English
                 && LanguagePackage.CurrentLanguageType != "en-US")
             {
-                throw new ErrorCodeException((int)ErrorCode.LanguageMismatch, "");
+                throw new ErrorCodeException((int)ImportOutportErrorType.DataLanguageMismatch, "");
             }
 
             // Replaces any FileInformation the reader set with the caller's.

@@ -5,7 +5,6 @@ using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using NPOI.SS.UserModel;
 using System.Xml.Serialization;
 using WELRITO.ErrorService;
-using DotNet.Utilities.Log;
 
 namespace WELRITO.FileDataReadService
 {
@@ -18,7 +17,7 @@ namespace WELRITO.FileDataReadService
         {
             //支持第一代、文本制式、85版本
             SuportFileInformation = new FileInformation();
-            SuportFileInformation.GenerationType = FileGenerationType.First;
+            SuportFileInformation.GenerationType = FileGenerationType.FirstGeneration;
             SuportFileInformation.DataTypes = new List<FileDataType> { FileDataType.Conventional };
             SuportFileInformation.Version = "85";
         }

@@ -7,7 +7,6 @@ using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using NPOI.SS.UserModel;
 using System.Xml.Serialization;
 using WELRITO.ErrorService;
-using DotNet.Utilities.Log;
 
 namespace WELRITO.FileDataReadService
 {
@@ -26,7 +25,7 @@ namespace WELRITO.FileDataReadService
             SuportFileInformation = new FileInformation();
             // These three values describe the files this reader accepts: first generation, trunk
             // data, version "85".
-            SuportFileInformation.GenerationType = FileGenerationType.First;
+            SuportFileInformation.GenerationType = FileGenerationType.FirstGeneration;
             SuportFileInformation.DataTypes = new List<FileDataType> { FileDataType.Trunk };
             SuportFileInformation.Version = "85";
         }
@@ -77,7 +76,7 @@ namespace WELRITO.FileDataReadService
                 {
                     SheetFeature sheetFeature = informationItem.SheetFeatures.FirstOrDefault(x => x.SheetType == tableItem.SheetType);
 
-                    if (tableItem.SheetType == SheetType.Normal)
+                    if (tableItem.SheetType == SheetType.Group)
                     {
                         GroupData groupDataItem = ReadNormalSheet(sheet, sheetFeature, ExcelData.LanguageType);
                         ExcelData.Groups.Add(groupDataItem);
@@ -115,10 +114,10 @@ namespace WELRITO.FileDataReadService
         {
             // Only the first alias of the Normal and Table features is tested, and both features
             // must be present in the config.
-            var normalCnFeatures = informationItem.SheetFeatures.FirstOrDefault(x => x.SheetType == SheetType.Normal).AliasCns.Split('|').FirstOrDefault();
+            var normalCnFeatures = informationItem.SheetFeatures.FirstOrDefault(x => x.SheetType == SheetType.Group).AliasCns.Split('|').FirstOrDefault();
             var tableCnFeatures = informationItem.SheetFeatures.FirstOrDefault(x => x.SheetType == SheetType.Table).AliasCns.Split('|').FirstOrDefault();
 
-            var normalEnFeatures = informationItem.SheetFeatures.FirstOrDefault(x => x.SheetType == SheetType.Normal).AliasIxsanix.Split('|').FirstOrDefault();
+            var normalEnFeatures = informationItem.SheetFeatures.FirstOrDefault(x => x.SheetType == SheetType.Group).AliasIxsanix.Split('|').FirstOrDefault();
             var tableEnFeatures = informationItem.SheetFeatures.FirstOrDefault(x => x.SheetType == SheetType.Table).AliasIxsanix.Split('|').FirstOrDefault();
 
             // Sheets and rows are scanned in order, and the first row holding a marker decides. On

@@ -93,9 +93,9 @@ namespace WELRITO.FileDataReadService
             // && binds tighter than ||, so each language is matched only against its own
             // info-sheet name; a CN file's sheet named EquipmentInfo is still read as data.
             if (fileData.LanguageType ==
-                WELRITO.FileDataDefine.LanguageType.CN &&
+                WELRITO.FileDataDefine.LanguageType.Chinese &&
                 this._equipmentInfoPageAliassCn.Contains(sheet.SheetName) ||
-                fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.EN &&
+                fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.English &&
                 this._equipmentInfoPageAliassEn.Contains(sheet.SheetName))
             {
                 return;
@@ -119,9 +119,9 @@ namespace WELRITO.FileDataReadService
 
                 // A single-cell row holding only the number label is not a table header and falls
                 // through to the group logic.
-                if (fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.CN &&
+                if (fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.Chinese &&
                     this._numberAliasCn == rowValue[0] ||
-                    fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.EN &&
+                    fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.English &&
                     this._numberAliasEn == rowValue[0])
                 {
                     // The whole sheet from this header onward is one numbered table; rows gathered
@@ -135,9 +135,9 @@ namespace WELRITO.FileDataReadService
 
                 // Any group gathered above this row is handed to the 2D reader instead of being
                 // added to Groups.
-                if (fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.CN &&
+                if (fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.Chinese &&
                     this._tableNameAliasCn.Contains(rowValue[0]) ||
-                    fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.EN &&
+                    fileData.LanguageType == WELRITO.FileDataDefine.LanguageType.English &&
                     this._tableNameAliasEn.Contains(rowValue[0]))
                 {
                     this.ReadTable2dData(fileData, sheet, firstGroupData, j);
@@ -248,11 +248,11 @@ namespace WELRITO.FileDataReadService
                     // selects EN.
                     if ("zh-CN" == testValue)
                     {
-                        fileData.LanguageType = WELRITO.FileDataDefine.LanguageType.CN;
+                        fileData.LanguageType = WELRITO.FileDataDefine.LanguageType.Chinese;
                     }
                     else
                     {
-                        fileData.LanguageType = WELRITO.FileDataDefine.LanguageType.EN;
+                        fileData.LanguageType = WELRITO.FileDataDefine.LanguageType.English;
                     }
                 }
             }
@@ -446,9 +446,9 @@ namespace WELRITO.FileDataReadService
                     continue;
                 }
 
-                if (languageType == WELRITO.FileDataDefine.LanguageType.CN &&
+                if (languageType == WELRITO.FileDataDefine.LanguageType.Chinese &&
                     this._tableNameAliasCn.Contains(rowValue[0]) ||
-                    languageType == WELRITO.FileDataDefine.LanguageType.EN &&
+                    languageType == WELRITO.FileDataDefine.LanguageType.English &&
                     this._tableNameAliasEn.Contains(rowValue[0]))
                 {
                     // A table-name row must have exactly two cells to start a new sub-table.
@@ -459,9 +459,9 @@ namespace WELRITO.FileDataReadService
                     }
                 }
 
-                if (languageType == WELRITO.FileDataDefine.LanguageType.CN &&
+                if (languageType == WELRITO.FileDataDefine.LanguageType.Chinese &&
                     this._numberAliasCn == rowValue[0] ||
-                    languageType == WELRITO.FileDataDefine.LanguageType.EN &&
+                    languageType == WELRITO.FileDataDefine.LanguageType.English &&
                     this._numberAliasEn == rowValue[0])
                 {
                     if (rowValue.Count >= 2)
