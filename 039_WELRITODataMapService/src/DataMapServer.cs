@@ -4,7 +4,6 @@ using System.Linq;
 using WELRITO.Plug.Excle.IService;
 using WELRITO.BusinessData;
 using WELRITO.DataMapService.Extensions;
-using WELRITO.Plug.Excle.XExcle;
 using WELRITO.Data.BusinessData;
 
 namespace WELRITO.DataMapService

@@ -27,7 +27,7 @@ namespace WELRITO.DataMapService
             FileBusinessData data = new FileBusinessData();
             if (sheets == null || !sheets.Any()) return data;
             
-            var paramSheets = sheets.Where(x => x.SheetType == SheetType.Group);
+            var paramSheets = sheets.Where(x => x.SheetType == SheetType.Normal);
             if (paramSheets != null && paramSheets.Any())
             {
                 // Group sheets are converted first because the terminal information is read from

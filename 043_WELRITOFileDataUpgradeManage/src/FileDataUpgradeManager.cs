@@ -45,7 +45,7 @@ namespace WELRITO.FileDataUpgradeManage
             {
                 // The sheets read here are handed to the data read step, so the file's sheets are
                 // not opened a second time.
-                fileInformation = FileInformationReadServer.Instance.GetFileInformation(filePath, out sheetList);
+                fileInformation = FileInformationReadServer.Instance.GetFileInformation(filePath, ref sheetList);
 
                 if (null == fileInformation)
                 {

@@ -92,7 +92,7 @@ namespace WELRITO.DataMapService.Extensions
             var terminalPage = new SheetInfo
             {
                 Name = AliasMapHelper.Instance.GetTerminalDataAlias(TerminalDataAliasType.TerminalInformation),
-                SheetType = SheetType.Group,
+                SheetType = SheetType.Normal,
                 SheetData = terminalGroups
             };
             result.Add(terminalPage);
@@ -374,7 +374,7 @@ namespace WELRITO.DataMapService.Extensions
                 sheetGroups.GroupList.Add(group);
             });
             sheet.SheetData = sheetGroups;
-            sheet.SheetType = SheetType.Group;
+            sheet.SheetType = SheetType.Normal;
             return sheet;
         }
 
