@@ -20,6 +20,10 @@ namespace WELRITO.FileDataDefine
         Date,
         Definition,
         Data,
+        TFTS_TS,
+        TFTS_ST,
+        IXSANIX_ACT,
+        IXSANIX_RLT,
     }
 
     public enum LanguageType

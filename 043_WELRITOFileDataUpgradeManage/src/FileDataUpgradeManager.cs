@@ -49,7 +49,7 @@ namespace WELRITO.FileDataUpgradeManage
 
                 if (null == fileInformation)
                 {
-                    throw new ErrorCodeException((int)ErrorEnumType.UtilityFileError,"");
+                    throw new ErrorCodeException((int)ImportOutportErrorType.FileDataReadFail,"");
                 }
             }
             catch (ErrorCodeException e)
@@ -61,7 +61,7 @@ namespace WELRITO.FileDataUpgradeManage
             catch (Exception e)
             {
                 Logger.Error(e.StackTrace);
-                throw new ErrorCodeException((int)ErrorEnumType.UtilityFileError,"");
+                throw new ErrorCodeException((int)ImportOutportErrorType.FileDataReadFail,"");
             }
 
             // TFTS data needs a "LORBENO" template and IXSANIX data an "IXSANIX" one, compared
@@ -72,7 +72,7 @@ namespace WELRITO.FileDataUpgradeManage
             {
                 if (!template.Type.Equals("LORBENO"))
                 {
-                    throw new ErrorCodeException((int)ErrorEnumType.UtilityFileTemplateError,"");
+                    throw new ErrorCodeException((int)ImportOutportErrorType.DataTypeWrong,"");
                 }
             }
             if (fileInformation.DataTypes.Contains(FileDataType.IXSANIX_ACT) ||
@@ -80,7 +80,7 @@ namespace WELRITO.FileDataUpgradeManage
             {
                 if (!template.Type.Equals("IXSANIX"))
                 {
-                    throw new ErrorCodeException((int)ErrorEnumType.UtilityFileTemplateError,"");
+                    throw new ErrorCodeException((int)ImportOutportErrorType.DataTypeWrong,"");
                 }
             }
 
@@ -91,7 +91,7 @@ namespace WELRITO.FileDataUpgradeManage
 
                 if (null == fileData)
                 {
-                    throw new ErrorCodeException((int)ErrorEnumType.UtilityFileError,"");
+                    throw new ErrorCodeException((int)ImportOutportErrorType.FileDataReadFail,"");
                 }
             }
             catch (ErrorCodeException e)
@@ -101,7 +101,7 @@ namespace WELRITO.FileDataUpgradeManage
             catch (Exception e)
             {
                 Logger.Error(e.StackTrace);
-                throw new ErrorCodeException((int)ErrorEnumType.UtilityFileError,"");
+                throw new ErrorCodeException((int)ImportOutportErrorType.FileDataReadFail,"");
             }
 
             FileBusinessData businessData = null;
@@ -115,7 +115,7 @@ namespace WELRITO.FileDataUpgradeManage
 
                 if (null == businessData)
                 {
-                    throw new ErrorCodeException((int)ErrorEnumType.UtilityFileTransferError,"");
+                    throw new ErrorCodeException((int)ImportOutportErrorType.DataConvertFail,"");
                 }
             }
             catch (ErrorCodeException e)
@@ -125,7 +125,7 @@ namespace WELRITO.FileDataUpgradeManage
             catch (Exception e)
             {
                 Logger.Error(e.StackTrace);
-                throw new ErrorCodeException((int)ErrorEnumType.UtilityFileTransferError,"");
+                throw new ErrorCodeException((int)ImportOutportErrorType.DataConvertFail,"");
             }
             try
             {
@@ -133,7 +133,7 @@ namespace WELRITO.FileDataUpgradeManage
                 // which is then returned; a false result counts as an upgrade error.
                 if (!BusinessDataUpgradeServer.Instance.UpgradeBusinessData(fileData, businessData, template.RcdbVersion))
                 {
-                    throw new ErrorCodeException((int)ErrorEnumType.UtilityFileUpgradeError,"");
+                    throw new ErrorCodeException((int)ImportOutportErrorType.DataUpgradeFail,"");
                 }
             }
             catch (ErrorCodeException e)
@@ -143,7 +143,7 @@ namespace WELRITO.FileDataUpgradeManage
             catch (Exception e)
             {
                 Logger.Error(e.StackTrace);
-                throw new ErrorCodeException((int)ErrorEnumType.UtilityFileUpgradeError,"");
+                throw new ErrorCodeException((int)ImportOutportErrorType.DataUpgradeFail,"");
             }
 
             return businessData;
