@@ -1,8 +1,15 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
+using WELRITO.FileDataDefine;
+using WELRITO.FileDataReadService;
+using WELRITO.FileInformationReadService;
 using WELRITO.Plug.Excle.IService;
 using WELRITO.Plug.Excle.Service;
+using SheetType = WELRITO.Plug.Excle.IService.SheetType;
+using Table = WELRITO.Plug.Excle.IService.Table;
 using Xunit;
 
 namespace WELRITO.Tests
@@ -50,6 +57,48 @@ namespace WELRITO.Tests
             var table = (Table)again[1].SheetData;
             Assert.Equal(2, table.RowItems.Count);
             Assert.Equal("410.5", table.RowItems[1].Single(x => x.Name == "Freq").Value);
+        }
+    
+        private static void AddRows(IWorkbook workbook, string sheetName, params string[][] rows)
+        {
+            var sheet = workbook.CreateSheet(sheetName);
+            for (var i = 0; i < rows.Length; i++)
+            {
+                if (rows[i] == null) continue;
+                var row = sheet.CreateRow(i);
+                for (var j = 0; j < rows[i].Length; j++) row.CreateCell(j).SetCellValue(rows[i][j]);
+            }
+        }
+
+        /// <summary>A second generation workbook in Chinese: terminal sheet with version, a parameter sheet and a numbered table.</summary>
+        private static string SecondGenerationFile(string dir)
+        {
+            var path = Path.Combine(dir, "old.xlsx");
+            var workbook = new XSSFWorkbook();
+            AddRows(workbook, "终端信息", new[] { "终端序列号", "M1" }, new[] { "语言", "zh-CN" }, new[] { "版本", "V2.0.09.000" });
+            AddRows(workbook, "基本", new[] { "显示" }, new[] { "背光", "开" }, new[] { "音量", "5" });
+            AddRows(workbook, "信道", new[] { "序号", "频率", "功率" }, new[] { "1", "400.125", "高" }, new[] { "2", "410.5", "低" });
+            using (var fs = File.Create(path)) workbook.Write(fs);
+            return path;
+        }
+
+        [Fact]
+        public void OldFileIsRecognisedAndReadWithItsValues()
+        {
+            var path = SecondGenerationFile(TempDir());
+
+            IList<ISheet> sheets = null;
+            var information = FileInformationReadServer.Instance.GetFileInformation(path, ref sheets);
+            Assert.Equal(FileGenerationType.SecondGeneration, information.GenerationType);
+            Assert.Equal("V2.0.09.000", information.Version);
+
+            var data = FileDataReadServer.Instance.GetFileData(path, sheets, information);
+            Assert.Equal("M1", data.ModelNumber);
+            var group = data.Groups.Single(x => x.Alias == "显示");
+            Assert.Equal("5", group.Params.Single(x => x.Alias == "音量").DisplayValue);
+            var table = data.Tables.Single(x => x.Alias == "信道");
+            Assert.Equal(new[] { "频率", "功率" }, table.ColumnNames.ToArray());
+            Assert.Equal("410.5", table.Rows[1][0].DisplayValue);
         }
     }
 }
