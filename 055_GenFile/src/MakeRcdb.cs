@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using DBService.DBData;
+using static DBService.Common.EnumsDefine;
 using UtilityHelper;
 using DBService.Services;
 using System.IO;
@@ -693,7 +694,7 @@ namespace GenFile
                         // The first Boolean opens a group. result goes false, so nothing is
                         // written and no error is raised until the closer. Every param up to the
                         // closer contributes only through the packed value.
-                        case DataUnitType.Boolean:
+                        case DataUnitType.Bit:
                             if (!bitUsed)
                             {
                                 result = false;
@@ -702,18 +703,18 @@ namespace GenFile
                                     ref bitUShort, ref bitUInt);
                             }
                             break;
-                        case DataUnitType.S8:
+                        case DataUnitType.Char:
                             t2 = 0;
                             sbyte.TryParse(param.DefaultValueEn, out t2);
                             t = new byte[1];
                             t[0] = (byte)t2;
                             break;
-                        case DataUnitType.S16:
+                        case DataUnitType.Short:
                             t3 = 0;
                             short.TryParse(param.DefaultValueEn, out t3);
                             t = BitConverter.GetBytes(t3);
                             break;
-                        case DataUnitType.S32:
+                        case DataUnitType.Int:
                             t5 = 0;
                             int.TryParse(param.DefaultValueEn, out t5);
                             t = BitConverter.GetBytes(t5);
@@ -723,7 +724,7 @@ namespace GenFile
                             float.TryParse(param.DefaultValueEn, out t7);
                             t = BitConverter.GetBytes(t7);
                             break;
-                        case DataUnitType.U8:
+                        case DataUnitType.Byte:
                             // For PT3 arrays (Len > 1), a default longer than Len characters is
                             // read as a ';'-separated list. A shorter default is one value written
                             // into the first element, with the rest left zero: Len 4 with "12"
@@ -775,7 +776,7 @@ namespace GenFile
                                 t[0] = t1;
                             }
                             break;
-                        case DataUnitType.U16:
+                        case DataUnitType.Ushort:
                             // U16 arrays follow the U8 rules with 2 bytes per item. Len 3 with
                             // "1;2;3;" gives 01 00 02 00 03 00 and advances 6 bytes.
                             if (IsLorbenoPT3 && param.Len > 1)
@@ -814,7 +815,7 @@ namespace GenFile
                                 t = BitConverter.GetBytes(t4);
                             }
                             break;
-                        case DataUnitType.U32:
+                        case DataUnitType.Uint:
                             // A U32 array takes one value only. It fills the first element, and
                             // the other Len - 1 elements stay zero; Len 3 reserves 12 bytes.
                             if (IsLorbenoPT3 && param.Len > 1)
@@ -860,7 +861,7 @@ namespace GenFile
                                 recSize = 1;
                             }
                             break;
-                        case DataUnitType.SequenceCode:
+                        case DataUnitType.BCD:
                             // Sequence codes start as Len bytes of 0xFF, and the converted bytes
                             // overwrite the front. Len 8 with 3 converted bytes leaves five
                             // trailing 0xFF. A result longer than Len throws on the copy, and that
@@ -879,7 +880,7 @@ namespace GenFile
                             bytes.ToArray().CopyTo(temp, 0);
                             recSize = 5;
                             break;
-                        case DataUnitType.ASCIIString:
+                        case DataUnitType.AsciiString:
                             // Text longer than Len characters is rejected; shorter text leaves the
                             // remaining bytes zero.
                             if (param.DefaultValueEn.Length > param.Len)
@@ -889,7 +890,7 @@ namespace GenFile
                             t = Encoding.UTF8.GetBytes(param.DefaultValueEn);
                             recSize = IsLorbenoPT3 ? 1 : 2;
                             break;
-                        case DataUnitType.UTF8String:
+                        case DataUnitType.Utf8:
                             if (param.DefaultValueEn.Length > param.Len)
                             {
                                 dataPadding = false;
@@ -897,7 +898,7 @@ namespace GenFile
                             t = Encoding.Unicode.GetBytes(param.DefaultValueEn);
                             recSize = IsLorbenoPT3 ? 1 : 2;
                             break;
-                        case DataUnitType.MultipleStructure:
+                        case DataUnitType.Union:
                             // Each element is built from the first child member marked
                             // ParamMemberIsDefault == 1 and then repeated Len times. Element size
                             // is the total size divided by Len: 12 bytes over Len 3 gives 4-byte
@@ -1041,7 +1042,7 @@ namespace GenFile
                     var type = (DataUnitType)param.DataUnitType;
                     switch (type)
                     {
-                        case DataUnitType.Boolean:
+                        case DataUnitType.Bit:
                             if (!bitUsed)
                             {
                                 result = false;
@@ -1050,16 +1051,16 @@ namespace GenFile
                                     ref bitUShort, ref bitUInt);
                             }
                             break;
-                        case DataUnitType.S8:
+                        case DataUnitType.Char:
                             t2 = sbyte.Parse(param.DefaultValueEn);
                             t = new byte[1];
                             t[0] = (byte)t2;
                             break;
-                        case DataUnitType.S16:
+                        case DataUnitType.Short:
                             t3 = short.Parse(param.DefaultValueEn);
                             t = BitConverter.GetBytes(t3);
                             break;
-                        case DataUnitType.S32:
+                        case DataUnitType.Int:
                             t5 = int.Parse(param.DefaultValueEn);
                             t = BitConverter.GetBytes(t5);
                             break;
@@ -1068,16 +1069,16 @@ namespace GenFile
                             t = BitConverter.GetBytes(t7);
                             break;
                         // Scalars have no list form here; each is repeated Len times.
-                        case DataUnitType.U8:
+                        case DataUnitType.Byte:
                             t1 = byte.Parse(param.DefaultValueEn);
                             t = new byte[1];
                             t[0] = t1;
                             break;
-                        case DataUnitType.U16:
+                        case DataUnitType.Ushort:
                             t4 = ushort.Parse(param.DefaultValueEn);
                             t = BitConverter.GetBytes(t4);
                             break;
-                        case DataUnitType.U32:
+                        case DataUnitType.Uint:
                             t6 = uint.Parse(param.DefaultValueEn);
                             t = BitConverter.GetBytes(t6);
                             break;
@@ -1091,7 +1092,7 @@ namespace GenFile
                             t = Encoding.ASCII.GetBytes(param.DefaultValueEn);
                             recSize = 1;
                             break;
-                        case DataUnitType.SequenceCode:
+                        case DataUnitType.BCD:
                             temp = new byte[param.Len];
                             for (var i = 0; i < param.Len; i++)
                             {
@@ -1108,8 +1109,8 @@ namespace GenFile
                             break;
                         // Both types are stored as UTF-16 little-endian, two bytes per character.
                         // Len 10 with "Zone 1" writes 12 bytes and moves 20.
-                        case DataUnitType.ASCIIString:
-                        case DataUnitType.UTF8String:
+                        case DataUnitType.AsciiString:
+                        case DataUnitType.Utf8:
                             if (param.DefaultValueEn.Length > param.Len)
                             {
                                 dataPadding = false;
@@ -1117,7 +1118,7 @@ namespace GenFile
                             t = Encoding.Unicode.GetBytes(param.DefaultValueEn);
                             recSize = 2;
                             break;
-                        case DataUnitType.MultipleStructure:
+                        case DataUnitType.Union:
                             var childMemberDefaultValue =
                                 param.ChildMembers.FirstOrDefault(x => x.ParamMemberIsDefault == 1);
                             if (childMemberDefaultValue == null)
@@ -1205,16 +1206,16 @@ namespace GenFile
                 var type = (DataUnitType)childParam.DataUnitType;
                 switch (type)
                 {
-                    case DataUnitType.S8:
+                    case DataUnitType.Char:
                         var t2 = sbyte.Parse(childParam.DefaultValueEn);
                         t = new byte[1];
                         t[0] = (byte)t2;
                         break;
-                    case DataUnitType.S16:
+                    case DataUnitType.Short:
                         var t3 = short.Parse(childParam.DefaultValueEn);
                         t = BitConverter.GetBytes(t3);
                         break;
-                    case DataUnitType.S32:
+                    case DataUnitType.Int:
                         var t5 = int.Parse(childParam.DefaultValueEn);
                         t = BitConverter.GetBytes(t5);
                         break;
@@ -1222,23 +1223,23 @@ namespace GenFile
                         var t7 = float.Parse(childParam.DefaultValueEn);
                         t = BitConverter.GetBytes(t7);
                         break;
-                    case DataUnitType.U8:
+                    case DataUnitType.Byte:
                         var t1 = byte.Parse(childParam.DefaultValueEn);
                         t = new byte[1];
                         t[0] = t1;
                         break;
-                    case DataUnitType.U16:
+                    case DataUnitType.Ushort:
                         var t4 = ushort.Parse(childParam.DefaultValueEn);
                         t = BitConverter.GetBytes(t4);
                         break;
-                    case DataUnitType.U32:
+                    case DataUnitType.Uint:
                         var t6 = uint.Parse(childParam.DefaultValueEn);
                         t = BitConverter.GetBytes(t6);
                         break;
                     case DataUnitType.UnicodeString:
                     // Here UnicodeString is converted like a sequence code: Len bytes of 0xFF with
                     // the converted bytes in front.
-                    case DataUnitType.SequenceCode:
+                    case DataUnitType.BCD:
                         temp = new byte[childParam.Len];
                         for (var i = 0; i < childParam.Len; i++)
                         {
@@ -1254,8 +1255,8 @@ namespace GenFile
                         recSize = 5;
                         recSize = 5;
                         break;
-                    case DataUnitType.ASCIIString:
-                    case DataUnitType.UTF8String:
+                    case DataUnitType.AsciiString:
+                    case DataUnitType.Utf8:
                         if (childParam.DefaultValueEn.Length > childParam.Len)
                         {
                             return false;

@@ -3,6 +3,7 @@ using DBService.DBData;
 using GenFile;
 using Rcdb2CLR;
 using UtilityHelper;
+using static DBService.Common.EnumsDefine;
 using Xunit;
 
 namespace WELRITO.Tests
@@ -67,8 +68,8 @@ namespace WELRITO.Tests
         public void GenFileMakesFilesThatLoadBackWithTheirDefaults()
         {
             var basicFile = new DBFile { Id = 21 };
-            basicFile.Blocks.Add(Block(100, 0, 1, Param(1, DataUnitType.U8, "7"), Param(2, DataUnitType.U8, "9"), Param(3, DataUnitType.U16, "513")));
-            basicFile.Blocks.Add(Block(101, 0, 1, Param(4, DataUnitType.S32, "-2")));
+            basicFile.Blocks.Add(Block(100, 0, 1, Param(1, DataUnitType.Byte, "7"), Param(2, DataUnitType.Byte, "9"), Param(3, DataUnitType.Ushort, "513")));
+            basicFile.Blocks.Add(Block(101, 0, 1, Param(4, DataUnitType.Int, "-2")));
             byte[] data = new byte[128];
             int size = 0;
             Assert.True(new MakeRcdb().CreateFile(basicFile, ref data, ref size, UserTypeId.RCPS, null));
@@ -83,7 +84,7 @@ namespace WELRITO.Tests
             Assert.Equal(new byte[] { 0xFE, 0xFF, 0xFF, 0xFF }, data);
 
             var tableFile = new DBFile { Id = 22 };
-            tableFile.Blocks.Add(Block(200, 1, 3, Param(5, DataUnitType.U16, "258"), Param(6, DataUnitType.U16, "3")));
+            tableFile.Blocks.Add(Block(200, 1, 3, Param(5, DataUnitType.Ushort, "258"), Param(6, DataUnitType.Ushort, "3")));
             Assert.True(new MakeRcdb().CreateFile(tableFile, ref data, ref size, UserTypeId.RCPS, null));
             Assert.Equal(0, rcdb.LoadRcdb(data));
             Assert.Equal(1, rcdb.GetBlockType(200));

@@ -38,26 +38,4 @@ namespace UtilityHelper
         QI = 921,
         CPSX = 954,
     }
-
-    /// <summary>
-    /// A param's DataUnitType as MakeRcdb encodes it; the values are the database's, the same as
-    /// DBService's EnumsDefine.DataUnitType (Bit, Char, Short, Int, Float, Byte, Ushort, Uint,
-    /// AsciiString, UnicodeString, Union, BCD, Utf8).
-    /// </summary>
-    public enum DataUnitType
-    {
-        Boolean = 0,
-        S8 = 1,
-        S16 = 2,
-        S32 = 3,
-        Float = 4,
-        U8 = 5,
-        U16 = 6,
-        U32 = 7,
-        ASCIIString = 8,
-        UnicodeString = 9,
-        MultipleStructure = 10,
-        SequenceCode = 11,
-        UTF8String = 12,
-    }
 }
