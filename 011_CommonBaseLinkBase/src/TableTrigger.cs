@@ -59,12 +59,12 @@ namespace CommonBase.LinkBase
 
     /// <summary>
     /// Appends the property and then the parameter in parentheses: block 25, parameter 7, property
-    /// Value gives 05025Value(7).
+    /// Value gives 09025Value(7).
     /// </summary>
     public class TableParamPropertyTrigger : TableTrigger
     {
         public TableParamPropertyTrigger(int blockId, int paramId, string property, bool isTriggerBeforeChanged = false)
-            : base(TriggerType.TableRowNumberChange, blockId, isTriggerBeforeChanged)
+            : base(TriggerType.TableParamPropertyChange, blockId, isTriggerBeforeChanged)
         {
             ParamId = paramId;
             PropertyName = property;
