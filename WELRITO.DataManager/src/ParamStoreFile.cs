@@ -143,7 +143,11 @@ namespace WELRITO.DataManager
             try
             {
                 var rcdb = new Rcdb2();
-                rcdb.LoadRcdb(File.ReadAllBytes(path));
+                if (rcdb.LoadRcdb(File.ReadAllBytes(path)) != 0)
+                {
+                    Logger.Error("LoadRCDBFile: " + path + " is no RCDB file.");
+                    return null;
+                }
                 return DataParserService.Instance.ParseRcdb(rcdb);
             }
             catch (Exception ex)
