@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.PlugFrame;
 
 namespace WELRITO.Starter {

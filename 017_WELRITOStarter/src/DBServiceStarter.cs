@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.PlugFrame;
 
 namespace WELRITO.Starter {

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.PlugFrame;
 
 namespace WELRITO.Starter {

@@ -9,7 +9,7 @@ using DotNet.Log4Net.LogBuilder;
 using WELRITO.Archives;
 using WELRITO.PlugFrame;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.Starter {
     /// <summary>

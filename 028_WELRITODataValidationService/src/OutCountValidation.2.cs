@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 
 namespace WELRITO.DataValidationService

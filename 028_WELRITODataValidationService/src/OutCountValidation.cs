@@ -3,7 +3,7 @@ using DotNet.Language;
 using WELRITO.BusinessData;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.DataValidationService
 {

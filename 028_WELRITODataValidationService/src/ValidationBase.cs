@@ -1,6 +1,6 @@
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.DataValidationService
 {

@@ -2,7 +2,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.InterActionData;
 using G2CPS.ParamPhysicalCheck;
 using System;

@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.InterActionData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using DotNet.Log4Net.LogBuilder;
 

@@ -7,7 +7,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.InterActionData;
 using DotNet.Language;
 using System.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using LogBuilder = DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.DataCheck

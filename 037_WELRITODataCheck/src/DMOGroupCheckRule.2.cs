@@ -6,7 +6,7 @@ using WELRITO.Config;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.DataCheck
 {

@@ -6,7 +6,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.ComplexRule.Base;
 using WELRITO.Config;
 using WELRITO.InterActionData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using DotNet.Log4Net.LogBuilder;
 

@@ -10,7 +10,7 @@ namespace WELRITO.DataCheck
     using WELRITO.Config;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.InterActionData;
 
     /// <summary>

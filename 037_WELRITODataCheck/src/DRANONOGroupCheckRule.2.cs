@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.InterActionData;
 using LogBuilder = DotNet.Log4Net.LogBuilder;
 

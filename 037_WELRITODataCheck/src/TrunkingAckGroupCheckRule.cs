@@ -4,7 +4,7 @@ namespace WELRITO.DataCheck
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.DialService;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.InterActionData;
     using System;
     using System.Linq;

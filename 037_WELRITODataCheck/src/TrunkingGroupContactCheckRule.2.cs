@@ -1,7 +1,7 @@
 using DotNet.Log4Net;
 using WELRITO.Config;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.Helpers;
 using WELRITO.Data.DialService;
 using System;

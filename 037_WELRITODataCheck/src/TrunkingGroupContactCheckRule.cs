@@ -10,7 +10,7 @@ namespace WELRITO.DataCheck
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.DialService;
     using WELRITO.Data.Language;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.InterActionData;
 
     /// <summary>

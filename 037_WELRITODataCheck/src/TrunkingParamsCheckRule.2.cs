@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.InterActionData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.DialService;
 using DotNet.Language;
 using DotNet.Log4Net;

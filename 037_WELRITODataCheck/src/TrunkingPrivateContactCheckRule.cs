@@ -11,7 +11,7 @@ namespace WELRITO.DataCheck
     using WELRITO.Data.DialService;
     using WELRITO.Data.Helpers;
     using WELRITO.Data.Language;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.InterActionData;
 
     /// <summary>

@@ -1,7 +1,7 @@
 using System.Data;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.InterActionData;
 
 namespace WELRITO.DataCheck

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DbService;
 using G2CPS.DataManager.Operator;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using WELRITO.BusinessData;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 
 namespace WELRITO.DataConvertService

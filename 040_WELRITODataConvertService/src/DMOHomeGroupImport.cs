@@ -1,7 +1,7 @@
 using System.Linq;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 using System.Collections.Generic;
 

@@ -6,7 +6,7 @@ using WELRITO.BusinessData;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataIntegrityService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ErrorService;
 
 namespace WELRITO.DataConvertService

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.DataConvertService
 {

@@ -3,7 +3,7 @@ namespace WELRITO.DataConvertService
   using DotNet.Language;
   using WELRITO.BusinessData;
   using WELRITO.Data.BusinessData;
-  using G2CPS.DataManager;
+  using WELRITO.DataManager;
   using WELRITO.ErrorService;
   using System;
   using System.Collections.Generic;

@@ -6,7 +6,7 @@ namespace WELRITO.ParamControls
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.Language;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.ParamControls.UIPage.BasicParam;
     using DotNet.Language;
     using System;

@@ -9,7 +9,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using G2CPS.DataManager.FactoryDataService;
 using G2CPS.DBService.DBData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ParamControls
 {

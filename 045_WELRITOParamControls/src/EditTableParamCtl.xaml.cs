@@ -18,7 +18,7 @@ using WELRITO.ComplexRule;
 using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.DBData;
 using WELRITO.Framework;
 using WELRITO.Link.Services;

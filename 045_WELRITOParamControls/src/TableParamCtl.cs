@@ -21,7 +21,7 @@ using WELRITO.ParamControls.Helpers;
 using WELRITO.ParamControls.ViewModels;
 using WELRITO.ParamControls.uipage.ap;
 using WELRITO.Service;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.DataBaseService;
 using WELRITO.Special;
 using WELRITO.Special.Checks;

@@ -1,7 +1,7 @@
 using DBService.Common;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Linq;
 
 namespace WELRITO.Special

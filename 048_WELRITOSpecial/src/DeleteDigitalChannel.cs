@@ -1,7 +1,7 @@
 using DotNet.Language;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections.Generic;
 using System.Linq;
 

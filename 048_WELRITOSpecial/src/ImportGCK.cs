@@ -5,7 +5,7 @@ using System.Text;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using Microsoft.Win32;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Config;
 using G2CPS.DBService.Common;
 using DotNet.Language;

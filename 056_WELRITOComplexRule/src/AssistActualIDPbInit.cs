@@ -9,7 +9,7 @@ using WELRITO.Config;
 using WELRITO.Config.Definition;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -8,7 +8,7 @@ using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Parameter;
 using DotNet.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.ProductDataService;
 using DotNet.Utility;
 using G2CPS.DBService;

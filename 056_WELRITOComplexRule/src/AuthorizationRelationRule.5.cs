@@ -2,7 +2,7 @@ using DotNet.Language;
 using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using WELRITO.Special.DirectMode;
 using WELRITO.Special.Panther;

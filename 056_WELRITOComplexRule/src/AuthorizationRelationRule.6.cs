@@ -8,7 +8,7 @@ using WELRITO.ComplexRule.LinkRuleModelBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DataManager.Proxy;
 using G2CPS.Domain.ValueObject;
 using G2CPS.Platform;

@@ -3,7 +3,7 @@ using DotNet.Language;
 using DotNet.Log4Net;
 using DotNet.Utility;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using NPOI.HSSF.UserModel;
 using System;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using Sharp.Common;
 using CommonBase.BaseDefine;
 using DotNet.Log4Net;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Windows.Threading;
 using WELRITO.ComplexRule.LinkRuleBase;
 using G2CPS.DBService;

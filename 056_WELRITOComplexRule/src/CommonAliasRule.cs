@@ -5,7 +5,7 @@ namespace WELRITO.ComplexRule
     using WELRITO.ComplexRule.LinkRuleBase;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.Service;
     using System;
     using System.Collections;

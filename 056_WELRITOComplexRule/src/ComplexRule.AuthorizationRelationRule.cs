@@ -4,7 +4,7 @@ using WELRITO.Controls;
 using WELRITO.ComplexRule.LinkRule;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Service;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Service;
 using System;
 using System.Collections.Generic;

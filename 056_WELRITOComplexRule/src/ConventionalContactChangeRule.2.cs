@@ -7,7 +7,7 @@ using WELRITO.Config;
 using WELRITO.ComplexRule;
 using WELRITO.Data.BusinessData;
 using WELRITO.ComplexRule.LinkRuleBase;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using WELRITO.Data.DialService;
 using WELRITO.Data;

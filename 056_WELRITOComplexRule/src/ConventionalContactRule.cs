@@ -8,7 +8,7 @@ namespace WELRITO.ComplexRule
     using WELRITO.Config;
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.DialService;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
     /// <summary>
     /// 常规联系人联动规则类

@@ -6,7 +6,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.Data.GroupService;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -4,7 +4,7 @@ namespace WELRITO.ComplexRule
     using WELRITO.Config;
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.DialService;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using System.Collections.Generic;
     using System.Linq;
 

@@ -7,7 +7,7 @@ namespace WELRITO.ComplexRule
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.DialService;
     using CommonBase.BaseDefine;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.Data;
     using WELRITO.Special;
 
@@ -800,7 +800,7 @@ namespace WELRITO.ComplexRule
 
             // This path receives only parameters, so block 3 is fetched from the template through
             // BlockDataFactory. With no template, nothing is filled.
-            var blockData3 = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.Where(x => x.Index == 3).FirstOrDefault().BlockId, template, false);
+            var blockData3 = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.Where(x => x.Index == 3).FirstOrDefault().BlockId, template, false);
             if (blockData3 == null || call_mode == null || currentParamBase == null || blockData3.Table == null || blockData3.Table.RowParams == null)
                 return;
             var call_mode_value = call_mode.Value.AnalyzingDialIdType();

@@ -10,7 +10,7 @@ using WELRITO.Data.DialService;
 using WELRITO.Data.Global;
 using WELRITO.Data.Helpers;
 using WELRITO.Data.ValueBaseP;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.Modules.Language;
  
 namespace WELRITO.ComplexRule

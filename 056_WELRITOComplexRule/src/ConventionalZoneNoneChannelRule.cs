@@ -9,7 +9,7 @@ using WELRITO.Data.Dao;
 using WELRITO.Data.DBUtility;
 using WELRITO.Data.Helpers;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
 namespace WELRITO.ComplexRule

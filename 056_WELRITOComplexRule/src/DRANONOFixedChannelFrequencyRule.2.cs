@@ -6,7 +6,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
 using WELRITO.Data.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 
 namespace WELRITO.ComplexRule

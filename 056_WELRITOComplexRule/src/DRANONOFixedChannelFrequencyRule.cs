@@ -6,7 +6,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using DBService.Common;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 
 namespace WELRITO.ComplexRule

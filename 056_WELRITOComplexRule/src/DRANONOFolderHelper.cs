@@ -4,7 +4,7 @@ using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using Sharp.Common;
 using System;
 using System.Collections.Generic;
@@ -59,7 +59,7 @@ namespace WELRITO.ComplexRule
             // Passive block index 0 is the group block, 1 the folder block and 2 the group setting
             // block. A relation without the entry throws here, and the calling rule's catch logs
             // it.
-            WELRITO.Data.BlockData GroupBlock = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(a => a.Index == (int)0).BlockId, template, false);
+            WELRITO.Data.BlockData GroupBlock = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(a => a.Index == (int)0).BlockId, template, false);
 
             return GroupBlock;
 
@@ -68,14 +68,14 @@ namespace WELRITO.ComplexRule
         //Folder block
         private WELRITO.Data.BlockData GetFolderBlock(WELRITO.Config.ComplexLink relation, WELRITO.Data.BusinessData.TemplateBase template)
         {
-            WELRITO.Data.BlockData FolderBlock = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(a => a.Index == (int)1).BlockId, template, false);
+            WELRITO.Data.BlockData FolderBlock = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(a => a.Index == (int)1).BlockId, template, false);
             return FolderBlock;
         }
 
         //Group setting block ,get folder setting and selected folder index param
         private WELRITO.Data.BlockData GetGroupSettingBlock(WELRITO.Config.ComplexLink relation, WELRITO.Data.BusinessData.TemplateBase template)
         {
-            WELRITO.Data.BlockData FolderBlock = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(a => a.Index == (int)2).BlockId, template, false);
+            WELRITO.Data.BlockData FolderBlock = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(a => a.Index == (int)2).BlockId, template, false);
             return FolderBlock;
         }
 

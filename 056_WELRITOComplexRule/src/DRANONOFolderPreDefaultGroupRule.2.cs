@@ -10,7 +10,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using G2CPS.DBService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 

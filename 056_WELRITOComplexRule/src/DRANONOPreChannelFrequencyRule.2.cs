@@ -5,7 +5,7 @@ using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -6,7 +6,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using WELRITO.Config;
 

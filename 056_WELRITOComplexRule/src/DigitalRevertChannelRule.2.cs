@@ -9,7 +9,7 @@ using WELRITO.Data.InfoConfigData;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.HardWareData;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule;
 using CommonBase.BaseDefine;
 using System.Windows;

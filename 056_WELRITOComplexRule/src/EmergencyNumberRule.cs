@@ -6,7 +6,7 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {
@@ -40,7 +40,7 @@ namespace WELRITO.ComplexRule
                 return null;
             }
             // 重新计算用中心组号值
-            var block = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityParamCollection.FirstOrDefault(e => e.Index == 1).BlockId, template, false);
+            var block = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(relation.PassivityParamCollection.FirstOrDefault(e => e.Index == 1).BlockId, template, false);
             if (block == null || block.Table == null || block.Table.RowParams == null)
             {
                 return null;

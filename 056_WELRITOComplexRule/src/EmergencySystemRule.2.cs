@@ -9,7 +9,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.ConfigService.GlobalConfig;
 using WELRITO.Data.Entities;
 using DotNet.Utilities;

@@ -9,7 +9,7 @@ using WELRITO.Config;
 using WELRITO.Controls.Common;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 
 namespace WELRITO.ComplexRule

@@ -8,7 +8,7 @@ using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BlockDataOperation;
 using DBService.Common.EnumsDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 
 namespace WELRITO.ComplexRule

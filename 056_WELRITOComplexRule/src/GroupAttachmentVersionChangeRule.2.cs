@@ -6,7 +6,7 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using G2CPS.DBService.Common;
 using Common2 = DBService.Common;

@@ -5,7 +5,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;

@@ -6,7 +6,7 @@ using DotNet.Language;
 
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 namespace WELRITO.ComplexRule
 {

@@ -6,7 +6,7 @@ namespace WELRITO.ComplexRule
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.Language;
     using WELRITO.Data.ProductDataService;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

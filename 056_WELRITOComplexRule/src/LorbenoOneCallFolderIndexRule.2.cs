@@ -3,7 +3,7 @@ using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 using G2CPS.DBService.Common.EnumsDefine;
 using WELRITO.ComplexRule.LinkRule.Lorbeno.TransmittingSecurityRelationalRule;

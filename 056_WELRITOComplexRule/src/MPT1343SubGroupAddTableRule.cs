@@ -1,5 +1,5 @@
 using System;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;

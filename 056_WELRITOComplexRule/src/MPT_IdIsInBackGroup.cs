@@ -4,7 +4,7 @@ using WELRITO.Data.DialService;
 using G2CPS.DBService.ModelService;
 using G2CPS.DBService.Sqlite;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DBService.Common.EnumsDefine;
 
 namespace WELRITO.ComplexRule

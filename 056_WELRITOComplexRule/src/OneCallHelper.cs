@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 using WELRITO.Data.BusinessData;
 using WELRITO.ComplexRule.Helpers.SimpleRule;

@@ -1,7 +1,7 @@
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 using System;
 using System.Collections.Generic;

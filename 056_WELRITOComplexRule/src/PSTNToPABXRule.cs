@@ -5,7 +5,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.DataBaseService;
 
 namespace WELRITO.ComplexRule

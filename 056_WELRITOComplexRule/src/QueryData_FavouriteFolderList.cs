@@ -11,7 +11,7 @@ using CommonBase.BaseConfig;
 using WELRITO.Controls;
 using WELRITO.DataBaseService;
 using DotNet.Utility;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -141,7 +141,7 @@ namespace WELRITO.ComplexRule
         {
             // Initiative entry 0 names the block and the row parameter. Entry 1 names the attached
             // parameter that each sub-table carries.
-            var filterData = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 0).BlockId,
+            var filterData = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 0).BlockId,
                    template, false);
             if (filterData.Table2D == null)
             {

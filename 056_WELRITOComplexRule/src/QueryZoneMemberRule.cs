@@ -3,7 +3,7 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 using WELRITO.Special;
 using System;

@@ -6,7 +6,7 @@ using WELRITO.Data;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 using System.ComponentModel.Composition;
 using WELRITO.Special;

@@ -4,7 +4,7 @@ namespace WELRITO.ComplexRule
     using System.Linq;
     using WELRITO.Data.BusinessData;
     using WELRITO.Config;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using DotNet.Language;
     using CommonBase.BaseDefine;
     using WELRITO.Data;

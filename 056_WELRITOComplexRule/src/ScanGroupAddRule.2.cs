@@ -7,7 +7,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using DBService.Common.EnumsDefine;
 using G2CPS.DBService.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Log4Net;
 using WELRITO.DataBaseService;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule

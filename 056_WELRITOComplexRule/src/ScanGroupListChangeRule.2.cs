@@ -9,7 +9,7 @@ using DBService.Common.EnumsDefine;
 using G2CPS.DBService.Common.EnumsDefine;
 using G2CPS.DBService.Config;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Log4Net;
 using DotNet.Language;
 

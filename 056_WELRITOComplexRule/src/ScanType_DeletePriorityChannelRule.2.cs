@@ -5,7 +5,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.DataBaseService;
 using WELRITO.DataBaseService.BlockDataService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;

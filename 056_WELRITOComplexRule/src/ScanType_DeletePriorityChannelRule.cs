@@ -5,7 +5,7 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

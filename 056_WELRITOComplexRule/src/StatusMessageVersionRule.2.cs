@@ -8,7 +8,7 @@ using WELRITO.Config;
 using WELRITO.Data.Language;
 using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DataManager.Operator;
 using DBService.Common.EnumsDefine;
 

@@ -5,7 +5,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.Language;
 using DotNet.Language;
 using LogBuilder = DotNet.Log4Net.LogBuilder;

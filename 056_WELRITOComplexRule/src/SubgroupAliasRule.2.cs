@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DataManager.Operator;
 
 using System.ComponentModel.Composition;

@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 

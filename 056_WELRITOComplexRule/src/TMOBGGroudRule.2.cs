@@ -4,7 +4,7 @@ using WELRITO.Config;
 using G2CPS.ConfigUtility.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DataManager.Service;
 using WELRITO.Special.ComplexRule;
 using System;

@@ -1,6 +1,6 @@
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System;
 using System.Linq;
 

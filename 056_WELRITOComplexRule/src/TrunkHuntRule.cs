@@ -7,7 +7,7 @@ using WELRITO.Data;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DBService.Services;
 using DotNet.Language;
 using System.Windows;

@@ -6,7 +6,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using DotNet.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

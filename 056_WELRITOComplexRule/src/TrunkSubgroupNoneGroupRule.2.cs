@@ -5,7 +5,7 @@ using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 
 namespace WELRITO.ComplexRule

@@ -7,7 +7,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using DotNet.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -10,7 +10,7 @@ using WELRITO.Config;
 using WELRITO.Data.DialService;
 using WELRITO.Data.Helpers;
 using G2CPS.DataManager.Tran;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

@@ -5,7 +5,7 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.Data.Helpers;
 using WELRITO.Data;

@@ -5,7 +5,7 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.Data.DialService;
 

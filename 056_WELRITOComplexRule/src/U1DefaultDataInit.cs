@@ -5,7 +5,7 @@ using DotNet.Language;
 using WELRITO.ComplexRule.Common;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Common;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {

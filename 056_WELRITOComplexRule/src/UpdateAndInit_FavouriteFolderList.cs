@@ -9,7 +9,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.Data.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.Service;
 using WELRITO.Special;
 using DotNet.Language;

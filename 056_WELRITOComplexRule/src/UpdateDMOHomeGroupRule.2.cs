@@ -5,7 +5,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRuleBase;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.Context;
 using WELRITO.Data.Trunk;
 using CommonBase.BaseDefine;

@@ -3,7 +3,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.BusinessData.Table2D;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using WELRITO.Service;
 using System;

@@ -10,7 +10,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Service;
 using System.Windows;
 using System.Windows.Documents;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 
 namespace WELRITO.ComplexRule

@@ -6,7 +6,7 @@ using WELRITO.Controls.Event;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.ConstDefine;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 
 namespace WELRITO.ComplexRule

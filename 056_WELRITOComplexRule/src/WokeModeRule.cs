@@ -5,7 +5,7 @@ using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using S35RuleEngineCommom;
 using WELRITO.Data.BlockDataUI;
 using WELRITO.Data.BusinessData;

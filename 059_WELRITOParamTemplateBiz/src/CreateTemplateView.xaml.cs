@@ -7,7 +7,7 @@ namespace WELRITO.ParamTemplateBiz
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.DataBaseService;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.Model;
     using WELRITO.ParamControls;
     using WELRITO.ParamTemplateBiz.Helpers;

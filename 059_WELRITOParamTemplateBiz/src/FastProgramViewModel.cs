@@ -20,7 +20,7 @@ using WELRITO.ComplexRule;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ParamControls;
 using WELRITO.ParamControls.Helpers;
 using WELRITO.ParamTemplateBiz.Helpers;

@@ -11,7 +11,7 @@ using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Framework;
 using WELRITO.ParamTemplateBiz.Helpers;
 using WELRITO.Protocol.AppProtocol;

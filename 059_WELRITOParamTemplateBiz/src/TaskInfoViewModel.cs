@@ -9,7 +9,7 @@ using WELRITO.Archives;
 using WELRITO.ComplexRule;
 using WELRITO.Controls;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ParamControls;
 using WELRITO.ParamTemplateBiz.Helpers;
 using WELRITO.Service.AppService;

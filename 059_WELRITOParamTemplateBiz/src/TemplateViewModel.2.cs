@@ -8,7 +8,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.Data.ProductDataService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Archives;
 using WELRITO.Model;
 using WELRITO.Service;

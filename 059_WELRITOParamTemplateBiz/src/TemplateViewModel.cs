@@ -6,7 +6,7 @@ using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.Data.RCDB;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Protocol;
 using WELRITO.Protocol.Service;
 using WELRITO.Service;

@@ -7,7 +7,7 @@ using WELRITO.ComplexRule.LinkRule;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.ComponentModel.Composition;
 using WELRITO.Data.DialService;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 using CommonBase.BaseDefine;
 using DBService.Common.EnumsDefine;

@@ -8,7 +8,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.ProductDataService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
  
 namespace WELRITO.ComplexRule.LinkRule
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 
 namespace WELRITO.ComplexRule.LinkRule

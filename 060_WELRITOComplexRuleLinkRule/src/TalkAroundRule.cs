@@ -6,7 +6,7 @@ namespace WELRITO.ComplexRule.LinkRule
     using WELRITO.Config;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
     /// <summary>
     /// 直通选择联动TalkAroundRxFrqVccAndTxFrqVcc

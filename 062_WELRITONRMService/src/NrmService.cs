@@ -11,7 +11,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Framework.Common;
 using WELRITO.Framework.Helpers;
 using WELRITO.Framework.Interfaces;

@@ -12,7 +12,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DataConvertService;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.EncryptService;
 using WELRITO.Service.DeviceService;
 using Rcdb2CLR;

@@ -161,7 +161,7 @@ namespace CommonBase.CommonLinkServer.BaseImplement
             }
             else
             {
-                var bo = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(this.BlockId, template);
+                var bo = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(this.BlockId, template);
 
                 // Missing block data, table or rows means nothing is changed.
                 if (bo == null || bo.Table == null || bo.Table.RowParams == null)

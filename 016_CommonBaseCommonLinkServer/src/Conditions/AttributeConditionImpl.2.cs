@@ -8,7 +8,7 @@ using Sharp.Common;
 using CommonBase.LinkBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using CommonBase.CommonLinkServer.BaseImplement;
 

@@ -1,7 +1,7 @@
 using CommonBase.BaseDefine;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.IDataAccessService;
 using Sharp.Common;
 using CommonBase.CommonLinkServer.Conditions;

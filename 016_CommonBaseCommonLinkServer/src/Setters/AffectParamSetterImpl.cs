@@ -4,7 +4,7 @@ using CommonBase.CommonLinkServer.Conditions;
 using DotNet.Language;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.IDataAccessService;
 using Sharp.Common;
 using System;

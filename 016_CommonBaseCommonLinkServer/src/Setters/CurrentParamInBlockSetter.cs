@@ -9,7 +9,7 @@ using DotNet.Log4Net.LogBuilder;
 using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using G2CPS.DBService.Common;
 using Sharp.Common;

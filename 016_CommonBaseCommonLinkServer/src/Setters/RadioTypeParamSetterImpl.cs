@@ -5,7 +5,7 @@ using CommonBase.LinkBase;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using Sharp.Common;
 using System;

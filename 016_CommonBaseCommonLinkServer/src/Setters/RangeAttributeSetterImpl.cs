@@ -2,7 +2,7 @@ using CommonBase.BaseDefine;
 using CommonBase.CommonLib;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.IDataAccessService;
 using System;
 

@@ -4,7 +4,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using Sharp.Common;
 using DBService.Common.EnumsDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace CommonBase.CommonLinkServer.Setters
 {

@@ -6,7 +6,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataConvertService.ConvertResult;
 using WELRITO.DataIntegrityService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ErrorService;
 using WELRITO.TableAddHandle.RowData;
 using Sharp.Common;

@@ -3,7 +3,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using System.IO;
 using DotNet.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using Microsoft.Win32;
 using ApkHelper;
 using ICSharpCode.SharpZipLib.Zip;

@@ -4,7 +4,7 @@ using WELRITO.Data.BlockView;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 using System;
 using System.Collections.Generic;

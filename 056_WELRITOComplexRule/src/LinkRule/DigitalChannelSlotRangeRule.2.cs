@@ -7,7 +7,7 @@ using DotNet.Log4Net;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special.Common;
 using CommonBase.BaseDefine;
 using G2CPS.DBService;

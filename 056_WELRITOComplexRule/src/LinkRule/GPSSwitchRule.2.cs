@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.MetaData;
 using WELRITO.Data;
 

@@ -9,7 +9,7 @@ using G2CPS.SetUpProcedure;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using G2CPS.ControlData;
 using G2CPS.DBService.Common.EnumsDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule
 {

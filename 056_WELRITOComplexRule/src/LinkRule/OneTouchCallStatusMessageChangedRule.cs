@@ -9,7 +9,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService.DBService.Facilities;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Service;
 
 namespace WELRITO.ComplexRule.LinkRule

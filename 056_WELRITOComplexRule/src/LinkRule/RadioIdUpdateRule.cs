@@ -6,7 +6,7 @@ using DotNet.Utility;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.Resources;
 using G2CPS.ServiceProxy.TemplateProxy;
 using G2CPS.DBService.Common;

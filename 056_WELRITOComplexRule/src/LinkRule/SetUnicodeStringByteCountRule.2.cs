@@ -6,7 +6,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using G2CPS.DBService.Common.EnumsDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.SetUpProcedure;
 using Microsoft.CSharp.RuntimeBinder;
 

@@ -4,7 +4,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.MetaData;
 using WELRITO.Service.ParamServices;
 

@@ -12,7 +12,7 @@ namespace WELRITO.BaseMain
     using DotNet.Utility;
     using WELRITO.Service;
     using WELRITO.Data.Language;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
     /// <summary>
     /// Startup shell: merges shared styles, wires crash logging and shutdown, then starts the

@@ -8,7 +8,7 @@ namespace WELRITO.BaseMain
     using System.Windows;
     using System.Windows.Controls;
     using DotNet.Utility;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using System.Diagnostics;
     using WELRITO.Data.Language;
     using WELRITO.Service;

@@ -2,7 +2,7 @@ using DotNet.Language;
 using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Model;
 using System;
 using System.Collections.Generic;

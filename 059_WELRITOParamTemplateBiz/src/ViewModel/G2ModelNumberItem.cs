@@ -1,6 +1,6 @@
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using GalaSoft.MvvmLight;
 using System;
 

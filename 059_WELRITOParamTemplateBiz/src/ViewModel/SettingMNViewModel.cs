@@ -4,7 +4,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.Data.Messages;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

@@ -8,7 +8,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
     using WELRITO.Config;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
     class ScanListCHTypeChangeRule : ComlpexRuleBase
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.Data;

@@ -7,7 +7,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
     using WELRITO.Config;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
     /// <summary>
     /// 频道编辑改变规则

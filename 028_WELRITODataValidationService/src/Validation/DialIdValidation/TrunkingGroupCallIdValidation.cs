@@ -3,7 +3,7 @@ using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataValidationService.Validation.DialIdValidation;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.DataValidationService.Validation.DialIdValidation
 {

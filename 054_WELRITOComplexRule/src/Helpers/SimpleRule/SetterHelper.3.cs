@@ -4,7 +4,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.BusinessDataExtension;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

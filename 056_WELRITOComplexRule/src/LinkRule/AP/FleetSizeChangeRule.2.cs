@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using DotNet.Language;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 

@@ -5,7 +5,7 @@ using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule.LinkRuleBase;
 
 namespace WELRITO.ComplexRule.LinkRule.Common

@@ -6,7 +6,7 @@ using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 
 namespace WELRITO.ComplexRule.LinkRule.Common

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.SetUpProcedure;
 
 namespace WELRITO.ComplexRule.LinkRule.Common

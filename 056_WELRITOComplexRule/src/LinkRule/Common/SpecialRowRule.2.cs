@@ -8,7 +8,7 @@ using CommonBase.BaseDefine;
 using G2CPS.DBService.Common.EnumsDefine;
 using G2CPS.SetUpProcedure;
 using WELRITO.ComplexRule.Helpers.UIRule;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.Common
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using DotNet.Utility;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
 using G2CPS.DataSource.ParseBlockData.TableParse;

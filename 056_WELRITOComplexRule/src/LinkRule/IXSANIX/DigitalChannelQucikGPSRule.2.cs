@@ -8,7 +8,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Special.Common;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

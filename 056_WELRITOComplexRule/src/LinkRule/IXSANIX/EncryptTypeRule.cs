@@ -3,7 +3,7 @@ using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using LinkProductType = DataManager.LinkProductType;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX

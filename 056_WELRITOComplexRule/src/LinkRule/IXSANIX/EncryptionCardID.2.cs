@@ -3,7 +3,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Entities;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections.Generic;
 using System.Linq;
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX

@@ -6,7 +6,7 @@ using WELRITO.Config;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

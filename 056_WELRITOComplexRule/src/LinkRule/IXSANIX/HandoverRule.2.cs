@@ -1,7 +1,7 @@
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

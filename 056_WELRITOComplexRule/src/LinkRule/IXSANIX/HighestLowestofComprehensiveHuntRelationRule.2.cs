@@ -4,7 +4,7 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX

@@ -14,7 +14,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using Sharp.Common;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX

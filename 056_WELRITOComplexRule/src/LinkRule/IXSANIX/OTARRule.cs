@@ -3,7 +3,7 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections.Generic;
 using System.Text;
 using DotNet.Language;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRuleBase;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using DotNet.Language;

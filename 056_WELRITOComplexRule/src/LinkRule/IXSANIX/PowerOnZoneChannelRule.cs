@@ -5,7 +5,7 @@ using WELRITO.ComplexRule;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 

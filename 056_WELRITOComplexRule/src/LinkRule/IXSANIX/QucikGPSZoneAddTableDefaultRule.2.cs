@@ -90,7 +90,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             // the minimum or one below it.
             if (table.BlockID == 7)
             {
-                WELRITO.Data.BlockData block = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(initiativeParam.BlockId, template);
+                WELRITO.Data.BlockData block = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(initiativeParam.BlockId, template);
 
                 System.Collections.Generic.List<RowItemParam> rowItemList = block.Table.RowParams.ToList();
                 RowItemParam rowItemParam = rowItemList.FirstOrDefault();

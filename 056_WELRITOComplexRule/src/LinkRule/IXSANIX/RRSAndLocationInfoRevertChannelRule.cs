@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 

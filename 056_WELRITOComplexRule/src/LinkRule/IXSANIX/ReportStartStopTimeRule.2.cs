@@ -11,7 +11,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
     using WELRITO.Config;
     using WELRITO.ComplexRule.LinkRule;
     using WELRITO.Data.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
     #endregion
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Config;
 using WELRITO.ComplexRule;
 using CommonBase.BaseDefine;

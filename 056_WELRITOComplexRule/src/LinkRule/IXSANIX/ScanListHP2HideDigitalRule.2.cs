@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 
 

@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.ComplexRule;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Log4Net;
 using DotNet.Language;
 

@@ -1,7 +1,7 @@
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.DataBaseService.Interface;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 using G2CPS.DBService;
 using G2CPS.DBService.Interface;

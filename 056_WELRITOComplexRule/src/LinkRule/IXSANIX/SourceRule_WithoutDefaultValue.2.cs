@@ -7,7 +7,7 @@ using WELRITO.ComplexRule.LinkRule;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.Utility;
 using CommonBase.Log;
 using CommonBase.LanguageSelect;

@@ -6,7 +6,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.ComplexRule.LinkGroup;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule.Helpers;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX

@@ -5,7 +5,7 @@ using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Data;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

@@ -4,7 +4,7 @@ using G2CPS.CDA.CF;
 using G2CPS.CDA.DA.MyEntity;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.ITC.DA.MyEntity;
 /**************************************************
  * 业务描述：功能描述：

@@ -6,7 +6,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno

@@ -1,7 +1,7 @@
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using System;

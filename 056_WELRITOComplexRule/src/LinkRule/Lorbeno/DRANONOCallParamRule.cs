@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 using DotNet.Language;
 using DotNet.Utility;

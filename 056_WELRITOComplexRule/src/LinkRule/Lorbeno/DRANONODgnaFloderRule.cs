@@ -5,7 +5,7 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule;
 using WELRITO.ComplexRule.LinkRule.Common;
 

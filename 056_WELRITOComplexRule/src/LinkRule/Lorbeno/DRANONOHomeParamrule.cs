@@ -2,7 +2,7 @@ using CommonBase.BaseDefine;
 using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections.Generic;
 using System;
 using System.Linq;

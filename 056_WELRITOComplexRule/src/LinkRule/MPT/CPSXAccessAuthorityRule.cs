@@ -9,7 +9,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.BusinessData.TableComponents;
 using WELRITO.Data.DialService;
 using WELRITO.Data.InstanceData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DataManager.StandardComponents;
 using G2CPS.DBService;
 using G2CPS.DBService.Common;

@@ -8,7 +8,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule.Helpers;
 namespace WELRITO.ComplexRule.LinkRule.MPT
 {

@@ -1,6 +1,6 @@
 using WELRITO.Config;
 using WELRITO.ComplexRule.Helpers.Common;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

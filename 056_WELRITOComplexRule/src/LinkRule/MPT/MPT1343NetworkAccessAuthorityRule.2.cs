@@ -11,7 +11,7 @@ using WELRITO.Data.DataBaseModel;
 using G2CPS.DBService.Service.Implement;
 using G2CPS.DBService.Service.Inter;
 using G2CPS.DBService.TableDBService.Implement;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.Special;

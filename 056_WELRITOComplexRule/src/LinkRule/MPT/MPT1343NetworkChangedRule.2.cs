@@ -5,7 +5,7 @@ using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DirectCommon;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT

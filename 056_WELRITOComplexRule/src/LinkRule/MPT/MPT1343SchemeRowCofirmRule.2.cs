@@ -8,7 +8,7 @@ using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.Special;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.DialService;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT

@@ -8,7 +8,7 @@ using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 using WELRITO.Data.Utilities;
 using WELRITO.ComplexRule.Helpers;

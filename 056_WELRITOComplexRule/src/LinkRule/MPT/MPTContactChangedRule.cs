@@ -6,7 +6,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DataBaseService;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 using System;
 using WELRITO.ComplexRule.LinkRuleBase;

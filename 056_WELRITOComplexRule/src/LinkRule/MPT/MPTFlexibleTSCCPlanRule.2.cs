@@ -9,7 +9,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Special;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT

@@ -16,7 +16,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.Data.ElementAttribute;
 using WELRITO.Data.RelationService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 
 #endregion

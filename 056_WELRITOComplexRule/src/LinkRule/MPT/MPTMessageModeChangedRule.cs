@@ -6,7 +6,7 @@ using WELRITO.ComplexRule.Base;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Service.DbTaskService;
 using System;
 using System.Collections.Generic;

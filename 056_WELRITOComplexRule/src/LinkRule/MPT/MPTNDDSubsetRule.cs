@@ -4,7 +4,7 @@ using WELRITO.Config;
 using WELRITO.ComplexRule.Base;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

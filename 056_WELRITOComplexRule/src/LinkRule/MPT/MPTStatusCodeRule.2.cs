@@ -7,7 +7,7 @@ using WELRITO.ComplexRule.Helpers.SimpleRule;
 using WELRITO.ComplexRule.LinkGroup;
 using DotNet.Language;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 namespace WELRITO.ComplexRule.LinkRule.MPT
 {

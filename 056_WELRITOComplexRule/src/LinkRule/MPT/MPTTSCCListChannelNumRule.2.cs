@@ -11,7 +11,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.DataBaseService;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using G2CPS.DBService;
 
     public class MPTTSCCListChannelNumRule : ComlpexRuleBase

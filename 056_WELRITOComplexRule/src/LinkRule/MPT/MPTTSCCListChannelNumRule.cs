@@ -7,7 +7,7 @@ using WELRITO.Controls.ControlCommon.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT

@@ -15,7 +15,7 @@ using WELRITO.Data.ExpressionsInterpreter;
 using WELRITO.Data.G2CpsVerify;
 using WELRITO.Data.Simulation;
 using WELRITO.Data.Utilities;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.Sharp;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT

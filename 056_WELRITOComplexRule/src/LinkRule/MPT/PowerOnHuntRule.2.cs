@@ -1,6 +1,6 @@
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.Common;
 using CommonBase.BaseDefine;
 using DotNet.Language;

@@ -7,7 +7,7 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService.Common;
 using G2CPS.ServiceProxy.TemplateProxy;
 using System;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CommonBase.BaseDefine;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 using System.Linq;
 using WELRITO.ComplexRule.LinkRuleBase;

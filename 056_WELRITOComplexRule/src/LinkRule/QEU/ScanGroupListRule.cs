@@ -7,7 +7,7 @@ using WELRITO.Config;
 using WELRITO.Data.DialService;
 using G2CPS.DBService.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DBService.Common.EnumsDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.QEU

@@ -3,7 +3,7 @@ namespace WELRITO.DataValidationService.Validation.DataSourceValidation.Trunking
     using System.Collections.Generic;
     using System.Linq;
     using WELRITO.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
     using WELRITO.Data.BusinessData;
 
     using DotNet.Language;

@@ -4,7 +4,7 @@ namespace WELRITO.DataValidationService.Validation.DataSourceValidation.Trunking
     using System.Collections.Generic;
     using System.Linq;
     using WELRITO.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
 
 

@@ -8,7 +8,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.BusinessData.CallRelationData;
 using WELRITO.Data.BusinessData.NetDevice;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.Convention
 {

@@ -1,7 +1,7 @@
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,7 +49,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.Convention
             PassivityParam pbTypeParam = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0);
             // All rows of the table that holds the Pb type column. Each row carries its own copy
             // of every column in AttachedData.
-            List<TableParam> scanTables = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(pbTypeParam.BlockId, template, false).Table2D.TableParams.ToList();
+            List<TableParam> scanTables = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(pbTypeParam.BlockId, template, false).Table2D.TableParams.ToList();
 
             // On load, every row is set from its stored values. Null is returned because no single
             // row changed.

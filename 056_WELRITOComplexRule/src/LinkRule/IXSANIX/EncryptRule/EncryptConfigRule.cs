@@ -8,7 +8,7 @@ using DotNet.Log4Net;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.EncryptRule
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.ComplexRule.LinkRule;
 using WELRITO.Data;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.Language;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;

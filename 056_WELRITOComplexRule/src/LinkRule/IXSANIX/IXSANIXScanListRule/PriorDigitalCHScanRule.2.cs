@@ -6,7 +6,7 @@ using WELRITO.ComplexRule;
 using WELRITO.ComplexRule.LinkRule;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXScanListRule
 {
     /// <summary>

@@ -5,7 +5,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXScanListRule 
 {

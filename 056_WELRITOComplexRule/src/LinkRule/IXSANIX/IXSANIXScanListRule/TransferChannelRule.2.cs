@@ -7,7 +7,7 @@ using WELRITO.Config;
 using G2CPS.CPSInterface;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 using DotNet.Log;
 using System.ComponentModel.Composition;

@@ -9,7 +9,7 @@ using WELRITO.ComplexRule;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
 {

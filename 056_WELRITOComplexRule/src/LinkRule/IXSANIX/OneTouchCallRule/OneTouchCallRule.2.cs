@@ -7,7 +7,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections.Generic;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule

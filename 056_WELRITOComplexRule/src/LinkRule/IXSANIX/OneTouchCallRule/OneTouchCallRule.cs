@@ -8,7 +8,7 @@ using DotNet.Language;
 
 using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using DBService;

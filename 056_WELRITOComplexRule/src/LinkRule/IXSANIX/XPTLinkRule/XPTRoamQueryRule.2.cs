@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.XPTLinkRule

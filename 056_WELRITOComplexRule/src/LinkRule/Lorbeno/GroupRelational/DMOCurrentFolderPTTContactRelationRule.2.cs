@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Linq;
 using DotNet.Language;
 using DotNet.Utility;

@@ -4,7 +4,7 @@ using WELRITO.Config;
 using WELRITO.ComplexRule;
 using WELRITO.Data.BusinessData;
 using System.Collections.Generic;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Controls;

@@ -7,7 +7,7 @@ using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DBService;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational

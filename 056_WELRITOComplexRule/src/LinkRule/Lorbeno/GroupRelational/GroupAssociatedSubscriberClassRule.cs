@@ -7,7 +7,7 @@ using WELRITO.Config;
 using WELRITO.ComplexRule;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 {

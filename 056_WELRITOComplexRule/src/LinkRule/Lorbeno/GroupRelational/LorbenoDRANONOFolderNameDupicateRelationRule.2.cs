@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;

@@ -4,7 +4,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.DatabaseDefine;
 using WELRITO.ComplexRule.LinkRule.Common;
 

@@ -9,7 +9,7 @@ using G2CPS.Common;
 using WELRITO.DataBaseService;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRule.Common;
 

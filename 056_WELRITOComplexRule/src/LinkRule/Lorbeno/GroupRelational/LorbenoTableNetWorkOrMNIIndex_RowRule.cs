@@ -6,7 +6,7 @@ using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Special;
 using CommonBase.BaseDefine;
 using DotNet.Language;

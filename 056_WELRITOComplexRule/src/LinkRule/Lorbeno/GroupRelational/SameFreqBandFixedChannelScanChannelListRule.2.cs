@@ -5,7 +5,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections;
 using G2CPS.DBService.Common;
 using DotNet.Language;

@@ -6,7 +6,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.DatabaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational

@@ -5,7 +5,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Data;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using DotNet.Language;
 using WELRITO.ComplexRule.LinkRuleBase;
 

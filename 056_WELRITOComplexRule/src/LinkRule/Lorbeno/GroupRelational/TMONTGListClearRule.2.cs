@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRule.Common;
 using WELRITO.ComplexRule.LinkRule.Lorbeno.FrequencyRelational;

@@ -12,7 +12,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.Data.InstanceData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.DataManager.StandardComponents;
 using WELRITO.Controls.CanvasComponents;
 using G2CPS.DBService;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational

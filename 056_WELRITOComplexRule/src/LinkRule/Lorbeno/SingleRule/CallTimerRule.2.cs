@@ -4,7 +4,7 @@ using WELRITO.Config;
 using G2CPS.CDA.CF;
 using G2CPS.CDA.DA.MyEntity;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using G2CPS.ITC.DA.MyEntity;
 
 using System;

@@ -4,7 +4,7 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
 using DotNet.Language;
 

@@ -4,7 +4,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
 {

@@ -5,7 +5,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
 {
@@ -44,7 +44,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                 ParamBase emgstatusParam = passivityParamBases.FirstOrDefault(u => u.Id == emgstat.ParamId);
 
                 InitiativeParam blocrlt = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0);
-                List<RowItemParam> rowItemParams = G2CPS.DataManager.BlockDataFactory.Instance.FindBlockData(blocrlt.BlockId, template, false).Table.RowParams.ToList();
+                List<RowItemParam> rowItemParams = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(blocrlt.BlockId, template, false).Table.RowParams.ToList();
 
                 // The choices are "0" plus each distinct nonzero status found in the rows. For
                 // example, rows holding 0, 3, 3 and 5 give {0, 3, 5}. ContainsKey guards Add,

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Config;
 using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
