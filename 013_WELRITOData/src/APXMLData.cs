@@ -1,6 +1,6 @@
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService;
-using G2CPS.GenFile;
+using DBService;
+using GenFile;
 
 namespace WELRITO.Data
 {

@@ -9,7 +9,7 @@ namespace WELRITO.Data
     using System.Collections.Generic;
     using System.Linq;
 
-    using DBService.Common.EnumsDefine;
+    using static DBService.Common.EnumsDefine;
     using DBService.DBData;
 
 

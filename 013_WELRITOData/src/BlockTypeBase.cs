@@ -1,4 +1,4 @@
-using G2CPS.DBService.Common;
+using DBService.Common;
 
 namespace WELRITO.Data
 {

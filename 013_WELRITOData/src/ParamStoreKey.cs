@@ -1,7 +1,7 @@
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
-using G2CPS.DBService.Common;
-using G2CPS.DBService.DBData;
+using DBService.Common;
+using DBService.DBData;
 
 namespace WELRITO.Data
 {

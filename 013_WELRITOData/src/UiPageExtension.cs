@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
-using G2CPS.DBService.DBData;
+using DBService.DBData;
 
 namespace WELRITO.Data
 {

@@ -1,5 +1,4 @@
 using WELRITO.DataBaseService;
-using WELRITO.DataBaseService.ProductFile;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,9 +1,5 @@
-using G2CPS.DBService.Common.EntityDefine;
-using G2CPS.DBService.Common.EnumsDefine;
-using G2CPS.DBService.Database;
+using static DBService.Common.EnumsDefine;
 using WELRITO.Data.DialService;
-using WELRITO.Data.RegexService;
-using WELRITO.Data.PublicFunctionService;
 using WELRITO.Data.Params;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Data.Helpers;

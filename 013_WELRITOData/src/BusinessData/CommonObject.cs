@@ -1,5 +1,5 @@
 using DotNet.Language;
-using WELRITO.DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using System;
 using System.Windows;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using G2CPS.GenFile;
+using GenFile;
 
 namespace WELRITO.Data.BusinessData
 {

@@ -1,7 +1,5 @@
 using System.Xml.Serialization;
 using WELRITO.Data.Helpers;
-using G2CPS.DBService.Readers.G1;
-using WELRITO.Data.DataRepository;
 
 namespace WELRITO.Data.BusinessData
 {

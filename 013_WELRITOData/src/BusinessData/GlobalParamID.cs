@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 
 using WELRITO.Data.Helpers;
-using WELRITO.Data.DataRepository;
 
 namespace WELRITO.Data.BusinessData
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using G2CPS.DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.Data.BusinessData

@@ -10,7 +10,6 @@ using System.Windows;
 using DBService.Common;
 using DBService.DBData;
 using DotNet.Language;
-using WELRITO.Data.Basic;
 using WELRITO.Data.DialService;
 using WELRITO.Data.Helpers;
 using WELRITO.Data.Language;

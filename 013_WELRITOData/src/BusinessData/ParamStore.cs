@@ -153,7 +153,7 @@ namespace WELRITO.Data.BusinessData
                  {
                      // Files that fail to convert or parse are dropped, so the copy can hold fewer
                      // files than the source.
-                     var rcdb = x.ConvertProductFile();
+                     var rcdb = ParamDataConverter.ConvertProductFile(x);
                      if (rcdb != null)
                      {
                          rcdb2s.Add(rcdb);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using G2CPS.DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.Data.BusinessData

@@ -2,15 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using DotNet.Language.Logic;
-using DotNet.Language.Extensions;
-using DotNet.Language.Xml;
 
-using WELRITO.DataBaseService.Common;
-using WELRITO.Data.DataRepository;
 using WELRITO.Data.Helpers;
-using G2CPS.DBService;
-using Rcdb2CLR.Common;
+using DBService;
 
 namespace WELRITO.Data.BusinessData
 {
@@ -306,7 +300,7 @@ namespace WELRITO.Data.BusinessData
                     var ranges = param?.IncreaseRangeDatas?.Ranges.FirstOrDefault();
                     if (ranges != null)
                     {
-                        ranges.RamData.Increase = CommonObject.CreateIntObejct(G2CPS.DBService.Common.EnumsDefine.DataUnitType.FloatingPoint, "12500");
+                        ranges.RamData.Increase = CommonObject.CreateIntObejct(DBService.Common.EnumsDefine.DataUnitType.FloatingPoint, "12500");
                         ranges.UiData.Increase = CommonObject.CreateDoubleObject(0.0125);
                     }
                     paramBases.Add(param);

@@ -5,7 +5,6 @@ using WELRITO.Data.Helpers;
 
 using System.ComponentModel;
 using System.Linq.Expressions;
-using WELRITO.Data.Exceptions;
 
 
 namespace WELRITO.Data.BusinessData

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.Data;
 using System.Xml;
 using WELRITO.Data.Helpers;

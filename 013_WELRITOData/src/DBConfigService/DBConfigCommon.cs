@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using G2CPS.DBService;
+using DBService;
 using WELRITO.Data.BusinessData;
 
 namespace WELRITO.Data.DBConfigService

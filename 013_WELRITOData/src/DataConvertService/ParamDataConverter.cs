@@ -1,10 +1,8 @@
 using LogBuilder = DotNet.Log4Net.LogBuilder;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DBConfigService;
-using WELRITO.Data.GenFileManagerService;
 using WELRITO.Data.Helpers;
 using WELRITO.Data.ProductDataService;
-using WELRITO.Data.TreeFileService;
 using WELRITO.DataBaseService;
 using GenFile;
 using Rcdb2CLR;
@@ -590,7 +588,7 @@ namespace WELRITO.Data.DataConvertService
 				if (param.UiType == ParamUiType.PhoneNumerType)
 				{
 					bytes = new byte[paramLen];
-					var converted =Encoding.Default.GetBytes( param.Value).Convert2BCD();
+					var converted = ParamBaseHelper.Convert2BCD(Encoding.Default.GetBytes( param.Value));
 					Array.Copy(converted, 0, bytes, 0, Math.Min(converted.Length, paramLen));
 				}
 				else

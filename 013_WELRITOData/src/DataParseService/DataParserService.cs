@@ -12,7 +12,7 @@ using WELRITO.Data.DataParseService;
 using System.Xml.XPath;
 using WELRITO.DataBaseService;
 using WELRITO.Data.DBConfigService;
-using G2CPS.GenFile;
+using GenFile;
 // ReSharper disable FunctionComplexityOverflow
 
 namespace WELRITO.Data.DataParseService

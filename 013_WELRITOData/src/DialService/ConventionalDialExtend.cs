@@ -11,7 +11,7 @@ namespace WELRITO.Data.DialService
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static DialRuleType AnalyzingDialRuleType(string value)
+        public static DialRuleType AnalyzingDialRuleType(this string value)
         {
             DialRuleType type = DialRuleType.None;
             // Only None, P3Dial and ZJDial are recognized, and any other number gives None.
@@ -37,7 +37,7 @@ namespace WELRITO.Data.DialService
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static DialIdType AnalyzingDialIdType(string value)
+        public static DialIdType AnalyzingDialIdType(this string value)
         {
             DialIdType idType = DialIdType.Private;
             // On failure TryParse sets idType to the enum's zero value, not the Private set above,

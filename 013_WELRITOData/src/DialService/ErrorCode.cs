@@ -28,7 +28,14 @@ namespace WELRITO.Data.DialService
         FormationCoefficientError = -19,
         CreatFormPlanError = -20,
         IllegalDialNumber = -21,
-        FormatError= -22
+        FormatError= -22,
+        // Codes of the flat dial rule (FlatDial).
+        E_DIALRULE_NOT_SUPPORT_ID_TYPE = -23,
+        E_DIALRULE_INVALID_PARAM = -24,
+        E_DIALRULE_INVALID_DIALID = -25,
+        E_DIALRULE_HANGZHOU_INVALID_DIALID = -26,
+        E_DIALRULE_HANGZHOU_INVALID_PSTN = -27,
+        E_DIALRULE_HANGZHOU_INVALID_PABX = -28
     }
 
 }

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 using System.Collections;
 using WELRITO.Data.DialService;
-using G2CPS.DBService.Services;
+using DBService.Services;
 
 namespace WELRITO.Data.Helpers
 {

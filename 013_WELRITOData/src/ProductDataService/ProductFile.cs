@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DBService.DBData;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.ParamentModule.ViewModels;
 using WELRITO.DataBaseService;
 
 namespace WELRITO.Data.ProductDataService
