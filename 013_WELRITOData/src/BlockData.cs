@@ -9,7 +9,7 @@ namespace WELRITO.Data
     using System.Collections.Generic;
     using System.Linq;
 
-    using static DBService.Common.EnumsDefine;
+    using DBService.Common;
     using DBService.DBData;
 
 
@@ -31,7 +31,7 @@ namespace WELRITO.Data
         /// <summary>
         /// 数据块类型（参见BlockType定义）
         /// </summary>
-        public BlockType BlockType { get; private set; }
+        public EnumsDefine.BlockType BlockType { get; private set; }
 
         /// <summary>
         /// 基本参数数据，多个参数
@@ -158,7 +158,7 @@ namespace WELRITO.Data
         /// <returns></returns>
         public List<ParamBase> GetAllBasicParams()
         {
-            if (BlockType == BlockType.Basic)
+            if (BlockType == EnumsDefine.BlockType.Basic)
             {
                 // Callers get a new list, so adding or removing entries leaves Params untouched;
                 // the ParamBase elements themselves are shared.
@@ -192,13 +192,13 @@ namespace WELRITO.Data
             }
 
             var table = p as Table2dParam;
-            if (table != null && BlockType == BlockType.TwoDimension)
+            if (table != null && BlockType == EnumsDefine.BlockType.TwoDimension)
             {
                 Table2D = table;
                 return true;
             }
 
-            if (BlockType == BlockType.Basic)
+            if (BlockType == EnumsDefine.BlockType.Basic)
             {
                 var index = Params.FindIndex(a => a.Id == p.Id);
                 if (index != -1)
@@ -229,20 +229,20 @@ namespace WELRITO.Data
             ID = dbBlock.Id;
             // The cast is unchecked. A value not handled below leaves Params, Table and Table2D
             // all null.
-            BlockType = (BlockType)dbBlock.BlockType;
+            BlockType = (EnumsDefine.BlockType)dbBlock.BlockType;
             AliasCn = dbBlock.AliasCn;
             AliasEn = dbBlock.AliasEn;
             switch (BlockType)
             {
-                case BlockType.Basic:
+                case EnumsDefine.BlockType.Basic:
                     Params = RetrieveBasicParams(dbBlock);
                     break;
                 // OneDimension and T_Table are both stored as a one-dimensional TableParam.
-                case BlockType.OneDimension:
-                case BlockType.T_Table:
+                case EnumsDefine.BlockType.OneDimension:
+                case EnumsDefine.BlockType.T_Table:
                     Table = RetrieveTableParams(dbBlock);
                     break;
-                case BlockType.TwoDimension:
+                case EnumsDefine.BlockType.TwoDimension:
                     Table2D = RetrieveTable2DParams(dbBlock);
                     break;
             }
@@ -257,19 +257,19 @@ namespace WELRITO.Data
 
             BlockId = dbBlock.BlockId;
             ID = dbBlock.Id;
-            BlockType = (BlockType)dbBlock.BlockType;
+            BlockType = (EnumsDefine.BlockType)dbBlock.BlockType;
             AliasCn = dbBlock.AliasCn;
             AliasEn = dbBlock.AliasEn;
             switch (BlockType)
             {
-                case BlockType.Basic:
+                case EnumsDefine.BlockType.Basic:
                     Params = (List<ParamBase>)retrieveDataFactory();
                     break;
-                case BlockType.OneDimension:
-                case BlockType.T_Table:
+                case EnumsDefine.BlockType.OneDimension:
+                case EnumsDefine.BlockType.T_Table:
                     Table = (TableParam)retrieveDataFactory();
                     break;
-                case BlockType.TwoDimension:
+                case EnumsDefine.BlockType.TwoDimension:
                     Table2D = (Table2dParam)retrieveDataFactory();
                     break;
             }
@@ -287,7 +287,7 @@ namespace WELRITO.Data
         private static List<ParamBase> RetrieveBasicParams(DBBlock dbBlock)
         {
             // Returns null rather than throwing when the block is empty or not Basic.
-            if (IsDbBlockNullOrEmpty(dbBlock) || dbBlock.BlockType != (int)BlockType.Basic)
+            if (IsDbBlockNullOrEmpty(dbBlock) || dbBlock.BlockType != (int)EnumsDefine.BlockType.Basic)
             {
                 return null;
             }
@@ -314,7 +314,7 @@ namespace WELRITO.Data
         /// <returns></returns>
         private static TableParam RetrieveTableParams(DBBlock dbBlock)
         {
-            if (IsDbBlockNullOrEmpty(dbBlock) || !new[] { BlockType.OneDimension, BlockType.T_Table }.Contains((BlockType)dbBlock.BlockType))
+            if (IsDbBlockNullOrEmpty(dbBlock) || !new[] { EnumsDefine.BlockType.OneDimension, EnumsDefine.BlockType.T_Table }.Contains((EnumsDefine.BlockType)dbBlock.BlockType))
             {
                 return null;
             }
@@ -345,7 +345,7 @@ namespace WELRITO.Data
         /// <returns></returns>
         private static Table2dParam RetrieveTable2DParams(DBBlock dbBlock)
         {
-            if (IsDbBlockNullOrEmpty(dbBlock) || dbBlock.BlockType != (int)BlockType.TwoDimension)
+            if (IsDbBlockNullOrEmpty(dbBlock) || dbBlock.BlockType != (int)EnumsDefine.BlockType.TwoDimension)
             {
                 return null;
             }
