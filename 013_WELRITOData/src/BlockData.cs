@@ -192,7 +192,7 @@ namespace WELRITO.Data
             }
 
             var table = p as Table2dParam;
-            if (table != null && BlockType == EnumsDefine.BlockType.TwoDimension)
+            if (table != null && BlockType == EnumsDefine.BlockType.TwoDimen)
             {
                 Table2D = table;
                 return true;
@@ -238,11 +238,11 @@ namespace WELRITO.Data
                     Params = RetrieveBasicParams(dbBlock);
                     break;
                 // OneDimension and T_Table are both stored as a one-dimensional TableParam.
-                case EnumsDefine.BlockType.OneDimension:
-                case EnumsDefine.BlockType.T_Table:
+                case EnumsDefine.BlockType.OneDimen:
+                case EnumsDefine.BlockType.FixedOneDimen:
                     Table = RetrieveTableParams(dbBlock);
                     break;
-                case EnumsDefine.BlockType.TwoDimension:
+                case EnumsDefine.BlockType.TwoDimen:
                     Table2D = RetrieveTable2DParams(dbBlock);
                     break;
             }
@@ -265,11 +265,11 @@ namespace WELRITO.Data
                 case EnumsDefine.BlockType.Basic:
                     Params = (List<ParamBase>)retrieveDataFactory();
                     break;
-                case EnumsDefine.BlockType.OneDimension:
-                case EnumsDefine.BlockType.T_Table:
+                case EnumsDefine.BlockType.OneDimen:
+                case EnumsDefine.BlockType.FixedOneDimen:
                     Table = (TableParam)retrieveDataFactory();
                     break;
-                case EnumsDefine.BlockType.TwoDimension:
+                case EnumsDefine.BlockType.TwoDimen:
                     Table2D = (Table2dParam)retrieveDataFactory();
                     break;
             }
@@ -314,7 +314,7 @@ namespace WELRITO.Data
         /// <returns></returns>
         private static TableParam RetrieveTableParams(DBBlock dbBlock)
         {
-            if (IsDbBlockNullOrEmpty(dbBlock) || !new[] { EnumsDefine.BlockType.OneDimension, EnumsDefine.BlockType.T_Table }.Contains((EnumsDefine.BlockType)dbBlock.BlockType))
+            if (IsDbBlockNullOrEmpty(dbBlock) || !new[] { EnumsDefine.BlockType.OneDimen, EnumsDefine.BlockType.FixedOneDimen }.Contains((EnumsDefine.BlockType)dbBlock.BlockType))
             {
                 return null;
             }
@@ -345,7 +345,7 @@ namespace WELRITO.Data
         /// <returns></returns>
         private static Table2dParam RetrieveTable2DParams(DBBlock dbBlock)
         {
-            if (IsDbBlockNullOrEmpty(dbBlock) || dbBlock.BlockType != (int)EnumsDefine.BlockType.TwoDimension)
+            if (IsDbBlockNullOrEmpty(dbBlock) || dbBlock.BlockType != (int)EnumsDefine.BlockType.TwoDimen)
             {
                 return null;
             }

@@ -899,6 +899,14 @@ namespace DBService.Common
             /// </summary>
             [Display("Utf8")]
             Utf8,
+
+            /// <summary>
+            /// Kinds that 013's data model tests for (CommonObject, ParamBase) and the model database
+            /// does not store. Without a Display name they stay out of EnumDatas' lists.
+            /// </summary>
+            String,
+            HexToInt,
+            CUSTOMLIST,
         }
 
         /// <summary>

@@ -989,32 +989,32 @@ namespace WELRITO.Data.BusinessData
 
             switch (dataUnitType)
             {
-                case EnumsDefine.DataUnitType.INT32:
+                case EnumsDefine.DataUnitType.Int:
                     this._min = new CommonObject(Int32.MinValue);
                     this._max = new CommonObject(Int32.MaxValue);
                     this._increase = new CommonObject(1);
                     this.SetUiType(ParamUiType.UiIntType);
                     break;
-                case EnumsDefine.DataUnitType.INT16:
+                case EnumsDefine.DataUnitType.Short:
                     this._min = new CommonObject((int)Int16.MinValue);
                     this._max = new CommonObject((int)Int16.MaxValue);
                     this._increase = new CommonObject(1);
                     this.SetUiType(ParamUiType.UiIntType);
                     break;
-                case EnumsDefine.DataUnitType.INT8:
+                case EnumsDefine.DataUnitType.Char:
                     this._min = new CommonObject((int)SByte.MinValue);
                     this._max = new CommonObject((int)SByte.MaxValue);
                     this._increase = new CommonObject(1);
                     this.SetUiType(ParamUiType.UiIntType);
                     break;
-                case EnumsDefine.DataUnitType.UINT8:
+                case EnumsDefine.DataUnitType.Byte:
                     this._min = new CommonObject(0);
                     this._max = new CommonObject((int)Byte.MaxValue);
                     this._increase = new CommonObject(1);
                     this.SetUiType(ParamUiType.UiIntType);
                     break;
 
-                case EnumsDefine.DataUnitType.UINT32:
+                case EnumsDefine.DataUnitType.Uint:
                     this.SetUiType(ParamUiType.UiUIntType);
                     // Multi-byte UINT16/UINT32 values are edited as hex text. PT3X products use
                     // the fixed-width hex editor.
@@ -1035,7 +1035,7 @@ namespace WELRITO.Data.BusinessData
                     this._max = new CommonObject((UInt32)Int32.MaxValue);
                     this._increase = new CommonObject(1u);
                     break;
-                case EnumsDefine.DataUnitType.UINT16:
+                case EnumsDefine.DataUnitType.Ushort:
                     this.SetUiType(ParamUiType.UiUIntType);
                     if (Len >= 0x02)
                     {
@@ -1052,7 +1052,7 @@ namespace WELRITO.Data.BusinessData
                     this._max = new CommonObject((int)UInt16.MaxValue);
                     this._increase = new CommonObject(1);
                     break;
-                case EnumsDefine.DataUnitType.BIT:
+                case EnumsDefine.DataUnitType.Bit:
                     if (Len <= 1)
                     {
                         this.SetUiType(ParamUiType.UiBoolType);
@@ -1071,13 +1071,13 @@ namespace WELRITO.Data.BusinessData
                     }
                     break;
 
-                case EnumsDefine.DataUnitType.FLOAT:
+                case EnumsDefine.DataUnitType.Float:
                     this.SetUiType(ParamUiType.UiFloatType);
                     this._min = new CommonObject((float)-262140f);
                     this._max = new CommonObject((float)262140f);
                     this._increase = new CommonObject((float)1f);
                     break;
-                case EnumsDefine.DataUnitType.ASCII:
+                case EnumsDefine.DataUnitType.AsciiString:
                 case EnumsDefine.DataUnitType.BCD:
                     this._min = null;
                     this._max = null;
@@ -1277,7 +1277,7 @@ namespace WELRITO.Data.BusinessData
 
             // Runs after ParseRange, so a parameter of Len 2 or more that is not a string or BIT
             // is shown as hex even when its ranges had chosen a list or range type.
-            if (UiType != ParamUiType.UiStringType && Len >= 0x02 && DataUnitType != (int)EnumsDefine.DataUnitType.BIT)
+            if (UiType != ParamUiType.UiStringType && Len >= 0x02 && DataUnitType != (int)EnumsDefine.DataUnitType.Bit)
             {
                 if (productTypeStr == ProductType.PT3X.ToString())
                 {

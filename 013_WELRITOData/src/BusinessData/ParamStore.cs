@@ -235,7 +235,7 @@ namespace WELRITO.Data.BusinessData
                 {
                     // Only the first STRUCTURE parameter of each file is searched. A match returns
                     // a new ParamBase built from the child member, not the member itself.
-                    var p = pf.Params.FirstOrDefault(x => x.ParamDataUnitType == EnumsDefine.DataUnitType.STRUCTURE);
+                    var p = pf.Params.FirstOrDefault(x => x.ParamDataUnitType == EnumsDefine.DataUnitType.Union);
 
                     if (p != null && p.ChildMembers != null)
                     {

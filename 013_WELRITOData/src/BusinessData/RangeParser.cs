@@ -219,7 +219,7 @@ namespace WELRITO.Data.BusinessData
             // When the raw span holds no whole step, the UI step falls back to 1.
             if (rangeOfRaw == null || Convert.ToInt64(rangeOfRaw.Value) == 0)
             {
-                uiData.Increase = CommonObject.CreateIntObejct(DataUnitType.INT8U, "1");
+                uiData.Increase = CommonObject.CreateIntObejct(DataUnitType.Byte, "1");
                 return;
             }
 

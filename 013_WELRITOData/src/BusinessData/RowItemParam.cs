@@ -300,7 +300,7 @@ namespace WELRITO.Data.BusinessData
                     var ranges = param?.IncreaseRangeDatas?.Ranges.FirstOrDefault();
                     if (ranges != null)
                     {
-                        ranges.RamData.Increase = CommonObject.CreateIntObejct(DBService.Common.EnumsDefine.DataUnitType.FloatingPoint, "12500");
+                        ranges.RamData.Increase = CommonObject.CreateIntObejct(DBService.Common.EnumsDefine.DataUnitType.Float, "12500");
                         ranges.UiData.Increase = CommonObject.CreateDoubleObject(0.0125);
                     }
                     paramBases.Add(param);

@@ -56,14 +56,14 @@ namespace WELRITO.Data.DBConfigService
 
                 if ("Bit" == DBService.Common.EnumDatas.DataUnitTypes[param.DataUnitType])//Bit区单独处理
                 {
-                    if (param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Header
-                        || param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Single)
+                    if (param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.Start
+                        || param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.Nortmal)
                         bitLen += param.Len;
 
                     // A Tailer closes a bit group, and the group's bits become whole bytes at that
                     // point. Example: Header 3 + Single 2 + Tailer 3 = 8 bits, so defLen grows by
                     // 1. Any other BitFlag adds nothing.
-                    if (param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Tailer)
+                    if (param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.End)
                     {
                         bitLen += param.Len;
                         defLen += bitLen / 8;
@@ -94,13 +94,13 @@ namespace WELRITO.Data.DBConfigService
 
                 if ("Bit" == DBService.Common.EnumDatas.DataUnitTypes[param.DataUnitType])//Bit区单独处理
                 {
-                    if (param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Header
-                        || param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Single)
+                    if (param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.Start
+                        || param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.Nortmal)
                         bitOffset += param.Len;
 
                     // The Tailer's own Len is not added here because the offset restarts at 0 for
                     // the next group.
-                    if (param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Tailer)
+                    if (param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.End)
                         bitOffset = 0;
                 }
             }
@@ -126,11 +126,11 @@ namespace WELRITO.Data.DBConfigService
 
                 if ("Bit" == DBService.Common.EnumDatas.DataUnitTypes[param.DataUnitType])//Bit区单独处理
                 {
-                    if (param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Header
-                        || param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Single)
+                    if (param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.Start
+                        || param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.Nortmal)
                         bitLen += param.Len;
 
-                    if (param.BitFlag == (int)DBService.Common.EnumDatas.EBitField.Tailer)
+                    if (param.BitFlag == (int)DBService.Common.EnumsDefine.BitFlag.End)
                     {
                         bitLen += param.Len;
                         // bitFieldLen is the byte size of the whole group that holds the target.

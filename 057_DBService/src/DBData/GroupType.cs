@@ -27,6 +27,13 @@ namespace DBService.DBData
 		/// 双击弹出组 + 表显示组
 		/// </summary>
 		[Display("双击弹出组 + 表显示组")]
-		TablePopupColoum//一组双击组下面必须只有一个TableColoum组
+		TablePopupColoum,//一组双击组下面必须只有一个TableColoum组
+		/// <summary>
+		/// Groups whose parameters count as the parent's own (013 UiPageExtension.GetParamBase).
+		/// Without a Display name they stay out of EnumDatas.GroupTypes.
+		/// </summary>
+		Param,
+		SpecialParam,
+		TitleParam
 	}
 }
