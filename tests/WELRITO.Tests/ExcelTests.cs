@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using WELRITO.FileDataDefine;
+using WELRITO.FileDataReadService;
+using WELRITO.FileInformationReadService;
+using WELRITO.Plug.Excle.IService;
+using WELRITO.Plug.Excle.Service;
+using SheetType = WELRITO.Plug.Excle.IService.SheetType;
+using Table = WELRITO.Plug.Excle.IService.Table;
+using Xunit;
+
+namespace WELRITO.Tests
+{
+    public class ExcelTests
+    {
+        private static string TempDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "welrito-excel-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void ExcleServiceImportThenExportKeepsTheSheets()
+        {
+            var dir = TempDir();
+            var source = Path.Combine(dir, "source.xlsx");
+            var workbook = new XSSFWorkbook();
+            var basic = workbook.CreateSheet("Basic");
+            basic.CreateRow(0).CreateCell(0).SetCellValue("Radio");
+            var name = basic.CreateRow(1);
+            name.CreateCell(0).SetCellValue("Name");
+            name.CreateCell(1).SetCellValue("R1");
+            var channels = workbook.CreateSheet("Channels");
+            string[][] cells = { new[] { "No", "Freq", "Power" }, new[] { "1", "400.125", "High" }, new[] { "2", "410.5", "Low" } };
+            for (var i = 0; i < cells.Length; i++)
+            {
+                var row = channels.CreateRow(i);
+                for (var j = 0; j < cells[i].Length; j++) row.CreateCell(j).SetCellValue(cells[i][j]);
+            }
+            using (var fs = File.Create(source)) workbook.Write(fs);
+
+            var service = new ExcleService();
+            var imported = service.Import(source);
+            var copy = Path.Combine(dir, "copy.xls");
+            service.Export(imported, copy);
+            var again = service.Import(copy);
+
+            Assert.Equal(new[] { "Basic", "Channels" }, again.Select(x => x.Name).ToArray());
+            Assert.Equal(new[] { SheetType.Normal, SheetType.Table }, again.Select(x => x.SheetType).ToArray());
+            var group = ((Groups)again[0].SheetData).GroupList.Single();
+            Assert.Equal("Radio", group.Name);
+            Assert.Equal("R1", group.ParamInfos.Single(x => x.Name == "Name").Value);
+            var table = (Table)again[1].SheetData;
+            Assert.Equal(2, table.RowItems.Count);
+            Assert.Equal("410.5", table.RowItems[1].Single(x => x.Name == "Freq").Value);
+        }
+    
+        private static void AddRows(IWorkbook workbook, string sheetName, params string[][] rows)
+        {
+            var sheet = workbook.CreateSheet(sheetName);
+            for (var i = 0; i < rows.Length; i++)
+            {
+                if (rows[i] == null) continue;
+                var row = sheet.CreateRow(i);
+                for (var j = 0; j < rows[i].Length; j++) row.CreateCell(j).SetCellValue(rows[i][j]);
+            }
+        }
+
+        /// <summary>A second generation workbook in Chinese: terminal sheet with version, a parameter sheet and a numbered table.</summary>
+        private static string SecondGenerationFile(string dir)
+        {
+            var path = Path.Combine(dir, "old.xlsx");
+            var workbook = new XSSFWorkbook();
+            AddRows(workbook, "终端信息", new[] { "终端序列号", "M1" }, new[] { "语言", "zh-CN" }, new[] { "版本", "V2.0.09.000" });
+            AddRows(workbook, "基本", new[] { "显示" }, new[] { "背光", "开" }, new[] { "音量", "5" });
+            AddRows(workbook, "信道", new[] { "序号", "频率", "功率" }, new[] { "1", "400.125", "高" }, new[] { "2", "410.5", "低" });
+            using (var fs = File.Create(path)) workbook.Write(fs);
+            return path;
+        }
+
+        [Fact]
+        public void OldFileIsRecognisedAndReadWithItsValues()
+        {
+            var path = SecondGenerationFile(TempDir());
+
+            IList<ISheet> sheets = null;
+            var information = FileInformationReadServer.Instance.GetFileInformation(path, ref sheets);
+            Assert.Equal(FileGenerationType.SecondGeneration, information.GenerationType);
+            Assert.Equal("V2.0.09.000", information.Version);
+
+            var data = FileDataReadServer.Instance.GetFileData(path, sheets, information);
+            Assert.Equal("M1", data.ModelNumber);
+            var group = data.Groups.Single(x => x.Alias == "显示");
+            Assert.Equal("5", group.Params.Single(x => x.Alias == "音量").DisplayValue);
+            var table = data.Tables.Single(x => x.Alias == "信道");
+            Assert.Equal(new[] { "频率", "功率" }, table.ColumnNames.ToArray());
+            Assert.Equal("410.5", table.Rows[1][0].DisplayValue);
+        }
+    }
+}
