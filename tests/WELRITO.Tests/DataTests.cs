@@ -42,14 +42,14 @@ namespace WELRITO.Tests
             Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
         }
 
-        /// <summary>An AP file with two rows for file 201.</summary>
-        private static List<ParamStore> ParseApFile()
+        /// <summary>An AP file with two rows for file 201; the second row's param id is given.</summary>
+        private static List<ParamStore> ParseApFile(int secondRowParamId = 1001)
         {
             var path = Path.Combine(Path.GetTempPath(), "ap-" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(path,
                 "<APXmlData><dblist id=\"201\">" +
                 "<dbparams><dbparam id=\"1001\" value=\"9\" /><dbparam id=\"1002\" value=\"0\" /></dbparams>" +
-                "<dbparams><dbparam id=\"1001\" value=\"3\" /></dbparams>" +
+                "<dbparams><dbparam id=\"" + secondRowParamId + "\" value=\"3\" /></dbparams>" +
                 "</dblist></APXmlData>");
             return DataParserService.Instance.ParseAPFile(path);
         }
@@ -67,6 +67,8 @@ namespace WELRITO.Tests
             Assert.Equal(new[] { "9", "3" }, table.RowParams.Select(r => r.GetParamByParamId(1001).Value));
             // A param the row does not name keeps its default.
             Assert.Equal(new[] { "0", "1" }, table.RowParams.Select(r => r.GetParamByParamId(1002).Value));
+            // A param id the block does not hold discards the whole file.
+            Assert.Empty(ParseApFile(secondRowParamId: 4711));
         }
 
         [Fact]
