@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using WELRITO.Archives;
+using DBService.Common;
+using Mono.Data.Sqlite;
+using WELRITO.Data.BusinessData;
+using WELRITO.DataBaseService;
+using WELRITO.DataManager;
+using Xunit;
+
+namespace WELRITO.Tests
+{
+    /// <summary>
+    /// WELRITO.DataManager: templates on disk and their header list.
+    /// </summary>
+    public class DataManagerTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "dm-" + Guid.NewGuid().ToString("N"));
+
+        public DataManagerTests()
+        {
+            Directory.CreateDirectory(_folder);
+            FileManager.FileManagerDirectory = _folder;
+            DataCenter.Instance.TemplateHeaderFiles.Clear();
+        }
+
+        public void Dispose()
+        {
+            DataCenter.Instance.TemplateHeaderFiles.Clear();
+            FileManager.FileManagerDirectory = null;
+            Directory.Delete(_folder, true);
+        }
+
+        private static void Insert(SqliteConnection connection, string table, object row)
+        {
+            var fields = row.GetType().GetProperties();
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
+                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
+                    string.Join(", ", fields.Select(f => "@" + f.Name)));
+                foreach (var field in fields)
+                {
+                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// A model database with one file holding one basic block (101) of two byte params and a ushort
+        /// (a block fills whole 4-byte words).
+        /// </summary>
+        private string MakeDatabase()
+        {
+            var path = Path.Combine(_folder, "model.sdf");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql"));
+                    command.ExecuteNonQuery();
+                }
+                Insert(connection, "db_version", new { dbversion_id = 1, is_current = 1, rcdb_version = "V4.0.00.000" });
+                Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = 1 });
+                Insert(connection, "file", new { file_id = 1, id = 21, name = "Basic", file_type = 0, fileexport_type = 0, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Audio", alias_cn = "音频", block_type = 0, x_length = 1, default_count = 1 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
+                Insert(connection, "param", new { param_id = 1, id = 1001, alias_en = "Volume", alias_cn = "音量", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Byte, default_value_en = "5", default_value_cn = "5" });
+                Insert(connection, "param", new { param_id = 2, id = 1002, alias_en = "Squelch", alias_cn = "静噪", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Byte, default_value_en = "1", default_value_cn = "1" });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 1, index = 0 });
+                Insert(connection, "param", new { param_id = 3, id = 1003, alias_en = "Timer", alias_cn = "定时", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "300", default_value_cn = "300" });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 2, index = 1 });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 3, index = 2 });
+            }
+            return path;
+        }
+
+        private TemplateBase CreateTemplate()
+        {
+            DataBaseAdapter.SetDataBasePath(MakeDatabase());
+            var load = DataBaseAdapter.Instance.Load();
+            Assert.True(load.IsLoadSuccess, string.Join("; ", load.ExceptionDetails));
+            TemplateFactory.Instance.LoadRCDBFiles();
+            return TemplateFactory.Instance.CreateDefaultTemplate("AB-12", TemplateOperatePermission.All);
+        }
+
+        [Fact]
+        public void TemplateFactoryMakesTemplateWhoseBlocksFindBlockDataGives()
+        {
+            var template = CreateTemplate();
+
+            var store = Assert.Single(template.ParamStores);
+            Assert.Equal("21", store.Key);
+            var block = BlockDataFactory.Instance.FindBlockData(101, template);
+            Assert.Equal(new[] { "Volume", "Squelch", "Timer" }, block.Params.Select(p => p.AliasEn));
+            Assert.Equal(new[] { "5", "1", "300" }, block.Params.Select(p => p.Value));
+            // The block data is the template's own: an edit through it is an edit of the template.
+            block.Params[0].Value = "9";
+            Assert.Equal("9", store.ProductFiles.Single().FindParamById(1001).Value);
+            // A copy is asked for with the third argument; a block the template lacks gives null.
+            Assert.NotSame(block.Params[0], BlockDataFactory.Instance.FindBlockData(101, template, true).Params[0]);
+            Assert.Null(BlockDataFactory.Instance.FindBlockData(102, template));
+        }
+
+        /// <summary>
+        /// A template saved as .tpl (header plus one .hps of RCDB files per store) opens again with
+        /// its edited values.
+        /// </summary>
+        [Fact]
+        public void TemplateFileSavedOpensWithItsValues()
+        {
+            var template = CreateTemplate();
+            template.Name = "Beta";
+            BlockDataFactory.Instance.FindBlockData(101, template).Params[2].Value = "120";
+
+            Assert.True(TemplateFile.Save(template));
+            var opened = TemplateFile.Load(template.Guid, TemplateOperatePermission.NB);
+
+            Assert.Equal("Beta", opened.Name);
+            Assert.Equal(TemplateOperatePermission.NB, opened.OperatePermission);
+            Assert.Equal(new[] { "5", "1", "120" }, BlockDataFactory.Instance.FindBlockData(101, opened).Params.Select(p => p.Value));
+        }
+
+        [Fact]
+        public void TemplateHeaderFileIsWrittenAndReadBack()
+        {
+            var template = new TemplateBase { Name = "Alpha", Description = "first" };
+            Assert.True(TemplateFile.Save(template));
+            DataCenter.Instance.AddTemplateHeaderFile(template.SimpleClone());
+            Assert.True(TemplateHeaderFile.IntialHeaderXML());
+            Assert.False(TemplateHeaderFile.IsNeedInitialHeaderXML());
+
+            // Read back the way the start (017 FileStarter) reads the header XML.
+            List<TemplateBase> cached;
+            using (var fs = File.OpenRead(FileManager.TemplateHeaderXmlPath))
+            {
+                cached = (List<TemplateBase>)new XmlSerializer(typeof(List<TemplateBase>)).Deserialize(fs);
+            }
+            Assert.Equal(template.Guid, cached.Single().Guid);
+
+            var header = TemplateHeaderFile.LoadAllHeaders().Single();
+            Assert.Equal(template.Guid, header.Guid);
+            Assert.Equal("Alpha", header.Name);
+
+            // A template file gone from disk puts the header list out of step.
+            Assert.True(TemplateFile.Delete(template));
+            Assert.True(TemplateHeaderFile.IsNeedInitialHeaderXML());
+        }
+    }
+}
+
