@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DotNet.Log4Net.LogBuilder;
+using GenFile;
+using Rcdb2CLR;
+using UtilityHelper;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DataParseService;
 using WELRITO.Data.ProductDataService;
@@ -10,9 +13,10 @@ using WELRITO.DataBaseService;
 namespace WELRITO.DataManager
 {
     /// <summary>
-    /// Makes new templates from the model database. The default parameter stores (one per
-    /// database file with blocks, keyed by the file id) are built once per language by
-    /// LoadRCDBFiles, and each new template gets deep copies of them.
+    /// Makes new templates from the model database. LoadRCDBFiles makes the default RCDB file of
+    /// every database file with blocks (GenFile's MakeRcdb: the database's defaults, tables with
+    /// their default rows) and parses it into a default parameter store keyed by the file id; this
+    /// runs once per language. Each new template gets deep copies of those stores.
     /// </summary>
     public class TemplateFactory
     {
@@ -44,7 +48,8 @@ namespace WELRITO.DataManager
 
         /// <summary>
         /// Rebuilds the default parameter stores from the loaded model database. Their texts
-        /// follow the current language, so this runs again after a language switch.
+        /// follow the current language, so this runs again after a language switch. A file whose
+        /// RCDB file cannot be made is logged and left out.
         /// </summary>
         public void LoadRCDBFiles()
         {
@@ -61,7 +66,13 @@ namespace WELRITO.DataManager
                     {
                         store.RcdbVersion = rcdbVersion;
                     }
-                    store.ProductFiles.Add(new ProductFile(dbFile));
+                    var productFile = LoadDefaultRCDBFile(dbFile);
+                    if (productFile == null)
+                    {
+                        Logger.Error("LoadRCDBFiles: no default RCDB file for file " + dbFile.Id);
+                        continue;
+                    }
+                    store.ProductFiles.Add(productFile);
                     stores.Add(store);
                 }
                 DataParserService.Instance.UpdateTable2DLinkData(stores.SelectMany(x => x.ProductFiles).ToList(), true);
@@ -77,6 +88,22 @@ namespace WELRITO.DataManager
                 _defaultParamStores = stores;
                 old?.ForEach(x => x.Dispose());
             }
+        }
+
+        private static ProductFile LoadDefaultRCDBFile(DBService.DBData.DBFile dbFile)
+        {
+            var data = new byte[128];
+            var size = 0;
+            if (!new MakeRcdb().CreateFile(dbFile, ref data, ref size, UserTypeId.RCPS, null))
+            {
+                return null;
+            }
+            var rcdb = new Rcdb2();
+            if (rcdb.LoadRcdb(data) != 0)
+            {
+                return null;
+            }
+            return DataParserService.Instance.ParseRcdb(rcdb);
         }
 
         public TemplateBase CreateTemplate(string modelNumber)

@@ -51,8 +51,9 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
-        /// A model database with one file holding one basic block (101) of two byte params and a ushort
-        /// (a block fills whole 4-byte words).
+        /// A model database with a file holding one basic block (101) of two byte params and a ushort
+        /// (a block fills whole 4-byte words), and a file holding a one-dimensional table block (102)
+        /// of two ushort params, one row by default.
         /// </summary>
         private string MakeDatabase()
         {
@@ -77,6 +78,14 @@ namespace WELRITO.Tests
                 Insert(connection, "param", new { param_id = 3, id = 1003, alias_en = "Timer", alias_cn = "定时", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "300", default_value_cn = "300" });
                 Insert(connection, "block_param_link", new { block_id = 1, param_id = 2, index = 1 });
                 Insert(connection, "block_param_link", new { block_id = 1, param_id = 3, index = 2 });
+                Insert(connection, "file", new { file_id = 2, id = 22, name = "Channels", file_type = 0, fileexport_type = 0, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 2, index = 1 });
+                Insert(connection, "block", new { block_id = 2, id = 102, alias_en = "Channel", alias_cn = "信道", block_type = 1, x_length = 3, default_count = 1 });
+                Insert(connection, "file_block_link", new { file_id = 2, block_id = 2, index = 0 });
+                Insert(connection, "param", new { param_id = 4, id = 2001, alias_en = "Rx", alias_cn = "接收", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "258", default_value_cn = "258" });
+                Insert(connection, "param", new { param_id = 5, id = 2002, alias_en = "Tx", alias_cn = "发射", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "3", default_value_cn = "3" });
+                Insert(connection, "block_param_link", new { block_id = 2, param_id = 4, index = 0 });
+                Insert(connection, "block_param_link", new { block_id = 2, param_id = 5, index = 1 });
             }
             return path;
         }
@@ -95,8 +104,8 @@ namespace WELRITO.Tests
         {
             var template = CreateTemplate();
 
-            var store = Assert.Single(template.ParamStores);
-            Assert.Equal("21", store.Key);
+            Assert.Equal(new[] { "21", "22" }, template.ParamStores.Select(x => x.Key));
+            var store = template.ParamStores[0];
             var block = BlockDataFactory.Instance.FindBlockData(101, template);
             Assert.Equal(new[] { "Volume", "Squelch", "Timer" }, block.Params.Select(p => p.AliasEn));
             Assert.Equal(new[] { "5", "1", "300" }, block.Params.Select(p => p.Value));
@@ -105,7 +114,11 @@ namespace WELRITO.Tests
             Assert.Equal("9", store.ProductFiles.Single().FindParamById(1001).Value);
             // A copy is asked for with the third argument; a block the template lacks gives null.
             Assert.NotSame(block.Params[0], BlockDataFactory.Instance.FindBlockData(101, template, true).Params[0]);
-            Assert.Null(BlockDataFactory.Instance.FindBlockData(102, template));
+            Assert.Null(BlockDataFactory.Instance.FindBlockData(103, template));
+
+            var table = BlockDataFactory.Instance.FindBlockData(102, template).Table;
+            Assert.Same(template.ParamStores[1].ProductFiles.Single().Tables.Single(), table);
+            Assert.Equal(new[] { "258", "3" }, table.RowParams.Single().GetParamList().Select(p => p.Value));
         }
 
         /// <summary>
