@@ -86,12 +86,19 @@ namespace WELRITO.Tests
                 Insert(connection, "param", new { param_id = 5, id = 2002, alias_en = "Tx", alias_cn = "发射", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "3", default_value_cn = "3" });
                 Insert(connection, "block_param_link", new { block_id = 2, param_id = 4, index = 0 });
                 Insert(connection, "block_param_link", new { block_id = 2, param_id = 5, index = 1 });
+                // Model numbers starting "AB" give Volume (1001) the default 7.
+                Insert(connection, "model_number_type_rule", new { Id = 1, RuleType = 0, ModelRuleType = 0 });
+                Insert(connection, "model_number_main_group", new { model_number_main_group_id = 1, model_number_group_id = 1, start_index = 1, length = 2, value = "AB" });
+                Insert(connection, "model_number_default_group_link", new { model_number_default_group_link_id = 1, model_number_group_id = 1, param_id = 1, default_cn = "7", default_en = "7" });
             }
             return path;
         }
 
         private TemplateBase CreateTemplate()
         {
+            // The model-number rule (read from the program folder): two columns of two characters.
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
+                "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
             DataBaseAdapter.SetDataBasePath(MakeDatabase());
             var load = DataBaseAdapter.Instance.Load();
             Assert.True(load.IsLoadSuccess, string.Join("; ", load.ExceptionDetails));
@@ -119,6 +126,10 @@ namespace WELRITO.Tests
             var table = BlockDataFactory.Instance.FindBlockData(102, template).Table;
             Assert.Same(template.ParamStores[1].ProductFiles.Single().Tables.Single(), table);
             Assert.Equal(new[] { "258", "3" }, table.RowParams.Single().GetParamList().Select(p => p.Value));
+
+            // The model number's rule gives a new template the model number's default.
+            ModelNumberAdapter.Instance.ApplyModelNumberRule(template, true);
+            Assert.Equal("7", block.Params[0].Value);
         }
 
         /// <summary>
