@@ -9,6 +9,7 @@ using Mono.Data.Sqlite;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
+using WELRITO.LanguageLib;
 using Xunit;
 
 namespace WELRITO.Tests
@@ -175,6 +176,31 @@ namespace WELRITO.Tests
             // A template file gone from disk puts the header list out of step.
             Assert.True(TemplateFile.Delete(template));
             Assert.True(TemplateHeaderFile.IsNeedInitialHeaderXML());
+        }
+
+        /// <summary>
+        /// The language library's name of a param replaces the database's (017 ExcelStarter hangs
+        /// Thranslate on ParamBase.TranslateEvent); a param the library lacks keeps its names.
+        /// </summary>
+        [Fact]
+        public void TranslateFactoryPutsTheLanguageLibraryNamesOnParams()
+        {
+            var entry = new CommonData { OnlyId = 4711, IdentifyId = "4711", NameCnCom = "音量", NameEnCom = "Volume" };
+            ExcelReader.Instance.ParamCollection.Add(entry);
+            try
+            {
+                var param = new ParamBase { Id = 4711, AliasCn = "音", AliasEn = "Vol" };
+                var other = new ParamBase { Id = 4712, AliasCn = "静", AliasEn = "Sq" };
+                TranslateFactory.Instance.Thranslate(param, 0);
+                TranslateFactory.Instance.Thranslate(other, 0);
+
+                Assert.Equal(new[] { "音量", "Volume" }, new[] { param.AliasCn, param.AliasEn });
+                Assert.Equal(new[] { "静", "Sq" }, new[] { other.AliasCn, other.AliasEn });
+            }
+            finally
+            {
+                ExcelReader.Instance.ParamCollection.Remove(entry);
+            }
         }
     }
 }
