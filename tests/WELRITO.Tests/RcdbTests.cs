@@ -1,9 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using CLIWrapperHfcRcdb;
-using DBService.DBData;
-using GenFile;
+using Mono.Data.Sqlite;
 using Rcdb2CLR;
-using UtilityHelper;
-using static DBService.Common.EnumsDefine;
+using WELRITO.Data;
+using WELRITO.Data.BusinessData;
+using WELRITO.Data.DataConvertService;
+using WELRITO.Data.DataParseService;
+using WELRITO.Data.ProductDataService;
+using WELRITO.DataBaseService;
 using Xunit;
 
 namespace WELRITO.Tests
@@ -52,46 +59,65 @@ namespace WELRITO.Tests
             return data;
         }
 
-        private static DBBlock Block(int id, int blockType, int xLength, params DBParam[] dbParams)
-        {
-            var block = new DBBlock { Id = id, Index = id, BlockType = blockType, XLength = xLength, DefaultDataCount = 1, AliasEn = "Block" + id };
-            foreach (var dbParam in dbParams) block.Params.Add(dbParam);
-            return block;
-        }
-
-        private static DBParam Param(int id, DataUnitType type, string value)
-        {
-            return new DBParam { Id = id, Index = id, DataUnitType = (int)type, Len = 1, DefaultValueEn = value };
-        }
-
+        /// <summary>
+        /// The radio's write and read paths through 013: a param store (basic file 201, table file
+        /// 202) made into RCDB regions by ConvertToRcdbs (GenFile's MakeRcdb, then Rcdb2's edits),
+        /// carried as bytes, loaded by Rcdb2.LoadRcdb and parsed by ParseRcdbList.
+        /// </summary>
         [Fact]
-        public void GenFileMakesFilesThatLoadBackWithTheirDefaults()
+        public void ParamStoreWrittenAsRcdbParsesBackToTheSameValues()
         {
-            var basicFile = new DBFile { Id = 21 };
-            basicFile.Blocks.Add(Block(100, 0, 1, Param(1, DataUnitType.Byte, "7"), Param(2, DataUnitType.Byte, "9"), Param(3, DataUnitType.Ushort, "513")));
-            basicFile.Blocks.Add(Block(101, 0, 1, Param(4, DataUnitType.Int, "-2")));
-            byte[] data = new byte[128];
-            int size = 0;
-            Assert.True(new MakeRcdb().CreateFile(basicFile, ref data, ref size, UserTypeId.RCPS, null));
+            var path = Path.Combine(Path.GetTempPath(), "rcdb-" + Guid.NewGuid().ToString("N") + ".sdf");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql")) +
+                        "INSERT INTO db_version (dbversion_id, is_current, rcdb_version) VALUES (1, 1, 'V4.0.00.000');" +
+                        "INSERT INTO product (product_id, id, nameEn, type) VALUES (1, 301, 'Radio', 1);" +
+                        "INSERT INTO product_file_link (product_id, file_id, \"index\") VALUES (1, 1, 0), (1, 2, 1);" +
+                        "INSERT INTO file (file_id, id, name, visible) VALUES (1, 201, 'Basic', 1), (2, 202, 'Table', 1);" +
+                        "INSERT INTO block (block_id, id, alias_en, alias_cn, block_type, x_length, default_count) VALUES (1, 101, 'Basic', '基本', 0, 1, 1), (2, 102, 'Channel', '信道', 1, 4, 1);" +
+                        "INSERT INTO file_block_link (file_id, block_id, \"index\") VALUES (1, 1, 0), (2, 2, 0);" +
+                        "INSERT INTO param (param_id, id, alias_en, alias_cn, len, data_unit_type, default_value_en, default_value_cn) VALUES " +
+                        "(1, 1001, 'Volume', '音量', 1, 5, '5', '5'), (2, 1002, 'Squelch', '静噪', 1, 5, '1', '1'), (3, 1003, 'Timer', '定时', 1, 6, '300', '300'), " +
+                        "(4, 1004, 'Rx', '收', 1, 6, '1', '1'), (5, 1005, 'Tx', '发', 1, 6, '2', '2');" +
+                        "INSERT INTO block_param_link (block_id, param_id, \"index\") VALUES (1, 1, 0), (1, 2, 1), (1, 3, 2), (2, 4, 0), (2, 5, 1);";
+                    command.ExecuteNonQuery();
+                }
+            }
+            DataBaseAdapter.SetDataBasePath(path);
+            var load = DataBaseAdapter.Instance.Load();
+            Assert.True(load.IsLoadSuccess, string.Join("; ", load.ExceptionDetails));
 
-            var rcdb = new Rcdb2();
-            Assert.Equal(0, rcdb.LoadRcdb(data));
-            Assert.Equal(21, rcdb.GetRegionID());
-            Assert.Equal(0, rcdb.GetBlockType(100));
-            Assert.Equal(4, rcdb.GetBlockData(100, ref data));
-            Assert.Equal(new byte[] { 7, 9, 1, 2 }, data);
-            Assert.Equal(4, rcdb.GetBlockData(101, ref data));
-            Assert.Equal(new byte[] { 0xFE, 0xFF, 0xFF, 0xFF }, data);
+            var store = new ParamStore { Key = "Radio" };
+            var basic = new ProductFile(DataBaseAdapter.Instance.FindFile(201));
+            basic.Params.Find(p => p.Id == 1001).Value = "9";
+            basic.Params.Find(p => p.Id == 1003).Value = "4660";
+            var table = new ProductFile(DataBaseAdapter.Instance.FindFile(202));
+            var rows = Assert.Single(table.Tables);
+            rows.DeleteAllRows();
+            for (int i = 0; i < 3; i++)
+                rows.AddEmptyRow().GetParamByParamId(1005).Value = (100 + i).ToString();
+            store.ProductFiles.Add(basic);
+            store.ProductFiles.Add(table);
+            var keys = new List<ParamStoreKey> { new ParamStoreKey { Key = "Radio" } };
 
-            var tableFile = new DBFile { Id = 22 };
-            tableFile.Blocks.Add(Block(200, 1, 3, Param(5, DataUnitType.Ushort, "258"), Param(6, DataUnitType.Ushort, "3")));
-            Assert.True(new MakeRcdb().CreateFile(tableFile, ref data, ref size, UserTypeId.RCPS, null));
-            Assert.Equal(0, rcdb.LoadRcdb(data));
-            Assert.Equal(1, rcdb.GetBlockType(200));
-            Assert.Equal(3, rcdb.GetBlockMaxIeCount(200));
-            Assert.Equal(1, rcdb.GetBlockIeCount(200));
-            rcdb.GetBlockIeData(200, 0, ref data);
-            Assert.Equal(new byte[] { 2, 1, 3, 0 }, data);
+            var read = ParamDataConverter.ConvertToRcdbs(new List<ParamStore> { store }, keys).Select(rcdb =>
+            {
+                byte[] bytes = null;
+                Assert.True(rcdb.Serialize(ref bytes) > 0);
+                var loaded = new Rcdb2();
+                Assert.Equal(0, loaded.LoadRcdb(bytes));
+                return loaded;
+            }).ToList();
+            int warning = 0;
+            var parsed = DataParserService.Instance.ParseRcdbList(read, keys, key => new List<int> { 201, 202 }, (name, key) => new ParamStore { Key = key }, ref warning);
+
+            var files = Assert.Single(parsed).ProductFiles;
+            Assert.Equal(new[] { "9", "1", "4660" }, new[] { 1001, 1002, 1003 }.Select(id => files[0].Params.Find(p => p.Id == id).Value));
+            Assert.Equal(new[] { "1:100", "1:101", "1:102" }, Assert.Single(files[1].Tables).RowParams.Select(r => r.GetParamByParamId(1004).Value + ":" + r.GetParamByParamId(1005).Value));
         }
 
         [Fact]
