@@ -384,7 +384,8 @@ public static unsafe class Module1
     /// <summary>Deletes count IEs of OE oe from ie on; returns count.</summary>
     public static int RCDB_DeleteNode(byte* region, int blockId, int oe, int ie, int count)
     {
-        return Remove(region, Node(region, blockId, -1, -1), Node(region, blockId, oe, -1), ie, count);
+        byte* oeNode = Node(region, blockId, oe, -1);
+        return oeNode == null ? -1 : Remove(region, Node(region, blockId, -1, -1), oeNode, ie, count);
     }
 
     /// <summary>
@@ -417,7 +418,8 @@ public static unsafe class Module1
     /// <summary>Adds count records from data to OE oe at index.</summary>
     public static int RCDB_AddOneNode(byte* region, byte* data, int blockId, int oe, int index, int count)
     {
-        return Insert(region, Node(region, blockId, -1, -1), Node(region, blockId, oe, -1), index, count, data);
+        byte* oeNode = Node(region, blockId, oe, -1);
+        return oeNode == null ? -1 : Insert(region, Node(region, blockId, -1, -1), oeNode, index, count, data);
     }
 
     private static int Field(byte* node, int field) => node == null ? -1 : Rcdb.Rd(node + field);
