@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using G2CPS.DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DotNet.Log4Net.LogBuilder;
 
 namespace WELRITO.Data.BusinessData
@@ -219,7 +219,7 @@ namespace WELRITO.Data.BusinessData
             // When the raw span holds no whole step, the UI step falls back to 1.
             if (rangeOfRaw == null || Convert.ToInt64(rangeOfRaw.Value) == 0)
             {
-                uiData.Increase = CommonObject.CreateIntObejct(DataUnitType.INT8U, "1");
+                uiData.Increase = CommonObject.CreateIntObejct(DataUnitType.Byte, "1");
                 return;
             }
 
