@@ -12,7 +12,6 @@ namespace WELRITO.DataMapService
     using DotNet.Language;
     using DotNet.Log4Net.LogBuilder;
     using Data.BusinessData;
-    using TemplateType = Data.BusinessData.TemplateType;
     using Data.ProductDataService;
 
     /// <summary>

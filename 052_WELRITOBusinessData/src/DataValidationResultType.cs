@@ -78,6 +78,11 @@ namespace WELRITO.BusinessData
         /// <summary>
         /// 导入文件的有限制的参数
         /// </summary>
-        ImportRestriction = 14
+        ImportRestriction = 14,
+
+        /// <summary>
+        /// 表格没有表头
+        /// </summary>
+        NoTableHeadeDemines = 15
     }
 }

@@ -17,7 +17,7 @@ namespace WELRITO.DataMapService.Extensions
         public static void MapBusinessDataIds(this FileBusinessData data,TemplateType templateType)
         {
             if (data == null) return;
-            var languageType = LanguageType.None;
+            var languageType = LanguageType.English;
             if ("zh-CN"==data.TerminalData.Language)
             {
                 languageType = LanguageType.Chinese;
