@@ -12,14 +12,14 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DataConvertService;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using EncryptService;
 using WELRITO.Service.DeviceService;
 using Rcdb2CLR;
 using WELRITO.Data.DataParseService;
 using DotNet.Log4Net.LogBuilder;
 using DotNet.Utility;
-using G2CPS.DBService.DBData;
+using DBService.DBData;
 
 
 namespace WELRITO.Service.AppService
@@ -357,7 +357,7 @@ namespace WELRITO.Service.AppService
                 
                 int failedTotalCount = 0;
                 List<ParamStoreKey> keysList = ProductManager.Instance.AllKeys.FindAll(x => { return (x.ProductType == (int)productType) && (x.IsNBFile == true); });
-                List<ParamStore> paramStoreList = DataParserService.Instance.ParseRcdbList(rcdbs,keysList, ProductManager.Instance.GetFileIds, ParamStoreFactory.CreateParamStore, out failedTotalCount);
+                List<ParamStore> paramStoreList = DataParserService.Instance.ParseRcdbList(rcdbs,keysList, ProductManager.Instance.GetFileIds, ParamStoreFactory.CreateParamStore, ref failedTotalCount);
                 if (null != paramStoreList)
                 {
                     paramStores = paramStoreList;
@@ -408,7 +408,7 @@ namespace WELRITO.Service.AppService
                 List<ParamStoreKey> keysList = ProductManager.Instance.AllKeys.FindAll(x => { return (x.ProductType == (int)productType) && (x.IsNBFile == true); });
                 List<ParamStore> paramStoreList = DataParserService.Instance.
                     ParseRcdbList(rcdbs, keysList, ProductManager.Instance.GetFileIds,
-                    ParamStoreFactory.CreateParamStore, out failedTotalCount);
+                    ParamStoreFactory.CreateParamStore, ref failedTotalCount);
                 if (null != paramStoreList)
                 {
                     paramStores = paramStoreList;

@@ -42,6 +42,21 @@ namespace WELRITO.Protocol.AppProtocol
         FontLangNum = 120, //FONT语言数
         XmlVersion = 115, //XML版本
         NoiseReduction = 118, //降噪方式
+
+        // Names the device service (008) uses for the same items.
+        rcdbversion = RcdbVersion,
+        FirmwareVersion = FirmareVersion,
+        TEI = TEIorESN,
+        CCU_SN = SN,
+        HardwareVersions = BoardType,
+        RcdbBuildTime = RCDBBuildTime,
+        FixStringVersion = FixedStringVersion,
+        URA_VERSION = BluetoothVersion,
+        License = LicenseFeature,
+        BootVersion2 = L2BootVersion,
+        xmlVersion = XmlVersion,
+        LanguagePackage = HRCPP_GetRadioInfo_Operation_FixedString_LANG_NUM,
+        FontLangIds = FontLangNum,
     }
 
 }

@@ -31,14 +31,16 @@ namespace WELRITO.Protocol.AppProtocol
     {
         Parity_NONE,
         Parity_ODD,
-        Parity_EVEN
+        Parity_EVEN,
+        None = Parity_NONE
     }
 
     public enum Stopbit : byte
     {
         Stopbit_0,
         Stopbit_1,
-        Stopbit_2
+        Stopbit_2,
+        one = Stopbit_1
     }
 
     public enum ChangeBaudrateCommandResult

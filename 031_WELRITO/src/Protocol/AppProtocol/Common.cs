@@ -117,6 +117,10 @@ namespace WELRITO.Protocol.AppProtocol
         CommandReadRadioInfo_ImageVersionError,     //读取ImageVersion失败
         CommandReadRadioInfo_RCDBBuildTimeError,    //读取RCDBBuildTime失败
         CommandAuthorityRandomError,     //鉴权失败
+        CommandReadFileIdFilterEmpty,               //没有要读取的文件
+        CommandInOutHeadError,                      //读写文件头失败
+        CommandInOutDataIsNull,                     //没有要写入的数据
+        CommandEnterConsoleModeError,               //进入控制台模式失败
         CpsChannelNotFound = 0x70000001,  //无法连接设备
         UnKnownException = int.MaxValue -1,  //未知异常
         // Names the channel (021) uses for the same results.
@@ -126,7 +130,52 @@ namespace WELRITO.Protocol.AppProtocol
         ErrorUnknown = UnKnownException,
         EventInfo = ReplyOpcodeError,
         ErrorAgvNack = Failure,
-        NetworkSystemErrorReserved = ResponseDataError
+        NetworkSystemErrorReserved = ResponseDataError,
+        // Names the device service (008) uses for the same results.
+        C_SUCCESS = Success,
+        SUCCESS = Success,
+        CONNECT_FAIL = ConnectError,
+        NO_ACK = NoResponse,
+        PORT_NOT_FOUND = PortNotExist,
+        ChangeBaudrate = ChageBaudrateError,
+        DATA_LEN_ERROR = DataError,
+        READ_STRING_CPS_FAIL = NeedPassword,
+        ENTER_CONSOLE_MODE_FAIL = CommandEnterConsoleModeError,
+        ENTER_READ_MODE_FAIL = CommandEnterReadModeError,
+        ENTER_WRITE_MODE_FAIL = CommandEnterWriteModeError,
+        READ_FILE_FAIL = CommandReadFileError,
+        INOUT_DATA_FALL = CommandWriteFileError,
+        EXIT_MODE_FAIL = CommandExitModeError,
+        INOUT_HEAD_FAIL = CommandInOutHeadError,
+        READ_FILE_ID_FILTER_EMPTY = CommandReadFileIdFilterEmpty,
+        INOUT_DATA_IS_NULL = CommandInOutDataIsNull,
+        DetailInformationRCDBVersion = CommandReadRadioInfo_RcdbError,
+        DetailInformationModelNumber = CommandReadRadioInfo_ModelNumberError,
+        CPS_PASSWORD_EMPTY = CommandSendCPSPWDError,
+        CPS_RESET_DEV_FAIL = CommandResetDeviceError,
+        AUTHORITY_RANDOM = CommandAuthorityRandomError
+    }
+
+    /// <summary>
+    /// Error codes (ResponseData.ErrorCode) that the device service tells apart when the radio
+    /// refuses a mode: CPSData, the radio's result word asking for the CPS password first; NOACK,
+    /// no answer from the radio.
+    /// </summary>
+    public enum CommandCode
+    {
+        CPSData = CommandResult.NeedPassword,
+        NOACK = CommandResult.NoResponse
+    }
+
+    /// <summary>
+    /// Result of ApplicationChannel.Connect (an Int32, 0 on success), as the device service names it.
+    /// </summary>
+    public static class AppProtocolDefine
+    {
+        public static class AP_ERROR
+        {
+            public const int AP_SUCCESS = (int)CommandResult.Success;
+        }
     }
 
     /// <summary>

@@ -11,14 +11,18 @@ namespace WELRITO.Protocol.AppProtocol
     {
         Read = 0,							//读模式
         Write = 1,							//写模式
-        ResetDefaultData = 2				//重置默认参数
+        ResetDefaultData = 2,				//重置默认参数
+        ModeNormal = Read,
+        ModeWrite = Write
     }
 
     public enum ExitModeReason
     {
         Success = 0,						//成功
         FileNameError = 1,					//文件名错误
-        FileDataError = 2					//文件数据错误
+        FileDataError = 2,					//文件数据错误
+        Normal = Success,
+        NOACK = FileDataError               // a file read broke off
     }
 
     public class ExitModeCommand : CommandBase
