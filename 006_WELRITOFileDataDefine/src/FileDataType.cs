@@ -14,6 +14,16 @@ namespace WELRITO.FileDataDefine
         DMO,
         DRANONO,
         ActiveDirectoryDomain,
+        Common,
+        Table,
+        Table2D,
+        Date,
+        Definition,
+        Data,
+        TFTS_TS,
+        TFTS_ST,
+        IXSANIX_ACT,
+        IXSANIX_RLT,
     }
 
     public enum LanguageType
