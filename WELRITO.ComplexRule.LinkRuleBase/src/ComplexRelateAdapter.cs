@@ -4,6 +4,8 @@ using WELRITO.Config;
 
 namespace WELRITO.DataManager
 {
+    using ComplexRule = WELRITO.Config.ComplexRule;
+
     /// <summary>
     /// The complex rules of the table blocks (ComplexRuleConfig.config, beside ParamTemplate.config
     /// in SerializeConfig.SerializeConfigDirectory): which block's rows point at rows of other
