@@ -1,4 +1,5 @@
 using WELRITO.Data;
+using WELRITO.Data.BusinessData;
 
 namespace WELRITO.Special
 {

@@ -5,7 +5,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using G2CPS.DataManager;
 using WELRITO.Config;
-using G2CPS.DBService.Common;
+using DBService.Common;
 using DotNet.Language;
 namespace WELRITO.ComplexRule
 {
@@ -95,7 +95,7 @@ namespace WELRITO.ComplexRule
             {
                 targetUIValue = GetTableAliasColoum(targetRelatedBlock, targetIndexPb, rule, template, targetBlockData, sourceOrientateValues, targetPhonePb, targetTypePb);
             }
-            else if (targetBlockData.BlockType == G2CPS.DBService.Common.EnumsDefine.BlockType.Block_Table)
+            else if (targetBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.Block_Table)
             {
                 targetUIValue = GetTableName(targetRelatedBlock, targetIndexPb, rule, template, targetBlockData);
             }
@@ -174,7 +174,7 @@ namespace WELRITO.ComplexRule
                         continue;
                     return s;
                 }
-                else if (sourceBlockData.BlockType == G2CPS.DBService.Common.EnumsDefine.BlockType.Block_Table)
+                else if (sourceBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.Block_Table)
                 {
                     sourceType.Add(s.TypeValue);
                     // Any earlier match would already have returned, so this returns the first

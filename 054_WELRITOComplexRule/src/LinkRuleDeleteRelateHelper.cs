@@ -1,5 +1,5 @@
 using CommonBase.BaseDefine;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using DotNet.Language;
 
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 using WELRITO.Config;
 using WELRITO.Data;

@@ -6,7 +6,7 @@ using CommonBase.BaseDefine;
 
 using DotNet.Language;
 
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 using WELRITO.Config;
 using WELRITO.Data;

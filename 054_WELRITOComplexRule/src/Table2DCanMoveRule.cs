@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 using CommonBase.BaseDefine;
 

@@ -8,7 +8,7 @@ using Microsoft.Win32;
 using ApkHelper;
 using ICSharpCode.SharpZipLib.Zip;
 using CommonBase.CommonLib;
-using G2CPS.DBService;
+using DBService;
 using CommonLibrary.Zip;
 
 namespace WELRITO.Special.Imports

@@ -5,7 +5,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using WELRITO.DBService;
 using WELRITO.DataManager;
 using DotNet.Language;
 

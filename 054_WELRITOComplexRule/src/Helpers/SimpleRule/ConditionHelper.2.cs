@@ -8,13 +8,6 @@ using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule.Helpers.SimpleRule
 {
-    public enum ConditionParamType
-    {
-        Template,
-        Basic,
-        Table
-    }
-
     public class FindPropertyResult
     {
 
