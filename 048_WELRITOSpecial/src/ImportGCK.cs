@@ -6,7 +6,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using G2CPS.DataManager;
-using DBService;
+using G2CPS.DBService;
 using Microsoft.Win32;
 
 namespace WELRITO.Special
