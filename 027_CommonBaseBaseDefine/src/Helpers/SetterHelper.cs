@@ -23,20 +23,20 @@ namespace CommonBase.BaseDefine.Helpers
         #region GetAllParams & GetRow
 
         /// <summary>
-        /// Array and ChannelList blocks give their table rows followed by the DataTemplate. Array2D
-        /// gives the rows of every table, flattened, followed by the DataTemplate. Any other block
-        /// type gives an empty list.
+        /// One-dimensional blocks (OneDimen, FixedOneDimen) give their table rows followed by the
+        /// DataTemplate. TwoDimen gives the rows of every table, flattened, followed by the
+        /// DataTemplate. Any other block type gives an empty list.
         /// </summary>
         private static List<RowItemParam> GetAllRows(BlockData blockData, bool isContainTemplate)
         {
             var result = new List<RowItemParam>();
 
-            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Array || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.ChannelList)
+            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.OneDimen || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.FixedOneDimen)
             {
                 result = blockData.Table.RowParams.ToList();
                 result.Add(blockData.Table.DataTemplate);
             }
-            else if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Array2D)
+            else if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
             {
                 result = blockData.Table2D.TableParams.SelectMany(x => x.RowParams).ToList();
                 result.Add(blockData.Table2D.DataTemplate);
