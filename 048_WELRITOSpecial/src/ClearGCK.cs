@@ -20,7 +20,7 @@ namespace WELRITO.Special
         public static bool Clear(TemplateBase template, int blockId)
         {
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(blockId, template);
-            if (null == blockData || blockData.BlockType != EnumsDefine.BlockType.ListType)
+            if (null == blockData || !BlockTypeBase.IsBlockOneDimen(blockData.BlockType))
             {
                 return false;
             }

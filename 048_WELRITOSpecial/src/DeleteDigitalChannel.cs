@@ -17,7 +17,7 @@ namespace WELRITO.Special
 
             // Indices are applied to the block's stored table rather than to the table argument.
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(table.BlockID, template);
-            if (null == blockData || blockData.BlockType != DBService.Common.EnumsDefine.BlockType.ListType)
+            if (null == blockData || !BlockTypeBase.IsBlockOneDimen(blockData.BlockType))
             {
                 result.IsSucesses = false;
                 result.Msg = LanguagePackage.FindKey("QuickGPSMsg");

@@ -34,7 +34,7 @@ namespace WELRITO.Special
             var block = BlockDataFactory.Instance.FindBlockData(blockId, template);
             if (block == null)
                 return false;
-            if (block.BlockType != DBService.Common.EnumsDefine.BlockType.Table)
+            if (!BlockTypeBase.IsBlockOneDimen(block.BlockType))
                 return false;
 
             var mcc_mnc = GetMCC_MNC(template);
@@ -91,7 +91,7 @@ namespace WELRITO.Special
             var network_block = BlockDataFactory.Instance.FindBlockData(DRANONONetwork_BlockID, template);
             if (network_block == null)
                 return mcc_mnc;
-            if (network_block.BlockType != DBService.Common.EnumsDefine.BlockType.Table)
+            if (!BlockTypeBase.IsBlockOneDimen(network_block.BlockType))
                 return mcc_mnc;
 
             int curIndex = 0;

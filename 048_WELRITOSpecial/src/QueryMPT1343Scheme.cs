@@ -55,7 +55,7 @@ namespace WELRITO.Special
 		public void LoadSchemePlanTable(TemplateBase template)
 		{
 			var autoGetSchemData = BlockDataFactory.Instance.FindBlockData(MPT1343SchemeBlockId, template, false);
-			if (autoGetSchemData.BlockType == DBService.Common.EnumsDefine.BlockType.TableType)
+			if (BlockTypeBase.IsBlockOneDimen(autoGetSchemData.BlockType))
 			{
 				_schemePlanTable = autoGetSchemData.Table;
 			}
@@ -360,7 +360,7 @@ namespace WELRITO.Special
 			{
 				return _defaultPABXIdUiValue;
 			}
-			if (dialIdType == DialIdType.SystemCall)
+			if (dialIdType == DialIdType.NormalAll)
 			{
 				return LanguagePackage.FindKey("SystemCall");
 			}

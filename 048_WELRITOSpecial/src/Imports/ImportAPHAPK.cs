@@ -23,7 +23,7 @@ namespace WELRITO.Special.Imports
             var block = BlockDataFactory.Instance.FindBlockData(blockId, template);
             if (block == null)
                 return false;
-            if (block.BlockType != DBService.Common.EnumsDefine.BlockType.Table)
+            if (!BlockTypeBase.IsBlockOneDimen(block.BlockType))
                 return false;
 
             bool? isCancel;
