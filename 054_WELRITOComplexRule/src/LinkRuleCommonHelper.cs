@@ -95,7 +95,7 @@ namespace WELRITO.ComplexRule
             {
                 targetUIValue = GetTableAliasColoum(targetRelatedBlock, targetIndexPb, rule, template, targetBlockData, sourceOrientateValues, targetPhonePb, targetTypePb);
             }
-            else if (targetBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.Block_Table)
+            else if (targetBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
             {
                 targetUIValue = GetTableName(targetRelatedBlock, targetIndexPb, rule, template, targetBlockData);
             }
@@ -174,7 +174,7 @@ namespace WELRITO.ComplexRule
                         continue;
                     return s;
                 }
-                else if (sourceBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.Block_Table)
+                else if (sourceBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
                 {
                     sourceType.Add(s.TypeValue);
                     // Any earlier match would already have returned, so this returns the first

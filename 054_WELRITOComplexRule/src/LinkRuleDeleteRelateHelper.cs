@@ -123,7 +123,7 @@ namespace WELRITO.ComplexRule
                     }
                     RemoveItemsInTable(template, rBlock, bd.Table, complexRule.IndexParamId, complexRule.ParamIsID, selectRows, virtualInfo, minIndex);
                 }
-                else if (bd.BlockType == BlockType.Table2D)
+                else if (bd.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
                 {
                     if (bd.Table2D == null)
                     {

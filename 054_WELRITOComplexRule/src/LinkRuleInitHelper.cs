@@ -54,7 +54,7 @@ namespace WELRITO.ComplexRule
                 UpdateTableVirtualParams(template, currentBlockData.Table, complexRule, false);
                 return;
             }
-            if (currentBlockData.BlockType == BlockType.Table2D)   //二维表块
+            if (currentBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)   //二维表块
             {
                 UpdateTable2dVirtualParams(template, currentBlockData.Table2D, complexRule);
                 return;
@@ -81,7 +81,7 @@ namespace WELRITO.ComplexRule
                 UpdateTableVirtualParams(template, currentBlockData.Table, complexRule, false);
                 return;
             }
-            if (currentBlockData.BlockType == BlockType.Table2D)   //二维表块
+            if (currentBlockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)   //二维表块
             {
                 UpdateTableVirtualParams(template, table, complexRule, false);
                 return;
@@ -107,7 +107,7 @@ namespace WELRITO.ComplexRule
             foreach (RelatedBlock relatedBlock in complexRule.RelatedBlockCollection)
             {
                 BlockData currentBlockData = BlockDataFactory.Instance.FindBlockData(relatedBlock.BlockID, template, false);
-                if ((BlockType.Table2D) == currentBlockData.BlockType)
+                if ((DBService.Common.EnumsDefine.BlockType.TwoDimen) == currentBlockData.BlockType)
                 {
                     return null;
                 }
@@ -395,7 +395,7 @@ namespace WELRITO.ComplexRule
             {
                 param.AliasEn = LanguagePackage.FindKey(complexRule.NameKey);
             }
-            param.SetUiType(ParamUiType.VirtualParam);
+            param.SetUiType(ParamUiType.UiStringRangesType);
             return param;
         }
     }

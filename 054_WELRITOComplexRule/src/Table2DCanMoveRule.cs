@@ -49,11 +49,11 @@ namespace WELRITO.ComplexRule
                 BlockData currentBlockData = BlockDataFactory.Instance.FindBlockData(currentBlockDatas[i].ID, template, false);
                 switch (currentBlockData.BlockType)
                 {
-                    case BlockType.Text:
+                    case DBService.Common.EnumsDefine.BlockType.Basic:
                         break;
-                    case BlockType.Table:
+                    case DBService.Common.EnumsDefine.BlockType.OneDimen:
                         break;
-                    case BlockType.Table2D:
+                    case DBService.Common.EnumsDefine.BlockType.TwoDimen:
                         {
                             if (currentBlockData.Table2D != null)
                             {
@@ -61,7 +61,7 @@ namespace WELRITO.ComplexRule
                             }
                         }
                         break;
-                    case BlockType.NoneBlock:
+                    case DBService.Common.EnumsDefine.BlockType.FixedOneDimen:
                         break;
                 }
             }

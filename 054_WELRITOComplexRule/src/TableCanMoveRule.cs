@@ -53,11 +53,11 @@ namespace WELRITO.ComplexRule
                 BlockData currentBlockData = BlockDataFactory.Instance.FindBlockData(currentBlockDatas[i].ID, template, false);
                 switch (currentBlockData.BlockType)
                 {
-                    case BlockType.Text:
+                    case DBService.Common.EnumsDefine.BlockType.Basic:
                         break;
-                    case BlockType.Table:
-                    // NoneBlock is treated like a table; only its Table member is marked.
-                    case BlockType.NoneBlock:
+                    case DBService.Common.EnumsDefine.BlockType.OneDimen:
+                    // A fixed-length 1D block is treated like a table; only its Table member is marked.
+                    case DBService.Common.EnumsDefine.BlockType.FixedOneDimen:
                         {
                                   // A table needs a row list before it is marked movable.
                                   if (currentBlockData.Table != null && currentBlockData.Table.RowParams != null)
@@ -66,7 +66,7 @@ namespace WELRITO.ComplexRule
                             }
                         }
                         break;
-                    case BlockType.Table2D:
+                    case DBService.Common.EnumsDefine.BlockType.TwoDimen:
                         {
                             // Every non-null inner table of a 2D block is marked movable on its
                             // own, not the 2D block itself.

@@ -53,7 +53,7 @@ namespace WELRITO.ComplexRule
                 //处理关联块,需判断是否为动态块
                 BlockData blockData = BlockDataFactory.Instance.FindBlockData(passivityBlock.BlockId,
                     template, false);
-                if (blockData != null && blockData.BlockType == EnumsDefine.BlockType.TableDynamic)
+                if (blockData != null && blockData.BlockType == EnumsDefine.BlockType.OneDimen)
                 {
                     foreach (ParamBase pairItem in blockData.Table.RowParams.SelectMany(x => x.GetParamList()).Where(x => x.Id == passivityBlock.ParamId))
                     {
@@ -103,7 +103,7 @@ namespace WELRITO.ComplexRule
                     return result;
                 }
                 // Nothing is changed unless the table's data template has the linked parameter.
-                RowItemParam lookItemParam = blockData.Table.DataTemplate.GetParamByParamId(passivityBlock.ParamId);
+                ParamBase lookItemParam = blockData.Table.DataTemplate.GetParamByParamId(passivityBlock.ParamId);
                 if (lookItemParam == null)
                 {
                     return result;
@@ -142,7 +142,7 @@ namespace WELRITO.ComplexRule
                 {
                     return result;
                 }
-                RowItemParam lookItemParam = blockData.Table.DataTemplate.GetParamByParamId(passivityBlock.ParamId);
+                ParamBase lookItemParam = blockData.Table.DataTemplate.GetParamByParamId(passivityBlock.ParamId);
                 if (lookItemParam == null)
                 {
                     return result;

@@ -54,10 +54,10 @@ namespace WELRITO.ComplexRule
             // null.
             switch (blockData.BlockType)
             {
-                case EnumsDefine.BlockType.Table:
-                case EnumsDefine.BlockType.TableDynamic:
+                case EnumsDefine.BlockType.OneDimen:
+                case EnumsDefine.BlockType.FixedOneDimen:
                     result = blockData.Table.DataTemplate; break;
-                case EnumsDefine.BlockType.Table2D:
+                case EnumsDefine.BlockType.TwoDimen:
                     result = blockData.Table2D.DataTemplate; break;
                 default: break;
             }
@@ -174,16 +174,16 @@ namespace WELRITO.ComplexRule
             {
                 return;
             }
-            // Target parameter 3295 gets a fixed setup: choose rule, database ids, localized text
+            // Target parameter 3295 gets a fixed setup: no dial rule or dial id type, a string list
             // and the source's range. The source's other attributes are not copied.
             if(targetPb.Id == 3295){
-                targetPb.DialRuleType = WELRITO.Data.DialService.DialRuleType.Choose;
+                targetPb.DialRuleType = WELRITO.Data.DialService.DialRuleType.None;
                 if(sourcePb.CollectionRange != null){
                     targetPb.SetRange(sourcePb.CollectionRange.Values, true);
                 }
 
-                targetPb.SetUiType(ParamUiType.LocalizedText);
-                targetPb.DialIdType = WELRITO.Data.DialService.DialIdType.Database;
+                targetPb.SetUiType(ParamUiType.UiStringRangesType);
+                targetPb.DialIdType = WELRITO.Data.DialService.DialIdType.None;
                 return; 
             }
             targetPb.DialRuleType = sourcePb.DialRuleType;

@@ -80,14 +80,14 @@ namespace WELRITO.ComplexRule.Helpers.Common
                 return rows;
             }
 
-            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Null)
+            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Basic)
             {
                 return rows;
             }
 
             // A 2D block yields the rows of every sub-table, then the plain table's data template
             // if that table exists.
-            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Table2D)
+            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
             {
                 foreach (var table in blockData.Table2D.TableParams)
                 {

@@ -82,7 +82,7 @@ namespace  WELRITO.ComplexRule.Helpers.SimpleRule
                 case TriggerRuleType.NotEqual://不等于
                     result = targetValue != condition.Value;
                     break;
-                case TriggerRuleType.IncludeValue://包含
+                case TriggerRuleType.Contain://包含
                     // Exact match against '|'-separated entries with no trimming: "1|3|5" matches
                     // "3", "1| 3" does not.
                     string[] valueArray = condition.Value.Split('|');

@@ -8,6 +8,7 @@ using DBService.Common;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Config;
+using SetterRuleType = WELRITO.Config.SetterRuleType;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
@@ -308,7 +309,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
             }
             else if ("UiType" == setter.Property)
             {
-                ParamUiType parseType = ParamUiType.UndefiendType;
+                ParamUiType parseType = ParamUiType.UiUnknowType;
 
                 // Enum.TryParse accepts either the member name or its number. Unparseable text
                 // leaves UiType unchanged.
@@ -334,7 +335,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
             List<RowItemParam> result = new List<RowItemParam>();
 
             //BlockData中的行
-            if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.Add_Table || blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.CARDINPUT)
+            if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.OneDimen || blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.FixedOneDimen)
             {
                 if (blockData.Table != null)
                 {
@@ -342,7 +343,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                     result.Add(blockData.Table.DataTemplate);
                 }
             }
-            else if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.Add_2Dtable)
+            else if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.TwoDimen)
             {
                 if (blockData.Table2D != null)
                 {
@@ -473,7 +474,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                     case SetterRuleType.Action:
                         result = SetRuleType_Action(template, parambase, setter);
                         break;
-                    case SetterRuleType.RemoveKey:
+                    case SetterRuleType.Remove:
                         result = SetRuleType_RemoveKey(parambase, setter);
                         break;
                     case SetterRuleType.Add:
@@ -485,13 +486,13 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                     case SetterRuleType.SetDefault:
                         result = SetRuleType_SetDefault(template, parambase, setter);
                         break;
-                    case SetterRuleType.SourceFormTableByIndex:
+                    case SetterRuleType.SourceFormTableIndex:
                         result = SetRuleType_SourceFormTableByIndex(template, parambase, setter);
                         break;
                     case SetterRuleType.AddKey:
                         result = SetRuleType_AddKey(template, parambase, setter);
                         break;
-                    case SetterRuleType.ContinueRemoveKey:
+                    case SetterRuleType.ContinueRemove:
                         result = SetRuleType_ContinueRemoveKey(parambase, setter);
                         break;
                     case SetterRuleType.SourceFormTableByType:
@@ -542,7 +543,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                     case SetterRuleType.Action:
                         result = SetRuleType_Action(template, parambase, setter);
                         break;
-                    case SetterRuleType.RemoveKey:
+                    case SetterRuleType.Remove:
                         result =SetRuleType_RemoveKey(parambase, setter);
                         break;
                     case SetterRuleType.Add:
@@ -554,13 +555,13 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                     case SetterRuleType.SetDefault:
                         result = SetRuleType_SetDefault(template, parambase, setter, rowItem);
                         break;
-                    case SetterRuleType.SourceFormTableByIndex:
+                    case SetterRuleType.SourceFormTableIndex:
                         result = SetRuleType_SourceFormTableByIndex(template, parambase, setter);
                         break;
                     case SetterRuleType.AddKey:
                         result = SetRuleType_AddKey(template, parambase, setter);
                         break;
-                    case SetterRuleType.ContinueRemoveKey:
+                    case SetterRuleType.ContinueRemove:
                         result =SetRuleType_ContinueRemoveKey(parambase, setter);
                         break;
                     case SetterRuleType.SourceFormTableByType:
@@ -817,7 +818,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
 
             if (setter.Property == "GetUserIdByAirID_Func")
             {
-                parambase.SetFunc(FuncType.GetUserIdByAirID, func);
+                parambase.SetFunc(FuncType.GetUserIdByAirID_Func, func);
             }
             else if (setter.Property == "GetCPSXSchedules")
             {
@@ -829,18 +830,18 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
             }
             else if (setter.Property == "FuncReturn")
             {
-                // Only AccountPwdVerify binds a verifier. For other action types, FuncReturn binds
+                // Only CheckUiValue binds a verifier (the account password check). For other action types, FuncReturn binds
                 // nothing.
                 switch (parambase.ActionType)
                 {
-                    case ActionType.None:
+                    case ActionType.Normal:
                         break;
-                    case ActionType.AccountPwdVerify:
+                    case ActionType.CheckUiValue:
                         // The template is captured when the rule is applied. The stored function
                         // must take a string and a TemplateBase and return bool, or the cast fails
                         // when the verifier is called, not here.
                         Func<string, bool> accountVerify = (x) => ((Func<string, TemplateBase, bool>)func)(x, template);
-                        parambase.SetFunc(FuncType.AccountPwdVerify, accountVerify);
+                        parambase.SetFunc(FuncType.FuncReturn, accountVerify);
                         break;
                 }
             }
@@ -987,7 +988,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
 
                 //*****表格表头参数和表格2维头数据内容访问属性方式不一样*****//
                 //根据blockDataType寻找RowItemParam
-                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.BUT_OR)
+                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.Basic)
                 {
                     return;
                 }
@@ -1082,7 +1083,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                 BlockData blockData = BlockDataFactory.Instance.FindBlockData(blockDataId, template);
 
                 //*****表格表头参数和表格2维头数据内容访问属性方式不一样*****//
-                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.BUT_OR)
+                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.Basic)
                 {
                     return;
                 }
@@ -1286,7 +1287,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                 BlockData blockData = BlockDataFactory.Instance.FindBlockData(blockDataId, template);
 
                 //*****表格表头参数和表格2维头数据内容访问属性方式不一样*****//
-                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.BUT_OR)
+                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.Basic)
                 {
                     return;
                 }
@@ -1383,7 +1384,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                 BlockData blockData = BlockDataFactory.Instance.FindBlockData(blockDataId, template);
 
                 //*****表格表头参数和表格2维头数据内容访问属性方式不一样*****//
-                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.BUT_OR)
+                if (blockData.BlockType == global::DBService.Common.EnumsDefine.BlockType.Basic)
                 {
                     return;
                 }
@@ -1412,13 +1413,13 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                     var keyParam = paramValues.GetParamByParamId(keyParamId);
 
                     //寻找ruleType相同的DialIdType
-                    if (type == SetRangesType.SuggestValues)
+                    if (type == SetRangesType.ItemSource)
                     {
                         //CPS规则类型不一样,则排除
                         if (keyParam.DialRuleType == parambase.DialRuleType 
                             && keyParam.DialIdType == parambase.DialIdType)
                         {
-                            // For SuggestValues, only rows whose key column has the same
+                            // For ItemSource, only rows whose key column has the same
                             // DialRuleType and DialIdType as this parameter are listed.
                             deleteKeySource.Add(GetDisPlayValue(keyParam));
                         }

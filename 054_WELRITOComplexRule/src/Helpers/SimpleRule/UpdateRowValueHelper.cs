@@ -91,7 +91,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                     return;
                 }
 
-                var args = new RowValueChangedArgs(rowItem, paramId, paramBase.Value, null, false, RowValueChangedOperate.Update);
+                var args = new RowValueChangedArgs(rowItem, paramId, paramBase.Value, null, false, RowValueChangedOperate.All);
 
                 ComplexLinkService.Instance.TryAppliedLink(template, args);
             }
@@ -120,13 +120,13 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                 if (paramBase == null || defaultValue == null)
                 { return; }
 
-                // The value is captured before it is overwritten, so the Revert event carries the
+                // The value is captured before it is overwritten, so the event carries the
                 // value that was replaced.
                 var paramValue = paramBase.Value;
                paramBase. Value = defaultValue;
 
 
-                var args = new RowValueChangedArgs(rowItem, paramId, paramValue, null,false,RowValueChangedOperate.Revert);
+                var args = new RowValueChangedArgs(rowItem, paramId, paramValue, null,false,RowValueChangedOperate.All);
 
                 ComplexLinkService.Instance.TryAppliedLink(template, args);
             }

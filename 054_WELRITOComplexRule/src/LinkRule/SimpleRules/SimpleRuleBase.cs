@@ -25,12 +25,12 @@ namespace WELRITO.ComplexRule.LinkRule.SimpleRules
         }
 
         /// <summary>
-        /// Sets the flag read by the next AppliedPassivityParamRule; a persistence-table load
+        /// Sets the flag read by the next AppliedPassivityParamRule; a row value change
         /// suppresses the init pass there.
         /// </summary>
         public override void CalculateTableRulePattern(ComplexLink relation, BaseSourceArgs e)
         {
-            if (e != null && e.Source == UpdateSource.PersistenceTable)
+            if (e != null && e.Source == UpdateSource.RowValueChanged)
             {
                 _isTableUpdate = true;
             }
@@ -58,20 +58,20 @@ namespace WELRITO.ComplexRule.LinkRule.SimpleRules
                     paramBases = SimpleRuleHelper.InitSimpleRules(template, true);
                 }
             }
-            else if (args.Source == UpdateSource.Param)
+            else if (args.Source == UpdateSource.ValueChanged)
             {
-                // Param-sourced args are expected to be ValueChangedArgs; any other type gives
+                // Value-change args are expected to be ValueChangedArgs; any other type gives
                 // null here and the next line throws.
                 ValueChangedArgs changedArgs = args as ValueChangedArgs;
                 ParamBase parambase = changedArgs.CurrentParamBase;
                 InitiativeParam inParam = relation.InitiativeParamCollection.FirstOrDefault(x => x.ParamId == parambase.Id) ;
                 paramBases = SimpleRuleHelper.ApplySimpleRule(template, parambase);
             }
-            else if (args.Source == UpdateSource.Table)
+            else if (args.Source == UpdateSource.RowValueChanged)
             {
 
 
-                // Table-sourced args are expected to be RowValueChangedArgs, and the column must
+                // Row value-change args are expected to be RowValueChangedArgs, and the column must
                 // exist in CurrentRow.
                 RowValueChangedArgs changedArgs = args as RowValueChangedArgs;
                 ParamBase parambase = changedArgs.CurrentRow.GetParamByParamId(changedArgs.ParamId);
