@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using WELRITO.Data.BusinessData;
@@ -7,7 +8,9 @@ namespace WELRITO.ComplexRule
 {
     /// <summary>
     /// 联合规则基础插件
+    /// Exported (MEF) so that LinkRulePlugManager finds it in the plug folder.
     /// </summary>
+    [Export(typeof(ILinkRulePlug))]
     public class LinkRuleBasePlug : ILinkRulePlug
     {
         public string Name
