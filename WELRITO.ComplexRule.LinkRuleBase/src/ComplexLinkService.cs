@@ -188,7 +188,8 @@ namespace WELRITO.ComplexRule
         /// <summary>
         /// A value change triggers the relations that have the parameter as an initiative
         /// parameter (in a row: of that row's block); a change of a table, row or block those with
-        /// an initiative parameter or a passivity block in the block.
+        /// an initiative parameter or a passivity block in the block; a change of the whole
+        /// template (saving it) all of them.
         /// </summary>
         private static bool IsTriggered(ComplexLink relation, BaseSourceArgs args)
         {
@@ -202,6 +203,10 @@ namespace WELRITO.ComplexRule
             {
                 var pb = ((IAffectedParamBase)args).CurrentParamBase;
                 return pb != null && initiatives.Any(x => x.ParamId == pb.Id);
+            }
+            if (args is IAffectedTemplate)
+            {
+                return true;
             }
             return InvolvesBlock(relation, args.GetBlockId());
         }
