@@ -87,9 +87,9 @@ namespace WELRITO.ComplexRule
         public void ReloadComplexRules()
         {
             var rules = new Dictionary<int, List<ComlpexRuleBase>>();
-            foreach (var plug in LinkRulePlugManager.Instance.RulePlugs.Where(x => x != null).OrderBy(x => x.Index))
+            foreach (var assembly in LinkRulePlugManager.Instance.RulePlugs.Where(x => x != null).OrderBy(x => x.Index).Select(x => x.GetType().Assembly).Distinct())
             {
-                foreach (var type in GetTypes(plug.GetType().Assembly))
+                foreach (var type in GetTypes(assembly))
                 {
                     if (type.IsAbstract || !typeof(ComlpexRuleBase).IsAssignableFrom(type) || type.GetConstructor(Type.EmptyTypes) == null)
                     {
