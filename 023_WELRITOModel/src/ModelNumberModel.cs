@@ -15,7 +15,7 @@ namespace WELRITO.Model
         private string _modelNumber=string.Empty;
         private string _product=string.Empty;
         private int  _no=0;
-        private ProductType _productType = ProductType.G2;
+        private ProductType _productType = ProductType.IXSANIX;
 
         public bool IsSelected
         {

@@ -20,7 +20,7 @@ namespace WELRITO.Model
         private string _frequence = string.Empty;
         private string _modelNumber = string.Empty;
         private string _product = string.Empty;
-        private string _type = DataBase.ProductType.G2.ToString();
+        private string _type = DataBase.ProductType.IXSANIX.ToString();
         private string _subType;
         private string _rcdbVersion = string.Empty;
         private string _sn = string.Empty;
