@@ -153,7 +153,7 @@ namespace WELRITO.Data.BusinessData
                  {
                      // Files that fail to convert or parse are dropped, so the copy can hold fewer
                      // files than the source.
-                     var rcdb = x.ConvertProductFile();
+                     var rcdb = ParamDataConverter.ConvertProductFile(x);
                      if (rcdb != null)
                      {
                          rcdb2s.Add(rcdb);
@@ -235,7 +235,7 @@ namespace WELRITO.Data.BusinessData
                 {
                     // Only the first STRUCTURE parameter of each file is searched. A match returns
                     // a new ParamBase built from the child member, not the member itself.
-                    var p = pf.Params.FirstOrDefault(x => x.ParamDataUnitType == EnumsDefine.DataUnitType.STRUCTURE);
+                    var p = pf.Params.FirstOrDefault(x => x.ParamDataUnitType == EnumsDefine.DataUnitType.Union);
 
                     if (p != null && p.ChildMembers != null)
                     {
