@@ -45,14 +45,14 @@ namespace WELRITO.DataValidationService
             //当Selected FolderList存放的值为"无". 检验不通过
             if (noneValue == selectedFolderParam.Value)
             {
-                defaultGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.DmoDefaultGroupInvalid);
+                defaultGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return;
             }
 
             //当Selected FolderList存放的值不存在FolderList.  检验不通过
             if (!folderListInfo.TablesData.Exists(p => p.Name == selectedFolderParam.Value))
             {
-                defaultGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.DmoDefaultGroupInvalid);
+                defaultGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return;
             }
 
@@ -67,7 +67,7 @@ namespace WELRITO.DataValidationService
             // Only parameter -13 of each folder row counts as an alias, and names and aliases must
             // match exactly.
             if (!codeCallChannels.Exists(p => p.Value == defaultGroupParam.Value))
-                defaultGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.DmoDefaultGroupInvalid);
+                defaultGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
         }
     }
 }

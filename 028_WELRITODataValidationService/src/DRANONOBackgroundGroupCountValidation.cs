@@ -56,7 +56,7 @@ namespace WELRITO.DataValidationService
                 // value.
                 if (!int.TryParse(backgroundGroupNumber.Value, out value))
                 {
-                      backgroundGroupNumber.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRangeError);
+                      backgroundGroupNumber.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
                 }
                 else
                 {
@@ -79,10 +79,10 @@ namespace WELRITO.DataValidationService
             {
                 // The row error is added at most once and is not removed here, so it remains after
                 // the row count drops.
-                if (!backgroundGroupInfo.ValidationItems.Exists(p => DataValidationResultType.RowError == p.Result))
+                if (!backgroundGroupInfo.ValidationItems.Exists(p => DataValidationResultType.OutRowCount == p.Result))
                 {
                     var item = new  ValidationItem();
-                    item.Result = DataValidationResultType.RowError;
+                    item.Result = DataValidationResultType.OutRowCount;
                     item.ErrorDescription = LanguagePackage.FindKey("RowCountCannotOver") + " " + maxRow.ToString();
                     backgroundGroupInfo.ValidationItems.Add(item);
                 }

@@ -44,7 +44,7 @@ namespace WELRITO.DataValidationService
             // Only the block set in the constructor is checked.
             if (tableInfo.BlockId != BlockId) return;
             // Earlier repeat errors are removed first so that re-validating does not stack them.
-            tableInfo.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RepeatError);
+            tableInfo.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RowDataRepeated);
 
             string noFolder = "";
             // Only an exact "zh-CN" uses the Chinese "None" text. Any other language uses the
@@ -71,7 +71,7 @@ namespace WELRITO.DataValidationService
                     if (folderQualified.Contains(param.Value))
                     {
                         var item = new ValidationItem();
-                        item.Result = DataValidationResultType.RepeatError;
+                        item.Result = DataValidationResultType.RowDataRepeated;
                         tableInfo.ValidationItems.Add(item);
                         break; //找到一个重复项就不再继续寻找
                     }

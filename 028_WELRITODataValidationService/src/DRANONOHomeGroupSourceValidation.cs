@@ -63,12 +63,12 @@ namespace WELRITO.DataValidationService
             // A home group that is set while its folder is "None" has no list to come from.
             if (noneValue == homeFolderParam.Value)
             {
-                homeGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.DataSourceError);
+                homeGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return;
             }
             if (!folderDataTable.TablesData.Exists(p => p.Name == homeFolderParam.Value))
             {
-                homeGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.DataSourceError);
+                homeGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return;
             }
             // This lookup cannot return null because of the Exists check above. Only the first
@@ -77,7 +77,7 @@ namespace WELRITO.DataValidationService
             if (!folderDataTable.TablesData.FirstOrDefault(p => p.Name == homeFolderParam.Value).TableData.SelectMany(
                     p => p.ParamsData.Where(q => q.Id == _folderListAliaseParamId)).ToList().Exists(p => p.Value == homeGroupParam.Value))
             {
-                homeGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.DataSourceError);
+                homeGroupParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return;
             }
         }

@@ -47,10 +47,10 @@ namespace WELRITO.DataValidationService
                     {
                         // This class never removes the flag, so the check keeps repeated runs from
                         // adding it twice to one entry.
-                        if (!paramGroupInformation.ValidationItems.Exists(p => DataValidationResultType.IncompleteScanListConfiguration == p.Result))
+                        if (!paramGroupInformation.ValidationItems.Exists(p => DataValidationResultType.NotFindSourceData == p.Result))
                         {
                             var validationItem = new ValidationItem();
-                            validationItem.Result = DataValidationResultType.IncompleteScanListConfiguration;
+                            validationItem.Result = DataValidationResultType.NotFindSourceData;
                             paramGroupInformation.ValidationItems.Add(validationItem);
                         }
                     }

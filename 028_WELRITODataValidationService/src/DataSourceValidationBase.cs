@@ -78,7 +78,7 @@ namespace WELRITO.DataValidationService
                     // call.
                     ValidationItem validationItem = new ValidationItem
                     {
-                        Result = DataValidationResultType.DependenceError_Source
+                        Result = DataValidationResultType.NotFindSourceData
                     };
 
                     destRow.ValidationItems.Add(validationItem);
@@ -185,7 +185,7 @@ namespace WELRITO.DataValidationService
                 {
                     // Only TableData-type link params can key a whole table. AttachedData-type
                     // params are used for rows in Step 2.
-                    List<int> paramIds = valueLinkParams.Where(p => ParamType.TableData == ParamHelper.Instance.GetParamType(p.ParamId)).Select(p => p.ParamId).ToList();
+                    List<int> paramIds = valueLinkParams.Where(p => ParamType.TableAttachParam == ParamHelper.Instance.GetParamType(p.ParamId)).Select(p => p.ParamId).ToList();
                     if (paramIds.Any())
                     {
                         tableDataValues = this.GetTable2dParamValues(businessData, linkSource, paramIds);
@@ -195,7 +195,7 @@ namespace WELRITO.DataValidationService
                 /////////////////////////////////////////////////////////////////////////////////////////
                 ///Step 2
                 List<string> tableRowMixValues = null;
-                List<int> valueLinkParamIds = valueLinkParams.Where(p => ParamType.AttachedData == ParamHelper.Instance.GetParamType(p.ParamId)).Select(p => p.ParamId).ToList();
+                List<int> valueLinkParamIds = valueLinkParams.Where(p => ParamType.RowParam == ParamHelper.Instance.GetParamType(p.ParamId)).Select(p => p.ParamId).ToList();
                 // Row keys are skipped only when a row index link exists and no AttachedData link
                 // params are present. In that case tableRowMixValues stays null and only the table
                 // keys from Step 1 are used.
@@ -623,7 +623,7 @@ namespace WELRITO.DataValidationService
                     continue;
                 }
 
-                if ((int)FilterType.Include == (int?)filterParamItem.FilterType)
+                if ((int)FilterType.InCollection == (int?)filterParamItem.FilterType)
                 {
                     if (this.Is_InCollection(filterParamItem, paramInfo))
                     {
@@ -636,7 +636,7 @@ namespace WELRITO.DataValidationService
                         continue;
                     }
                 }
-                else if ((int)FilterType.Exclude == (int?)filterParamItem.FilterType)
+                else if ((int)FilterType.OutCollection == (int?)filterParamItem.FilterType)
                 {
                     if (this.Is_InCollection(filterParamItem, paramInfo))
                     {
@@ -662,7 +662,7 @@ namespace WELRITO.DataValidationService
                     continue;
                 }
 
-                if ((int)FilterType.Include == (int?)filterParamItem.FilterType)
+                if ((int)FilterType.InCollection == (int?)filterParamItem.FilterType)
                 {
                     if (this.Is_InCollection(filterParamItem, paramInfo))
                     {
@@ -675,7 +675,7 @@ namespace WELRITO.DataValidationService
                         continue;
                     }
                 }
-                else if ((int)FilterType.Exclude == (int?)filterParamItem.FilterType)
+                else if ((int)FilterType.OutCollection == (int?)filterParamItem.FilterType)
                 {
                     if (this.Is_InCollection(filterParamItem, paramInfo))
                     {
@@ -736,7 +736,7 @@ namespace WELRITO.DataValidationService
         {
             // Only earlier source-dependency errors are removed, so repeated validation does not
             // pile them up. Other error types are kept.
-            param.ValidationResult.ValidationErrors.RemoveWhere(x => x == DataValidationResultType.DependenceError_Source);
+            param.ValidationResult.ValidationErrors.RemoveWhere(x => x == DataValidationResultType.NotFindSourceData);
             Table2DInformation table2D = businessData.Table2DsData.FirstOrDefault(x => x.BlockId == dependencyItem.LinkSource.BlockId);
             TableInformation table = businessData.TablesData.FirstOrDefault(x => x.BlockId == dependencyItem.LinkSource.BlockId);
             // When a plain table and a 2D block share the BlockId, the plain table is checked.
@@ -852,7 +852,7 @@ namespace WELRITO.DataValidationService
             // A value that is not an integer is reported as a source error, not skipped.
             if (!int.TryParse(PendingPb.Value, out rowIndex))
             {
-                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.DependenceError_Source);
+                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return;
             }
 
@@ -862,7 +862,7 @@ namespace WELRITO.DataValidationService
             int maxRowIndex = dependencyItem.OrientateData.StartIndex == 1 ? SourceTable.TableData.Count : SourceTable.TableData.Count - 1;
             if (rowIndex < dependencyItem.OrientateData.StartIndex || rowIndex > maxRowIndex)
             {
-                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.DependenceError_Source);
+                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
             }
         }
 
@@ -902,7 +902,7 @@ namespace WELRITO.DataValidationService
 
             if (Values.Exists(x => x == PendingPb.Value) == false)
             {
-                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.DependenceError_Source);
+                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
             }
         }
 
@@ -930,7 +930,7 @@ namespace WELRITO.DataValidationService
             }
             if (Values.Exists(x => x == PendingPb.Value) == false)
             {
-                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.DependenceError_Source);
+                PendingPb.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
             }
         }
     }

@@ -58,9 +58,9 @@ namespace WELRITO.DataValidationService
                     {
                         var validationItem = new ValidationItem
                         {
-                            Result = DataValidationResultType.InputNotNull,
+                            Result = DataValidationResultType.IsEmpty,
                             ErrorDescription =
-                                LanguagePackage.FindKey("TableName") +ValidationHelper.Instance.GetErrorDescription(DataValidationResultType.InputNotNull)
+                                LanguagePackage.FindKey("TableName") +ValidationHelper.Instance.GetErrorDescription(DataValidationResultType.IsEmpty)
                         };
                         table.ValidationItems.Add(validationItem);
                     }
@@ -139,7 +139,7 @@ namespace WELRITO.DataValidationService
                     var param = tempList.FirstOrDefault(x => x.Id == paramInfo.Id);
                     if (null == param)
                     {
-                        paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.CannotFind);
+                        paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                         continue;
                     }
                     VerifyParamValue(paramInfo, param);
@@ -157,35 +157,35 @@ namespace WELRITO.DataValidationService
             // Only positive IDs reach the type checks.
             if (paramInfo.Id <= 0) return;
             //MDC2000-R无线模拟区拨号码不置灰（需要做限制和校验）
-            if (param.DialRuleType != DialRuleType.None || ParamUiType.Uncheck == param.UiType) return;
+            if (param.DialRuleType != DialRuleType.None || ParamUiType.NoneDisplayType == param.UiType) return;
 
             try
             {
                 // UI types with no case here get no value check.
                 switch (param.UiType)
                 {
-                    case ParamUiType.ComboBox:
-                    case ParamUiType.ScanSpeed:
-                    case ParamUiType.ChoiceView:
+                    case ParamUiType.UiStringRangesType:
+                    case ParamUiType.UiStringRangesEditType:
+                    case ParamUiType.UiStringRangesCanEditType:
                     {
                         CheckStringFilePb(paramInfo, param);
                     } break;
 
-                    case ParamUiType.Double:
-                    case ParamUiType.Float:
+                    case ParamUiType.UiDoubleType:
+                    case ParamUiType.UiFloatType:
                     {
                         CheckDoubleFilePb(paramInfo, param);
                     } break;
 
-                    case ParamUiType.Int:
-                    case ParamUiType.YesNo:
-                    case ParamUiType.OnOff:
+                    case ParamUiType.UiIntType:
+                    case ParamUiType.UiBoolType:
+                    case ParamUiType.UiCheckBoxType:
                     {
                         this.CheckIntFilePb(paramInfo, param);
                     } break;
-                    case ParamUiType.Text:
-                    case ParamUiType.TextHex:
-                    case ParamUiType.Password:
+                    case ParamUiType.UiStringType:
+                    case ParamUiType.UiHexStringType:
+                    case ParamUiType.PasswordType:
                     {
                         // A null Value throws here. The catch below records ValidationFailed.
                         string txts = paramInfo.Value.Trim();
@@ -193,73 +193,73 @@ namespace WELRITO.DataValidationService
                         // and an empty value is an error only when the template forbids null.
                         if (!string.IsNullOrEmpty(txts) && txts.Length > param.Len)
                         {
-                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutDataLenRange);
+                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutLenghtRange);
                         }
                         else if (!param.CanBeNull && string.IsNullOrEmpty(txts))
                         {
-                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.InputNotNull);
+                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.IsEmpty);
                         }
                         
                     }
                         break;
 
-                    case ParamUiType.LongInt:
+                    case ParamUiType.UiUIntType:
                         {
                             CheckLongIntFilePb(paramInfo, param);
                         }
                         break;
 
-                    case ParamUiType.TxContactType:
+                    case ParamUiType.UiTxContactType:
                         UiTxContactType(paramInfo, param);
                         break;
-                    case ParamUiType.FilePath:
+                    case ParamUiType.UiOTARBrowseBtnType:
                         {
                             // Not trimmed, unlike text. An empty path and an over-long path both
                             // count as OutDataLenRange.
                             if (paramInfo.Value.Length > param.Len || paramInfo.Value.Length <= 0)
-                                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutDataLenRange);
+                                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutLenghtRange);
 
                         }
                         break;
 
-                    case ParamUiType.Increment:
+                    case ParamUiType.UiFreqType:
                         {
                             CheckFloatFilePb(paramInfo, param);
                         }
                         break;
 
-                    case ParamUiType.CombIndexText:
+                    case ParamUiType.UiIntRangesType:
                         {
                             CheckUiIntRanges(paramInfo, param);
                         }
                         break;
 
-                    case ParamUiType.SquelchLvl:
+                    case ParamUiType.UiMixIntStringRanges:
                         {
                             CheckParam_MixIntStringRanges(paramInfo, param);
                         }
                         break;
 
-                    case ParamUiType.IpAddress:
-                    case ParamUiType.Time:
-                    case ParamUiType.Date:
-                    case ParamUiType.SystemTime:
-                    case ParamUiType.NoRadioId:
+                    case ParamUiType.UiIPType:
+                    case ParamUiType.UiUserDateTimerType:
+                    case ParamUiType.UiDateRangerType:
+                    case ParamUiType.UiRegexType:
+                    case ParamUiType.UiOnlyCharOrNumType:
                     {
                         var txts = paramInfo.Value.Trim();
                         if (!string.IsNullOrEmpty(txts) && txts.Length > param.Len)
                         {
-                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutDataLenRange);
+                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutLenghtRange);
                         }
                         else if (!param.CanBeNull && string.IsNullOrEmpty(txts))
                         {
-                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.InputNotNull);
+                            paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.IsEmpty);
                         }
                         
                     }
                         break;
 
-                    case ParamUiType.BinaryInteger:
+                    case ParamUiType.UiBinaryType:
                         {
                             CheckBinaryFilePb(paramInfo, param);
                         }
@@ -269,7 +269,7 @@ namespace WELRITO.DataValidationService
             catch(Exception ex)
             {
                 // Errors added before the exception stay. ValidationFailed is appended after them.
-                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValidationFailed);
+                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.UnKnown);
                 LogBuilder.Logger.Error(String.Format("VerifyParamValue Error :{0}", ex.Message));
             }
         }
@@ -290,20 +290,20 @@ namespace WELRITO.DataValidationService
             if (string.IsNullOrEmpty(FilePb.Value.Trim()) || FilePb.Value.Trim() == "-")
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.InputNotNull);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.IsEmpty);
                 return ErrType;
             }
 
             else if (!int.TryParse(FilePb.Value, out TempSumPb_val))
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.ParsingFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
                 return ErrType;
             }
             else if (TempSumPb_val > PbMax || TempSumPb_val < PbMin)
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRange);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
                 return ErrType;
             }
 
@@ -324,7 +324,7 @@ namespace WELRITO.DataValidationService
             if (null == param.CollectionRange || !param.CollectionRange.ContainsRamValue(FilePb.Value))
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRange);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
 
             return ErrType;
@@ -350,13 +350,13 @@ namespace WELRITO.DataValidationService
             if (!int.TryParse(FilePb.Value, out TempSumPb_val))
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.ParsingFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
                 return ErrType;
             }
             else if (TempSumPb_val > PbMax || TempSumPb_val < PbMin)
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRange);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
 
             return ErrType;
@@ -379,13 +379,13 @@ namespace WELRITO.DataValidationService
             if (!float.TryParse(FilePb.Value, out TempSumPb_val))
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.ParsingFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
                 return ErrType;
             }
             else if (TempSumPb_val > PbMax || TempSumPb_val < PbMin)
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRange);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
 
             return ErrType;
@@ -407,13 +407,13 @@ namespace WELRITO.DataValidationService
             if (!long.TryParse(FilePb.Value, out TempSumPb_val))
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.ParsingFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
                 return ErrType;
             }
             else if (TempSumPb_val > PbMax || TempSumPb_val < PbMin)
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRange);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
 
             return ErrType;
@@ -435,14 +435,14 @@ namespace WELRITO.DataValidationService
             if (string.IsNullOrEmpty(FilePb.Value.Trim()) || FilePb.Value.Trim() == "-")
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.InputNotNull);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.IsEmpty);
                 return ErrType;
             }
 
             else if (!int.TryParse(FilePb.Value, out TempSumPb_val))
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.ParsingFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
                 return ErrType;
             }
 
@@ -456,7 +456,7 @@ namespace WELRITO.DataValidationService
             if (TempSumPb_val > PbMax || TempSumPb_val < PbMin || num != 0)
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRange);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
                 return ErrType;
             }
 
@@ -480,7 +480,7 @@ namespace WELRITO.DataValidationService
             // way.
             if (null == param.CollectionRange || !param.CollectionRange.ContainsUiValue(FilePb.Value))
             {
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FromCptEepromFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
             return ErrType;
         }
@@ -501,13 +501,13 @@ namespace WELRITO.DataValidationService
             if (string.IsNullOrEmpty(FilePb.Value.Trim()) || FilePb.Value.Trim() == "-")
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.InputNotNull);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.IsEmpty);
                 return ErrType;
             }
             else if (!double.TryParse(FilePb.Value, out TempSumPb_val))
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.ParsingFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
                 return ErrType;
             }
             // The step check uses decimal so values like 0.1 divide exactly. Example: Min 0.5,
@@ -519,7 +519,7 @@ namespace WELRITO.DataValidationService
             if (TempSumPb_val > PbMax || TempSumPb_val < PbMin || temp % 1 > 0)
             {
                 ErrType = false;
-                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FromCptEepromFailed);
+                FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
                 return ErrType;
             }
 
@@ -548,11 +548,11 @@ namespace WELRITO.DataValidationService
             {
                 // Text that is neither a collection entry nor a number records
                 // FromCptEepromFailed.
-                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.FromCptEepromFailed);
+                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
             else if (val > PbMax || val < PbMin)
             {
-                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRange);
+                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
         }
     }

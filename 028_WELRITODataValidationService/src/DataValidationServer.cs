@@ -7,8 +7,6 @@
 // ====================================================
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DBStructure;
-using G2CPS.DBService.DBFunction;
 using System;
 using System.Collections.Generic;
 using System.Linq;

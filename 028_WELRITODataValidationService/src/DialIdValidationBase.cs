@@ -37,7 +37,7 @@ namespace WELRITO.DataValidationService
                 {
                     return;
                 }
-                param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.InvalidDialId == p);
+                param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.ValueWrong == p);
                 ValidationParamDialId(template, param, businessData, DataValidationConfigHelper.Instance.GetDialParam(param.Id));
             }
             else if (destData is TableInformation)
@@ -103,7 +103,7 @@ namespace WELRITO.DataValidationService
             }
             if (!ValidationDialId(param.Id, param.Value, dialRuleType.Value, callTypeValue.Value))
             {
-                param.ValidationResult.ValidationErrors.Add(DataValidationResultType.Invalid);
+                param.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
             }
         }
 
@@ -130,10 +130,10 @@ namespace WELRITO.DataValidationService
                 {
                     return;
                 }
-                dialParam.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.InvalidDialId == p);
+                dialParam.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.ValueWrong == p);
                 // Invalid is what this method adds, so it is removed along with InvalidDialId to
                 // keep a re-run from leaving a stale result.
-                dialParam.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.Invalid == p);
+                dialParam.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.ValueWrong == p);
                 ParamInformation callTypeParam = row.GetParamInformation(dialParamItem.CallTypeParamId);
                 if (callTypeParam == null)
                 {
@@ -146,7 +146,7 @@ namespace WELRITO.DataValidationService
                 }
                 if (!ValidationDialId(dialParam.Id, dialParam.Value, dialRuleType.Value, callType.Value))
                 {
-                    dialParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.Invalid);
+                    dialParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
                 }
             }
         }
@@ -175,7 +175,7 @@ namespace WELRITO.DataValidationService
                     {
                         break;
                     }
-                    dialParam.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.InvalidDialId == p);
+                    dialParam.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.ValueWrong == p);
                     ParamInformation callTypeParam = row.GetParamInformation(dialParamItem.CallTypeParamId);
                     if (callTypeParam == null)
                     {
@@ -188,7 +188,7 @@ namespace WELRITO.DataValidationService
                     }
                     if (!ValidationDialId(dialParam.Id, dialParam.Value, dialRuleType.Value, callType.Value))
                     {
-                        dialParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.Invalid);
+                        dialParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
                     }
                 }
             }
@@ -248,7 +248,7 @@ namespace WELRITO.DataValidationService
             {
                 if ("个呼" == callTypeParam.Value || "Private Call" == callTypeParam.Value)
                 {
-                    callType = Data.DialService.DialIdType.P2Private;
+                    callType = Data.DialService.DialIdType.Private;
                 }
                 else if ("组呼" == callTypeParam.Value || "Group Call" == callTypeParam.Value)
                 {
@@ -256,7 +256,7 @@ namespace WELRITO.DataValidationService
                 }
                 else if ("全呼" == callTypeParam.Value || "All Call" == callTypeParam.Value)
                 {
-                    callType = Data.DialService.DialIdType.All;
+                    callType = Data.DialService.DialIdType.NormalAll;
                 }
             }
             return callType;
@@ -273,9 +273,9 @@ namespace WELRITO.DataValidationService
             if (dial == null)
             {
                 //处理未找到DialBase的情况
-                if (ruleType == DialRuleType.Conventional)
+                if (ruleType == DialRuleType.None)
                 {
-                    if (Data.DialService.DialIdType.All == callType)
+                    if (Data.DialService.DialIdType.NormalAll == callType)
                     {
                         if (id == "16777215")
                         {
@@ -283,7 +283,7 @@ namespace WELRITO.DataValidationService
                         }
                         return false;
                     }
-                    else if (Data.DialService.DialIdType.P2Private == callType || Data.DialService.DialIdType.Group == callType)
+                    else if (Data.DialService.DialIdType.Private == callType || Data.DialService.DialIdType.Group == callType)
                     {
                         int localId = 0;
                         // Int32.TryParse with default styles also accepts surrounding spaces and a

@@ -100,10 +100,10 @@ namespace WELRITO.DataValidationService
                 // "438.0" and "438.000" count as different.
                 if (rxFrequencyParamInfo.Value == txFrequencyParamInfo.Value)
                 {
-                    scanRoamListRowItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.Invalid);
+                    scanRoamListRowItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
                     if (_noneValue != relevanceScanRoamListItem.Value)
                     {
-                        relevanceScanRoamListItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.Disabled);
+                        relevanceScanRoamListItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                         return ;
                     }
                 }
@@ -139,12 +139,12 @@ namespace WELRITO.DataValidationService
                     {
                         return ;
                     }
-                    relevanceScanRoamListItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.Disabled);
+                    relevanceScanRoamListItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 }
                 else
                 {
-                    scanRoamListRowItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.Invalid);
-                    relevanceScanRoamListItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.Disabled);
+                    scanRoamListRowItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
+                    relevanceScanRoamListItem.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 }
 
             }
@@ -159,13 +159,13 @@ namespace WELRITO.DataValidationService
                 .FirstOrDefault(x => x.BlockId == _roamListBlockId);
             if (roamListTable == null)
             {
-                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.Disabled);
+                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return ;
             }
 
             if (!roamListTable.TablesData.Select(p => p.Name).ToList().Contains(scanRoamListParamInfo.Value))
             {
-                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.Disabled);
+                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return ;
             }
         }
@@ -179,13 +179,13 @@ namespace WELRITO.DataValidationService
                 .FirstOrDefault(x => x.BlockId == _scanListBlockId);
             if (scanListTable == null)
             {
-                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.Disabled);
+                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return ;
             }
 
             if (!scanListTable.TablesData.Select(p => p.Name).ToList().Contains(scanRoamListParamInfo.Value))
             {
-                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.Disabled);
+                scanRoamListParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.NotFindSourceData);
                 return ;
             }
         }

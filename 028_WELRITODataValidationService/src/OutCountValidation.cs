@@ -3,7 +3,7 @@ using DotNet.Language;
 using WELRITO.BusinessData;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.DataValidationService
 {
@@ -38,19 +38,19 @@ namespace WELRITO.DataValidationService
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(tableInfo.BlockId, template, false);
             if (null == blockData || (null == blockData.Table && null == blockData.Table2D))
             {
-                validationResult.Result = DataValidationResultType.CannotFind;
+                validationResult.Result = DataValidationResultType.NotFindSourceData;
             }
             else if (null != blockData.Table )
             {
                 // Min is tested before Max, so at most one count error is raised per call.
                 if (tableInfo.TableData.Count < blockData.Table.GetMinRowCount())
                 {
-                    validationResult.Result = DataValidationResultType.DataCountError;
+                    validationResult.Result = DataValidationResultType.OutRowCount;
                     validationResult.ErrorDescription = LanguagePackage.FindKey("RowCountCannotLessThan") + " " + blockData.Table.GetMinRowCount().ToString();
                 }
                 else if (tableInfo.TableData.Count > blockData.Table.MaxRow)
                 {
-                    validationResult.Result = DataValidationResultType.DataCountError;
+                    validationResult.Result = DataValidationResultType.OutRowCount;
                     validationResult.ErrorDescription = LanguagePackage.FindKey("RowCountCannotOver") + " " + blockData.Table.MaxRow.ToString();
                 }
             }
@@ -58,17 +58,17 @@ namespace WELRITO.DataValidationService
             {
                 if (tableInfo.TableData.Count < blockData.Table2D.TableParams[0].GetMinRowCount())
                 {
-                    validationResult.Result = DataValidationResultType.DataCountError;
+                    validationResult.Result = DataValidationResultType.OutRowCount;
                     validationResult.ErrorDescription = LanguagePackage.FindKey("RowCountCannotLessThan") + " " + blockData.Table2D.TableParams[0].GetMinRowCount().ToString();
                 }
                 else if (tableInfo.TableData.Count > blockData.Table2D.TableParams[0].MaxRow)
                 {
-                    validationResult.Result = DataValidationResultType.DataCountError;
+                    validationResult.Result = DataValidationResultType.OutRowCount;
                     validationResult.ErrorDescription = LanguagePackage.FindKey("RowCountCannotOver") + " " + blockData.Table2D.TableParams[0].MaxRow.ToString();
                 }
             }
 
-            if (validationResult.Result != DataValidationResultType.None)
+            if (validationResult.Result != DataValidationResultType.Succeed)
             {
                 // An item with the same Result is not added twice, so reruns do not stack. An
                 // existing item keeps its old description.
@@ -92,20 +92,20 @@ namespace WELRITO.DataValidationService
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(table2dInfo.BlockId, template, false);
             if (null == blockData || null == blockData.Table2D)
             {
-                validationResult.Result = DataValidationResultType.CannotFind;
+                validationResult.Result = DataValidationResultType.NotFindSourceData;
             }
             else if(table2dInfo.TablesData.Count < blockData.Table2D.GetDefalutPageCount())
             {
-                validationResult.Result = DataValidationResultType.TableCountError;
+                validationResult.Result = DataValidationResultType.OutTableCount;
                 validationResult.ErrorDescription = LanguagePackage.FindKey("TableCountCannotLessThan") + " " + blockData.Table2D.GetDefalutPageCount().ToString();
             }
             else if(table2dInfo.TablesData.Count > blockData.Table2D.MaxPages)
             {
-                validationResult.Result = DataValidationResultType.TableCountError;
+                validationResult.Result = DataValidationResultType.OutTableCount;
                 validationResult.ErrorDescription = LanguagePackage.FindKey("TableCountCannotOver") + " " + blockData.Table2D.MaxPages.ToString();
             }
 
-            if (validationResult.Result != DataValidationResultType.None)
+            if (validationResult.Result != DataValidationResultType.Succeed)
             {
                 if (!table2dInfo.ValidationItems.Exists(p => validationResult.Result == p.Result))
                     table2dInfo.ValidationItems.Add(validationResult);

@@ -1,7 +1,6 @@
 using DotNet.Language;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService.DBFunction;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -118,10 +117,10 @@ namespace WELRITO.DataValidationService
             {
                 // A row gets at most one ParamValueIsInvalid item, even when other validators also
                 // flag it.
-                if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.ParamValueIsInvalid))
+                if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.ValueWrong))
                 {
                     ValidationItem validationItem1 = new ValidationItem();
-                    validationItem1.Result = DataValidationResultType.ParamValueIsInvalid;
+                    validationItem1.Result = DataValidationResultType.ValueWrong;
                     targetRow.ValidationItems.Add(validationItem1);
                 }
 
@@ -143,10 +142,10 @@ namespace WELRITO.DataValidationService
                 if ((LanguagePackage.CurrentLanguageType == "zh-CN" && _offCn != quickScan.Value)
                 || (LanguagePackage.CurrentLanguageType == "en-US") && _offEn != quickScan.Value)
                 {
-                    if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.ParamValueIsInvalid))
+                    if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.ValueWrong))
                     {
                         ValidationItem validationItem1 = new ValidationItem();
-                        validationItem1.Result = DataValidationResultType.ParamValueIsInvalid;
+                        validationItem1.Result = DataValidationResultType.ValueWrong;
                         targetRow.ValidationItems.Add(validationItem1);
                     }
 

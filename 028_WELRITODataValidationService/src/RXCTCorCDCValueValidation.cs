@@ -61,7 +61,7 @@ namespace WELRITO.DataValidationService
                                 // This is an exact string match, so "67" does not match "67.0".
                                 if (!validValue.Contains(valueParam.Value))
                                 {
-                                    valueParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.Error);
+                                    valueParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.DataWrong);
                                 }
                             }
                         }
@@ -72,7 +72,7 @@ namespace WELRITO.DataValidationService
 
         private void ParseValues(int rxCTCorCDCValueParamId)
         {
-            G2CPS.DBService.DBData.DBParam valueDbParam = DataBaseAdapter.Instance.FindDbParam(rxCTCorCDCValueParamId);
+            DBService.DBData.DBParam valueDbParam = DataBaseAdapter.Instance.FindDbParam(rxCTCorCDCValueParamId);
             if (valueDbParam == null)
             {
                 // With no DB param the map stays empty, and every value then passes.

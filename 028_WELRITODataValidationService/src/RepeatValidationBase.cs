@@ -66,7 +66,7 @@ namespace WELRITO.DataValidationService
             {
                 if (tableNames[i] == tableNames[i + 1])
                 {
-                    var validationItem = new ValidationItem { Result = DataValidationResultType.TableNameRepeatError };
+                    var validationItem = new ValidationItem { Result = DataValidationResultType.TableDataRepeated };
                     table2DInfo.ValidationItems.Add(validationItem);
                     break; //找到一个重复项就不再继续寻找
                 }
@@ -96,7 +96,7 @@ namespace WELRITO.DataValidationService
                         if (RowsIsRepeated(tableInfo, paramIds))
                         {
                             var item = new ValidationItem();
-                            item.Result = DataValidationResultType.RepeatError;
+                            item.Result = DataValidationResultType.RowDataRepeated;
                             tableInfo.ValidationItems.Add(item);
                         }
                     }
@@ -129,7 +129,7 @@ namespace WELRITO.DataValidationService
                     if (RowsIsRepeated(tableInfo, paramItem.Id))
                     {
                         var item = new ValidationItem();
-                        item.Result = DataValidationResultType.RepeatError;
+                        item.Result = DataValidationResultType.RowDataRepeated;
                         tableInfo.ValidationItems.Add(item);
                         break; //找到一个重复项就不再继续寻找
                     }

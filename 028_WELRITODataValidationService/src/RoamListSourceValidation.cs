@@ -90,7 +90,7 @@ namespace WELRITO.DataValidationService
                 {
                     itemChildTable.ValidationItems.Clear();
                     ValidationItem error = new ValidationItem();
-                    error.Result = DataValidationResultType.Invalid;
+                    error.Result = DataValidationResultType.ValueWrong;
                     error.ErrorDescription = LanguagePackage.FindKey("MissingData") + LanguagePackage.FindKey("CurrentChanel");
                     itemChildTable.ValidationItems.Add(error);
                 }
@@ -124,21 +124,21 @@ namespace WELRITO.DataValidationService
             }
             if (_currentChanel == roamListSlaveAliaseParamInfo.Value)
             {
-                if (targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.Disabled))
+                if (targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
                 {
                     // Because adds are guarded, at most one Disabled exists, so removing the first
                     // one clears it.
-                    targetRow.ValidationItems.Remove(targetRow.ValidationItems.FirstOrDefault(p => p.Result == DataValidationResultType.Disabled));
+                    targetRow.ValidationItems.Remove(targetRow.ValidationItems.FirstOrDefault(p => p.Result == DataValidationResultType.NotFindSourceData));
                 }
 
                 return;
             }
             if (!digitalChannelAliases.Contains(roamListSlaveAliaseParamInfo.Value))
             {
-                if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.Disabled))
+                if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
                 {
                     ValidationItem validationItem = new ValidationItem();
-                    validationItem.Result = DataValidationResultType.Disabled;
+                    validationItem.Result = DataValidationResultType.NotFindSourceData;
                     targetRow.ValidationItems.Add(validationItem);
                 }
                 return;
@@ -157,10 +157,10 @@ namespace WELRITO.DataValidationService
                     if (("zh-CN" == LanguagePackage.CurrentLanguageType && _offCn != gpsInfo.Value)
                            || "en-US" == LanguagePackage.CurrentLanguageType && _offEn != gpsInfo.Value)
                     {
-                        if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.Disabled))
+                        if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
                         {
                             ValidationItem validationItem = new ValidationItem();
-                            validationItem.Result = DataValidationResultType.Disabled;
+                            validationItem.Result = DataValidationResultType.NotFindSourceData;
                             targetRow.ValidationItems.Add(validationItem);
                         }
                         return;
@@ -172,10 +172,10 @@ namespace WELRITO.DataValidationService
                 // Rx and Tx are compared as strings. If either is missing, this check is skipped.
                 if (rxFrequencyParamInfo != null && txFrequencyParamInfo != null && rxFrequencyParamInfo.Value == txFrequencyParamInfo.Value)
                 {
-                    if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.Disabled))
+                    if (!targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
                     {
                         ValidationItem validationItem = new ValidationItem();
-                        validationItem.Result = DataValidationResultType.Disabled;
+                        validationItem.Result = DataValidationResultType.NotFindSourceData;
                         targetRow.ValidationItems.Add(validationItem);
                     }
                     return;

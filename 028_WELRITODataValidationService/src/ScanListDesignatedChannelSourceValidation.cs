@@ -156,7 +156,7 @@ namespace WELRITO.DataValidationService
             //参数值不在信道集合中
             if (!channelAliases.Contains(paramInfo.Value))
             {
-                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatError);
+                paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
             }
         }
 

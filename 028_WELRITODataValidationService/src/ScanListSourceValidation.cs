@@ -72,9 +72,9 @@ namespace WELRITO.DataValidationService
                         // The current-channel entry needs no channel lookup, so an invalid-alias
                         // mark from an earlier run is removed. Only the first such mark is
                         // removed.
-                        if (row.ValidationItems.Exists(p => p.Result == DataValidationResultType.ScanListAliseInvalid))
+                        if (row.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
                             row.ValidationItems.Remove(
-                                row.ValidationItems.FirstOrDefault(p => p.Result == DataValidationResultType.ScanListAliseInvalid));
+                                row.ValidationItems.FirstOrDefault(p => p.Result == DataValidationResultType.NotFindSourceData));
                     }
                     else
                     {  //如果是非当前信道
@@ -86,7 +86,7 @@ namespace WELRITO.DataValidationService
 
                         // A row already carrying the mark is skipped, so repeated runs never add a
                         // second one.
-                        if (row.ValidationItems.Exists(p => p.Result == DataValidationResultType.ScanListAliseInvalid))
+                        if (row.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
                             continue;
 
                         // Scan types are stored as display text, so the match depends on the
@@ -107,7 +107,7 @@ namespace WELRITO.DataValidationService
                     tableInformation.ValidationItems.Clear();
                     tableInformation.ValidationItems.Add(new ValidationItem
                     {
-                        Result = DataValidationResultType.MissingDataTableError,
+                        Result = DataValidationResultType.NotFindSourceData,
                         ErrorDescription = LanguagePackage.FindKey("MissingData") + LanguagePackage.FindKey("CurrentChanel")
                     });
                 }
@@ -145,7 +145,7 @@ namespace WELRITO.DataValidationService
 
             if (tableInformation == null)
             {
-                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.ScanListAliseInvalid });
+                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.NotFindSourceData });
                 return;
             }
 
@@ -154,7 +154,7 @@ namespace WELRITO.DataValidationService
                 tableInformation.TableData.Select(p => p.ParamsData.FirstOrDefault(q => q.Id == _digitalChannelAliasParamId)).Select(p => p.Value);
             if (!result.Contains(tmpScanListAliaseParam.Value))
             {
-                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.ScanListAliseInvalid });
+                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.NotFindSourceData });
                 return;
             }
         }
@@ -176,7 +176,7 @@ namespace WELRITO.DataValidationService
 
             if (tableInformation == null)
             {
-                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.ScanListAliseInvalid });
+                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.NotFindSourceData });
                 return;
             }
 
@@ -185,7 +185,7 @@ namespace WELRITO.DataValidationService
                 tableInformation.TableData.Select(p => p.ParamsData.FirstOrDefault(q => q.Id == _analogChannelAliasParamId)).Select(p => p.Value);
             if (!result.Contains(tmpScanListAliaseParam.Value))
             {
-                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.ScanListAliseInvalid });
+                rowInfo.ValidationItems.Add(new ValidationItem { Result = DataValidationResultType.NotFindSourceData });
                 return;
             }
         }

@@ -45,10 +45,10 @@ namespace WELRITO.DataValidationService
                     if (OATGListAliaseParamInformation != null &&
                         backGroundGroupAliaseValues.Contains(OATGListAliaseParamInformation.Value))
                     {
-                        if (!paramGroupInformation.ValidationItems.Exists(p => DataValidationResultType.IncompleteScanListConfiguration == p.Result))
+                        if (!paramGroupInformation.ValidationItems.Exists(p => DataValidationResultType.NotFindSourceData == p.Result))
                         {
                             var validationItem = new ValidationItem();
-                            validationItem.Result = DataValidationResultType.IncompleteOATGList;
+                            validationItem.Result = DataValidationResultType.NotFindSourceData;
                             paramGroupInformation.ValidationItems.Add(validationItem);
                         }
                     }

@@ -75,7 +75,7 @@ namespace WELRITO.DataValidationService
                             // list lacks the value does.
                             if (_values.TryGetValue(itemValue, out values) && !values.Contains(currentParamInfo.Value))
                             {
-                                currentParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutOfRangeError);
+                                currentParamInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
                             }   
                         }                        
                     }

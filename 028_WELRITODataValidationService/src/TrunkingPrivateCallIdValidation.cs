@@ -59,7 +59,7 @@ namespace WELRITO.DataValidationService
                     return;
 
                 //所有呼叫
-                if (DialIdType.AllCall == callType.Value)
+                if (DialIdType.NormalAll == callType.Value)
                 {
                     // All call and PTT ID entries are checked on the phone-number parameter
                     // (1644), not on parameter 283.
@@ -72,10 +72,10 @@ namespace WELRITO.DataValidationService
                         !ValidationDialId(phoneNumParamInformation.Id, phoneNumParamInformation.Value,
                                          ruleType.Value, callType.Value))
                         phoneNumParamInformation.ValidationResult.ValidationErrors.Add(
-                            DataValidationResultType.RadioIdInvalid);
+                            DataValidationResultType.ValueWrong);
                 }
                     //Ptt ID
-                else if (DialIdType.PttId == callType.Value)
+                else if (DialIdType.RadioIDGroup == callType.Value)
                 {
                     var phoneNumParamInformation = enhancedParamGroup.GetParamInformation(_phoneNumParamId);
                     if (phoneNumParamInformation == null)
@@ -85,7 +85,7 @@ namespace WELRITO.DataValidationService
                         !ValidationDialId(phoneNumParamInformation.Id, phoneNumParamInformation.Value,
                                          ruleType.Value, callType.Value))
                         phoneNumParamInformation.ValidationResult.ValidationErrors.Add(
-                            DataValidationResultType.RadioIdInvalid);
+                            DataValidationResultType.ValueWrong);
                 }
                 else
                 {
@@ -96,7 +96,7 @@ namespace WELRITO.DataValidationService
                         return;
 
                     if (!ValidationDialId(targetParam.Id, targetParam.Value, ruleType.Value, callType.Value))
-                        targetParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.RadioIdInvalid);
+                        targetParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
                 }
             }
         }

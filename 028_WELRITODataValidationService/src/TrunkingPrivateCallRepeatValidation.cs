@@ -30,7 +30,7 @@ namespace WELRITO.DataValidationService
             var dest1dTable = destData as TableInformation;
             if (dest1dTable.BlockId != BlockId) return;
             // Cleared on every run, so the table is flagged only while a duplicate still exists.
-            dest1dTable.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RepeatAll);
+            dest1dTable.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RowDataRepeated);
             var idList = new List<string>();
             foreach (var paramGroup in dest1dTable.TableData)
             {
@@ -49,7 +49,7 @@ namespace WELRITO.DataValidationService
             if (repeatItems.Count == idList.Count) return;
             var validationItem = new ValidationItem
             {
-                Result = DataValidationResultType.RepeatAll
+                Result = DataValidationResultType.RowDataRepeated
             };
             dest1dTable.ValidationItems.Add(validationItem);
         }

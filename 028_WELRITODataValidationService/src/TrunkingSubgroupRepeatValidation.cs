@@ -31,14 +31,14 @@ namespace WELRITO.DataValidationService
             if (dest2DData.BlockId != BlockId) return;
             // Old RepeatAll items are cleared before the name check, so a rerun does not stack
             // them and the name check's own results are kept.
-            dest2DData.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RepeatAll);
+            dest2DData.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RowDataRepeated);
             TableNameRepeat_Validation(dest2DData);
 
             foreach (var tableData in dest2DData.TablesData)
             {
                 // Cleared per page even if the page turns out clean, so a fixed duplicate no
                 // longer shows.
-                tableData.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RepeatAll);
+                tableData.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.RowDataRepeated);
                 var idList = new List<string>();
                 foreach (var paramGroup in tableData.TableData)
                 {
@@ -58,7 +58,7 @@ namespace WELRITO.DataValidationService
                 if (repeatItems.Count == idList.Count) continue;
                 var validationItem = new ValidationItem
                 {
-                    Result = DataValidationResultType.RepeatAll
+                    Result = DataValidationResultType.RowDataRepeated
                 };
                 tableData.ValidationItems.Add(validationItem);
             }

@@ -56,7 +56,7 @@ namespace WELRITO.DataValidationService
                 {
                     // Earlier flags are cleared first, so an entry fixed since the last run loses
                     // its flag and repeated runs do not pile up duplicates.
-                    paramGroup.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.IncompleteScanListConfiguration);
+                    paramGroup.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.NotFindSourceData);
 
                     var callTypeParam = paramGroup.GetParamInformation(_subgroupCallTypeParamId);
                     var callIdParam = paramGroup.GetParamInformation(_subgroupCallIdParamId);
@@ -68,9 +68,9 @@ namespace WELRITO.DataValidationService
 
                     // These params are cleared here so that only errors found in this pass remain
                     // on them.
-                    callIdParam.ValidationResult.RemoveValidationError(DataValidationResultType.IncompleteConfiguration);
-                    phoneNumParam.ValidationResult.RemoveValidationError(DataValidationResultType.IncompleteConfiguration);
-                    groupAliasParam.ValidationResult.RemoveValidationError(DataValidationResultType.IncompleteConfiguration);
+                    callIdParam.ValidationResult.RemoveValidationError(DataValidationResultType.NotFindSourceData);
+                    phoneNumParam.ValidationResult.RemoveValidationError(DataValidationResultType.NotFindSourceData);
+                    groupAliasParam.ValidationResult.RemoveValidationError(DataValidationResultType.NotFindSourceData);
 
                     // A null result means the call type text is not recognised for the terminal
                     // language. The entry is then marked on its call type param and not checked
@@ -79,14 +79,14 @@ namespace WELRITO.DataValidationService
 
                     if (callType == null)
                     {
-                        callTypeParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                        callTypeParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                         continue;
                     }
 
                     string combineValue = null;
                     List<string> combineValues = null;
 
-                    if (callType == DialIdType.Private_Call)
+                    if (callType == DialIdType.Private)
                     {
                         // Must match the key built in GetPrivateCallUids exactly. Example: type
                         // "Private Call", ID "1001", alias "Ops" gives "Private Call-1001-Ops".
@@ -101,53 +101,53 @@ namespace WELRITO.DataValidationService
                         combineValue = string.Format("{0}--{1}-{2}", callTypeParam.Value, phoneNumParam.Value, groupAliasParam.Value);
                         combineValues = privateCallUids;
                     }
-                    else if (DialIdType.Group_Call == callType)
+                    else if (DialIdType.Group == callType)
                     {
                         // Group call keys carry no type prefix, matching GetGroupCallUids.
                         // Example: ID "2001", alias "Team" gives "2001-Team".
                         combineValue = string.Format("{0}-{1}", callIdParam.Value, groupAliasParam.Value);
                         combineValues = groupCallUids;
                     }
-                    else if (DialIdType.All_Call == callType)
+                    else if (DialIdType.NormalAll == callType)
                     {
                         // The call ID must be one of the fixed all-call names. If it is, the alias
                         // must equal the ID.
                         if (!allCallAliseUids.Contains(callIdParam.Value))
                         {
-                            callIdParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                            callIdParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                             if (!allCallAliseUids.Contains(groupAliasParam.Value))
-                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                         }
                         else
                         {
                             if (groupAliasParam.Value != callIdParam.Value)
-                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                         }
                         // All-call entries skip the key lookup and the background group check, so
                         // they never get the item-level flag.
                         continue;
                     }
-                    else if(DialIdType.Radio_ID == callType)
+                    else if(DialIdType.RadioIDGroup == callType)
                     {
                         // The call ID must be the language's literal radio ID text. Only zh-CN and
                         // en-US reach this branch, because GetCallType returns null for any other
                         // language.
                         if(businessData.TerminalData.Language == "zh-CN" && callIdParam.Value != "个人ID")
                         {
-                            callIdParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                            callIdParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                             if (!allCallAliseUids.Contains(groupAliasParam.Value))
-                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                         }
                         else if(businessData.TerminalData.Language == "en-US" && callIdParam.Value != "Radio ID")
                         {
-                            callIdParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                            callIdParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                             if (!allCallAliseUids.Contains(groupAliasParam.Value))
-                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                         }
                         else
                         {
                             if (groupAliasParam.Value != callIdParam.Value)
-                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.IncompleteConfiguration);
+                                groupAliasParam.ValidationResult.AddValidationError(DataValidationResultType.NotFindSourceData);
                         }
                         // Like all-call entries, radio ID entries skip the key and background
                         // group checks.
@@ -159,7 +159,7 @@ namespace WELRITO.DataValidationService
                     if (combineValue == null || combineValues == null || backGroundGroups.Contains(groupAliasParam.Value) || !combineValues.Contains(combineValue))
                     {
                         var validationItem = new ValidationItem();
-                        validationItem.Result = DataValidationResultType.IncompleteScanListConfiguration;
+                        validationItem.Result = DataValidationResultType.NotFindSourceData;
                         paramGroup.ValidationItems.Add(validationItem);
                     }
                 }
@@ -180,11 +180,11 @@ namespace WELRITO.DataValidationService
             {
                 if (callTypeParam.Value.Equals("个呼"))
                 {
-                    callType = DialIdType.Private_Call;
+                    callType = DialIdType.Private;
                 }
                 else if (callTypeParam.Value.Equals("组呼"))
                 {
-                    callType = DialIdType.Group_Call;
+                    callType = DialIdType.Group;
                 }
                 else if (callTypeParam.Value.Equals("PSTN"))
                 {
@@ -196,22 +196,22 @@ namespace WELRITO.DataValidationService
                 }
                 else if (callTypeParam.Value.Equals("全呼"))
                 {
-                    callType = DialIdType.All_Call;
+                    callType = DialIdType.NormalAll;
                 }
                 else if (callTypeParam.Value.Equals("个人ID"))
                 {
-                    callType = DialIdType.Radio_ID;
+                    callType = DialIdType.RadioIDGroup;
                 }
             }
             else if (businessData.TerminalData.Language == "en-US")
             {
                 if (callTypeParam.Value.Equals("Private Call"))
                 {
-                    callType = DialIdType.Private_Call;
+                    callType = DialIdType.Private;
                 }
                 else if (callTypeParam.Value.Equals("Group Call"))
                 {
-                    callType = DialIdType.Group_Call;
+                    callType = DialIdType.Group;
                 }
                 else if (callTypeParam.Value.Equals("PSTN"))
                 {
@@ -223,11 +223,11 @@ namespace WELRITO.DataValidationService
                 }
                 else if (callTypeParam.Value.Equals("All Call"))
                 {
-                    callType = DialIdType.All_Call;
+                    callType = DialIdType.NormalAll;
                 }
                 else if (callTypeParam.Value.Equals("Radio ID"))
                 {
-                    callType = DialIdType.Radio_ID;
+                    callType = DialIdType.RadioIDGroup;
                 }
             }
             return callType;
@@ -258,7 +258,7 @@ namespace WELRITO.DataValidationService
                 var callType = GetCallType(businessData, callTypeParam);
                 if (callType.HasValue)
                 {
-                    if (callType == DialIdType.Private_Call)
+                    if (callType == DialIdType.Private)
                     {
                         var combineValue = string.Format("{0}-{1}-{2}", callTypeParam.Value, callIdParam.Value, groupAliasParam.Value);
                         combineValues.Add(combineValue);

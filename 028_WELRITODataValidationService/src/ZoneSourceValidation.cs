@@ -104,12 +104,12 @@ namespace WELRITO.DataValidationService
 
                     //清除验证的数据
                     if (paramGroup.ValidationItems.Exists(p =>
-                    p.Result == DataValidationResultType.FormatError))
+                    p.Result == DataValidationResultType.FormatWrong))
                     {
                         // Old FormatErrors are removed before re-checking, so each row ends with
                         // at most one from this pass.
                         paramGroup.ValidationItems.RemoveAll(p =>
-                        p.Result == DataValidationResultType.FormatError
+                        p.Result == DataValidationResultType.FormatWrong
                         );
                     }
 
@@ -125,7 +125,7 @@ namespace WELRITO.DataValidationService
                         {
                             var item = new ValidationItem
                             {
-                                Result = DataValidationResultType.FormatError,
+                                Result = DataValidationResultType.FormatWrong,
                             };
                             paramGroup.ValidationItems.Add(item);
                         }
@@ -140,7 +140,7 @@ namespace WELRITO.DataValidationService
                         {
                             var item = new ValidationItem
                             {
-                                Result = DataValidationResultType.FormatError,
+                                Result = DataValidationResultType.FormatWrong,
                             };
                             paramGroup.ValidationItems.Add(item);
                         }
@@ -155,7 +155,7 @@ namespace WELRITO.DataValidationService
                         {
                             var item = new ValidationItem
                             {
-                                Result = DataValidationResultType.FormatError,
+                                Result = DataValidationResultType.FormatWrong,
                             };
                             paramGroup.ValidationItems.Add(item);
                         }
@@ -166,7 +166,7 @@ namespace WELRITO.DataValidationService
                     {
                         var item = new ValidationItem
                         {
-                            Result = DataValidationResultType.FormatError,
+                            Result = DataValidationResultType.FormatWrong,
                         };
                         paramGroup.ValidationItems.Add(item);
                     }

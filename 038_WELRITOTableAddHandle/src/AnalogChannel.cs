@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DataDefine;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 namespace WELRITO.TableAddHandle
 {
     /// <summary>

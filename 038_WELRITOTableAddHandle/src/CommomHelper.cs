@@ -84,8 +84,8 @@ namespace WELRITO.TableAddHandle
                     continue;
                 }
 
-                if (DBService.Common.EnumsDefine.DataUnitType.StringType != param.ParamDataUnitType
-                   && DBService.Common.EnumsDefine.DataUnitType.StringPhone != param.ParamDataUnitType)
+                if (DBService.Common.EnumsDefine.DataUnitType.AsciiString != param.ParamDataUnitType
+                   && DBService.Common.EnumsDefine.DataUnitType.BCD != param.ParamDataUnitType)
                 {
                     continue;
                 }

@@ -4,7 +4,6 @@ using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.TableAddHandle;
 using WELRITO.Data;
-using WELRITO.Data.DataDefine;
 
 namespace WELRITO.TableAddHandle
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WELRITO.Data.DbService.Operator;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 
@@ -89,11 +88,11 @@ namespace WELRITO.TableAddHandle
             string id = HelpFindAvaliableID1343(CallIdPb, startFN, startGN, endFN, endGN, ExistIds);
             if (string.IsNullOrEmpty(id))
             {
-                if (CallIdPb.DialIdType == DialIdType.Selective)
+                if (CallIdPb.DialIdType == DialIdType.Group)
                 {
                     startGN = CallIdPb.UiValue.Length == 9 ? 90 : 900;
                 }
-                else if (CallIdPb.DialIdType == DialIdType.Individual)
+                else if (CallIdPb.DialIdType == DialIdType.Private)
                 {
                     startGN = CallIdPb.UiValue.Length == 9 ? 20 : 200;
                 }

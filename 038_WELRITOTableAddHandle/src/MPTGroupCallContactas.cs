@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DbService.Operator;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.DialService;
-using WELRITO.Data.DbService;
 using WELRITO.Special;
 
 namespace WELRITO.TableAddHandle

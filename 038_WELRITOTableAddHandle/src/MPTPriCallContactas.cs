@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DbService;
-using G2CPS.DataManager.Operator;
 using System.Linq;
 using System;
-using WELRITO.Data.DbService.Operator;
 using WELRITO.Data.DialService;
 using WELRITO.Data;
 using WELRITO.Special;
@@ -231,7 +228,7 @@ namespace WELRITO.TableAddHandle
 
                     if (boolean)
                     {
-                        newUIvalue = QueryMPT1343Scheme.Instance.GetUsableID_In1343scheme(existedCollection, firstID.UiValue, npIndex, DialIdType.Individual, nps, schemeRows);
+                        newUIvalue = QueryMPT1343Scheme.Instance.GetUsableID_In1343scheme(existedCollection, firstID.UiValue, npIndex, DialIdType.Private, nps, schemeRows);
                     }
 
                     if (!string.IsNullOrEmpty(newUIvalue))

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DbService;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data.DialService;
 using DotNet.Language;
 

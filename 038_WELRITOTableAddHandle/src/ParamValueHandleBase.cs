@@ -41,8 +41,8 @@ namespace WELRITO.TableAddHandle
             List<string> valuesList = null;
             // Only string and boolean-string parameters use step; numeric values are incremented
             // without it.
-            if (DBService.Common.EnumsDefine.DataUnitType.字符串型 == param.ParamDataUnitType ||
-                DBService.Common.EnumsDefine.DataUnitType.布尔型字符串 == param.ParamDataUnitType)//字符串类型单独处理
+            if (DBService.Common.EnumsDefine.DataUnitType.AsciiString == param.ParamDataUnitType ||
+                DBService.Common.EnumsDefine.DataUnitType.BCD == param.ParamDataUnitType)//字符串类型单独处理
             {
                 valuesList = ParamValueHelper.Instance.CreateStringParamValues(param, param.Value,
                   usedValues, addCount, step);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using G2CPS.DataManager.Common;
 using WELRITO.Data.BusinessData;
 using System;
 using DBService.Common;
@@ -58,8 +57,8 @@ namespace WELRITO.TableAddHandle
         {
             // Only text and phone parameters get values. Any other type returns an empty list.
             List<string> listVaule = new List<string>();
-            if (DBService.Common.EnumsDefine.DataUnitType.StringType != param.ParamDataUnitType
-                && DBService.Common.EnumsDefine.DataUnitType.StringPhone != param.ParamDataUnitType)
+            if (DBService.Common.EnumsDefine.DataUnitType.AsciiString != param.ParamDataUnitType
+                && DBService.Common.EnumsDefine.DataUnitType.BCD != param.ParamDataUnitType)
             {
                 return listVaule;
             }
@@ -270,36 +269,36 @@ namespace WELRITO.TableAddHandle
             max = double.MaxValue;
             switch (param.ParamDataUnitType)
             {
-                case DBService.Common.EnumsDefine.DataUnitType.BinaryBit:   //0,二进制位
+                case DBService.Common.EnumsDefine.DataUnitType.Bit:   //0,二进制位
                     min = 0;
                     max = 1;
                     break;
-                case DBService.Common.EnumsDefine.DataUnitType.UCharNumber:                   //1,无符号字符型数值
+                case DBService.Common.EnumsDefine.DataUnitType.Char:                   //1,无符号字符型数值
                     min = 0;
                     max = ushort.MaxValue;
                     break;
-                case DBService.Common.EnumsDefine.DataUnitType.InShortNumber:                 //2,整数型短整型数值
+                case DBService.Common.EnumsDefine.DataUnitType.Short:                 //2,整数型短整型数值
                     min = short.MinValue;
                     max = short.MaxValue;
                     break;
-                case DBService.Common.EnumsDefine.DataUnitType.InIntNumber:                   //3,整数型整型数值
+                case DBService.Common.EnumsDefine.DataUnitType.Int:                   //3,整数型整型数值
                     min = int.MinValue;
                     max = int.MaxValue;
                     break;
-                case DBService.Common.EnumsDefine.DataUnitType.DecimalNumber:                 //4,浮点数
+                case DBService.Common.EnumsDefine.DataUnitType.Float:                 //4,浮点数
                     // Single.MinValue is the most negative float, not the smallest positive one.
                     min = Single.MinValue;
                     max = Single.MaxValue;
                     break;
-                case DBService.Common.EnumsDefine.DataUnitType.UShortChar:                    //5,无符号短字符型数值
+                case DBService.Common.EnumsDefine.DataUnitType.Byte:                    //5,无符号短字符型数值
                     min = 0;
                     max = byte.MaxValue;
                     break;
-                case DBService.Common.EnumsDefine.DataUnitType.UShortNumber:                  //6,无符号短整型数值
+                case DBService.Common.EnumsDefine.DataUnitType.Ushort:                  //6,无符号短整型数值
                     min = 0;
                     max = ushort.MaxValue;
                     break;
-                case DBService.Common.EnumsDefine.DataUnitType.UIntNumber:                    //7,无符号整型数值
+                case DBService.Common.EnumsDefine.DataUnitType.Uint:                    //7,无符号整型数值
                     min = 0;
                     max = uint.MaxValue;
                     break;

@@ -179,7 +179,7 @@ namespace WELRITO.TableAddHandle
 
             // Hex string parameters are generated from param.Value with the given step, not from
             // startValue.
-            if (DBService.Common.EnumsDefine.DataUnitType.HexString == param.ParamDataUnitType || DBService.Common.EnumsDefine.DataUnitType.HexStringList == param.ParamDataUnitType)
+            if (ParamUiType.UiHexStringType == param.UiType || ParamUiType.UiFixedHexStringType == param.UiType)
             {
                 //数值转换成长度为length的字符串信息list
                 var values = ParamValueHelper.Instance.CreateStringParamValues(param, param.Value, usedValues, 1, step);

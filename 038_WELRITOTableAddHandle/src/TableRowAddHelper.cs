@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Common;
-using WELRITO.DBService;
 
 
 namespace WELRITO.TableAddHandle
@@ -283,7 +281,7 @@ namespace WELRITO.TableAddHandle
             {
                 ParamBase param = row.GetParamByParamId(id);
                 // Only values that fail CheckRamValue are replaced. The first collection entry is
-                // preferred over the lowest range minimum, and ComboBox_EditLabel parameters are
+                // preferred over the lowest range minimum, and UiStringRangesEditType (editable choice) parameters are
                 // left unchanged.
                 if (null != param && !param.CheckRamValue(param.Value))
                 {
@@ -292,7 +290,7 @@ namespace WELRITO.TableAddHandle
 
                     if (hasCollectionRange || hasIncreaseRange)
                     {
-                        if (param.UiType != ParamUiType.ComboBox_EditLabel)
+                        if (param.UiType != ParamUiType.UiStringRangesEditType)
                         {
                             if (hasCollectionRange)
                             {

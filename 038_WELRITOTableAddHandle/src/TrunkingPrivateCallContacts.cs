@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DataDefine;
 using WELRITO.Data.DialService;
 
 

@@ -28,7 +28,7 @@ namespace WELRITO.TableAddHandle
             {
                 // The id type is set on the caller's parameter before generating, and it stays set
                 // after this method returns.
-                param.DialIdType = DialIdType.IndivudualVoice;
+                param.DialIdType = DialIdType.Private;
                 int number = 0;
                 string nextId = param.Value;
                 if (!usedValues.Contains(nextId))

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.Data;
-using WELRITO.Data.DbService;
-using WELRITO.Data.DbService.Operator;
 using System.Linq;
 
 namespace WELRITO.TableAddHandle

@@ -47,9 +47,9 @@ namespace WELRITO.DataValidationService.Other
 
             // Equal values also fail: 30 against 30 is an error, while 20 against 30 passes.
             if (callEndPreValue >= callTotalValue && !callEndPreAlertParamInformation.ValidationResult.ValidationErrors.Contains(
-                                    DataValidationResultType.Error))
+                                    DataValidationResultType.DataWrong))
             {
-                callEndPreAlertParamInformation.ValidationResult.AddValidationError(DataValidationResultType.Error);
+                callEndPreAlertParamInformation.ValidationResult.AddValidationError(DataValidationResultType.DataWrong);
             }
         }
     }

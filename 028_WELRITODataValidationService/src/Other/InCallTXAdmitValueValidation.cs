@@ -96,16 +96,16 @@ namespace WELRITO.DataValidationService.Other
                             if (!priorityInterruptEncodeInformation.Value.Equals(onUiValue))
                             {
                                 // Guards against adding the same error twice.
-                                if (!inCallTXAdmitParamInformation.ValidationResult.ValidationErrors.Contains(DataValidationResultType.Error))
+                                if (!inCallTXAdmitParamInformation.ValidationResult.ValidationErrors.Contains(DataValidationResultType.DataWrong))
                                 {
-                                    inCallTXAdmitParamInformation.ValidationResult.AddValidationError(DataValidationResultType.Error);
+                                    inCallTXAdmitParamInformation.ValidationResult.AddValidationError(DataValidationResultType.DataWrong);
                                 }
                             }
                             else
                             {
                                 // The error is cleared here only. Rows not set to priority
                                 // interrupt are left as they are.
-                                inCallTXAdmitParamInformation.ValidationResult.RemoveValidationError(DataValidationResultType.Error);
+                                inCallTXAdmitParamInformation.ValidationResult.RemoveValidationError(DataValidationResultType.DataWrong);
                             }
                         }
                     }
@@ -120,7 +120,7 @@ namespace WELRITO.DataValidationService.Other
         private Dictionary<string, string> GetUiValues(int paramId, string ramValue)
         {
             Dictionary<string, string> returnValue = new Dictionary<string, string>();
-            G2CPS.DBService.DBData.DBParam paramOfDb = DataBaseAdapter.Instance.FindDbParam(paramId);
+            DBService.DBData.DBParam paramOfDb = DataBaseAdapter.Instance.FindDbParam(paramId);
             if (paramOfDb == null)
             {
                 return returnValue;
@@ -137,7 +137,7 @@ namespace WELRITO.DataValidationService.Other
                 // collectionRange is passed by ref, so each parse builds on the result of the
                 // previous one.
                 RangeParser.ParseCollectionRange(rangeDefault.RangeValue,
-                    (G2CPS.DBService.Common.EnumsDefine.DataUnitType)paramOfDb.DataUnitType,
+                    (DBService.Common.EnumsDefine.DataUnitType)paramOfDb.DataUnitType,
                     ref collectionRange);
 
                 if (collectionRange != null)
@@ -169,7 +169,7 @@ namespace WELRITO.DataValidationService.Other
                 }
 
                 RangeParser.ParseCollectionRange(rangeDefault.RangeValue,
-                    (G2CPS.DBService.Common.EnumsDefine.DataUnitType)paramOfDb.DataUnitType,
+                    (DBService.Common.EnumsDefine.DataUnitType)paramOfDb.DataUnitType,
                     ref collectionRange);
 
                 if (collectionRange.ContainsRamValue(ramValue))

@@ -3,7 +3,7 @@ using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataValidationService.Validation.DialIdValidation;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.DataValidationService.Validation.DialIdValidation
 {
@@ -67,7 +67,7 @@ namespace WELRITO.DataValidationService.Validation.DialIdValidation
                 if (!ValidationDialId(dialIdParam.Id, dialIdParam.Value, (DialRuleType)ruleType, paramBase.DialIdType))
                 {
                     // Adds ErrorValue without clearing earlier errors on the parameter.
-                    dialIdParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.ErrorValue);
+                    dialIdParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
                 }
             }
         }

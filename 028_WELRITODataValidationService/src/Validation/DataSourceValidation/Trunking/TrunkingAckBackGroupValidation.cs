@@ -4,7 +4,7 @@ namespace WELRITO.DataValidationService.Validation.DataSourceValidation.Trunking
     using System.Collections.Generic;
     using System.Linq;
     using WELRITO.BusinessData;
-    using G2CPS.DataManager;
+    using WELRITO.DataManager;
 
 
 
@@ -54,7 +54,7 @@ namespace WELRITO.DataValidationService.Validation.DataSourceValidation.Trunking
                 if (backidlist.Contains(bg.Value))
                 {
                     ValidationItem item = new ValidationItem();
-                    item.Result = DataValidationResultType.ValueRepeated;
+                    item.Result = DataValidationResultType.RowDataRepeated;
                     // Items are appended without clearing earlier ones.
                     group.ValidationItems.Add(item);
                 }

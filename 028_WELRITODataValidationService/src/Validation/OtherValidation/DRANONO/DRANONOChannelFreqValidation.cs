@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.DataValidationService.Validation.OtherValidation.DRANONO;
 using DotNet.Language;
 
@@ -192,7 +192,7 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             if (int.Parse(block.Value) < 0)
             {
                 block.ValidationResult.ValidationErrors.Clear();
-                block.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueOutOfRange);
+                block.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
 
             //获取载频
@@ -233,7 +233,7 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
                 // frequency checks for this row are skipped.
                 if (!int.TryParse(doubleSpaceIdValue.Value, out iDoubleSpaceValue))
                 {
-                    doubleSpaceIdValue.ValidationResult.AddValidationError(DataValidationResultType.ErrorValue);
+                    doubleSpaceIdValue.ValidationResult.AddValidationError(DataValidationResultType.ValueWrong);
                     return;
                 }
                 else
@@ -264,7 +264,7 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             // the custom label.
             if (!(uiDic as Dictionary<string, string>).ContainsValue(doubleSpaceIdValue.Value))
             {
-                doubleSpaceIdValue.ValidationResult.ValidationErrors.Add(DataValidationResultType.ErrorValue);
+                doubleSpaceIdValue.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
             }
 
             // Narrows the selectable spacings for this parameter to the options of the channel's
@@ -304,12 +304,12 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             if (!this.IsCorrectRange(template.ModelNumber, freqValue, chnFreqParam))
             {
                 chnFreq.ValidationResult.ValidationErrors.Clear();
-                chnFreq.ValidationResult.ValidationErrors.Add(DataValidationResultType.ErrorValue);
+                chnFreq.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
             }
             if (!this.IsInSameFreqBand(template.ModelNumber, freqValue, chnFreqValue, chnFreqParam))
             {
                 chnFreq.ValidationResult.ValidationErrors.Clear();
-                chnFreq.ValidationResult.ValidationErrors.Add(DataValidationResultType.ErrorValue);
+                chnFreq.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
             }
 
         }

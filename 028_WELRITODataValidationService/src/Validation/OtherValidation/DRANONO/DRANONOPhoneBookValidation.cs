@@ -31,7 +31,7 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
                 ParamInformation number = group.ParamsData.FirstOrDefault(p => p.Id == _dranonoPhoneNumberParamID);
                 // Both parameters must exist in every row. Number errors are reset on each run.
                 number.ValidationResult.ValidationErrors.Clear();
-                if (Check(type.Value, number.Value) != DataValidationResultType.Correct)
+                if (Check(type.Value, number.Value) != DataValidationResultType.Succeed)
                 {
                     number.ValidationResult.ValidationErrors.Add(Check(type.Value, number.Value));
                 }
@@ -44,7 +44,7 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
         /// </summary>
         DataValidationResultType Check(string numbertype, string phonenumber)
         {
-            DataValidationResultType rt = DataValidationResultType.Correct;
+            DataValidationResultType rt = DataValidationResultType.Succeed;
             int len = 8;
             string regexStr = string.Empty;
             switch (numbertype)
@@ -82,13 +82,13 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             Regex reg = new Regex(regexStr);
             if (!reg.IsMatch(phonenumber))
             {
-                rt = DataValidationResultType.ValueContainsInvalid;
+                rt = DataValidationResultType.ValueWrong;
             }
             // Length is measured after trimming, but the pattern is matched on the untrimmed text.
             // So surrounding spaces fail the pattern.
             if (phonenumber.Trim().Length > len)
             {
-                rt = DataValidationResultType.ValueOverMaxLength;
+                rt = DataValidationResultType.OutLenghtRange;
             }
             return rt;
         }
