@@ -9,7 +9,7 @@ using WELRITO.DataManager;
 using WELRITO.BusinessData;
 using WELRITO.DataValidationService;
 using WELRITO.DataBaseService;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DBService.DBData;
 using DotNet.Log4Net.LogBuilder;
 

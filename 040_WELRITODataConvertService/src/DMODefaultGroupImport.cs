@@ -4,7 +4,7 @@ using System.Linq;
 using DotNet.Language;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService;
+using DBService;
 using WELRITO.ErrorService;
 
 namespace WELRITO.DataConvertService
