@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DbService;
 using WELRITO.DataManager;
 using WELRITO.Data.DialService;
 using DotNet.Language;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using WELRITO.Data;
-using WELRITO.Data.DbService;
-using WELRITO.Data.DbService.Operator;
 using System.Linq;
 
 namespace WELRITO.TableAddHandle
