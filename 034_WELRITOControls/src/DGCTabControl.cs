@@ -7,7 +7,7 @@ namespace WELRITO.Controls
     /// <summary>
     /// 自定义TabControl
     /// </summary>
-    public class DGCTabControl : TabControl
+    public class DGCTabControl : System.Windows.Controls.TabControl
     {
         #region dependency properties
 

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Collections;
-using WELRITO.Controls.Converters;
 
 namespace WELRITO.Controls
 {

@@ -6,7 +6,7 @@ namespace WELRITO.Controls
     /// <summary>
     /// 选择TextBlock中文字的控件
     /// </summary>
-    public class SelectTextBlock : Control
+    public class SelectTextBlock : System.Windows.Controls.Control
     {
         /// <summary>
         /// 文本属性
