@@ -2,10 +2,8 @@ using CommonBase.BaseDefine;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService.IDataAccessService;
 using Sharp.Common;
 using CommonBase.CommonLinkServer.Conditions;
-using WELRITO.Controls;
 
 namespace CommonBase.CommonLinkServer.Setters
 {

@@ -5,7 +5,6 @@ using DotNet.Language;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService.IDataAccessService;
 using Sharp.Common;
 using System;
 using System.Linq;

@@ -2,7 +2,6 @@ using CommonBase.BaseDefine;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService.IDataAccessService;
 using Sharp.Common;
 
 namespace CommonBase.CommonLinkServer.Setters

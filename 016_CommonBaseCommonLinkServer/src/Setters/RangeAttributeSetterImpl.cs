@@ -3,7 +3,6 @@ using CommonBase.CommonLib;
 using CommonBase.CommonLinkServer.BaseImplement;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService.IDataAccessService;
 using System;
 
 namespace CommonBase.CommonLinkServer.Setters

@@ -67,7 +67,7 @@ namespace WELRITO.DataValidationService.Validation.DialIdValidation
                 if (!ValidationDialId(dialIdParam.Id, dialIdParam.Value, (DialRuleType)ruleType, paramBase.DialIdType))
                 {
                     // Adds ErrorValue without clearing earlier errors on the parameter.
-                    dialIdParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.ErrorValue);
+                    dialIdParam.ValidationResult.ValidationErrors.Add(DataValidationResultType.ValueWrong);
                 }
             }
         }
