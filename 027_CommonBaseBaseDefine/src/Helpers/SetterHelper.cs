@@ -23,9 +23,9 @@ namespace CommonBase.BaseDefine.Helpers
         #region GetAllParams & GetRow
 
         /// <summary>
-        /// OneDimen and FixedOneDimen blocks give their table rows followed by the DataTemplate. TwoDimen
-        /// gives the rows of every table, flattened, followed by the DataTemplate. Any other block
-        /// type gives an empty list.
+        /// One-dimensional blocks (OneDimen, FixedOneDimen) give their table rows followed by the
+        /// DataTemplate. TwoDimen gives the rows of every table, flattened, followed by the
+        /// DataTemplate. Any other block type gives an empty list.
         /// </summary>
         private static List<RowItemParam> GetAllRows(BlockData blockData, bool isContainTemplate)
         {

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using WELRITO.Archives;
+using DBService.Common;
+using Mono.Data.Sqlite;
+using WELRITO.Data.BusinessData;
+using WELRITO.DataBaseService;
+using WELRITO.DataManager;
+using WELRITO.LanguageLib;
+using Xunit;
+
+namespace WELRITO.Tests
+{
+    /// <summary>
+    /// WELRITO.DataManager: templates on disk and their header list.
+    /// </summary>
+    public class DataManagerTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "dm-" + Guid.NewGuid().ToString("N"));
+
+        public DataManagerTests()
+        {
+            Directory.CreateDirectory(_folder);
+            FileManager.FileManagerDirectory = _folder;
+            DataCenter.Instance.TemplateHeaderFiles.Clear();
+        }
+
+        public void Dispose()
+        {
+            DataCenter.Instance.TemplateHeaderFiles.Clear();
+            FileManager.FileManagerDirectory = null;
+            Directory.Delete(_folder, true);
+        }
+
+        private static void Insert(SqliteConnection connection, string table, object row)
+        {
+            var fields = row.GetType().GetProperties();
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
+                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
+                    string.Join(", ", fields.Select(f => "@" + f.Name)));
+                foreach (var field in fields)
+                {
+                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// A model database with a file holding one basic block (101) of two byte params and a ushort
+        /// (a block fills whole 4-byte words), and a file holding a one-dimensional table block (102)
+        /// of two ushort params, one row by default.
+        /// </summary>
+        private string MakeDatabase()
+        {
+            var path = Path.Combine(_folder, "model.sdf");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql"));
+                    command.ExecuteNonQuery();
+                }
+                Insert(connection, "db_version", new { dbversion_id = 1, is_current = 1, rcdb_version = "V4.0.00.000" });
+                Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = 1 });
+                Insert(connection, "file", new { file_id = 1, id = 21, name = "Basic", file_type = 0, fileexport_type = 0, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Audio", alias_cn = "音频", block_type = 0, x_length = 1, default_count = 1 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
+                Insert(connection, "param", new { param_id = 1, id = 1001, alias_en = "Volume", alias_cn = "音量", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Byte, default_value_en = "5", default_value_cn = "5" });
+                Insert(connection, "param", new { param_id = 2, id = 1002, alias_en = "Squelch", alias_cn = "静噪", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Byte, default_value_en = "1", default_value_cn = "1" });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 1, index = 0 });
+                Insert(connection, "param", new { param_id = 3, id = 1003, alias_en = "Timer", alias_cn = "定时", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "300", default_value_cn = "300" });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 2, index = 1 });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 3, index = 2 });
+                Insert(connection, "file", new { file_id = 2, id = 22, name = "Channels", file_type = 0, fileexport_type = 0, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 2, index = 1 });
+                Insert(connection, "block", new { block_id = 2, id = 102, alias_en = "Channel", alias_cn = "信道", block_type = 1, x_length = 3, default_count = 1 });
+                Insert(connection, "file_block_link", new { file_id = 2, block_id = 2, index = 0 });
+                Insert(connection, "param", new { param_id = 4, id = 2001, alias_en = "Rx", alias_cn = "接收", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "258", default_value_cn = "258" });
+                Insert(connection, "param", new { param_id = 5, id = 2002, alias_en = "Tx", alias_cn = "发射", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "3", default_value_cn = "3" });
+                Insert(connection, "block_param_link", new { block_id = 2, param_id = 4, index = 0 });
+                Insert(connection, "block_param_link", new { block_id = 2, param_id = 5, index = 1 });
+                // Model numbers starting "AB" give Volume (1001) the default 7.
+                Insert(connection, "model_number_type_rule", new { Id = 1, RuleType = 0, ModelRuleType = 0 });
+                Insert(connection, "model_number_main_group", new { model_number_main_group_id = 1, model_number_group_id = 1, start_index = 1, length = 2, value = "AB" });
+                Insert(connection, "model_number_default_group_link", new { model_number_default_group_link_id = 1, model_number_group_id = 1, param_id = 1, default_cn = "7", default_en = "7" });
+            }
+            return path;
+        }
+
+        private TemplateBase CreateTemplate()
+        {
+            // The model-number rule (read from the program folder): two columns of two characters.
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
+                "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
+            DataBaseAdapter.SetDataBasePath(MakeDatabase());
+            var load = DataBaseAdapter.Instance.Load();
+            Assert.True(load.IsLoadSuccess, string.Join("; ", load.ExceptionDetails));
+            TemplateFactory.Instance.LoadRCDBFiles();
+            return TemplateFactory.Instance.CreateDefaultTemplate("AB-12", TemplateOperatePermission.All);
+        }
+
+        [Fact]
+        public void TemplateFactoryMakesTemplateWhoseBlocksFindBlockDataGives()
+        {
+            var template = CreateTemplate();
+
+            Assert.Equal(new[] { "21", "22" }, template.ParamStores.Select(x => x.Key));
+            var store = template.ParamStores[0];
+            var block = BlockDataFactory.Instance.FindBlockData(101, template);
+            Assert.Equal(new[] { "Volume", "Squelch", "Timer" }, block.Params.Select(p => p.AliasEn));
+            Assert.Equal(new[] { "5", "1", "300" }, block.Params.Select(p => p.Value));
+            // The block data is the template's own: an edit through it is an edit of the template.
+            block.Params[0].Value = "9";
+            Assert.Equal("9", store.ProductFiles.Single().FindParamById(1001).Value);
+            // A copy is asked for with the third argument; a block the template lacks gives null.
+            Assert.NotSame(block.Params[0], BlockDataFactory.Instance.FindBlockData(101, template, true).Params[0]);
+            Assert.Null(BlockDataFactory.Instance.FindBlockData(103, template));
+
+            var table = BlockDataFactory.Instance.FindBlockData(102, template).Table;
+            Assert.Same(template.ParamStores[1].ProductFiles.Single().Tables.Single(), table);
+            Assert.Equal(new[] { "258", "3" }, table.RowParams.Single().GetParamList().Select(p => p.Value));
+
+            // The model number's rule gives a new template the model number's default.
+            ModelNumberAdapter.Instance.ApplyModelNumberRule(template, true);
+            Assert.Equal("7", block.Params[0].Value);
+        }
+
+        /// <summary>
+        /// A template saved as .tpl (header plus one .hps of RCDB files per store) opens again with
+        /// its edited values.
+        /// </summary>
+        [Fact]
+        public void TemplateFileSavedOpensWithItsValues()
+        {
+            var template = CreateTemplate();
+            template.Name = "Beta";
+            BlockDataFactory.Instance.FindBlockData(101, template).Params[2].Value = "120";
+
+            Assert.True(TemplateFile.Save(template));
+            var opened = TemplateFile.Load(template.Guid, TemplateOperatePermission.NB);
+
+            Assert.Equal("Beta", opened.Name);
+            Assert.Equal(TemplateOperatePermission.NB, opened.OperatePermission);
+            Assert.Equal(new[] { "5", "1", "120" }, BlockDataFactory.Instance.FindBlockData(101, opened).Params.Select(p => p.Value));
+        }
+
+        [Fact]
+        public void TemplateHeaderFileIsWrittenAndReadBack()
+        {
+            var template = new TemplateBase { Name = "Alpha", Description = "first" };
+            Assert.True(TemplateFile.Save(template));
+            DataCenter.Instance.AddTemplateHeaderFile(template.SimpleClone());
+            Assert.True(TemplateHeaderFile.IntialHeaderXML());
+            Assert.False(TemplateHeaderFile.IsNeedInitialHeaderXML());
+
+            // Read back the way the start (017 FileStarter) reads the header XML.
+            List<TemplateBase> cached;
+            using (var fs = File.OpenRead(FileManager.TemplateHeaderXmlPath))
+            {
+                cached = (List<TemplateBase>)new XmlSerializer(typeof(List<TemplateBase>)).Deserialize(fs);
+            }
+            Assert.Equal(template.Guid, cached.Single().Guid);
+
+            var header = TemplateHeaderFile.LoadAllHeaders().Single();
+            Assert.Equal(template.Guid, header.Guid);
+            Assert.Equal("Alpha", header.Name);
+
+            // A template file gone from disk puts the header list out of step.
+            Assert.True(TemplateFile.Delete(template));
+            Assert.True(TemplateHeaderFile.IsNeedInitialHeaderXML());
+        }
+
+        /// <summary>
+        /// The language library's name of a param replaces the database's (017 ExcelStarter hangs
+        /// Thranslate on ParamBase.TranslateEvent); a param the library lacks keeps its names.
+        /// </summary>
+        [Fact]
+        public void TranslateFactoryPutsTheLanguageLibraryNamesOnParams()
+        {
+            var entry = new CommonData { OnlyId = 4711, IdentifyId = "4711", NameCnCom = "音量", NameEnCom = "Volume" };
+            ExcelReader.Instance.ParamCollection.Add(entry);
+            try
+            {
+                var param = new ParamBase { Id = 4711, AliasCn = "音", AliasEn = "Vol" };
+                var other = new ParamBase { Id = 4712, AliasCn = "静", AliasEn = "Sq" };
+                TranslateFactory.Instance.Thranslate(param, 0);
+                TranslateFactory.Instance.Thranslate(other, 0);
+
+                Assert.Equal(new[] { "音量", "Volume" }, new[] { param.AliasCn, param.AliasEn });
+                Assert.Equal(new[] { "静", "Sq" }, new[] { other.AliasCn, other.AliasEn });
+            }
+            finally
+            {
+                ExcelReader.Instance.ParamCollection.Remove(entry);
+            }
+        }
+    }
+}
+
