@@ -1,0 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using CommonBase.BaseDefine;
+using Mono.Data.Sqlite;
+using WELRITO.DataBaseService;
+using CommonBase.LinkManager;
+using WELRITO.Data;
+using WELRITO.Data.BusinessData;
+using WELRITO.Data.ProductDataService;
+using WELRITO.PlugFrame;
+using Xunit;
+
+namespace WELRITO.Tests
+{
+    /// <summary>
+    /// The link engines as the program joins them: 025's LinkManager composes the ILinkManager plugs
+    /// (016 CommonLinkManager, 046 SourceLinkManager) from the plug folder through 020's
+    /// PlugCollector, and each reads its config from the program folder. The plug collector, the
+    /// link manager and the model database are singletons, so each test runs in a fresh application
+    /// domain over the same program folder.
+    /// </summary>
+    public class LinkTests
+    {
+        private static void Insert(SqliteConnection connection, string table, object row)
+        {
+            var fields = row.GetType().GetProperties();
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
+                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
+                    string.Join(", ", fields.Select(f => "@" + f.Name)));
+                foreach (var field in fields)
+                {
+                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// The model database the links run on: file 201 with a basic block (params 1001, 1002, 1004)
+        /// and file 202 with the one-dimensional table block 102, whose rows hold param 1003.
+        /// </summary>
+        private static void LoadDatabase()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N") + ".sdf");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql"));
+                    command.ExecuteNonQuery();
+                }
+                Insert(connection, "db_version", new { dbversion_id = 1, is_current = 1, rcdb_version = "V4.0.00.000" });
+                Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = 1 });
+                Insert(connection, "file", new { file_id = 1, id = 201, name = "Config", file_type = 5, fileexport_type = 7, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Basic", alias_cn = "基本", block_type = 0, visible = 1 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
+                int index = 0;
+                foreach (int id in new[] { 1001, 1002, 1004 })
+                {
+                    Insert(connection, "param", new { param_id = id, id, alias_en = "P" + id, alias_cn = "P" + id, default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible = 1 });
+                    Insert(connection, "block_param_link", new { block_id = 1, param_id = id, index = index++ });
+                }
+                // Param 1004 is a list: its range (0 only) is what the source link replaces.
+                for (int language = 0; language < 2; language++)
+                {
+                    Insert(connection, "default_range_value", new { default_range_value_id = language + 1, param_id = 1004, language_type = language, range_value = "Val:0,0:Zero", Index = 0 });
+                }
+                Insert(connection, "block", new { block_id = 2, id = 102, alias_en = "List", alias_cn = "列表", block_type = 1, visible = 1, size = 8, x_length = 8, default_count = 2, defalut_count_cps = 2 });
+                Insert(connection, "file", new { file_id = 2, id = 202, name = "List", file_type = 5, fileexport_type = 7, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 2, index = 1 });
+                Insert(connection, "file_block_link", new { file_id = 2, block_id = 2, index = 0 });
+                Insert(connection, "param", new { param_id = 1003, id = 1003, alias_en = "P1003", alias_cn = "P1003", default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible = 1 });
+                Insert(connection, "block_param_link", new { block_id = 2, param_id = 1003, index = 0 });
+                // A database link relation (Normal, for every model number): parameter 1001 equal to 1
+                // disables parameter 1002.
+                Insert(connection, "link_main", new { link_main_id = 1, link_id = 1, link_relation_type = 0, initiative_logic_type = 0, passivity_logic_type = 0 });
+                Insert(connection, "link_model_number", new { link_modelnumber_id = 1, link_main_id = 1, model_number = "", model_number_logic_type = 0 });
+                Insert(connection, "link_initiative_param", new { link_initiative_param_id = 1, link_main_id = 1, param_id = 1001, condition_logic_type = 0, param_index = 0 });
+                Insert(connection, "link_initiative_condition", new { link_condition_id = 1, link_initiative_param_id = 1, link_type = 1, condition = "1", condition_self_logic = 0, condition_index = 0 });
+                Insert(connection, "link_passivity_param", new { link_passivity_param_id = 1, link_main_id = 1, param_id = 1002, condition_logic_type = 0, param_index = 0 });
+                Insert(connection, "link_passivity_result", new { link_result_id = 1, link_passivity_param_id = 1, link_result_type = 0, result = "False", result_self_logic = 0, result_index = 0 });
+            }
+            DataBaseAdapter.SetDataBasePath(path);
+            var result = DataBaseAdapter.Instance.Load();
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+        }
+
+        private static TemplateBase Template()
+        {
+            var template = new TemplateBase();
+            foreach (int fileId in new[] { 201, 202 })
+            {
+                var store = new ParamStore();
+                store.ProductFiles.Add(new ProductFile(fileId));
+                template.ParamStores.Add(store);
+            }
+            return template;
+        }
+
+        /// <summary>Runs the body in the other domain; a failure comes back as its text.</summary>
+        [Serializable]
+        private class Isolated
+        {
+            public CrossAppDomainDelegate Body;
+
+            public void Run()
+            {
+                try
+                {
+                    Body();
+                }
+                catch (Exception e)
+                {
+                    throw new Exception(e.ToString());
+                }
+            }
+        }
+
+        private static void RunIsolated(CrossAppDomainDelegate body)
+        {
+            AppDomain domain = AppDomain.CreateDomain("links", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(new Isolated { Body = body }.Run);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void TryAppliedLink_RunsTheCommonLinkAndTheSourceLinkOfTheShippedConfigs()
+        {
+            RunIsolated(TryAppliedLink);
+        }
+
+        private static void TryAppliedLink()
+        {
+            // The plug folder holds the link plug assemblies, as the program's plug folder does.
+            string plugDir = Path.Combine(Path.GetTempPath(), "welrito-links-" + Guid.NewGuid().ToString("N"), "plug");
+            Directory.CreateDirectory(plugDir);
+            foreach (var plug in new[] { "CommonBase.CommonLinkServer.dll", "CommonBase.SourceLinkServer.dll" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plug), Path.Combine(plugDir, plug));
+            }
+            PlugCollector.PlugsDirectory = plugDir;
+            LoadDatabase();
+            TemplateBase template = Template();
+            TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            list.AddDefaultRow().GetParamByParamId(1003).Value = "5";
+            list.AddDefaultRow().GetParamByParamId(1003).Value = "6";
+
+            // The init pass runs the source link: parameter 1004 takes its range from the rows of 102.
+            LinkManager.Instance.TryAppliedLink(template, null);
+            Assert.Equal(new[] { "5", "6" }, template.GetParamBase(1004).CollectionRange.Values.Values);
+
+            // The common link: parameter 1001 set to 1 sets parameter 1002 to 1.
+            ParamBase trigger = template.GetParamBase(1001), dependent = template.GetParamBase(1002);
+            Assert.NotEqual("1", dependent.Value);
+            trigger.Value = "1";
+            var affected = LinkManager.Instance.TryAppliedLink(template, new ValueChangedArgs(trigger, "1"));
+
+            Assert.Equal("1", dependent.Value);
+            Assert.Contains(Assert.Single(affected).AffectedParamBases, p => p.Id == 1002);
+        }
+
+        [Fact]
+        public void ApplyParamBaseChanges_AppliesTheDatabaseLinkRelation()
+        {
+            RunIsolated(ApplyParamBaseChanges);
+        }
+
+        private static void ApplyParamBaseChanges()
+        {
+            LoadDatabase();
+            TemplateBase template = Template();
+            ParamBase initiative = template.GetParamBase(1001), passivity = template.GetParamBase(1002);
+            Assert.True(passivity.Enable);
+            initiative.Value = "1";
+
+            var applied = WELRITO.Link.Services.LinkService.Instance.ApplyParamBaseChanges(template, template.ParamStores[0], initiative);
+
+            Assert.False(passivity.Enable);
+            Assert.Contains(passivity, applied);
+        }
+    }
+}
