@@ -51,7 +51,7 @@ namespace WELRITO.FileDataConvertService
                 return;
             }
 
-            if (fileData.LanguageType == LanguageType.CN)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 destParam.Value = ValueCn;
             }

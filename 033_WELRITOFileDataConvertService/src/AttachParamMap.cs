@@ -25,12 +25,12 @@ namespace WELRITO.FileDataConvertService
                 return null;
             }
 
-            if (LanguageType == LanguageType.CN && string.IsNullOrEmpty(DestAliasCn))
+            if (LanguageType == LanguageType.Chinese && string.IsNullOrEmpty(DestAliasCn))
             {
                 return null;
             }
 
-            if (LanguageType.EN == LanguageType && string.IsNullOrEmpty(DestAliasEn))
+            if (LanguageType.English == LanguageType && string.IsNullOrEmpty(DestAliasEn))
             {
                 return null;
             }
@@ -49,11 +49,11 @@ namespace WELRITO.FileDataConvertService
                 destTableInfo.AttachParams.Add(group);
 
                 attachParam = new ParamInformation();
-                if (LanguageType == LanguageType.CN)
+                if (LanguageType == LanguageType.Chinese)
                 {
                     attachParam.Name = DestAliasCn;
                 }
-                else if (LanguageType.EN == LanguageType)
+                else if (LanguageType.English == LanguageType)
                 {
                     attachParam.Name = DestAliasEn;
                 }
@@ -61,7 +61,7 @@ namespace WELRITO.FileDataConvertService
             }
             else
             {
-                if (LanguageType == LanguageType.CN)
+                if (LanguageType == LanguageType.Chinese)
                 {
                     // Lookup runs over AttachParamInformations across all groups, so an existing
                     // parameter of the same name is reused rather than duplicated.
@@ -73,7 +73,7 @@ namespace WELRITO.FileDataConvertService
                         destTableInfo.AttachParams.FirstOrDefault().ParamsData.Add(attachParam);
                     }
                 }
-                else if (LanguageType.EN == LanguageType)
+                else if (LanguageType.English == LanguageType)
                 {
                     attachParam = destTableInfo.AttachParamInformations.FirstOrDefault(p => DestAliasEn == p.Name);
                     if (attachParam == null)
@@ -112,11 +112,11 @@ namespace WELRITO.FileDataConvertService
             {
                 return;
             }
-            if (fileData.LanguageType == LanguageType.CN)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 attachParam.Value = ValueCn;
             }
-            else if (LanguageType.EN == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 attachParam.Value = ValueEn;
             }
@@ -177,14 +177,14 @@ namespace WELRITO.FileDataConvertService
             List<string> sourceOrientateParamAlias = null;
             string orientateValue = null;
             string defaultValue = null;
-            if (fileData.LanguageType == LanguageType.CN)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 sourceValueParamAlias = AliasCn;
                 sourceOrientateParamAlias = OrientateParamAliasCn;
                 orientateValue = OrientateValueCn;
                 defaultValue = DefaultValueCn;
             }
-            else if (LanguageType.EN == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 sourceValueParamAlias = AliasEn;
                 sourceOrientateParamAlias = OrientateParamAliasEn;

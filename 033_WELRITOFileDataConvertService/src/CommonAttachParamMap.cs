@@ -9,9 +9,7 @@ using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using System.Linq;
 using WELRITO.FileDataDefine;
-using WithTryCatchExceptionHandler;
 using WELRITO.DataMapService;
-using WithLogExceptionHandler;
 using System.Xml.Serialization;
 
 namespace WELRITO.FileDataConvertService
@@ -34,11 +32,11 @@ namespace WELRITO.FileDataConvertService
 				}
 				ParamData tableParam = null;
 				//在第一行找到源值参数
-				if (fileData.LanguageType == LanguageType.CN && this.AliasCn != null && this.AliasCn.Any())
+				if (fileData.LanguageType == LanguageType.Chinese && this.AliasCn != null && this.AliasCn.Any())
 				{
 					tableParam = tableData.Params.FirstOrDefault(p => this.AliasCn.Contains(p.Alias));
 				}
-			else if (LanguageType.EN == fileData.LanguageType && this.AliasEn != null && this.AliasEn.Any())
+			else if (LanguageType.English == fileData.LanguageType && this.AliasEn != null && this.AliasEn.Any())
 				{
 					tableParam = tableData.Params.FirstOrDefault(p => this.AliasEn.Contains(p.Alias));
 				}

@@ -9,9 +9,7 @@ using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using System.Linq;
 using WELRITO.FileDataDefine;
-using WithTryCatchExceptionHandler;
 using WELRITO.DataMapService;
-using WithLogExceptionHandler;
 using System.Xml.Serialization;
 
 namespace WELRITO.FileDataConvertService
@@ -77,11 +75,11 @@ namespace WELRITO.FileDataConvertService
 					}
 					// Languages other than CN fall back to the English filter value.
 					String filterValue = this.FilterValueEn;
-					if (languageType == LanguageType.CN)
+					if (languageType == LanguageType.Chinese)
 					{
 						filterValue = this.FilterValueCn;
 					}
-			else if (LanguageType.EN == languageType)
+			else if (LanguageType.English == languageType)
 					{
 						filterValue = this.FilterValueEn;
 					}
@@ -153,11 +151,11 @@ namespace WELRITO.FileDataConvertService
 						return null;
 					}
 					ParamInformation businessParam = null;
-					if (languageType == LanguageType.CN)
+					if (languageType == LanguageType.Chinese)
 					{
 						businessParam = businessData.AllParams.FirstOrDefault(p => this.DestAliasCn == p.Name);
 					}
-			else if (LanguageType.EN == languageType)
+			else if (LanguageType.English == languageType)
 					{
 						businessParam = businessData.AllParams.FirstOrDefault(p => this.DestAliasEn == p.Name);
 					}
@@ -173,13 +171,13 @@ namespace WELRITO.FileDataConvertService
 					// resolve the destination alias.
 					AliasMapHelper.Instance.LoadTemplateAliasData(template);
 					String name = this.DestAliasEn;
-					WELRITO.DataMapService.LanguageType alLanguageType = WELRITO.DataMapService.LanguageType.EN;
-					if (languageType == LanguageType.CN)
+					WELRITO.DataMapService.LanguageType alLanguageType = WELRITO.DataMapService.LanguageType.English;
+					if (languageType == LanguageType.Chinese)
 					{
 						name = this.DestAliasCn;
-						alLanguageType = WELRITO.DataMapService.LanguageType.CN;
+						alLanguageType = WELRITO.DataMapService.LanguageType.Chinese;
 					}
-					int? paramId = WELRITO.DataMapService.AliasMapHelper.Instance.GetParamId(name, alLanguageType, TemplateType.NoType, null, false);
+					int? paramId = WELRITO.DataMapService.AliasMapHelper.Instance.GetParamId(name, alLanguageType, TemplateType.None, null, false);
 					if (!paramId.HasValue)
 					{
 						return null;

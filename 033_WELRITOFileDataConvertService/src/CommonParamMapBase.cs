@@ -105,7 +105,7 @@ namespace WELRITO.FileDataConvertService
                 DestAlias = DestAliasCn;
                 dataMapLanguageType = DataMapService.LanguageType.Chinese;
             }
-            int? paramUuid = AliasMapHelper.Instance.GetParamId(DestAlias, dataMapLanguageType, TemplateType.Model);
+            int? paramUuid = AliasMapHelper.Instance.GetParamId(DestAlias, dataMapLanguageType, TemplateType.None);
             // No id means the alias is unknown for the Model template type.
             if (!paramUuid.HasValue)
             {

@@ -67,12 +67,12 @@ namespace WELRITO.FileDataConvertService
                 value = FilterValueEn;
             }
 
-            if (ValueFilterType.Collection == FilterType || ValueFilterType.OutCollection == FilterType)
+            if (ValueFilterType.Include == FilterType || ValueFilterType.OutCollection == FilterType)
             {
                 // Collection filters take a '|'-separated list and compare exactly and
                 // case-sensitively. "A|B" matches "A" but not "a" or " A".
                 var filterArray = value.Split(new char[] { '|' }).ToList();
-                if (ValueFilterType.Collection == FilterType && filterArray.Contains(param.DisplayValue))
+                if (ValueFilterType.Include == FilterType && filterArray.Contains(param.DisplayValue))
                 {
                     return true;
                 }

@@ -315,12 +315,12 @@ namespace WELRITO.FileDataConvertService
             {
                 destAlias = DestAliasCn;
             }
-            int? blockUuid = AliasMapHelper.Instance.GetBlockId(destAlias, dataMapLanguageType, TemplateType.Model);
+            int? blockUuid = AliasMapHelper.Instance.GetBlockId(destAlias, dataMapLanguageType, TemplateType.None);
             if (!blockUuid.HasValue)
             {
                 return;
             }
-            int? paramUuid = AliasMapHelper.Instance.GetParamId(param.Name, dataMapLanguageType, TemplateType.Model, blockUuid);
+            int? paramUuid = AliasMapHelper.Instance.GetParamId(param.Name, dataMapLanguageType, TemplateType.None, blockUuid);
             if (!paramUuid.HasValue)
             {
                 return;
@@ -333,7 +333,7 @@ namespace WELRITO.FileDataConvertService
             // Only combobox parameters are rewritten. The value becomes the first word of the same
             // on/off list, in the set's sort order, that the template offers. If the template
             // offers none, the value becomes null.
-            if (ParamUiType.Combobox == paramBase.UiType || ParamUiType.ComUInputCombobox == paramBase.UiType)
+            if (ParamUiType.UiIntRangesComboxType == paramBase.UiType || ParamUiType.UiStringRangesCanEditType == paramBase.UiType)
             {
                 bool isOnParam = false;
                 if (_onValues.Contains(param.Value))

@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using WELRITO.BusinessData;
 using WELRITO.FileDataDefine;
-using WELRITO.Data.Helper;
-using WELRITO.ErrorService.Helper;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataMapService;
-using WELRITO.Data.XmlIO;
 
 namespace WELRITO.FileDataConvertService
 {
@@ -28,8 +25,8 @@ namespace WELRITO.FileDataConvertService
 
         public FirstGenerationFixedLAConverterV30852008()
         {
-            GenerationType = FileGenerationType.MobileRadioFolderData;
-            DataType = FileDataType.ParamValue;
+            GenerationType = FileGenerationType.FirstGeneration;
+            DataType = FileDataType.Data;
             StartVersion = "V3.08.52.008";
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.BusinessData;
 using WELRITO.FileDataDefine;
-using WELRITO.ErrorService.Helper;
 using WELRITO.Data.BusinessData;
 
 namespace WELRITO.FileDataConvertService
@@ -48,8 +47,8 @@ namespace WELRITO.FileDataConvertService
 
         public FirstGenerationNotifycationConverterV30852008()
         {
-            GenerationType = FileGenerationType.MobileRadioFolderData;
-            DataType = FileDataType.ParamValue;
+            GenerationType = FileGenerationType.FirstGeneration;
+            DataType = FileDataType.Data;
             StartVersion = "V3.08.52.008";
         }
 

@@ -49,7 +49,7 @@ namespace WELRITO.FileDataConvertService
         public FirstGenerationPrivateCallConverterV30852008()
         {
             GenerationType = FileGenerationType.FirstGeneration;
-            DataType = FileDataType.XGJCPG7File;
+            DataType = FileDataType.Data;
             StartVersion = "V3.08.52.008";
         }
 
@@ -77,7 +77,7 @@ namespace WELRITO.FileDataConvertService
             ParamInformation destSelScanListParam; //目的值：TMO通话组设置中"当前扫描列表"的参数
 
             ///根据软件文件数据的语言获得业务数据对应的“通话组页面”的参数
-            if (fileData.LanguageType == LanguageType.SimplifiedChinese)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 noneValue = _noneValueCn;
                 // Groups from all pages are searched, and the first group with this name is used.
@@ -180,7 +180,7 @@ namespace WELRITO.FileDataConvertService
             }
 
             String seletFolderAlias = null;
-            if (languageType == LanguageType.SimplifiedChinese)
+            if (languageType == LanguageType.Chinese)
             {
                 seletFolderAlias = _dranonoFolderSeletFolderAliasCn;
             }
@@ -233,7 +233,7 @@ namespace WELRITO.FileDataConvertService
 
             String defaultGroupAlias = null;
             String groupAlias = null;
-            if (languageType == LanguageType.SimplifiedChinese)
+            if (languageType == LanguageType.Chinese)
             {
                 defaultGroupAlias = _dranonoFolderDefaultGroupAliasCn;
                 groupAlias = _dranonoFolderGroupAliasCn;
@@ -291,7 +291,7 @@ namespace WELRITO.FileDataConvertService
             }
 
             String scanFolderAlias = null;
-            if (languageType == LanguageType.SimplifiedChinese)
+            if (languageType == LanguageType.Chinese)
             {
                 scanFolderAlias = _dranonoFolderScanFolderAliasCn;
             }

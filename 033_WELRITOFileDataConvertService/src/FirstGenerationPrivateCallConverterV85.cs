@@ -71,7 +71,7 @@ namespace WELRITO.FileDataConvertService
         public FirstGenerationPrivateCallConverterV85()
         {
             GenerationType = FileGenerationType.FirstGeneration;
-            DataType = FileDataType.BaseStation;
+            DataType = FileDataType.Trunk;
             StartVersion = "85";
         }
 

@@ -222,7 +222,7 @@ namespace WELRITO.FileDataConvertService
         public FirstGenerationSubgroupConverterV85()
         {
             GenerationType = FileGenerationType.FirstGeneration;
-            DataType = FileDataType.BaseStation;
+            DataType = FileDataType.Trunk;
             StartVersion = "85";
         }
 

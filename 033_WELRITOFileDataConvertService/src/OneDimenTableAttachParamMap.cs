@@ -8,9 +8,7 @@ using WELRITO.ErrorService;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using WELRITO.FileDataDefine;
-using WithTryCatchExceptionHandler;
 using WELRITO.DataMapService;
-using WithLogExceptionHandler;
 using System.Xml.Serialization;
 
 namespace WELRITO.FileDataConvertService

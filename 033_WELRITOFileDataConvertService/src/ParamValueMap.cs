@@ -29,7 +29,7 @@ namespace WELRITO.FileDataConvertService
                     // language-specific ones.
                     foreach (var item in mapItems)
                     {
-                        if (MapLanguageType.Undefined == item.MapLanguageType)
+                        if (MapLanguageType.All == item.MapLanguageType)
                         {
                             return item.DestValue;
                         }

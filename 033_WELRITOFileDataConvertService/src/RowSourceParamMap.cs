@@ -97,11 +97,11 @@ namespace WELRITO.FileDataConvertService
             foreach (ParamGroupInformation row in tableInfo.TableData)
             {
                 ParamInformation destParam = row.ParamsData[destParamIndex];
-                if (languageType == LanguageType.CN)
+                if (languageType == LanguageType.Chinese)
                 {
                     destParam.Value = this.DefaultValueCn;
                 }
-                else if (LanguageType.EN == languageType)
+                else if (LanguageType.English == languageType)
                 {
                     destParam.Value = this.DefaultValueEn;
                 }
@@ -111,13 +111,13 @@ namespace WELRITO.FileDataConvertService
         private TableData GetSourceTable(FileData fileData)
         {
             TableData sourceTable = null;
-            if (fileData.LanguageType == LanguageType.CN)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 // Only the first table whose alias exactly equals the configured language alias is
                 // used.
                 sourceTable = fileData.Tables.FirstOrDefault(P => P.Alias == this.SourceTableAliasCn);
             }
-            else if (LanguageType.EN == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 sourceTable = fileData.Tables.FirstOrDefault(P => P.Alias == this.SourceTableAliasEn);
             }
@@ -127,11 +127,11 @@ namespace WELRITO.FileDataConvertService
         private TableData2D GetSourceTable2D(FileData fileData)
         {
             TableData2D sourceTable2D = null;
-            if (fileData.LanguageType == LanguageType.CN)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 sourceTable2D = fileData.Table2Ds.FirstOrDefault(P => P.Alias == this.SourceTableAliasCn);
             }
-            else if (LanguageType.EN == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 sourceTable2D = fileData.Table2Ds.FirstOrDefault(P => P.Alias == this.SourceTableAliasEn);
             }
@@ -144,13 +144,13 @@ namespace WELRITO.FileDataConvertService
             // Column positions come from the first source row only and are then used for every
             // row. All rows must share that column order.
             List<ParamData> sourceParams = sourceTable.Rows.FirstOrDefault();
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 // This picks the first source column, in column order, whose alias AliasCn
                 // contains. It is not based on the order within AliasCn.
                 sourceParam = sourceParams.FirstOrDefault(p => this.AliasCn.Contains(p.Alias));
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 sourceParam = sourceParams.FirstOrDefault(p => this.AliasEn.Contains(p.Alias));
             }
@@ -162,7 +162,7 @@ namespace WELRITO.FileDataConvertService
         {
             List<int> orientateParamIndexs = new List<int>();
             List<ParamData> sourceParams = sourceTable.Rows.FirstOrDefault();
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 foreach (RowOrientateItem orientateItem in this.OrientateItems)
                 {
@@ -174,7 +174,7 @@ namespace WELRITO.FileDataConvertService
                     orientateParamIndexs.Add(sourceParams.IndexOf(tempParam));
                 }
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 foreach (RowOrientateItem orientateItem in this.OrientateItems)
                 {
@@ -192,11 +192,11 @@ namespace WELRITO.FileDataConvertService
             // The first row cannot be null here, because MapRowParamData returns early on an empty
             // destination table. Its column layout is assumed for all destination rows.
             List<ParamInformation> destParams = destTable.TableData.FirstOrDefault().ParamsData;
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 destParam = destParams.FirstOrDefault(p => this.DestAliasCn == p.Name);
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 destParam = destParams.FirstOrDefault(p => this.DestAliasEn == p.Name);
             }
@@ -208,7 +208,7 @@ namespace WELRITO.FileDataConvertService
         {
             List<int> orientateParamIndexs = new List<int>();
             List<ParamInformation> destParams = destTable.TableData.FirstOrDefault().ParamsData;
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 foreach (RowOrientateItem orientateItem in this.OrientateItems)
                 {
@@ -217,7 +217,7 @@ namespace WELRITO.FileDataConvertService
                     orientateParamIndexs.Add(destParams.IndexOf(tempParam));
                 }
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 foreach (RowOrientateItem orientateItem in this.OrientateItems)
                 {
@@ -234,9 +234,9 @@ namespace WELRITO.FileDataConvertService
             // && binds tighter than ||, so this reads as (CN with no CN aliases) or (EN with no EN
             // aliases). In both cases it returns -1 without scanning, and the sub-table alias is
             // used instead.
-            if ((languageType == LanguageType.CN)
+            if ((languageType == LanguageType.Chinese)
                 && (this.AliasCn == null || !this.AliasCn.Any())
-                || ((LanguageType.EN == languageType)
+                || ((LanguageType.English == languageType)
                     && (this.AliasEn == null || !this.AliasEn.Any())))
             {
                 return -1;
@@ -245,11 +245,11 @@ namespace WELRITO.FileDataConvertService
             ParamData sourceParam = null;
             // The first sub-table's Params fix the column positions used for every sub-table.
             List<ParamData> sourceParams = sourceTable2D.Tables.FirstOrDefault().Params;
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 sourceParam = sourceParams.FirstOrDefault(p => this.AliasCn.Contains(p.Alias));
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 sourceParam = sourceParams.FirstOrDefault(p => this.AliasEn.Contains(p.Alias));
             }
@@ -261,7 +261,7 @@ namespace WELRITO.FileDataConvertService
         {
             List<int> orientateParamIndexs = new List<int>();
             List<ParamData> sourceParams = sourceTable2D.Tables.FirstOrDefault().Params;
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 foreach (RowOrientateItem orientateItem in this.OrientateItems)
                 {
@@ -270,7 +270,7 @@ namespace WELRITO.FileDataConvertService
                     orientateParamIndexs.Add(sourceParams.IndexOf(tempParam));
                 }
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 foreach (RowOrientateItem orientateItem in this.OrientateItems)
                 {
@@ -319,11 +319,11 @@ namespace WELRITO.FileDataConvertService
                 }
             }
             // A language other than CN or EN leaves the existing value in place.
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 destParam.Value = this.DefaultValueCn;
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 destParam.Value = this.DefaultValueEn;
             }
@@ -366,11 +366,11 @@ namespace WELRITO.FileDataConvertService
                     return;
                 }
             }
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 destParam.Value = this.DefaultValueCn;
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 destParam.Value = this.DefaultValueEn;
             }
@@ -388,11 +388,11 @@ namespace WELRITO.FileDataConvertService
                     return;
                 }
             }
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 destParam.Value = this.DefaultValueCn;
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 destParam.Value = this.DefaultValueEn;
             }

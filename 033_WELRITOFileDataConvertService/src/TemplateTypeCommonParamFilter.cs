@@ -8,11 +8,8 @@ using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using System.Linq;
 using WELRITO.FileDataDefine;
-using WithTryCatchExceptionHandler;
 using WELRITO.DataMapService;
-using WithLogExceptionHandler;
 using System.Xml.Serialization;
-using WELRITO.Base;
 
 namespace WELRITO.FileDataConvertService
 {
@@ -41,7 +38,7 @@ namespace WELRITO.FileDataConvertService
 					//根据模板选择TemplateType
 					TemplateType templateType = this.GetMapTemplateType(template);
 					//没有匹配到模板类型就不过滤
-					if (templateType == TemplateType.NoType)
+					if (templateType == TemplateType.None)
 					{
 						return false;
 					}
@@ -53,7 +50,7 @@ namespace WELRITO.FileDataConvertService
 		{
 			#region Body
 
-					if (templateType == TemplateType.NoType)
+					if (templateType == TemplateType.None)
 					{
 						return false;
 					}
@@ -99,21 +96,21 @@ namespace WELRITO.FileDataConvertService
 
 					if (template == null)
 					{
-						return TemplateType.NoType;
+						return TemplateType.None;
 					}
 					if ("IXSANIX" == template.Type && "IXSANIX" == template.SubType)
 					{
-						return TemplateType.NormalESBench;
+						return TemplateType.IXSANIX;
 					}
 					if ("IXSANIX" == template.Type && "QEU" == template.SubType)
 					{
-						return TemplateType.Qeu;
+						return TemplateType.QEU;
 					}
 					if ("Lorbeno" == template.Type)
 					{
 						return TemplateType.Lorbeno;
 					}
-					return TemplateType.NoType;
+					return TemplateType.None;
 			#endregion
 		}
 	}

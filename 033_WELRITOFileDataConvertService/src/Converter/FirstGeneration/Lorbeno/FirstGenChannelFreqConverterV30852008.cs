@@ -26,7 +26,7 @@ namespace WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno
         public FirstGenChannelFreqConverterV30852008()
         {
             GenerationType = FileGenerationType.FirstGeneration;
-            DataType = FileDataType.Template;
+            DataType = FileDataType.Definition;
             StartVersion = "V3.08.52.008";
         }
 

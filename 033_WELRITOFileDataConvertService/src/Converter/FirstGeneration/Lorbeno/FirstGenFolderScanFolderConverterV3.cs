@@ -21,7 +21,7 @@ namespace WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno
         public FirstGenFolderScanFolderConverterV3()
         {
             GenerationType = FileGenerationType.FirstGeneration;
-            DataType = FileDataType.Template;
+            DataType = FileDataType.Definition;
             StartVersion = "V3.08.52.008";
         }
 
