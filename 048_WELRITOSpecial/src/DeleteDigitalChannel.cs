@@ -1,7 +1,7 @@
 using DotNet.Language;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -17,7 +17,7 @@ namespace WELRITO.Special
 
             // Indices are applied to the block's stored table rather than to the table argument.
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(table.BlockID, template);
-            if (null == blockData || blockData.BlockType != DBService.Common.EnumsDefine.BlockType.ListType)
+            if (null == blockData || !BlockTypeBase.IsBlockOneDimen(blockData.BlockType))
             {
                 result.IsSucesses = false;
                 result.Msg = LanguagePackage.FindKey("QuickGPSMsg");

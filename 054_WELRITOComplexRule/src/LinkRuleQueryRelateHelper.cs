@@ -6,12 +6,12 @@ using CommonBase.BaseDefine;
 
 using DotNet.Language;
 
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule
 {
