@@ -247,14 +247,14 @@ namespace WELRITO.DataIntegrityService
             IEnumerable<BD.ParamBase> paramList = null;
             IEnumerable<BD.ParamBase> virtualParamList = null;
 
-            // Only TableData, CurveTable and Table2D blocks are searched. Any other block type
+            // Only one-dimension (also fixed) and two-dimension table blocks are searched. Any other block type
             // yields no names.
-            if (Common.EnumsDefine.BlockType.TableData == block.BlockType || Common.EnumsDefine.BlockType.CurveTable == block.BlockType)
+            if (Common.EnumsDefine.BlockType.OneDimen == block.BlockType || Common.EnumsDefine.BlockType.FixedOneDimen == block.BlockType)
             {
                 paramList = block.Table.DataTemplate.GetParamList().Where(p => paramIds.Contains(p.Id));
                 virtualParamList = block.Table.DataTemplate.GetVirtualParamList().Where(p => paramIds.Contains(p.Id));
             }
-            else if (Common.EnumsDefine.BlockType.Table2D == block.BlockType)
+            else if (Common.EnumsDefine.BlockType.TwoDimen == block.BlockType)
             {
                 paramList = block.Table2D.DataTemplate.GetParamList().Where(p => paramIds.Contains(p.Id));
                 virtualParamList = block.Table2D.DataTemplate.GetVirtualParamList().Where(p => paramIds.Contains(p.Id));

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
+using WELRITO.BusinessData;
+using WELRITO.DataIntegrityService;
 using WELRITO.FileDataDefine;
 using WELRITO.FileDataReadService;
 using WELRITO.FileInformationReadService;
@@ -10,6 +12,7 @@ using WELRITO.Plug.Excle.IService;
 using WELRITO.Plug.Excle.Service;
 using SheetType = WELRITO.Plug.Excle.IService.SheetType;
 using Table = WELRITO.Plug.Excle.IService.Table;
+using TableInformation = WELRITO.BusinessData.TableInformation;
 using Xunit;
 
 namespace WELRITO.Tests
@@ -99,6 +102,39 @@ namespace WELRITO.Tests
             var table = data.Tables.Single(x => x.Alias == "信道");
             Assert.Equal(new[] { "频率", "功率" }, table.ColumnNames.ToArray());
             Assert.Equal("410.5", table.Rows[1][0].DisplayValue);
+        }
+    
+        private static ParamGroupInformation Params(params int[] ids)
+        {
+            var group = new ParamGroupInformation();
+            group.ParamsData.AddRange(ids.Select(id => new ParamInformation { Id = id }));
+            return group;
+        }
+
+        [Fact]
+        public void DataIntegrityReportsWhatTheConfigRequiresAndTheFileLacks()
+        {
+            // DataIntegrityConfig.config: default group 528 needs the group list (561) and folder list (24) tables;
+            // scan list 619 needs digital channel alias 1 of table 1 and its key params 1186, 1188, 1191.
+            var data = new FileBusinessData();
+            var page = new ParamPageInformation();
+            page.GroupData.Add(Params(528));
+            data.ParamPagesData.Add(page);
+            var scanList = new TableInformation { BlockId = 619, TableColumnHeader = Params(1186, 1190) };
+            data.TablesData.Add(scanList);
+            data.TablesData.Add(new TableInformation { BlockId = 561 });
+
+            DataIntegrityError error = null;
+            Assert.False(DataIntegrityServer.Instance.CheckDataIntegrity(data, null, ref error));
+            Assert.Equal(new[] { 1, 24 }, error.MissingTables.ToArray());
+            Assert.Equal(new[] { 1 }, error.MissingParams.ToArray());
+            Assert.Equal(new[] { 1188, 1191 }, error.MissingKeyParams[619].ToArray());
+
+            data.TablesData.Add(new TableInformation { BlockId = 24, TableColumnHeader = Params(-13, 142) });
+            data.TablesData.Add(new TableInformation { BlockId = 1, TableColumnHeader = Params(1) });
+            scanList.TableColumnHeader = Params(1186, 1188, 1191);
+            error = null;
+            Assert.True(DataIntegrityServer.Instance.CheckDataIntegrity(data, null, ref error));
         }
     }
 }
