@@ -24,6 +24,8 @@ namespace WELRITO.FileDataDefine
         TFTS_ST,
         IXSANIX_ACT,
         IXSANIX_RLT,
+        NetElementFile,
+        LorbenoFile,
     }
 
     public enum LanguageType

@@ -12,7 +12,6 @@ using WELRITO.FileDataDefine;
 using WELRITO.FileDataPretreatmentService.Pretreatment;
 using WELRITO.TableAddHandle;
 using System.Windows;
-using WELRITO.Data.Base.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using DotNet.Language;
 
@@ -73,8 +72,8 @@ namespace WELRITO.FileDataPretreatmentService
 
         public ActiveDirectoryDomainPretreatmenter()
         {
-            this.GenerationType = FileGenerationType.DataGen;
-            this.DataType = FileDataType.ActiveDirectoryDomainFile;
+            this.GenerationType = FileGenerationType.OtherFile;
+            this.DataType = FileDataType.ActiveDirectoryDomain;
             this.StartVersion = "V1.0";
         }
 
@@ -90,16 +89,16 @@ namespace WELRITO.FileDataPretreatmentService
             {
                 return;
             }
-            fileData.FileInformation.GenerationType = FileGenerationType.TypicalGen;
+            fileData.FileInformation.GenerationType = FileGenerationType.SecondGeneration;
             fileData.FileInformation.Version = "V2.5.04.000";
             fileData.FileInformation.DataTypes.Clear();
 
-            if (template.Type.Equals(ProductType.End.ToString()))
+            if (template.Type.Equals(ProductType.IXSANIX.ToString()))
             {
                 IxsanixPretreatment(fileData, template);
                 fileData.FileInformation.DataTypes.Add(FileDataType.NetElementFile);
             }
-            else if(template.Type.Equals(ProductType.Lorbeno.ToString()))
+            else if(template.Type.Equals(ProductType.LORBENO.ToString()))
             {
                 LorbenoPretreatment(fileData, template);
                 fileData.FileInformation.DataTypes.Add(FileDataType.LorbenoFile);
@@ -146,7 +145,7 @@ namespace WELRITO.FileDataPretreatmentService
                 // blocks. The filtering below then reads the IsSelected flags of these same
                 // objects.
                 Messenger.Default.Send<TopCntIsOverMessageInfo>(new TopCntIsOverMessageInfo() { ItemGroupList = itemgrouplist, TopCnt = topcnt, ItemCnt = itemcnt, ErrorTip = errormsg},
-                    PretreatmenterViewModel.MessageInfo.TopIsOver);
+                    FileDataPretreatmentService.Pretreatment.PretreatmenterViewModel.MessageInfo.TopIsOver);
                 var dialogRet = v.ShowDialog();
                 if (dialogRet.Value)
                 {
@@ -243,7 +242,7 @@ namespace WELRITO.FileDataPretreatmentService
                 ADPretreatTotalCntIsOverView v = new ADPretreatTotalCntIsOverView();
                 v.TitleName = LanguagePackage.FindKey("ReSelect");
                 Messenger.Default.Send<TotalCntIsOverMessageInfo>(new TotalCntIsOverMessageInfo() { DepartmentList = department.Children, TotalCnt = topBlock.XLength},
-                    PretreatmenterViewModel.MessageInfo.TotalCntIsOver);
+                    FileDataPretreatmentService.Pretreatment.PretreatmenterViewModel.MessageInfo.TotalCntIsOver);
                 var dialogRet = v.ShowDialog();
                 if (dialogRet.Value)
                 {
@@ -631,7 +630,7 @@ namespace WELRITO.FileDataPretreatmentService
                 ADPretreatTotalCntIsOverView v = new ADPretreatTotalCntIsOverView();
                 v.TitleName = LanguagePackage.FindKey("ReSelect");
                 Messenger.Default.Send<TotalCntIsOverMessageInfo>(new TotalCntIsOverMessageInfo() { DepartmentList = department.Children, TotalCnt = groupListBlock.XLength }, 
-                    PretreatmenterViewModel.MessageInfo.TotalCntIsOver);
+                    FileDataPretreatmentService.Pretreatment.PretreatmenterViewModel.MessageInfo.TotalCntIsOver);
                 var dialogRet = v.ShowDialog();
                 if (dialogRet.Value)
                 {

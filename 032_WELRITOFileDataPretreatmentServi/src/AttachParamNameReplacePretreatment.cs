@@ -34,13 +34,13 @@ namespace WELRITO.FileDataPretreatmentService
             List<string> aliass = null;
             string tableAlias = null;
             string destAlias = null;
-            if (fileData.LanguageType == LanguageType.Cn)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 aliass = AliasCn;
                 tableAlias = TableAliasCn;
                 destAlias = DestAliasCn;
             }
-            else if (LanguageType.En == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 aliass = AliasEn;
                 tableAlias = TableAliasEn;

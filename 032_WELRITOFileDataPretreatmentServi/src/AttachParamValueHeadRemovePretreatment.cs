@@ -29,12 +29,12 @@ namespace WELRITO.FileDataPretreatmentService
             var tableAlias = default(string);
             // Only Cn and En are handled; for any other language the aliases stay null and the
             // step returns at the check below.
-            if (fileData.LanguageType == LanguageType.Cn)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 paramAliass = AliasCn;
                 tableAlias = TableAliasCn;
             }
-            else if (LanguageType.En == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 paramAliass = AliasEn;
                 tableAlias = TableAliasEn;

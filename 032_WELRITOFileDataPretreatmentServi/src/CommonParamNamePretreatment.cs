@@ -31,13 +31,13 @@ namespace WELRITO.FileDataPretreatmentService
             string groupAlias = null;
             string destAlias = null;
 
-            if (fileData.LanguageType == LanguageType.CN)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 paramAliass = AliasCn;
                 groupAlias = GroupAliasCn;
                 destAlias = DestAliasCn;
             }
-            else if (LanguageType.EN == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 paramAliass = AliasEn;
                 groupAlias = GroupAliasEn;

@@ -47,11 +47,11 @@ namespace WELRITO.FileDataPretreatmentService
 
             // Any language other than Cn uses the English check value.
             var checkValue = CheckValueEn;
-            if (languageType == LanguageType.Cn)
+            if (languageType == LanguageType.Chinese)
             {
                 checkValue = CheckValueCn;
             }
-            else if (LanguageType.En == languageType)
+            else if (LanguageType.English == languageType)
             {
                 checkValue = CheckValueEn;
             }

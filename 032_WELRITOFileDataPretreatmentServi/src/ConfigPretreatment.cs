@@ -36,12 +36,12 @@ namespace WELRITO.FileDataPretreatmentService
 
             List<string> paramAliass = null;
             string tableAlias = null;
-            if (fileData.LanguageType == LanguageType.Cn)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 paramAliass = this.AliasCn;
                 tableAlias = this.TableAliasCn;
             }
-            else if (LanguageType.En == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 paramAliass = this.AliasEn;
                 tableAlias = this.TableAliasEn;

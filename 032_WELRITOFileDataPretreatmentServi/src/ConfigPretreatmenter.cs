@@ -1,5 +1,4 @@
 using WELRITO.Data.BusinessData;
-using WELRITO.DBService;
 using WELRITO.FileDataDefine;
 
 

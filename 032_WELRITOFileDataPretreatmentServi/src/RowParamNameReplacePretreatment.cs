@@ -33,12 +33,12 @@ namespace WELRITO.FileDataPretreatmentService
 
             // Languages other than CN and EN leave both aliases null, and the check below then
             // exits.
-            if (fileData.LanguageType == LanguageType.CN)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 tableAlias = TableAliasCn;
                 destAlias = DestAliasCn;
             }
-            else if (LanguageType.EN == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 tableAlias = TableAliasEn;
                 destAlias = DestAliasEn;
@@ -116,11 +116,11 @@ namespace WELRITO.FileDataPretreatmentService
             }
 
             List<string> paramAliass = null;
-            if (languageType == LanguageType.CN)
+            if (languageType == LanguageType.Chinese)
             {
                 paramAliass = AliasCn;
             }
-            else if (LanguageType.EN == languageType)
+            else if (LanguageType.English == languageType)
             {
                 paramAliass = AliasEn;
             }

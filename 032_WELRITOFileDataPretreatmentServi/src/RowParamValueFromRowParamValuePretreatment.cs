@@ -39,14 +39,14 @@ namespace WELRITO.FileDataPretreatmentService
             var tableAlias = default(string);
             var sourceParamAlias = default(string);
             var header = default(string);
-            if (fileData.LanguageType == LanguageType.Cn)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 destParamAliass = AliasCn;
                 tableAlias = TableAliasCn;
                 sourceParamAlias = SourceParamAliasCn;
                 header = HeaderCn;
             }
-            else if (LanguageType.En == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 destParamAliass = AliasEn;
                 tableAlias = TableAliasEn;

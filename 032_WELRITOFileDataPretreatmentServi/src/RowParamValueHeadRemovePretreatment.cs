@@ -27,12 +27,12 @@ namespace WELRITO.FileDataPretreatmentService
             var tableAlias = default(string);
             // Only Cn and En are handled; any other language leaves the aliases null and the step
             // returns at the check below.
-            if (fileData.LanguageType == LanguageType.Cn)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 paramAliass = AliasCn;
                 tableAlias = TableAliasCn;
             }
-            else if (LanguageType.En == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 paramAliass = AliasEn;
                 tableAlias = TableAliasEn;

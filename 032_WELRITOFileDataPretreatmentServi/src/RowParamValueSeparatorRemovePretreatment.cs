@@ -25,12 +25,12 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             var paramAliass = default(List<string>);
             var tableAlias = default(string);
-            if (fileData.LanguageType == LanguageType.Cn)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 paramAliass = AliasCn;
                 tableAlias = TableAliasCn;
             }
-            else if (LanguageType.En == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 paramAliass = AliasEn;
                 tableAlias = TableAliasEn;

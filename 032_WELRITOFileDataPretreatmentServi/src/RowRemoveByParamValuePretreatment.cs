@@ -26,12 +26,12 @@ namespace WELRITO.FileDataPretreatmentService
             List<string> aliass = null;
             string tableAlias = null;
             // Languages other than Cn and En leave the aliases null, so nothing is removed.
-            if (fileData.LanguageType == LanguageType.Cn)
+            if (fileData.LanguageType == LanguageType.Chinese)
             {
                 aliass = AliasCn;
                 tableAlias = TableAliasCn;
             }
-            else if (LanguageType.En == fileData.LanguageType)
+            else if (LanguageType.English == fileData.LanguageType)
             {
                 aliass = AliasEn;
                 tableAlias = TableAliasEn;
