@@ -18,6 +18,13 @@ namespace CommonBase.BaseDefine
         SourceFormTableWithoutSelf = 13
     }
 
+    public enum RowValueChangedOperate
+    {
+        All = 0,
+        OpenRow = 1,
+        EditParam = 2
+    }
+
     /// <summary>
     /// Init and ValueChanged share 0, and UpdateVirtualParams and CheckCurrentRowBeforeSave share
     /// 6. Each pair is the same value, so they cannot be told apart and cannot both appear as
