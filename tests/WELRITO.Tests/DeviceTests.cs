@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using Mono.Data.Sqlite;
+using RadioStandIn;
+using WELRITO.Data.BusinessData;
+using WELRITO.DataBaseService;
+using WELRITO.DataManager;
+using WELRITO.Communication;
+using WELRITO.Protocol.AppProtocol;
+using WELRITO.Service.AppService;
+using WELRITO.Service.DeviceService;
+using Xunit;
+using DataUnitType = DBService.Common.EnumsDefine.DataUnitType;
+
+namespace WELRITO.Tests
+{
+    // The radio jobs through 008's CpsServerice, as the program joins it: a device of
+    // DeviceManager's port list whose channel is 021's ApplicationChannel, here over the radio
+    // stand-in (Mono's SerialPort cannot open a pty here).
+    public class DeviceTests
+    {
+        static DeviceBase Device(StandInChannel line)
+        {
+            string port = DeviceManager.Instance.GetComList().First();
+            return new DeviceBase(port) { Channel = new ApplicationChannel(line) };
+        }
+
+        [Fact]
+        public void ReadsBasicInformation()
+        {
+            var line = new StandInChannel();
+            line.Radio.Info[(ushort)BaseInforItem.RcdbVersion] = "V1.2.00.000";
+            line.Radio.Info[(ushort)BaseInforItem.ModelNumber] = "PD-100";
+            line.Radio.Info[(ushort)BaseInforItem.FirmareVersion] = "1.2.01.001";
+            line.Radio.LicenseFeatures.AddRange(new[] { "1500", "1509" });
+            line.Radio.RadioId = 7;
+            DeviceBase device = Device(line);
+
+            Assert.Equal(CommandResult.C_SUCCESS, CpsServerice.Instance.ReadBasicInfomation(device, out ModelBasicInfor info));
+            Assert.Equal("V1.2.00.000", info.RcdbVersion);
+            Assert.Equal("PD-100", info.ModelNumber);
+            Assert.Equal("1.2.01.001", info.FirmwareVersion);
+            Assert.Equal("1509;1500;", info.LicenseFeature);
+            Assert.Equal("7", info.RadioId);
+            Assert.Equal(string.Empty, info.SN);
+            Assert.False(device.Channel.IsConnected);
+        }
+
+        [Fact]
+        public void PasswordIsCheckedBeforeTheRadioOpens()
+        {
+            var line = new StandInChannel();
+            line.Radio.Password = "1234";
+            DeviceBase device = Device(line);
+
+            Assert.Equal(CommandResult.READ_STRING_CPS_FAIL, CpsServerice.Instance.IsNeedPassword(device));
+            Assert.Equal(CommandResult.CPS_PASSWORD_EMPTY, CpsServerice.Instance.CheckPassword(device, "4321"));
+            Assert.False(device.Channel.IsConnected);
+            Assert.Equal(CommandResult.C_SUCCESS, CpsServerice.Instance.CheckPassword(device, "1234"));
+            Assert.True(device.Channel.IsConnected);
+            device.Channel.Disconnect();
+        }
+
+        static void Insert(SqliteConnection connection, string table, object row)
+        {
+            var fields = row.GetType().GetProperties();
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
+                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
+                    string.Join(", ", fields.Select(f => "@" + f.Name)));
+                foreach (var field in fields)
+                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// A model database with one radio product (type IXSANIX) holding one file the CPS reads
+        /// (region 201) with one block of three params (two bytes and a ushort: 4 bytes, as a block must close on a
+        /// 4-byte boundary).
+        /// </summary>
+        static void LoadModelDatabase()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N") + ".sdf");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql"));
+                    command.ExecuteNonQuery();
+                }
+                Insert(connection, "db_version", new { dbversion_id = 1, is_current = 1, rcdb_version = "V1.2.00.000" });
+                Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = (int)ProductType.IXSANIX });
+                Insert(connection, "file", new { file_id = 1, id = 201, name = "Config", cps_no_read_flag = 0, visible = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Audio", alias_cn = "音频", block_type = 0, x_length = 1, default_count = 1, visible = 1 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
+                Insert(connection, "param", new { param_id = 1, id = 1001, len = 1, data_unit_type = (int)DataUnitType.Byte, alias_en = "Volume", alias_cn = "音量", default_value_en = "5", default_value_cn = "5", visible = 1 });
+                Insert(connection, "param", new { param_id = 2, id = 1002, len = 1, data_unit_type = (int)DataUnitType.Byte, alias_en = "Squelch", alias_cn = "静噪", default_value_en = "1", default_value_cn = "1", visible = 1 });
+                Insert(connection, "param", new { param_id = 3, id = 1003, len = 1, data_unit_type = (int)DataUnitType.Ushort, alias_en = "Tone", alias_cn = "音调", default_value_en = "513", default_value_cn = "513", visible = 1 });
+                for (int i = 1; i <= 3; i++)
+                    Insert(connection, "block_param_link", new { block_id = 1, param_id = i, index = i });
+            }
+            DataBaseAdapter.SetDataBasePath(path);
+            var result = DataBaseAdapter.Instance.Load();
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+            TemplateFactory.Instance.LoadRCDBFiles();
+        }
+
+        [Fact]
+        public void WrittenParametersReadBack()
+        {
+            LoadModelDatabase();
+            var stores = TemplateFactory.Instance.CreateTemplate("PD-100").ParamStores;
+            stores.Single(x => x.Key == "201").ProductFiles[0].Params.Single(x => x.Id == 1001).Value = "9";
+            var line = new StandInChannel();
+            DeviceBase device = Device(line);
+
+            Assert.Equal(CommandResult.C_SUCCESS, CpsServerice.Instance.WriteParamStoresData(device, stores, false));
+            Assert.True(line.Radio.Files.ContainsKey(201));
+
+            Assert.Equal(CommandResult.C_SUCCESS, CpsServerice.Instance.ReadParamStoresData(device, ProductType.IXSANIX, out var read));
+            var file = read.Single(x => x.Key == "201").ProductFiles.Single();
+            Assert.Equal("9", file.Params.Single(x => x.Id == 1001).Value);
+            Assert.Equal("1", file.Params.Single(x => x.Id == 1002).Value);
+            Assert.Equal("513", file.Params.Single(x => x.Id == 1003).Value);
+        }
+    }
+}
