@@ -6,6 +6,7 @@ using RadioStandIn;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
+using WELRITO.PlugService;
 using WELRITO.Communication;
 using WELRITO.Protocol.AppProtocol;
 using WELRITO.Service.AppService;
@@ -78,10 +79,10 @@ namespace WELRITO.Tests
 
         /// <summary>
         /// A model database with one radio product (type IXSANIX) holding one file the CPS reads
-        /// (region 201) with one block of three params (two bytes and a ushort: 4 bytes, as a block must close on a
-        /// 4-byte boundary).
+        /// (region fileId) with one block of a byte, a byte and a ushort param (ids and defaults
+        /// given): 4 bytes, as a block must close on a 4-byte boundary.
         /// </summary>
-        static void LoadModelDatabase()
+        static void LoadModelDatabase(int fileId, params Tuple<int, string>[] byteByteUshort)
         {
             var path = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N") + ".sdf");
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
@@ -94,15 +95,17 @@ namespace WELRITO.Tests
                 }
                 Insert(connection, "db_version", new { dbversion_id = 1, is_current = 1, rcdb_version = "V1.2.00.000" });
                 Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = (int)ProductType.IXSANIX });
-                Insert(connection, "file", new { file_id = 1, id = 201, name = "Config", cps_no_read_flag = 0, visible = 1 });
+                Insert(connection, "file", new { file_id = 1, id = fileId, name = "Config", cps_no_read_flag = 0, visible = 1 });
                 Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
-                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Audio", alias_cn = "音频", block_type = 0, x_length = 1, default_count = 1, visible = 1 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Config", alias_cn = "配置", block_type = 0, x_length = 1, default_count = 1, visible = 1 });
                 Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
-                Insert(connection, "param", new { param_id = 1, id = 1001, len = 1, data_unit_type = (int)DataUnitType.Byte, alias_en = "Volume", alias_cn = "音量", default_value_en = "5", default_value_cn = "5", visible = 1 });
-                Insert(connection, "param", new { param_id = 2, id = 1002, len = 1, data_unit_type = (int)DataUnitType.Byte, alias_en = "Squelch", alias_cn = "静噪", default_value_en = "1", default_value_cn = "1", visible = 1 });
-                Insert(connection, "param", new { param_id = 3, id = 1003, len = 1, data_unit_type = (int)DataUnitType.Ushort, alias_en = "Tone", alias_cn = "音调", default_value_en = "513", default_value_cn = "513", visible = 1 });
                 for (int i = 1; i <= 3; i++)
+                {
+                    var param = byteByteUshort[i - 1];
+                    var type = i < 3 ? DataUnitType.Byte : DataUnitType.Ushort;
+                    Insert(connection, "param", new { param_id = i, id = param.Item1, len = 1, data_unit_type = (int)type, alias_en = "P" + i, alias_cn = "P" + i, default_value_en = param.Item2, default_value_cn = param.Item2, visible = 0 });
                     Insert(connection, "block_param_link", new { block_id = 1, param_id = i, index = i });
+                }
             }
             DataBaseAdapter.SetDataBasePath(path);
             var result = DataBaseAdapter.Instance.Load();
@@ -113,7 +116,7 @@ namespace WELRITO.Tests
         [Fact]
         public void WrittenParametersReadBack()
         {
-            LoadModelDatabase();
+            LoadModelDatabase(201, Tuple.Create(1001, "5"), Tuple.Create(1002, "1"), Tuple.Create(1003, "513"));
             var stores = TemplateFactory.Instance.CreateTemplate("PD-100").ParamStores;
             stores.Single(x => x.Key == "201").ProductFiles[0].Params.Single(x => x.Id == 1001).Value = "9";
             var line = new StandInChannel();
@@ -127,6 +130,39 @@ namespace WELRITO.Tests
             Assert.Equal("9", file.Params.Single(x => x.Id == 1001).Value);
             Assert.Equal("1", file.Params.Single(x => x.Id == 1002).Value);
             Assert.Equal("513", file.Params.Single(x => x.Id == 1003).Value);
+        }
+
+        /// <summary>
+        /// The write's licence-feature check (014, as 059's PlugHelper runs it before a write):
+        /// each feature switched on in store "18" needs its code in the radio's LicenseFeature.
+        /// </summary>
+        [Fact]
+        public void WriteNeedsTheLicenceOfEveryFeatureSwitchedOn()
+        {
+            // Pure digital (6645, licence 1500) and basic encryption (6652, 1509) on, pure analog off.
+            LoadModelDatabase(18, Tuple.Create(6645, "1"), Tuple.Create(6652, "1"), Tuple.Create(6646, "0"));
+            var stores = TemplateFactory.Instance.CreateTemplate("PD-100").ParamStores;
+            Func<string[], bool> write = features =>
+            {
+                var line = new StandInChannel();
+                line.Radio.Info[(ushort)BaseInforItem.RcdbVersion] = "V1.2.00.000";
+                line.Radio.Info[(ushort)BaseInforItem.ModelNumber] = "PD-100";
+                line.Radio.LicenseFeatures.AddRange(features);
+                Assert.Equal(CommandResult.C_SUCCESS, CpsServerice.Instance.ReadBasicInfomation(Device(line), out ModelBasicInfor info));
+                try
+                {
+                    return new WriteFrequencyVerificationPlug().Execute("V1.2.00.000", stores, info);
+                }
+                catch (InvalidOperationException)
+                {
+                    // A refusal posts its message to the UI dispatcher, which a test has not; as
+                    // in 059's PlugHelper, a failing plug refuses the write.
+                    return false;
+                }
+            };
+
+            Assert.False(write(new[] { "1500" }));
+            Assert.True(write(new[] { "1500", "1509" }));
         }
     }
 }
