@@ -55,6 +55,8 @@ namespace WELRITO.Tests
             line.Radio.Password = "1234";
             DeviceBase device = Device(line);
 
+            var unlisted = new DeviceBase("/dev/pts/radio") { Channel = device.Channel };
+            Assert.Equal(CommandResult.PORT_NOT_FOUND, CpsServerice.Instance.IsNeedPassword(unlisted));
             Assert.Equal(CommandResult.READ_STRING_CPS_FAIL, CpsServerice.Instance.IsNeedPassword(device));
             Assert.Equal(CommandResult.CPS_PASSWORD_EMPTY, CpsServerice.Instance.CheckPassword(device, "4321"));
             Assert.False(device.Channel.IsConnected);
