@@ -153,7 +153,9 @@ namespace WELRITO.Protocol.AppProtocol
         DetailInformationModelNumber = CommandReadRadioInfo_ModelNumberError,
         CPS_PASSWORD_EMPTY = CommandSendCPSPWDError,
         CPS_RESET_DEV_FAIL = CommandResetDeviceError,
-        AUTHORITY_RANDOM = CommandAuthorityRandomError
+        AUTHORITY_RANDOM = CommandAuthorityRandomError,
+        // The name 059 reads IsNeedPassword's "password first" answer under.
+        EXTSvrMode = NeedPassword
     }
 
     /// <summary>
