@@ -6,7 +6,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 using Microsoft.Win32;
 
 namespace WELRITO.Special

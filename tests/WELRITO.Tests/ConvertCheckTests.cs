@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Linq;
+using DBService.DBData;
+using WELRITO.Archives;
+using WELRITO.BusinessData;
+using WELRITO.Data.BusinessData;
+using WELRITO.Data.ProductDataService;
+using WELRITO.DataManager;
+using WELRITO.DataValidationService;
+using WELRITO.TableAddHandle;
+using Xunit;
+using static DBService.Common.EnumsDefine;
+
+namespace WELRITO.Tests
+{
+    /// <summary>
+    /// Business data and templates: validation (028), new table rows (038), .tpl files (041).
+    /// The template is built the way 013 builds it from the model database: a ProductFile over a
+    /// DBFile whose blocks hold the DBParams.
+    /// </summary>
+    public class ConvertCheckTests
+    {
+        private const int BasicBlockId = 100;
+        private const int TableBlockId = 101;
+        private const int VolumeParamId = 1001;
+        private const int CallIdParamId = 1101;
+
+        private static DBParam MakeParam(int id, string alias, DataUnitType unitType, string defaultValue, bool identity = false)
+        {
+            return new DBParam
+            {
+                Id = id,
+                ParamId = id,
+                AliasEn = alias,
+                AliasCn = alias,
+                Len = 1,
+                DataUnitType = (int)unitType,
+                DefaultValueEn = defaultValue,
+                DefaultValueCn = defaultValue,
+                IdentityFlag = identity ? 1 : 0,
+                Visible = 1,
+            };
+        }
+
+        private static ParamStore MakeStore(int fileId, DBBlock block, out ProductFile productFile)
+        {
+            var file = new DBFile { Id = fileId, Name = "File " + fileId };
+            file.Blocks.Add(block);
+            productFile = new ProductFile(file);
+            var store = new ParamStore("AB-12", fileId.ToString());
+            store.ProductFiles.Add(productFile);
+            return store;
+        }
+
+        /// <summary>
+        /// Two parameter stores, as the model database gives one a file: a basic block with the
+        /// signed char parameter Volume (default 5), and a table of up to 16 rows whose identity
+        /// parameter Call ID (short) holds the given values.
+        /// </summary>
+        private static TemplateBase MakeTemplate(params string[] callIds)
+        {
+            var basic = new DBBlock { Id = BasicBlockId, BlockType = 0 };
+            basic.Params.Add(MakeParam(VolumeParamId, "Volume", DataUnitType.Char, "5"));
+            var table = new DBBlock { Id = TableBlockId, BlockType = 1, XLength = 16 };
+            table.Params.Add(MakeParam(CallIdParamId, "Call ID", DataUnitType.Short, "1", identity: true));
+
+            var template = new TemplateBase { Name = "Checks" };
+            template.ParamStores.Add(MakeStore(201, basic, out _));
+            template.ParamStores.Add(MakeStore(202, table, out var tableFile));
+            var tableParam = tableFile.Tables.Single();
+            foreach (var callId in callIds)
+            {
+                var row = new RowItemParam(tableParam.DataTemplate);
+                row.GetParamByParamId(CallIdParamId).Value = callId;
+                tableParam.RowParams.Add(row);
+            }
+            return template;
+        }
+
+        [Fact]
+        public void NewTableRow_TakesAValueNoRowHolds()
+        {
+            var template = MakeTemplate("1", "2");
+
+            var rows = TableRowAddHandleServer.Instance.GetNewTableRowData(template, TableBlockId, 1);
+
+            var value = Assert.Single(rows).GetParamByParamId(CallIdParamId).Value;
+            // The default 1 and the next value 2 are taken: the row gets the first free one.
+            Assert.Equal("3", value);
+        }
+
+        [Fact]
+        public void Validation_ReportsAValueOutOfRangeAndPassesAGoodOne()
+        {
+            var good = new ParamInformation { Id = VolumeParamId, Value = "7" };
+            var bad = new ParamInformation { Id = VolumeParamId, Value = "300" };
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(good);
+            group.ParamsData.Add(bad);
+            var page = new ParamPageInformation();
+            page.GroupData.Add(group);
+            var data = new FileBusinessData();
+            data.ParamPagesData.Add(page);
+
+            DataValidationServer.Instance.ValidationData(data, MakeTemplate());
+
+            Assert.Empty(good.ValidationResult.ValidationErrors);
+            Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
+        }
+        /// <summary>
+        /// Before a save the editor runs 041's check (TempalateHelper.CheckParamBase), then the
+        /// template goes to FileManager's Templates folder as a .tpl zip. The parameter stores are
+        /// written as RCDB files, which need the model database; this template holds none.
+        /// </summary>
+        [Fact]
+        public void Template_CheckedSavedAsTplAndOpenedAgain()
+        {
+            Assert.True(MakeTemplate("4").CheckParamBase().IsSuccess);
+
+            FileManager.FileManagerDirectory = Path.Combine(Path.GetTempPath(), "archives-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var path = FileManager.GetTemplateFilePath("My Template");
+                var template = new TemplateBase { Name = "My Template", ModelNumber = "AB-12" };
+                Assert.True(TemplateFile.Save(template, path));
+
+                Assert.Equal(Path.Combine(FileManager.TemplateFolder, "My_Template.tpl"), path);
+                var opened = TemplateFile.LoadFromFilePath(path, TemplateOperatePermission.All);
+                Assert.Equal(new[] { "My Template", "AB-12" }, new[] { opened.Name, opened.ModelNumber });
+            }
+            finally
+            {
+                // Back to the program folder for the other tests.
+                FileManager.FileManagerDirectory = null;
+            }
+        }
+    }
+}
