@@ -356,11 +356,11 @@ namespace WELRITO.DataCheck
             if (result)
             {
                 // 当校验成功时设置校验结果为成功，方便之后对值进行恢复
-                this.SetValidateResult(currentParam, string.Empty, true, ErrorTypeEnum.NoError);
+                this.SetValidateResult(currentParam, string.Empty, true, ErrorTypeEnum.Succeed);
                 return result;
             }
 
-            this.SetValidateResult(currentParam, value, false, ErrorTypeEnum.Warning_InvalidData);
+            this.SetValidateResult(currentParam, value, false, ErrorTypeEnum.ValueError);
             return result;
         }
 
@@ -383,7 +383,7 @@ namespace WELRITO.DataCheck
             ParamBase currentParam,
             string value = "",
             bool isCorrect = false,
-            ErrorTypeEnum errorType = ErrorTypeEnum.Warning_InvalidData)
+            ErrorTypeEnum errorType = ErrorTypeEnum.ValueError)
         {
             currentParam.ValidationResult = new ValidateResult() { ErrorType = errorType };
         }
@@ -516,11 +516,11 @@ namespace WELRITO.DataCheck
             bool result = pb.CheckUiValue(value);
             if (result)
             {
-                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
                 return result;
             }
 
-            pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Warning_InvalidData };
+            pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
             return result;
         }
 

@@ -178,12 +178,12 @@ namespace WELRITO.DataCheck
                     if (existNormalAllCallRows != null && existNormalAllCallRows.Any())
                     {
                         result = false;
-                        contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Warning_DataConflict };
+                        contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Exist };
                     }
                     else
                     {
                         // 数据有效
-                        contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                        contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
                         if (existNormalAllCallRows == null)
                         {
                             existNormalAllCallRows = new List<string>();
@@ -198,7 +198,7 @@ namespace WELRITO.DataCheck
                 default:
                     // Any other dial ID type rejects the row.
                     result = false;
-                    contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Warning_UnSupportCountry };
+                    contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.UnknowError };
                     break;
             }
 
@@ -234,12 +234,12 @@ namespace WELRITO.DataCheck
             if (this.IsExist(value, datas))
             {
                 result = false;
-                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Warning_DataConflict };
+                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Exist };
                 return;
             }
 
             result = true;
-            pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+            pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
             if (datas == null)
             {
                 datas = new List<string>();
@@ -275,11 +275,11 @@ namespace WELRITO.DataCheck
             bool result = this.IsValidType(row, typeParam, out importValue);
             if (!result)
             {
-                typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Warning_InvalidData };
+                typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
                 return false;
             }
 
-            typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+            typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
             // Every column except the type column must name a param of templateRow, or
             // CheckUiValue is called on null and throws. The remaining columns are all checked
             // even after a failure.
@@ -295,12 +295,12 @@ namespace WELRITO.DataCheck
                 bool isValid = paramBase.CheckUiValue(row[i].ToString().Trim());
                 if (isValid)
                 {
-                    paramBase.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                    paramBase.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
                 }
                 else
                 {
                     result = false;
-                    paramBase.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Warning_InvalidData };
+                    paramBase.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
                 }
             }
 

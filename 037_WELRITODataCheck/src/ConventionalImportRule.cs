@@ -5,7 +5,6 @@ using WELRITO.ComplexRule;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.InterActionData;
-using G2CPS.ParamPhysicalCheck;
 using System;
 using System.Collections.Generic;
 using System.Linq;

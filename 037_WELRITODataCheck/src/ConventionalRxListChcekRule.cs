@@ -4,7 +4,6 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
 using WELRITO.InterActionData;
-using G2CPS.ParamPhysicalCheck;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -182,11 +181,11 @@ namespace WELRITO.DataCheck
                     if (!isVaid)
                     {
                         result = isVaid;
-                        pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.InputParamValueBeyondLimit };
+                        pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.OverMax };
                     }
                     else
                     {
-                        pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.SubmitParamValueSuccess };
+                        pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
                     }
                 }
             }
@@ -230,7 +229,7 @@ namespace WELRITO.DataCheck
             // A group ID repeated within the import is marked ImportErrorEanbale.
             if (IsExist(row[groupIdIndex].ToString().Trim(), existIds.ToList()))
             {
-                importGroupIdInRowItem.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ImportErrorEanbale };
+                importGroupIdInRowItem.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.UnknowError };
                 return false;
             }
 
@@ -264,7 +263,7 @@ namespace WELRITO.DataCheck
             var allGroupCallIds = allGroupContacts.Select(x => x.GetParamByParamId(groupCallId).UiValue).ToList();
             if (!allGroupCallIds.Contains(row[importIdColoumIndex].ToString().Trim()))
             {
-                rowItemContactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.InputParamValueBeyondLimit };
+                rowItemContactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.OverMax };
                 return true;
             }
 
@@ -288,13 +287,13 @@ namespace WELRITO.DataCheck
                 string groupCallName = groupCall.GetParamByParamId(groupCallNameId).UiValue;
                 if (row[importIdColoumIndex].ToString().Trim() != groupCallName.Trim())
                 {
-                    aliasVirtualPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.InputParamValueBeyondLimit };
+                    aliasVirtualPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.OverMax };
                     return true;
                 }
             }
             else
             {
-                aliasVirtualPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.InputParamValueBeyondLimit };
+                aliasVirtualPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.OverMax };
                 return true;
             }
 

@@ -93,7 +93,7 @@ namespace WELRITO.DataCheck
             ParamBase oReferNoPB = rowItem.GetParamByParamId(groupId);
             if (existGroupIds.Contains(oReferNoPB.UiValue))
             {
-                SetValidateResult(oReferNoPB, oReferNoPB.UiValue, false, ErrorTypeEnum.ParamValueRepeat);
+                SetValidateResult(oReferNoPB, oReferNoPB.UiValue, false, ErrorTypeEnum.Exist);
                 return true;
             }
             return false;
@@ -117,7 +117,7 @@ namespace WELRITO.DataCheck
             int columnIndex = GetColoumIndex(row.Table, frequencyAP.ParamId);
             if (columnIndex == -1)
             {
-                SetValidateResult(downFreqPB, "", false, ErrorTypeEnum.ParamValueError);
+                SetValidateResult(downFreqPB, "", false, ErrorTypeEnum.ValueError);
                 return false;
             }
             string frequencyValue = row[columnIndex].ToString().Trim();
@@ -143,7 +143,7 @@ namespace WELRITO.DataCheck
             int group = (int)double.Parse(downFreqPB.UiValue) / 100; //设置组
             if (!freqBandPB.CheckRamValue(group.ToString()))
             {
-                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ParamValueError);
+                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
             }
             int ramOffsetValue = -1;
             double ramValue = -1;
@@ -158,13 +158,13 @@ namespace WELRITO.DataCheck
             }
             if (!offsetPB.CheckRamValue(ramOffsetValue.ToString()))
             {
-                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ParamValueError);
+                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
             }
            int currentChannel = (int)Math.Round((double.Parse(downFreqPB.UiValue) - group * 100 - ramValue) / 0.025);//当前频道号
 
             if (!channelNoPB.CheckRamValue(group.ToString()))
             {
-                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ParamValueError);
+                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
             }
         }
         //外置版本对应关系检查
@@ -180,7 +180,7 @@ namespace WELRITO.DataCheck
             bool result = freqBandPB.CheckRamValue(group.ToString());
             if (!result)
             {
-                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ParamValueError);
+                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
                 return result;
             }
             //外置版本设置Ram值，原因：DM0GroupSetting有很多使用了周波数属性的参数，它们需要IndexPB的值有效
@@ -204,7 +204,7 @@ namespace WELRITO.DataCheck
             result = offsetPB.CheckRamValue(ramOffsetValue.ToString());
             if (!result)
             {
-                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ParamValueError);
+                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
                 return result;
             }
             //外置版本设置Ram值，原因：DM0GroupSetting有很多使用了位移偏置属性的参数，它们需要IndexPB的值有效
@@ -214,7 +214,7 @@ namespace WELRITO.DataCheck
             result = channelNoPB.CheckRamValue(group.ToString());
             if (!result)
             {
-                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ParamValueError);
+                SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
                 return result;
             }
             //外置版本没有实现同步机制，修改了数据后必须要设置以下Ram值确保index pb的值有效

@@ -2,7 +2,6 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.InterActionData;
-using G2CPS.ParamPhysicalCheck;
 using System.Data;
 
 namespace WELRITO.DataCheck

@@ -90,7 +90,7 @@ namespace WELRITO.DataCheck
             var paramBase = rowItem.GetParamByParamId(groupId);
             if (groupIds.Contains(paramBase.UiValue))
             {
-                this.SetValidateResult(paramBase, paramBase.UiValue, false, ErrorTypeEnum.Duplicated);
+                this.SetValidateResult(paramBase, paramBase.UiValue, false, ErrorTypeEnum.Exist);
                 return true;
             }
 

@@ -23,7 +23,7 @@ namespace WELRITO.DataCheck
             {
                 groupInfo.IsSuccess = false;
                 result.IsSuccess = false;
-                cloneParambase.ValidationResult = new ValidateResult { ErrorType = ErrorTypeEnum.错误的参数值 };
+                cloneParambase.ValidationResult = new ValidateResult { ErrorType = ErrorTypeEnum.ValueError };
             }
         }
         /// <summary>

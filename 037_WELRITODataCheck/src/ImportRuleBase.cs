@@ -4,7 +4,6 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.InterActionData;
-using G2CPS.ParamPhysicalCheck;
 
 namespace WELRITO.DataCheck
 {

@@ -181,12 +181,12 @@ namespace WELRITO.DataCheck
             if (IsExist(value, datas))
             {
                 result = false;
-                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.IsRepeatingWithinTemplate };
+                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Exist };
             }
             else
             {
                 result = true;
-                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
 
                 if (datas == null)
                 {
@@ -226,11 +226,11 @@ namespace WELRITO.DataCheck
                 if (!pb.CheckUiValue(row[coloumn].ToString().Trim()))
                 {
                     dataIsValid = false;
-                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueValidateFail };
+                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
                 }
                 else
                 {
-                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
                 }
             }
 

@@ -200,7 +200,7 @@ namespace WELRITO.DataCheck
             else
             {
                 result = false;
-                contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.DialIdTypeIsInvalid };
+                contactIdPb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
             }
 
             return result;
@@ -222,12 +222,12 @@ namespace WELRITO.DataCheck
             if (IsExist(value, datas))
             {
                 result = false;
-                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.IsRepeatingWithinTemplate };
+                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Exist };
             }
             else
             {
                 result = true;
-                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
 
                 if (datas == null)
                 {
@@ -260,12 +260,12 @@ namespace WELRITO.DataCheck
 
             if (!dialTypeIsValid)
             {
-                typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueValidateFail };
+                typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
                 return false;
             }
             else
             {
-                typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                typeParam.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
             }
 
             for (int coloumn = 0; coloumn < row.Table.Columns.Count; coloumn++)
@@ -282,11 +282,11 @@ namespace WELRITO.DataCheck
                 if (!pb.CheckUiValue(row[coloumn].ToString().Trim()))
                 {
                     dialTypeIsValid = false;
-                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueValidateFail };
+                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
                 }
                 else
                 {
-                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                    pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
                 }
             }
 
