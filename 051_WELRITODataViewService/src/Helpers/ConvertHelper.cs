@@ -173,11 +173,11 @@ namespace WELRITO.DataViewService.Helpers
             var b = BlockDataFactory.Instance.FindBlockData(paramTable.BlockId, template, false);
             switch(b.BlockType)
             {
-                case DBService.Common.EnumsDefine.BlockType.Base:
-                case DBService.Common.EnumsDefine.BlockType.Ecu:
+                case DBService.Common.EnumsDefine.BlockType.OneDimen:
+                case DBService.Common.EnumsDefine.BlockType.FixedOneDimen:
                     AddTable(b, paramTable, ref data);
                     break;
-                case DBService.Common.EnumsDefine.BlockType.Normal:
+                case DBService.Common.EnumsDefine.BlockType.Basic:
                     break;
                 default :
                     AddTable2d(b, paramTable, ref data);

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using WELRITO.Data.BusinessData;
-using WELRITO.DataViewService.Helpers.TemplateParse;
-using FontConvert = WELRITO.DataViewService.Helpers.FontConvert;
 using WELRITO.DataViewService.Models;
 using System.Collections.Generic;
 using WELRITO.Controls;
-using WELRITO.Controls.ConvertHelpers;
 namespace WELRITO.DataViewService.UserControls
 {
     /// <summary>

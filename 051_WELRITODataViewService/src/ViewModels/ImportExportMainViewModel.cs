@@ -5,7 +5,6 @@ using WELRITO.DataViewService.Models;
 using WELRITO.DataViewService.Models.Message;
 using WELRITO.DataViewService.Views;
 using GalaSoft.MvvmLight.Command;
-using WELRITO.DBService;
 using Sharp.Common;
 using WELRITO.Data.BusinessData;
 using System.Windows.Input;

@@ -14,6 +14,7 @@ using WELRITO.DataViewService.Models.Message;
 using WELRITO.BusinessData;
 using WELRITO.DataViewService.Helpers;
 using DotNet.Language;
+using ViewType = WELRITO.DataViewService.Models.Message.ViewType;
 
 namespace WELRITO.DataViewService.ViewModels
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Sharp.Common;
 using WELRITO.BusinessData;
-using WELRITO.BusinessData.CsvFile;
 using WELRITO.DataViewService.Models;
 
 namespace WELRITO.DataViewService.ViewModels
