@@ -2,7 +2,7 @@ namespace WELRITO.ParamControls
 {
     using WELRITO.ComplexRule;
     using WELRITO.Config;
-    using G2CPS.CommonControls;
+    using WELRITO.CommonControls;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.Language;

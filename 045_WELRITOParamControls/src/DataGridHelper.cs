@@ -9,7 +9,7 @@ using System.Windows.Markup;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
-using WELRITO.DBService.DBData;
+using DBService.DBData;
 using WELRITO.ParamControls.Helpers;
 using GalaSoft.MvvmLight.Messaging;
 using DotNet.Language;

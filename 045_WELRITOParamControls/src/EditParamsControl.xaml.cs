@@ -7,9 +7,8 @@ using WELRITO.Controls.Helpers;
 using WELRITO.Data.Language;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager.FactoryDataService;
-using G2CPS.DBService.DBData;
-using G2CPS.DataManager;
+using DBService.DBData;
+using WELRITO.DataManager;
 
 namespace WELRITO.ParamControls
 {

@@ -1,5 +1,5 @@
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService.DBData;
+using DBService.DBData;
 using WELRITO.Link;
 using WELRITO.Link.Services;
 using System;

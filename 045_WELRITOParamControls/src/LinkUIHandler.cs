@@ -1,10 +1,7 @@
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService.DBData;
+using DBService.DBData;
 using WELRITO.Link;
 using WELRITO.Link.Services;
-using WELRITO.ParamControls.UIControl;
-using WELRITO.ParamControls.UIPage.Table;
-using WELRITO.ParamControls.UIPage.TrunkAirKey;
 using System;
 using System.Collections.Generic;
 using System.Linq;

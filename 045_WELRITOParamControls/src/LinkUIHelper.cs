@@ -3,7 +3,6 @@ using WELRITO.Link;
 using WELRITO.Link.Services;
 using System.Windows.Controls;
 using LinkAffectedCollection = CommonBase.BaseDefine.LinkAffectedCollection;
-using LinkAffected = CommonBase.BaseDefine.LinkAffected;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,6 @@
 using WELRITO.Controls;
 using System;
+using ValidationResult = System.Windows.Controls.ValidationResult;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Controls;

@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.Text;
 using System.Windows.Controls;
+using ValidationResult = System.Windows.Controls.ValidationResult;
 
 namespace WELRITO.ParamControls
 {

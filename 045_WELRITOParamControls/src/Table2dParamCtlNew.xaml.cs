@@ -14,7 +14,7 @@ using DotNet.Log4Net.LogBuilder;
 using WELRITO.DataManager;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.DBService.DBData;
+using DBService.DBData;
 using WELRITO.ComplexRule;
 using CommonBase.BaseDefine;
 using WELRITO.ParamControls;

@@ -1,6 +1,6 @@
 using CommonBase.BaseDefine;
 using WELRITO.Data;
-using G2CPS.DBService.DBData;
+using DBService.DBData;
 using WELRITO.Service;
 
 namespace WELRITO.ParamControls

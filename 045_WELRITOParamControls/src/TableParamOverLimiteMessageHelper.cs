@@ -1,4 +1,4 @@
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Config;
