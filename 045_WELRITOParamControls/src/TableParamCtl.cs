@@ -20,7 +20,7 @@ using WELRITO.MessageManager;
 using WELRITO.ParamControls.Helpers;
 using WELRITO.ParamControls.ViewModels;
 using WELRITO.Service;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using WELRITO.DataBaseService;
 using WELRITO.Special;
 using WELRITO.Special.Checks;

@@ -1,7 +1,7 @@
 using DBService.Common;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System.Linq;
 
 namespace WELRITO.Special
@@ -20,7 +20,7 @@ namespace WELRITO.Special
         public static bool Clear(TemplateBase template, int blockId)
         {
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(blockId, template);
-            if (null == blockData || blockData.BlockType != EnumsDefine.BlockType.ListType)
+            if (null == blockData || !BlockTypeBase.IsBlockOneDimen(blockData.BlockType))
             {
                 return false;
             }

@@ -1,9 +1,9 @@
 using CommonBase.BaseDefine;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DataManager;
+using WELRITO.DataManager;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -123,7 +123,7 @@ namespace WELRITO.ComplexRule
                     }
                     RemoveItemsInTable(template, rBlock, bd.Table, complexRule.IndexParamId, complexRule.ParamIsID, selectRows, virtualInfo, minIndex);
                 }
-                else if (bd.BlockType == BlockType.Table2D)
+                else if (bd.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
                 {
                     if (bd.Table2D == null)
                     {
