@@ -19,7 +19,6 @@ using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using DBService.DBData;
 using WELRITO.Framework;
 using WELRITO.Link.Services;
 using WELRITO.MessageManager;
