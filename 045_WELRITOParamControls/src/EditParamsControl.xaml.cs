@@ -7,6 +7,7 @@ using WELRITO.Controls.Helpers;
 using WELRITO.Data.Language;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
+using WELRITO.DataManager.FactoryDataService;
 using DBService.DBData;
 using WELRITO.DataManager;
 

@@ -1,3 +1,4 @@
+using G2CPS.ViewDataModule;
 using System.Linq;
 
 namespace WELRITO.ParamControls

@@ -19,6 +19,7 @@ using WELRITO.Link.Services;
 using WELRITO.MessageManager;
 using WELRITO.ParamControls.Helpers;
 using WELRITO.ParamControls.ViewModels;
+using WELRITO.ParamControls.uipage.ap;
 using WELRITO.Service;
 using WELRITO.DataManager;
 using WELRITO.DataBaseService;

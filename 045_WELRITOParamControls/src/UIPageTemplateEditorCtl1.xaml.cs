@@ -1,3 +1,4 @@
+using Common.Command;
 using CommonBase.BaseDefine;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Archives;

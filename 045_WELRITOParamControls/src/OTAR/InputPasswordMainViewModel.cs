@@ -5,10 +5,13 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using WELRITO.Controls;
+using ImportTrunkAirKeyNS;
 using DotNet.Language;
 using WELRITO.Data.BusinessData;
 using System.Text.RegularExpressions;
 using System.IO;
+using WELRITO.Data.BrowserMode;
+using WELRITO.Data.AppAdmin;
 
 namespace WELRITO.ParamControls.OTAR
 {
