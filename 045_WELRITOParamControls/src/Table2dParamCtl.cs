@@ -901,7 +901,7 @@ namespace WELRITO.ParamControls
             }
             item.Content = content;
             item.Header = rowItem.Name;
-            item.IsHeaderEdit = rowItem.IsAllowEdit;
+            item.AllowEdit = rowItem.IsAllowEdit;
             // Handlers are added on every call, so each item should pass through here only once.
             item.ExpandTabItemHeaderChanged += Item_ExpandTabItemHeaderChanged;
             item.TabItemMouseLeftButtonDown += this.TabItem_MouseLeftButtonDown;
