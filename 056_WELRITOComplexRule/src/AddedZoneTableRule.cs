@@ -1,5 +1,4 @@
 using CommonBase.BaseDefine;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

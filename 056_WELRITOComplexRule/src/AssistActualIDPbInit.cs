@@ -6,7 +6,6 @@ using System.Linq;
 using CommonBase.BaseDefine;
 
 using WELRITO.Config;
-using WELRITO.Config.Definition;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

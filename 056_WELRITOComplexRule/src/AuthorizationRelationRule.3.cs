@@ -4,14 +4,12 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Parameter;
 using DotNet.Language;
 using WELRITO.DataManager;
 using WELRITO.Data.ProductDataService;
 using DotNet.Utility;
-using G2CPS.DBService;
+using DBService;
 using System.Windows;
 
 namespace WELRITO.ComplexRule

@@ -1,14 +1,12 @@
 using CommonBase.BaseDefine;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 using WELRITO.Special;
 using DotNet.Language;
 using DotNet.Log4Net;
 using DotNet.Utility;
-using Sharp.Common.XmlLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +18,7 @@ namespace WELRITO.ComplexRule
     /// Rule that moves a programming template into pure digital mode by editing option lists and
     /// visibility across several blocks.
     /// </summary>
-    public class AuthorizationRelationRule : ComlpexRuleBase
+    public partial class AuthorizationRelationRule : ComlpexRuleBase
     {
         /// <summary>
         /// Returns false without touching any block when no zone row qualifies; otherwise rewrites

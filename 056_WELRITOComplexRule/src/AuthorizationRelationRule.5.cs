@@ -1,11 +1,8 @@
 using DotNet.Language;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService;
-using WELRITO.Special.DirectMode;
-using WELRITO.Special.Panther;
+using DBService;
 using NPOI.SS.Formula;
 using System;
 using System.Collections.Generic;

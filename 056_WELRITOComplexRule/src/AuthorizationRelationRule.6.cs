@@ -3,17 +3,10 @@
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using DotNet.Log4Net;
-using WELRITO.ComplexRule.ComplexRuleIF;
-using WELRITO.ComplexRule.LinkRuleModelBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
-using G2CPS.DataManager.Proxy;
-using G2CPS.Domain.ValueObject;
-using G2CPS.Platform;
-using G2CPS.Platform.ExcelImportAndExport;
-using G2CPS.Platform.Sharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,7 @@ using DotNet.Log4Net;
 using DotNet.Utility;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 using NPOI.HSSF.UserModel;
 using System;
 using System.Collections.Generic;

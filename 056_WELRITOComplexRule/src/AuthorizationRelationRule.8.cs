@@ -3,7 +3,7 @@ using DotNet.Language;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

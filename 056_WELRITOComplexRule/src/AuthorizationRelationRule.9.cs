@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WELRITO.Data.ComplexLinkRule;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using WELRITO.Data;

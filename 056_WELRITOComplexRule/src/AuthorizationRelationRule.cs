@@ -6,11 +6,9 @@ using CommonBase.BaseDefine;
 using DotNet.Log4Net;
 using WELRITO.DataManager;
 using System.Windows.Threading;
-using WELRITO.ComplexRule.LinkRuleBase;
-using G2CPS.DBService;
+using DBService;
 using WELRITO.Config;
 using DotNet.Language;
-using ImportTrunkAirKeyCLR;
 using WELRITO.Special;
 
 namespace WELRITO.ComplexRule

@@ -1,6 +1,4 @@
 using CommonBase.BaseDefine;
-using WELRITO.ComplexRule.Definition;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ namespace WELRITO.ComplexRule
 {
     using CommonBase.BaseDefine;
     using WELRITO.Config;
-    using WELRITO.ComplexRule.LinkRuleBase;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.DataManager;

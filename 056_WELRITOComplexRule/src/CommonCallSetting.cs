@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
-using G2CPS;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

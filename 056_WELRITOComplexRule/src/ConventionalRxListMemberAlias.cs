@@ -1,11 +1,8 @@
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.BusinessData.ProductParams;
 using WELRITO.Special;
-using WELRITO.Lang;
 using WELRITO.DataManager;
-using WELRITO.DBService;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 

@@ -5,8 +5,6 @@ using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Dao;
-using WELRITO.Data.DBUtility;
 using WELRITO.Data.Helpers;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;

@@ -5,7 +5,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using DotNet.Language;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace WELRITO.ComplexRule
 {

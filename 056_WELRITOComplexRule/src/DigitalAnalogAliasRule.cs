@@ -4,8 +4,6 @@ using System.Linq;
 using WELRITO.ComplexRule;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
-using CommonBase.BaseDefine.QueryDataBaseArg;
 using CommonBase.BaseDefine;
 using WELRITO.Data;
 using WELRITO.Special;

@@ -5,7 +5,6 @@ using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.Special.Common;
 using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule

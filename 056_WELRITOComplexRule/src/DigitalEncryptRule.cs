@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data;
-using WELRITO.ComplexRule.GaltaVia.Common;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using DotNet.Language;

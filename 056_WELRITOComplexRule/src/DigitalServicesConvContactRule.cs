@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using CommonBase.BaseDefine;
-using DotNet.Utilities;
 using WELRITO.Data;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;

@@ -6,7 +6,6 @@ using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.DataManager.SpecialInterface;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 

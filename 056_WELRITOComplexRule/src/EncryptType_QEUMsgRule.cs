@@ -6,7 +6,6 @@ using System.Windows;
 using DotNet.Language;
 using DotNet.Utility;
 using WELRITO.Config;
-using WELRITO.Controls.Common;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

@@ -4,7 +4,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.Service.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

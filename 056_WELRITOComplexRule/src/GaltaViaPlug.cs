@@ -49,18 +49,18 @@ namespace WELRITO.ComplexRule
                 // left by an earlier call.
                 FuncManager.Instance.Clear();
                 Func<int, DialIdType, string> getMTP1314FormationPlanFunc = QueryMPT1343Scheme.Instance.GetMPT1314FormationPlan;
-                FuncManager.Instance.TryAdd(FuncType.GetMPT1314FormationPlan.ToString(), getMTP1314FormationPlanFunc);
+                FuncManager.Instance.TryAdd(FuncType.GetUserIdByAirID_Func.ToString(), getMTP1314FormationPlanFunc);
 
                 Func<System.Collections.Generic.List<CPSXSchedule>> getCPSXSchemeFunc = QueryCPSXScheme.Instance.GetCPSXScheme;
-                FuncManager.Instance.TryAdd(FuncType.GetCPSXScheme.ToString(), getCPSXSchemeFunc);
+                FuncManager.Instance.TryAdd(FuncType.GetCPSXSchedules.ToString(), getCPSXSchemeFunc);
 
                 Func<string, DialIdType, bool, bool> dialIdIsUsableFunc = QueryMPT1343Scheme.Instance.DialIdIsUsable;
-                FuncManager.Instance.TryAdd(FuncType.DialIdIsUsable.ToString(), dialIdIsUsableFunc);
+                FuncManager.Instance.TryAdd(FuncType.DialIdIsUseable.ToString(), dialIdIsUsableFunc);
 
                 Func<string, TemplateBase, bool> isInBackGroundFunc = TrunkCallNumNotInBackGroup.IsInBackGroup;
-                // The IsInBackGround lookup resolves to the trunk block check, not
+                // The FuncReturn lookup resolves to the trunk block check, not
                 // MPT_IdIsInBackGroup.
-                FuncManager.Instance.TryAdd(FuncType.IsInBackGround.ToString(), isInBackGroundFunc);
+                FuncManager.Instance.TryAdd(FuncType.FuncReturn.ToString(), isInBackGroundFunc);
 
                 #region G2SpecialHelper
 

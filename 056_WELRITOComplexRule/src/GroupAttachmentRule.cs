@@ -1,7 +1,7 @@
 namespace WELRITO.ComplexRule
 {
 	using CommonBase.BaseDefine;
-	using DBService.Common.EnumsDefine;
+	using static DBService.Common.EnumsDefine;
 	using DotNet.Language;
 	using WELRITO.Config;
 	using WELRITO.Data;

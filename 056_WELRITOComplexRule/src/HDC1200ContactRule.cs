@@ -6,7 +6,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.Language;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
 using System.Linq.Expressions;

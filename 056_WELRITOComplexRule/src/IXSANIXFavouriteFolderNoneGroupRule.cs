@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using WELRITO.Config;
-using WELRITO.Config.Definition;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
 using WELRITO.Service;
 using WELRITO.DataBaseService;

@@ -4,8 +4,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DataManager.InteriorAccess;
-using G2CPS.DBService.DALTemplateDB;
 using WELRITO.Special;
 using System;
 using System.Collections.Generic;

@@ -13,12 +13,10 @@ using CommonBase.BaseDefine;
 using WELRITO.Special;
 using WELRITO.Config;
 using WELRITO.ComplexRule.Helpers;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService;
+using DBService;
 using WELRITO.Data.DialService;
-using WELRITO.Config.Helper;
 #endregion
 
 namespace WELRITO.ComplexRule

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.Data.BusinessData;
 
 namespace WELRITO.ComplexRule

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.BusinessData.ProductParams;
-using WELRITO.Data.OperateData;
-using WELRITO.Data.Operate.RefData;
 using WELRITO.Data;
-using WELRITO.Lang;
 using System.Linq;
 using CommonBase.BaseDefine;
 using DotNet.Language;

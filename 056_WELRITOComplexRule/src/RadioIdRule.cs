@@ -8,7 +8,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using DotNet.Language;
-using WELRITO.Data.Common;
 using WELRITO.Controls;
 
 namespace WELRITO.ComplexRule

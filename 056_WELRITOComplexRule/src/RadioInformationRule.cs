@@ -1,10 +1,7 @@
-using CommonBase.Log;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.XmlData;
 using WELRITO.DataManager;
-using WELRITO.Special.EMG.CLSA;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,6 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.Special.Common;
 using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule

@@ -5,7 +5,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.Data.Common;
 using WELRITO.Controls;
 using System.Windows;
 

@@ -9,11 +9,9 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
-using WELRITO.DataManager.SpecialInterface;
 using WELRITO.Special;
 using DotNet.Log4Net;
 using DotNet.Utility;
-using WELRITO.DataBaseService.SpecialInterface;
 using NPOI.SS.Formula.Functions;
 using NPOI.SS.Formula;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 

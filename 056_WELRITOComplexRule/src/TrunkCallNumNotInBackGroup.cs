@@ -1,11 +1,9 @@
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
-using G2CPS.DBService.ModelService;
-using G2CPS.DBService.Sqlite;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace WELRITO.ComplexRule
 {

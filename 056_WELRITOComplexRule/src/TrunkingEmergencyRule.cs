@@ -9,8 +9,6 @@ using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.Data.Helpers;
 using WELRITO.Data;
-using WELRITO.DataBaseService.DataAccess.BusinessService;
-using DotNet.Resources;
 using System.Collections;
 
 namespace WELRITO.ComplexRule

@@ -9,8 +9,8 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
-using G2CPS.DBService;
-using G2CPS.DBService.Common;
+using DBService;
+using DBService.Common;
 using WELRITO.Service;
 using WELRITO.Special;
 

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.BusinessData.ProductParams;
 using CommonBase.BaseDefine;
 using System.Linq;
-using WELRITO.Lang;
-using WELRITO.Language;
 using DotNet.Language;
 
 namespace WELRITO.ComplexRule

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DotNet.Language;
-using WELRITO.ComplexRule.Common;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Common;
 using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule

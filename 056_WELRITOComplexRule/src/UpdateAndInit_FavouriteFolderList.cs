@@ -10,7 +10,6 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.Data.Language;
 using WELRITO.DataManager;
-using G2CPS.DBService.Service;
 using WELRITO.Special;
 using DotNet.Language;
 

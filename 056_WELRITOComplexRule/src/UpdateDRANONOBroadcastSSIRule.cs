@@ -5,13 +5,12 @@ using WELRITO.Config;
 using WELRITO.Data;
 using System.Collections;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.BusinessData.Table2D;
 using CommonBase.BaseDefine;
 using WELRITO.Service;
 using System.Windows;
 using System.Windows.Documents;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 
 namespace WELRITO.ComplexRule
 {

@@ -7,9 +7,7 @@ using WELRITO.ComplexRule.Helpers;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.DataBaseService.DBService.Facilities;
 using WELRITO.DataManager;
-using WELRITO.Service.ServiceBase;
 
 namespace WELRITO.ComplexRule
 {

@@ -4,10 +4,7 @@ using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
-using WELRITO.Data.BlockDataUI;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Common;
-using G2CPS.Language;
 
 namespace WELRITO.ComplexRule
 {

@@ -6,11 +6,7 @@ using DotNet.Language;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.DataManager;
-using S35RuleEngineCommom;
-using WELRITO.Data.BlockDataUI;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Common;
-using G2CPS.Language;
 
 namespace WELRITO.ComplexRule
 {

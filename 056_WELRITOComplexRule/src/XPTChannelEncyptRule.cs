@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
-using DotNet.Utilities;
-using G2CPS.BindingUtility;
-using WELRITO.ComplexRule.Extensions;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;

@@ -1,6 +1,5 @@
 using CommonBase.BaseDefine;
 using DBService.Common;
-using WELRITO.Data.BlockView;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataBaseService;

@@ -1,5 +1,4 @@
 using LogBuilder = DotNet.Log4Net.LogBuilder;
-using NPOI.HSSF.Converter;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using System;

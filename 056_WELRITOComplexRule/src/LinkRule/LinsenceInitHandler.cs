@@ -3,7 +3,6 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.MetaData;
 using WELRITO.Data;
 
 namespace WELRITO.ComplexRule.LinkRule

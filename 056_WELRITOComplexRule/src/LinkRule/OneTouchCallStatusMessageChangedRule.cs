@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.ComplexRule.Helpers;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.DataBaseService.DBService.Facilities;
 using WELRITO.DataManager;
 using WELRITO.Service;
 

@@ -7,11 +7,8 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
-using G2CPS.Resources;
-using G2CPS.ServiceProxy.TemplateProxy;
-using G2CPS.DBService.Common;
+using DBService.Common;
 using CommonBase.BaseDefine;
-using ATOSHardwareCode.Common.Exceptions;
 using DotNet.Log4Net;
 using DotNet.Language;
 

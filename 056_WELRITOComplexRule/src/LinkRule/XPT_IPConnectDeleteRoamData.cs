@@ -5,8 +5,6 @@ using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Data;
 using WELRITO.DataManager;
-using G2CPS.MetaData;
-using WELRITO.Service.ParamServices;
 
 
 namespace WELRITO.ComplexRule.LinkRule

@@ -5,11 +5,9 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.Service.BusinessService;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 
-using WELRITO.Data.DataAttribute.GClass;
 
 namespace WELRITO.ComplexRule.LinkRule
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
-using WELRITO.ComplexRule.LinkRuleBase;
 
 namespace WELRITO.ComplexRule.LinkRule.AP
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
 using WELRITO.DataManager;

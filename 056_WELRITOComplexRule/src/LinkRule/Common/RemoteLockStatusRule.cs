@@ -5,7 +5,6 @@ using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.ComplexRule.LinkRuleBase;
 namespace WELRITO.ComplexRule.LinkRule.Common
 {
     /// <summary>

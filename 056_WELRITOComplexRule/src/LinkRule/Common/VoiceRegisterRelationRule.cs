@@ -6,7 +6,6 @@ using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
-using WELRITO.ComplexRule.LinkRuleBase;
 namespace WELRITO.ComplexRule.LinkRule.Common
 {
     /// <summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using DBService.Common;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DBService.DBData;
 using WELRITO.Config;
 using WELRITO.DataBaseService;

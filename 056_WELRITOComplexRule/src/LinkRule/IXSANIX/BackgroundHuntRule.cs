@@ -6,7 +6,6 @@ using WELRITO.DataManager;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
-using DotNet.Utilities;
 using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX

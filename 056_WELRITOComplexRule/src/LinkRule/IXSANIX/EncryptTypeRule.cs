@@ -1,5 +1,4 @@
 using System.Linq;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;

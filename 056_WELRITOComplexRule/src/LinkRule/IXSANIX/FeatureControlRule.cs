@@ -7,7 +7,7 @@ using ConstDefine=CommonBase.BaseDefine.Constaint;//常量类别的别名
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService;
+using DBService;
 using CommonBase.BaseDefine;
 using DotNet.Utility;
 using WELRITO.Controls;

@@ -1,11 +1,9 @@
 using System.Linq;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using DotNet.Language;
-using DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

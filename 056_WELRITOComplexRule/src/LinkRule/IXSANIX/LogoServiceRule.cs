@@ -1,7 +1,6 @@
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.CollectData;
 using WELRITO.DataManager;
 using System;
 using System.Collections.Generic;

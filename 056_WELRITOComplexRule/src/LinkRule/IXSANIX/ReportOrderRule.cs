@@ -1,4 +1,3 @@
-using CommonBase.Log;
 using WELRITO.Config;
 using WELRITO.DataManager;
 using WELRITO.Data;
@@ -6,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
-using WELRITO.Special.EMG.CLSA;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

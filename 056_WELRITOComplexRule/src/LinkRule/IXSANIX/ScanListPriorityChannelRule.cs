@@ -1,16 +1,12 @@
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using WELRITO.DataBaseService.Interface;
 using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService;
-using G2CPS.DBService.Interface;
+using DBService;
 using WELRITO.Service;
-using WELRITO.Service.ComplexRule;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WELRITO.ComplexRule.LinkRuleBase;
 using DotNet.Language;
 using WELRITO.Data;
 

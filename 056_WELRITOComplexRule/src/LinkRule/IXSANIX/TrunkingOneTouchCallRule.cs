@@ -5,7 +5,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
-using G2CPS.DBService.Command;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.ComplexRule.LinkRule;
 using WELRITO.Data;
 using DotNet.Utility;

@@ -5,7 +5,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using CommonBase.BaseDefine;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 using DotNet.Language;
 using DotNet.Utility;
 

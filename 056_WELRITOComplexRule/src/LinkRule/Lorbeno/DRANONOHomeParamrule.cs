@@ -1,5 +1,4 @@
 using CommonBase.BaseDefine;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

@@ -5,10 +5,7 @@ using System.Linq;
 
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using WELRITO.Controls.MessageBoxEx;
 using WELRITO.DataManager;
-using WELRITO.DBService;
-using WELRITO.ComplexRule.LinkRuleBase;
 using System.Windows;
 using DotNet.Language;
 

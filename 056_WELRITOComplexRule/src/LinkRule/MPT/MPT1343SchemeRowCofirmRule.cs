@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using CommonBase.BaseDefine;
-using FileActions;
 using WELRITO.Config;
 using WELRITO.Controls;
 using WELRITO.Data;
@@ -10,7 +9,6 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
 using WELRITO.Special;
-using WELRITO.Data.Utilities;
 using WELRITO.ComplexRule.Helpers;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT

@@ -4,12 +4,10 @@ using CommonBase.BaseDefine;
 using WELRITO.ComplexRule.Helpers;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DataBaseService;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
 using WELRITO.Special;
 using System;
-using WELRITO.ComplexRule.LinkRuleBase;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT
 {

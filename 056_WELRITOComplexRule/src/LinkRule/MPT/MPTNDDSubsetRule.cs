@@ -1,7 +1,6 @@
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
-using WELRITO.ComplexRule.Base;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

@@ -1,12 +1,9 @@
-using Commen.LogService;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
-using WELRITO.ComplexRule.Base;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.Service.DbTaskService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

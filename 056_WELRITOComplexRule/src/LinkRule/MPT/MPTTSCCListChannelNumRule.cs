@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using WELRITO.Controls.ControlCommon.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT
 {

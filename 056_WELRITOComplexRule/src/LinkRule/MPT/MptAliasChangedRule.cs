@@ -7,16 +7,9 @@ using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Controls;
 using WELRITO.Data;
-using WELRITO.Data.Actions;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.DataStructure;
 using WELRITO.Data.DialService;
-using WELRITO.Data.ExpressionsInterpreter;
-using WELRITO.Data.G2CpsVerify;
-using WELRITO.Data.Simulation;
-using WELRITO.Data.Utilities;
 using WELRITO.DataManager;
-using G2CPS.Sharp;
 
 namespace WELRITO.ComplexRule.LinkRule.MPT
 {

@@ -7,8 +7,8 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
-using G2CPS.DBService;
-using G2CPS.DBService.Common;
+using DBService;
+using DBService.Common;
 using Common2 = DBService.Common;
 
 namespace WELRITO.ComplexRule.LinkRule.PDT

@@ -7,7 +7,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService;
+using DBService;
 
 namespace WELRITO.ComplexRule.LinkRule.PDT
 {

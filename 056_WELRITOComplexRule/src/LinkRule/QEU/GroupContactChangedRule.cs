@@ -6,8 +6,8 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService;
-using G2CPS.DBService.Common.EnumsDefine;
+using DBService;
+using static DBService.Common.EnumsDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.QEU
 {

@@ -6,7 +6,6 @@ using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using WELRITO.Special;
 using System.Linq;
-using WELRITO.ComplexRule.LinkRuleBase;
 
 
 

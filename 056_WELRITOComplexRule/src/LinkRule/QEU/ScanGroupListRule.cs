@@ -5,10 +5,9 @@ using CommonBase.BaseDefine;
 using WELRITO.Data;
 using WELRITO.Config;
 using WELRITO.Data.DialService;
-using G2CPS.DBService.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.QEU
 {

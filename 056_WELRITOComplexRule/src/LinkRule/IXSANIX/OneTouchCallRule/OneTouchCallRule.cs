@@ -6,7 +6,6 @@ using CommonBase.BaseDefine;
 
 using DotNet.Language;
 
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.DataManager;
 using WELRITO.Data;

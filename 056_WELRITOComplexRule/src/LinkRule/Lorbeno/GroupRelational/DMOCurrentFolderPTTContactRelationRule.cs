@@ -4,8 +4,6 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
-using WELRITO.ComplexRule.LinkRuleBase.Helper;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

@@ -1,12 +1,8 @@
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
-using WELRITO.ComplexRule.LinkRuleBase.Result;
-using WELRITO.ComplexRule.LinkRuleBase.Source;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.ComplexRule.LinkRule.Lorbeno.GroupSSIAreaOpt;
 using System;
 using System.Collections.Generic;
 using System.Linq;

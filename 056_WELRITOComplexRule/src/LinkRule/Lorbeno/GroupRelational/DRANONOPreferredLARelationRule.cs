@@ -1,9 +1,6 @@
 using CommonBase.BaseDefine;
-using DotNet.Log.Log4Net;
-using DotNet.Utilities;
 using WELRITO.Config;
 using WELRITO.Controls;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;

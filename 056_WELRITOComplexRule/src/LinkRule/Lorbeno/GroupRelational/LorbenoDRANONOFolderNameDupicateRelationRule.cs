@@ -5,7 +5,6 @@ using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using CommonBase.DatabaseDefine;
 using WELRITO.ComplexRule.LinkRule.Common;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational

@@ -7,7 +7,6 @@ using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using CommonBase.DatabaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 {

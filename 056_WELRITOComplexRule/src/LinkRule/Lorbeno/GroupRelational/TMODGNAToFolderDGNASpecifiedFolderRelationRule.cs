@@ -7,7 +7,6 @@ using CommonBase.BaseDefine;
 using WELRITO.Data;
 using WELRITO.DataManager;
 using DotNet.Language;
-using WELRITO.ComplexRule.LinkRuleBase;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 {

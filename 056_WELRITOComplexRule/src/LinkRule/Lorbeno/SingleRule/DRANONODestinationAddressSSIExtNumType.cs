@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
 using WELRITO.DataManager;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
 using WELRITO.DataManager;
 using DotNet.Language;

@@ -3,7 +3,6 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Operate;
 using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule

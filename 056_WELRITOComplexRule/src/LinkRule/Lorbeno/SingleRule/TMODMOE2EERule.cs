@@ -4,7 +4,6 @@ using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule

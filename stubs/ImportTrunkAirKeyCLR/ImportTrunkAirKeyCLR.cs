@@ -1,0 +1,55 @@
+// Stand-in for the outside library ImportTrunkAirKeyCLR (the maker's trunk air-key wrapper, not in this
+// tree, not served by a registry), written from its caller (056 OTARRule): GetRandomData draws the random
+// factor of an OTAR key, EncryptOTARKey encrypts a key in place with it. Own scheme, not the maker's:
+// the key is XORed with an HMAC-SHA256 key stream over (key type, key index, random factor, block
+// number), keyed by the password the wrapper is opened with; the same call again decrypts.
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace ImportTrunkAirKeyNS
+{
+    public class ImportTrunkAirKeyCLR
+    {
+        private readonly byte[] _secret;
+
+        public ImportTrunkAirKeyCLR(string keyFilePath, uint password)
+        {
+            _secret = Encoding.UTF8.GetBytes((keyFilePath ?? string.Empty) + ":" + password);
+        }
+
+        public uint GetRandomData()
+        {
+            var bytes = new byte[4];
+            using (var rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(bytes);
+            }
+            return BitConverter.ToUInt32(bytes, 0);
+        }
+
+        public void EncryptOTARKey(byte[] key, byte keyType, uint randomData, int keyIndex)
+        {
+            if (key == null)
+            {
+                throw new ArgumentNullException("key");
+            }
+            using (var hmac = new HMACSHA256(_secret))
+            {
+                for (int block = 0; block * 32 < key.Length; block++)
+                {
+                    var input = new byte[13];
+                    input[0] = keyType;
+                    BitConverter.GetBytes(keyIndex).CopyTo(input, 1);
+                    BitConverter.GetBytes(randomData).CopyTo(input, 5);
+                    BitConverter.GetBytes(block).CopyTo(input, 9);
+                    var stream = hmac.ComputeHash(input);
+                    for (int i = 0; i < 32 && block * 32 + i < key.Length; i++)
+                    {
+                        key[block * 32 + i] ^= stream[i];
+                    }
+                }
+            }
+        }
+    }
+}
