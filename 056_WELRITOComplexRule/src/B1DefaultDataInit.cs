@@ -5,7 +5,6 @@ using DotNet.Language;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.Controls;
-using Enity = WELRITO.Data.BusinessData.Work;
 
 namespace WELRITO.ComplexRule
 {

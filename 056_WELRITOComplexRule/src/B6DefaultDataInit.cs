@@ -4,7 +4,6 @@ using System.Linq;
 using DotNet.Language;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
-using Enity = WELRITO.Data.BusinessData.Work;
 using WELRITO.Controls;
 
 namespace WELRITO.ComplexRule

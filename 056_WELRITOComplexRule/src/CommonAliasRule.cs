@@ -5,7 +5,6 @@ namespace WELRITO.ComplexRule
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.DataManager;
-    using WELRITO.Service;
     using System;
     using System.Collections;
     using System.Collections.Generic;

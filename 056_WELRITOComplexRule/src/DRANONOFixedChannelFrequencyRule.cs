@@ -20,9 +20,9 @@ namespace WELRITO.ComplexRule
         /// 环节产品类型
         /// </summary>
         /// <returns></returns>
-        public override WELRITO.Config.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Config.LinkProductType.NBTA;
+            return LinkProductType.NBTA;
         }
 
         /// <summary>

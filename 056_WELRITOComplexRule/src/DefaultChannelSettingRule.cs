@@ -22,9 +22,9 @@ namespace WELRITO.ComplexRule
             return 20131;
         }
 
-        public override WELRITO.DataBaseService.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.DataBaseService.LinkProductType.DefaultChannelSettingRule;
+            return LinkProductType.DefaultChannelSettingRule;
         }
 
         protected override ICollection<BlockData> AppliedPassivityBlockRule(ICollection<ParamBase> initiativeParamBases,

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;

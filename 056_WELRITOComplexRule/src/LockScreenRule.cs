@@ -6,7 +6,7 @@ using WELRITO.Data.BusinessData;
 
 using System.Collections.Generic;
 using System.Linq;
-using MessageEventArgs = WELRITO.Data.MessageEventArgs;
+using MessageEventArgs = WELRITO.ComplexRule.MessageEventArgs;
 
 namespace WELRITO.ComplexRule
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.Service;
 using WELRITO.DataBaseService;
 
 namespace WELRITO.ComplexRule

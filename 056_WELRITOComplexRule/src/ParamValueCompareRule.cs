@@ -22,7 +22,7 @@ namespace WELRITO.ComplexRule
             return 2022;
         }
 
-        public override WELRITO.Config.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
             return LinkProductType.MS8820;
         }

@@ -21,7 +21,7 @@ namespace WELRITO.ComplexRule
             return 20145;
         }
 
-        public override WELRITO.Config.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
             return LinkProductType.MsHandset;
         }

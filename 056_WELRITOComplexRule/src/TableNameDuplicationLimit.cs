@@ -2,7 +2,6 @@ using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.Service;
 using System.Collections.Generic;
 using System.Linq;
 

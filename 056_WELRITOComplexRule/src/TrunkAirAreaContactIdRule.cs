@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using WELRITO.Config;
+using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 

@@ -11,7 +11,6 @@ using WELRITO.Data.DialService;
 using WELRITO.DataManager;
 using DBService;
 using DBService.Common;
-using WELRITO.Service;
 using WELRITO.Special;
 
 namespace WELRITO.ComplexRule

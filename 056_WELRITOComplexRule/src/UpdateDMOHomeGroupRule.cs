@@ -4,7 +4,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using DBService;
-using WELRITO.Service;
 using System;
 using System.Collections;
 using System.Collections.Generic;

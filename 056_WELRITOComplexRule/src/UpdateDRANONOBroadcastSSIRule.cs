@@ -6,7 +6,6 @@ using WELRITO.Data;
 using System.Collections;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
-using WELRITO.Service;
 using System.Windows;
 using System.Windows.Documents;
 using WELRITO.DataManager;

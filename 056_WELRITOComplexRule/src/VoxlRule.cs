@@ -19,9 +19,9 @@ namespace WELRITO.ComplexRule
             return 20140;
         }
 
-        public override WELRITO.Data.BusinessData.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Data.BusinessData.LinkProductType.Project;
+            return LinkProductType.Project;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(ICollection<ParamBase> initiativeParamBases, ICollection<ParamBase> passivityParamBases, ComplexLink relation, BaseSourceArgs args, TemplateBase template = null)

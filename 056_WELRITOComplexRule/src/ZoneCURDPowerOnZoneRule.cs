@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
+using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 

@@ -9,7 +9,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.Service;
 
 namespace WELRITO.ComplexRule.LinkRule
 {

@@ -3,7 +3,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using LinkProductType = DataManager.LinkProductType;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

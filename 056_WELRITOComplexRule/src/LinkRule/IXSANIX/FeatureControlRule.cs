@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ConstDefine=CommonBase.BaseDefine.Constaint;//常量类别的别名
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
@@ -13,7 +12,6 @@ using DotNet.Utility;
 using WELRITO.Controls;
 using System.Windows;
 using DotNet.Language;
-using WELRITO.Service;
 
 #endregion
 

@@ -26,7 +26,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             return 2038;
         }
 
-        public override WELRITO.Data.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
             return LinkProductType.IXSANIX;
         }

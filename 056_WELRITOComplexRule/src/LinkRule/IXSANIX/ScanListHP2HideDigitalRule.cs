@@ -3,7 +3,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.Service;
 using System;
 using System.Collections.Generic;
 using System.Linq;

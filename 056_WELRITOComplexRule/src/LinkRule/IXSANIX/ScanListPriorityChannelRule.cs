@@ -3,7 +3,6 @@ using WELRITO.Config;
 using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 using DBService;
-using WELRITO.Service;
 using System;
 using System.Collections.Generic;
 using System.Linq;

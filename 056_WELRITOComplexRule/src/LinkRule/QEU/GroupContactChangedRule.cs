@@ -34,7 +34,7 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
             return 3023;
             }
 
-        public override WELRITO.Special.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
             return Special.LinkProductType.Global;
         }

@@ -13,7 +13,6 @@ using WELRITO.Config;
 
 using WELRITO.ComplexRule;
 
-using WELRITO.Service;
 
 namespace WELRITO.ComplexRule.LinkRule.QEU
 {
@@ -25,9 +24,9 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
     public class HomeStationChannelRowChangedRule : ComlpexRuleBase
     {
         //产品类型
-        public override WELRITO.Special.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Special.LinkProductType.HardPhone;
+            return LinkProductType.HardPhone;
         }
 
         public override int GetLinkType()

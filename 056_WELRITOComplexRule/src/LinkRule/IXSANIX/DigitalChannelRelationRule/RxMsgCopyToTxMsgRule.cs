@@ -4,7 +4,6 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.Service;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.DigitalChannelRelationRule
 {

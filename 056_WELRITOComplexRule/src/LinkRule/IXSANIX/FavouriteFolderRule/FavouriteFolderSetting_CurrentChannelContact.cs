@@ -12,7 +12,7 @@ using WELRITO.Data.BusinessData;
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX.FavouriteFolderRule
 {
     //一级收藏+订阅
-    public class FavouriteFolderSetting_CurrentChannelContact : GaltaViaBase.ComlpexRuleBase
+    public class FavouriteFolderSetting_CurrentChannelContact : ComlpexRuleBase
     {
         public override int GetLinkType()
         {

@@ -4,7 +4,6 @@ using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using LogManager = DotNet.Log4Net.LogManager;
 using CommonBase.BaseDefine;
 
 

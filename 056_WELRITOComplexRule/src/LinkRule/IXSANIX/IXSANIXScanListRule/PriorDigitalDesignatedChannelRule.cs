@@ -30,9 +30,9 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXScanListRule
             return 2093;
         }
 
-        public override WELRITO.Config.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Config.LinkProductType.IXSANIX;
+            return LinkProductType.IXSANIX;
         }
 
         /// <summary>

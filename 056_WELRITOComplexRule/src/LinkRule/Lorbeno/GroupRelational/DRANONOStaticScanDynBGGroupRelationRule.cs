@@ -5,7 +5,6 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.DataManager;
 using CommonBase.BaseDefine;
-using logger = DotNet.Log4Net.API.LogAPI;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 {

@@ -22,9 +22,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             return 0x108D;
         }
 
-        public override WELRITO.Data.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Data.LinkProductType.Lorbeno;
+            return LinkProductType.Lorbeno;
         }
         
         private const string forbidden = "0";

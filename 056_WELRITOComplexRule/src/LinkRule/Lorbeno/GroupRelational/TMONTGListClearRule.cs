@@ -17,7 +17,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
     /// that group's list is emptied after the user confirms, and its add, custom add and delete are
     /// turned off.
     /// </summary>
-    public class TMONTGListClearRule : LinkRule.Lorbeno.GroupRelational.TMONTGListRule
+    public class TMONTGListClearRule : LinkRule.Lorbeno.TMONTGListRule
     {
         public override LinkProductType GetProdcutType()
         {
