@@ -11,6 +11,7 @@ namespace WELRITO.Starter {
     /// <summary>
     /// 按版本复制CPS插件文件
     /// </summary>
+    [System.ComponentModel.Composition.Export(typeof(IPlugStarter))]
     public class CPSPlugStarter : IPlugStarter {
         public int Index {
             get {
@@ -41,7 +42,7 @@ namespace WELRITO.Starter {
         /// once, from that worker thread, after LoadData ends.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -51,14 +52,14 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 // Only the first line of RCDB/Revison.txt is read. A missing or empty file throws
-                // here, and the step reports IsFail.
+                // here, and the step reports Fail.
                 string firstLine = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"RCDB","Revison.txt"))[0];
                 string verValue = firstLine.Substring(firstLine.IndexOf(":") + 1);
                 // The value must contain exactly three dots. Any other value skips all copying,
-                // but the step still reports IsSuccess.
+                // but the step still reports Running.
                 if (!string.IsNullOrWhiteSpace(verValue) && verValue.Count(x => x=='.')==3) {
                     string cpsVersionDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"CPSPlugins",verValue);
                     // Copying happens only when the version folder is first created. A folder that
@@ -92,15 +93,15 @@ namespace WELRITO.Starter {
                         }
                         // The DMR folder ends up as cpsVersionDir\DMR. CopyFolder logs its own
                         // errors and its result is ignored, so a failure here still ends in
-                        // IsSuccess.
+                        // Running.
                         CopyFolder(dmrSource,cpsVersionDir);//复制解码规则
                     }
                 }
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("CPSPlugStarter loadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

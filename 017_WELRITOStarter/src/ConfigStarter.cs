@@ -10,6 +10,7 @@ namespace WELRITO.Starter {
     /// <summary>
     /// 启动Config/DB/File/DataTranslate
     /// </summary>
+    [System.ComponentModel.Composition.Export(typeof(IPlugStarter))]
     public class ConfigStarter : IPlugStarter {
         /// <summary>
         /// Same Index, 1, as CPSPlugStarter.
@@ -42,7 +43,7 @@ namespace WELRITO.Starter {
         /// Returns at once. OnStatusChanged is raised from the worker task after LoadData.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -52,16 +53,16 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 var res = SerializeConfig.Instance.IsSuccessLoaded;
-                // A false result sets no status, so Status stays IsLoading, and that is what
-                // OnStatusChanged reports. Only an exception sets IsFail.
-                if (res) Status = StarterStatus.IsSuccess;
+                // A false result sets no status, so Status stays Loading, and that is what
+                // OnStatusChanged reports. Only an exception sets Fail.
+                if (res) Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

@@ -12,6 +12,7 @@ namespace WELRITO.Starter {
     /// <summary>
     /// 启动Config/DB/File/DataTranslate
     /// </summary>
+    [System.ComponentModel.Composition.Export(typeof(IPlugStarter))]
     public class DBServiceStarter : IPlugStarter {
         /// <summary>
         /// Index 0, the lowest of these steps.
@@ -45,7 +46,7 @@ namespace WELRITO.Starter {
         /// that thread.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -55,14 +56,14 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 var res = DataBaseAdapter.Instance.Load();
                 // On a failed load, the stack trace of each non-null exception is logged, one per
                 // line, and link relations are not translated.
                 if (!res.IsLoadSuccess) {
                     // If ExceptionDetails is null, ToList throws, and the catch below logs it as
-                    // IsFail.
+                    // Fail.
                     var exceptions = res.ExceptionDetails.ToList();
                     StringBuilder loadDetail = new StringBuilder();
                     exceptions.ForEach(x => {
@@ -71,16 +72,16 @@ namespace WELRITO.Starter {
                         }
                     });
                     Logger.Error(loadDetail.ToString());
-                    Status = StarterStatus.IsFail;
+                    Status = StarterStatus.Fail;
                     return;
                 }
                 // Each link relation goes through Thranslate only after the database has loaded.
                 DataBaseAdapter.Instance.LinkRelations.ForEach(TranslateFactory.Instance.Thranslate);
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

@@ -45,7 +45,7 @@ namespace WELRITO.Starter {
         /// that thread when loading ends.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -55,16 +55,16 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
-                // Any exception from InitDevices is logged and turns the step into IsFail. Nothing
+                // Any exception from InitDevices is logged and turns the step into Fail. Nothing
                 // is retried.
                 DeviceManager.Instance.InitDevices(); //加载设备
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

@@ -46,7 +46,7 @@ namespace WELRITO.Starter {
         /// follows from that thread.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -56,17 +56,17 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 // Adds a handler to the static ParamBase.TranslateEvent. Each run of this step
                 // adds one more subscription, so running it twice makes Thranslate fire twice per
                 // event.
                 ParamBase.TranslateEvent += TranslateFactory.Instance.Thranslate;
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

@@ -43,7 +43,7 @@ namespace WELRITO.Starter {
         }
 
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -53,15 +53,15 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 //加载Template.Xml
                 LoadTemplateXML();
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 
@@ -76,7 +76,7 @@ namespace WELRITO.Starter {
                 var fs = new FileStream(strFile,FileMode.Open,FileAccess.Read);
                 var xs = new XmlSerializer(typeof (List<TemplateBase>));
                 // Cleared before deserializing, so if the XML can't be read, the collection stays
-                // empty and the exception reaches LoadData as IsFail.
+                // empty and the exception reaches LoadData as Fail.
                 DataCenter.Instance.TemplateHeaderFiles.Clear();
                 List<TemplateBase> list = new List<TemplateBase>();
                 list = (List<TemplateBase>)xs.Deserialize(fs);
@@ -109,7 +109,7 @@ namespace WELRITO.Starter {
             }
             catch (Exception ex) {
                 // A write failure only goes to the console. The collection is already filled, so
-                // the step still reports IsSuccess.
+                // the step still reports Running.
                 if (fs != null) fs.Close();
                 Console.WriteLine(ex.Message);
             }

@@ -8,6 +8,7 @@ namespace WELRITO.Starter {
     /// <summary>
     /// 加载rclinkrule
     /// </summary>
+    [System.ComponentModel.Composition.Export(typeof(IPlugStarter))]
     public class LinkManagerStarter : IPlugStarter {
         public int Index {
             get {
@@ -37,7 +38,7 @@ namespace WELRITO.Starter {
         /// Returns at once. OnStatusChanged is raised from the worker task after LoadData.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -47,17 +48,17 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 // The hash code is discarded. The call only reads LinkManager.Instance, so that it
                 // is first touched here on the worker thread. An exception while getting Instance
-                // is logged and reported as IsFail.
+                // is logged and reported as Fail.
                 CommonBase.LinkManager.LinkManager.Instance.GetHashCode();
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

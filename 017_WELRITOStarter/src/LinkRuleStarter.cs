@@ -9,6 +9,7 @@ namespace WELRITO.Starter {
     /// <summary>
     /// 加载规则
     /// </summary>
+    [System.ComponentModel.Composition.Export(typeof(IPlugStarter))]
     public class LinkRuleStarter : IPlugStarter {
         /// <summary>
         /// Same Index, 5, as DeviceServiceStarter.
@@ -41,7 +42,7 @@ namespace WELRITO.Starter {
         /// Returns at once. OnStatusChanged is raised from the worker task after LoadData.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -51,16 +52,16 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 // Init(null) is called on each rule plug in list order. The first one that throws
-                // stops the loop; plugs already initialised stay so, and the step reports IsFail.
+                // stops the loop; plugs already initialised stay so, and the step reports Fail.
                 LinkRulePlugManager.Instance.RulePlugs.ForEach(x => x.Init(null));
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LinkRuleStarter -> LoadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

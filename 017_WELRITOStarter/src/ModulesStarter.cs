@@ -5,6 +5,7 @@ using WELRITO.ModuleManager;
 using WELRITO.PlugFrame;
 
 namespace WELRITO.Starter {
+    [System.ComponentModel.Composition.Export(typeof(IPlugStarter))]
     public class ModulesStarter : IPlugStarter {
         public int Index {
             get {
@@ -51,19 +52,19 @@ namespace WELRITO.Starter {
         /// <summary>
         /// Unlike the other steps, this runs on the caller's thread. Start returns only after
         /// LoadModules ends, and OnStatusChanged is raised on that thread. Status never passes
-        /// through IsLoading.
+        /// through Loading.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             try {
-                // An exception from LoadModules is logged and reported as IsFail.
+                // An exception from LoadModules is logged and reported as Fail.
                 ModuleManager.ModuleManager.Instance.LoadModules();
 
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("Start error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
             if (OnStatusChanged != null)
                 OnStatusChanged(this,new StarterEventArgs(Status));
