@@ -32,7 +32,7 @@ namespace WELRITO.FileDataPretreatmentService
 
             try
             {
-                var pageConfig = XmlParseHelper.Instance.ParseXml<ConvertCheckConfig>(filePath, new List<string>() { "G2CPS.FileDataPretreatmentService" });
+                var pageConfig = XmlParseHelper.Instance.ParseXml<ConvertCheckConfig>(filePath, new List<string>() { "WELRITO.FileDataPretreatmentService" });
                 // If parsing throws, the empty list is kept and only the exception message is
                 // logged.
                 _convertCheckItems = pageConfig.ConvertCheckItems;

@@ -177,7 +177,7 @@ namespace WELRITO.FileDataConvertService
             try
             {
                 fileDataMapConfig = 
-                    XmlParseHelper.Instance.ParseXml<FileDataMapConfig>(path, new List<string> { "G2CPS.FileDataConvertService" });
+                    XmlParseHelper.Instance.ParseXml<FileDataMapConfig>(path, new List<string> { "WELRITO.FileDataConvertService" });
             }
             catch (Exception ex)
             {
