@@ -82,13 +82,4 @@ namespace CommonBase.BaseDefine
             return string.Format("{0}_{1}", CurrentRow.BlockID, ParamId);
         }
     }
-
-    /// <summary>
-    /// 行值改变操作
-    /// </summary>
-    public enum RowValueChangedOperate
-    {
-        All, //所有，比如普通的行更新，更新其他行，更新下拉列表，各种影响
-        SelfVirtual, //通知所有的虚参，自己所对应的虚拟行值改变
-    }
 }
