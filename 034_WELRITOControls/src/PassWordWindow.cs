@@ -17,7 +17,7 @@ namespace WELRITO.Controls
     {
         /// <summary>
         /// Set by PassWordBoxHelper.Show before ShowDialog. A null Device makes the check report
-        /// NullException.
+        /// CpsChannelNotFound.
         /// </summary>
         public DeviceBase Device;
         public ModelBasicInfor BasicInfor;
@@ -73,10 +73,10 @@ namespace WELRITO.Controls
                 Result = PassWordResult.ResultOk;
                 if (isCheckWindow)
                 {
-                    // No device: nothing is sent, and the window closes with NullException.
+                    // No device: nothing is sent, and the window closes with CpsChannelNotFound.
                     if (Device == null)
                     {
-                        CheckResult = CommandResult.NullException;
+                        CheckResult = CommandResult.CpsChannelNotFound;
                         this.Close();
                         return;
                     }
@@ -99,7 +99,7 @@ namespace WELRITO.Controls
                     else
                     {
                         ErrorLableVisibility = Visibility.Visible;
-                        if (CheckResult == CommandResult.CommunicationException)
+                        if (CheckResult == CommandResult.ConnectError)
                         {
                             ErrorMsg = LanguagePackage.FindKey("Connect_Error");
                         }
