@@ -9,7 +9,6 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
-using WELRITO.DBService.SqlSugarDB.Services;
 using WELRITO.ComplexRule;
 using WELRITO.Link.Services;
 using WELRITO.MessageManager;
@@ -238,7 +237,7 @@ namespace WELRITO.ParamControls
 
         private void InitData()
         {
-            var type = WELRITO.DBService.Services.DBDataService.GetDataService().ProductType;
+            var type = DBService.Services.DBDataService.GetDataService().ProductType;
             CanShowImportExport = false;
         }
 
