@@ -10,6 +10,8 @@ using WELRITO.BusinessData;
 using WELRITO.DataValidationService;
 using WELRITO.DataBaseService;
 using static DBService.Common.EnumsDefine;
+using BlockType = DBService.Common.EnumsDefine.BlockType;
+using LinkType = WELRITO.DataValidationService.LinkType;
 using DBService.DBData;
 using DotNet.Log4Net.LogBuilder;
 
@@ -119,18 +121,18 @@ namespace WELRITO.DataConvertService
             {
                 Data.BlockData blockData = BlockDataFactory.Instance.FindBlockData(tableDependencyItem.BlockId, _template, false);
 
-                if (blockData == null || blockData.BlockType == BlockType.NoType)
+                if (blockData == null || blockData.BlockType == BlockType.Basic)
                 {
                     continue;
                 }
 
-                if (blockData.BlockType == BlockType.CommonTable || blockData.BlockType == BlockType.TableWithoutStructTable)
+                if (blockData.BlockType == BlockType.OneDimen || blockData.BlockType == BlockType.FixedOneDimen)
                 {
                     TableInformation importTableData = _importData.TablesData.FirstOrDefault(x => x.BlockId == blockData.ID);
 
                     SetDependencyParamInTableRow(importTableData, tableDependencyItem, blockData.Table);
                 }
-                else if (blockData.BlockType == BlockType.CommonTable2d)
+                else if (blockData.BlockType == BlockType.TwoDimen)
                 {
                     Table2DInformation importTable2DInformation = _importData.Table2DsData.FirstOrDefault(x => x.BlockId == blockData.ID);
 
@@ -214,7 +216,7 @@ namespace WELRITO.DataConvertService
             // For the same-block CurrentTable case, the source row is searched in the passed
             // import table. Only the 2D attach-param path passes one. With null,
             // GetParamSourceTableRow returns null and nothing is set.
-            if (tableDependencyItem.BlockId == linkSources.BlockId && tableDependencyItem.ShowData.ShowType == ShowType.CurrentTable)
+            if (tableDependencyItem.BlockId == linkSources.BlockId && tableDependencyItem.ShowData.ShowType == ShowType.TableName)
             {
                 ParamGroupInformation tableSource = GetParamSourceTableRow(tableDependencyItem, importParamInfo, table);
 
@@ -226,12 +228,12 @@ namespace WELRITO.DataConvertService
 
             Data.BlockData linkSourceBlock = BlockDataFactory.Instance.FindBlockData(linkSources.BlockId, _template, false);
 
-            if (linkSourceBlock == null || linkSourceBlock.BlockType == BlockType.NoType)
+            if (linkSourceBlock == null || linkSourceBlock.BlockType == BlockType.Basic)
             {
                 return;
             }
 
-            if (linkSourceBlock.BlockType == BlockType.CommonTable || linkSourceBlock.BlockType == BlockType.TableWithoutStructTable)
+            if (linkSourceBlock.BlockType == BlockType.OneDimen || linkSourceBlock.BlockType == BlockType.FixedOneDimen)
             {
                 TableInformation linkTable = _importData.TablesData.FirstOrDefault(x => x.BlockId == linkSourceBlock.ID);
 
@@ -239,14 +241,14 @@ namespace WELRITO.DataConvertService
 
                 SetDependencyParramFromTable(tableSource, tableDependencyItem, linkTable, dependencyParam);
             }
-            else if (linkSourceBlock.BlockType == BlockType.CommonTable2d)
+            else if (linkSourceBlock.BlockType == BlockType.TwoDimen)
             {
                 TableParam sourceTable = null;
 
-                // A 2D source is resolved only for ShowType.Every, by matching the import value
+                // A 2D source is resolved only for ShowType.ParamValue, by matching the import value
                 // exactly to a sub-table Name. Any other show type, or a name not present, leaves
                 // the param untouched.
-                if (tableDependencyItem.ShowData.ShowType == ShowType.Every)
+                if (tableDependencyItem.ShowData.ShowType == ShowType.ParamValue)
                 {
                     sourceTable = linkSourceBlock.Table2D.TableParams.FirstOrDefault(x => x.Name == importParamInfo.Value);
                 }
@@ -256,11 +258,11 @@ namespace WELRITO.DataConvertService
                 {
                     return;
                 }
-                if (tableDependencyItem.OrientateData.LinkType == LinkType.ByBlock)
+                if (tableDependencyItem.OrientateData.LinkType == LinkType.TableName)
                 {
                     dependencyParam.SetRamValue(sourceTable.Name, false);
                 }
-                else if (tableDependencyItem.OrientateData.LinkType == LinkType.ByTableIndex)
+                else if (tableDependencyItem.OrientateData.LinkType == LinkType.TableIndex)
                 {
                     // The index is the sub-table's position in the template plus StartIndex, so
                     // the third sub-table (position 2) with StartIndex 1 is stored as "3". If the
@@ -277,7 +279,7 @@ namespace WELRITO.DataConvertService
                     }
                     dependencyParam.SetRamValue(sourceTableIndex.ToString(), false);
                 }
-                else if (tableDependencyItem.OrientateData.LinkType == LinkType.ByTableParam)
+                else if (tableDependencyItem.OrientateData.LinkType == LinkType.ParamValue)
                 {
                     // Config must hold a link param whose LinkIndex equals
                     // OrientateData.LinkIndex. Otherwise FirstOrDefault returns null and reading
@@ -314,7 +316,7 @@ namespace WELRITO.DataConvertService
                 return;
             }
 
-            if (basicDependencyItem.OrientateData.LinkType == LinkType.ByTableRow)
+            if (basicDependencyItem.OrientateData.LinkType == LinkType.RowIndex)
             {
                 // sourceRow was taken from this same table's TableData, so IndexOf finds it. The
                 // first row with StartIndex 1 yields "1".
@@ -322,7 +324,7 @@ namespace WELRITO.DataConvertService
 
                 currentParam.SetRamValue((index + basicDependencyItem.OrientateData.StartIndex).ToString(),false);
             }
-            else if (basicDependencyItem.OrientateData.LinkType == LinkType.ByTableParam)
+            else if (basicDependencyItem.OrientateData.LinkType == LinkType.ParamValue)
             {
                 // Config must hold a link param for OrientateData.LinkIndex, and sourceRow must
                 // contain that param. Otherwise this throws.
@@ -373,14 +375,14 @@ namespace WELRITO.DataConvertService
 
             ParamGroupInformation sourceRow = null;
 
-            if (basicDependencyItem.ShowData.ShowType == ShowType.Index)
+            if (basicDependencyItem.ShowData.ShowType == ShowType.RowIndex)
             {
                 // ShowData.LinkIndex is used directly as a row position, so it must be below the
                 // import table's row count.
                 sourceRow = linkTable.TableData[basicDependencyItem.ShowData.LinkIndex];
             }
 
-            else if (basicDependencyItem.ShowData.ShowType == ShowType.CurrentTable)
+            else if (basicDependencyItem.ShowData.ShowType == ShowType.TableName)
             {
                 IEnumerable<LinkParam> sourceDicCondition = basicDependencyItem.LinkSource.LinkParams.Where(x => !x.LinkIndex.HasValue);
 
@@ -472,7 +474,7 @@ namespace WELRITO.DataConvertService
                     {
                         // The UI type becomes DialCommon even when the config lookups below fail
                         // and no value is written.
-                        currentParamBase.SetUiType(ParamUiType.DialCommon);
+                        currentParamBase.SetUiType(ParamUiType.UiFlatDialType);
 
                         DialParam dialParamConfig = DataValidationConfigHelper.Instance.GetDialParam(importData.Id);
 
@@ -502,7 +504,7 @@ namespace WELRITO.DataConvertService
                 BlockData noramlTable1D = BlockDataFactory.Instance.FindBlockData(noraml1DTableId, _template, false);
                 // 2D blocks are skipped here because AppliedNormal2DTables handles them. A missing
                 // block is only logged.
-                if (noramlTable1D == null || noramlTable1D.BlockType == BlockType.NoType || noramlTable1D.BlockType == BlockType.CommonTable2d)
+                if (noramlTable1D == null || noramlTable1D.BlockType == BlockType.Basic || noramlTable1D.BlockType == BlockType.TwoDimen)
                 {
                     Logger.Debug("Convert import data Error:AppliedNormal1DTables cannot find block,blockId is " + noraml1DTableId);
                 }
@@ -519,8 +521,8 @@ namespace WELRITO.DataConvertService
             foreach (int noraml2DTableId in _allImport2DTableIds)
             {
                 var normalTable2DTable = BlockDataFactory.Instance.FindBlockData(noraml2DTableId, _template, false);
-                if (normalTable2DTable == null || normalTable2DTable.BlockType == BlockType.CommonTable || normalTable2DTable.BlockType ==
-                    BlockType.TableWithoutStructTable)
+                if (normalTable2DTable == null || normalTable2DTable.BlockType == BlockType.OneDimen || normalTable2DTable.BlockType ==
+                    BlockType.FixedOneDimen)
                 {
                     Logger.Debug("Convert import data Error:AppliedNormal2DTables cannot find block,blockId is " + noraml2DTableId);
                 }
@@ -556,11 +558,11 @@ namespace WELRITO.DataConvertService
             {
                 Data.BlockData currentBlock = BlockDataFactory.Instance.FindBlockData(dialItemTableId, _template, false);
 
-                if (currentBlock == null || currentBlock.BlockType == BlockType.NoType)
+                if (currentBlock == null || currentBlock.BlockType == BlockType.Basic)
                 {
                     continue;
                 }
-                if (currentBlock.BlockType == BlockType.CommonTable2d)
+                if (currentBlock.BlockType == BlockType.TwoDimen)
                 {
                     Table2DInformation currentDataTable = _importData.Table2DsData.FirstOrDefault(x => x.BlockId == currentBlock.ID);
 
@@ -632,18 +634,18 @@ namespace WELRITO.DataConvertService
                 {
                     Data.BlockData blockData = BlockDataFactory.Instance.FindBlockData(tableDependencyItem.BlockId, _template, false);
 
-                    if (blockData == null || blockData.BlockType == BlockType.NoType)
+                    if (blockData == null || blockData.BlockType == BlockType.Basic)
                     {
                         continue;
                     }
 
-                    if (blockData.BlockType == BlockType.TableWithoutStructTable || blockData.BlockType == BlockType.CommonTable)
+                    if (blockData.BlockType == BlockType.FixedOneDimen || blockData.BlockType == BlockType.OneDimen)
                     {
                         TableInformation tableImportData = _importData.TablesData.FirstOrDefault(x => x.BlockId == blockData.ID);
 
                         SetDependencyTable(tableDependencyItem, blockData.Table, tableImportData);
                     }
-                    else if (blockData.BlockType == BlockType.CommonTable2d)
+                    else if (blockData.BlockType == BlockType.TwoDimen)
                     {
                         Table2DInformation table2DImportData = _importData.Table2DsData.FirstOrDefault(x => x.BlockId == blockData.ID);
 
@@ -798,12 +800,12 @@ namespace WELRITO.DataConvertService
             // item.
             BlockType sourceType = linkBlocks.FirstOrDefault().BlockType;
 
-            if (sourceType == BlockType.CommonTable || sourceType == BlockType.TableWithoutStructTable)
+            if (sourceType == BlockType.OneDimen || sourceType == BlockType.FixedOneDimen)
             {
                 SetTableDataFromTableSource(tableDependencyItem, table, tableImportData);
             }
 
-            else if (sourceType == BlockType.CommonTable2d)
+            else if (sourceType == BlockType.TwoDimen)
             {
                 SetTableDataFromTable2DSource(tableDependencyItem, table, tableImportData);
             }
@@ -837,7 +839,7 @@ namespace WELRITO.DataConvertService
                     {
                         // ByTableId params take the value configured for whichever link block this
                         // row resolved to.
-                        foreach (var extendParamConfig in dependencyParams.Where(x => x.LinkType == LinkType.ByTableId).ToList())
+                        foreach (var extendParamConfig in dependencyParams.Where(x => x.LinkType == LinkType.TableId).ToList())
                         {
                             var extendParam = rowItemParam.GetParamByParamId(extendParamConfig.ParamId);
 
@@ -879,7 +881,7 @@ namespace WELRITO.DataConvertService
             // ByTableId key param picks the block from the import row via GetSourceBlock. A
             // non-key ByTableId param makes each link block be tried in config order, and the
             // first that yields a sub-table wins.
-            DependencyParam tableIdKeyParamConfig = dependencyParams.FirstOrDefault(x => x.LinkType == LinkType.ByTableId);
+            DependencyParam tableIdKeyParamConfig = dependencyParams.FirstOrDefault(x => x.LinkType == LinkType.TableId);
 
             if (tableIdKeyParamConfig == null)
             {
@@ -934,7 +936,7 @@ namespace WELRITO.DataConvertService
                     {
                         continue;
                     }
-                    if (dependencyParam.LinkType == LinkType.ByTableIndex)
+                    if (dependencyParam.LinkType == LinkType.TableIndex)
                     {
                         // tables holds the same block's sub-tables, so sourceTable is found there.
                         // If it were absent, the value would be StartIndex alone, the same as for
@@ -943,7 +945,7 @@ namespace WELRITO.DataConvertService
                         currentParam.SetRamValue(index.ToString(),false);
                     }
 
-                    else if (dependencyParam.LinkType == LinkType.ByBlock)
+                    else if (dependencyParam.LinkType == LinkType.TableName)
                     {
                         currentParam.SetRamValue(sourceTable.Name,false);
                     }
@@ -962,9 +964,9 @@ namespace WELRITO.DataConvertService
                 return null;
             }
 
-            DependencyParam indexKeyParams = keyParams.FirstOrDefault(x => x.LinkType == LinkType.ByTableIndex);
+            DependencyParam indexKeyParams = keyParams.FirstOrDefault(x => x.LinkType == LinkType.TableIndex);
 
-            DependencyParam tableNameConfig = keyParams.FirstOrDefault(x => x.LinkType == LinkType.ByBlock);
+            DependencyParam tableNameConfig = keyParams.FirstOrDefault(x => x.LinkType == LinkType.TableName);
 
             TableParam sourceTable = null;
             if (indexKeyParams != null)
@@ -1024,7 +1026,7 @@ namespace WELRITO.DataConvertService
 
                     if (sourceBlock != null && sourceRow != null)
                     {
-                        foreach (var extendParamConfig in dependencyParams.Where(x => x.LinkType == LinkType.ByTableId).ToList())
+                        foreach (var extendParamConfig in dependencyParams.Where(x => x.LinkType == LinkType.TableId).ToList())
                         {
                             var extendParam = rowItemParam.GetParamByParamId(extendParamConfig.ParamId);
 
@@ -1064,7 +1066,7 @@ namespace WELRITO.DataConvertService
 
             sourceRow = null;
 
-            DependencyParam tableIdKeyParamConfig = dependencyParams.FirstOrDefault(x => x.LinkType == LinkType.ByTableId);
+            DependencyParam tableIdKeyParamConfig = dependencyParams.FirstOrDefault(x => x.LinkType == LinkType.TableId);
 
             if (tableIdKeyParamConfig == null)
             {
@@ -1118,7 +1120,7 @@ namespace WELRITO.DataConvertService
                     {
                         continue;
                     }
-                    if (dependencyParam.LinkType == LinkType.ByTableRow)
+                    if (dependencyParam.LinkType == LinkType.RowIndex)
                     {
                         // This matches the sub-table rule: the position of sourceRow in the
                         // block's rows plus StartIndex, falling back to StartIndex alone when the
@@ -1127,7 +1129,7 @@ namespace WELRITO.DataConvertService
                         currentParam.SetRamValue(index.ToString(),false);
                     }
 
-                    else if (dependencyParam.LinkType == LinkType.ByTableParam)
+                    else if (dependencyParam.LinkType == LinkType.ParamValue)
                     {
                         // The dependency param's LinkIndex selects which column of the source row
                         // is copied. A missing link param or column leaves the param as it is.
@@ -1143,9 +1145,9 @@ namespace WELRITO.DataConvertService
                         {
                             continue;
                         }
-                        if (currentParam.UiType == ParamUiType.ComboBox)
+                        if (currentParam.UiType == ParamUiType.UiIntRangesComboxType)
                         {
-                            currentParam.SetUiType(ParamUiType.Normal);
+                            currentParam.SetUiType(ParamUiType.UiStringType);
                         }
                         currentParam.SetUIValueWithoutLink(sourceTemp.UiValue);
                     }
@@ -1174,7 +1176,7 @@ namespace WELRITO.DataConvertService
             }
             RowItemParam sourceRow = null;
 
-            DependencyParam indexKeyParams = keyParams.FirstOrDefault(x => x.LinkType == LinkType.ByTableRow);
+            DependencyParam indexKeyParams = keyParams.FirstOrDefault(x => x.LinkType == LinkType.RowIndex);
 
             if (indexKeyParams != null)
             {

@@ -70,8 +70,8 @@ namespace WELRITO.DataConvertService
                     // Variable blocks are left to Create2DTable, which skips only OneDimension and
                     // Parameter blocks.
                     if (blockData == null
-                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimensions
-                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Variable)
+                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen
+                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Basic)
                     {
                         continue;
                     }
@@ -144,8 +144,8 @@ namespace WELRITO.DataConvertService
                     BlockData blockData = BlockDataFactory.Instance.FindBlockData(table2D.BlockId, _template);
 
                     if (blockData == null
-                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.OneDimension
-                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Parameter)
+                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.OneDimen
+                        || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Basic)
                     {
                         continue;
                     }

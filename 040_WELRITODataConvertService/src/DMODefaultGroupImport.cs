@@ -98,7 +98,7 @@ namespace WELRITO.DataConvertService
 
             // The combo box type and range are set before the value, so the value is one of the
             // listed keys.
-            destSelectFolderParam.SetUiType(ParamUiType.ComboBox);
+            destSelectFolderParam.SetUiType(ParamUiType.UiIntRangesComboxType);
             destSelectFolderParam.SetRange(dicNames);
 
             // The folder is found by name, so a name not in the source folder list becomes none.
@@ -185,7 +185,7 @@ namespace WELRITO.DataConvertService
                 dicNames.Add(index.ToString(), alias);
             }
 
-            destDefaultGroupParam.SetUiType(ParamUiType.ComboBox);
+            destDefaultGroupParam.SetUiType(ParamUiType.UiIntRangesComboxType);
             destDefaultGroupParam.SetRange(dicNames);
 
             // The value is the stored name's position in the whole group list. A name not found
@@ -241,7 +241,7 @@ namespace WELRITO.DataConvertService
 			Dictionary<string, string> dicNames = new Dictionary<string, string>();
 			dicNames.Add(_noneValue.ToString(), LanguagePackage.FindKey("None"));
 
-			param.SetUiType(ParamUiType.ComboBox);
+			param.SetUiType(ParamUiType.UiIntRangesComboxType);
 			param.SetRange(dicNames);
 			param.SetRamValue(_noneValue.ToString());
 		}

@@ -90,7 +90,7 @@ namespace WELRITO.DataConvertService
                 range.Add(i.ToString(), folderList[i]);
             }
 
-            homeFolderParam.SetUiType(ParamUiType.Muti);
+            homeFolderParam.SetUiType(ParamUiType.UiIntRangesComboxType);
             homeFolderParam.SetRange(range);
             // With duplicate folder names IndexOf takes the first one. An unknown name selects
             // None.
@@ -164,7 +164,7 @@ namespace WELRITO.DataConvertService
                 }
             }
 
-            homeGroupParam.SetUiType(ParamUiType.Muti);
+            homeGroupParam.SetUiType(ParamUiType.UiIntRangesComboxType);
             homeGroupParam.SetRange(range);
             // Read from the whole group list so the value lines up with the range keys above.
             var index = groupAliases.IndexOf(sourceHomeGroupParam.Value);
@@ -217,7 +217,7 @@ namespace WELRITO.DataConvertService
         {
             var range = new Dictionary<string, string>();
             range.Add(_noneValue.ToString(), LanguagePackage.FindKey("None"));
-            param.SetUiType(ParamUiType.Muti);
+            param.SetUiType(ParamUiType.UiIntRangesComboxType);
             param.SetRange(range);
             param.SetRamValue(_noneValue.ToString());
         }

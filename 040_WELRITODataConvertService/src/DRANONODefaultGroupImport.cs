@@ -139,7 +139,7 @@ namespace WELRITO.DataConvertService
                 folderListTableDictionary.Add(index.ToString(), sourceFolderListAlias[index]);
             }
 
-            targetSelectFolderParam.SetUiType(ParamUiType.Dropdown);
+            targetSelectFolderParam.SetUiType(ParamUiType.UiIntRangesComboxType);
             targetSelectFolderParam.SetRange(folderListTableDictionary);
 
             // The imported value is a folder name, and the stored value is its position. An
@@ -228,7 +228,7 @@ namespace WELRITO.DataConvertService
                 }
             }
 
-            targetDefaultGroupParam.SetUiType(ParamUiType.Dropdown);
+            targetDefaultGroupParam.SetUiType(ParamUiType.UiIntRangesComboxType);
             targetDefaultGroupParam.SetRange(groupListTableDictionary);
 
             // The stored value is the position in the global group list, or -1 if the name is not
@@ -289,7 +289,7 @@ namespace WELRITO.DataConvertService
                     {_noneValue.ToString(),DotNet.Language.LanguagePackage.FindKey("None") }
                 };
 
-            param.SetUiType(ParamUiType.Dropdown);
+            param.SetUiType(ParamUiType.UiIntRangesComboxType);
             param.SetRange(none);
             param.SetRamValue(_noneValue.ToString());
         }

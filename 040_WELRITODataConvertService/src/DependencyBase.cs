@@ -19,7 +19,7 @@ namespace WELRITO.DataConvertService
 
     internal class DependencyItem
     {
-        public DependencyItem(int? blockId, int? paramId)
+        public DependencyItem(int? blockId, int? paramId = null)
         {
             BlockId = blockId;
             ParamId = paramId;

@@ -162,7 +162,7 @@ namespace WELRITO.DataConvertService
                                         analogValues = this.GetAnalogChannelAliases(template);
                                     }
                                     //根据通道类型动态指定通道下拉值
-                                    ucParentDesignatedChannel.SetUiType(ParamUiType.DropList);
+                                    ucParentDesignatedChannel.SetUiType(ParamUiType.UiIntRangesComboxType);
                                     ucParentDesignatedChannel.SetRange(analogValues, true);
                                     ucParentDesignatedChannel.SetUIValue(designatedChannelParam.Value);
                                 }
@@ -172,7 +172,7 @@ namespace WELRITO.DataConvertService
                                     {
                                         digitalValues = this.GetDigitalChannelAliases(template);
                                     }
-                                    ucParentDesignatedChannel.SetUiType(ParamUiType.DropList);
+                                    ucParentDesignatedChannel.SetUiType(ParamUiType.UiIntRangesComboxType);
                                     ucParentDesignatedChannel.SetRange(digitalValues, true);
                                     ucParentDesignatedChannel.SetUIValue(designatedChannelParam.Value);
                                 }

@@ -129,7 +129,7 @@ namespace WELRITO.DataConvertService
                 }
                 // Regional all-call rows are dropped only outside trunking, matched on display
                 // text in zh-CN or en-US only.
-                if (!template.SubType.Equals(SubProductType.Trunking.ToString()))
+                if (!template.SubType.Equals("Trunking"))
                 {
 
                     if ((LanguagePackage.CurrentLanguageType == "zh-CN" && inContactIdParam.Value.Equals("地域全呼")) || (LanguagePackage.CurrentLanguageType == "en-US" && inContactIdParam.Value.Equals("All Call in Region")))
@@ -144,7 +144,7 @@ namespace WELRITO.DataConvertService
 
                 // The contact ID becomes a choice list of all-calls for this param's dial rule
                 // before the imported value is set against it.
-                outContactIdParam.SetUiType(ParamUiType.Range);
+                outContactIdParam.SetUiType(ParamUiType.UiIntRangesType);
                 outContactIdParam.SetRange(TrunkingCommonData.GetAllDialRuleCall(((int)outContactIdParam.DialRuleType).ToString(), template), true);
                 outContactIdParam.SetUIValue(inContactIdParam.Value, false);
             }
@@ -162,7 +162,7 @@ namespace WELRITO.DataConvertService
                     return;
                 }
 
-                outContactIdParam.SetUiType(ParamUiType.Range);
+                outContactIdParam.SetUiType(ParamUiType.UiIntRangesType);
                 Dictionary<string, string> range = new Dictionary<string, string>();
                 // Radio ID rows get a single choice, key "0", showing the call type text.
                 range.Add("0", sourceContactTypeParam.Value);
@@ -186,7 +186,7 @@ namespace WELRITO.DataConvertService
                 range1.Add((i + 1).ToString(), scanGroupListParams[i].Name);
             }
 
-            outSubNetIdParam.SetUiType(ParamUiType.Range);
+            outSubNetIdParam.SetUiType(ParamUiType.UiIntRangesType);
             outSubNetIdParam.SetRange(range1, true);
             outSubNetIdParam.SetUIValue(inSubNetIdParam.Value, false);
         }

@@ -140,11 +140,11 @@ namespace WELRITO.DataConvertService.Helper
             // Block types other than Table, LMTabe and Table2D add nothing to data.
             switch(blockData.BlockType)
             {
-                case BlockType.Table:
-                case BlockType.LMTabe:
+                case BlockType.OneDimen:
+                case BlockType.FixedOneDimen:
                     AddTable(blockData, paramTable, ref data);
                     break;
-                case BlockType.Table2D:
+                case BlockType.TwoDimen:
                     AddTable2d(blockData, paramTable, ref data);
                     break;    
             }

@@ -39,7 +39,7 @@ namespace WELRITO.DataConvertService.Helper
             foreach (ParamBase normalParam in normalParams)
             {
                 if (normalParam == null) continue;
-                normalParam.SetUiType(ParamUiType.P3);
+                normalParam.SetUiType(ParamUiType.UiP3DialType);
             }
         }
 
@@ -69,29 +69,29 @@ namespace WELRITO.DataConvertService.Helper
         /// </summary>
         public DialRuleType AnalySizeDialRuleType(DialRuleItem ruleItem, TemplateBase template)
         {
-            if (ruleItem == null) return DialRuleType.Normal;
+            if (ruleItem == null) return DialRuleType.None;
 
             var rulePbs = template.FindParamBase(new List<int>() { ruleItem.RuleParamId }).ToList();
             if (!rulePbs.Any())
             {
                 Logger.Debug(string.Format("AppliedImportData error: AnalySizeDialRuleType param {0} is not exist", ruleItem.RuleParamId));
-                return DialRuleType.Normal;
+                return DialRuleType.None;
             }
 
             if (ruleItem.ProductType == DialRuleProductType.Conventional)
             {
                 return ConventionalDialExtend.AnalyzingDialRuleType(rulePbs[0].Value);
             }
-            if (ruleItem.ProductType == DialRuleProductType.Intelligent3Withidentifier)
+            if (ruleItem.ProductType == DialRuleProductType.Trunking)
             {
                 return TrunkingDialExtend.AnalyzingDialRuleType(rulePbs[0].Value);
             }
-            if (ruleItem.ProductType == DialRuleProductType.Intelligent3WithoutIdentifier)
+            if (ruleItem.ProductType == DialRuleProductType.MPT)
             {
                 return TrunkingDialExtend.AnalyzingDialRuleType(rulePbs[0].Value);
             }
 
-            return DialRuleType.Normal;
+            return DialRuleType.None;
         }
 
         /// <summary>
@@ -101,26 +101,26 @@ namespace WELRITO.DataConvertService.Helper
         /// </summary>
         public DialIdType AnalySizeDialIdType(DialParam dialParam, DialRuleItem ruleItem, TemplateBase template)
         {
-            if (dialParam == null) return DialIdType.WithoutId;
+            if (dialParam == null) return DialIdType.None;
             if (dialParam.CallTypeParamId == 0) return dialParam.CallType;
 
             var rulePbs = template.FindParamBase(new List<int>() { dialParam.CallTypeParamId }).ToList();
             if (!rulePbs.Any())
             {
                 Logger.Debug(string.Format("AppliedImportData error: AnalySizeDialIdType param {0} is not exist", dialParam.CallTypeParamId));
-                return DialIdType.WithoutId;
+                return DialIdType.None;
             }
 
             if (ruleItem.ProductType == DialRuleProductType.Conventional)
             {
                 return ConventionalDialExtend.AnalyzingDialIdType(rulePbs[0].Value);
             }
-            if (ruleItem.ProductType == DialRuleProductType.Intelligent3Withidentifier)
+            if (ruleItem.ProductType == DialRuleProductType.Trunking)
             {
                 return TrunkingDialExtend.AnalyzingDialIdType(rulePbs[0].Value);
             }
 
-            return DialIdType.WithoutId;
+            return DialIdType.None;
         }
 
         public void SetRowData(RowItemParam row, ParamGroupInformation paramGroup)
@@ -191,7 +191,7 @@ namespace WELRITO.DataConvertService.Helper
             if (paramBase == null) return;
 
             // The value is set last, once UI type, dial rule and ID type are in place.
-            paramBase.SetUiType(ParamUiType.P3);
+            paramBase.SetUiType(ParamUiType.UiP3DialType);
 
             var dialRule = DataValidationConfigHelper.Instance.GetParentItemDialRuleItem(dialParamId);
             if (dialRule == null) return;
@@ -216,13 +216,13 @@ namespace WELRITO.DataConvertService.Helper
         }
 
         /// <summary>
-        /// With no P3table dependency the first link source is used, or null if there is none.
+        /// With no TableIndex (P3 table) dependency the first link source is used, or null if there is none.
         /// Otherwise the row's table index value picks the block, and any lookup miss gives null.
         /// </summary>
         public LinkSource GetLinkSourceTable(List<DependencyParam> dependencyParams, List<LinkSource> linkSources, RowItemParam rowItemParam)
         {
             LinkSource result = null;
-            var key = dependencyParams.FirstOrDefault(x => x.LinkType == LinkType.P3table);
+            var key = dependencyParams.FirstOrDefault(x => x.LinkType == LinkType.TableIndex);
             if (key == null)
             {
                 result = linkSources.FirstOrDefault();
@@ -306,14 +306,14 @@ namespace WELRITO.DataConvertService.Helper
                     }
 
                     // 当过滤类型为出现选项时,参数uivalue必须包含过滤值
-                    if (condition.FilterType == FilterType.Appear && !condition.FilterValues.Contains(linkParam.UiValue))
+                    if (condition.FilterType == FilterType.InCollection && !condition.FilterValues.Contains(linkParam.UiValue))
                     {
                         result = null;
                         break;
                     }
 
                     // 当过滤选类型为不出现时,参数uivalue必须不包含过滤值
-                    if (condition.FilterType == FilterType.NotAppear && condition.FilterValues.Contains(linkParam.UiValue))
+                    if (condition.FilterType == FilterType.OutCollection && condition.FilterValues.Contains(linkParam.UiValue))
                     {
                         result = null;
                         break;
