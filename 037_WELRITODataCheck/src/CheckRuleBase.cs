@@ -89,14 +89,14 @@ namespace WELRITO.DataCheck
         {
             try
             {
-                // Mode is compared with ParamDataType cast to int. A mode not listed here does
+                // Mode is compared with CheckModel cast to int. A mode not listed here does
                 // nothing and leaves result unchanged.
                 switch (rule.Mode)
                 {
-                    case (int)ParamDataType.Param:
+                    case (int)CheckModel.Params:
                         this.ApplyCheckRule(template, contentData.ParamGroupsData, rule, result);
                         break;
-                    case (int)ParamDataType.Table:
+                    case (int)CheckModel.Table:
                         if (contentData.TablesData != null)
                         {
                             // A block ID absent from the import is not rejected here. The override
@@ -107,7 +107,7 @@ namespace WELRITO.DataCheck
                         }
 
                         break;
-                    case (int)ParamDataType.Table2d:
+                    case (int)CheckModel.Table2D:
                         if (contentData.Table2DsData != null)
                         {
                             Table2DInformation table2D = contentData.Table2DsData.FirstOrDefault(x => x.Key == rule.BlockId).Value;
@@ -115,7 +115,7 @@ namespace WELRITO.DataCheck
                         }
 
                         break;
-                    case (int)ParamDataType.MultiBlock:
+                    case (int)CheckModel.Mix:
                         this.ApplyMixCheckRule(template, contentData, rule, result);
                         break;
                 }

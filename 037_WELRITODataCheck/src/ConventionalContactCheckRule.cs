@@ -25,7 +25,7 @@ namespace WELRITO.DataCheck
         public override int Rule
         {
             // Always reports Conventional_Contact, whatever is assigned to Rule.
-            get { return (int)DataCheckRules.Conventional_Contact; }
+            get { return (int)CheckRule.ConventionalContact; }
         }
 
         /// <summary>

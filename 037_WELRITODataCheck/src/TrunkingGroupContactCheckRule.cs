@@ -26,7 +26,7 @@ namespace WELRITO.DataCheck
         {
             get
             {
-                return (int)DataCheckRuleTypeEnum.TrunkingGroupContactCheckRule;
+                return (int)CheckRule.TrunkingGroupContact;
             }
         }
 

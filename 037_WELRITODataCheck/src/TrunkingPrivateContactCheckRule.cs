@@ -27,7 +27,7 @@ namespace WELRITO.DataCheck
         {
             get
             {
-                return (int)DataCheckRuleTypeEnum.TrunkingPrivateContactCheckRule;
+                return (int)CheckRule.TrunkingPrivateContact;
             }
         }
 
