@@ -91,6 +91,15 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void NewTableRows_AreAllOrNothingAgainstTheRowLimit()
+        {
+            var template = MakeTemplate(Enumerable.Range(1, 15).Select(x => x.ToString()).ToArray());
+
+            Assert.Empty(TableRowAddHandleServer.Instance.GetNewTableRowData(template, TableBlockId, 2));
+            Assert.Single(TableRowAddHandleServer.Instance.GetNewTableRowData(template, TableBlockId, 1));
+        }
+
+        [Fact]
         public void Validation_ReportsAValueOutOfRangeAndPassesAGoodOne()
         {
             var good = new ParamInformation { Id = VolumeParamId, Value = "7" };
@@ -134,6 +143,27 @@ namespace WELRITO.Tests
                 // Back to the program folder for the other tests.
                 FileManager.FileManagerDirectory = null;
             }
+        }
+
+        /// <summary>
+        /// A .tpl is unpacked into a temporary folder: an entry that would land outside it stops
+        /// the unpacking before anything is written.
+        /// </summary>
+        [Fact]
+        public void Tpl_WithAnEntryOutsideTheFolderIsNotUnpacked()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "tpl-" + Guid.NewGuid().ToString("N"));
+            var path = folder + ".tpl";
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                zip.AddEntry("tpHeader.data", "<TemplateBase />");
+                zip.AddEntry("../outside.data", "x");
+                zip.Save(path);
+            }
+
+            Assert.False(ZipFileHelper.UnZipFile(path, Path.Combine(folder, "in")));
+            Assert.False(File.Exists(Path.Combine(folder, "in", "tpHeader.data")));
+            Assert.False(File.Exists(Path.Combine(folder, "outside.data")));
         }
     }
 }
