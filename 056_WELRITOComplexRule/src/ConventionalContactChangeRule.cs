@@ -7,6 +7,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
+using WELRITO.Data.MiddleLayer;
 using System.Collections;
 using WELRITO.Data.DialService;
 using DotNet.Language;

@@ -20,9 +20,9 @@ namespace WELRITO.ComplexRule
         /// 环节产品类型
         /// </summary>
         /// <returns></returns>
-        public override LinkProductType GetProdcutType()
+        public override WELRITO.Config.LinkProductType GetProdcutType()
         {
-            return LinkProductType.NBTA;
+            return WELRITO.Config.LinkProductType.NBTA;
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DBService;
+using DBService;
 using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.ComplexRule.Helpers.SimpleRule;

@@ -22,7 +22,7 @@ namespace WELRITO.ComplexRule
         /// 적용 제품 타입을 반환한다.
         /// </summary>
         /// <returns></returns>
-        public override LinkProductType GetProdcutType()
+        public override WELRITO.Data.LinkProductType GetProdcutType()
         {
             return LinkProductType.COU_DRANONO_DEMO;
         }

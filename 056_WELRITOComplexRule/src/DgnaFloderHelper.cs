@@ -5,7 +5,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using DotNet.Language;
-using static DBService.Common.EnumsDefine;
+using DBService.Common.EnumsDefine;
 
 namespace WELRITO.ComplexRule
 {

@@ -1,13 +1,11 @@
 using System;
-using DotNet.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
-using WELRITO.Data.BlockDataOperation;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.DataManager;
 using DotNet.Language;
 

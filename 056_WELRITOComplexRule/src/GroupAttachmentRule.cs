@@ -1,7 +1,7 @@
 namespace WELRITO.ComplexRule
 {
 	using CommonBase.BaseDefine;
-	using static DBService.Common.EnumsDefine;
+	using DBService.Common.EnumsDefine;
 	using DotNet.Language;
 	using WELRITO.Config;
 	using WELRITO.Data;

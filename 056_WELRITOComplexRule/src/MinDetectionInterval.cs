@@ -5,7 +5,7 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data;
 using CommonBase.BaseDefine;
-using DBService;
+using G2CPS.DBService;
 using WELRITO.Controls;
 using Config=WELRITO.Config;
 

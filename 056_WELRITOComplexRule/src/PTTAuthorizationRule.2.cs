@@ -6,7 +6,6 @@ using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
-using G2CPS.DBService.DBConvert;
 
 namespace WELRITO.ComplexRule
 {

@@ -7,6 +7,7 @@ using WELRITO.Data;
 using WELRITO.Data.DialService;
 using DotNet.Language;
 using WELRITO.Config;
+using CommonBase.BaseConfig;
 using WELRITO.Controls;
 using WELRITO.DataBaseService;
 using DotNet.Utility;

@@ -5,8 +5,7 @@ using WELRITO.Config;
 using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
 using DotNet.Language;
-using WELRITO.Data.FilterFactory;
-using G2CPS.DBService;
+using DBService;
 using WELRITO.Data.DialService;
 using CommonBase.BaseDefine;
 

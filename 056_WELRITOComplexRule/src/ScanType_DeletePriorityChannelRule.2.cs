@@ -4,7 +4,6 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
 using WELRITO.DataBaseService;
-using WELRITO.DataBaseService.BlockDataService;
 using WELRITO.DataManager;
 using WELRITO.ComplexRule;
 using WELRITO.Data;

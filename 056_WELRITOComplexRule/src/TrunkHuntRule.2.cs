@@ -2,7 +2,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService.Services;
+using DBService.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using WELRITO.ComplexRule.LinkRuleBase;
 using CommonBase.BaseDefine;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.Data.DialService;
 using WELRITO.Data.Helpers;
-using G2CPS.DataManager.Tran;
 using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule

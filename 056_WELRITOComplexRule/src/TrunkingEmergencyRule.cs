@@ -9,6 +9,8 @@ using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.Data.Helpers;
 using WELRITO.Data;
+using WELRITO.DataBaseService.DataAccess.BusinessService;
+using DotNet.Resources;
 using System.Collections;
 
 namespace WELRITO.ComplexRule

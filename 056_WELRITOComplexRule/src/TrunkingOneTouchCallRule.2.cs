@@ -8,7 +8,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataManager;
-using WELRITO.DataManager.FactoryService;
 
 namespace WELRITO.ComplexRule
 {

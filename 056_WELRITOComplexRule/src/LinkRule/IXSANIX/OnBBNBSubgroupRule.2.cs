@@ -7,9 +7,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using CommonBase.BaseDefine;
-using G2CPS.Domain;
-using G2CPS.Domain.Object;
-using WELRITO.Data.SpecialParamData;
 using System.Collections;
 using DotNet.Language;
 

@@ -8,13 +8,9 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.Utility;
-using CommonBase.Log;
-using CommonBase.LanguageSelect;
 using CommonBase.BaseDefine;
-using G2CPS.DBService;
+using DBService;
 using DotNet.Utility;
-using CommonBase.Utility;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

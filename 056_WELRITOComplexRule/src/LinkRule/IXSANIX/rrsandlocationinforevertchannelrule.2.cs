@@ -7,7 +7,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using WELRITO.DBService;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

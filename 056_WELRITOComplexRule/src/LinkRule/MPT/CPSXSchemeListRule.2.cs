@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
-using DBService.Common.EnumsDefine;
 using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;

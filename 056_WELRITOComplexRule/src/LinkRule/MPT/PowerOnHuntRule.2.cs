@@ -1,7 +1,7 @@
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.DBService.Common;
+using DBService.Common;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using System.Collections.Generic;

@@ -6,6 +6,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using WELRITO.Special;
 using System.Linq;
+using WELRITO.ComplexRule.LinkRuleBase;
 
 
 
@@ -13,6 +14,7 @@ using WELRITO.Config;
 
 using WELRITO.ComplexRule;
 
+using WELRITO.Service;
 
 namespace WELRITO.ComplexRule.LinkRule.QEU
 {
@@ -24,9 +26,9 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
     public class HomeStationChannelRowChangedRule : ComlpexRuleBase
     {
         //产品类型
-        public override LinkProductType GetProdcutType()
+        public override WELRITO.Special.LinkProductType GetProdcutType()
         {
-            return LinkProductType.HardPhone;
+            return WELRITO.Special.LinkProductType.HardPhone;
         }
 
         public override int GetLinkType()

@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using DBService.DBData;
-using DBService;
+using G2CPS.DBService.DBData;
+using G2CPS.DBService;
 using System.Windows;
 using System.Collections;
 using WELRITO.Data;
 using WELRITO.Config;
+using WELRITO.ComplexRule.RuleService;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 

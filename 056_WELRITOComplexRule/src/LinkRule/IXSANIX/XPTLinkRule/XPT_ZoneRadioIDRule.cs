@@ -4,6 +4,7 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
+using WELRITO.Data.BlockDB;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;

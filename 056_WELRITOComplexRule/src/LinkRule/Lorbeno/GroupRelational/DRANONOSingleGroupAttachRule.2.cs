@@ -1,7 +1,6 @@
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using DotNet.Utility;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;

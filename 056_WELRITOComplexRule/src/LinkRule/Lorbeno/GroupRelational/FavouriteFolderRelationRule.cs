@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using DotNet.Language;
+using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using DBService;
+using G2CPS.DBService;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 {

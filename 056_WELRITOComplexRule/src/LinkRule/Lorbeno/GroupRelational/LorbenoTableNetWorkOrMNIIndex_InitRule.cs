@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using DotNet.Language;
+using G2CPS.Common;
 using WELRITO.DataBaseService;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;

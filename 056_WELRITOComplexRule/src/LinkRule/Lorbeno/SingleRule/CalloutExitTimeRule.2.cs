@@ -4,11 +4,8 @@
 using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
-using G2CPS.CDA.CF;
-using G2CPS.CDA.DA.MyEntity;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.ITC.DA.MyEntity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
