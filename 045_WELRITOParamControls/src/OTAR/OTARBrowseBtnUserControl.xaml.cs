@@ -21,7 +21,7 @@ using WELRITO.ParamControls.ParamUnitControls.Virtual;
 using G2CPS.PageService;
 using GalaSoft.MvvmLight.Messaging;
 using WELRITO.Data.BrowserMode;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace WELRITO.ParamControls.OTAR
 {
