@@ -67,11 +67,11 @@ namespace WELRITO.Starter {
                     if (!Directory.Exists(cpsVersionDir)) {
                         Directory.CreateDirectory(cpsVersionDir);
 
-                        string ruleSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plug", "ComplexRule", "G2CPS.ComplexRule.GaltaVia.dll");
+                        string ruleSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plug", "ComplexRule", "WELRITO.ComplexRule.GaltaVia.dll");
                         string templateSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ParamTemplate.config");
                         string triggerSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ParamBaseTriggers.Config");
                         string compactDataSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"XMLToolCompactData.sdf");//xml基础数据
-                        string plugServicesSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"plug", "PlugService", "G2CPS.PlugService.dll");//plug接口
+                        string plugServicesSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"plug", "PlugService", "WELRITO.PlugService.dll");//plug接口
                         string modelSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ModelNumber.csv");//机种代码替换
                         // The same setting is read again below to pick the target name, so the
                         // source and target names always match.
@@ -80,11 +80,11 @@ namespace WELRITO.Starter {
                         }
                         string dmrSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"RCDB","DMR");//解码规则
                         
-                        File.Copy(ruleSource,Path.Combine(cpsVersionDir,"G2CPS.ComplexRule.GaltaVia.dll"),true);//复制CPS规则
+                        File.Copy(ruleSource,Path.Combine(cpsVersionDir,"WELRITO.ComplexRule.GaltaVia.dll"),true);//复制CPS规则
                         File.Copy(templateSource,Path.Combine(cpsVersionDir,"ParamTemplate.config"),true);//复制替换规则
                         File.Copy(triggerSource,Path.Combine(cpsVersionDir,"ParamBaseTriggers.Config"),true);//拷贝触发器规则
                         File.Copy(compactDataSource,Path.Combine(cpsVersionDir,"XMLToolCompactData.sdf"),true);//复制基础数据
-                        File.Copy(plugServicesSource,Path.Combine(cpsVersionDir,"G2CPS.PlugService.dll"),true);//拷贝plugservice
+                        File.Copy(plugServicesSource,Path.Combine(cpsVersionDir,"WELRITO.PlugService.dll"),true);//拷贝plugservice
                         if (ConfigAppSettings.GetAppSettingBoolean("IsCallaZo",false)) {
                             File.Copy(modelSource,Path.Combine(cpsVersionDir,"ModelNumber_IB.csv"),true);//拷贝机种代码替换,
                         }

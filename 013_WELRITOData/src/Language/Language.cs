@@ -7,5 +7,6 @@ namespace WELRITO.Data.Language
     public static class Language
     {
         public const int CN = 0;
+        public const int Chinese = CN, English = 1;
     }
 }

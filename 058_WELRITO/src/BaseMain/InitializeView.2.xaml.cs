@@ -100,7 +100,7 @@ namespace WELRITO.BaseMain
                                 {
                                     message = item.Name + GetStarterStatus(item.Status);
                                     SetMessage(message, false);
-                                    if (item.Status == StarterStatus.Failed || item.Status == StarterStatus.Stop || item.Status == StarterStatus.Running)
+                                    if (item.Status == StarterStatus.Fail || item.Status == StarterStatus.Stopped || item.Status == StarterStatus.Running)
                                         break;
                                     Thread.Sleep(100);
                                 }
@@ -113,12 +113,12 @@ namespace WELRITO.BaseMain
                         {
                             message = item.Name + GetStarterStatus(item.Status);
                             SetMessage(message, false);
-                            if (item.Status == StarterStatus.Failed || item.Status == StarterStatus.Stop || item.Status == StarterStatus.Running)
+                            if (item.Status == StarterStatus.Fail || item.Status == StarterStatus.Stopped || item.Status == StarterStatus.Running)
                                 break;
                             Thread.Sleep(100);
                         }
                     }
-                    if (item.Status == StarterStatus.Failed && !item.IsExistsIfFail)
+                    if (item.Status == StarterStatus.Fail && !item.IsExistsIfFail)
                     {
                         flag = true;
                         break;
@@ -160,15 +160,15 @@ namespace WELRITO.BaseMain
         {
             switch (status)
             {
-                case StarterStatus.NoLoaded:
+                case StarterStatus.Initing:
                     return string.Format(" {0}", DotNet.Language.LanguagePackage.FindKey("Initializing"));
                 case StarterStatus.Loading:
                     return string.Format(" {0}", DotNet.Language.LanguagePackage.FindKey("Loading"));
                 case StarterStatus.Running:
                     return string.Format(" {0}", DotNet.Language.LanguagePackage.FindKey("Running"));
-                case StarterStatus.Stop:
+                case StarterStatus.Stopped:
                     return string.Format(" {0}", DotNet.Language.LanguagePackage.FindKey("Stop"));
-                case StarterStatus.Failed:
+                case StarterStatus.Fail:
                     return string.Format(" {0}", DotNet.Language.LanguagePackage.FindKey("Failed"));
                 default:
                     return string.Empty;

@@ -39,7 +39,7 @@ namespace WELRITO.BaseMain
             bool showLogo = ConfigAppSettings.GetAppSettingBoolean("HasLogo",true);
             ImgVisiable = showLogo?Visibility.Visible:  Visibility.Hidden;
             // IsCallaZo picks the alternate logo; it defaults to false.
-            ImagePath = ConfigAppSettings.GetAppSettingBoolean("IsCallaZo", false) ? "/G2CPS.BaseMain;component/Image/logo_IB.png" : "/G2CPS.BaseMain;component/Image/logo.png";
+            ImagePath = ConfigAppSettings.GetAppSettingBoolean("IsCallaZo", false) ? "/WELRITO.BaseMain;component/Image/logo_IB.png" : "/WELRITO.BaseMain;component/Image/logo.png";
             //加载型号信息
             ModelNumberFactory.Instance.ReadLoadModelNumbers();
         }
@@ -229,6 +229,7 @@ namespace WELRITO.BaseMain
                     // Sends true on token 6 only after the setting and the licence file have been
                     // updated.
                     Messenger.Default.Send<bool>(true,6);
+                    TemplateFactory.Instance.LoadRCDBFiles();
                 }
             }
         }

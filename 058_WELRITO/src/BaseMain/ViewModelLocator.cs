@@ -1,7 +1,7 @@
 namespace WELRITO.BaseMain
 {
     using GalaSoft.MvvmLight;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using GalaSoft.MvvmLight.Ioc;
 
 
