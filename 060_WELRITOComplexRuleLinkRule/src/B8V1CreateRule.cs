@@ -5,7 +5,7 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
-using WELRITO.DBService;
+using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule
 {

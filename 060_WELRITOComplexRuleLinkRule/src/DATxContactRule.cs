@@ -8,7 +8,7 @@ using WELRITO.Config;
 using WELRITO.DataManager;
 
 using CommonBase.BaseDefine;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using DotNet.Language;
 using WELRITO.ComplexRule.LinkRule;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
-using G2CPS.Base;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.Data;

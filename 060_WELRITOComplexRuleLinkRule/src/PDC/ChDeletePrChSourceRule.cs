@@ -8,7 +8,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using System.ComponentModel.Composition;
-using G2CPS.DBService.Utility;
 using WELRITO.Data.DialService;
 using DotNet.Language;
 using WELRITO.ComplexRule;

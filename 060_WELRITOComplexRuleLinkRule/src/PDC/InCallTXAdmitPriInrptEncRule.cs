@@ -61,7 +61,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
                 && timeVar.Value == "0")
             {
                 var message = LanguagePackage.FindKey("OpenPriIntcodeTip");
-                var msg = new MessageEventArgs(message, MessageTypeEnum.WARNING);
+                var msg = new MessageEventArgs(message, MessageTypeEnum.Alert);
                 OnMessageHandler(msg);
                 rowArgs.CurrentParamBase.Value = rowArgs.ChangedValue;
             }

@@ -20,7 +20,15 @@ namespace WELRITO.ComplexRule
             get { return 0; }
         }
 
-        public void Init()
+        /// <summary>
+        /// Not bound to an RCDB version: the plug stands in the plug folder, not in CPSPlugins/&lt;version&gt;.
+        /// </summary>
+        public string Version
+        {
+            get { return null; }
+        }
+
+        public void Init(string version = null)
         {
         }
     }
