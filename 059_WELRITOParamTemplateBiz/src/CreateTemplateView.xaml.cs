@@ -13,7 +13,6 @@ namespace WELRITO.ParamTemplateBiz
     using WELRITO.ParamTemplateBiz.Helpers;
     using WELRITO.ParamTemplateBiz.ViewModel;
     using WELRITO.Service;
-    using WELRITO.Special.Common;
     using GalaSoft.MvvmLight.Messaging;
     using GalaSoft.MvvmLight.Threading;
     using System;
@@ -23,10 +22,9 @@ namespace WELRITO.ParamTemplateBiz
     using System.Windows;
     using System.Windows.Controls;
     using WELRITO.ComplexRule;
-    using Common = WELRITO.Special.Common;
     using CommonBase.BaseDefine;
     using WELRITO.Framework.Helpers;
-    using G2CPS.CommonControls.BusyIndicatorCtrl;
+    using WELRITO.CommonControls.BusyIndicatorCtrl;
 
     /// <summary>
     /// CreateTemplateView.xaml 的交互逻辑

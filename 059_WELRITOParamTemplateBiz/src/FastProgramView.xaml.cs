@@ -6,18 +6,15 @@ using DotNet.Log4Net.LogBuilder;
 
 using WELRITO.ParamControls;
 using WELRITO.ParamControls.Helpers;
-using G2CPS.InterfaceService;
 using WELRITO.Framework;
 using WELRITO.Protocol;
 using WELRITO.Controls;
 using WELRITO.Framework.Interface;
 using WELRITO.Communication;
-using G2CPS.CommonControls.Controls;
 using WELRITO.Data.BusinessData;
-using WELRITO.Archives.Enums;
 
 using GalaSoft.MvvmLight.Threading;
-using G2CPS.CommonControls.BusyIndicatorCtrl;
+using WELRITO.CommonControls.BusyIndicatorCtrl;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace WELRITO.ParamTemplateBiz

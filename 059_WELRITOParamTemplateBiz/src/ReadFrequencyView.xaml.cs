@@ -11,7 +11,7 @@ using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.ParamControls.Helpers;
 using System.Windows.Media.Effects;
-using G2CPS.CommonControls.BusyIndicatorCtrl;
+using WELRITO.CommonControls.BusyIndicatorCtrl;
 
 namespace WELRITO.ParamTemplateBiz
 {

@@ -6,7 +6,7 @@ using DotNet.Language;
 using WELRITO.Data.BusinessData;
 using WELRITO.Protocol.ClassLibrary;
 using WELRITO.Controls;
-using G2CPS.CommonControls.BusyIndicatorCtrl;
+using WELRITO.CommonControls.BusyIndicatorCtrl;
 using WELRITO.Framework.Helpers;
 using GalaSoft.MvvmLight.Messaging;
 

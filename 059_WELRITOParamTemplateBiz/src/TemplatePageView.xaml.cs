@@ -8,10 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using WELRITO.ParamTemplateBiz.Models.TemplateFunctionModel;
 using WELRITO.Model;
 using WELRITO.CommonControls;
-using WELRITO.Model.ticket;
 
 namespace WELRITO.ParamTemplateBiz
 {

@@ -9,7 +9,6 @@ using WELRITO.Framework.Helpers;
 using WELRITO.DataManager;
 using WELRITO.ParamControls;
 using GalaSoft.MvvmLight.Threading;
-using WELRITO.CommonControls.Helpers;
 using WELRITO.ComplexRule;
 using WELRITO.Archives;
 using WELRITO.Data;

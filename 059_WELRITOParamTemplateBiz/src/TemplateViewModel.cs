@@ -1,14 +1,11 @@
 using DotNet.Log4Net.LogBuilder;
 using DotNet.Language;
-using G2CPS.Common;
 using WELRITO.Config;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
-using WELRITO.Data.RCDB;
 using WELRITO.DataManager;
 using WELRITO.Protocol;
-using WELRITO.Protocol.Service;
 using WELRITO.Service;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -32,7 +29,6 @@ using WELRITO.ParamTemplateBiz.Helpers;
 using System.Windows.Input;
 using System.Data;
 using DotNet.Utility;
-using G2CPSRcdbService;
 using WELRITO.Framework.Helpers;
 using WELRITO.Archives;
 using System.Text.RegularExpressions;
@@ -1384,6 +1380,10 @@ namespace WELRITO.ParamTemplateBiz
 
         private void OnReadFrequencyCommand()
         {
+            using (ReadFrequencyView frequencyview = new ReadFrequencyView())
+            {
+                frequencyview.Show();
+            }
         }
 
         //读取执行命令

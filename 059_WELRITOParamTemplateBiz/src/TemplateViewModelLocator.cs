@@ -1,9 +1,8 @@
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using GalaSoft.MvvmLight;
 using WELRITO.ParamTemplateBiz.ViewModel;
 using WELRITO.ParamControls;
-using WELRITO.ParamTemplateBiz.ViewModel.SpecialTemplate;
 
 namespace WELRITO.ParamTemplateBiz
 {

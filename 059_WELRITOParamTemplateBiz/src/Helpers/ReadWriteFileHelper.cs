@@ -9,7 +9,6 @@ using WELRITO.Protocol.AppProtocol;
 using BaseLog = DotNet.Log4Net.LogBuilder.Logger;
 using WELRITO.Data.ProductDataService;
 using WELRITO.Data.DataParseService;
-using WELRITO.Data.BusinessData.EventArgs;
 using WELRITO.DataManager;
 using System.Diagnostics;
 using DotNet.Language;

@@ -1,4 +1,3 @@
-using WELRITO.ParamTemplateBiz.Models.TemplateFunctionModel;
 using GalaSoft.MvvmLight;
 
 namespace WELRITO.ParamTemplateBiz.Models

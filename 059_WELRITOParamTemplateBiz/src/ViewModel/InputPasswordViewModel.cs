@@ -1,4 +1,3 @@
-using DotNet.Utilities;
 using WELRITO.Config;
 using WELRITO.Model;
 using WELRITO.Service;

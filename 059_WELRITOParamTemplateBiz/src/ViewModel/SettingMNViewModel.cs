@@ -3,7 +3,6 @@ using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
-using WELRITO.Data.Messages;
 using WELRITO.DataManager;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
