@@ -9,7 +9,6 @@ using WELRITO.ParamControls.Helpers;
 using WELRITO.Framework;
 using WELRITO.Protocol;
 using WELRITO.Controls;
-using WELRITO.Framework.Interface;
 using WELRITO.Communication;
 using WELRITO.Data.BusinessData;
 
