@@ -11,6 +11,7 @@ namespace WELRITO.Starter {
     /// <summary>
     /// 按版本复制CPS插件文件
     /// </summary>
+    [System.ComponentModel.Composition.Export(typeof(IPlugStarter))]
     public class CPSPlugStarter : IPlugStarter {
         public int Index {
             get {
@@ -41,7 +42,7 @@ namespace WELRITO.Starter {
         /// once, from that worker thread, after LoadData ends.
         /// </summary>
         public void Start() {
-            Status = StarterStatus.IsWaiting;
+            Status = StarterStatus.Initing;
             Task.Factory.StartNew(() => {
                 LoadData();
 
@@ -51,14 +52,14 @@ namespace WELRITO.Starter {
         }
 
         private void LoadData() {
-            Status = StarterStatus.IsLoading;
+            Status = StarterStatus.Loading;
             try {
                 // Only the first line of RCDB/Revison.txt is read. A missing or empty file throws
-                // here, and the step reports IsFail.
+                // here, and the step reports Fail.
                 string firstLine = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"RCDB","Revison.txt"))[0];
                 string verValue = firstLine.Substring(firstLine.IndexOf(":") + 1);
                 // The value must contain exactly three dots. Any other value skips all copying,
-                // but the step still reports IsSuccess.
+                // but the step still reports Running.
                 if (!string.IsNullOrWhiteSpace(verValue) && verValue.Count(x => x=='.')==3) {
                     string cpsVersionDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"CPSPlugins",verValue);
                     // Copying happens only when the version folder is first created. A folder that
@@ -66,11 +67,11 @@ namespace WELRITO.Starter {
                     if (!Directory.Exists(cpsVersionDir)) {
                         Directory.CreateDirectory(cpsVersionDir);
 
-                        string ruleSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plug", "ComplexRule", "G2CPS.ComplexRule.GaltaVia.dll");
+                        string ruleSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plug", "ComplexRule", "WELRITO.ComplexRule.GaltaVia.dll");
                         string templateSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ParamTemplate.config");
                         string triggerSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ParamBaseTriggers.Config");
                         string compactDataSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"XMLToolCompactData.sdf");//xml基础数据
-                        string plugServicesSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"plug", "PlugService", "G2CPS.PlugService.dll");//plug接口
+                        string plugServicesSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"plug", "PlugService", "WELRITO.PlugService.dll");//plug接口
                         string modelSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ModelNumber.csv");//机种代码替换
                         // The same setting is read again below to pick the target name, so the
                         // source and target names always match.
@@ -79,11 +80,11 @@ namespace WELRITO.Starter {
                         }
                         string dmrSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"RCDB","DMR");//解码规则
                         
-                        File.Copy(ruleSource,Path.Combine(cpsVersionDir,"G2CPS.ComplexRule.GaltaVia.dll"),true);//复制CPS规则
+                        File.Copy(ruleSource,Path.Combine(cpsVersionDir,"WELRITO.ComplexRule.GaltaVia.dll"),true);//复制CPS规则
                         File.Copy(templateSource,Path.Combine(cpsVersionDir,"ParamTemplate.config"),true);//复制替换规则
                         File.Copy(triggerSource,Path.Combine(cpsVersionDir,"ParamBaseTriggers.Config"),true);//拷贝触发器规则
                         File.Copy(compactDataSource,Path.Combine(cpsVersionDir,"XMLToolCompactData.sdf"),true);//复制基础数据
-                        File.Copy(plugServicesSource,Path.Combine(cpsVersionDir,"G2CPS.PlugService.dll"),true);//拷贝plugservice
+                        File.Copy(plugServicesSource,Path.Combine(cpsVersionDir,"WELRITO.PlugService.dll"),true);//拷贝plugservice
                         if (ConfigAppSettings.GetAppSettingBoolean("IsCallaZo",false)) {
                             File.Copy(modelSource,Path.Combine(cpsVersionDir,"ModelNumber_IB.csv"),true);//拷贝机种代码替换,
                         }
@@ -92,15 +93,15 @@ namespace WELRITO.Starter {
                         }
                         // The DMR folder ends up as cpsVersionDir\DMR. CopyFolder logs its own
                         // errors and its result is ignored, so a failure here still ends in
-                        // IsSuccess.
+                        // Running.
                         CopyFolder(dmrSource,cpsVersionDir);//复制解码规则
                     }
                 }
-                Status = StarterStatus.IsSuccess;
+                Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("CPSPlugStarter loadData error : " + ex.Message,ex);
-                Status = StarterStatus.IsFail;
+                Status = StarterStatus.Fail;
             }
         }
 

@@ -89,14 +89,14 @@ namespace WELRITO.DataCheck
         {
             try
             {
-                // Mode is compared with ParamDataType cast to int. A mode not listed here does
+                // Mode is compared with CheckModel cast to int. A mode not listed here does
                 // nothing and leaves result unchanged.
                 switch (rule.Mode)
                 {
-                    case (int)ParamDataType.Param:
+                    case (int)CheckModel.Params:
                         this.ApplyCheckRule(template, contentData.ParamGroupsData, rule, result);
                         break;
-                    case (int)ParamDataType.Table:
+                    case (int)CheckModel.Table:
                         if (contentData.TablesData != null)
                         {
                             // A block ID absent from the import is not rejected here. The override
@@ -107,7 +107,7 @@ namespace WELRITO.DataCheck
                         }
 
                         break;
-                    case (int)ParamDataType.Table2d:
+                    case (int)CheckModel.Table2D:
                         if (contentData.Table2DsData != null)
                         {
                             Table2DInformation table2D = contentData.Table2DsData.FirstOrDefault(x => x.Key == rule.BlockId).Value;
@@ -115,7 +115,7 @@ namespace WELRITO.DataCheck
                         }
 
                         break;
-                    case (int)ParamDataType.MultiBlock:
+                    case (int)CheckModel.Mix:
                         this.ApplyMixCheckRule(template, contentData, rule, result);
                         break;
                 }
@@ -356,11 +356,11 @@ namespace WELRITO.DataCheck
             if (result)
             {
                 // 当校验成功时设置校验结果为成功，方便之后对值进行恢复
-                this.SetValidateResult(currentParam, string.Empty, true, ErrorTypeEnum.NoError);
+                this.SetValidateResult(currentParam, string.Empty, true, ErrorTypeEnum.Succeed);
                 return result;
             }
 
-            this.SetValidateResult(currentParam, value, false, ErrorTypeEnum.Warning_InvalidData);
+            this.SetValidateResult(currentParam, value, false, ErrorTypeEnum.ValueError);
             return result;
         }
 
@@ -383,7 +383,7 @@ namespace WELRITO.DataCheck
             ParamBase currentParam,
             string value = "",
             bool isCorrect = false,
-            ErrorTypeEnum errorType = ErrorTypeEnum.Warning_InvalidData)
+            ErrorTypeEnum errorType = ErrorTypeEnum.ValueError)
         {
             currentParam.ValidationResult = new ValidateResult() { ErrorType = errorType };
         }
@@ -516,11 +516,11 @@ namespace WELRITO.DataCheck
             bool result = pb.CheckUiValue(value);
             if (result)
             {
-                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.NoError };
+                pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Succeed };
                 return result;
             }
 
-            pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.Warning_InvalidData };
+            pb.ValidationResult = new ValidateResult() { ErrorType = ErrorTypeEnum.ValueError };
             return result;
         }
 

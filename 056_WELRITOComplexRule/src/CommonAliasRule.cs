@@ -2,11 +2,9 @@ namespace WELRITO.ComplexRule
 {
     using CommonBase.BaseDefine;
     using WELRITO.Config;
-    using WELRITO.ComplexRule.LinkRuleBase;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.DataManager;
-    using WELRITO.Service;
     using System;
     using System.Collections;
     using System.Collections.Generic;

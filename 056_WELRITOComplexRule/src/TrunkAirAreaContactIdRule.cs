@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using WELRITO.ComplexRule.LinkRuleBase;
+using WELRITO.Config;
+using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 

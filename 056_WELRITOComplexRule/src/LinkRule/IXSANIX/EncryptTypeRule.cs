@@ -1,10 +1,8 @@
 using System.Linq;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using LinkProductType = DataManager.LinkProductType;
 
 namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 {

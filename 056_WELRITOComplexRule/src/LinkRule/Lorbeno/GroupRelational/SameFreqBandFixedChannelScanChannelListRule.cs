@@ -7,7 +7,6 @@ using WELRITO.Data;
 using CommonBase.BaseDefine;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using CommonBase.DatabaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 {
@@ -23,9 +22,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             return 0x108D;
         }
 
-        public override WELRITO.Data.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Data.LinkProductType.Lorbeno;
+            return LinkProductType.Lorbeno;
         }
         
         private const string forbidden = "0";
