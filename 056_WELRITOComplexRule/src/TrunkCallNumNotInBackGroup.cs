@@ -23,7 +23,7 @@ namespace WELRITO.ComplexRule
                 return false;
             }
             var blockData = BlockDataFactory.Instance.FindBlockData(BackGroup_BlockId, template);
-            if (blockData.BlockType != BlockType.Listview)
+            if (!WELRITO.Data.BlockTypeBase.IsBlockOneDimen((int)blockData.BlockType))
             {
                 return false;
             }
@@ -78,7 +78,7 @@ namespace WELRITO.ComplexRule
                 return false;
             }
             var blockData = BlockDataFactory.Instance.FindBlockData(BackGroup_BlockId, template);
-            if (blockData.BlockType != BlockType.Listview)
+            if (!WELRITO.Data.BlockTypeBase.IsBlockOneDimen((int)blockData.BlockType))
             {
                 return false;
             }

@@ -160,7 +160,7 @@ namespace WELRITO.ComplexRule.Helpers
 
                 ClassifyCreatFormation(FormationPlan, TeamLevel.ThirdTeam, FormationNumOfThird);
 
-                ClassifyCreatFormation(FormationPlan, TeamLevel.FourthTeam, FormationNumOfFourth);
+                ClassifyCreatFormation(FormationPlan, TeamLevel.FourTeam, FormationNumOfFourth);
 
                 // Team numbers run 20..79, and FourthTeam always ends at team 79. Padding is
                 // needed only when S is 10. Example: L=M=S=10 leaves teams 20..39, and 40..79
@@ -174,7 +174,7 @@ namespace WELRITO.ComplexRule.Helpers
                     for (int NO = FormationPlan.Last().ContractionTeamNO + 1; NO < TotalNumTeam + 20; NO++)
                     {
                         FormationNumOfFifth = new CPSXSchedule();
-                        FormationNumOfFifth.TeamScale = TeamLevel.OutofTeam; //预留剩余几类编队的预留状态
+                        FormationNumOfFifth.TeamScale = TeamLevel.EmptyTeam; //预留剩余几类编队的预留状态
                         FormationNumOfFifth.PrivCallStartNo = PrivCallInitialNum;
                         FormationNumOfFifth.ContractionTeamNO = NO;
                         FormationNumOfFifth.PrivCallNumber = 0;
@@ -223,25 +223,25 @@ namespace WELRITO.ComplexRule.Helpers
             string iDstart = "";
 
 
-            if (dialIdType == DialIdType.CpsxPrivateContactId)
+            if (dialIdType == DialIdType.Private)
             {
                 return _defaultCpsxPrivateContactId;
             }
-            if (dialIdType == DialIdType.CpsxGroupContactId)
+            if (dialIdType == DialIdType.Group)
             {
                 return _defaultCpsxGroupContactId;
             }
-            if (dialIdType == DialIdType.Pstn)
+            if (dialIdType == DialIdType.PSTN)
             {
                 return _defaultPSTNIdUiValue;
             }
-            if (dialIdType == DialIdType.Pabx)
+            if (dialIdType == DialIdType.PABX)
             {
                 return _defaultPABXIdUiValue;
             }
 
             //组概配置状态                    
-            if (dialIdType == DialIdType.FormationGroupCallNum)
+            if (dialIdType == DialIdType.NormalAll)
             {
                 return LanguagePackage.FindKey("FleetCall");
             }
@@ -375,7 +375,7 @@ namespace WELRITO.ComplexRule.Helpers
                         {
                             CPSXSchedule newFillItem = new CPSXSchedule();
 
-                            newFillItem.TeamScale = TeamLevel.OutofTeam;
+                            newFillItem.TeamScale = TeamLevel.EmptyTeam;
                             newFillItem.PrivCallStartNo = PrivCallInitialNum;
                             newFillItem.ContractionTeamNO = j;
                             newFillItem.PrivCallNumber = 0;
@@ -404,7 +404,7 @@ namespace WELRITO.ComplexRule.Helpers
         public bool JudgeDialNoInFormationPlan(string dialId, DialIdType idType)
         {
             // Only CPSX private and group contact ids are checked; every other type passes.
-            if (idType != DialIdType.CpsxPrivateContactId && idType != DialIdType.CpsxGroupContactId)
+            if (idType != DialIdType.Private && idType != DialIdType.Group)
             {
                 return true;
             }
@@ -451,11 +451,11 @@ namespace WELRITO.ComplexRule.Helpers
             // get no bound here.
             if ((cPSXSchedule.TeamScale == TeamLevel.SecondTeam && TerminalNumber > 405 + 148) ||
                 (cPSXSchedule.TeamScale == TeamLevel.ThirdTeam && TerminalNumber > 270 + 165) ||
-                (cPSXSchedule.TeamScale == TeamLevel.FourthTeam && TerminalNumber > 135 + 182))
+                (cPSXSchedule.TeamScale == TeamLevel.FourTeam && TerminalNumber > 135 + 182))
             {
                 return false;
             }
-            if (idType == DialIdType.CpsxPrivateContactId)
+            if (idType == DialIdType.Private)
             {
                 if (TerminalNumber < 200 || TerminalNumber > 899)
                 {
@@ -466,18 +466,18 @@ namespace WELRITO.ComplexRule.Helpers
                     return false;
                 }
             }
-            else if (idType == DialIdType.CpsxGroupContactId)
+            else if (idType == DialIdType.Group)
             {
                 // Only the second entry of a FirstTeam unit has 10 group calls, since ScheduleFill
                 // gives 51, 34 or 17. That entry is checked as a channel number.
                 if (cPSXSchedule.GroupCallNumber == 10)//这条记录是npanz
                 {
-                    if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.FormationChannelNum, TerminalNumber))
+                    if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.CrossTeamGroup, TerminalNumber))
                     {
                         return false;
                     }
                 }
-                else if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.CpsxGroupContactId, TerminalNumber))
+                else if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.Group, TerminalNumber))
                 {
                     return false;
                 }
