@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CommonBase.BaseDefine;
+using DBService.DBData;
+using WELRITO.ComplexRule;
+using WELRITO.Config;
+using WELRITO.Data.BusinessData;
+using WELRITO.Data.ProductDataService;
+using WELRITO.PlugFrame;
+using Xunit;
+using BlockType = DBService.Common.EnumsDefine.BlockType;
+
+namespace WELRITO.Tests
+{
+    // 056's product rule plug, loaded the way 059's PlugHelper loads it: the bytes of
+    // WELRITO.ComplexRule.GaltaVia.dll, the type WELRITO.ComplexRule.GaltaViaPlug by name, put in
+    // the place of the other plugs and initialised with the RCDB version; then the rules reloaded
+    // and ComplexLinkService runs the product rules of the relations in ParamTemplate.config.
+    // Plugs and configs are process-wide, so each case runs in an application domain of its own.
+    public class GaltaViaTests
+    {
+        private const int BasicBlockId = 100;
+
+        // Init hands the plug's lookups to FuncManager under the names 054's SimpleRule setters
+        // read, and the table guards to G2SpecialHelper.
+        [Fact]
+        public void PlugInitRegistersTheLookupsAndTableGuards()
+        {
+            Assert.Equal("True True True True True True True V1", RunInOwnDomain(PlugInitCase));
+        }
+
+        // Lorbeno (TMODMOE2EERule, link type 4242): a value change of one initiative parameter is
+        // copied to the other; the template load changes nothing.
+        [Fact]
+        public void LorbenoRuleCopiesTheChangedValueToItsPartner()
+        {
+            Assert.Equal("0 7", RunInOwnDomain(LorbenoCase));
+        }
+
+        private static string RunInOwnDomain(CrossAppDomainDelegate testCase)
+        {
+            var domain = AppDomain.CreateDomain("GaltaViaTests", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(testCase);
+                return (string)domain.GetData("result");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void PlugInitCase()
+        {
+            ILinkRulePlug plug = LoadGaltaVia("");
+            var names = new[] { "GetUserIdByAirID_Func", "GetCPSXSchedules", "DialIdIsUseable", "FuncReturn" };
+            var found = names.Select(x => (FuncManager.Instance.TryGetValue(x) != null).ToString()).ToList();
+            found.Add((G2SpecialHelper.CanDeleteMPT1343SchemeRows != null).ToString());
+            found.Add((G2SpecialHelper.CanAddTableParam != null).ToString());
+            found.Add((G2SpecialHelper.CanDeleteFolders != null).ToString());
+            found.Add(plug.Version);
+            AppDomain.CurrentDomain.SetData("result", string.Join(" ", found));
+        }
+
+        private static void LorbenoCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"4242\"><InitiativeParamCollection>" +
+                "<InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" /><InitiativeParam BlockId=\"100\" ParamId=\"1002\" Index=\"1\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(1001, 1002);
+            ParamBase idle = template.GetParamBase(1001), timing = template.GetParamBase(1002);
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            string afterLoad = timing.Value;
+            idle.Value = "7";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(idle, "0"));
+            AppDomain.CurrentDomain.SetData("result", afterLoad + " " + timing.Value);
+        }
+
+        // As PlugHelper.ReloadPlug: Assembly.Load of the dll's bytes, CreateInstance by type name,
+        // the plug in the place of all but LinkRuleBasePlug, Init(rcdbVersion), the rules reloaded.
+        private static ILinkRulePlug LoadGaltaVia(string complexLinks)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "welrito-galtavia-" + Guid.NewGuid().ToString("N"));
+            string plugDir = Path.Combine(dir, "plug");
+            Directory.CreateDirectory(plugDir);
+            File.WriteAllText(Path.Combine(dir, "ParamTemplate.config"),
+                "<ParamTemplateConfig><ComplexLinkCollection>" + complexLinks + "</ComplexLinkCollection></ParamTemplateConfig>");
+            File.WriteAllText(Path.Combine(dir, "ParamBaseTriggers.Config"), "<SimpleRules />");
+            PlugCollector.PlugsDirectory = plugDir;
+            SerializeConfig.SerializeConfigDirectory = dir;
+            SimpleRuleConfig.SerializeConfigDirectory = dir;
+            SerializeConfig.Instance.ReLoadConfig();
+            SimpleRuleConfig.Instance.ReLoadConfig();
+
+            string plugPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WELRITO.ComplexRule.GaltaVia.dll");
+            Assembly ass = Assembly.Load(File.ReadAllBytes(plugPath));
+            var plug = (ILinkRulePlug)ass.CreateInstance("WELRITO.ComplexRule.GaltaViaPlug");
+            LinkRulePlugManager.Instance.RulePlugs.RemoveAll(x => x.Name != "LinkRuleBasePlug");
+            LinkRulePlugManager.Instance.RulePlugs.Add(plug);
+            plug.Init("V1");
+            ComplexLinkService.Instance.ReloadComplexRules();
+            return plug;
+        }
+
+        private static TemplateBase NewTemplate(params int[] paramIds)
+        {
+            var basic = new DBBlock { Id = BasicBlockId, BlockType = (int)BlockType.Basic };
+            foreach (int id in paramIds)
+            {
+                basic.Params.Add(new DBParam { Id = id, DefaultValueCn = "0", DefaultValueEn = "0" });
+            }
+            var file = new DBFile { Id = 1 };
+            file.Blocks.Add(basic);
+            var store = new ParamStore();
+            store.ProductFiles.Add(new ProductFile(file));
+            return new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { store } };
+        }
+    }
+}
