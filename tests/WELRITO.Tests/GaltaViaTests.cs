@@ -40,6 +40,30 @@ namespace WELRITO.Tests
             Assert.Equal("0 7", RunInOwnDomain(LorbenoCase));
         }
 
+        // IXSANIX (VOXSensitivityRule, link type 20149): the template load swaps the first and
+        // third texts of the sensitivity list; a value change leaves the list alone.
+        [Fact]
+        public void IxsanixRuleSwapsTheSensitivityTextsOnTemplateLoadOnly()
+        {
+            Assert.Equal("high,mid,low high,mid,low", RunInOwnDomain(IxsanixCase));
+        }
+
+        // MPT (GetMPTIgnoreSchemeValue, link type 8000): the ignore-scheme parameter's value becomes
+        // the scheme 013's MPT1343 dialling reads.
+        [Fact]
+        public void MptRuleHandsTheIgnoreSchemeToTheDialling()
+        {
+            Assert.Equal("0 1", RunInOwnDomain(MptCase));
+        }
+
+        // Common (RemoteLockStatusRule, link type 11): the template load sets the remote lock status
+        // to unlocked; a value change keeps the value given.
+        [Fact]
+        public void CommonRuleUnlocksTheRemoteLockOnTemplateLoadOnly()
+        {
+            Assert.Equal("0 1", RunInOwnDomain(CommonCase));
+        }
+
         private static string RunInOwnDomain(CrossAppDomainDelegate testCase)
         {
             var domain = AppDomain.CreateDomain("GaltaViaTests", null, AppDomain.CurrentDomain.SetupInformation);
@@ -78,6 +102,49 @@ namespace WELRITO.Tests
             idle.Value = "7";
             ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(idle, "0"));
             AppDomain.CurrentDomain.SetData("result", afterLoad + " " + timing.Value);
+        }
+
+        private static void IxsanixCase()
+        {
+            LoadGaltaVia(Relation(20149, 1001, 1002));
+            var template = NewTemplate(1001, 1002);
+            ParamBase sensitivity = template.GetParamBase(1001);
+            sensitivity.SetRange(new Dictionary<string, string> { { "0", "low" }, { "1", "mid" }, { "2", "high" } }, true);
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            string afterLoad = string.Join(",", sensitivity.CollectionRange.Values.Values);
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(sensitivity, "0"));
+            AppDomain.CurrentDomain.SetData("result", afterLoad + " " + string.Join(",", sensitivity.CollectionRange.Values.Values));
+        }
+
+        private static void MptCase()
+        {
+            LoadGaltaVia(Relation(8000, 1001, 1002));
+            var template = NewTemplate(1001, 1002);
+            string before = WELRITO.Data.DialService.MPT1343Dial.IgnoreScheme;
+            template.GetParamBase(1001).Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(template.GetParamBase(1001), "0"));
+            AppDomain.CurrentDomain.SetData("result", before + " " + WELRITO.Data.DialService.MPT1343Dial.IgnoreScheme);
+        }
+
+        private static void CommonCase()
+        {
+            LoadGaltaVia(Relation(11, 1001, 1002));
+            var template = NewTemplate(1001, 1002);
+            ParamBase lockStatus = template.GetParamBase(1001);
+            lockStatus.Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            string afterLoad = lockStatus.Value;
+            lockStatus.Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(lockStatus, "0"));
+            AppDomain.CurrentDomain.SetData("result", afterLoad + " " + lockStatus.Value);
+        }
+
+        // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
+        private static string Relation(int linkType, int initiativeId, int passivityId)
+        {
+            return "<ComplexLink LinkType=\"" + linkType + "\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"" + initiativeId +
+                "\" Index=\"0\" /></InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"100\" ParamId=\"" + passivityId +
+                "\" Index=\"0\" /></PassivityParamCollection></ComplexLink>";
         }
 
         // As PlugHelper.ReloadPlug: Assembly.Load of the dll's bytes, CreateInstance by type name,
