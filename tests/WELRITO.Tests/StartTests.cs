@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using WELRITO.PlugFrame;
+using Xunit;
+
+namespace WELRITO.Tests
+{
+    public class StartTests
+    {
+        // The program folder that a build of 058 lays out (a copy, since the starters write into it),
+        // run in an application domain of its own with the program's App.config: 020's PlugCollector
+        // finds the starters of 017 in its plug folder (MEF), and they are started one by one in Index
+        // order and waited on, as InitializeView does. The model database is the empty one the build
+        // makes from DBService's schema; the devices are found over the radio stand-in's ports.
+        [Fact]
+        public void EveryStarterOfThePlugFolderRunsInIndexOrder()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string root = bin;
+            while (!Directory.Exists(Path.Combine(root, "058_WELRITO")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            string program = Path.Combine(root, "058_WELRITO", "bin", new DirectoryInfo(bin).Name);
+            string dir = Path.Combine(Path.GetTempPath(), "welrito-start-" + Guid.NewGuid().ToString("N"));
+            Copy(program, dir);
+            foreach (var file in Directory.GetFiles(bin, "*.dll").Where(f => !File.Exists(Path.Combine(dir, Path.GetFileName(f)))))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+
+            // The product rule plug (056) is not built yet, so CPSPlugStarter cannot copy it: the
+            // version folder stands as a first start leaves it.
+            Directory.CreateDirectory(Path.Combine(dir, "CPSPlugins", "V4.0.00.000"));
+            var setup = new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.BaseMain.exe.config") };
+            var domain = AppDomain.CreateDomain("StartTests", null, setup);
+            try
+            {
+                domain.DoCallBack(StartAll);
+                Assert.Equal("DBServiceStarter Running, CPSPlugStarter Running, ConfigStarter Running, ExcelStarter Running, " +
+                    "LinkManagerStarter Running, FileStarter Running, DeviceServiceStarter Running, LinkRuleStarter Running, ModulesStarter Running",
+                    domain.GetData("result"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static void StartAll()
+        {
+            // As BaseApp does at start-up.
+            DotNet.Log4Net.LogBuilder.Logger.InitLogger("MainLogger", true);
+            WELRITO.DataBaseService.DataBaseAdapter.SetDataBasePath(DotNet.Utility.ConfigAppSettings.GetAppSetting("DataBaseName", "XMLToolCompactData.sdf"));
+            var results = new List<string>();
+            foreach (IPlugStarter starter in PlugCollector._Instance.StarterPlugs.OrderBy(s => s.Index).ThenBy(s => s.GetType().Name, StringComparer.Ordinal))
+            {
+                starter.Start();
+                for (int i = 0; i < 300 && starter.Status != StarterStatus.Running && starter.Status != StarterStatus.Fail && starter.Status != StarterStatus.Stopped; i++)
+                    Thread.Sleep(100);
+                results.Add(starter.GetType().Name + " " + starter.Status);
+            }
+            AppDomain.CurrentDomain.SetData("result", string.Join(", ", results));
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (var sub in Directory.GetDirectories(from))
+                Copy(sub, Path.Combine(to, Path.GetFileName(sub)));
+        }
+    }
+}
