@@ -82,5 +82,4 @@ namespace CommonBase.BaseDefine
             return string.Format("{0}_{1}", CurrentRow.BlockID, ParamId);
         }
     }
-
 }

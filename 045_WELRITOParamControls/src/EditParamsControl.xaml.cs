@@ -7,8 +7,8 @@ using WELRITO.Controls.Helpers;
 using WELRITO.Data.Language;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using G2CPS.DataManager.FactoryDataService;
-using G2CPS.DBService.DBData;
+using WELRITO.DataManager.FactoryDataService;
+using DBService.DBData;
 using WELRITO.DataManager;
 
 namespace WELRITO.ParamControls

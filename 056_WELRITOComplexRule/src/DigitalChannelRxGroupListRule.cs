@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.Special.Common;
 using WELRITO.DataManager;
 
 namespace WELRITO.ComplexRule

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using WELRITO.ComplexRule.LinkRuleBase;
 using WELRITO.Data.BusinessData;
-using WELRITO.Service;
 using WELRITO.DataBaseService;
 
 namespace WELRITO.ComplexRule

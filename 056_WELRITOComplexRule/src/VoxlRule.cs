@@ -4,10 +4,7 @@ using CommonBase.BaseDefine;
 using DotNet.Language;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
-using WELRITO.Data.BlockDataUI;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Common;
-using G2CPS.Language;
 
 namespace WELRITO.ComplexRule
 {
@@ -22,9 +19,9 @@ namespace WELRITO.ComplexRule
             return 20140;
         }
 
-        public override WELRITO.Data.BusinessData.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Data.BusinessData.LinkProductType.Project;
+            return LinkProductType.Project;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(ICollection<ParamBase> initiativeParamBases, ICollection<ParamBase> passivityParamBases, ComplexLink relation, BaseSourceArgs args, TemplateBase template = null)

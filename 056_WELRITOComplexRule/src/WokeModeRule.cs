@@ -6,11 +6,7 @@ using DotNet.Language;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.DataManager;
-using S35RuleEngineCommom;
-using WELRITO.Data.BlockDataUI;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Common;
-using G2CPS.Language;
 
 namespace WELRITO.ComplexRule
 {
@@ -25,9 +21,9 @@ namespace WELRITO.ComplexRule
             return 20137;
         }
 
-        public override WELRITO.Data.BusinessData.LinkProductType GetProdcutType()
+        public override LinkProductType GetProdcutType()
         {
-            return WELRITO.Data.BusinessData.LinkProductType.Project;
+            return LinkProductType.Project;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(ICollection<ParamBase> initiativeParamBases, ICollection<ParamBase> passivityParamBases, ComplexLink relation, BaseSourceArgs args, TemplateBase template = null)

@@ -1,16 +1,11 @@
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using WELRITO.DataBaseService.Interface;
 using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
-using G2CPS.DBService;
-using G2CPS.DBService.Interface;
-using WELRITO.Service;
-using WELRITO.Service.ComplexRule;
+using DBService;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WELRITO.ComplexRule.LinkRuleBase;
 using DotNet.Language;
 using WELRITO.Data;
 
