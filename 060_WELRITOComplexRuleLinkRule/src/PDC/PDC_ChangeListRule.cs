@@ -63,7 +63,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
                 return null;
             }
             // Only table edits of the channel-type parameter itself trigger this rule.
-            if (args.Source == UpdateSource.Table)
+            if (args.Source == UpdateSource.ValueChanged)
             {
                 if ((args as ValueChangedArgs).CurrentParamBase.Id != ScanchTypeConfig.ParamId)
                 {
@@ -84,7 +84,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
             if (table.RowParams != null && table.RowParams.Count() > 1)
             {
                 var message = LanguagePackage.FindKey("ChtypeconflictTip");
-                var textArg = new MessageEventArgs(message, MessageTypeEnum.Information);
+                var textArg = new MessageEventArgs(message, MessageTypeEnum.Info);
                 this.OnMessageHandler(textArg);
 
                 // 恢复编辑修改
