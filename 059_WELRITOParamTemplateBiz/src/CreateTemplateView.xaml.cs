@@ -291,7 +291,7 @@ namespace WELRITO.ParamTemplateBiz
                     {
                         #region Change for catalog param init 2016-02-26  --start
                         _template = TemplateFactory.Instance.CreateDefaultTemplate(modelNumber, rcdbVersion);
-                        _template.OperatePermission = TemplateOperatePermission.AllPermission;  
+                        _template.OperatePermission = TemplateOperatePermission.All;  
                         // The default name is the model followed by a 14-digit yyyyMMddHHmmss
                         // timestamp. The user can change it in txtName.
                         _template.Name = selectedG2ModelNumber.Model + "_" + DateTime.Now.ToString("yyyyMMddHHmmss");

@@ -1348,7 +1348,7 @@ namespace WELRITO.ParamTemplateBiz
             }
 
             var result = CMessageBox.Show(LanguagePackage.FindKey("SureDelSelctedTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OKCancel,
-                        CMessageBoxImage.Exclamation, false, false);
+                        CMessageBoxImage.Warning, false, false);
 
             if (result == CMessageBoxResult.OK)
             {
@@ -1411,7 +1411,7 @@ namespace WELRITO.ParamTemplateBiz
         /// <param name="guid"></param>
         private async void OnDeleteTemplateCommand(string guid)
         {
-            var dione = CMessageBox.Show(LanguagePackage.FindKey("SureDelCurTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OKCancel, CMessageBoxImage.Exclamation,false,false);
+            var dione = CMessageBox.Show(LanguagePackage.FindKey("SureDelCurTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OKCancel, CMessageBoxImage.Warning,false,false);
 
             if (dione == CMessageBoxResult.OK)
             {
@@ -1431,8 +1431,8 @@ namespace WELRITO.ParamTemplateBiz
         private void OnSearchTemplateCommand()
         {
             SearchTemplate();
-            // The search counts as active unless the name is empty and the type is null_null.
-            _isOnSearched = _filterTemplateName == String.Empty && _selectProductType == SubProductType.null_null ? false : true;
+            // The search counts as active unless the name is empty and the type is NONE.
+            _isOnSearched = _filterTemplateName == String.Empty && _selectProductType == SubProductType.NONE ? false : true;
         }
 
         /// <summary>
@@ -1454,7 +1454,7 @@ namespace WELRITO.ParamTemplateBiz
             IsShowInternalTestFunc = LanguageSetting.CurrentCpsVersion == 1;
             InitialListSource();
 
-            _selectProductType = SubProductType.null_null;
+            _selectProductType = SubProductType.NONE;
             _filterTemplateName = string.Empty;
 
             DataCenter.Instance.TemplateHeaderFiles.ForEach(t =>
@@ -1471,7 +1471,7 @@ namespace WELRITO.ParamTemplateBiz
         private void InitialListSource()
         {
             _productTypes = new Dictionary<SubProductType, string>();
-            _productTypes.Add(SubProductType.null_null, LanguagePackage.FindKey("All"));
+            _productTypes.Add(SubProductType.NONE, LanguagePackage.FindKey("All"));
             _productTypes.Add(SubProductType.P, SubProductType.P.ToString());
             _productTypes.Add(SubProductType.S, SubProductType.S.ToString());
             _productTypes.Add(SubProductType.M, SubProductType.M.ToString());

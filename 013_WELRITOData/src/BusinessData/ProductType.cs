@@ -40,6 +40,7 @@ namespace WELRITO.Data.BusinessData
         RVM = 4,
         PDC = 5,
         PT3X = 6,
-        S31S10 = 7
+        S31S10 = 7,
+        P = 8, S = 9, M = 10 // the kinds 059's template search lists
     }
 }

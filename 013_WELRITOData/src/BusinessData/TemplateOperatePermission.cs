@@ -14,5 +14,6 @@ namespace WELRITO.Data.BusinessData
         /// 用户创建模板只可增加AP的操作
         /// </summary>
         AP,//Access Priority
+        Inside, NONE, ReadAndWrite, // what 059 gives the templates it imports, converts and reads from a radio
     }
 }

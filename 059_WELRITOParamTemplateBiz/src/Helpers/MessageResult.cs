@@ -39,34 +39,34 @@ namespace WELRITO.ParamTemplateBiz.Helpers
         private ErrorCode ToErrorCode(CommandResult commandResult)
         {
             // Stays Unknown_Error when the inner switch has no case for ErrorType, e.g.
-            // EXIT_STANDBY_MODE_FAIL during a reset.
+            // CommandExitModeError during a reset.
             ErrorCode errorCode = ErrorCode.Unknown_Error;
             switch (commandResult)
             {
-                case CommandResult.CONNECT_ERROR:
+                case CommandResult.ConnectError:
                     errorCode = ErrorCode.Connect_Error;
                     break;
-                case CommandResult.RESULT_VOLTAGE_OUT:
+                case CommandResult.LowBattery:
                     errorCode = ErrorCode.Low_Voltage;
                     break;
-                case CommandResult.RESULT_PASSWORD_RESULT:
+                case CommandResult.CommandSendCPSPWDError:
                     errorCode = ErrorCode.Password_Check_Fail;
                     break;
-                case CommandResult.RESULT_WRITE_DATA:
-                case CommandResult.WRITEDATA_CHECKSUM_ERROR:
+                case CommandResult.CommandWriteFileError:
+                case CommandResult.DataError:
                     errorCode = ErrorCode.Write_File_Data_Fail;
                     break;
-                case CommandResult.RESULT_READ_DATA:
-                case CommandResult.READDATA_CHECKSUM_ERROR:
+                case CommandResult.CommandReadFileError:
+                case CommandResult.ResponseDataError:
                     errorCode = ErrorCode.Read_File_Data_Fail;
                     break;
-                case CommandResult.RESULT_PROGRAMMING_MODE_FAIL:
+                case CommandResult.CommandEnterWriteModeError:
                     errorCode = ErrorCode.Enter_Write_Mode_Fail;
                     break;
-                case CommandResult.RESULT_READ_ENTRY_MODE_FAIL:
+                case CommandResult.CommandEnterReadModeError:
                     errorCode = ErrorCode.Enter_Read_Mode_Fail;
                     break;
-                case CommandResult.EXIT_STANDBY_MODE_FAIL:
+                case CommandResult.CommandExitModeError:
                     switch (ErrorType)
                     {
                         case ErrorType.ReadFrequence:
@@ -77,7 +77,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
                             break;
                     }
                     break;
-                case CommandResult.RESULT_SUCCESS:
+                case CommandResult.Success:
                     switch (ErrorType)
                     {
                         case ErrorType.ReadFrequence:

@@ -127,7 +127,7 @@ namespace WELRITO.ParamTemplateBiz.ViewModel
                     }
 
                     //判断是否重复
-                    if (ModelNumbers.Where(p => p.ModelNumber.ModelNumber.Equals(m.ModelNumber.ModelNumber)).Count() == 0)
+                    if (ModelNumbers.Where(p => p.ModelNumber.CurrentModelNumber.Equals(m.ModelNumber.CurrentModelNumber)).Count() == 0)
                     {
                         ModelNumbers.Add(m);
                         addSucessCount++;
@@ -299,7 +299,7 @@ namespace WELRITO.ParamTemplateBiz.ViewModel
                 m.SubProductType = ModelNumberAdapter.Instance.GetModelNumber_NbProtocolStandard(sp[1]).ToString();
                 m.Model = sp[0];
                 m.ModelEn = sp[0];
-                m.ModelNumber = sp[1];
+                m.CurrentModelNumber = sp[1];
                 // New rows take the current select-all state and Index 0.
                 mList.Add(new G2ModelNumberItem(m, this.IsCheckAll));
             }
@@ -327,7 +327,7 @@ namespace WELRITO.ParamTemplateBiz.ViewModel
                 string strLine = string.Format("{0},{1}"
 
                  , m.ModelNumber.Model
-                 , m.ModelNumber.ModelNumber);
+                 , m.ModelNumber.CurrentModelNumber);
 
                 sb.AppendLine(strLine);
             }
