@@ -29,6 +29,7 @@ using WELRITO.ParamTemplateBiz.Helpers;
 using System.Windows.Input;
 using System.Data;
 using DotNet.Utility;
+using G2CPSRcdbService;
 using WELRITO.Framework.Helpers;
 using WELRITO.Archives;
 using System.Text.RegularExpressions;
