@@ -63,4 +63,13 @@ namespace WELRITO.ParamTemplateBiz
     {
         public const int ModelLibSaveOrCancel = (int)TemplatePageViewMessage.CloseSettingMNView;
     }
+
+    /// <summary>TaskInfoView's busy indicator: TaskInfoViewModel sends on TaskInfoViewShowLoading.</summary>
+    public static class ParamMessengerToken
+    {
+        public static class MessengerTip
+        {
+            public const int TaskInfoLoadingTip = TemplateMessageId.TaskInfoViewShowLoading;
+        }
+    }
 }
