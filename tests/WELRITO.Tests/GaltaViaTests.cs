@@ -64,6 +64,14 @@ namespace WELRITO.Tests
             Assert.Equal("0 1", RunInOwnDomain(CommonCase));
         }
 
+        // Trunking (VoiceBufferRule, link type 3031): a voice buffer switched on locks the buffer
+        // setting at "1"; switched off, it frees it again.
+        [Fact]
+        public void TrunkingRuleLocksTheBufferSettingWhileTheBufferIsOn()
+        {
+            Assert.Equal("1 False True", RunInOwnDomain(TrunkingCase));
+        }
+
         private static string RunInOwnDomain(CrossAppDomainDelegate testCase)
         {
             var domain = AppDomain.CreateDomain("GaltaViaTests", null, AppDomain.CurrentDomain.SetupInformation);
@@ -137,6 +145,19 @@ namespace WELRITO.Tests
             lockStatus.Value = "1";
             ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(lockStatus, "0"));
             AppDomain.CurrentDomain.SetData("result", afterLoad + " " + lockStatus.Value);
+        }
+
+        private static void TrunkingCase()
+        {
+            LoadGaltaVia(Relation(3031, 1001, 1002));
+            var template = NewTemplate(1001, 1002);
+            ParamBase buffer = template.GetParamBase(1001), setting = template.GetParamBase(1002);
+            buffer.Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(buffer, "0"));
+            string locked = setting.Value + " " + setting.Enable;
+            buffer.Value = "0";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(buffer, "1"));
+            AppDomain.CurrentDomain.SetData("result", locked + " " + setting.Enable);
         }
 
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
