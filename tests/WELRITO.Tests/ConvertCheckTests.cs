@@ -6,6 +6,8 @@ using WELRITO.Archives;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.ProductDataService;
+using WELRITO.DataConvertService;
+using WELRITO.DataConvertService.ConvertResult;
 using WELRITO.DataManager;
 using WELRITO.DataValidationService;
 using WELRITO.TableAddHandle;
@@ -97,6 +99,27 @@ namespace WELRITO.Tests
 
             Assert.Empty(TableRowAddHandleServer.Instance.GetNewTableRowData(template, TableBlockId, 2));
             Assert.Single(TableRowAddHandleServer.Instance.GetNewTableRowData(template, TableBlockId, 1));
+        }
+
+        /// <summary>
+        /// The import path (040): a file's basic parameter goes into the template. The way back
+        /// (ConvertToFileBusinessData) reads ParamBase.UiValue, whose format info holds a WPF type
+        /// (CharacterCasing), so it does not run under Mono.
+        /// </summary>
+        [Fact]
+        public void BusinessData_ConvertedIntoATemplate()
+        {
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(new ParamInformation { Id = VolumeParamId, Value = "9" });
+            var page = new ParamPageInformation();
+            page.GroupData.Add(group);
+            var fileData = new FileBusinessData();
+            fileData.ParamPagesData.Add(page);
+            var template = MakeTemplate();
+
+            Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(fileData, ref template));
+            Assert.Equal("9", template.GetParamBase(VolumeParamId).Value);
+            Assert.Equal(ConvertResultCode.NoData, DataConvertServer.Instance.ConvertToTemplate(null, ref template));
         }
 
         [Fact]
