@@ -13,8 +13,7 @@ namespace WELRITO.Tests
         // The program folder that a build of 058 lays out (a copy, since the starters write into it),
         // run in an application domain of its own with the program's App.config: 020's PlugCollector
         // finds the starters of 017 in its plug folder (MEF), and they are started one by one in Index
-        // order and waited on, as InitializeView does. The model database is the empty one the build
-        // makes from DBService's schema; the devices are found over the radio stand-in's ports.
+        // order and waited on, as InitializeView does, on the model database the build makes.
         [Fact]
         public void EveryStarterOfThePlugFolderRunsInIndexOrder()
         {
