@@ -27,9 +27,6 @@ namespace WELRITO.Tests
             foreach (var file in Directory.GetFiles(bin, "*.dll").Where(f => !File.Exists(Path.Combine(dir, Path.GetFileName(f)))))
                 File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
 
-            // The product rule plug (056) is not built yet, so CPSPlugStarter cannot copy it: the
-            // version folder stands as a first start leaves it.
-            Directory.CreateDirectory(Path.Combine(dir, "CPSPlugins", "V4.0.00.000"));
             var setup = new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.BaseMain.exe.config") };
             var domain = AppDomain.CreateDomain("StartTests", null, setup);
             try
@@ -38,6 +35,8 @@ namespace WELRITO.Tests
                 Assert.Equal("DBServiceStarter Running, CPSPlugStarter Running, ConfigStarter Running, ExcelStarter Running, " +
                     "LinkManagerStarter Running, FileStarter Running, DeviceServiceStarter Running, LinkRuleStarter Running, ModulesStarter Running",
                     domain.GetData("result"));
+                // CPSPlugStarter has made the folder of the RCDB version with the product rule plug.
+                Assert.True(File.Exists(Path.Combine(dir, "CPSPlugins", "V4.0.00.000", "WELRITO.ComplexRule.GaltaVia.dll")));
             }
             finally
             {
