@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight.Threading;
 using DotNet.Language;
 using WELRITO.Data.BusinessData;
-using WELRITO.Protocol.ClassLibrary;
 using WELRITO.Controls;
 using WELRITO.CommonControls.BusyIndicatorCtrl;
 using WELRITO.Framework.Helpers;

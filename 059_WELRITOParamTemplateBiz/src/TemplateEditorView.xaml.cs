@@ -22,7 +22,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WELRITO.Communication.Protocol;
 
 namespace WELRITO.ParamTemplateBiz
 {
@@ -134,7 +133,7 @@ namespace WELRITO.ParamTemplateBiz
                     {
                         if (Data.BusinessData.ParamBase.IsParamModified)
                         {
-                            var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveChanged"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Hand);
+                            var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveChanged"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Error);
                             if (result == CMessageBoxResult.Yes)
                             {
                                 e.Cancel = true;
@@ -151,7 +150,7 @@ namespace WELRITO.ParamTemplateBiz
                 {
                     if (isClickClose)
                     {
-                        var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Hand);
+                        var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Error);
                         if (result == CMessageBoxResult.Yes)
                         {
                             e.Cancel = true;
@@ -393,13 +392,13 @@ namespace WELRITO.ParamTemplateBiz
         {
             if (string.IsNullOrWhiteSpace(name))
             {
-                CMessageBox.Show(LanguagePackage.FindKey("TemplateNameNone"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Hand);
+                CMessageBox.Show(LanguagePackage.FindKey("TemplateNameNone"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Error);
                 return false;
             }
             if (template == null) return false;
             if (DataCenter.Instance.TemplateHeaderFiles.Any(e => e.Name == name && e.Guid != template.Guid))
             {
-                CMessageBox.Show(LanguagePackage.FindKey("NameExisit"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Hand);
+                CMessageBox.Show(LanguagePackage.FindKey("NameExisit"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Error);
                 return false;
             }
             return true;

@@ -54,14 +54,14 @@ namespace DotNet.Log4Net.LogBuilder
         public static void InitLogger(string loggerName, bool enabled) =>
             InitLogger(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config"), loggerName, enabled);
 
-        public static void Debug(object message) => log.Debug(message);
+        public static void Debug(this object message) => log.Debug(message);
         public static void DebugFormat(string format, params object[] args) => log.DebugFormat(format, args);
-        public static void Info(object message) => log.Info(message);
+        public static void Info(this object message) => log.Info(message);
         public static void InfoFormat(string format, params object[] args) => log.InfoFormat(format, args);
-        public static void Warn(object message) => log.Warn(message);
+        public static void Warn(this object message) => log.Warn(message);
         public static void Error(object message) => log.Error(message);
         public static void Error(object message, Exception ex) => log.Error(message, ex);
-        public static void ErrorFormat(string format, params object[] args) => log.ErrorFormat(format, args);
+        public static void ErrorFormat(this string format, params object[] args) => log.ErrorFormat(format, args);
         public static void FatalFormat(string format, params object[] args) => log.FatalFormat(format, args);
     }
 }
