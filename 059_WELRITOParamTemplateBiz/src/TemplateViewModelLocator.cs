@@ -25,7 +25,6 @@ namespace WELRITO.ParamTemplateBiz
             SimpleIoc.Default.Register<TaskInfoViewModel>();
             SimpleIoc.Default.Register<TemplateEditorViewModel>();
             SimpleIoc.Default.Register<InputPasswordViewModel>();
-            SimpleIoc.Default.Register<FastProgramViewModel>();
         }
 
         public TemplateEditorViewModel TemplateEditorView
@@ -90,7 +89,6 @@ namespace WELRITO.ParamTemplateBiz
             }
         }
 
-        public FastProgramViewModel FastProgramViewModel { get { return ServiceLocator.Current.GetInstance<FastProgramViewModel>(); } }
        
 
         public static void CleanupTaskInfoViewModel()
@@ -116,10 +114,6 @@ namespace WELRITO.ParamTemplateBiz
         public static void CleanupInputPasswordViewModel()
         {
             Cleanup<InputPasswordViewModel>();
-        }
-        public static void CleanupFastProgramViewModel()
-        {
-            Cleanup<FastProgramViewModel>();
         }
         /// <summary>
         /// Calls the view model's Cleanup, then unregisters the type, which also drops its cached
