@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using WELRITO.Data.BusinessData;
-using WELRITO.ParamControls.Converts;
 
 namespace WELRITO.ParamControls
 {

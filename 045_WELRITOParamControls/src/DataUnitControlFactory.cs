@@ -10,27 +10,22 @@ using System.Windows.Media;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
-using WELRITO.Data.Language.Extentions;
 using WELRITO.Controls;
 using WELRITO.Data.Helpers;
 using WELRITO.ParamControls.Extentions;
-using WELRITO.ParamControls.Extentions.OtherParam;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
 using WELRITO.ParamControls.OTAR;
-using WELRITO.ParamControls.Converts;
 using Microsoft.Win32;
 using WELRITO.Data.DialService;
 using System.Text.RegularExpressions;
 using DotNet.Language;
 using LogBuilder = DotNet.Log4Net.LogBuilder;
 using ItemsControl = System.Windows.Controls.ItemsControl;
-using WELRITO.Controls.DialingInput;
 using WELRITO.MessageManager;
 using System.Windows.Input;
 using WELRITO.Controls.Control.DiaInput;
 using WELRITO.Controls.Control.IPBox;
-using WELRITO.ParamControls.Common;
 using WELRITO.Framework.Common;
 
 namespace WELRITO.ParamControls

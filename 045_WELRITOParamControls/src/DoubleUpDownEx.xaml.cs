@@ -7,7 +7,6 @@ using System.Windows.Input;
 using DotNet.Language;
 using GalaSoft.MvvmLight.Messaging;
 using WELRITO.Controls.Helpers;
-using WELRITO.Data.BusinessData.RamData;
 
 namespace WELRITO.ParamControls
 {

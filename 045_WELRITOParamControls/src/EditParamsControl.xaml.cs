@@ -7,7 +7,6 @@ using WELRITO.Controls.Helpers;
 using WELRITO.Data.Language;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
-using WELRITO.DataManager.FactoryDataService;
 using DBService.DBData;
 using WELRITO.DataManager;
 

@@ -26,7 +26,6 @@ using WELRITO.MessageManager;
 using WELRITO.ParamControls.Helpers;
 using WELRITO.Special;
 using WELRITO.TableAddHandle;
-using G2CPS.UIPage;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;

@@ -7,7 +7,6 @@ using WELRITO.Data.BusinessData;
 using WELRITO.ParamControls;
 using DotNet.Language;
 using GalaSoft.MvvmLight.Messaging;
-using WELRITO.Data.BusinessData.RamData;
 
 namespace WELRITO.ParamControls
 {

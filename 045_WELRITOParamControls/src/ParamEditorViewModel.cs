@@ -2,7 +2,6 @@ using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Archives;
 using WELRITO.Config;
-using WELRITO.ConfigHandler;
 using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
@@ -38,12 +37,9 @@ using ComplexRule = WELRITO.ComplexRule;
 using WELRITO.ParamControls.Extentions;
 using CommonBase.BaseDefine;
 using CbLink = WELRITO.Link.Services;
-using CommonBase.BaseDefine.ComplexRule;
-using WELRITO.Service.Services;
 using WELRITO.Service;
 using DBService.DBData;
 using System.Windows.Threading;
-using WELRITO.ParamControls.ViewModels.Products.Base;
 using System.Windows.Media.Animation;
 
 namespace WELRITO.ParamControls

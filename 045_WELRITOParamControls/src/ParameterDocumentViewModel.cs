@@ -4,7 +4,6 @@ using WELRITO.Data.Language;
 using WELRITO.Data.ParamDocument;
 using WELRITO.DataManager;
 using WELRITO.Data.Helpers;
-using WELRITO.DataManager.ModelNumber;
 
 namespace WELRITO.ParamControls
 {

@@ -1,4 +1,3 @@
-using G2CPS.ViewDataModule;
 using System.Linq;
 
 namespace WELRITO.ParamControls

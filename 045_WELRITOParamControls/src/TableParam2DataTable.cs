@@ -6,7 +6,6 @@ using System.Data;
 using System.Windows;
 using DotNet.Language;
 using DBService.DBData;
-using G2CPS.ViewDataModule;
 
 namespace WELRITO.ParamControls
 {

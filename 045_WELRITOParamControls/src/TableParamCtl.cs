@@ -19,7 +19,6 @@ using WELRITO.Link.Services;
 using WELRITO.MessageManager;
 using WELRITO.ParamControls.Helpers;
 using WELRITO.ParamControls.ViewModels;
-using WELRITO.ParamControls.uipage.ap;
 using WELRITO.Service;
 using WELRITO.DataManager;
 using WELRITO.DataBaseService;
@@ -614,7 +613,7 @@ namespace WELRITO.ParamControls
 	                if (this.CurrentUiGroup.ParentPageId == 74 || this.CurrentUiGroup.ParentPageId == 210)
 	                {
 						RowItemParam apContactRow = paramViewModel.CurrentRowItemParam;
-						this._hasAddCount = ((paramView.ParentParams.Children[0]) as ParamControls.uipage.ap.BasicParamCtl).GetHasAddCount();
+						this._hasAddCount = ((paramView.ParentParams.Children[0]) as BasicParamCtl).GetHasAddCount();
 						// Keys are table block ids, and the values are the remark and channel
 						// param ids used in that table's rows. Every group block on the page other
 						// than 819 must appear here, or the indexer throws.
@@ -2006,7 +2005,7 @@ namespace WELRITO.ParamControls
 					return 0;
 				}
 				// _hasAddCount is refreshed here, before CustomAdd reads it for AP pages.
-				_hasAddCount = ((ucontrol.EditParamsControl.ParentParams.Children[0]) as ParamControls.uipage.ap.BasicParamCtl).GetHasAddCount();
+				_hasAddCount = ((ucontrol.EditParamsControl.ParentParams.Children[0]) as BasicParamCtl).GetHasAddCount();
 
 				// UnLoadLinkEventHandler runs on both the OK and the cancel path.
 				viewmodel.UnLoadLinkEventHandler();

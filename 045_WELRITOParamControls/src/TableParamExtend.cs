@@ -2,7 +2,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using System.Linq;
 using DBService.DBData;
-using G2CPS.ViewDataModule;
 using System;
 using System.Collections.Generic;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using WELRITO.Data.BusinessData;
-using WELRITO.ParamControls.Converts;
 using WELRITO.Controls;
 using WELRITO.Link;
 using System.Text;

@@ -9,7 +9,6 @@ namespace WELRITO.ParamControls
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
     using WELRITO.Data.Language;
-    using WELRITO.Data.LinkService;
     using WELRITO.DataManager;
     using WELRITO.LanguageLib;
     using WELRITO.MessageManager;

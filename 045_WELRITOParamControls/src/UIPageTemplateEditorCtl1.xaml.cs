@@ -1,4 +1,3 @@
-using Common.Command;
 using CommonBase.BaseDefine;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Archives;

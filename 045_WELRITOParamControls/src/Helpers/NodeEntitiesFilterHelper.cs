@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using WELRITO.Data.BusinessData;
 using WELRITO.ParamControls.ViewModels;
 using WELRITO.ParamControls.Extentions;
-using WELRITO.Data.SearchService;
 using DotNet.Log4Net.LogBuilder;
 using System.Windows;
 

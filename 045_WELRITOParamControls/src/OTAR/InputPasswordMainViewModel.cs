@@ -10,8 +10,6 @@ using DotNet.Language;
 using WELRITO.Data.BusinessData;
 using System.Text.RegularExpressions;
 using System.IO;
-using WELRITO.Data.BrowserMode;
-using WELRITO.Data.AppAdmin;
 
 namespace WELRITO.ParamControls.OTAR
 {

@@ -3,24 +3,17 @@ using System.Windows;
 using System.Windows.Controls;
 using CommonBase.BaseDefine;
 using DBService.DBData;
-using DBService.Service.LinkDocService;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
-using G2CPS.Cache;
 using WELRITO.Config;
 using WELRITO.ComplexRule;
 using WELRITO.Controls;
 using WELRITO.Data;
-using WELRITO.Data.AppAdmin;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using DBService;
-using G2CPS.DBAccess;
 using WELRITO.ModuleManager;
-using WELRITO.ParamControls.ParamUnitControls.Virtual;
-using G2CPS.PageService;
 using GalaSoft.MvvmLight.Messaging;
-using WELRITO.Data.BrowserMode;
 using CommonServiceLocator;
 
 namespace WELRITO.ParamControls.OTAR

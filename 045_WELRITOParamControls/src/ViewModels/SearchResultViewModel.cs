@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using WELRITO.Data;
 using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
-using WELRITO.DataManager.ModelNumber;
 using GalaSoft.MvvmLight.Command;
 using System.Windows;
 using System.Collections.Specialized;

@@ -1,12 +1,9 @@
 using WELRITO.ComplexRule;
-using WELRITO.ComplexRule.DependencyParam;
 using WELRITO.Config;
 using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.DataBaseService;
-using G2CPS.DataModels;
-using G2CPS.DBAccess;
 using WELRITO.ParamControls;
 using System;
 using System.Collections.Generic;
@@ -20,8 +17,6 @@ using DotNet.Log4Net.LogBuilder;
 using WELRITO.Data;
 using DBService.DBData;
 using DBService;
-using G2CPS.Cache;
-using WELRITO.Data.BrowserMode;
 
 namespace WELRITO.ParamControls.UIPage.BasicParam
 {

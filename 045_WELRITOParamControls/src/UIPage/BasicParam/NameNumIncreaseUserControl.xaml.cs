@@ -1,8 +1,5 @@
-using WELRITO.ComplexRule.NumIncreaseST;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.ParamControls.ParamUnitControls;
-using WELRITO.ParamControls.ParamUnitControls.Virtual;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
