@@ -12,6 +12,9 @@ namespace WELRITO.Controls
         CanNotEmpty,//不能为空
         UnKnowError,//未知错误
         ErrorStep,  //步长错误
+        // the names the parameter editor (045) uses
+        Correct = Succeed, Small = OverMin, SmallerThanMinValue = OverMin, Big = OverMax, BiggerThanMaxValue = OverMax, Invalid = ErrorFormat, NotInteger = ErrorFormat,
+        Empty = CanNotEmpty, NotSameIncrese = ErrorStep, SumBiggerThanMaxValue = 100, // with no counterpart above
     }
 
     /// <summary>

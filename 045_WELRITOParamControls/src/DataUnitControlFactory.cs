@@ -1,3 +1,4 @@
+using LanguageTypeEnum = DBService.Common.EnumsDefine.LanguageType;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

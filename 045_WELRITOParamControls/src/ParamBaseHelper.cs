@@ -1,3 +1,4 @@
+using LanguageType = XMLStudio.DBService.DAL.Entities.LanguageType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -72,7 +72,7 @@ namespace WELRITO.ParamControls
             var blockdata = BlockDataFactory.Instance.FindBlockData(group.BlockId, template, isForView: false);
             // When the block is missing or is not a table block, the control stays empty.
             // CurrentTable2dParam remains null and no handlers are attached.
-            if (blockdata == null || blockdata.BlockType != BlockType.TableParams)
+            if (blockdata == null || blockdata.BlockType != EnumsDefine.BlockType.Table2D)
             {
                 return;
             }

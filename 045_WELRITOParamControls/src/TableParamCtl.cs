@@ -1069,7 +1069,7 @@ namespace WELRITO.ParamControls
 			ComplexLinkService.Instance.TryAppliedLink(CurrentTemplate, complexArgs);
 			int count = selectedRow.Count();
 			SpecialResult specialResult =
-					CheckManage.CheckCanAdd(CurrentTemplate, CurrentTableParam, count, CheckType.Add, CurrentTableParam.BlockID);
+					CheckManage.CheckCanAdd(CurrentTemplate, CurrentTableParam, count, CheckType.CanAdd, CurrentTableParam.BlockID);
 			if (!specialResult.IsSucesses)
 			{
 				AutoCloseWindow.ShowDialog(specialResult.Msg, 100, 300);

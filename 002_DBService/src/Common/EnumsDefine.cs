@@ -771,7 +771,11 @@ namespace DBService.Common
             /// XmlMenu模块
             /// </summary>
             [Display("XmlMenu基本类型")]
-            XmlMenuBasic
+            XmlMenuBasic,
+            // the names the parameter editor (045) uses
+            Table2D = TwoDimen, HorizonTable = OneDimen,
+            // with no counterpart above
+            VerticalTable = 100, IntegratedTable = 101,
         }
 
         /// <summary>

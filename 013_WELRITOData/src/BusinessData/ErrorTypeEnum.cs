@@ -16,7 +16,12 @@ namespace WELRITO.Data.BusinessData
         Exist = 3,
         OverLength = 4,
         UnknowError = 5,
-        ValueError = 6
+        ValueError = 6,
+        // the names the parameter editor (045) uses
+        Normal = Succeed, None = Succeed, Correct = Succeed, NoError = Succeed, Null = CannotEmpty, Empty = CannotEmpty, EmptyError = CannotEmpty,
+        ErrorRange = OverMax, Range = OverMax, DuplicatedName = Exist, OtherError = UnknowError, ErrorValue = ValueError, ValueTypeError = ValueError,
+        // with no counterpart above
+        SettingValueLower = 100, FormatError, Regex, ErrorIncrease, CountSumHigher
     }
 
     /// <summary>

@@ -14,7 +14,10 @@ namespace WELRITO.Data.BusinessData
         LORBENO = 3,
         RVM = 4,
         PDC = 5,
-        PT3X = 6
+        PT3X = 6,
+        // the names the parameter editor (045) uses
+        // with no counterpart above (the editor's defaults before the template's type is parsed)
+        TV = 100, apx800pm = 101,
     }
 
     /// <summary>

@@ -14,5 +14,9 @@ namespace WELRITO.Data.BusinessData
         /// 用户创建模板只可增加AP的操作
         /// </summary>
         AP,//Access Priority
+        // the names the parameter editor (045) uses
+        ALL = All,
+        // with no counterpart above
+        TECHNICAL_PERMISSION = 100, CUSTOMER_PERMISSION = 101,
     }
 }

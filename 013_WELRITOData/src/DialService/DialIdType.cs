@@ -19,7 +19,11 @@ namespace WELRITO.Data.DialService
         /// NoneGroup and None take the top byte values, 254 and 255, apart from 0 to 9.
         /// </summary>
         NoneGroup = 254,        //---> NoneGroup
-        None = 255,             //---> None                       
+        None = 255,             //---> None
+        // the names the parameter editor (045) uses
+        SingleCall = Private, GroupCall = Group, WholeCall = NormalAll,
+        // with no counterpart above
+        SPCCSingleCall = 100, NotSupported, Normal, Fixed, Temporary, Special, Imsi, VbsGid,
     }
     
 }

@@ -66,7 +66,7 @@ namespace WELRITO.ParamControls.Extentions
             }
             else
             {
-                string valueName = LanguageSetting.CurrentLanguage == Language.English ? paramBase.AliasEn : paramBase.AliasCn;
+                string valueName = LanguageSetting.CurrentLanguage != Language.CN ? paramBase.AliasEn : paramBase.AliasCn;
                 string caption = LanguagePackage.FindKey("PromptMessage");
                 CMessageBox.Show(string.Format("{0}{1}", valueName, LanguagePackage.FindKey("OverMax")), caption, CMessageBoxImage.Error, false, false);
                 ramValue = AdjustDialData(paramBase, dialBase, defaultData);

@@ -1,3 +1,4 @@
+using LanguageType = XMLStudio.DBService.DAL.Entities.LanguageType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -464,7 +465,7 @@ namespace WELRITO.ParamControls.ViewModels
             if (rowItemParam != null)
             {
                 result = ComplexLinkService.Instance.TryAppliedLink(CurrentTemplate, new RowValueChangedArgs(rowItemParam, appliedParamBase.Id, args.ChangedValue,
-                    this._currentTableParam, false, RowValueChangedOperate.Normal));
+                    this._currentTableParam, false, RowValueChangedOperate.All));
             }
             else
             {

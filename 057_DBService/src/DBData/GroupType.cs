@@ -34,6 +34,10 @@ namespace DBService.DBData
 		/// </summary>
 		Param,
 		SpecialParam,
-		TitleParam
+		TitleParam,
+		// the names the parameter editor (045) uses
+		Ordinary = Basic, 一般区 = Basic, 表格区 = Table,
+		// with no counterpart above
+		dgPage = 100, gridPage, dgGroup, UiPage, Carousel, UI_LABEL, UI_VIRTUAL, GroupID, TwoDimens_Header,
 	}
 }
