@@ -1293,7 +1293,7 @@ namespace WELRITO.ParamControls
             // derived from the raw value.
             if (!param.CheckUiValue(param.UiValue))
             {
-                combobox.SelectText = ParamBaseHelper.GetDefaultUiValueByRamValue(param);
+                combobox.SelectText = WELRITO.Data.Helpers.ParamBaseHelper.GetDefaultUiValueByRamValue(param);
             }
             else
             {
@@ -1377,7 +1377,7 @@ namespace WELRITO.ParamControls
                 {
                     data.Add(ContactHelper.GetUIValueByRamValue(param, temp.Key.ToString()), temp.Value);
                 }
-                var ruleDes = ParamBaseHelper.GetParamValueRangeDescription(param).Split('-');
+                var ruleDes = WELRITO.Data.Helpers.ParamBaseHelper.GetParamValueRangeDescription(param).Split('-');
                  if (ruleDes.Length == 2)
                  {
                      ctl.MinNumber = Convert.ToInt32(int.Parse(ruleDes[0]));

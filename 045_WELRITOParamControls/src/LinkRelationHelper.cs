@@ -3,6 +3,7 @@ using DBService.DBData;
 using WELRITO.Link;
 using WELRITO.Link.Services;
 using System;
+using WELRITO.ParamControls.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -1,3 +1,4 @@
+using WELRITO.Special;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Archives;

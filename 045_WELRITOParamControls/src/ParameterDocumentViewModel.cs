@@ -88,13 +88,13 @@ namespace WELRITO.ParamControls
             // Cleared rather than skipped, so a previous parameter's default is not left showing.
             if (paramBase.HadDefaultValue)
             {
-                this.CurrentParamDoc.ParamDefaultValue = paramBase.GetDefaultUiValueByRamValue();
+                this.CurrentParamDoc.ParamDefaultValue = WELRITO.Data.Helpers.ParamBaseHelper.GetDefaultUiValueByRamValue(paramBase);
             }
             else
             {
                 this.CurrentParamDoc.ParamDefaultValue = string.Empty;
             }
-            CurrentParamDoc.ParamValueRange = paramBase.GetParamValueRangeDescription();
+            CurrentParamDoc.ParamValueRange = WELRITO.Data.Helpers.ParamBaseHelper.GetParamValueRangeDescription(paramBase);
         }
 
         private void SetLorbenoParamDoc(ParamBase paramBase)
@@ -154,14 +154,14 @@ namespace WELRITO.ParamControls
                 }
                 else
                 {
-                    this.CurrentParamDoc.ParamDefaultValue = paramBase.GetDefaultUiValueByRamValue();
+                    this.CurrentParamDoc.ParamDefaultValue = WELRITO.Data.Helpers.ParamBaseHelper.GetDefaultUiValueByRamValue(paramBase);
                 }
             }
             else
             {
                 this.CurrentParamDoc.ParamDefaultValue = string.Empty;
             }
-            CurrentParamDoc.ParamValueRange = paramBase.GetParamValueRangeDescription();
+            CurrentParamDoc.ParamValueRange = WELRITO.Data.Helpers.ParamBaseHelper.GetParamValueRangeDescription(paramBase);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using CommonBase;
+using CommonBase;
 using DotNet.Language;
 using DotNet.Log4Net;
 using WELRITO.ComplexRule;

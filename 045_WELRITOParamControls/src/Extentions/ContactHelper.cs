@@ -28,7 +28,7 @@ namespace WELRITO.ParamControls.Extentions
                 string number = string.Empty;
                 // A non-negative code from CalcDialId means success; number then holds the UI
                 // form.
-                if (dialBase.CalcDialId(RamValue, paramBase.DialIdType, paramBase.Id.ParamIsTrunkParam(), ref number) >= 0)
+                if (dialBase.CalcDialId(RamValue, paramBase.DialIdType, WELRITO.Data.Helpers.ParamBaseHelper.ParamIsTrunkParam(paramBase.Id), ref number) >= 0)
                 {
                     temp = number;
                 }
@@ -90,7 +90,7 @@ namespace WELRITO.ParamControls.Extentions
             }
             
             string paramValue = string.Empty;
-            int code = dialBase.CalcAirId(UIValue, paramBase.DialIdType, paramBase.Id.ParamIsTrunkParam(), ref paramValue, paramBase.IsCustomizedPhoneDial);
+            int code = dialBase.CalcAirId(UIValue, paramBase.DialIdType, WELRITO.Data.Helpers.ParamBaseHelper.ParamIsTrunkParam(paramBase.Id), ref paramValue, paramBase.IsCustomizedPhoneDial);
             // NotSupported is tested before the code, so its input is returned as typed even when
             // CalcAirId failed.
             if (paramBase.DialIdType == DialIdType.NotSupported)
@@ -205,7 +205,7 @@ namespace WELRITO.ParamControls.Extentions
             string ramValue = "";
             string number = string.Empty;
             // Only the code is used here; number is not read.
-            int code = dialBase.CalcAirId(defaultData, paramBase.DialIdType, paramBase.Id.ParamIsTrunkParam(), ref number, paramBase.IsCustomizedPhoneDial);
+            int code = dialBase.CalcAirId(defaultData, paramBase.DialIdType, WELRITO.Data.Helpers.ParamBaseHelper.ParamIsTrunkParam(paramBase.Id), ref number, paramBase.IsCustomizedPhoneDial);
             if (code == 0)
             {
                 ramValue = defaultData;

@@ -6,14 +6,14 @@ using System.Windows.Controls;
 
 namespace WELRITO.ParamControls.Helpers
 {
-    public class ViewHelper
+    public static class ViewHelper
     {
         /// <summary>
         /// Depth-first search for the first descendant of type T with the given name. A null or
         /// empty name matches any T. A matching child is returned before its own subtree is
         /// searched. Returns null if nothing matches.
         /// </summary>
-        public static T GetChildObject<T>(DependencyObject obj, string name) where T : FrameworkElement
+        public static T GetChildObject<T>(this DependencyObject obj, string name = null) where T : FrameworkElement
         {
             DependencyObject child = null;
             T grandChild = null;
@@ -42,7 +42,7 @@ namespace WELRITO.ParamControls.Helpers
         /// Starts at the parent, so obj itself is never returned. With a null or empty name, the
         /// nearest ancestor of type T is returned.
         /// </summary>
-        public static T GetParentObject<T>(DependencyObject obj, string name) where T : FrameworkElement
+        public static T GetParentObject<T>(this DependencyObject obj, string name = null) where T : FrameworkElement
         {
             DependencyObject parent = VisualTreeHelper.GetParent(obj);
             while (parent != null)
@@ -138,6 +138,36 @@ namespace WELRITO.ParamControls.Helpers
             }
 
             return grandChild;
+        }
+            /// <summary>
+        /// Every descendant of type T that the predicate accepts, searched through the whole subtree.
+        /// </summary>
+        public static List<T> FindVisualChilds<T>(this DependencyObject obj, Predicate<T> match) where T : DependencyObject
+        {
+            List<T> result = new List<T>();
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(obj, i);
+                if (child is T && match((T)child))
+                {
+                    result.Add((T)child);
+                }
+                result.AddRange(FindVisualChilds(child, match));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The nearest ancestor of type T that the predicate accepts, or null.
+        /// </summary>
+        public static T GetFatherContorl<T>(this DependencyObject obj, Predicate<T> match) where T : DependencyObject
+        {
+            DependencyObject parent = VisualTreeHelper.GetParent(obj);
+            while (parent != null && !(parent is T && match((T)parent)))
+            {
+                parent = VisualTreeHelper.GetParent(parent);
+            }
+            return parent as T;
         }
     }
 }

@@ -664,7 +664,7 @@ namespace WELRITO.ParamControls.ViewModels
             }
             if (paramBase == null)
             {
-                MutyComboBox ctl = originalSource.FindParentControl<MutyComboBox>();
+                MutyComboBox ctl = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<MutyComboBox>(originalSource);
                 if (ctl != null)
                 {
                     paramBase = ctl.Tag as ParamBase;
@@ -672,7 +672,7 @@ namespace WELRITO.ParamControls.ViewModels
             }
             if (paramBase == null)
             {
-                AutoFillTextBox ctl = originalSource.FindParentControl<AutoFillTextBox>();
+                AutoFillTextBox ctl = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<AutoFillTextBox>(originalSource);
                 if (ctl != null)
                 {
                     paramBase = ctl.Tag as ParamBase;
