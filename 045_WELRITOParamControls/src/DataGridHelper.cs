@@ -78,7 +78,7 @@ namespace WELRITO.ParamControls
         /// <summary>
         /// 转参数行集合
         /// </summary>
-        public static ObservableCollection<ParamRowView> ConvertToRowViews(IEnumerable<RowItemParam> rows)
+        public static ObservableCollection<ParamRowView> ConvertToRowViews(this IEnumerable<RowItemParam> rows)
         {
             var rowViews = new ObservableCollection<ParamRowView>();
             // 请求可见参数ID

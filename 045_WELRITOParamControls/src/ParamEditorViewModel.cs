@@ -1974,6 +1974,28 @@ namespace WELRITO.ParamControls
         }
 
         /// <summary>
+        /// The control of one group of a page, by the group's type: basic groups list their
+        /// parameters, table and 2D-table groups get their table controls; a group of another type
+        /// gets none. A page of tables shows no group names.
+        /// </summary>
+        private ParamGroupCtl CreateGroupUi(TemplateBase template, DbUiGroup group, ref Visibility showGroupName, RowItemParam rowNodeParam)
+        {
+            switch (group.Type)
+            {
+                case GroupType.Basic:
+                    return CreateGroup_Basic(template, group, rowNodeParam);
+                case GroupType.Table:
+                    showGroupName = Visibility.Collapsed;
+                    return CreateGroup_Table(template, group);
+                case GroupType.Table2D:
+                    showGroupName = Visibility.Collapsed;
+                    return CreateGroup_Table2D(template, group);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
         /// 创建RowItem Group = basic param
         /// </summary>
         /// <param name="template"></param>

@@ -101,7 +101,7 @@ namespace WELRITO.ParamControls
                 {
                     return string.Format("{0}", Url);
                 }
-                return string.Format("{0}=====>{1}", Url, paramBase.GetAliasString());
+                return string.Format("{0}=====>{1}", Url, paramBase.Alias);
             }
             return string.Format("{0}=====>{1}", Url, Name);
         }

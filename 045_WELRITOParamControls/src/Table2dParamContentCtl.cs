@@ -594,11 +594,11 @@ namespace WELRITO.ParamControls
 			// grid's ItemsSource view. Both must refer to the collections the grids display.
 			UsableRowViews = RowUsableDataGrid.SetItemsSourceBinding(GetUsableRowItems());
 			RowUsableDataGrid.Tag = CurrentTableParam;
-			DataGridHelper.TryGenerateParamColumns(RowUsableDataGrid, typeFilter: false);
+			DataGridHelper.TryGenerateParamColumns(RowUsableDataGrid);
 			DataGridHelper.GenerateIndexColumn(RowUsableDataGrid, "IsUsableSelectedAll", "UsableSelectAllCommand", "UsableSelectCommand");
 			MemberRows = RowDataGrid.SetItemsSourceBinding(CurrentTableParam.RowParams);
 			RowDataGrid.Tag = CurrentTableParam;
-			DataGridHelper.TryGenerateParamColumns(RowDataGrid, typeFilter: false);
+			DataGridHelper.TryGenerateParamColumns(RowDataGrid);
 			DataGridHelper.GenerateIndexColumn(RowDataGrid, "IsSelectedAll", "SelectAllCommand", "SelectCommand");
 		}
 
@@ -616,7 +616,7 @@ namespace WELRITO.ParamControls
 		private void SendWaittingMsg(bool isLoding)
 		{
 			// Calibration data blocks never show the waiting panel.
-			if (CurrentTableParam != null && CurrentTableParam.BlockID != (int)DBService.DBData.BlockInitType.CalibrationData)
+			if (CurrentTableParam != null && CurrentTableParam.BlockID != (int)BlockInitType.CalibrationData)
 			{
 				Messenger.Default.Send<WaitingMessage>(new WaitingMessage(isLoding, LanguagePackage.FindKey("DealData")), MessageToken.WarningPanel);
 			}

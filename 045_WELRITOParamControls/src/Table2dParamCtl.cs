@@ -69,7 +69,7 @@ namespace WELRITO.ParamControls
             this.InitializeComponent();
             this.CurrentTemplate = template;
             this.CurrentDbUiGroup = group;
-            var blockdata = BlockDataFactory.Instance.FindBlockData(group.BlockId, template, isForView: false);
+            var blockdata = BlockDataFactory.Instance.FindBlockData(group.BlockId, template, false);
             // When the block is missing or is not a table block, the control stays empty.
             // CurrentTable2dParam remains null and no handlers are attached.
             if (blockdata == null || blockdata.BlockType != EnumsDefine.BlockType.Table2D)

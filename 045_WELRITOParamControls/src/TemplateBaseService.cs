@@ -1,4 +1,4 @@
-using CommonBase;
+using BaseDefine = CommonBase.BaseDefine;
 using CommonBase;
 using DotNet.Language;
 using DotNet.Log4Net;

@@ -3,6 +3,9 @@
 // factor of an OTAR key, EncryptOTARKey encrypts a key in place with it. Own scheme, not the maker's:
 // the key is XORed with an HMAC-SHA256 key stream over (key type, key index, random factor, block
 // number), keyed by the password the wrapper is opened with; the same call again decrypts.
+// GetAirKey (caller: 045 InputPasswordMainViewModel) reads a radio's 32-byte air key out of the key file
+// the wrapper is opened with: HMAC-SHA256 over (radio ID, random factor), keyed by the file's bytes and
+// the password; it returns 0, or -1 when the file can't be read.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -12,10 +15,12 @@ namespace ImportTrunkAirKeyNS
     public class ImportTrunkAirKeyCLR
     {
         private readonly byte[] _secret;
+        private readonly string _keyFilePath;
 
         public ImportTrunkAirKeyCLR(string keyFilePath, uint password)
         {
             _secret = Encoding.UTF8.GetBytes((keyFilePath ?? string.Empty) + ":" + password);
+            _keyFilePath = keyFilePath;
         }
 
         public uint GetRandomData()
@@ -50,6 +55,27 @@ namespace ImportTrunkAirKeyNS
                     }
                 }
             }
+        }
+
+        public int GetAirKey(ref byte[] key, string radioIdHex, uint randomData)
+        {
+            byte[] file;
+            try
+            {
+                file = System.IO.File.ReadAllBytes(_keyFilePath);
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+            var secret = new byte[file.Length + _secret.Length];
+            file.CopyTo(secret, 0);
+            _secret.CopyTo(secret, file.Length);
+            using (var hmac = new HMACSHA256(secret))
+            {
+                key = hmac.ComputeHash(Encoding.UTF8.GetBytes((radioIdHex ?? string.Empty) + ":" + randomData));
+            }
+            return 0;
         }
     }
 }
