@@ -32,6 +32,28 @@ namespace WELRITO.ParamControls.ViewModels
     /// </summary>
     public class UpdateTableParamViewModel : ViewModelBase
     {
+        /// <summary>
+        /// The S35 blocks the channel check reads, with the ids the add dialog (CustomAddEditViewModel)
+        /// and the zone rules of 056 use: the channel table 1, the 2777 mapping table 4, the zone
+        /// 2D table 7.
+        /// </summary>
+        private enum BlockType
+        {
+            CHANNEL_TABLE = 1,
+            MAPPING_2777 = 4,
+            ZONE_TABLE = 7,
+        }
+
+        /// <summary>
+        /// CHType is the zone type the zone rules of 056 read (6908). The id of the zone row's
+        /// channel reference stands nowhere in this tree: CHReference takes an id no parameter uses.
+        /// </summary>
+        private enum ParamIDs
+        {
+            CHType = 6908,
+            CHReference = -1,
+        }
+
         #region Fields
 
         private bool _isBusy;
