@@ -1,3 +1,4 @@
+using LanguageTypeEnum = DBService.Common.EnumsDefine.LanguageType;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -10,33 +11,33 @@ using System.Windows.Media;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
-using WELRITO.Data.Language.Extentions;
 using WELRITO.Controls;
 using WELRITO.Data.Helpers;
 using WELRITO.ParamControls.Extentions;
-using WELRITO.ParamControls.Extentions.OtherParam;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
 using WELRITO.ParamControls.OTAR;
-using WELRITO.ParamControls.Converts;
 using Microsoft.Win32;
 using WELRITO.Data.DialService;
 using System.Text.RegularExpressions;
 using DotNet.Language;
 using LogBuilder = DotNet.Log4Net.LogBuilder;
 using ItemsControl = System.Windows.Controls.ItemsControl;
-using WELRITO.Controls.DialingInput;
 using WELRITO.MessageManager;
 using System.Windows.Input;
 using WELRITO.Controls.Control.DiaInput;
 using WELRITO.Controls.Control.IPBox;
-using WELRITO.ParamControls.Common;
 using WELRITO.Framework.Common;
 
 namespace WELRITO.ParamControls
 {
     public class DataUnitControlFactory
     {
+        /// <summary>
+        /// The Tag a parameter carries while its value is copied from the receive to the transmit frequency.
+        /// </summary>
+        private const string COPY_VALUE = "COPY_VALUE";
+
         /// <summary>
         /// The instance is created lazily under a lock, with a second null check inside so two
         /// threads arriving together still build only one factory.
@@ -442,7 +443,7 @@ namespace WELRITO.ParamControls
             }
             // A confirmed dialog writes both the param and the control text directly, because the
             // value does not pass through the control's own input.
-            var passwordResult = PassWordBoxHelper.Show(param.Alias);
+            var passwordResult = PassWordBoxHelper.Show(param.Alias, PopWinFun.EditTPD);
             if (passwordResult.passWordResult == PassWordResult.OK)
             {
                 param.Value = passwordResult.userInputePwd;
@@ -1297,7 +1298,7 @@ namespace WELRITO.ParamControls
             // derived from the raw value.
             if (!param.CheckUiValue(param.UiValue))
             {
-                combobox.SelectText = ParamBaseHelper.GetDefaultUiValueByRamValue(param);
+                combobox.SelectText = WELRITO.Data.Helpers.ParamBaseHelper.GetDefaultUiValueByRamValue(param);
             }
             else
             {
@@ -1381,7 +1382,7 @@ namespace WELRITO.ParamControls
                 {
                     data.Add(ContactHelper.GetUIValueByRamValue(param, temp.Key.ToString()), temp.Value);
                 }
-                var ruleDes = ParamBaseHelper.GetParamValueRangeDescription(param).Split('-');
+                var ruleDes = WELRITO.Data.Helpers.ParamBaseHelper.GetParamValueRangeDescription(param).Split('-');
                  if (ruleDes.Length == 2)
                  {
                      ctl.MinNumber = Convert.ToInt32(int.Parse(ruleDes[0]));
@@ -1780,7 +1781,7 @@ namespace WELRITO.ParamControls
                 doubleUpDown.IsShowCopy = true;
                 doubleUpDown.CopyRxToTxFrequency += (o, text) =>
                 {
-                    (o as ParamBase).Tag = ParamBase.COPY_VALUE;//锁定写开关量
+                    (o as ParamBase).Tag = COPY_VALUE;//锁定写开关量
                     (o as ParamBase).UiValue = (string)text;
                 };
             }

@@ -1,8 +1,8 @@
+using WELRITO.Special;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Archives;
 using WELRITO.Config;
-using WELRITO.ConfigHandler;
 using WELRITO.Controls;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
@@ -38,12 +38,9 @@ using ComplexRule = WELRITO.ComplexRule;
 using WELRITO.ParamControls.Extentions;
 using CommonBase.BaseDefine;
 using CbLink = WELRITO.Link.Services;
-using CommonBase.BaseDefine.ComplexRule;
-using WELRITO.Service.Services;
 using WELRITO.Service;
 using DBService.DBData;
 using System.Windows.Threading;
-using WELRITO.ParamControls.ViewModels.Products.Base;
 using System.Windows.Media.Animation;
 
 namespace WELRITO.ParamControls
@@ -1973,6 +1970,28 @@ namespace WELRITO.ParamControls
                 {
                     return false;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The control of one group of a page, by the group's type: basic groups list their
+        /// parameters, table and 2D-table groups get their table controls; a group of another type
+        /// gets none. A page of tables shows no group names.
+        /// </summary>
+        private ParamGroupCtl CreateGroupUi(TemplateBase template, DbUiGroup group, ref Visibility showGroupName, RowItemParam rowNodeParam)
+        {
+            switch (group.Type)
+            {
+                case GroupType.Basic:
+                    return CreateGroup_Basic(template, group, rowNodeParam);
+                case GroupType.Table:
+                    showGroupName = Visibility.Collapsed;
+                    return CreateGroup_Table(template, group);
+                case GroupType.Table2D:
+                    showGroupName = Visibility.Collapsed;
+                    return CreateGroup_Table2D(template, group);
+                default:
+                    return null;
             }
         }
 

@@ -4,7 +4,6 @@ using WELRITO.Data.Language;
 using WELRITO.Data.ParamDocument;
 using WELRITO.DataManager;
 using WELRITO.Data.Helpers;
-using WELRITO.DataManager.ModelNumber;
 
 namespace WELRITO.ParamControls
 {
@@ -89,13 +88,13 @@ namespace WELRITO.ParamControls
             // Cleared rather than skipped, so a previous parameter's default is not left showing.
             if (paramBase.HadDefaultValue)
             {
-                this.CurrentParamDoc.ParamDefaultValue = paramBase.GetDefaultUiValueByRamValue();
+                this.CurrentParamDoc.ParamDefaultValue = WELRITO.Data.Helpers.ParamBaseHelper.GetDefaultUiValueByRamValue(paramBase);
             }
             else
             {
                 this.CurrentParamDoc.ParamDefaultValue = string.Empty;
             }
-            CurrentParamDoc.ParamValueRange = paramBase.GetParamValueRangeDescription();
+            CurrentParamDoc.ParamValueRange = WELRITO.Data.Helpers.ParamBaseHelper.GetParamValueRangeDescription(paramBase);
         }
 
         private void SetLorbenoParamDoc(ParamBase paramBase)
@@ -155,14 +154,14 @@ namespace WELRITO.ParamControls
                 }
                 else
                 {
-                    this.CurrentParamDoc.ParamDefaultValue = paramBase.GetDefaultUiValueByRamValue();
+                    this.CurrentParamDoc.ParamDefaultValue = WELRITO.Data.Helpers.ParamBaseHelper.GetDefaultUiValueByRamValue(paramBase);
                 }
             }
             else
             {
                 this.CurrentParamDoc.ParamDefaultValue = string.Empty;
             }
-            CurrentParamDoc.ParamValueRange = paramBase.GetParamValueRangeDescription();
+            CurrentParamDoc.ParamValueRange = WELRITO.Data.Helpers.ParamBaseHelper.GetParamValueRangeDescription(paramBase);
         }
 
         /// <summary>

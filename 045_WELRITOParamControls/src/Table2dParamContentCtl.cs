@@ -2,7 +2,6 @@ using CommonBase.BaseDefine;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.Archives;
-using WELRITO.Archives.DataView;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.Controls;
@@ -10,7 +9,6 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using WELRITO.MessageManager;
-using WELRITO.ParamControls.Uipage.BaseParam;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -596,11 +594,11 @@ namespace WELRITO.ParamControls
 			// grid's ItemsSource view. Both must refer to the collections the grids display.
 			UsableRowViews = RowUsableDataGrid.SetItemsSourceBinding(GetUsableRowItems());
 			RowUsableDataGrid.Tag = CurrentTableParam;
-			DataGridHelper.TryGenerateParamColumns(RowUsableDataGrid, typeFilter: false);
+			DataGridHelper.TryGenerateParamColumns(RowUsableDataGrid);
 			DataGridHelper.GenerateIndexColumn(RowUsableDataGrid, "IsUsableSelectedAll", "UsableSelectAllCommand", "UsableSelectCommand");
 			MemberRows = RowDataGrid.SetItemsSourceBinding(CurrentTableParam.RowParams);
 			RowDataGrid.Tag = CurrentTableParam;
-			DataGridHelper.TryGenerateParamColumns(RowDataGrid, typeFilter: false);
+			DataGridHelper.TryGenerateParamColumns(RowDataGrid);
 			DataGridHelper.GenerateIndexColumn(RowDataGrid, "IsSelectedAll", "SelectAllCommand", "SelectCommand");
 		}
 
@@ -618,7 +616,7 @@ namespace WELRITO.ParamControls
 		private void SendWaittingMsg(bool isLoding)
 		{
 			// Calibration data blocks never show the waiting panel.
-			if (CurrentTableParam != null && CurrentTableParam.BlockID != (int)DBService.DBData.BlockInitType.CalibrationData)
+			if (CurrentTableParam != null && CurrentTableParam.BlockID != (int)BlockInitType.CalibrationData)
 			{
 				Messenger.Default.Send<WaitingMessage>(new WaitingMessage(isLoding, LanguagePackage.FindKey("DealData")), MessageToken.WarningPanel);
 			}

@@ -69,10 +69,10 @@ namespace WELRITO.ParamControls
             this.InitializeComponent();
             this.CurrentTemplate = template;
             this.CurrentDbUiGroup = group;
-            var blockdata = BlockDataFactory.Instance.FindBlockData(group.BlockId, template, isForView: false);
+            var blockdata = BlockDataFactory.Instance.FindBlockData(group.BlockId, template, false);
             // When the block is missing or is not a table block, the control stays empty.
             // CurrentTable2dParam remains null and no handlers are attached.
-            if (blockdata == null || blockdata.BlockType != BlockType.TableParams)
+            if (blockdata == null || blockdata.BlockType != EnumsDefine.BlockType.Table2D)
             {
                 return;
             }
@@ -362,7 +362,7 @@ namespace WELRITO.ParamControls
                 {
                     // dynamic lookup. Any failure (no TreeView, no selection, no Name member) is
                     // swallowed, and paramsName stays empty.
-                    dynamic item = window.FindChildControl<TreeView>().SelectedItem;
+                    dynamic item = WELRITO.Controls.Helpers.VisualTreeFindElementHelper.FindChildControl<TreeView>(window).SelectedItem;
                     paramsName = item.Name.ToString();
                 }
                 catch

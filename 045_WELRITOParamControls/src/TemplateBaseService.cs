@@ -1,3 +1,4 @@
+using BaseDefine = CommonBase.BaseDefine;
 using CommonBase;
 using DotNet.Language;
 using DotNet.Log4Net;

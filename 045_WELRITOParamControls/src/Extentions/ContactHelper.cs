@@ -28,7 +28,7 @@ namespace WELRITO.ParamControls.Extentions
                 string number = string.Empty;
                 // A non-negative code from CalcDialId means success; number then holds the UI
                 // form.
-                if (dialBase.CalcDialId(RamValue, paramBase.DialIdType, paramBase.Id.ParamIsTrunkParam(), ref number) >= 0)
+                if (dialBase.CalcDialId(RamValue, paramBase.DialIdType, WELRITO.Data.Helpers.ParamBaseHelper.ParamIsTrunkParam(paramBase.Id), ref number) >= 0)
                 {
                     temp = number;
                 }
@@ -66,7 +66,7 @@ namespace WELRITO.ParamControls.Extentions
             }
             else
             {
-                string valueName = LanguageSetting.CurrentLanguage == Language.English ? paramBase.AliasEn : paramBase.AliasCn;
+                string valueName = LanguageSetting.CurrentLanguage != Language.CN ? paramBase.AliasEn : paramBase.AliasCn;
                 string caption = LanguagePackage.FindKey("PromptMessage");
                 CMessageBox.Show(string.Format("{0}{1}", valueName, LanguagePackage.FindKey("OverMax")), caption, CMessageBoxImage.Error, false, false);
                 ramValue = AdjustDialData(paramBase, dialBase, defaultData);
@@ -90,7 +90,7 @@ namespace WELRITO.ParamControls.Extentions
             }
             
             string paramValue = string.Empty;
-            int code = dialBase.CalcAirId(UIValue, paramBase.DialIdType, paramBase.Id.ParamIsTrunkParam(), ref paramValue, paramBase.IsCustomizedPhoneDial);
+            int code = dialBase.CalcAirId(UIValue, paramBase.DialIdType, WELRITO.Data.Helpers.ParamBaseHelper.ParamIsTrunkParam(paramBase.Id), ref paramValue, paramBase.IsCustomizedPhoneDial);
             // NotSupported is tested before the code, so its input is returned as typed even when
             // CalcAirId failed.
             if (paramBase.DialIdType == DialIdType.NotSupported)
@@ -205,7 +205,7 @@ namespace WELRITO.ParamControls.Extentions
             string ramValue = "";
             string number = string.Empty;
             // Only the code is used here; number is not read.
-            int code = dialBase.CalcAirId(defaultData, paramBase.DialIdType, paramBase.Id.ParamIsTrunkParam(), ref number, paramBase.IsCustomizedPhoneDial);
+            int code = dialBase.CalcAirId(defaultData, paramBase.DialIdType, WELRITO.Data.Helpers.ParamBaseHelper.ParamIsTrunkParam(paramBase.Id), ref number, paramBase.IsCustomizedPhoneDial);
             if (code == 0)
             {
                 ramValue = defaultData;

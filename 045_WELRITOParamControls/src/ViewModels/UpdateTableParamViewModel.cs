@@ -1,3 +1,4 @@
+using LanguageType = XMLStudio.DBService.DAL.Entities.LanguageType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,12 +8,10 @@ using System.Windows.Input;
 using CommonBase.BaseDefine;
 using DBService.DBData;
 using DotNet.Language;
-using WELRITO.Archives.Serialize;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.Controls;
 using WELRITO.Controls.Helpers;
-using WELRITO.Controls.ViewModels;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.DataManager;
@@ -33,6 +32,28 @@ namespace WELRITO.ParamControls.ViewModels
     /// </summary>
     public class UpdateTableParamViewModel : ViewModelBase
     {
+        /// <summary>
+        /// The S35 blocks the channel check reads, with the ids the add dialog (CustomAddEditViewModel)
+        /// and the zone rules of 056 use: the channel table 1, the 2777 mapping table 4, the zone
+        /// 2D table 7.
+        /// </summary>
+        private enum BlockType
+        {
+            CHANNEL_TABLE = 1,
+            MAPPING_2777 = 4,
+            ZONE_TABLE = 7,
+        }
+
+        /// <summary>
+        /// CHType is the zone type the zone rules of 056 read (6908). The id of the zone row's
+        /// channel reference stands nowhere in this tree: CHReference takes an id no parameter uses.
+        /// </summary>
+        private enum ParamIDs
+        {
+            CHType = 6908,
+            CHReference = -1,
+        }
+
         #region Fields
 
         private bool _isBusy;
@@ -466,7 +487,7 @@ namespace WELRITO.ParamControls.ViewModels
             if (rowItemParam != null)
             {
                 result = ComplexLinkService.Instance.TryAppliedLink(CurrentTemplate, new RowValueChangedArgs(rowItemParam, appliedParamBase.Id, args.ChangedValue,
-                    this._currentTableParam, false, RowValueChangedOperate.Normal));
+                    this._currentTableParam, false, RowValueChangedOperate.All));
             }
             else
             {
@@ -665,7 +686,7 @@ namespace WELRITO.ParamControls.ViewModels
             }
             if (paramBase == null)
             {
-                MutyComboBox ctl = originalSource.FindParentControl<MutyComboBox>();
+                MutyComboBox ctl = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<MutyComboBox>(originalSource);
                 if (ctl != null)
                 {
                     paramBase = ctl.Tag as ParamBase;
@@ -673,7 +694,7 @@ namespace WELRITO.ParamControls.ViewModels
             }
             if (paramBase == null)
             {
-                AutoFillTextBox ctl = originalSource.FindParentControl<AutoFillTextBox>();
+                AutoFillTextBox ctl = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<AutoFillTextBox>(originalSource);
                 if (ctl != null)
                 {
                     paramBase = ctl.Tag as ParamBase;
