@@ -8,10 +8,11 @@ using DBService.Common;
 using DotNet.Utility;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Helpers;
-using DBService.Common.EnumsDefine;
+using static DBService.Common.EnumsDefine;
 using WELRITO.Link.Models;
 using WELRITO.Link.Services;
 using WELRITO.NRMInterface;
+using AppliedParamChangesEventArgs = WELRITO.NRMInterface.AppliedParamChangesEventArgs;
 
 namespace WELRITO.NRMService
 {
@@ -367,7 +368,7 @@ namespace WELRITO.NRMService
         /// </summary>
         private static ParamBase ApplyLinkRelationRuleToParam(LinkRelationType relationType, LinkRelationRule rule, ParamBase param)
         {
-            if (relationType == LinkRelationType.NormalLink)
+            if (relationType == LinkRelationType.Normal)
             {
                 return ApplyNormalLinkRelationRuleToParam(rule, param);
             }
@@ -385,7 +386,7 @@ namespace WELRITO.NRMService
         {
             // A Result that is not "true" or "false" (case-insensitive) is ignored and the flag
             // keeps its value.
-            if (rule.Type == LinkResultType.Visiable)
+            if (rule.Type == LinkResultType.IsVisible)
             {
                 bool visiable;
                 if (bool.TryParse(rule.Result, out visiable))
@@ -395,7 +396,7 @@ namespace WELRITO.NRMService
                 return param;
             }
 
-            if (rule.Type == LinkResultType.Enable)
+            if (rule.Type == LinkResultType.IsEnable)
             {
                 bool enable;
                 if (bool.TryParse(rule.Result, out enable))
@@ -405,13 +406,13 @@ namespace WELRITO.NRMService
                 return param;
             }
 
-            if (rule.Type == LinkResultType.KeyInValueResult)
+            if (rule.Type == LinkResultType.PointValue)
             {
                 param.SetRamValue(rule.Result);
                 return param;
             }
 
-            if (rule.Type == LinkResultType.EnumValueResult)
+            if (rule.Type == LinkResultType.RangeValue)
             {
                 // Choice lists are read from ResultCn only under the zh-CN language; every other
                 // language reads Result. Both ASCII and full-width semicolons act as separators,
@@ -440,7 +441,7 @@ namespace WELRITO.NRMService
         {
             // Only the child id is parsed and validated, and a parse failure is logged; the param
             // is returned unchanged on either path.
-            if (rule.Type == LinkResultType.UnionChildData)
+            if (rule.Type == LinkResultType.PointValue)
             {
                 int tag = 0;
                 if (!int.TryParse(rule.Result, out tag))

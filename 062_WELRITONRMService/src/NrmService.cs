@@ -16,7 +16,6 @@ using WELRITO.Framework.Common;
 using WELRITO.Framework.Helpers;
 using WELRITO.Framework.Interfaces;
 using WELRITO.NRMInterface;
-using WELRITO.NRMInterface.ComplexRule;
 using WELRITO.NRMInterface.OTAR;
 using WELRITO.NRMService.Services;
 using WELRITO.ParamControls;
@@ -195,12 +194,12 @@ namespace WELRITO.NRMService
                     LogBuilder.Logger.InfoFormat(string.Format("Start : {0}-{1}", s.GetType().Name, s.Status.ToString()));
                     s.OnStatusChanged += (object o, StarterEventArgs e) =>
                     {
-                        // Only the terminal states Succeeded and Failed advance the counter.
+                        // Only the terminal states Running and Fail advance the counter.
                         // Intermediate status changes are logged nowhere and do not count.
-                        if (e.Status == StarterStatus.Succeeded || e.Status == StarterStatus.Failed)
+                        if (e.Status == StarterStatus.Running || e.Status == StarterStatus.Fail)
                         {
                             complexStarter++;
-                            if (e.Status == StarterStatus.Failed)
+                            if (e.Status == StarterStatus.Fail)
                             {
                                 isFailed = true;
                             }
@@ -363,13 +362,13 @@ namespace WELRITO.NRMService
             string sFolder = string.Empty;
             switch (dir)
             {
-                case CpsWorkSpaceDirectory.TabletPi:
+                case CpsWorkSpaceDirectory.Plug:
                     sFolder = PlugCollector.PlugsDirectory;
                     break;
                 case CpsWorkSpaceDirectory.Config:
                     sFolder = SerializeConfig.SerializeConfigDirectory;
                     break;
-                case CpsWorkSpaceDirectory.RadioTemplate:
+                case CpsWorkSpaceDirectory.Template:
                     sFolder = FileManager.TemplateFolder;
                     break;
             }
@@ -412,7 +411,7 @@ namespace WELRITO.NRMService
             }
             // Table blocks (2D, normal and monitor) become one element for the whole table. Any
             // other block becomes one element per parameter.
-            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Table2D)
+            if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
             {
                 ParamElement pElement = CreateElement(blockData.Table2D);
                 if (pElement != null)
@@ -420,7 +419,7 @@ namespace WELRITO.NRMService
                     elements.Add(pElement);
                 }
             }
-            else if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.Table || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.MonitorTable)
+            else if (blockData.BlockType == DBService.Common.EnumsDefine.BlockType.OneDimen || blockData.BlockType == DBService.Common.EnumsDefine.BlockType.FixedOneDimen)
             {
                 ParamElement pElement = CreateElement(blockData.Table);
                 if (pElement != null)
@@ -505,7 +504,7 @@ namespace WELRITO.NRMService
             else
             {
                 ElementType = 0;
-                element = DataUnitControlFactory._Instance.CreateElement(param, ElementMode.Edit, "");
+                element = DataUnitControlFactory._Instance.CreateElement(param, ElementMode.Normal, "");
             }
 
             if (element != null)
@@ -793,9 +792,9 @@ namespace WELRITO.NRMService
                     // Numeric, scale and comment values must be non-empty and at most Len
                     // characters long. For example, with Len 3, "1234" is rejected and "123" is
                     // accepted.
-                    if (paramUiType == ParamUiType.Numeric
-                        || paramUiType == ParamUiType.Scale
-                        || paramUiType == ParamUiType.Comment)
+                    if (paramUiType == ParamUiType.UiIntType
+                        || paramUiType == ParamUiType.UiDoubleType
+                        || paramUiType == ParamUiType.UiStringType)
                     {
                         if (!errorKeyPairs.ContainsKey(paramKeyPair.Key))
                         {

@@ -23,7 +23,7 @@ namespace WELRITO.NRMService
         public virtual List<ParamBase> GetUseableBasics()
         {
             List<ParamBase> bases = GetAllBasicParams();
-            return bases.GetUsableParamList();
+            return ParamBaseHelper.GetUsableParamList(bases);
         }
         
         public virtual List<TableParam> GetUseableTableParams()
@@ -229,7 +229,7 @@ namespace WELRITO.NRMService
             List<TableParam> tables;
             List<Table2dParam> table2ds;
             List<ParamBase> basics;
-            @params.ClassifyParams(out basics, out tables, out table2ds);
+            ParamBaseHelper.ClassifyParams(@params, out basics, out tables, out table2ds);
 
             if (basics != null && basics.Count > 0)
             {
