@@ -75,7 +75,7 @@ namespace WELRITO.DataCheck
             this.TableResult = new List<TableInfo>();
             // The contact check rules read ImportRuleType only when RuleTypeIsChanged is set, so
             // this Default has no effect on them until the flag is turned on.
-            this.ImportRuleType = DialRuleType.Default;
+            this.ImportRuleType = DialRuleType.None;
             this.RuleTypeIsChanged = false;
             this.ErrorMessage = string.Empty;
         }

@@ -65,4 +65,16 @@ namespace WELRITO.DataCheck
         /// </summary>
         Mix = Params | Table | Table2D
     }
+
+    /// <summary>
+    /// The Index of a rule's parameter in its CheckParamCollection or AppendParamCollection (each counts
+    /// from 0): the conventional contact check reads the dial type as check parameter 0, the dial rule
+    /// as append parameter 0 and the contact id as append parameter 1.
+    /// </summary>
+    public enum CheckParamIndex : uint
+    {
+        SelectType = 0,
+        DialIdTypeCheckBox = 0,
+        ContactCheckId = 1
+    }
 }

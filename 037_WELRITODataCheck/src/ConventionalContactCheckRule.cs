@@ -58,7 +58,7 @@ namespace WELRITO.DataCheck
 
             int blockId = rule.BlockId;
 
-            BlockData targetDataBlock = BlockDataFactory.Instance.FindBlockData(blockid: blockId, template: template);
+            BlockData targetDataBlock = BlockDataFactory.Instance.FindBlockData(blockId: blockId, template: template);
             // Only CheckParamCollection is null-checked above. A null AppendParamCollection throws
             // here, and the exception is reported through the catch in the public ApplyCheckRule.
             int typeId = rule.CheckParamCollection.FirstOrDefault(x => x.Index == (uint)CheckParamIndex.SelectType).ParamId;
@@ -162,17 +162,17 @@ namespace WELRITO.DataCheck
             switch (dialIdTypePb.Value.AnalyzingDialIdType())
             {
                 // 设备地址
-                case DialIdType.PrivateCallNumberRange:
+                case DialIdType.Private:
                     this.DealRowData(contactIDValue, existPrivteCallRows, contactIdPb, row, contactIdColumIndex, ref result);
                     break;
 
                 // 项目标识
-                case DialIdType.GroupCallIdRange:
+                case DialIdType.Group:
                     this.DealRowData(contactIDValue, existGroupCallRows, contactIdPb, row, contactIdColumIndex, ref result);
                     break;
 
                 // ALL 不能有两个
-                case DialIdType.AllCallNumber:
+                case DialIdType.NormalAll:
                     // Only one all-call row is allowed; any later one is marked
                     // Warning_DataConflict.
                     if (existNormalAllCallRows != null && existNormalAllCallRows.Any())
@@ -413,13 +413,13 @@ namespace WELRITO.DataCheck
             {
                 // All-call and unsupported IDs get a read-only combo box; other ID types get a hex
                 // text box.
-                if (dialIdType == DialIdType.AllCallNumber || dialIdType == DialIdType.UnSupport)
+                if (dialIdType == DialIdType.NormalAll || dialIdType == DialIdType.None)
                 {
-                    contactId.SetUiType(ParamUiType.ReadOnlyComboBox);
+                    contactId.SetUiType(ParamUiType.UiStringRangesType);
                 }
                 else
                 {
-                    contactId.SetUiType(ParamUiType.HexTextBox);
+                    contactId.SetUiType(ParamUiType.UiHexStringType);
                 }
             }
         }

@@ -155,7 +155,7 @@ namespace WELRITO.DataCheck
 
             if (ruleType == DialRuleType.TwoByte)
             {
-                contactId.SetUiType(ParamUiType.HexFormat);
+                contactId.SetUiType(ParamUiType.UiHexStringType);
             }
             else
             {

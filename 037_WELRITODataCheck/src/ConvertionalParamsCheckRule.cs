@@ -92,7 +92,7 @@ namespace WELRITO.DataCheck
             radioIdPb.DialIdType = DialIdType.ExtentionHasRadioId;
             if (ruleType == DialRuleType.TwoByte)
             {
-                radioIdPb.SetUiType(ParamUiType.HexFormat);
+                radioIdPb.SetUiType(ParamUiType.UiHexStringType);
             }
             else if (ruleType == DialRuleType.ThreeByte || ruleType == DialRuleType.FourByte)
             {

@@ -114,8 +114,8 @@ namespace WELRITO.DataCheck
             // The group contact is assumed to exist and is not null-checked. It always becomes a
             // drop-down list with the ID dial id type.
             groupContactPb.DialRuleType = ruleType;
-            groupContactPb.DialIdType = DialIdType.ID;
-            groupContactPb.SetUiType(ParamUiType.DropDownList);
+            groupContactPb.DialIdType = DialIdType.Private;
+            groupContactPb.SetUiType(ParamUiType.UiStringRangesType);
             groupContactPb.SetUIValueWithoutLink(groupContactInfo.Value);
 
             //各个号叫方式的Id
@@ -147,7 +147,7 @@ namespace WELRITO.DataCheck
             // GroupAll otherwise.
             switch (importdialIdType)
             {
-                case DialIdType.ID:
+                case DialIdType.Private:
                 case DialIdType.OneBlockAll:
                     phoneNumValuePb.DialIdType = importdialIdType;
                     phoneNumPriorityPb.DialIdType = DialIdType.GroupAll;
@@ -157,11 +157,11 @@ namespace WELRITO.DataCheck
                     phoneNumPriorityPb.DialIdType = DialIdType.GroupAll;
                     break;
                 case DialIdType.GroupAll:
-                    phoneNumValuePb.DialIdType = DialIdType.ID;
+                    phoneNumValuePb.DialIdType = DialIdType.Private;
                     phoneNumPriorityPb.DialIdType = DialIdType.GroupAll;
                     break;
                 case DialIdType.All:
-                    phoneNumValuePb.DialIdType = DialIdType.ID;
+                    phoneNumValuePb.DialIdType = DialIdType.Private;
                     phoneNumPriorityPb.DialIdType = DialIdType.All;
                     break;
                 case DialIdType.NormalAll:
@@ -172,7 +172,7 @@ namespace WELRITO.DataCheck
                     phoneNumPriorityPb.DialIdType = DialIdType.GroupAll;
                     break;
                 default:
-                    phoneNumValuePb.DialIdType = DialIdType.ID;
+                    phoneNumValuePb.DialIdType = DialIdType.Private;
                     phoneNumPriorityPb.DialIdType = DialIdType.GroupAll;
                     break;
             }

@@ -193,7 +193,7 @@ namespace WELRITO.DataCheck
 
             // Only the single types Id, PhoneNum0 and PhoneNum1 go on to the duplicate check.
             // Combined types such as IdPhone1 are rejected with DialIdTypeIsInvalid.
-            if (dialType == DialIdType.Id || dialType == DialIdType.PhoneNum0 || dialType == DialIdType.PhoneNum1)
+            if (dialType == DialIdType.Private || dialType == DialIdType.PSTN || dialType == DialIdType.PABX)
             {
                 DealRowData(contactIdData, existPrivteCallRows, contactIdPb, row, contactIdIndex, out result);
             }
@@ -364,35 +364,35 @@ namespace WELRITO.DataCheck
             // contact id IdPhone1 and the phone number PhoneNum0.
             switch (dialIdType)
             {
-                case DialIdType.PhoneNum1:
-                    idPb.DialIdType = DialIdType.Id;
-                    phoneNumPb.DialIdType = DialIdType.PhoneNum1;
+                case DialIdType.PABX:
+                    idPb.DialIdType = DialIdType.Private;
+                    phoneNumPb.DialIdType = DialIdType.PABX;
                     break;
-                case DialIdType.PhoneNum0:
-                    idPb.DialIdType = DialIdType.Id;
-                    phoneNumPb.DialIdType = DialIdType.PhoneNum0;
+                case DialIdType.PSTN:
+                    idPb.DialIdType = DialIdType.Private;
+                    phoneNumPb.DialIdType = DialIdType.PSTN;
                     break;
-                case DialIdType.Id:
-                    idPb.DialIdType = DialIdType.Id;
-                    phoneNumPb.DialIdType = DialIdType.PhoneNum0;
+                case DialIdType.Private:
+                    idPb.DialIdType = DialIdType.Private;
+                    phoneNumPb.DialIdType = DialIdType.PSTN;
                     break;
                 case DialIdType.IdPhone0Phone1:
                     idPb.DialIdType = DialIdType.IdPhone0Phone1;
-                    phoneNumPb.DialIdType = DialIdType.PhoneNum0;
+                    phoneNumPb.DialIdType = DialIdType.PSTN;
                     break;
                 case DialIdType.IdPhone1:
                     idPb.DialIdType = DialIdType.IdPhone1;
-                    phoneNumPb.DialIdType = DialIdType.PhoneNum0;
+                    phoneNumPb.DialIdType = DialIdType.PSTN;
                     break;
                 // IdPhone and any unlisted type both set the contact id to Default. The phone
                 // number is PhoneNum0 in every case except PhoneNum1.
                 case DialIdType.IdPhone:
-                    idPb.DialIdType = DialIdType.Default;
-                    phoneNumPb.DialIdType = DialIdType.PhoneNum0;
+                    idPb.DialIdType = DialIdType.Private;
+                    phoneNumPb.DialIdType = DialIdType.PSTN;
                     break;
                 default:
-                    idPb.DialIdType = DialIdType.Default;
-                    phoneNumPb.DialIdType = DialIdType.PhoneNum0;
+                    idPb.DialIdType = DialIdType.Private;
+                    phoneNumPb.DialIdType = DialIdType.PSTN;
                     break;
             }
         }

@@ -211,15 +211,15 @@ namespace WELRITO.DataCheck
             switch (dialIdType)
             {
                 case DialIdType.All:
-                    idPb.DialIdType = DialIdType.ID;
+                    idPb.DialIdType = DialIdType.Private;
                     phoneNumPb.DialIdType = DialIdType.All;
                     break;
                 case DialIdType.GroupAll:
-                    idPb.DialIdType = DialIdType.ID;
+                    idPb.DialIdType = DialIdType.Private;
                     phoneNumPb.DialIdType = DialIdType.GroupAll;
                     break;
-                case DialIdType.ID:
-                    idPb.DialIdType = DialIdType.ID;
+                case DialIdType.Private:
+                    idPb.DialIdType = DialIdType.Private;
                     phoneNumPb.DialIdType = DialIdType.GroupAll;
                     break;
                 case DialIdType.OneBlockAll:
@@ -231,14 +231,14 @@ namespace WELRITO.DataCheck
                     phoneNumPb.DialIdType = DialIdType.GroupAll;
                     break;
                 case DialIdType.NormalAll:
-                    idPb.DialIdType = DialIdType.Normal;
+                    idPb.DialIdType = DialIdType.Private;
                     // This overrides the row's dial rule on the id parameter with ACK. The range
                     // built in SetNormalAllData still uses the row's rule type.
                     idPb.DialRuleType = DialRuleType.DialRuleTypeACK;
                     phoneNumPb.DialIdType = DialIdType.GroupAll;
                     break;
                 default:
-                    idPb.DialIdType = DialIdType.Normal;
+                    idPb.DialIdType = DialIdType.Private;
                     phoneNumPb.DialIdType = DialIdType.GroupAll;
                     break;
             }

@@ -51,5 +51,6 @@ namespace WELRITO.Data.BusinessData
         UiOTARBrowseBtnType,    //用于PA表里的Browse按钮
         UiHexType,          //数字和十六进制混合输入方式。15进制输入
         UiStringRangesEditType,//字符串范围选择类型可以选择也可以编辑,  实时短信的text编辑框,UIPathBox
+        HexPageAutoComplete = 200, FourBitDivision, // the data check's (037) UI types with no counterpart above
     }
 }

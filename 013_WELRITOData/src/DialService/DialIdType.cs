@@ -20,6 +20,7 @@ namespace WELRITO.Data.DialService
         /// </summary>
         NoneGroup = 254,        //---> NoneGroup
         None = 255,             //---> None                       
+        All = 200, GroupAll, OneBlockAll, IdPhone, IdPhone1, IdPhone0Phone1, ExtentionIsContact, ExtentionHasRadioId, // the data check's (037) kinds with no counterpart above
     }
     
 }

@@ -15,5 +15,6 @@ namespace WELRITO.Data.DialService
         CPSX = 4,                    //CPSX 拨号
         MPT1343 = 5,                 //MPT1343 拨号
         MPT1327 = 6,                 //MPT1327 拨号
+        IcmIcm = 200, IcmMf, TwoByte, ThreeByte, FourByte, DialRuleTypeACK, // the data check's (037) rules with no counterpart above
     }
 }
