@@ -5,19 +5,22 @@ using DBService.DBData;
 using WELRITO.Archives;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
+using WELRITO.Config;
 using WELRITO.Data.ProductDataService;
 using WELRITO.DataConvertService;
+using WELRITO.DataCheck;
 using WELRITO.DataConvertService.ConvertResult;
 using WELRITO.DataManager;
 using WELRITO.DataValidationService;
 using WELRITO.TableAddHandle;
 using Xunit;
 using static DBService.Common.EnumsDefine;
+using Imported = WELRITO.InterActionData;
 
 namespace WELRITO.Tests
 {
     /// <summary>
-    /// Business data and templates: validation (028), new table rows (038), .tpl files (041).
+    /// Business data and templates: validation (028), data check (037), new table rows (038), .tpl files (041).
     /// The template is built the way 013 builds it from the model database: a ProductFile over a
     /// DBFile whose blocks hold the DBParams.
     /// </summary>
@@ -140,6 +143,32 @@ namespace WELRITO.Tests
             Assert.Empty(good.ValidationResult.ValidationErrors);
             Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
         }
+        /// <summary>
+        /// The import's data check (037): DataCheckConfig.config gives the conventional parameter
+        /// rule (1001) the template's Volume as the rule type parameter; an imported value the
+        /// template's parameter refuses fails the check.
+        /// </summary>
+        [Fact]
+        public void DataCheck_RuleRefusesAnImportedRuleTypeOutOfRange()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "datacheck-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "DataCheckConfig.config"),
+                "<DataCheckConfig><DataCheckRuleCollection><DataCheckRule CheckRule=\"1001\" IsAppiled=\"true\" Mode=\"1\">" +
+                $"<CheckParamCollection><CheckParam ParamId=\"{VolumeParamId}\" Index=\"0\" /></CheckParamCollection>" +
+                "</DataCheckRule></DataCheckRuleCollection></DataCheckConfig>");
+            CheckApplyConfig.SerializeConfigDirectory = folder;
+            var group = new Imported.ParamGroupInformation();
+            group.ParamsData.Add(new Imported.ParamInformation { Id = VolumeParamId, Value = "300" });
+            var data = new Imported.FileContentData();
+            data.ParamGroupsData.Add(group);
+
+            var result = DataCheckService.Instance.ApplyDataCheckRules(MakeTemplate(), data);
+
+            Assert.False(result.IsSuccess);
+            Assert.False(result.IsValidRuleType);
+        }
+
         /// <summary>
         /// Before a save the editor runs 041's check (TempalateHelper.CheckParamBase), then the
         /// template goes to FileManager's Templates folder as a .tpl zip. The parameter stores are
