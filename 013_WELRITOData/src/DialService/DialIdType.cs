@@ -19,11 +19,8 @@ namespace WELRITO.Data.DialService
         /// NoneGroup and None take the top byte values, 254 and 255, apart from 0 to 9.
         /// </summary>
         NoneGroup = 254,        //---> NoneGroup
-        None = 255,             //---> None
-        // the names the parameter editor (045) uses
-        SingleCall = Private, GroupCall = Group, WholeCall = NormalAll,
-        // with no counterpart above
-        SPCCSingleCall = 100, NotSupported, Normal, Fixed, Temporary, Special, Imsi, VbsGid,
+        None = 255,             //---> None                       
+        All = 200, GroupAll, OneBlockAll, IdPhone, IdPhone1, IdPhone0Phone1, ExtentionIsContact, ExtentionHasRadioId, // the data check's (037) kinds with no counterpart above
     }
     
 }
