@@ -51,6 +51,16 @@ namespace WELRITO.Data.BusinessData
         UiOTARBrowseBtnType,    //用于PA表里的Browse按钮
         UiHexType,          //数字和十六进制混合输入方式。15进制输入
         UiStringRangesEditType,//字符串范围选择类型可以选择也可以编辑,  实时短信的text编辑框,UIPathBox
+        // the names the parameter editor (045) uses
+        Text = UiStringType, TextBox = UiStringType, Bool = UiBoolType, IntUpDown = UiIntType, Ip = UiIPType, BinaryBit = UiBinaryType, TextSpecial = UiSpecialValidateType,
+        SingleRangeUpDown = UiFloatType, DoubleRangeUpDown = UiDoubleType, RangeComboBox = UiIntRangesType, ComboBox = UiStringRangesType, COMBOBOX = UiStringRangesType,
+        CommonEditCombo = UiStringRangesCanEditType, EditCombo = UiStringRangesEditType, EditableComboBox = UiStringRangesEditType, Regex = UiRegexType, RegexStar = UiRegexStarType,
+        HexType = UiHexType, Tooggle = UiCheckBoxType, DateRangeSelectInput = UiDateRangerType, TimeInput = UiUserDateTimerType, DoublePWDInput = PasswordType,
+        ConnBandTypeInput = IPBoxType, NoneDisplay = NoneDisplayType, FullDialInput = FullCallId, OtarParameterFile = UiOTARBrowseBtnType, TxContactCtl = UiTxContactType,
+        // the editor's types with no counterpart above
+        TextNoLength = 100, IntLogicChannel, IntTuple, DoubleRangeUpDownNoButton, LimitedEditableComboBox, EditUnSelectCombo, Block, DiaInputComboBox, BinaryNoLenLimit,
+        DGCEditCombox, HttpRegexUpdateOptionalInput, EditableString, Spinner, Percent, CELLTABLE, DynamicSetMultiFilter, PhoneLockSetting, Coordinate, CoordinateGroup,
+        ImportTrunkAirKeyButton, Value, Dictionary,
         HexPageAutoComplete = 200, FourBitDivision, // the data check's (037) UI types with no counterpart above
     }
 }

@@ -20,6 +20,10 @@ namespace WELRITO.Data.DialService
         /// </summary>
         NoneGroup = 254,        //---> NoneGroup
         None = 255,             //---> None                       
+        // the names the parameter editor (045) uses
+        SingleCall = Private, GroupCall = Group, WholeCall = NormalAll,
+        // with no counterpart above
+        SPCCSingleCall = 100, NotSupported, Normal, Fixed, Temporary, Special, Imsi, VbsGid,
         All = 200, GroupAll, OneBlockAll, IdPhone, IdPhone1, IdPhone0Phone1, ExtentionIsContact, ExtentionHasRadioId, // the data check's (037) kinds with no counterpart above
     }
     

@@ -15,6 +15,9 @@ namespace WELRITO.Data.DialService
         CPSX = 4,                    //CPSX 拨号
         MPT1343 = 5,                 //MPT1343 拨号
         MPT1327 = 6,                 //MPT1327 拨号
+        // the names the parameter editor (045) uses
+        // with no counterpart above
+        CenterRule_BTS1 = 100, CenterRule_BTS2, CenterRule_CNCS, NormalDiaRule1, NormalDiaRule2, NormalDiaRule5, NormalDiaRule6, CEI,
         IcmIcm = 200, IcmMf, TwoByte, ThreeByte, FourByte, DialRuleTypeACK, // the data check's (037) rules with no counterpart above
     }
 }
