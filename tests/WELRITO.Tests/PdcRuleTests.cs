@@ -29,7 +29,7 @@ namespace WELRITO.Tests
             try
             {
                 domain.DoCallBack(AliasCase);
-                Assert.Equal("Succeed Exist", domain.GetData("result"));
+                Assert.Equal(ErrorTypeEnum.Succeed + " " + ErrorTypeEnum.Exist, domain.GetData("result"));
             }
             finally
             {
