@@ -22,7 +22,7 @@ namespace WELRITO.Tests
     // application domain of its own.
     public class ComplexRuleTests
     {
-        private const int BasicBlockId = 100, TriggerParamId = 1001, TargetParamId = 1002, TableBlockId = 200;
+        internal const int BasicBlockId = 100, TriggerParamId = 1001, TargetParamId = 1002, TableBlockId = 200;
 
         // Loading a template (no change) runs 054's TableCanMoveRule (link type 6), which makes the
         // relation's passive table movable; a value change of its trigger parameter does not.
@@ -42,7 +42,7 @@ namespace WELRITO.Tests
             Assert.Equal("True False", RunInOwnDomain(SimpleRuleCase));
         }
 
-        private static string RunInOwnDomain(CrossAppDomainDelegate testCase)
+        internal static string RunInOwnDomain(CrossAppDomainDelegate testCase)
         {
             var domain = AppDomain.CreateDomain("ComplexRuleTests", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -86,7 +86,7 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", enabledAfterOtherValue + " " + target.Enable);
         }
 
-        private static void LoadRulePlug(string complexLinks, string simpleRules)
+        internal static void LoadRulePlug(string complexLinks, string simpleRules)
         {
             string dir = Path.Combine(Path.GetTempPath(), "welrito-rules-" + Guid.NewGuid().ToString("N"));
             string plugDir = Path.Combine(dir, "plug");
@@ -107,7 +107,7 @@ namespace WELRITO.Tests
 
         // A template of two parameter stores, as a product gives them: one holding a basic block
         // with the trigger and target parameters, one holding a one-dimensional table block.
-        private static TemplateBase NewTemplate()
+        internal static TemplateBase NewTemplate()
         {
             var basic = new DBBlock { Id = BasicBlockId, BlockType = (int)BlockType.Basic };
             basic.Params.Add(new DBParam { Id = TriggerParamId, DefaultValueCn = "0", DefaultValueEn = "0" });
