@@ -14,6 +14,7 @@ namespace WELRITO.Data.BusinessData
         /// 用户创建模板只可增加AP的操作
         /// </summary>
         AP,//Access Priority
+        Inside, NONE, ReadAndWrite, // what 059 gives the templates it imports, converts and reads from a radio
         // the names the parameter editor (045) uses
         ALL = All,
         // with no counterpart above
