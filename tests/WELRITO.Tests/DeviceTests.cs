@@ -21,7 +21,7 @@ namespace WELRITO.Tests
     // stand-in (Mono's SerialPort cannot open a pty here).
     public class DeviceTests
     {
-        static DeviceBase Device(StandInChannel line)
+        internal static DeviceBase Device(StandInChannel line)
         {
             string port = DeviceManager.Instance.GetComList().First();
             return new DeviceBase(port) { Channel = new ApplicationChannel(line) };
@@ -84,7 +84,7 @@ namespace WELRITO.Tests
         /// (region fileId) with one block of a byte, a byte and a ushort param (ids and defaults
         /// given): 4 bytes, as a block must close on a 4-byte boundary.
         /// </summary>
-        static void LoadModelDatabase(int fileId, params Tuple<int, string>[] byteByteUshort)
+        internal static void LoadModelDatabase(int fileId, params Tuple<int, string>[] byteByteUshort)
         {
             var path = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N") + ".sdf");
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
