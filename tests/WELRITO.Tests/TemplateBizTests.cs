@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Messaging;
 using RadioStandIn;
 using WELRITO.Archives;
 using WELRITO.Data.BusinessData;
+using WELRITO.Controls;
 using WELRITO.DataManager;
+using WELRITO.Model;
 using WELRITO.ParamTemplateBiz;
 using WELRITO.Protocol.AppProtocol;
 using WELRITO.Service.AppService;
@@ -48,6 +52,25 @@ namespace WELRITO.Tests
             Assert.NotNull(read);
             var saved = TemplateFile.LoadFromFilePath(FileManager.GetTemplateFilePath(read.Guid), TemplateOperatePermission.All);
             Assert.Equal("9", saved.ParamStores.Single(x => x.Key == "201").ProductFiles[0].Params.Single(x => x.Id == 1001).Value);
+        }
+
+        [Fact]
+        public async Task WithNoRadioTheReadShowsTheErrorAndMakesNoTemplate()
+        {
+            var shown = new List<CMessage>();
+            var added = new List<TemplateModel>();
+            Messenger.Default.Register<CMessage>(this, TemplateMessageId.CMessage, shown.Add);
+            Messenger.Default.Register<TemplateModel>(this, ModelMessengerTokens.NewModelToken, added.Add);
+            try
+            {
+                Assert.Null(await new ReadFrequencyViewModel().Read(null));
+                Assert.Single(shown);
+                Assert.Empty(added);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(this);
+            }
         }
     }
 }
