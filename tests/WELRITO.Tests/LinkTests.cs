@@ -42,7 +42,7 @@ namespace WELRITO.Tests
         /// The model database the links run on: file 201 with a basic block (params 1001, 1002, 1004)
         /// and file 202 with the one-dimensional table block 102, whose rows hold param 1003.
         /// </summary>
-        private static void LoadDatabase()
+        internal static void LoadDatabase()
         {
             var path = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N") + ".sdf");
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
@@ -90,7 +90,7 @@ namespace WELRITO.Tests
             Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
         }
 
-        private static TemplateBase Template()
+        internal static TemplateBase Template()
         {
             var template = new TemplateBase();
             foreach (int fileId in new[] { 201, 202 })
@@ -121,7 +121,7 @@ namespace WELRITO.Tests
             }
         }
 
-        private static void RunIsolated(CrossAppDomainDelegate body)
+        internal static void RunIsolated(CrossAppDomainDelegate body)
         {
             AppDomain domain = AppDomain.CreateDomain("links", null, AppDomain.CurrentDomain.SetupInformation);
             try
