@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
-using WELRITO.DBService;
-using WELRITO.ModuleManager.DataProxy;
 using WELRITO.DataMapService;
 using ExcleOperate;
 using DotNet.Language;
@@ -12,13 +10,10 @@ using WELRITO.DataCheck;
 using WELRITO.InterActionData;
 using WELRITO.ParamControls;
 using WELRITO.Controls;
-using WELRITO.ModuleManager.Bll;
 using WELRITO.DataInterface;
 using System.Windows;
-using WELRITO.ImportExportMange;
-using WELRITO.Office.Word;
+using WELRITO.Office;
 using WELRITO.CommonControls;
-using WELRITO.DataBaseService.SqlServer;
 
 namespace WELRITO.ImportExport
 {
@@ -56,7 +51,7 @@ namespace WELRITO.ImportExport
             ModelType modelType = ModelType.IXSANIX;
             if(template!=null)
             {
-                // Matching ignores case, and the LORBENO type maps to TakeFasterTrailer.
+                // Matching ignores case.
                 switch(template.Type.ToString().ToUpper())
                 {
                     case "IXSANIX":
@@ -71,7 +66,7 @@ namespace WELRITO.ImportExport
                         }
                     case "LORBENO":
                         {
-                            modelType = ModelType.TakeFasterTrailer;
+                            modelType = ModelType.LORBENO;
                             break;
                         }
                 }
