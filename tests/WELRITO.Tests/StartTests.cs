@@ -24,6 +24,9 @@ namespace WELRITO.Tests
             string program = Path.Combine(root, "058_WELRITO", "bin", new DirectoryInfo(bin).Name);
             string dir = Path.Combine(Path.GetTempPath(), "welrito-start-" + Guid.NewGuid().ToString("N"));
             Copy(program, dir);
+            // The template menu plug is all WPF screens: Mono can't load its types, and MEF would then
+            // compose nothing from the folder. The starters are what this test runs.
+            File.Delete(Path.Combine(dir, "plug", "WELRITO.ParamTemplateBiz.dll"));
             foreach (var file in Directory.GetFiles(bin, "*.dll").Where(f => !File.Exists(Path.Combine(dir, Path.GetFileName(f)))))
                 File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
 
