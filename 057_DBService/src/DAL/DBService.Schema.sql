@@ -29,19 +29,22 @@ CREATE TABLE "block_folder" (
 CREATE TABLE "block_folder_link" (
     "block_id" INTEGER,
     "block_folder_id" INTEGER,
-    "index" INTEGER
+    "index" INTEGER,
+    "blockfolder_link_id" INTEGER
 );
 
 CREATE TABLE "block_param_link" (
     "block_id" INTEGER,
     "param_id" INTEGER,
-    "index" INTEGER
+    "index" INTEGER,
+    "blockparam_link_id" INTEGER
 );
 
 CREATE TABLE "configuration" (
     "key" INTEGER,
     "value" INTEGER,
-    "description" TEXT
+    "description" TEXT,
+    "configuration_id" INTEGER
 );
 
 CREATE TABLE "db_version" (
@@ -62,7 +65,16 @@ CREATE TABLE "default_range_value" (
     "range_value" TEXT,
     "prefix" TEXT,
     "different_version" INTEGER,
-    "Index" INTEGER
+    "Index" INTEGER,
+    "ram_min" TEXT,
+    "ram_max" TEXT,
+    "ram_step" TEXT,
+    "ui_min" TEXT,
+    "ui_max" TEXT,
+    "ui_step" TEXT,
+    "ram_point_value" TEXT,
+    "ui_point_value" TEXT,
+    "modifytime" DATETIME
 );
 
 CREATE TABLE "file" (
@@ -75,14 +87,16 @@ CREATE TABLE "file" (
     "file_type" INTEGER,
     "visible" INTEGER,
     "IsAttachMent" INTEGER,
-    "fileexport_type" INTEGER
+    "fileexport_type" INTEGER,
+    "region_ver" INTEGER
 );
 
 CREATE TABLE "file_block_link" (
     "file_id" INTEGER,
     "block_id" INTEGER,
     "index" INTEGER,
-    "description" TEXT
+    "description" TEXT,
+    "fileblock_link_id" INTEGER
 );
 
 CREATE TABLE "file_folder" (
@@ -95,7 +109,8 @@ CREATE TABLE "file_folder" (
 CREATE TABLE "file_folder_link" (
     "file_id" INTEGER,
     "file_folder_id" INTEGER,
-    "index" INTEGER
+    "index" INTEGER,
+    "filefolder_link_id" INTEGER
 );
 
 CREATE TABLE "link_initiative_condition" (
@@ -124,7 +139,9 @@ CREATE TABLE "link_main" (
     "saved_person" TEXT,
     "link_title" TEXT,
     "complex_description" TEXT,
-    "time" DATETIME
+    "time" DATETIME,
+    "enable_flag" INTEGER,
+    "reserved" TEXT
 );
 
 CREATE TABLE "link_model_number" (
@@ -148,7 +165,8 @@ CREATE TABLE "link_passivity_result" (
     "link_result_type" INTEGER,
     "result" TEXT,
     "result_self_logic" INTEGER,
-    "result_index" INTEGER
+    "result_index" INTEGER,
+    "result_cn" TEXT
 );
 
 CREATE TABLE "link_record" (
@@ -177,7 +195,11 @@ CREATE TABLE "model_number_description" (
     "subtype_nameen" TEXT,
     "series_name" TEXT,
     "model_description" TEXT,
-    "model_number" TEXT
+    "model_number" TEXT,
+    "modelnumberdescription_id" INTEGER,
+    "subtype_id" INTEGER,
+    "series_id" INTEGER,
+    "model_id" INTEGER
 );
 
 CREATE TABLE "model_number_main_group" (
@@ -197,7 +219,8 @@ CREATE TABLE "model_number_range_group_link" (
     "language_type" INTEGER,
     "prefix" TEXT,
     "range_value" TEXT,
-    "Index" INTEGER
+    "Index" INTEGER,
+    "modifytime" DATETIME
 );
 
 CREATE TABLE "model_number_type_rule" (
@@ -228,7 +251,8 @@ CREATE TABLE "model_number_ui_main_group" (
 CREATE TABLE "model_number_visible_group_link" (
     "default_group_id" INTEGER,
     "param_id" INTEGER,
-    "is_visible" INTEGER
+    "is_visible" INTEGER,
+    "model_number_visible_group_link_id" INTEGER
 );
 
 CREATE TABLE "note_block" (
@@ -295,13 +319,23 @@ CREATE TABLE "param" (
     "business_description" INTEGER,
     "duplication_flag" INTEGER,
     "paramType" INTEGER,
-    "canbenull" INTEGER
+    "canbenull" INTEGER,
+    "use_default_value_write_flag" INTEGER,
+    "can_repeat_flag" INTEGER,
+    "range_sort_type" INTEGER,
+    "param_name" TEXT,
+    "ui_type" INTEGER,
+    "min_value" INTEGER,
+    "has_long_opt" INTEGER,
+    "modifytime" DATETIME
 );
 
 CREATE TABLE "param_param_link" (
     "param_parent_id" INTEGER,
     "param_child_id" INTEGER,
-    "index" INTEGER
+    "index" INTEGER,
+    "param_param_id" INTEGER,
+    "is_default" INTEGER
 );
 
 CREATE TABLE "product" (
@@ -317,7 +351,8 @@ CREATE TABLE "product_file_link" (
     "product_id" INTEGER,
     "file_id" INTEGER,
     "index" INTEGER,
-    "description" TEXT
+    "description" TEXT,
+    "productfile_link_id" INTEGER
 );
 
 CREATE TABLE "product_folder" (
@@ -330,7 +365,8 @@ CREATE TABLE "product_folder" (
 CREATE TABLE "product_folder_link" (
     "product_id" INTEGER,
     "product_folder_id" INTEGER,
-    "index" INTEGER
+    "index" INTEGER,
+    "productfolder_link_id" INTEGER
 );
 
 CREATE TABLE "table_two_d_link_data" (
@@ -367,7 +403,8 @@ CREATE TABLE "ui_category" (
     "NameEn" TEXT,
     "DescriptionCn" TEXT,
     "DescriptionEn" TEXT,
-    "Visible" INTEGER
+    "Visible" INTEGER,
+    "modifytime" DATETIME
 );
 
 CREATE TABLE "ui_category_page_link" (
@@ -385,7 +422,8 @@ CREATE TABLE "ui_group" (
     "DescriptionEn" TEXT,
     "GroupType" INTEGER,
     "Visible" INTEGER,
-    "PermissionType" INTEGER
+    "PermissionType" INTEGER,
+    "modifytime" DATETIME
 );
 
 CREATE TABLE "ui_group_block_link" (
@@ -423,7 +461,8 @@ CREATE TABLE "ui_page" (
     "DescriptionCn" TEXT,
     "DescriptionEn" TEXT,
     "Visible" INTEGER,
-    "Type" INTEGER
+    "Type" INTEGER,
+    "modifytime" DATETIME
 );
 
 CREATE TABLE "ui_page_group_link" (

@@ -3,10 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the block_folder_link table; each property is the column of the same name.
     /// </summary>
-    public class BlockFolderLink
+    public class BlockFolderLink : global::DBService.Entities.BlockFolderLinkEntity
     {
-        public int block_id { get; set; }
-        public int block_folder_id { get; set; }
-        public int index { get; set; }
     }
 }

@@ -3,10 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the block_param_link table; each property is the column of the same name.
     /// </summary>
-    public class BlockParamLink
+    public class BlockParamLink : global::DBService.Entities.BlockParamLinkEntity
     {
-        public int block_id { get; set; }
-        public int param_id { get; set; }
-        public int index { get; set; }
     }
 }

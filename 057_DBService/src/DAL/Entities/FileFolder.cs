@@ -3,11 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the file_folder table; each property is the column of the same name.
     /// </summary>
-    public class FileFolder
+    public class FileFolder : global::DBService.Entities.FileFolderEntity
     {
-        public int file_folder_id { get; set; }
-        public int sub_folder { get; set; }
-        public string name { get; set; }
-        public int index { get; set; }
     }
 }

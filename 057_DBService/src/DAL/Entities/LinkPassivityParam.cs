@@ -3,12 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the link_passivity_param table; each property is the column of the same name.
     /// </summary>
-    public class LinkPassivityParam
+    public class LinkPassivityParam : global::DBService.Entities.LinkPassivityParamEntity
     {
-        public int link_passivity_param_id { get; set; }
-        public int link_main_id { get; set; }
-        public int param_id { get; set; }
-        public int condition_logic_type { get; set; }
-        public int param_index { get; set; }
     }
 }

@@ -3,14 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the model_number_main_group table; each property is the column of the same name.
     /// </summary>
-    public class ModelNumberMainGroup
+    public class ModelNumberMainGroup : global::DBService.Entities.ModelNumberMainGroupEntity
     {
-        public int model_number_main_group_id { get; set; }
-        public int model_number_group_id { get; set; }
-        public int start_index { get; set; }
-        public int length { get; set; }
-        public string value { get; set; }
-        public int param_id { get; set; }
-        public int link_type { get; set; }
     }
 }

@@ -3,10 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the model_number_type_rule table; each property is the column of the same name.
     /// </summary>
-    public class ModelNumberTypeRule
+    public class ModelNumberTypeRule : global::DBService.Entities.ModelNumberTypeRuleEntity
     {
-        public int Id { get; set; }
-        public int RuleType { get; set; }
-        public int ModelRuleType { get; set; }
     }
 }

@@ -5,12 +5,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the note_block table; each property is the column of the same name.
     /// </summary>
-    public class NoteBlock
+    public class NoteBlock : global::DBService.Entities.NoteBlockEntity
     {
-        public int note_id { get; set; }
-        public DateTime time { get; set; }
-        public string name { get; set; }
-        public int block_id { get; set; }
-        public string detail_content { get; set; }
     }
 }

@@ -3,10 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the product_folder_link table; each property is the column of the same name.
     /// </summary>
-    public class ProductFolderLink
+    public class ProductFolderLink : global::DBService.Entities.ProductFolderLinkEntity
     {
-        public int product_id { get; set; }
-        public int product_folder_id { get; set; }
-        public int index { get; set; }
     }
 }

@@ -3,15 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the ui_group table; each property is the column of the same name.
     /// </summary>
-    public class UiGroup
+    public class UiGroup : global::DBService.Entities.UiGroupEntity
     {
-        public int Id { get; set; }
-        public string NameCn { get; set; }
-        public string NameEn { get; set; }
-        public string DescriptionCn { get; set; }
-        public string DescriptionEn { get; set; }
-        public int GroupType { get; set; }
-        public int Visible { get; set; }
-        public int PermissionType { get; set; }
     }
 }

@@ -3,11 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the ui_group_param_link table; each property is the column of the same name.
     /// </summary>
-    public class UiGroupParamLink
+    public class UiGroupParamLink : global::DBService.Entities.UiGroupParamLinkEntity
     {
-        public int Id { get; set; }
-        public int GroupId { get; set; }
-        public int ParamId { get; set; }
-        public int Index { get; set; }
     }
 }

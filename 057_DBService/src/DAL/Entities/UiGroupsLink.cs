@@ -3,11 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the ui_groups_link table; each property is the column of the same name.
     /// </summary>
-    public class UiGroupsLink
+    public class UiGroupsLink : global::DBService.Entities.UiGroupsLinkEntity
     {
-        public int Id { get; set; }
-        public int ParentGroupId { get; set; }
-        public int ChildGroupId { get; set; }
-        public int Index { get; set; }
     }
 }

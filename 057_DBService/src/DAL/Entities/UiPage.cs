@@ -3,14 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the ui_page table; each property is the column of the same name.
     /// </summary>
-    public class UiPage
+    public class UiPage : global::DBService.Entities.UiPageEntity
     {
-        public int Id { get; set; }
-        public string NameCn { get; set; }
-        public string NameEn { get; set; }
-        public string DescriptionCn { get; set; }
-        public string DescriptionEn { get; set; }
-        public int Visible { get; set; }
-        public int Type { get; set; }
     }
 }

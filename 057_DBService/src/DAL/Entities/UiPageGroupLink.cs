@@ -3,11 +3,7 @@ namespace XMLStudio.DBService.DAL.Entities
     /// <summary>
     /// A row of the ui_page_group_link table; each property is the column of the same name.
     /// </summary>
-    public class UiPageGroupLink
+    public class UiPageGroupLink : global::DBService.Entities.UiPageGroupLinkEntity
     {
-        public int Id { get; set; }
-        public int PageId { get; set; }
-        public int GroupId { get; set; }
-        public int Index { get; set; }
     }
 }
