@@ -4,6 +4,9 @@ using System.Linq;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using WELRITO.BusinessData;
+using WELRITO.BusinessDataUpgradeService;
+using WELRITO.Data.BusinessData;
+using WELRITO.FileDataConvertService;
 using WELRITO.DataIntegrityService;
 using WELRITO.FileDataDefine;
 using WELRITO.FileDataReadService;
@@ -79,7 +82,7 @@ namespace WELRITO.Tests
             var path = Path.Combine(dir, "old.xlsx");
             var workbook = new XSSFWorkbook();
             AddRows(workbook, "终端信息", new[] { "终端序列号", "M1" }, new[] { "语言", "zh-CN" }, new[] { "版本", "V2.0.09.000" });
-            AddRows(workbook, "基本", new[] { "显示" }, new[] { "背光", "开" }, new[] { "音量", "5" });
+            AddRows(workbook, "基本", new[] { "音频" }, new[] { "背光", "开" }, new[] { "音量", "5" });
             AddRows(workbook, "信道", new[] { "序号", "频率", "功率" }, new[] { "1", "400.125", "高" }, new[] { "2", "410.5", "低" });
             using (var fs = File.Create(path)) workbook.Write(fs);
             return path;
@@ -97,11 +100,35 @@ namespace WELRITO.Tests
 
             var data = FileDataReadServer.Instance.GetFileData(path, sheets, information);
             Assert.Equal("M1", data.ModelNumber);
-            var group = data.Groups.Single(x => x.Alias == "显示");
+            var group = data.Groups.Single(x => x.Alias == "音频");
             Assert.Equal("5", group.Params.Single(x => x.Alias == "音量").DisplayValue);
             var table = data.Tables.Single(x => x.Alias == "信道");
             Assert.Equal(new[] { "频率", "功率" }, table.ColumnNames.ToArray());
             Assert.Equal("410.5", table.Rows[1][0].DisplayValue);
+        }
+
+        [Fact]
+        public void OldFileGivesBusinessDataWithItsValues()
+        {
+            // 043 GetBusinessData runs 036 -> 050 -> 032 -> 033 -> 019. Under Mono 032's server cannot start (it scans its
+            // own assembly, whose WPF views do not load), so this runs the steps around it in the program's order.
+            var path = SecondGenerationFile(TempDir());
+            // The table map reads the template's aliases, which look up its model number by the program's rule file
+            // (as DataManagerTests writes it).
+            File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
+                "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
+            var template = new TemplateBase { Type = "Radio", RcdbVersion = "V4.0.00.000" };
+            IList<ISheet> sheets = null;
+            var information = FileInformationReadServer.Instance.GetFileInformation(path, ref sheets);
+            var fileData = FileDataReadServer.Instance.GetFileData(path, sheets, information);
+            var data = FileDataConvertServer.Instance.ConvertFileData(fileData, template);
+            Assert.True(BusinessDataUpgradeServer.Instance.UpgradeBusinessData(fileData, data, template.RcdbVersion));
+
+            Assert.Equal("M1", data.TerminalData.ModeNumber);
+            var group = data.ParamPagesData.Single(x => x.PageName == "基本").GroupData.Single(x => x.GroupName == "音频");
+            Assert.Equal("5", group.ParamsData.Single(x => x.Name == "音量").Value);
+            var table = data.TablesData.Single(x => x.Name == "信道");
+            Assert.Equal("410.5", table.TableData[1].ParamsData.Single(x => x.Name == "频率").Value);
         }
     
         private static ParamGroupInformation Params(params int[] ids)
