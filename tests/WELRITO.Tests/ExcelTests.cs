@@ -6,7 +6,9 @@ using NPOI.XSSF.UserModel;
 using WELRITO.BusinessData;
 using WELRITO.BusinessDataUpgradeService;
 using WELRITO.Data.BusinessData;
+using WELRITO.ErrorService;
 using WELRITO.FileDataConvertService;
+using WELRITO.FileDataUpgradeManage;
 using WELRITO.DataIntegrityService;
 using WELRITO.FileDataDefine;
 using WELRITO.FileDataReadService;
@@ -129,6 +131,20 @@ namespace WELRITO.Tests
             Assert.Equal("5", group.ParamsData.Single(x => x.Name == "音量").Value);
             var table = data.TablesData.Single(x => x.Name == "信道");
             Assert.Equal("410.5", table.TableData[1].ParamsData.Single(x => x.Name == "频率").Value);
+        }
+
+        [Fact]
+        public void FileOfNoKnownKindIsRefusedAsUnreadable()
+        {
+            // 043 runs under Mono as far as 036: a workbook whose sheets match no FileInformationReadConfig item.
+            var dir = TempDir();
+            var path = Path.Combine(dir, "other.xlsx");
+            var workbook = new XSSFWorkbook();
+            AddRows(workbook, "Sheet1", new[] { "A", "1" });
+            using (var fs = File.Create(path)) workbook.Write(fs);
+
+            var error = Assert.Throws<ErrorCodeException>(() => FileDataUpgradeManager.Instance.GetBusinessData(path, new TemplateBase { Type = "Radio" }));
+            Assert.Equal((int)ImportOutportErrorType.FileDataReadFail, error.ErrorCode);
         }
     
         private static ParamGroupInformation Params(params int[] ids)
