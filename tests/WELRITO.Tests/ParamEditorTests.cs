@@ -7,22 +7,23 @@ using Xunit;
 namespace WELRITO.Tests
 {
     // The editor's value edit: its control writes the parameter's UiValue, the parameter hands the
-    // change to ComplexLinkService, and the editor's applied-change handler (ParamEditorViewModel,
-    // a WPF view model that does not load under Mono: here its first step, the same call) applies
-    // the link rules of the change. The rule plug and template are ComplexRuleTests'.
+    // change to ComplexLinkService, and the editor's applied-change handler applies the link rules
+    // of the change. ParamEditorViewModel does not load under Mono (its fields _view, AllGroupCtl
+    // and AllCopyCtl hold WPF controls), so the handler here is its non-WPF step, the same call
+    // (the UI refresh that follows takes a WPF panel). The rule plug and template are ComplexRuleTests'.
     public class ParamEditorTests
     {
         [Fact]
-        public void EditingAValueAppliesTheLinkRulesOfTheChange()
+        public void EditingAValueSetsTheLinkedParameterThroughTheLinkRules()
         {
-            Assert.Equal("True False", ComplexRuleTests.RunInOwnDomain(EditCase));
+            Assert.Equal("0 5", ComplexRuleTests.RunInOwnDomain(EditCase));
         }
 
         private static void EditCase()
         {
             ComplexRuleTests.LoadRulePlug("<ComplexLink LinkType=\"9000\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" /></InitiativeParamCollection></ComplexLink>",
                 "<SimpleRules><ParamBaseTriggers><ParamBaseTrigger TriggerID=\"1\"><Conditions><Condition ParamId=\"1001\" Property=\"Value\" RuleType=\"0\" Value=\"1\" /></Conditions>" +
-                "<ParamBaseSetters><ParamBaseSetter ParamId=\"1002\" Property=\"Enable\" SetterRuleType=\"0\" Value=\"false\" /></ParamBaseSetters></ParamBaseTrigger></ParamBaseTriggers></SimpleRules>");
+                "<ParamBaseSetters><ParamBaseSetter ParamId=\"1002\" Property=\"UiValue\" SetterRuleType=\"0\" Value=\"5\" /></ParamBaseSetters></ParamBaseTrigger></ParamBaseTriggers></SimpleRules>");
             var template = ComplexRuleTests.NewTemplate();
             ComplexLinkService.Instance.ClearAppliedParamChangesHandler();
             ComplexLinkService.Instance.RegisterAppliedParamChangesHandler((sender, e) =>
@@ -30,9 +31,9 @@ namespace WELRITO.Tests
 
             ParamBase trigger = template.GetParamBase(ComplexRuleTests.TriggerParamId), target = template.GetParamBase(ComplexRuleTests.TargetParamId);
             trigger.UiValue = "2";
-            bool enabledAfterOtherValue = target.Enable;
+            string afterOtherValue = target.Value;
             trigger.UiValue = "1";
-            AppDomain.CurrentDomain.SetData("result", enabledAfterOtherValue + " " + target.Enable);
+            AppDomain.CurrentDomain.SetData("result", afterOtherValue + " " + target.Value);
         }
     }
 }
