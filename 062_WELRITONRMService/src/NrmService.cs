@@ -122,10 +122,11 @@ namespace WELRITO.NRMService
                 return false;
             }
 
-            // Files, plug-ins and the three config serializers all read their paths from these
-            // statics. They must point at the same root, or plug-ins would load from one folder
-            // and configs from another.
+            // Files, plug-ins, the model database and the three config serializers all read their
+            // paths from these statics. They must point at the same root, or plug-ins would load
+            // from one folder and configs from another.
             FileManager.FileManagerDirectory = directory;
+            DataBaseAdapter.SetDataBasePath(Path.Combine(directory, ConfigAppSettings.GetAppSetting("DataBaseName", "XMLToolCompactData.sdf")));
             PlugCollector.PlugsDirectory = directory;
             SerializeConfig.SerializeConfigDirectory = directory;
             CheckApplyConfig.SerializeConfigDirectory = directory;

@@ -44,6 +44,13 @@ namespace WELRITO.Tests
         /// </summary>
         internal static void LoadDatabase()
         {
+            DataBaseAdapter.SetDataBasePath(MakeDatabase());
+            var result = DataBaseAdapter.Instance.Load();
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+        }
+
+        internal static string MakeDatabase(int visible = 1)
+        {
             var path = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N") + ".sdf");
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
             {
@@ -62,7 +69,7 @@ namespace WELRITO.Tests
                 int index = 0;
                 foreach (int id in new[] { 1001, 1002, 1004 })
                 {
-                    Insert(connection, "param", new { param_id = id, id, alias_en = "P" + id, alias_cn = "P" + id, default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible = 1 });
+                    Insert(connection, "param", new { param_id = id, id, alias_en = "P" + id, alias_cn = "P" + id, default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible });
                     Insert(connection, "block_param_link", new { block_id = 1, param_id = id, index = index++ });
                 }
                 // Param 1004 is a list: its range (0 only) is what the source link replaces.
@@ -85,9 +92,7 @@ namespace WELRITO.Tests
                 Insert(connection, "link_passivity_param", new { link_passivity_param_id = 1, link_main_id = 1, param_id = 1002, condition_logic_type = 0, param_index = 0 });
                 Insert(connection, "link_passivity_result", new { link_result_id = 1, link_passivity_param_id = 1, link_result_type = 0, result = "False", result_self_logic = 0, result_index = 0 });
             }
-            DataBaseAdapter.SetDataBasePath(path);
-            var result = DataBaseAdapter.Instance.Load();
-            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+            return path;
         }
 
         internal static TemplateBase Template()

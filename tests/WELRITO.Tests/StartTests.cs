@@ -64,7 +64,7 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", string.Join(", ", results));
         }
 
-        private static void Copy(string from, string to)
+        internal static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (var file in Directory.GetFiles(from))
