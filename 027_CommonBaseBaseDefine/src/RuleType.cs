@@ -22,7 +22,9 @@ namespace CommonBase.BaseDefine
     {
         All = 0,
         OpenRow = 1,
-        EditParam = 2
+        EditParam = 2,
+        // members the 056 rules use
+        Add = 3, DELETE, DbLoad,
     }
 
     /// <summary>

@@ -10,6 +10,9 @@ namespace WELRITO.Special
     {
         Private =0,
         Group=1,
+        // members the 056 rules use
+        Indiv = Private,
+        PABX = 2, PSTN,
     }
 
      enum HideItemType

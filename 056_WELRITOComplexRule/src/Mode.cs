@@ -6,6 +6,8 @@ namespace WELRITO.ComplexRule
     public enum Mode
     {
         DRANONO = 0,
-        DMO = 1
+        DMO = 1,
+        // members the 056 rules use
+        Element = 2, Template,
     }
 }

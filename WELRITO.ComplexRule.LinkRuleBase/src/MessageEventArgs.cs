@@ -12,7 +12,13 @@ namespace WELRITO.ComplexRule
     {
         Info,
         Confirm,
-        Alert
+        Alert,
+        // members the 056 rules use
+        Caution = Alert, Error = Alert, ErrorInfo = Alert, ErrorMessage = Alert, Exclamatory = Alert, Fail = Alert,
+        INFORMATION = Info, Information = Info, Message = Info, Notice = Info, Prompt = Info, QuestDialog = Confirm,
+        Queste = Confirm, Question = Confirm, ValueWarnEvent = Alert, WARNING = Alert, Waine = Alert, Warn = Alert,
+        Warning = Alert, WarningMessage = Alert, Warring = Alert, Warting = Alert, YesNo = Confirm,
+        NoType = 3,
     }
 
     /// <summary>

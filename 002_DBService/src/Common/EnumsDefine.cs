@@ -776,6 +776,10 @@ namespace DBService.Common
             Table2D = TwoDimen, HorizonTable = OneDimen,
             // with no counterpart above
             VerticalTable = 100, IntegratedTable = 101,
+            // members the 056 rules use
+            Element = Basic, List = OneDimen, Listview = OneDimen, TABLE = OneDimen, TABLE2D = TwoDimen,
+            Table = OneDimen, Table_1D = OneDimen, Table_2D = TwoDimen,
+            ChildTable = 6, CommonTable, CompoundTable, LogTable, Multi, OneDimenReferenceTable, Table_1D_Single,
         }
 
         /// <summary>
@@ -912,6 +916,8 @@ namespace DBService.Common
             String,
             HexToInt,
             CUSTOMLIST,
+            // members the 056 rules use
+            COUNT = 16, HZ,
         }
 
         /// <summary>

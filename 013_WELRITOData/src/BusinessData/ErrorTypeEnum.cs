@@ -21,7 +21,13 @@ namespace WELRITO.Data.BusinessData
         Normal = Succeed, None = Succeed, Correct = Succeed, NoError = Succeed, Null = CannotEmpty, Empty = CannotEmpty, EmptyError = CannotEmpty,
         ErrorRange = OverMax, Range = OverMax, DuplicatedName = Exist, OtherError = UnknowError, ErrorValue = ValueError, ValueTypeError = ValueError,
         // with no counterpart above
-        SettingValueLower = 100, FormatError, Regex, ErrorIncrease, CountSumHigher
+        SettingValueLower = 100, FormatError, Regex, ErrorIncrease, CountSumHigher,
+        // members the 056 rules use
+        DUPLICATE = Exist, DuplicatedAlias = Exist, DuplicationError = Exist, EMPTY = CannotEmpty, Error = UnknowError,
+        Formate = FormatError, GeneralError = UnknowError, IdUsed = Exist, IsNull = CannotEmpty, NullAlias = CannotEmpty,
+        OK = Succeed, Other = UnknowError, OutLength = OverLength, OutOfRange = OverMax, OverMaxLength = OverLength,
+        Repeat = Exist, Success = Succeed, ValueDup = Exist,
+        ENotValidate = 7, IsNotInFormationPlan, No_Validator, SendUniqueMcgNumberError, Warning,
     }
 
     /// <summary>
@@ -46,6 +52,9 @@ namespace WELRITO.Data.BusinessData
         /// </summary>
         None = 0,
         IntComplement = 1,
-        DecComplement = 2
+        DecComplement = 2,
+        // members the 056 rules use
+        HexFormat = Hex, NORMAL = None,
+        FRACTION = 3, Hex,
     }
 }

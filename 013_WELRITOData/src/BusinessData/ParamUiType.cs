@@ -62,5 +62,17 @@ namespace WELRITO.Data.BusinessData
         DGCEditCombox, HttpRegexUpdateOptionalInput, EditableString, Spinner, Percent, CELLTABLE, DynamicSetMultiFilter, PhoneLockSetting, Coordinate, CoordinateGroup,
         ImportTrunkAirKeyButton, Value, Dictionary,
         HexPageAutoComplete = 200, FourBitDivision, // the data check's (037) UI types with no counterpart above
+        // members the 056 rules use
+        Combobox = UiStringRangesType, NaturaParam = 300,
+        BinaryControl = UiBinaryType, CString_input = UiStringType, ComboEditBoxList = UiStringRangesEditType,
+        Combox = UiStringRangesType, CompoBox = UiStringRangesType, CurrentCombobox = UiStringRangesType,
+        GeneralNumber = UiIntType, HexEdit = UiHexStringType, HexString = UiHexStringType, InputText = UiStringType,
+        Int = UiIntType, NormalTextBox = UiStringType, Num = UiIntType, Number = UiIntType, NumberEdit = UiIntType,
+        Password = PasswordType, StandardCombox = UiStringRangesType, String = UiStringType, Textbox = UiStringType,
+        AirId = 301, BinaryRule, CString_choiceReadable, ComboBoxContactId, ContactIdCall, CurrentNumberValue, Custom,
+        DRANONOFixedChannelFrequency, DcsCodeInput, Default, Digital, DtmfTextBox, Dynamic, Edit,
+        EditControlWithLegalCheck, GroupDial, IXSANIXZoneType, IntAndLetter, Label, ListEditAndSearch, NUMBEREX,
+        NormalParam, P3_CenterPhoneID, PT_NUMBER_ZONE, PT_Number, PassivityDropDownList, PhoneNumForFullDial, REInput,
+        SPINEDIT, TextBoxWithLimitedChars, 无线局域网络名称,
     }
 }

@@ -18,6 +18,8 @@ namespace WELRITO.Data.BusinessData
         // the names the parameter editor (045) uses
         // with no counterpart above (the editor's defaults before the template's type is parsed)
         TV = 100, apx800pm = 101,
+        // members the 056 rules use
+        G2 = 7,
     }
 
     /// <summary>
@@ -44,6 +46,8 @@ namespace WELRITO.Data.BusinessData
         PDC = 5,
         PT3X = 6,
         S31S10 = 7,
-        P = 8, S = 9, M = 10 // the kinds 059's template search lists
+        P = 8, S = 9, M = 10, // the kinds 059's template search lists
+        // members the 056 rules use
+        Milefen_Edu = 11, NBDMP3, Nb, OPU1D,
     }
 }

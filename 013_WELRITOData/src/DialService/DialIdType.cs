@@ -25,6 +25,13 @@ namespace WELRITO.Data.DialService
         // with no counterpart above
         SPCCSingleCall = 100, NotSupported, Normal, Fixed, Temporary, Special, Imsi, VbsGid,
         All = 200, GroupAll, OneBlockAll, IdPhone, IdPhone1, IdPhone0Phone1, ExtentionIsContact, ExtentionHasRadioId, // the data check's (037) kinds with no counterpart above
+        // members the 056 rules use
+        AllCall = NormalAll, GroupContact = Group, GroupId = Group, Indiv = Private, Null = None, PSTNPhone = PSTN,
+        Pabx = PABX, PrivateCall = Private, Pstn = PSTN, dialAll = NormalAll,
+        Active = 10, BroadcastGroup, CallIdType, Contact, ContactIds, Control, Coordinate, Customize, Dealy, Default,
+        Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotAllocate, NotSort,
+        PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,
+        ZonePhoneDial, dialID,
     }
     
 }

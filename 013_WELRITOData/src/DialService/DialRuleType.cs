@@ -19,5 +19,10 @@ namespace WELRITO.Data.DialService
         // with no counterpart above
         CenterRule_BTS1 = 100, CenterRule_BTS2, CenterRule_CNCS, NormalDiaRule1, NormalDiaRule2, NormalDiaRule5, NormalDiaRule6, CEI,
         IcmIcm = 200, IcmMf, TwoByte, ThreeByte, FourByte, DialRuleTypeACK, // the data check's (037) rules with no counterpart above
+        // members the 056 rules use
+        CPSXDial = CPSX, FlatDial = Flat, P3 = P3Dial, ZJ = ZJDial,
+        ConvP3 = 7, Default, DesignedPhone, DirectNumber, GTEMT, Identity, Index, LandPhoneDial, ListCpsgro, ListCpsx,
+        MFS_VHF_MS, Normal, Old_Calviria, P3_Comp, SpecialRule, SquadPhone, StandardDial, TerminalLongNumber,
+        TerminalNumber, UnknowDial,
     }
 }

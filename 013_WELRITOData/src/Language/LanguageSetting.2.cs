@@ -4,6 +4,8 @@ namespace WELRITO.Data.Language
 {
     public class LanguageSetting
     {
+        public const int ChineseSimplified = 0; // the value of CurrentLanguage that selects Chinese (InitBase of 056)
+
         public static int _currentLanguage = 0;   // 当前语言
 
         /// <summary>
