@@ -30,6 +30,7 @@ namespace WELRITO.Tests
         private const int TableBlockId = 101;
         private const int VolumeParamId = 1001;
         private const int CallIdParamId = 1101;
+        private const int RadioIdParamId = 1002;
 
         private static DBParam MakeParam(int id, string alias, DataUnitType unitType, string defaultValue, bool identity = false)
         {
@@ -67,6 +68,7 @@ namespace WELRITO.Tests
         {
             var basic = new DBBlock { Id = BasicBlockId, BlockType = 0 };
             basic.Params.Add(MakeParam(VolumeParamId, "Volume", DataUnitType.Char, "5"));
+            basic.Params.Add(MakeParam(RadioIdParamId, "Radio ID", DataUnitType.Short, "1"));
             var table = new DBBlock { Id = TableBlockId, BlockType = 1, XLength = 16 };
             table.Params.Add(MakeParam(CallIdParamId, "Call ID", DataUnitType.Short, "1", identity: true));
 
@@ -144,20 +146,13 @@ namespace WELRITO.Tests
             Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
         }
         /// <summary>
-        /// The import's data check (037): DataCheckConfig.config gives the conventional parameter
-        /// rule (1001) the template's Volume as the rule type parameter; an imported value the
-        /// template's parameter refuses fails the check.
+        /// The import's data check (037) with the rules file that ships in the program folder: the
+        /// conventional parameter rule (1001) takes parameter 1001 (here the template's Volume) as
+        /// the dial rule type; an imported value the template's parameter refuses fails the check.
         /// </summary>
         [Fact]
         public void DataCheck_RuleRefusesAnImportedRuleTypeOutOfRange()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "datacheck-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "DataCheckConfig.config"),
-                "<DataCheckConfig><DataCheckRuleCollection><DataCheckRule CheckRule=\"1001\" IsAppiled=\"true\" Mode=\"1\">" +
-                $"<CheckParamCollection><CheckParam ParamId=\"{VolumeParamId}\" Index=\"0\" /></CheckParamCollection>" +
-                "</DataCheckRule></DataCheckRuleCollection></DataCheckConfig>");
-            CheckApplyConfig.SerializeConfigDirectory = folder;
             var group = new Imported.ParamGroupInformation();
             group.ParamsData.Add(new Imported.ParamInformation { Id = VolumeParamId, Value = "300" });
             var data = new Imported.FileContentData();
@@ -167,6 +162,23 @@ namespace WELRITO.Tests
 
             Assert.False(result.IsSuccess);
             Assert.False(result.IsValidRuleType);
+            Assert.False(DataCheckService.Instance.ApplyTemplateCheckRules(MakeTemplate(), result));
+        }
+
+        [Fact]
+        public void DataCheck_ImportRuleWritesTheCheckedRadioIdIntoTheTemplate()
+        {
+            var group = new Imported.ParamGroupInformation();
+            group.ParamsData.Add(new Imported.ParamInformation { Id = RadioIdParamId, Value = "7" });
+            var data = new Imported.FileContentData();
+            data.ParamGroupsData.Add(group);
+            var template = MakeTemplate();
+
+            var result = DataCheckService.Instance.ApplyDataCheckRules(template, data);
+            Assert.True(result.IsSuccess);
+            Assert.Equal("1", template.GetParamBase(RadioIdParamId).Value);
+            Assert.True(DataCheckService.Instance.ApplyTemplateCheckRules(template, result));
+            Assert.Equal("7", template.GetParamBase(RadioIdParamId).Value);
         }
 
         /// <summary>
