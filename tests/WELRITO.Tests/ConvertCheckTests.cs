@@ -5,7 +5,6 @@ using DBService.DBData;
 using WELRITO.Archives;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using WELRITO.Config;
 using WELRITO.Data.ProductDataService;
 using WELRITO.DataConvertService;
 using WELRITO.DataCheck;
@@ -20,7 +19,7 @@ using Imported = WELRITO.InterActionData;
 namespace WELRITO.Tests
 {
     /// <summary>
-    /// Business data and templates: validation (028), data check (037), new table rows (038), .tpl files (041).
+    /// Business data and templates: conversion (040), validation (028), data check (037), new table rows (038), .tpl files (041).
     /// The template is built the way 013 builds it from the model database: a ProductFile over a
     /// DBFile whose blocks hold the DBParams.
     /// </summary>
@@ -108,8 +107,9 @@ namespace WELRITO.Tests
 
         /// <summary>
         /// The import path (040): a file's basic parameter goes into the template. The way back
-        /// (ConvertToFileBusinessData) reads ParamBase.UiValue, whose format info holds a WPF type
-        /// (CharacterCasing), so it does not run under Mono.
+        /// (ConvertToFileBusinessData) reads every value through ParamBase.UiValue, whose
+        /// GetUIValue loads ParamUiValueFormatInfo, and that class's field _characterCasing is
+        /// WPF's CharacterCasing: Mono cannot load it, so the way back runs only where WPF loads.
         /// </summary>
         [Fact]
         public void BusinessData_ConvertedIntoATemplate()
@@ -162,9 +162,15 @@ namespace WELRITO.Tests
 
             Assert.False(result.IsSuccess);
             Assert.False(result.IsValidRuleType);
+            Assert.Equal("RuleTypeError", result.ErrorMessage);
             Assert.False(DataCheckService.Instance.ApplyTemplateCheckRules(MakeTemplate(), result));
         }
 
+        /// <summary>
+        /// An import that holds the radio ID but not the rule type passes rule 1001, and the import
+        /// rule 5001 then writes the checked value into the template. (An accepted rule type is read
+        /// back through ParamBase.UiValue, which needs WPF: see README, 040.)
+        /// </summary>
         [Fact]
         public void DataCheck_ImportRuleWritesTheCheckedRadioIdIntoTheTemplate()
         {
