@@ -127,6 +127,27 @@ namespace WELRITO.Tests
             Assert.Equal(ConvertResultCode.NoData, DataConvertServer.Instance.ConvertToTemplate(null, ref template));
         }
 
+        /// <summary>
+        /// The way back ends with 040's export converters (ExportConverterHelper), which run on the
+        /// exported data without reading UiValue: a DRANONO home folder (3798) that the template's
+        /// folder list (block 25) does not hold is cleared to None, with its home group (3797).
+        /// </summary>
+        [Fact]
+        public void Export_ClearsAHomeFolderTheTemplateLacks()
+        {
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(new ParamInformation { Id = 3798, Value = "Folder A" });
+            group.ParamsData.Add(new ParamInformation { Id = 3797, Value = "Group 1" });
+            var page = new ParamPageInformation();
+            page.GroupData.Add(group);
+            var exported = new FileBusinessData();
+            exported.ParamPagesData.Add(page);
+
+            ExportConverterHelper.Instance.DataExportConvert(MakeTemplate(), exported);
+
+            Assert.Equal(new[] { "None", "None" }, exported.AllParams.Select(x => x.Value));
+        }
+
         [Fact]
         public void Validation_ReportsAValueOutOfRangeAndPassesAGoodOne()
         {
