@@ -13,10 +13,12 @@ namespace WELRITO.Tests
     // (the UI refresh that follows takes a WPF panel). The rule plug and template are ComplexRuleTests'.
     public class ParamEditorTests
     {
+        // A value the trigger's condition does not meet leaves the linked parameter; the value that
+        // meets it sets it; the same value entered again is no change, so no rule runs.
         [Fact]
         public void EditingAValueSetsTheLinkedParameterThroughTheLinkRules()
         {
-            Assert.Equal("0 5", ComplexRuleTests.RunInOwnDomain(EditCase));
+            Assert.Equal("0 5 7", ComplexRuleTests.RunInOwnDomain(EditCase));
         }
 
         private static void EditCase()
@@ -33,7 +35,10 @@ namespace WELRITO.Tests
             trigger.UiValue = "2";
             string afterOtherValue = target.Value;
             trigger.UiValue = "1";
-            AppDomain.CurrentDomain.SetData("result", afterOtherValue + " " + target.Value);
+            string afterMetValue = target.Value;
+            target.UiValue = "7";
+            trigger.UiValue = "1";
+            AppDomain.CurrentDomain.SetData("result", afterOtherValue + " " + afterMetValue + " " + target.Value);
         }
     }
 }
