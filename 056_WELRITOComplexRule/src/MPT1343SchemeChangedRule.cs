@@ -262,8 +262,8 @@ namespace WELRITO.ComplexRule
         {
             if (schemeBlock == null)
                 return true;
-            var catiiRows = schemeBlock.Table.RowParams.Count(x => x.GetParamByParamId(_MPT1343Scheme_CallType).Value == ((int)EnumFleetType.Group).ToString() && Convert.ToInt32(x.GetParamByParamId(_MPT1343Scheme_FleetLength).Value) > 0);
-            var gherRows = schemeBlock.Table.RowParams.Count(x => x.GetParamByParamId(_MPT1343Scheme_CallType).Value == ((int)EnumFleetType.Private).ToString() && Convert.ToInt32(x.GetParamByParamId(_MPT1343Scheme_FleetLength).Value) > 0);
+            var catiiRows = schemeBlock.Table.RowParams.Count(x => x.GetParamByParamId(_MPT1343Scheme_CallType).Value == ((int)Special.CallType.Group).ToString() && Convert.ToInt32(x.GetParamByParamId(_MPT1343Scheme_FleetLength).Value) > 0);
+            var gherRows = schemeBlock.Table.RowParams.Count(x => x.GetParamByParamId(_MPT1343Scheme_CallType).Value == ((int)Special.CallType.Private).ToString() && Convert.ToInt32(x.GetParamByParamId(_MPT1343Scheme_FleetLength).Value) > 0);
             if (gherRows <= 0 || catiiRows <= 0)
                 return false;
 
@@ -787,18 +787,18 @@ namespace WELRITO.ComplexRule
             int ret = _bigPrivateFleetLengthMax;
             if (fleetSizePb == null || fleetTypePb == null)
                 return ret;
-            if (fleetSizePb.Value == ((int)EnumFleetSize.Large).ToString())
+            if (fleetSizePb.Value == ((int)Special.FleetType.BigFleet).ToString())
             {
-                if (fleetTypePb.Value == ((int)EnumFleetType.Private).ToString())
+                if (fleetTypePb.Value == ((int)Special.CallType.Private).ToString())
                     ret = _bigPrivateFleetLengthMax;
-                else if (fleetTypePb.Value == ((int)EnumFleetType.Group).ToString())
+                else if (fleetTypePb.Value == ((int)Special.CallType.Group).ToString())
                     ret = _bigGroupFleetLengthMax;
             }
             else
             {
-                if (fleetTypePb.Value == ((int)EnumFleetType.Private).ToString())
+                if (fleetTypePb.Value == ((int)Special.CallType.Private).ToString())
                     ret = _smallPrivateFleetLengthMax;
-                else if (fleetTypePb.Value == ((int)EnumFleetType.Group).ToString())
+                else if (fleetTypePb.Value == ((int)Special.CallType.Group).ToString())
                     ret = _smallGroupFleetLengthMax;
             }
             return ret;
@@ -816,18 +816,18 @@ namespace WELRITO.ComplexRule
             if (fleetTypePb == null || fleetSizePb == null)
                 return ret;
             MPTDialExtend.AnalyzingDialIdType(fleetTypePb.Value);
-            if (fleetSizePb.Value == ((int)EnumFleetSize.Large).ToString())
+            if (fleetSizePb.Value == ((int)Special.FleetType.BigFleet).ToString())
             {
-                if (fleetTypePb.Value == ((int)EnumFleetType.Private).ToString())
+                if (fleetTypePb.Value == ((int)Special.CallType.Private).ToString())
                     ret = _bigPrivateStartNumMin;
-                else if (fleetTypePb.Value == ((int)EnumFleetType.Group).ToString())
+                else if (fleetTypePb.Value == ((int)Special.CallType.Group).ToString())
                     ret = _bigGroupStartNumMin;
             }
             else
             {
-                if (fleetTypePb.Value == ((int)EnumFleetType.Private).ToString())
+                if (fleetTypePb.Value == ((int)Special.CallType.Private).ToString())
                     ret = _smallPrivateStartNumMin;
-                else if (fleetTypePb.Value == ((int)EnumFleetType.Group).ToString())
+                else if (fleetTypePb.Value == ((int)Special.CallType.Group).ToString())
                     ret = _smallGroupStartNumMin;
             }
             return ret;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
@@ -146,6 +147,47 @@ namespace WELRITO.ComplexRule
             ComplexLink relation, QueryTableDataArgs args, TemplateBase template = null)
         {
             return null;
+        }
+
+        /// <summary>
+        /// Patterns of the rules that tell a stored value from one being edited.
+        /// </summary>
+        public static class ScenesType
+        {
+            public const int ALL = 0;
+            public const int RaiseControlChanged = 1;
+        }
+
+        /// <summary>
+        /// The editor's message handler (ComplexLinkService.MessageHandler), for rules that call it themselves.
+        /// </summary>
+        public Action<MessageEventArgs> MessageHandler
+        {
+            get { return ComplexLinkService.Instance.MessageHandler; }
+        }
+
+        /// <summary>
+        /// Sets a parameter's range from a range string (GetRangeString); null leaves it as it is.
+        /// </summary>
+        protected void SetParamBaseRangeService(ParamBase paramBase, string range)
+        {
+            if (paramBase == null || range == null)
+            {
+                return;
+            }
+            paramBase.SetRange(range, true);
+        }
+
+        /// <summary>
+        /// "RAM:[min,max],UI:[uiMin,uiMax],Step:1"; without both UI bounds the UI range repeats the RAM range.
+        /// </summary>
+        protected string GetRangeString(int min, int max, string uiMin = null, string uiMax = null)
+        {
+            if (uiMin == null || uiMax == null)
+            {
+                return string.Format("RAM:[{0},{1}],UI:[{2},{3}],Step:1", min, max, min, max);
+            }
+            return string.Format("RAM:[{0},{1}],UI:[{2},{3}],Step:1", min, max, uiMin, uiMax);
         }
 
         /// <summary>
