@@ -5,6 +5,6 @@ namespace WELRITO.Data.Language
     /// </summary>
     public static class LanguageCN
     {
-        public const int CN = LanguageSetting.ChineseSimplified;
+        public const int CN = 0;
     }
 }

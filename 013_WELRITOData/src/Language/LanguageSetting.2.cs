@@ -7,11 +7,6 @@ namespace WELRITO.Data.Language
         public static int _currentLanguage = 0;   // 当前语言
 
         /// <summary>
-        /// The CurrentLanguage value of Chinese (zh-CN); every other value is English.
-        /// </summary>
-        public const int ChineseSimplified = 0;
-
-        /// <summary>
         /// Not used by the language switch; setting it changes no text.
         /// </summary>
         public static int CurrentCpsVersion = 1;    // 当前语言版本，默认为1  // OBD有2.0 版本

@@ -271,7 +271,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 if (VoiceListIndexParam != null && int.TryParse(VoiceListIndexParam.Value, out index))
                 {
                     // The index is 1-based. A value of 0 or one above the list count throws here.
-                    Table2dParam2 InitiativeBlockTmp = voiceTable.TableParams[index - 1];
+                    TableParam InitiativeBlockTmp = voiceTable.TableParams[index - 1];
 
                     if (InitiativeBlockTmp != null)
                     {
@@ -404,7 +404,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 // this check and fails on index - 1.
                 if (VoiceListIndexPb != null && int.TryParse(VoiceListIndexPb.Value, out index) && index <= voiceTable.TableParams.Count)
                 {
-                    Table2dParam2 voiceRow = voiceTable.TableParams[index - 1];
+                    TableParam voiceRow = voiceTable.TableParams[index - 1];
 
                     if (voiceRow != null)
                     {

@@ -1,11 +1,8 @@
 using CommonBase.BaseDefine;
 using WELRITO.Config;
-using G2CPS.CDA.CF;
-using G2CPS.CDA.DA.MyEntity;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
-using G2CPS.ITC.DA.MyEntity;
 /**************************************************
  * 业务描述：功能描述：
  * 当前外部电网接口网关地址索引

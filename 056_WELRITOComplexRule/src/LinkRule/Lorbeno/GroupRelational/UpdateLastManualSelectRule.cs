@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using System;
+using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Config;
 using WELRITO.DataManager;
