@@ -207,5 +207,60 @@ namespace WELRITO.Tests
             store.ProductFiles.Add(new ProductFile(file));
             return new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { store } };
         }
+
+        // AuthorizationRelationRule (link type 20125, the licence options of block 50): the roam
+        // option switched off takes the roam entry ("33") out of the menu key ranges and tells the
+        // editor to hide the Roam category.
+        [Fact]
+        public void AuthorizationRuleHidesRoamWhenTheRoamOptionIsOff()
+        {
+            Assert.Equal("0,7 1 False", RunInOwnDomain(AuthorizationCase));
+        }
+
+        private static void AuthorizationCase()
+        {
+            string links = "";
+            for (int i = 0; i < 9; i++)
+            {
+                links += "<InitiativeParam BlockId=\"50\" ParamId=\"" + (1001 + i) + "\" Index=\"" + i + "\" />";
+            }
+            LoadGaltaVia("<ComplexLink LinkType=\"20125\"><InitiativeParamCollection>" + links + "</InitiativeParamCollection>" +
+                "<PassivityParamCollection><PassivityParam BlockId=\"50\" ParamId=\"1001\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+            // The blocks the rule reads (block 50 the options and a menu key, 1, 4 and 807 tables), with the parameters it reads.
+            var blocks = new Dictionary<int, int[]> { { 50, new[] { 1001, 1002, 1003, 1004, 1005, 1006, 1007, 1008, 1009, 6105 } },
+                { 904, new[] { 6456, 6464, 6615, 6659, 6665 } }, { 579, new[] { 850 } }, { 633, new[] { 6248, 6258, 6500, 6501 } },
+                { 1, new[] { 19, 20, 29, 32, 37, 6186 } }, { 807, new[] { 6446 } }, { 4, new[] { 92, 102, 103, 6343, 6345, 6346, 6348, 6491 } } };
+            var stores = new List<ParamStore>();
+            foreach (var pair in blocks)
+            {
+                bool table = pair.Key == 1 || pair.Key == 4 || pair.Key == 807;
+                var block = new DBBlock { Id = pair.Key, BlockType = (int)(table ? BlockType.OneDimen : BlockType.Basic), XLength = 1 };
+                foreach (int id in pair.Value)
+                {
+                    block.Params.Add(new DBParam { Id = id, DefaultValueCn = "0", DefaultValueEn = "0" });
+                }
+                var file = new DBFile { Id = pair.Key };
+                file.Blocks.Add(block);
+                var store = new ParamStore();
+                store.ProductFiles.Add(new ProductFile(file));
+                stores.Add(store);
+            }
+            var template = new TemplateBase { ModelNumber = "M".PadRight(41, '0'), ParamStores = stores };
+            ParamBase menuKey = template.GetParamBase(6105), roam = template.GetParamBase(1004);
+            menuKey.SetRange(new Dictionary<string, string> { { "0", "None" }, { "7", "Scramble" }, { "33", "Roam" } }, true);
+            foreach (int blockId in new[] { 4, 807 })
+            {
+                var table = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(blockId, template).Table;
+                foreach (var row in table.RowParams.Concat(new[] { table.DataTemplate }))
+                {
+                    row.GetParamByParamId(blockId == 4 ? 92 : 6446).SetRange(new Dictionary<string, string> { { "0", "Off" }, { "2", "On" } }, true);
+                }
+            }
+            AuthorizationRelationEventArgs shown = null;
+            ComplexLinkService.Instance.AuthorizationRelationHandler = e => shown = e;
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(roam, "1"));
+            AppDomain.CurrentDomain.SetData("result", string.Join(",", menuKey.CollectionRange.Values.Keys) + " " +
+                shown.UiCatagoryVisibilityRelation["Roam"] + " " + shown.IsInit);
+        }
     }
 }
