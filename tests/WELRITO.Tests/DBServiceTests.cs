@@ -37,7 +37,7 @@ namespace WELRITO.Tests
         /// two-dimensional partner block, a model-number group that gives param 1001 the default 7
         /// for model numbers starting "AB", and the RCDB version given.
         /// </summary>
-        private static string MakeDatabase(string rcdbVersion)
+        internal static string MakeDatabase(string rcdbVersion)
         {
             var path = Path.Combine(Path.GetTempPath(), "dbservice-" + Guid.NewGuid().ToString("N") + ".sdf");
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))

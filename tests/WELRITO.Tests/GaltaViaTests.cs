@@ -9,6 +9,8 @@ using WELRITO.ComplexRule;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.ProductDataService;
+using WELRITO.DataBaseService;
+using WELRITO.DataManager;
 using WELRITO.PlugFrame;
 using Xunit;
 using BlockType = DBService.Common.EnumsDefine.BlockType;
@@ -70,6 +72,31 @@ namespace WELRITO.Tests
         public void TrunkingRuleLocksTheBufferSettingWhileTheBufferIsOn()
         {
             Assert.Equal("1 False True", RunInOwnDomain(TrunkingCase));
+        }
+
+        // AP (CellularDataControlRule, link type 1015): cellular data switched to "2" asks for a
+        // confirmation (MessageTypeEnum.YesNo, the Confirm kind); refused, the switch goes back,
+        // accepted, the second passivity parameter is set to "0" and locked.
+        [Fact]
+        public void ApRuleLocksTheDataSettingOnlyWhenTheUserConfirms()
+        {
+            Assert.Equal("True 0 1 True 0 False", RunInOwnDomain(ApCase));
+        }
+
+        // QEU (HomeStationCHannelRule, link type 3025): a new hunt plan clears the home and far-end
+        // channels, offers the channels of the plan's table (none first) and locks the far end.
+        [Fact]
+        public void QeuRuleOffersTheHuntPlansChannelsAfterAPlanChange()
+        {
+            Assert.Equal("0 0 0,5,7 False", RunInOwnDomain(QeuCase));
+        }
+
+        // PDT (HomeGroupListRule, link type 2041): the template load fixes the home group list's
+        // size and makes each entry's group parameter a group-dial ID.
+        [Fact]
+        public void PdtRuleFixesTheHomeGroupListOnTemplateLoad()
+        {
+            Assert.Equal("False True GroupDial", RunInOwnDomain(PdtCase));
         }
 
         private static string RunInOwnDomain(CrossAppDomainDelegate testCase)
@@ -160,6 +187,61 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", locked + " " + setting.Enable);
         }
 
+        private static void ApCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"1015\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"1\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(1001, 1002, 1003);
+            ParamBase cellular = template.GetParamBase(1001), data = template.GetParamBase(1003);
+            data.Value = "1";
+            var asked = new List<string>();
+            bool refuse = true;
+            ComplexLinkService.Instance.MessageHandler = e => { asked.Add((e.MessageType == MessageTypeEnum.Confirm).ToString()); e.IsCancel = refuse; };
+            cellular.Value = "2";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(cellular, "0"));
+            string refused = cellular.Value + " " + data.Value + " " + data.Enable;
+            refuse = false;
+            cellular.Value = "2";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(cellular, "0"));
+            AppDomain.CurrentDomain.SetData("result", asked[0] + " " + refused + " " + data.Value + " " + data.Enable);
+        }
+
+        private static void QeuCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"3025\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"1\" /><InitiativeParam BlockId=\"300\" ParamId=\"3001\" Index=\"2\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"1\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001), NewBlock(300, BlockType.OneDimen, 3001) }, 1001, 1002, 1003);
+            TableParam channels = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            foreach (string channel in new[] { "7", "5", "7" })
+            {
+                channels.AddDefaultRow().GetParamByParamId(2001).Value = channel;
+            }
+            ParamBase plan = template.GetParamBase(1001), home = template.GetParamBase(1002), farEnd = template.GetParamBase(1003);
+            plan.Value = "1";
+            home.Value = "5";
+            farEnd.Value = "7";
+            plan.Value = "0";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(plan, "1"));
+            AppDomain.CurrentDomain.SetData("result", home.Value + " " + farEnd.Value + " " + string.Join(",", home.CollectionRange.Values.Keys) + " " + farEnd.Enable);
+        }
+
+        private static void PdtCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"2041\"><PassivityParamCollection><PassivityParam BlockId=\"102\" ParamId=\"2001\" Index=\"0\" />" +
+                "</PassivityParamCollection></ComplexLink>");
+            // A two-dimensional table is built with its one-dimensional partner, which the database names (DBServiceTests' 101 and 102).
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            DataBaseAdapter.Instance.Load();
+            var template = NewTemplate(new[] { NewBlock(102, BlockType.TwoDimen, 2001) }, 1001);
+            Table2dParam homeGroups = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            ParamBase group = homeGroups.DataTemplate.GetParamByParamId(2001);
+            AppDomain.CurrentDomain.SetData("result", homeGroups.CanUpdateRow + " " + (group.DialIdType == WELRITO.Data.DialService.DialIdType.Group) + " " + group.UiType);
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
@@ -196,16 +278,37 @@ namespace WELRITO.Tests
 
         private static TemplateBase NewTemplate(params int[] paramIds)
         {
-            var basic = new DBBlock { Id = BasicBlockId, BlockType = (int)BlockType.Basic };
+            return NewTemplate(new DBBlock[0], paramIds);
+        }
+
+        // The basic block with the given parameters in file 1, each of the given blocks in a file of its own.
+        private static TemplateBase NewTemplate(DBBlock[] blocks, params int[] paramIds)
+        {
+            var stores = new List<ParamStore>();
+            foreach (DBBlock block in new[] { NewBlock(BasicBlockId, BlockType.Basic, paramIds) }.Concat(blocks))
+            {
+                var file = new DBFile { Id = stores.Count + 1 };
+                file.Blocks.Add(block);
+                var store = new ParamStore();
+                store.ProductFiles.Add(new ProductFile(file));
+                stores.Add(store);
+            }
+            return new TemplateBase { ModelNumber = "M1000000", ParamStores = stores };
+        }
+
+        private static DBBlock NewBlock(int blockId, BlockType type, params int[] paramIds)
+        {
+            var block = new DBBlock { Id = blockId, BlockType = (int)type };
+            if (type != BlockType.Basic)
+            {
+                block.XLength = 4;
+                block.YLength = 4;
+            }
             foreach (int id in paramIds)
             {
-                basic.Params.Add(new DBParam { Id = id, DefaultValueCn = "0", DefaultValueEn = "0" });
+                block.Params.Add(new DBParam { Id = id, DefaultValueCn = "0", DefaultValueEn = "0" });
             }
-            var file = new DBFile { Id = 1 };
-            file.Blocks.Add(basic);
-            var store = new ParamStore();
-            store.ProductFiles.Add(new ProductFile(file));
-            return new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { store } };
+            return block;
         }
     }
 }
