@@ -1858,7 +1858,7 @@ namespace WELRITO.ParamControls
 		{
 			DbUiGroup curGroup = GetAddRowGroup(CurrentUiGroup, curRowItem);
 
-			Messenger.Default.Send(new Tuple<DbUiGroup, Tuple<string, RowItemParam>>(curGroup, new Tuple<string, RowItemParam>(CurrentUiGroup.GetName(), curRowItem)),
+			Messenger.Default.Send(new Tuple<DbUiGroup, string, RowItemParam, TableParam>(curGroup, CurrentUiGroup.GetName(), curRowItem, CurrentTableParam),
 				AddNodeMessageId);
 		}
 

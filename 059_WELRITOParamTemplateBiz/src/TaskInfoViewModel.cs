@@ -850,7 +850,7 @@ namespace WELRITO.ParamTemplateBiz
                     //高波特率写频的参数基础信息
                     bool hasEnterCpsModel = false;
                     PassWordResult passWordResult;
-                    var verificationRes = ReadWriteFileHelper.CheckPassword(device.Device, out hasEnterCpsModel, out taskResult, out passWordResult, basicInfor: basicInfo);
+                    var verificationRes = ReadWriteFileHelper.CheckPassword(device.Device, out hasEnterCpsModel, out taskResult, out passWordResult, basicInfor: basicInfo, Flag: 1);
                     if (!verificationRes)
                     {
                         DispatcherHelper.CheckBeginInvokeOnUI(() =>
