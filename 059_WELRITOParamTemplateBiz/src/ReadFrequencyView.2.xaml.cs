@@ -90,13 +90,22 @@ namespace WELRITO.ParamTemplateBiz
 			this._currentPopupWindow.Close();
 		}
 
-		public void Dispose()
+		/// <summary>
+		/// The owning ManagementView's unload (and Dispose): the messages are let go, as the other
+		/// copy of this view (ReadFrequencyView.xaml.cs) does.
+		/// </summary>
+		public void DoUnloaded()
 		{
 			// Each Unregister must use the same message type and token as its Register call, or
 			// that handler stays subscribed.
 			Messenger.Default.Unregister<ReadFrequencyStep>(this, 513, new Action<ReadFrequencyStep>(this.Close));
 			Messenger.Default.Unregister<CMessage>(this, 532, new Action<CMessage>(this.ShowMessage));
 			Messenger.Default.Unregister<Tuple<bool, string>>(this, 544, new Action<Tuple<bool, string>>(this.ShowSaveLoading));
+		}
+
+		public void Dispose()
+		{
+			DoUnloaded();
 			TemplateViewModelLocator.CleanupReadFrequencyViewModel();
 		}
 	}
