@@ -5,7 +5,6 @@ using DBService.DBData;
 using WELRITO.Archives;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
-using WELRITO.Config;
 using WELRITO.Data.ProductDataService;
 using WELRITO.DataConvertService;
 using WELRITO.DataCheck;
@@ -20,7 +19,7 @@ using Imported = WELRITO.InterActionData;
 namespace WELRITO.Tests
 {
     /// <summary>
-    /// Business data and templates: validation (028), data check (037), new table rows (038), .tpl files (041).
+    /// Business data and templates: conversion (040), validation (028), data check (037), new table rows (038), .tpl files (041).
     /// The template is built the way 013 builds it from the model database: a ProductFile over a
     /// DBFile whose blocks hold the DBParams.
     /// </summary>
@@ -30,6 +29,7 @@ namespace WELRITO.Tests
         private const int TableBlockId = 101;
         private const int VolumeParamId = 1001;
         private const int CallIdParamId = 1101;
+        private const int RadioIdParamId = 1002;
 
         private static DBParam MakeParam(int id, string alias, DataUnitType unitType, string defaultValue, bool identity = false)
         {
@@ -67,6 +67,7 @@ namespace WELRITO.Tests
         {
             var basic = new DBBlock { Id = BasicBlockId, BlockType = 0 };
             basic.Params.Add(MakeParam(VolumeParamId, "Volume", DataUnitType.Char, "5"));
+            basic.Params.Add(MakeParam(RadioIdParamId, "Radio ID", DataUnitType.Short, "1"));
             var table = new DBBlock { Id = TableBlockId, BlockType = 1, XLength = 16 };
             table.Params.Add(MakeParam(CallIdParamId, "Call ID", DataUnitType.Short, "1", identity: true));
 
@@ -106,8 +107,9 @@ namespace WELRITO.Tests
 
         /// <summary>
         /// The import path (040): a file's basic parameter goes into the template. The way back
-        /// (ConvertToFileBusinessData) reads ParamBase.UiValue, whose format info holds a WPF type
-        /// (CharacterCasing), so it does not run under Mono.
+        /// (ConvertToFileBusinessData) reads every value through ParamBase.UiValue, whose
+        /// GetUIValue loads ParamUiValueFormatInfo, and that class's field _characterCasing is
+        /// WPF's CharacterCasing: Mono cannot load it, so the way back runs only where WPF loads.
         /// </summary>
         [Fact]
         public void BusinessData_ConvertedIntoATemplate()
@@ -123,6 +125,27 @@ namespace WELRITO.Tests
             Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(fileData, ref template));
             Assert.Equal("9", template.GetParamBase(VolumeParamId).Value);
             Assert.Equal(ConvertResultCode.NoData, DataConvertServer.Instance.ConvertToTemplate(null, ref template));
+        }
+
+        /// <summary>
+        /// The way back ends with 040's export converters (ExportConverterHelper), which run on the
+        /// exported data without reading UiValue: a DRANONO home folder (3798) that the template's
+        /// folder list (block 25) does not hold is cleared to None, with its home group (3797).
+        /// </summary>
+        [Fact]
+        public void Export_ClearsAHomeFolderTheTemplateLacks()
+        {
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(new ParamInformation { Id = 3798, Value = "Folder A" });
+            group.ParamsData.Add(new ParamInformation { Id = 3797, Value = "Group 1" });
+            var page = new ParamPageInformation();
+            page.GroupData.Add(group);
+            var exported = new FileBusinessData();
+            exported.ParamPagesData.Add(page);
+
+            ExportConverterHelper.Instance.DataExportConvert(MakeTemplate(), exported);
+
+            Assert.Equal(new[] { "None", "None" }, exported.AllParams.Select(x => x.Value));
         }
 
         [Fact]
@@ -144,20 +167,13 @@ namespace WELRITO.Tests
             Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
         }
         /// <summary>
-        /// The import's data check (037): DataCheckConfig.config gives the conventional parameter
-        /// rule (1001) the template's Volume as the rule type parameter; an imported value the
-        /// template's parameter refuses fails the check.
+        /// The import's data check (037) with the rules file that ships in the program folder: the
+        /// conventional parameter rule (1001) takes parameter 1001 (here the template's Volume) as
+        /// the dial rule type; an imported value the template's parameter refuses fails the check.
         /// </summary>
         [Fact]
         public void DataCheck_RuleRefusesAnImportedRuleTypeOutOfRange()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "datacheck-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "DataCheckConfig.config"),
-                "<DataCheckConfig><DataCheckRuleCollection><DataCheckRule CheckRule=\"1001\" IsAppiled=\"true\" Mode=\"1\">" +
-                $"<CheckParamCollection><CheckParam ParamId=\"{VolumeParamId}\" Index=\"0\" /></CheckParamCollection>" +
-                "</DataCheckRule></DataCheckRuleCollection></DataCheckConfig>");
-            CheckApplyConfig.SerializeConfigDirectory = folder;
             var group = new Imported.ParamGroupInformation();
             group.ParamsData.Add(new Imported.ParamInformation { Id = VolumeParamId, Value = "300" });
             var data = new Imported.FileContentData();
@@ -167,28 +183,56 @@ namespace WELRITO.Tests
 
             Assert.False(result.IsSuccess);
             Assert.False(result.IsValidRuleType);
+            Assert.Equal("RuleTypeError", result.ErrorMessage);
+            Assert.False(DataCheckService.Instance.ApplyTemplateCheckRules(MakeTemplate(), result));
         }
 
         /// <summary>
-        /// Before a save the editor runs 041's check (TempalateHelper.CheckParamBase), then the
-        /// template goes to FileManager's Templates folder as a .tpl zip. The parameter stores are
-        /// written as RCDB files, which need the model database; this template holds none.
+        /// An import that holds the radio ID but not the rule type passes rule 1001, and the import
+        /// rule 5001 then writes the checked value into the template. (An accepted rule type is read
+        /// back through ParamBase.UiValue, which needs WPF: see README, 040.)
         /// </summary>
         [Fact]
-        public void Template_CheckedSavedAsTplAndOpenedAgain()
+        public void DataCheck_ImportRuleWritesTheCheckedRadioIdIntoTheTemplate()
         {
-            Assert.True(MakeTemplate("4").CheckParamBase().IsSuccess);
+            var group = new Imported.ParamGroupInformation();
+            group.ParamsData.Add(new Imported.ParamInformation { Id = RadioIdParamId, Value = "7" });
+            var data = new Imported.FileContentData();
+            data.ParamGroupsData.Add(group);
+            var template = MakeTemplate();
+
+            var result = DataCheckService.Instance.ApplyDataCheckRules(template, data);
+            Assert.True(result.IsSuccess);
+            Assert.Equal("1", template.GetParamBase(RadioIdParamId).Value);
+            Assert.True(DataCheckService.Instance.ApplyTemplateCheckRules(template, result));
+            Assert.Equal("7", template.GetParamBase(RadioIdParamId).Value);
+        }
+
+        /// <summary>
+        /// A template made from the model database (DeviceTests' file 201: two byte params and a
+        /// ushort) saved by 041 as a .tpl in FileManager's Templates folder, under its name, and
+        /// opened again: its parameter store comes back with the edited values.
+        /// </summary>
+        [Fact]
+        public void Template_SavedAsTplAndOpenedAgainWithItsValues()
+        {
+            DeviceTests.LoadModelDatabase(201, Tuple.Create(1001, "5"), Tuple.Create(1002, "1"), Tuple.Create(1003, "513"));
+            var template = TemplateFactory.Instance.CreateTemplate("PD-100");
+            template.Name = "My Template";
+            template.GetParamBase(1001).Value = "9";
+            template.GetParamBase(1003).Value = "1200";
 
             FileManager.FileManagerDirectory = Path.Combine(Path.GetTempPath(), "archives-" + Guid.NewGuid().ToString("N"));
             try
             {
-                var path = FileManager.GetTemplateFilePath("My Template");
-                var template = new TemplateBase { Name = "My Template", ModelNumber = "AB-12" };
+                var path = FileManager.GetTemplateFilePath(template.Name);
                 Assert.True(TemplateFile.Save(template, path));
 
                 Assert.Equal(Path.Combine(FileManager.TemplateFolder, "My_Template.tpl"), path);
                 var opened = TemplateFile.LoadFromFilePath(path, TemplateOperatePermission.All);
-                Assert.Equal(new[] { "My Template", "AB-12" }, new[] { opened.Name, opened.ModelNumber });
+                Assert.Equal(new[] { "My Template", "PD-100" }, new[] { opened.Name, opened.ModelNumber });
+                Assert.Equal("201", Assert.Single(opened.ParamStores).Key);
+                Assert.Equal(new[] { "9", "1", "1200" }, new[] { 1001, 1002, 1003 }.Select(id => opened.GetParamBase(id).Value));
             }
             finally
             {
