@@ -63,5 +63,6 @@ namespace CommonBase.BaseDefine
         Update, UpdateParamValue, UpdateSource_Init_Open, UpdateSource_Init_Paste, UpdateSource_Init_SaveSelfLink,
         Updated, User, UserUpper, ValueChangeBegin, ValueChangeEnd, ValueProxyUpdate, Whole, XmlParse, ZoneAdded,
         ZoneDel,
+        UI = Ui, Handwork = 400, // and 060's
     }
 }

@@ -25,11 +25,32 @@ namespace WELRITO.Tests
         [Fact]
         public void AliasHeldByTheOtherChannelTableIsMarkedOnRowEdit()
         {
+            Assert.Equal(ErrorTypeEnum.Succeed + " " + ErrorTypeEnum.Exist, RunInDomain(AliasCase));
+        }
+
+        // A row edit that turns TDMA on runs 060's TDMAColorCodeTXTimeoutRule (9022): colour code 15
+        // is pulled down to 14, the TX timeout to 12, and the timeout takes the range-or-minus UI.
+        [Fact]
+        public void TdmaRowEditNarrowsColourCodeAndTimeout()
+        {
+            Assert.Equal("14 12 " + ParamUiType.RangeOrMinus, RunInDomain(TdmaCase));
+        }
+
+        // A receive-list row edit to an all-call type runs 060's ContactChangeRule (9012): the contact
+        // ID becomes the all-call ID, locked, with the none-or-all UI.
+        [Fact]
+        public void AllCallTypeLocksTheContactId()
+        {
+            Assert.Equal("16777215 False " + ParamUiType.NoneOrAll, RunInDomain(AllCallCase));
+        }
+
+        private static object RunInDomain(CrossAppDomainDelegate job)
+        {
             var domain = AppDomain.CreateDomain("PdcRuleTests", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.DoCallBack(AliasCase);
-                Assert.Equal(ErrorTypeEnum.Succeed + " " + ErrorTypeEnum.Exist, domain.GetData("result"));
+                domain.DoCallBack(job);
+                return domain.GetData("result");
             }
             finally
             {
@@ -37,24 +58,56 @@ namespace WELRITO.Tests
             }
         }
 
-        private static void AliasCase()
+        // The plug folder with 060's assembly and a ParamTemplate.config of the given relations, loaded
+        // as LinkRuleStarter and the template load do.
+        private static void LoadPdcPlug(string complexLinks)
         {
             string dir = Path.Combine(Path.GetTempPath(), "welrito-pdc-" + Guid.NewGuid().ToString("N"));
             string plugDir = Path.Combine(dir, "plug");
             Directory.CreateDirectory(plugDir);
             File.Copy(typeof(PDCLinkRulePlug).Assembly.Location, Path.Combine(plugDir, "WELRITO.ComplexRuleLinkRule.dll"));
             File.WriteAllText(Path.Combine(dir, "ParamTemplate.config"),
-                "<ParamTemplateConfig><ComplexLinkCollection><ComplexLink LinkType=\"9001\"><InitiativeParamCollection>" +
-                "<InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" /><InitiativeParam BlockId=\"300\" ParamId=\"3001\" Index=\"1\" /></InitiativeParamCollection>" +
-                "<PassivityParamCollection><PassivityParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" /></PassivityParamCollection></ComplexLink></ComplexLinkCollection></ParamTemplateConfig>");
-
+                "<ParamTemplateConfig><ComplexLinkCollection>" + complexLinks + "</ComplexLinkCollection></ParamTemplateConfig>");
             PlugCollector.PlugsDirectory = plugDir;
             LinkRulePlugManager.Instance.RulePlugs.ForEach(x => x.Init(null));
             SerializeConfig.SerializeConfigDirectory = dir;
             SerializeConfig.Instance.ReLoadConfig();
             ComplexLinkService.Instance.ReloadComplexRules();
+        }
 
-            var template = new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { NewStore(1, NewTable(200, 2001)), NewStore(2, NewTable(300, 3001)) } };
+        private static void TdmaCase()
+        {
+            LoadPdcPlug("<ComplexLink LinkType=\"9022\"><InitiativeParamCollection><InitiativeParam BlockId=\"400\" ParamId=\"4001\" Index=\"0\" /></InitiativeParamCollection>" +
+                "<PassivityParamCollection><PassivityParam BlockId=\"400\" ParamId=\"4002\" Index=\"0\" /><PassivityParam BlockId=\"400\" ParamId=\"4003\" Index=\"1\" /></PassivityParamCollection></ComplexLink>");
+            var template = new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { NewStore(1, NewTable(400, 4001, "0", 4002, "15", 4003, "50")) } };
+            TableParam channels = BlockDataFactory.Instance.FindBlockData(400, template).Table;
+            RowItemParam row = channels.AddDefaultRow();
+            row.GetParamByParamId(4001).Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(row, 4001, "1", channels));
+            ParamBase timeout = row.GetParamByParamId(4003);
+            AppDomain.CurrentDomain.SetData("result", row.GetParamByParamId(4002).Value + " " + timeout.Value + " " + timeout.UiType);
+        }
+
+        private static void AllCallCase()
+        {
+            LoadPdcPlug("<ComplexLink LinkType=\"9012\"><InitiativeParamCollection><InitiativeParam BlockId=\"500\" ParamId=\"5001\" Index=\"0\" /></InitiativeParamCollection>" +
+                "<PassivityParamCollection><PassivityParam BlockId=\"500\" ParamId=\"5002\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+            var template = new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { NewStore(1, NewTable(500, 5001, "1", 5002, "100")) } };
+            TableParam rxList = BlockDataFactory.Instance.FindBlockData(500, template).Table;
+            RowItemParam row = rxList.AddDefaultRow();
+            row.GetParamByParamId(5001).Value = "2";
+            ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(row, 5001, "2", rxList));
+            ParamBase contactId = row.GetParamByParamId(5002);
+            AppDomain.CurrentDomain.SetData("result", contactId.Value + " " + contactId.Enable + " " + contactId.UiType);
+        }
+
+        private static void AliasCase()
+        {
+            LoadPdcPlug("<ComplexLink LinkType=\"9001\"><InitiativeParamCollection>" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" /><InitiativeParam BlockId=\"300\" ParamId=\"3001\" Index=\"1\" /></InitiativeParamCollection>" +
+                "<PassivityParamCollection><PassivityParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+
+            var template = new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { NewStore(1, NewTable(200, 2001, "CH1")), NewStore(2, NewTable(300, 3001, "CH1")) } };
             TableParam analog = BlockDataFactory.Instance.FindBlockData(200, template).Table;
             BlockDataFactory.Instance.FindBlockData(300, template).Table.AddDefaultRow();
             RowItemParam row = analog.AddDefaultRow();
@@ -64,11 +117,14 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", before + " " + alias.ValidationResult.ErrorType);
         }
 
-        // A one-dimensional channel table whose rows are added with the alias "CH1".
-        private static DBBlock NewTable(int blockId, int paramId)
+        // A one-dimensional table whose rows are added with the given defaults (parameter id, value, ...).
+        private static DBBlock NewTable(int blockId, params object[] paramDefaults)
         {
             var table = new DBBlock { Id = blockId, BlockType = (int)BlockType.OneDimen, XLength = 2 };
-            table.Params.Add(new DBParam { Id = paramId, DefaultValueCn = "CH1", DefaultValueEn = "CH1" });
+            for (int i = 0; i < paramDefaults.Length; i += 2)
+            {
+                table.Params.Add(new DBParam { Id = (int)paramDefaults[i], DefaultValueCn = (string)paramDefaults[i + 1], DefaultValueEn = (string)paramDefaults[i + 1] });
+            }
             return table;
         }
 

@@ -918,6 +918,7 @@ namespace DBService.Common
             CUSTOMLIST,
             // members the 056 rules use
             COUNT = 16, HZ,
+            HEX = 30, // and 060's
         }
 
         /// <summary>

@@ -28,6 +28,7 @@ namespace WELRITO.Data.BusinessData
         OK = Succeed, Other = UnknowError, OutLength = OverLength, OutOfRange = OverMax, OverMaxLength = OverLength,
         Repeat = Exist, Success = Succeed, ValueDup = Exist,
         ENotValidate = 7, IsNotInFormationPlan, No_Validator, SendUniqueMcgNumberError, Warning,
+        ValueSelectError = ValueError, // and 060's
     }
 
     /// <summary>

@@ -74,5 +74,6 @@ namespace WELRITO.Data.BusinessData
         EditControlWithLegalCheck, GroupDial, IXSANIXZoneType, IntAndLetter, Label, ListEditAndSearch, NUMBEREX,
         NormalParam, P3_CenterPhoneID, PT_NUMBER_ZONE, PT_Number, PassivityDropDownList, PhoneNumForFullDial, REInput,
         SPINEDIT, TextBoxWithLimitedChars, 无线局域网络名称,
+        None = UiUnknowType, IncreaseRange = 400, IncreaseRangeId_NextNumRng, NoneOrAll, NoneUintDropListEdit, RangeOrMinus, // and 060's
     }
 }

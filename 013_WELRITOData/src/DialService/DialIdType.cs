@@ -32,6 +32,7 @@ namespace WELRITO.Data.DialService
         Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotAllocate, NotSort,
         PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,
         ZonePhoneDial, dialID,
+        AllDial = NormalAll, // and 060's
     }
     
 }
