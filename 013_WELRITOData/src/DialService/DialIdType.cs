@@ -33,6 +33,7 @@ namespace WELRITO.Data.DialService
         PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,
         ZonePhoneDial, dialID,
         AllDial = NormalAll, // and 060's
+        IndivudualTrunking = 300, GroupTrunking, IPAddress, PhoneNumber, GroupAddress, // and 038's and 048's
     }
     
 }

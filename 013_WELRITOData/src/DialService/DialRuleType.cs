@@ -24,5 +24,6 @@ namespace WELRITO.Data.DialService
         ConvP3 = 7, Default, DesignedPhone, DirectNumber, GTEMT, Identity, Index, LandPhoneDial, ListCpsgro, ListCpsx,
         MFS_VHF_MS, Normal, Old_Calviria, P3_Comp, SpecialRule, SquadPhone, StandardDial, TerminalLongNumber,
         TerminalNumber, UnknowDial,
+        P3InternalTable = 300, E1Trunk, SIPTrunk, ImsSIPTrunk, // and 038's and 048's
     }
 }
