@@ -17,7 +17,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return (int)DataFactory.LinkCollection.TypeEnum.ConvOneTouchDialRule;
+            return (int)LinkType.ConvOneTouchDialRule;
         }
 
         public override LinkProductType GetProdcutType()

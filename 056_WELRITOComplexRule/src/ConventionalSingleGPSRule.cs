@@ -21,7 +21,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return (int)DataFactory.LinkCollection.TypeEnum.ConventionalSingleGPSRule;
+            return (int)LinkType.ConventionalSingleGPSRule;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(

@@ -26,7 +26,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return (int)DataFactory.LinkCollection.TypeEnum.ConventionalZoneChannelRule;
+            return (int)LinkType.ConventionalZoneChannelRule;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(

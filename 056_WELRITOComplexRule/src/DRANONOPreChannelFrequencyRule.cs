@@ -35,7 +35,7 @@ namespace WELRITO.ComplexRule
         /// <returns></returns>
         public override int GetLinkType()
         {
-            return (int)LinkRuleType.DRANONOPreChannelFrequency;
+            return (int)LinkType.DRANONOPreChannelFrequency;
         }
 
         public override void CalculateRulePattern(ComplexLink relation, ValueChangedArgs e)

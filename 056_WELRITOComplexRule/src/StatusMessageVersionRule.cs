@@ -74,7 +74,7 @@ namespace WELRITO.ComplexRule
                 return true;
             }
             string info = string.Format(LanguagePackage.FindKey("MessageInfoChanged"),
-                LanguageSetting.CurrentLanguage == LanguageDefine.CN ? pb.AliasCn : pb.AliasEn);
+                LanguageSetting.CurrentLanguage == LanguageCN.CN ? pb.AliasCn : pb.AliasEn);
                 
             var ma = new MessageEventArgs(info);
             base.OnMessageHandler(ma);

@@ -7,6 +7,10 @@ namespace WELRITO.ComplexRule
     public enum LinkType
     {
         NrmAddress = 1001,
+        ConvOneTouchDialRule = 2040,
+        ConventionalZoneChannelRule = 2087,
+        ConventionalSingleGPSRule = 2088,
+        DRANONOPreChannelFrequency = 4015,
         ROIPSynchronization = 1003,
         MacAddress = 1005,
         LockScreen = 1007,
