@@ -35,7 +35,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return (int)ComplexType.PSTNToPABXRule;
+            return (int)LinkType.PSTNToPABXRule;
         }
 
         public override LinkProductType GetProdcutType()

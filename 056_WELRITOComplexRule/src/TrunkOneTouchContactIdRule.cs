@@ -19,7 +19,7 @@ namespace WELRITO.ComplexRule
         private const string _contactTypeGroupCallValue = "1";
         public override int GetLinkType()
         {
-            return LinkSelectRuleTypeData.TrunkOneTouchContactIdRule3032;
+            return (int)LinkType.TrunkOneTouchContactIdRule;
         }
         public override LinkProductType GetProdcutType()
         {

@@ -10,6 +10,8 @@ namespace WELRITO.ComplexRule
         ConvOneTouchDialRule = 2040,
         ConventionalZoneChannelRule = 2087,
         ConventionalSingleGPSRule = 2088,
+        PSTNToPABXRule = 3018,
+        TrunkOneTouchContactIdRule = 3032,
         DRANONOPreChannelFrequency = 4015,
         ROIPSynchronization = 1003,
         MacAddress = 1005,
