@@ -4,6 +4,7 @@ namespace WELRITO.ComplexRule
     using WELRITO.Config;
     using WELRITO.Data;
     using WELRITO.Data.BusinessData;
+    using DialService = WELRITO.Data.DialService;
     using WELRITO.DataManager;
     using System;
     using System.Collections;

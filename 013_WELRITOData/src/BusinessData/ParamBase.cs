@@ -2695,7 +2695,10 @@ namespace WELRITO.Data.BusinessData
             }
         }
 
-        public void SetValidateResult(ErrorTypeEnum errorType)
+        /// <summary>
+        /// Without an error type it clears the result to Succeed.
+        /// </summary>
+        public void SetValidateResult(ErrorTypeEnum errorType = ErrorTypeEnum.Succeed)
         {
             ValidationResult.ErrorType = errorType;
         }
