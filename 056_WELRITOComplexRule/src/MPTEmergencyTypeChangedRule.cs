@@ -224,7 +224,7 @@ namespace WELRITO.ComplexRule
             if (idUis == null || !idUis.Any())
             {
                 var lastDefaultId = QueryMPT1343Scheme.Instance.GetFirstDialId(dialIdType);
-                var defaultValues = QueryMPT1343Scheme.Instance.GetNextDialId(lastDefaultId, dialType, count);
+                var defaultValues = QueryMPT1343Scheme.Instance.GetNextDialId(lastDefaultId, dialType, count, null);
                 ids.AddRange(defaultValues);
             }
             else

@@ -778,8 +778,9 @@ namespace DBService.Common
             VerticalTable = 100, IntegratedTable = 101,
             // members the 056 rules use
             Element = Basic, List = OneDimen, Listview = OneDimen, TABLE = OneDimen, TABLE2D = TwoDimen,
-            Table = OneDimen, Table_1D = OneDimen, Table_2D = TwoDimen,
-            ChildTable = 6, CommonTable, CompoundTable, LogTable, Multi, OneDimenReferenceTable, Table_1D_Single,
+            Table = OneDimen, Table_1D = OneDimen, Table_2D = TwoDimen, DynamicParametric2D = TwoDimen,
+            ChildTable = 6, CommonTable, CompoundTable, LogTable, Multi, OneDimenReferenceTable, Table_1D_Single, Enumerate,
+            IdList, GroupList,
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using CommonBase.BaseDefine;
 using DBService.Common;
+using BlockType = DBService.Common.EnumsDefine.BlockType;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DialService;
 using WELRITO.DataBaseService;

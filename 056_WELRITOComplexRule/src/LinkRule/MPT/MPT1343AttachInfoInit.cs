@@ -279,7 +279,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
             item.FleetNumber = int.Parse(FleetNumPb.Value);
             // Enum.Parse also accepts numeric text, so "2" maps to the FleetSize value 2.
-            item.FleetSize = (FleetSize)Enum.Parse(typeof(FleetSize), FleetSizePb.Value);
+            item.FleetSize = (WELRITO.Data.FleetSize)Enum.Parse(typeof(WELRITO.Data.FleetSize), FleetSizePb.Value);
 
             Id.UiAttachInformation = item;
         }

@@ -128,7 +128,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
         public void UpdateTempalte(DialRuleType currentDialRule, TemplateBase template)
         {
             BlockData block = BlockDataFactory.Instance.FindBlockData(_MptOneTouchCallBlockId, template, false);
-            TableParam tableParam = block.Table.DataTemplate;
+            RowItemParam tableParam = block.Table.DataTemplate;
             ICollection<RowItemParam> rowParams = block.Table.RowParams;
             // An empty one-touch-call table leaves nothing to check.
             if (rowParams == null || rowParams.Count() == 0)
@@ -146,7 +146,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                 {
                     // The reset goes through the row helper with the contact type column id, not a
                     // direct Value assignment, so it is processed as a row value change.
-                    TableRowHelper.Instance.InvokeRowValueChanged(template,rowParam, contactTypeBase.Id, DialIdType.None);
+                    TableRowHelper.Instance.InvokeRowValueChanged(template,rowParam, contactTypeBase.Id, ((int)DialIdType.None).ToString());
                 }
             }
         }

@@ -8,6 +8,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using DBService;
 using static DBService.Common.EnumsDefine;
+using BlockType = DBService.Common.EnumsDefine.BlockType;
 
 namespace WELRITO.ComplexRule.LinkRule.QEU
 {
@@ -36,7 +37,7 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
 
         public override LinkProductType GetProdcutType()
         {
-            return Special.LinkProductType.Global;
+            return LinkProductType.Global;
         }
 
         /// <summary>

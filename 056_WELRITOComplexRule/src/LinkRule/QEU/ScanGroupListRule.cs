@@ -8,6 +8,7 @@ using WELRITO.Data.DialService;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using static DBService.Common.EnumsDefine;
+using BlockType = DBService.Common.EnumsDefine.BlockType;
 
 namespace WELRITO.ComplexRule.LinkRule.QEU
 {
