@@ -6,6 +6,7 @@ using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 using static DBService.Common.EnumsDefine;
+using BlockType = DBService.Common.EnumsDefine.BlockType;
 using WELRITO.DataManager;
 using DotNet.Language;
 

@@ -781,6 +781,7 @@ namespace DBService.Common
             Table = OneDimen, Table_1D = OneDimen, Table_2D = TwoDimen, DynamicParametric2D = TwoDimen,
             ChildTable = 6, CommonTable, CompoundTable, LogTable, Multi, OneDimenReferenceTable, Table_1D_Single, Enumerate,
             IdList, GroupList,
+            Two = TwoDimen,
         }
 
         /// <summary>

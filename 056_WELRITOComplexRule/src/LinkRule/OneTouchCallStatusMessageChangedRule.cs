@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonBase.BaseDefine;
 using static DBService.Common.EnumsDefine;
+using BlockType = DBService.Common.EnumsDefine.BlockType;
 using WELRITO.ComplexRule.Helpers;
 using WELRITO.ComplexRule.Helpers.SimpleRule;
 using WELRITO.Config;
