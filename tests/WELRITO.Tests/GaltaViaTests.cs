@@ -365,5 +365,29 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", string.Join(",", menuKey.CollectionRange.Values.Keys) + " " +
                 shown.UiCatagoryVisibilityRelation["Roam"] + " " + shown.IsInit);
         }
+
+        // IXSANIX (MonitorGroupsRule, link type 20148): switching monitor groups on warns through the
+        // editor's ComplexLinkService.MessageHandler, which the rule reads as its own MessageHandler;
+        // switching it off and the template load say nothing.
+        [Fact]
+        public void IxsanixRuleWarnsThroughTheEditorsHandlerWhenMonitorGroupsIsSwitchedOn()
+        {
+            Assert.Equal("1 True", RunInOwnDomain(MonitorGroupsCase));
+        }
+
+        private static void MonitorGroupsCase()
+        {
+            LoadGaltaVia(Relation(20148, 1001, 1002));
+            var template = NewTemplate(1001, 1002);
+            ParamBase monitor = template.GetParamBase(1001);
+            var shown = new List<MessageEventArgs>();
+            ComplexLinkService.Instance.MessageHandler = e => shown.Add(e);
+            monitor.Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(monitor, "0"));
+            monitor.Value = "0";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(monitor, "1"));
+            AppDomain.CurrentDomain.SetData("result", shown.Count + " " + (shown[0].MessageType == MessageTypeEnum.Alert));
+        }
     }
 }
