@@ -17,7 +17,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return (int)DataFactory.LinkCollection.TypeEnum.ConvOneTouchDialRule;
+            return 2040; // the number its .2 copy gives
         }
 
         public override LinkProductType GetProdcutType()

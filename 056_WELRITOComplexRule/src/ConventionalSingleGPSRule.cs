@@ -21,7 +21,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return (int)DataFactory.LinkCollection.TypeEnum.ConventionalSingleGPSRule;
+            return 2088; // the number its .2 copy gives
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(

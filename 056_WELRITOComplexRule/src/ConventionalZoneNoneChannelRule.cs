@@ -26,7 +26,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return (int)DataFactory.LinkCollection.TypeEnum.ConventionalZoneChannelRule;
+            return 2087; // the number its .2 copy gives
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(
