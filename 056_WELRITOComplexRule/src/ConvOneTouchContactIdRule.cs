@@ -17,7 +17,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return 2040; // the number its .2 copy gives
+            return (int)LinkType.ConvOneTouchDialRule;
         }
 
         public override LinkProductType GetProdcutType()

@@ -21,7 +21,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return 2088; // the number its .2 copy gives
+            return (int)LinkType.ConventionalSingleGPSRule;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(

@@ -26,7 +26,7 @@ namespace WELRITO.ComplexRule
 
         public override int GetLinkType()
         {
-            return 2087; // the number its .2 copy gives
+            return (int)LinkType.ConventionalZoneChannelRule;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(
