@@ -389,5 +389,27 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(monitor, "1"));
             AppDomain.CurrentDomain.SetData("result", shown.Count + " " + (shown[0].MessageType == MessageTypeEnum.Alert));
         }
+
+        // Lorbeno (DRANONOEmgEmgStatusMsg, link type 4259): with the emergency status on, the template
+        // load narrows the status message to 0..16777214 (ComlpexRuleBase's range setter) and puts an
+        // out-of-range value back to its default with an error message.
+        [Fact]
+        public void LorbenoRuleNarrowsTheStatusMessageRangeWhenEmergencyStatusIsOn()
+        {
+            Assert.Equal("0 16777214 1", RunInOwnDomain(EmergencyStatusCase));
+        }
+
+        private static void EmergencyStatusCase()
+        {
+            LoadGaltaVia(Relation(4259, 1001, 1002));
+            var template = NewTemplate(1001, 1002);
+            ParamBase status = template.GetParamBase(1001), message = template.GetParamBase(1002);
+            var shown = new List<MessageEventArgs>();
+            ComplexLinkService.Instance.MessageHandler = e => shown.Add(e);
+            status.Value = "1";
+            message.Value = "16777215";
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            AppDomain.CurrentDomain.SetData("result", message.Value + " " + message.Max + " " + shown.Count);
+        }
     }
 }
