@@ -31,7 +31,7 @@ namespace WELRITO.Data.DialService
         Active = 10, BroadcastGroup, CallIdType, Contact, ContactIds, Control, Coordinate, Customize, Dealy, Default,
         Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotAllocate, NotSort,
         PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,
-        ZonePhoneDial, dialID,
+        ZonePhoneDial, dialID, GroupAddress, IPAddress, PhoneNumber, // and the trunk kinds of 048's P3InnerTableParam
     }
     
 }
