@@ -9,8 +9,6 @@ using WELRITO.DataManager;
 using CommonBase.BaseDefine;
 using WELRITO.Data.Helpers;
 using WELRITO.Data;
-using WELRITO.DataBaseService.DataAccess.BusinessService;
-using DotNet.Resources;
 using System.Collections;
 
 namespace WELRITO.ComplexRule
@@ -61,7 +59,7 @@ namespace WELRITO.ComplexRule
         /// <returns></returns>
         public override int GetLinkType()
         {
-            return LinkSelectRuleTypeData.TrunkEmergencyRule3004;
+            return 3004; // the number its .2 copy gives
         }
 
         /// <summary>

@@ -69,10 +69,11 @@ namespace WELRITO.Data.BusinessData
         GeneralNumber = UiIntType, HexEdit = UiHexStringType, HexString = UiHexStringType, InputText = UiStringType,
         Int = UiIntType, NormalTextBox = UiStringType, Num = UiIntType, Number = UiIntType, NumberEdit = UiIntType,
         Password = PasswordType, StandardCombox = UiStringRangesType, String = UiStringType, Textbox = UiStringType,
+        GroupCall = GroupDial,
         AirId = 301, BinaryRule, CString_choiceReadable, ComboBoxContactId, ContactIdCall, CurrentNumberValue, Custom,
         DRANONOFixedChannelFrequency, DcsCodeInput, Default, Digital, DtmfTextBox, Dynamic, Edit,
         EditControlWithLegalCheck, GroupDial, IXSANIXZoneType, IntAndLetter, Label, ListEditAndSearch, NUMBEREX,
         NormalParam, P3_CenterPhoneID, PT_NUMBER_ZONE, PT_Number, PassivityDropDownList, PhoneNumForFullDial, REInput,
-        SPINEDIT, TextBoxWithLimitedChars, 无线局域网络名称,
+        SPINEDIT, TextBoxWithLimitedChars, 无线局域网络名称, StaticGroupCall, EmergencyCallNumPatten,
     }
 }

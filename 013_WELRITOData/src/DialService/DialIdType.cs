@@ -27,7 +27,8 @@ namespace WELRITO.Data.DialService
         All = 200, GroupAll, OneBlockAll, IdPhone, IdPhone1, IdPhone0Phone1, ExtentionIsContact, ExtentionHasRadioId, // the data check's (037) kinds with no counterpart above
         // members the 056 rules use
         AllCall = NormalAll, GroupContact = Group, GroupId = Group, Indiv = Private, Null = None, PSTNPhone = PSTN,
-        Pabx = PABX, PrivateCall = Private, Pstn = PSTN, dialAll = NormalAll,
+        Pabx = PABX, PrivateCall = Private, Pstn = PSTN, dialAll = NormalAll, NoNum = None,
+        TelephoneNum = TelephoneNumber,
         Active = 10, BroadcastGroup, CallIdType, Contact, ContactIds, Control, Coordinate, Customize, Dealy, Default,
         Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotAllocate, NotSort,
         PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,

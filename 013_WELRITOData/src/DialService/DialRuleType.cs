@@ -23,6 +23,6 @@ namespace WELRITO.Data.DialService
         CPSXDial = CPSX, FlatDial = Flat, P3 = P3Dial, ZJ = ZJDial,
         ConvP3 = 7, Default, DesignedPhone, DirectNumber, GTEMT, Identity, Index, LandPhoneDial, ListCpsgro, ListCpsx,
         MFS_VHF_MS, Normal, Old_Calviria, P3_Comp, SpecialRule, SquadPhone, StandardDial, TerminalLongNumber,
-        TerminalNumber, UnknowDial, E1Trunk, ImsSIPTrunk, SIPTrunk, // and the trunk kinds of 048's P3InnerTableParam
+        TerminalNumber, UnknowDial, Ptt, E1Trunk, ImsSIPTrunk, SIPTrunk, // and the trunk kinds of 048's P3InnerTableParam
     }
 }
