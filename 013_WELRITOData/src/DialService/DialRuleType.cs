@@ -23,7 +23,7 @@ namespace WELRITO.Data.DialService
         CPSXDial = CPSX, FlatDial = Flat, P3 = P3Dial, ZJ = ZJDial,
         ConvP3 = 7, Default, DesignedPhone, DirectNumber, GTEMT, Identity, Index, LandPhoneDial, ListCpsgro, ListCpsx,
         MFS_VHF_MS, Normal, Old_Calviria, P3_Comp, SpecialRule, SquadPhone, StandardDial, TerminalLongNumber,
-        TerminalNumber, UnknowDial,
-        P3InternalTable = 300, E1Trunk, SIPTrunk, ImsSIPTrunk, // and 038's and 048's
+        TerminalNumber, UnknowDial, Ptt, E1Trunk, ImsSIPTrunk, SIPTrunk, // and the trunk kinds of 048's P3InnerTableParam
+        P3InternalTable = 300, // and 038's
     }
 }
