@@ -1914,7 +1914,7 @@ namespace WELRITO.ComplexRule
             int groupNameParamId, int groupIndexOfFolder, int groupStaticGroupIDParamId,
             ParamBase paramSelectedFolderIndex, ParamBase paramDefaultGroupIndex, ComplexLink relation = null, TemplateBase template = null, string mode = "")
         {
-            var currentTable = new TableParam();
+            TableParam currentTable;
             Dictionary<string, string> preGroupIndexNames = GetOneCallGroupCallIndexList(folderBlock,
                 groupBlock, groupNameParamId, groupIndexOfFolder, groupStaticGroupIDParamId,
                 paramSelectedFolderIndex, paramDefaultGroupIndex, out currentTable, relation, template, mode);
@@ -1932,7 +1932,7 @@ namespace WELRITO.ComplexRule
             int groupNameParamId, int groupIndexOfFolder, int groupStaticGroupIDParamId,
             ParamBase paramSelectedFolderIndex, ParamBase paramDefaultGroupIndex, ComplexLink relation = null, TemplateBase template = null, string mode = "")
         {
-            var currentTable = new TableParam();
+            TableParam currentTable;
             Dictionary<string, string> preGroupIndexNames = GetOneCallGroupCallIndexList(folderBlock,
                 groupBlock, groupNameParamId, groupIndexOfFolder, groupStaticGroupIDParamId,
                 paramSelectedFolderIndex, paramDefaultGroupIndex, out currentTable, relation, template, mode);
