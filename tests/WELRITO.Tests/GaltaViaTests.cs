@@ -411,5 +411,34 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.TryAppliedLink(template);
             AppDomain.CurrentDomain.SetData("result", message.Value + " " + message.Max + " " + shown.Count);
         }
+
+        // P3 (ConventionalP3DialRule, link type 2001, through 048's P3InnerTableParam): on template
+        // load a contact that repeats an earlier contact's call ID and type moves to the call type of
+        // the last row whose type is not 2 and takes the next free ID of that type.
+        [Fact]
+        public void P3RuleGivesARepeatedContactTheNextFreeIdOnTemplateLoad()
+        {
+            Assert.Equal("5:1 10:0 9:0", RunInOwnDomain(P3DialCase));
+        }
+
+        private static void P3DialCase()
+        {
+            // Indexes 0 and 2 name blocks the template lacks, as the rule reads them unconditionally.
+            LoadGaltaVia("<ComplexLink LinkType=\"2001\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "</InitiativeParamCollection><PassivityBlockCollection><PassivityBlock BlockId=\"300\" ParamId=\"3001\" Index=\"0\" />" +
+                "<PassivityBlock BlockId=\"301\" ParamId=\"3011\" Index=\"2\" /><PassivityBlock BlockId=\"200\" ParamId=\"2001\" Index=\"4\" />" +
+                "<PassivityBlock BlockId=\"200\" ParamId=\"2002\" Index=\"5\" /></PassivityBlockCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001);
+            TableParam contacts = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            foreach (string contact in new[] { "5 1", "5 1", "9 0" })
+            {
+                RowItemParam row = contacts.AddDefaultRow();
+                row.GetParamByParamId(2001).Value = contact.Split(' ')[0];
+                row.GetParamByParamId(2001).Max = "16776415";
+                row.GetParamByParamId(2002).Value = contact.Split(' ')[1];
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            AppDomain.CurrentDomain.SetData("result", string.Join(" ", contacts.RowParams.Select(x => x.GetParamByParamId(2001).Value + ":" + x.GetParamByParamId(2002).Value)));
+        }
     }
 }
