@@ -45,7 +45,7 @@ namespace WELRITO.ComplexRule
         /// </summary>
         public override void CalculateRulePattern(ComplexLink relation, ValueChangedArgs e)
         {
-            RulePattern = (int)RulePatternEnum.RuleUnValid;
+            RulePattern = (int)RulePatternType.NoExecute;
             if (relation == null || e == null)
             {
                 return;
@@ -55,7 +55,7 @@ namespace WELRITO.ComplexRule
 
             if (initiativeParamBase.Value != e.ChangedValue)
             {
-                RulePattern = (int)RulePatternEnum.RuleValid;
+                RulePattern = (int)RulePatternType.AppliedPassivityParamRule;
             }
         }
 
@@ -65,13 +65,13 @@ namespace WELRITO.ComplexRule
         /// </summary>
         public override void CalculateRowItemRulePattern(ComplexLink relation, RowValueChangedArgs e)
         {
-            RulePattern = (int)RulePatternEnum.RuleUnValid;
+            RulePattern = (int)RulePatternType.NoExecute;
             if (relation == null || e == null)
             {
                 return;
             }
 
-            RulePattern = (int)RulePatternEnum.RuleValid;
+            RulePattern = (int)RulePatternType.AppliedPassivityParamRule;
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace WELRITO.ComplexRule
             var dialIdType = TrunkingDialExtend.AnalyzingDialIdType(dialIdTypeParamBase.Value);
             // Only passive-link relations are handled; for other modes, or for dial ID types other
             // than the four listed, the passive parameters come back as they were.
-            if (relation.Mode == 0)
+            if (relation.Mode == (int)LinkMode.PassiveLinkRelation)
             {
                 if (dialIdType == DialIdType.PrivateCall || dialIdType == DialIdType.GroupCall || dialIdType == DialIdType.AllCall)
                 {
@@ -184,7 +184,7 @@ namespace WELRITO.ComplexRule
                             // Dial types and display style are set even when RulePattern is
                             // NoExecute; only the validation reset and the default value depend on
                             // it.
-                            if (RulePattern != (int)RulePatternEnum.RuleUnValid)
+                            if (RulePattern != (int)RulePatternType.NoExecute)
                             {
                                 SetPbValidResult(param);
                                 if (dialRuleType == DialRuleType.P3Dial)
@@ -270,7 +270,7 @@ namespace WELRITO.ComplexRule
 
                             SetPbValidResult(param);
 
-                            if (RulePattern != (int)RulePatternEnum.RuleUnValid)
+                            if (RulePattern != (int)RulePatternType.NoExecute)
                             {
                                 // Picks the UI value for raw value "1" and writes it back, so the
                                 // combobox shows an entry from the new list rather than the old
