@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using WELRITO.Config;
-using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using CommonBase.BaseDefine;
 

@@ -59,7 +59,7 @@ namespace WELRITO.ComplexRule
         /// <returns></returns>
         public override int GetLinkType()
         {
-            return 3004; // the number its .2 copy gives
+            return (int)LinkType.TrunkEmergencyRule;
         }
 
         /// <summary>

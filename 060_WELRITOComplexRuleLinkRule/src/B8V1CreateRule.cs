@@ -5,7 +5,6 @@ using WELRITO.Config;
 using WELRITO.Data;
 using WELRITO.DataManager;
 using WELRITO.Data.BusinessData;
-using CommonBase.BaseDefine;
 
 namespace WELRITO.ComplexRule.LinkRule
 {

@@ -12,6 +12,7 @@ namespace WELRITO.ComplexRule
         ConventionalSingleGPSRule = 2088,
         PSTNToPABXRule = 3018,
         TrunkOneTouchContactIdRule = 3032,
+        TrunkEmergencyRule = 3004,
         DRANONOPreChannelFrequency = 4015,
         ROIPSynchronization = 1003,
         MacAddress = 1005,
