@@ -106,7 +106,6 @@ namespace WELRITO.ComplexRule
                 }
             }
             _rules = rules;
-            ComplexRelateAdapter.Instance.Reload();
             Logger.Info(string.Format("ReloadComplexRules: {0} rules of {1} link types", rules.Values.Sum(x => x.Count), rules.Count));
         }
 

@@ -7,19 +7,15 @@ namespace WELRITO.DataManager
     using ComplexRule = WELRITO.Config.ComplexRule;
 
     /// <summary>
-    /// The complex rules of the table blocks (ComplexRuleConfig.config, beside ParamTemplate.config
-    /// in SerializeConfig.SerializeConfigDirectory): which block's rows point at rows of other
-    /// blocks, through which index, type and alias parameters. Callers name it in the
-    /// WELRITO.DataManager namespace; it is built with the link rule base, which reloads it with
-    /// the rules (ComplexLinkService.ReloadComplexRules).
+    /// The complex rules of the table blocks (ComplexRuleConfig.config, as 004's
+    /// SerializeVirtualParamsConfig reads it): which block's rows point at rows of other blocks,
+    /// through which index, type and alias parameters. Callers name it in the WELRITO.DataManager
+    /// namespace; it is built with the link rule base.
     /// </summary>
     public class ComplexRelateAdapter
     {
-        public const string ConfigFileName = "ComplexRuleConfig.config";
-
         private static readonly object _lockObj = new object();
         private static ComplexRelateAdapter _instance;
-        private List<ComplexRule> _rules;
 
         public static ComplexRelateAdapter Instance
         {
@@ -41,24 +37,7 @@ namespace WELRITO.DataManager
 
         private List<ComplexRule> Rules
         {
-            get
-            {
-                if (_rules == null)
-                {
-                    Reload();
-                }
-                return _rules;
-            }
-        }
-
-        /// <summary>
-        /// Reads the file again; a missing or bad file (logged by SerializeBase) gives no rules.
-        /// </summary>
-        public void Reload()
-        {
-            var file = new ComplexRuleConfigFile(SerializeConfig.SerializeConfigDirectory);
-            _rules = (file.IsSuccessLoaded && file.Config != null ? file.Config.ComplexRuleCollection : null)
-                ?? new List<ComplexRule>();
+            get { return SerializeVirtualParamsConfig.Instance.Config.ComplexRuleCollection ?? new List<ComplexRule>(); }
         }
 
         /// <summary>
@@ -124,14 +103,6 @@ namespace WELRITO.DataManager
         public bool IsNotAllowEditParamId(int paramId)
         {
             return Rules.Any(x => x.NotAllowEditParamId != 0 && x.NotAllowEditParamId == paramId);
-        }
-
-        private class ComplexRuleConfigFile : SerializeBase<ComplexRuleConfig>
-        {
-            public ComplexRuleConfigFile(string directory)
-                : base(ConfigFileName, ref directory)
-            {
-            }
         }
     }
 }
