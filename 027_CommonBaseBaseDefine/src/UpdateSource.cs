@@ -36,13 +36,13 @@ namespace CommonBase.BaseDefine
         TemplateSaved = 32,
         // members the 056 rules use
         Add_Row = AddRow, Add_Table_Row_Of_Batch = BatchAddRow, AppendRow = AddRow, ChangedVale = ValueChanged,
-        ControlBatchAddRow = BatchAddRow, CustomBatchDeleteRow = BatchDeleteRow, DeleteRows = BatchDeleteRow,
-        Delete_Row_Of_Batch = BatchDeleteRow, EntityRowValueChanged = RowValueChanged, MoveRow = RowMove,
+        ControlBatchAddRow = BatchAddRow, DeleteRows = BatchDeleteRow,
+        Delete_Row_Of_Batch = BatchDeleteRow, MoveRow = RowMove,
         ParamValueChanged = ValueChanged, QueryTableUpdate = QueryTableData, RemoveRow = DeleteRow, RowAdd = AddRow,
         RowDelete = DeleteRow, RowRemove = DeleteRow, TableCreated = AddTable, TableDeleted = DeleteTable,
         TableMoveDownValue = TableMoveDown, TableMoveUpValue = TableMoveUp, TableNewRowAdded = AddRow,
         TableRowAdded = AddRow, TableRowDeleted = DeleteRow, TableRowValueChanged = RowValueChanged,
-        UpdateValueChanged = ValueChanged, ValueChange = ValueChanged,
+        ValueChange = ValueChanged,
         A = 33, Add, AddEntity, AddRowUpdate, AddTable2d, AddTableParam, AutoSync, BATCH_DATA_UPDATE,
         BATCH_REFRESH_GROUP_CALL, BaseData, BaseHgc, BatchDelete, BatchDeleteBlockData, BlockChange, ButtonClick, Change,
         CheckBoxUpdate, ClearEntity, ClearRow, ClearTable, Combine, Control, ControlAddRow, CopyFromEmbedded, CopyTable,
@@ -62,7 +62,7 @@ namespace CommonBase.BaseDefine
         TemplateLoaded, TimeToTime, TouchBegin, TouchEnd, UIDBRelativeProcess, Ui, UiChanged, UiSource, Undefined,
         Update, UpdateParamValue, UpdateSource_Init_Open, UpdateSource_Init_Paste, UpdateSource_Init_SaveSelfLink,
         Updated, User, UserUpper, ValueChangeBegin, ValueChangeEnd, ValueProxyUpdate, Whole, XmlParse, ZoneAdded,
-        ZoneDel,
+        ZoneDel, CustomBatchDeleteRow, EntityRowValueChanged, UpdateValueChanged,
         UI = Ui, Handwork = 400, // and 060's
     }
 }
