@@ -184,7 +184,7 @@ namespace CommonBase.SourceLinkServer
 					resultList.Add(valueChangedArgs);
 				}
 			}
-			else if (ParamType.RowParam == targetParamType || ParamType.RowParam == targetParamType)
+			else if (ParamType.RowParam == targetParamType || ParamType.VirtualParam == targetParamType)
 			{
 				// Each new row carries its own copy of a row target, so each gets its own range
 				// and value sync.
@@ -346,7 +346,7 @@ namespace CommonBase.SourceLinkServer
 
 			ParamType? targetParamType = InstanceBase<ParamHelper>.Instance.GetParamType(linkItem.ParamId.Value);
 
-			if (ParamType.RowParam == targetParamType || ParamType.RowParam == targetParamType)
+			if (ParamType.RowParam == targetParamType || ParamType.VirtualParam == targetParamType)
 			{
 				foreach (RowItemParam tempRow in addRows)
 				{
@@ -656,7 +656,7 @@ namespace CommonBase.SourceLinkServer
 						if (proTrigger.BlockId != sourceBlockId )
 						{
 							ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(proTrigger.ParamId);
-							if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+							if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 							{
 								return true;
 							}
@@ -703,7 +703,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				SetTableAttachParamToSourceParam(file, paramId);
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 			{
 				SetRowParamToSourceParam(file, paramId);
 			}
@@ -879,7 +879,7 @@ namespace CommonBase.SourceLinkServer
 
                 return SetTableAttachParamToSourceParam(targetTable, targetParam);
             }
-            else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+            else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
             {
                 if (null == targetRow)
                 {
@@ -1008,7 +1008,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				resultList.AddRange(UpdataAttachTargetParamRange(template, linkItem, updateValue, sourceBlockId, sourceTable));
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 			{
 				resultList.AddRange(UpdataRowTargetParamRange(template, linkItem, updateValue, sourceBlockId,sourceTable));
 			}
@@ -1574,7 +1574,7 @@ namespace CommonBase.SourceLinkServer
 					}
 				}
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 			{
 				BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(blockId.Value);
 				if (null == blockType)
@@ -1843,7 +1843,7 @@ namespace CommonBase.SourceLinkServer
                         resultList.Add(valueChangedArgs);
                     }
                 }
-                else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+                else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
                 {
                     foreach (RowItemParam tempRow in changedTable.RowParams)
                     {
