@@ -119,13 +119,13 @@ namespace WELRITO.Special
 		{
 			string Fn = DataTemplateID.Substring(3, 4);
 			int startUn = 0;
-			if (dialType.Equals(DialIdType.Private))
+			if (dialType.Equals(DialIdType.PrivateCall))
 			{
 				// 9-digit templates use two-digit units starting at 20 (private) or 90 (group).
 				// 10-digit templates use three digits starting at 200 or 900.
 				startUn = DataTemplateID.Length == 9 ? 20 : 200;
 			}
-			else if (dialType.Equals(DialIdType.Group))
+			else if (dialType.Equals(DialIdType.GroupCall))
 			{
 				startUn = DataTemplateID.Length == 9 ? 90 : 900;
 			}
@@ -179,7 +179,7 @@ namespace WELRITO.Special
 			return null;
 		}
 
-		public string GetMPT1314FormationPlan(int Ident, DialIdType dialIdType = DialIdType.Private)
+		public string GetMPT1314FormationPlan(int Ident, DialIdType dialIdType = DialIdType.PrivateCall)
 		{
 			string UnitId = string.Empty;
 			TableParam d = _schemePlanTable;
@@ -235,7 +235,7 @@ namespace WELRITO.Special
 		public bool IsInSchemePlan(string dialId, DialIdType idType)
 		{
 			//移动通信网
-			if (idType != DialIdType.Private && idType != DialIdType.Group)
+			if (idType != DialIdType.PrivateCall && idType != DialIdType.GroupCall)
 			{
 				return true;
 			}
@@ -246,7 +246,7 @@ namespace WELRITO.Special
 			}
 
 			//短频点方式
-			if (dialId.Length == 7 && idType != DialIdType.Private)
+			if (dialId.Length == 7 && idType != DialIdType.PrivateCall)
 			{
 				return false;
 			}
@@ -364,7 +364,7 @@ namespace WELRITO.Special
 			{
 				return LanguagePackage.FindKey("SystemCall");
 			}
-			CallType calltype = dialIdType == DialIdType.Private ? CallType.Private : CallType.Group;
+			CallType calltype = dialIdType == DialIdType.PrivateCall ? CallType.Private : CallType.Group;
 			var rowItems = _schemePlanTable.RowParams.Where(x => x.GetParamByParamId(MPT1343Scheme_CallType).Value == ((int)calltype).ToString()).ToList();
 			var fleetNumbers = rowItems.Select(x => x.GetParamByParamId(MPT1343Scheme_FleetNumber).UiValue);
 			if (!fleetNumbers.Any())
@@ -400,7 +400,7 @@ namespace WELRITO.Special
 		public RowItemParam GetFirstValidMpt1343SchemeData(ref List<RowItemParam> allValidFleet, DialIdType dialIdType)
 		{
 			RowItemParam itemParam = null;
-			if (dialIdType == DialIdType.Private)
+			if (dialIdType == DialIdType.PrivateCall)
 			{
 				// Fleet numbers are ordered as strings, so the order is lexical. Only rows with a
 				// length above zero can be returned.
@@ -408,7 +408,7 @@ namespace WELRITO.Special
 				itemParam = _schemePlanTable.RowParams.OrderBy(x => x.GetParamByParamId(MPT1343Scheme_FleetNumber).Value).
 				  FirstOrDefault(x => (Convert.ToInt32(x.GetParamByParamId(MPT1343Scheme_FleetLength).Value)) > 0 && x.GetParamByParamId(MPT1343Scheme_CallType).Value == 0.ToString());
 			}
-			else if (dialIdType == DialIdType.Group)
+			else if (dialIdType == DialIdType.GroupCall)
 			{
 				allValidFleet = _schemePlanTable.RowParams.Where(x => x.GetParamByParamId(MPT1343Scheme_CallType).Value == 1.ToString()).OrderBy(x => x.GetParamByParamId(MPT1343Scheme_FleetNumber).Value).ToList();
 				itemParam = _schemePlanTable.RowParams.OrderBy(x => x.GetParamByParamId(MPT1343Scheme_FleetNumber).Value).FirstOrDefault(x => (Convert.ToInt32(x.GetParamByParamId(MPT1343Scheme_FleetLength).Value)) > 0 && x.GetParamByParamId(MPT1343Scheme_CallType).Value == 1.ToString());
@@ -426,7 +426,7 @@ namespace WELRITO.Special
 			// air ID throws.
 			var binary32 = Convert.ToInt32(Convert.ToString(Int32.Parse(airId), 2).PadLeft(20, '0').Substring(7, 13), 2);
 			string unitId = string.Empty;
-			CallType calltype = dialIdType == DialIdType.Private ? CallType.Private : CallType.Group;
+			CallType calltype = dialIdType == DialIdType.PrivateCall ? CallType.Private : CallType.Group;
 			//"在编队计划中存在" 且 "不忽略编队计划"
 			if (stateCovert == 0)
 			{
@@ -448,7 +448,7 @@ namespace WELRITO.Special
 			return false;
 		}
 
-		private bool GetUnitId(RowItemParam rowItem, int Ident, ref string UnitId, DialIdType dialIdType = DialIdType.Private)
+		private bool GetUnitId(RowItemParam rowItem, int Ident, ref string UnitId, DialIdType dialIdType = DialIdType.PrivateCall)
 		{
 			string MPT1343Scheme_BaseID2 = rowItem.GetParamByParamId(MPT1343Scheme_BaseID).Value;
 			string MPT1343Scheme_FleetLength2 = rowItem.GetParamByParamId(MPT1343Scheme_FleetLength).Value;
@@ -480,11 +480,11 @@ namespace WELRITO.Special
 				return false;
 			}
 			int unitIdTemp = 0;
-			if (DialIdType.Private.Equals(callType))
+			if (DialIdType.PrivateCall.Equals(callType))
 			{
 				unitIdTemp = GetPrivateUnitIdtemp(fleetType, fleetNumber, Ident);
 			}
-			else if (DialIdType.Group.Equals(callType))
+			else if (DialIdType.GroupCall.Equals(callType))
 			{
 				unitIdTemp = GetGroupUnitIdtemp(fleetType, fleetNumber, Ident);
 			}
@@ -544,7 +544,7 @@ namespace WELRITO.Special
 			{
 				return null;
 			}
-			DialIdType dialIdType = calltype == CallType.Group ? DialIdType.Group : DialIdType.Private;
+			DialIdType dialIdType = calltype == CallType.Group ? DialIdType.GroupCall : DialIdType.PrivateCall;
 			MPT1343DialIdInfo info = AnalyDialId(dialId);
 			if (dialId.Length != 9 || dialId.Length != 10)
 			{
@@ -596,7 +596,7 @@ namespace WELRITO.Special
 			int startUF = fleetSize == 0 ? 200 : 20;
 			int endUF = fleetSize == 0 ? 199 + fleetLength : 19 + fleetLength;
 			bool isLargetFleet = fleetSize == 0;
-			bool isPublic = dialIdType == DialIdType.Group;
+			bool isPublic = dialIdType == DialIdType.GroupCall;
 			if (isPublic)
 			{
 				// For group calls the start moves from the private base to the group base, e.g.
@@ -654,7 +654,7 @@ namespace WELRITO.Special
 			var fleetSize = int.Parse(currentItem.GetParamByParamId(MPT1343Scheme_FleetSize).Value);
 			var fleetLength = int.Parse(currentItem.GetParamByParamId(MPT1343Scheme_FleetLength).Value);
 			var isLargetFleet = fleetSize == 0;
-			bool isPublic = dialIdType == DialIdType.Group;
+			bool isPublic = dialIdType == DialIdType.GroupCall;
 			int startUF = fleetSize == 0 ? 200 : 20;
 			int endUF = fleetSize == 0 ? 199 + fleetLength : 19 + fleetLength;
 			if (isPublic)
