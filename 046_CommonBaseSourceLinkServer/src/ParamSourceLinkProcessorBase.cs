@@ -95,13 +95,13 @@ namespace CommonBase.SourceLinkServer
 					argList = AddTable(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.AddRow:
+				case UpdateSource.RowAdd:
 				case UpdateSource.BatchAddRow:
 				{
 					argList = AddRows(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.DeleteRow:
+				case UpdateSource.RowDelete:
 				case UpdateSource.BatchDeleteRow:
 				{
 					argList = DeleteRows(template, linkItem, args);
@@ -292,7 +292,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> AddRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.AddRow != args.Source && UpdateSource.BatchAddRow != args.Source)
+			if (UpdateSource.RowAdd != args.Source && UpdateSource.BatchAddRow != args.Source)
 			{
 				return null;
 			}
@@ -301,7 +301,7 @@ namespace CommonBase.SourceLinkServer
 
 			TableParam addTable = null;
 			List<RowItemParam> addRows = new List<RowItemParam>();
-			if (UpdateSource.AddRow == args.Source)
+			if (UpdateSource.RowAdd == args.Source)
 			{
 				AddRowArgs rowArgs = args as AddRowArgs;
 				addTable = rowArgs.CurrentTable;
@@ -363,7 +363,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> DeleteRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.DeleteRow != args.Source && UpdateSource.BatchDeleteRow != args.Source)
+			if (UpdateSource.RowDelete != args.Source && UpdateSource.BatchDeleteRow != args.Source)
 			{
 				return null;
 			}
@@ -383,7 +383,7 @@ namespace CommonBase.SourceLinkServer
 
 			TableParam sourceTable = null;
 			List<int> deletedRowIndexs = new List<int>();
-			if (UpdateSource.DeleteRow == args.Source)
+			if (UpdateSource.RowDelete == args.Source)
 			{
 				DeleteRowArgs delArgs = args as DeleteRowArgs;
 				deletedRowIndexs.Add(delArgs.DeletedIndex);

@@ -143,7 +143,7 @@ namespace CommonBase.SourceLinkServer
                         sourceArgs = MoveRows(template, linkItem, args);
                     }
                     break;
-                case UpdateSource.ValueChanged:
+                case UpdateSource.ValueChange:
                     {
                         sourceArgs = ValueChanged(template, linkItem, args);
                     }
@@ -533,7 +533,7 @@ namespace CommonBase.SourceLinkServer
         /// <returns>衍生的作用于目标数据的行为</returns>
         protected virtual List<BaseSourceArgs> ValueChanged(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
         {
-            if (UpdateSource.ValueChanged != args.Source)
+            if (UpdateSource.ValueChange != args.Source)
             {
                 return null;
             }
@@ -1202,7 +1202,7 @@ namespace CommonBase.SourceLinkServer
             {
                 return IsTriggerSourceFilterWhenSourceRowChanged(template, linkItem, args as RowChangedArgs);
             }
-            else if (UpdateSource.ValueChanged == args.Source)
+            else if (UpdateSource.ValueChange == args.Source)
             {
                 return IsTriggerSourceFilterWhenSourceParamValueChange(template, linkItem, args as ValueChangedArgs);
             }
@@ -1370,7 +1370,7 @@ namespace CommonBase.SourceLinkServer
                     dataCodes.Add(dataCode.Value);
                 }
             }
-            else if (UpdateSource.ValueChanged == args.Source)
+            else if (UpdateSource.ValueChange == args.Source)
             {
                 ValueChangedArgs valueChangedArgs = args as ValueChangedArgs;
                 ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(valueChangedArgs.CurrentParamBase.Id);

@@ -396,7 +396,7 @@ namespace CommonBase.SourceLinkServer
         /// <returns>have findinformation</returns>
         public bool GetMoveInformation(BaseSourceArgs args, ref int currentIndex, ref int previousIndex)
         {
-            if (UpdateSource.RowMove == args.Source)
+            if (UpdateSource.MoveRow == args.Source)
             {
                 RowMoveArgs rowMoveArgs = args as RowMoveArgs;
                 // The current index is read from where the moved row sits now, so this must run
