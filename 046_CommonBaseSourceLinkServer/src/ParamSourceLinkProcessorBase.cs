@@ -95,13 +95,13 @@ namespace CommonBase.SourceLinkServer
 					argList = AddTable(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.AddRow:
+				case UpdateSource.RowAdd:
 				case UpdateSource.BatchAddRow:
 				{
 					argList = AddRows(template, linkItem, args);
 					break;
 				}
-				case UpdateSource.DeleteRow:
+				case UpdateSource.RowDelete:
 				case UpdateSource.BatchDeleteRow:
 				{
 					argList = DeleteRows(template, linkItem, args);
@@ -184,7 +184,7 @@ namespace CommonBase.SourceLinkServer
 					resultList.Add(valueChangedArgs);
 				}
 			}
-			else if (ParamType.RowParam == targetParamType || ParamType.RowParam == targetParamType)
+			else if (ParamType.RowParam == targetParamType || ParamType.VirtualParam == targetParamType)
 			{
 				// Each new row carries its own copy of a row target, so each gets its own range
 				// and value sync.
@@ -292,7 +292,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> AddRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.AddRow != args.Source && UpdateSource.BatchAddRow != args.Source)
+			if (UpdateSource.RowAdd != args.Source && UpdateSource.BatchAddRow != args.Source)
 			{
 				return null;
 			}
@@ -301,7 +301,7 @@ namespace CommonBase.SourceLinkServer
 
 			TableParam addTable = null;
 			List<RowItemParam> addRows = new List<RowItemParam>();
-			if (UpdateSource.AddRow == args.Source)
+			if (UpdateSource.RowAdd == args.Source)
 			{
 				AddRowArgs rowArgs = args as AddRowArgs;
 				addTable = rowArgs.CurrentTable;
@@ -346,7 +346,7 @@ namespace CommonBase.SourceLinkServer
 
 			ParamType? targetParamType = InstanceBase<ParamHelper>.Instance.GetParamType(linkItem.ParamId.Value);
 
-			if (ParamType.RowParam == targetParamType || ParamType.RowParam == targetParamType)
+			if (ParamType.RowParam == targetParamType || ParamType.VirtualParam == targetParamType)
 			{
 				foreach (RowItemParam tempRow in addRows)
 				{
@@ -363,7 +363,7 @@ namespace CommonBase.SourceLinkServer
 
 		protected virtual List<BaseSourceArgs> DeleteRows(TemplateBase template, SourceLinkItem linkItem, BaseSourceArgs args)
 		{
-			if (UpdateSource.DeleteRow != args.Source && UpdateSource.BatchDeleteRow != args.Source)
+			if (UpdateSource.RowDelete != args.Source && UpdateSource.BatchDeleteRow != args.Source)
 			{
 				return null;
 			}
@@ -383,7 +383,7 @@ namespace CommonBase.SourceLinkServer
 
 			TableParam sourceTable = null;
 			List<int> deletedRowIndexs = new List<int>();
-			if (UpdateSource.DeleteRow == args.Source)
+			if (UpdateSource.RowDelete == args.Source)
 			{
 				DeleteRowArgs delArgs = args as DeleteRowArgs;
 				deletedRowIndexs.Add(delArgs.DeletedIndex);
@@ -656,7 +656,7 @@ namespace CommonBase.SourceLinkServer
 						if (proTrigger.BlockId != sourceBlockId )
 						{
 							ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(proTrigger.ParamId);
-							if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+							if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 							{
 								return true;
 							}
@@ -703,7 +703,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				SetTableAttachParamToSourceParam(file, paramId);
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 			{
 				SetRowParamToSourceParam(file, paramId);
 			}
@@ -879,7 +879,7 @@ namespace CommonBase.SourceLinkServer
 
                 return SetTableAttachParamToSourceParam(targetTable, targetParam);
             }
-            else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+            else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
             {
                 if (null == targetRow)
                 {
@@ -1008,7 +1008,7 @@ namespace CommonBase.SourceLinkServer
 			{
 				resultList.AddRange(UpdataAttachTargetParamRange(template, linkItem, updateValue, sourceBlockId, sourceTable));
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 			{
 				resultList.AddRange(UpdataRowTargetParamRange(template, linkItem, updateValue, sourceBlockId,sourceTable));
 			}
@@ -1574,7 +1574,7 @@ namespace CommonBase.SourceLinkServer
 					}
 				}
 			}
-			else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+			else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
 			{
 				BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(blockId.Value);
 				if (null == blockType)
@@ -1843,7 +1843,7 @@ namespace CommonBase.SourceLinkServer
                         resultList.Add(valueChangedArgs);
                     }
                 }
-                else if (ParamType.RowParam == paramType || ParamType.RowParam == paramType)
+                else if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
                 {
                     foreach (RowItemParam tempRow in changedTable.RowParams)
                     {
