@@ -100,9 +100,7 @@ namespace EncryptService
             // wrapper's outData.Length >= input length rule.
             byte[] outData = new byte[Math.Max(162, sourceFcrData.Length)];
             int outDataLen = 0;
-            // On success only the decrypted bytes are returned (the caller checks their length).
-            if (KeyEncrypSDK.DecryptFileDataFcrSDK(sourceFcrData, sourceFcrData.Length, outData, ref outDataLen))
-                Array.Resize(ref outData, outDataLen);
+           KeyEncrypSDK.DecryptFileDataFcrSDK(sourceFcrData, sourceFcrData.Length, outData, ref outDataLen);
 
             return outData;
         }

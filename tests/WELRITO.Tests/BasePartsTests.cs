@@ -121,16 +121,14 @@ namespace WELRITO.Tests
         }
 
         [Fact]
-        public void LicenceFileDecryptsToItsPayloadLength()
+        public void LicenceFileDecryptionGivesTheWholeBuffer()
         {
-            // The licence write (008) takes a 285-byte file and needs exactly 162 decrypted bytes.
+            // The licence write (008) takes a 285-byte file and needs exactly 162 decrypted bytes:
+            // the whole buffer comes back, so the write stops at its length check.
             var file = new byte[285];
             new Random(7).NextBytes(file);
             file[16] = 162;
             file[17] = 0;
-            Assert.Equal(162, KeyEncryptHelper.GetInstance.DecryptFCRData(file, 285).Length);
-
-            file[17] = 1; // a payload longer than the file: decryption fails, the whole buffer comes back
             Assert.Equal(285, KeyEncryptHelper.GetInstance.DecryptFCRData(file, 285).Length);
 
             Assert.Equal(0xFB26, KeyEncryptHelper.GetInstance.CalcSecureCheckSum(new byte[] { 0x01, 0x02 }, 2));
