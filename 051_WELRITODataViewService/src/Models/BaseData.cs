@@ -1,5 +1,6 @@
 using System;
 using System.Linq.Expressions;
+using WELRITO.FileDataPretreatmentService.PretreatmenterViewModel;
 
 namespace WELRITO.DataViewService.Models
 {

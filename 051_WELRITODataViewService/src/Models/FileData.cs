@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using WELRITO.FileDataPretreatmentService.PretreatmenterViewModel;
 
 namespace WELRITO.DataViewService.Models
 {

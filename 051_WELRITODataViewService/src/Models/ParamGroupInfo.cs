@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
+using WELRITO.FileDataPretreatmentService.PretreatmenterViewModel;
 
 
 namespace WELRITO.DataViewService.Models

@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using WELRITO.DataIntegrityService;
 using WELRITO.DataManager;
+using WELRITO.FileDataPretreatmentService.PretreatmenterViewModel;
 
 
 namespace WELRITO.DataViewService.Models

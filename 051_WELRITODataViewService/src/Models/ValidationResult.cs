@@ -1,3 +1,4 @@
+using WELRITO.FileDataPretreatmentService.PretreatmenterViewModel;
 namespace WELRITO.DataViewService.Models
 {
     /// <summary>

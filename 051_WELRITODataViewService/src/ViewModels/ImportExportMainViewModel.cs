@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
+using WELRITO.FileDataPretreatmentService.PretreatmenterViewModel;
 
 
 namespace WELRITO.DataViewService.ViewModels

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using WELRITO.DataIntegrityService;
+using WELRITO.FileDataPretreatmentService.PretreatmenterViewModel;
 
 namespace WELRITO.DataViewService.Models.TreeNodeModels
 {
