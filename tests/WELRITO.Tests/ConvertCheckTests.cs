@@ -31,6 +31,19 @@ namespace WELRITO.Tests
         private const int CallIdParamId = 1101;
         private const int RadioIdParamId = 1002;
 
+        static ConvertCheckTests()
+        {
+            // 037's rules on this template's ids: conventional parameter check 1001 (dial rule type, radio ID) and its import rule 5001.
+            var folder = Path.Combine(Path.GetTempPath(), "datacheck-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "DataCheckConfig.config"),
+                "<DataCheckConfig><DataCheckRuleCollection><DataCheckRule CheckRule=\"1001\" IsAppiled=\"true\" Mode=\"1\"><CheckParamCollection>" +
+                $"<CheckParam ParamId=\"{VolumeParamId}\" Index=\"0\" /><CheckParam ParamId=\"{RadioIdParamId}\" Index=\"1\" /></CheckParamCollection></DataCheckRule></DataCheckRuleCollection>" +
+                "<ApplyImportRuleCollection><ApplyImportRule ApplyCheckRule=\"5001\" IsAppiled=\"true\" Mode=\"1\"><ApplyParamCollection>" +
+                $"<ApplyParam ParamId=\"{VolumeParamId}\" Index=\"0\" /><ApplyParam ParamId=\"{RadioIdParamId}\" Index=\"1\" /></ApplyParamCollection></ApplyImportRule></ApplyImportRuleCollection></DataCheckConfig>");
+            WELRITO.Config.CheckApplyConfig.SerializeConfigDirectory = folder;
+        }
+
         private static DBParam MakeParam(int id, string alias, DataUnitType unitType, string defaultValue, bool identity = false)
         {
             return new DBParam
@@ -167,7 +180,7 @@ namespace WELRITO.Tests
             Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
         }
         /// <summary>
-        /// The import's data check (037) with the rules file that ships in the program folder: the
+        /// The import's data check (037) with the test's rules file (static constructor): the
         /// conventional parameter rule (1001) takes parameter 1001 (here the template's Volume) as
         /// the dial rule type; an imported value the template's parameter refuses fails the check.
         /// </summary>
