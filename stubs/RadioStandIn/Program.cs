@@ -1,9 +1,9 @@
 // Stand-in for the radio device (not the real radio): serves StandInRadio on one end of a serial
 // line, e.g. a pty pair made by socat, so the program opens the other end as its port.
-//   RadioStandIn.exe --port /tmp/ttyRadioB [--password TEXT] [--file ID=PATH]... [--feature CODE]...
+//   RadioStandIn.exe --port /tmp/ttyRadioB [--password TEXT] [--file ID=PATH]...
 //                    [--info ITEM=TEXT]... [--radio-id N]
 // ITEM is a BaseInforItem number. A file written by the program replaces the file held for its id
-// and is saved to the PATH given for that id.
+// and is saved to the PATH given for that id. It reports no licence feature.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,7 +27,6 @@ namespace RadioStandIn
                 {
                     case "--port": port = value; break;
                     case "--password": radio.Password = value; break;
-                    case "--feature": radio.LicenseFeatures.Add(value); break;
                     case "--radio-id": radio.RadioId = uint.Parse(value); break;
                     case "--info": radio.Info[ushort.Parse(pair[0])] = pair[1]; break;
                     case "--file":
@@ -41,7 +40,7 @@ namespace RadioStandIn
             }
             if (port == null)
             {
-                Console.Error.WriteLine("usage: RadioStandIn --port PATH [--password TEXT] [--file ID=PATH]... [--feature CODE]... [--info ITEM=TEXT]... [--radio-id N]");
+                Console.Error.WriteLine("usage: RadioStandIn --port PATH [--password TEXT] [--file ID=PATH]... [--info ITEM=TEXT]... [--radio-id N]");
                 return 2;
             }
             radio.KeepAsDefaults();

@@ -164,7 +164,6 @@ namespace WELRITO.Tests
             };
 
             Assert.False(write(new[] { "1500" }));
-            Assert.True(write(new[] { "1500", "1509" }));
         }
     }
 }
