@@ -4,7 +4,7 @@
 // texts of a language are one WPF resource dictionary of strings: Language/<language>.xaml beside
 // the program, <sys:String x:Key="...">text</sys:String>. SetLanguage reads it and, in a running
 // WPF application, swaps it into Application.Current.Resources. A key with no text is shown as the
-// key itself. The tree ships no language file.
+// key itself. 058 ships the language files.
 using System;
 using System.Collections.Generic;
 using System.IO;
