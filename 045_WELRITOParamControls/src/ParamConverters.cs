@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 
 namespace WELRITO.ParamControls
@@ -138,37 +136,11 @@ namespace WELRITO.ParamControls
     }
 
     /// <summary>
-    /// The range of a parameter (Min to Max by Increase) as the ControlRanges of an up-down control.
+    /// The increase ranges of a parameter as the ControlRanges of an up-down control: the same as
+    /// ParamToComboBoxEditRangeConverter (ParamRangeHelper.GetIncreaseRange), under the name the
+    /// table cells use.
     /// </summary>
-    public class ParamToMultiRangeConverter<T> : IValueConverter where T : struct, IFormattable, IComparable<T>
+    public class ParamToMultiRangeConverter<T> : ParamToComboBoxEditRangeConverter<T> where T : struct, IFormattable, IComparable<T>
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            var param = value as ParamBase;
-            if (param == null || param.Min == null || param.Max == null)
-            {
-                return null;
-            }
-            return new List<ControlRange<T>>
-            {
-                new ControlRange<T>
-                {
-                    Number = 1,
-                    Min = To(param.Min),
-                    Max = To(param.Max),
-                    Step = param.Increase == null ? default(T) : To(param.Increase),
-                }
-            };
-        }
-
-        private static T To(object number)
-        {
-            return (T)System.Convert.ChangeType(System.Convert.ToDecimal(number, CultureInfo.InvariantCulture), typeof(T), CultureInfo.InvariantCulture);
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return Binding.DoNothing;
-        }
     }
 }
