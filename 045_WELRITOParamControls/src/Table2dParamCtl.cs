@@ -362,7 +362,7 @@ namespace WELRITO.ParamControls
                 {
                     // dynamic lookup. Any failure (no TreeView, no selection, no Name member) is
                     // swallowed, and paramsName stays empty.
-                    dynamic item = WELRITO.Controls.Helpers.VisualTreeFindElementHelper.FindChildControl<TreeView>(window).SelectedItem;
+                    dynamic item = window.FindChildControl<TreeView>().SelectedItem;
                     paramsName = item.Name.ToString();
                 }
                 catch

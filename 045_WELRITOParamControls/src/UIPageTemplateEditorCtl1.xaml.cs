@@ -516,7 +516,7 @@ namespace WELRITO.ParamControls
             //当只是选中图标时候
             if (parambase == null)
             {
-                MutyComboBox mutyComboBox = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<MutyComboBox>(e.OriginalSource as FrameworkElement);
+                MutyComboBox mutyComboBox = (e.OriginalSource as FrameworkElement).FindParentControl<MutyComboBox>();
                 if (mutyComboBox != null)
                 {
                     parambase = mutyComboBox.Tag as ParamBase;
@@ -526,7 +526,7 @@ namespace WELRITO.ParamControls
             //当只是选中图标时候
             if (parambase == null)
             {
-                AutoFillTextBox txtBox = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<AutoFillTextBox>(e.OriginalSource as FrameworkElement);
+                AutoFillTextBox txtBox = (e.OriginalSource as FrameworkElement).FindParentControl<AutoFillTextBox>();
                 if (txtBox != null)
                 {
                     parambase = txtBox.Tag as ParamBase;
@@ -535,7 +535,7 @@ namespace WELRITO.ParamControls
             //当只是选中图标时候
             if (parambase == null)
             {
-                RadioCheckBox rbcCheckBox = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<RadioCheckBox>(e.OriginalSource as FrameworkElement);
+                RadioCheckBox rbcCheckBox = (e.OriginalSource as FrameworkElement).FindParentControl<RadioCheckBox>();
                 if (rbcCheckBox != null)
                 {
                     parambase = rbcCheckBox.Tag as ParamBase;

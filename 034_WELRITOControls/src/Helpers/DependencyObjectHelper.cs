@@ -12,7 +12,7 @@ namespace WELRITO.Controls.Helpers
         /// <summary>
         /// The nearest ancestor of type T, or null.
         /// </summary>
-        public static T FindParentControl<T>(DependencyObject element) where T : DependencyObject
+        public static T FindParentControl<T>(this DependencyObject element) where T : DependencyObject
         {
             DependencyObject parent = element == null ? null : GetParent(element);
             while (parent != null && !(parent is T))

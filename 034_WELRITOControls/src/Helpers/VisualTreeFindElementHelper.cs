@@ -9,7 +9,7 @@ namespace WELRITO.Controls.Helpers
     /// </summary>
     public static class VisualTreeFindElementHelper
     {
-        public static T FindChildControl<T>(DependencyObject parent) where T : DependencyObject
+        public static T FindChildControl<T>(this DependencyObject parent) where T : DependencyObject
         {
             if (parent == null)
                 return null;

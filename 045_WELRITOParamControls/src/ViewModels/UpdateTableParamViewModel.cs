@@ -686,7 +686,7 @@ namespace WELRITO.ParamControls.ViewModels
             }
             if (paramBase == null)
             {
-                MutyComboBox ctl = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<MutyComboBox>(originalSource);
+                MutyComboBox ctl = originalSource.FindParentControl<MutyComboBox>();
                 if (ctl != null)
                 {
                     paramBase = ctl.Tag as ParamBase;
@@ -694,7 +694,7 @@ namespace WELRITO.ParamControls.ViewModels
             }
             if (paramBase == null)
             {
-                AutoFillTextBox ctl = WELRITO.Controls.Helpers.DependencyObjectHelper.FindParentControl<AutoFillTextBox>(originalSource);
+                AutoFillTextBox ctl = originalSource.FindParentControl<AutoFillTextBox>();
                 if (ctl != null)
                 {
                     paramBase = ctl.Tag as ParamBase;
