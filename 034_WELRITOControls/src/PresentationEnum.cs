@@ -39,6 +39,8 @@ namespace WELRITO.Controls
         Error,
         Question,
         Warning,
+        // the names the screens (045, 058, 059) use
+        Waring = Warning, Exclamation = Warning, Hand = Error,
     }
 
     /// <summary>
@@ -50,6 +52,7 @@ namespace WELRITO.Controls
         OKCancel,
         YesNO,
         YesNoCancel,
+        YesNo = YesNO, // the name the screens (045, 058, 059) use
     }
 
     /// <summary>

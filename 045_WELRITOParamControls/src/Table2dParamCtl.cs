@@ -251,7 +251,7 @@ namespace WELRITO.ParamControls
                         // once so the control sees the cancel before the box appears.
                         DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
-                            CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneQuantityMaxTip"), workMode.UiValue, typeZoneMax), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Warning);
+                            CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneQuantityMaxTip"), workMode.UiValue, typeZoneMax), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Waring);
                         });
                         e.Cancel = true;
                         return;
@@ -265,7 +265,7 @@ namespace WELRITO.ParamControls
                     {
                         DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
-                            CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneCHMaxTip"), zoneRowMax), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Warning);
+                            CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneCHMaxTip"), zoneRowMax), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Waring);
                         });
                         e.Cancel = true;
                         return;
@@ -276,7 +276,7 @@ namespace WELRITO.ParamControls
                     {
                         DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
-                            CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneTypeCHMaxTip"), workMode.UiValue, chTypeRowMax), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Warning);
+                            CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneTypeCHMaxTip"), workMode.UiValue, chTypeRowMax), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Waring);
                         });
                         e.Cancel = true;
                         return;
@@ -510,8 +510,8 @@ namespace WELRITO.ParamControls
             // The confirmation comes before the page-count check. Any result other than OK cancels
             // the close.
             if (CMessageBox.Show(string.Format(LanguagePackage.FindKey("SureToDel"), removedTable.Name),
-                LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNO,
-                CMessageBoxImage.Warning) != CMessageBoxResult.OK)
+                LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNo,
+                CMessageBoxImage.Waring) != CMessageBoxResult.OK)
             {
                 e.Cancel = true;
                 return;
@@ -533,7 +533,7 @@ namespace WELRITO.ParamControls
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
-                        CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneAtLeastTip"), zoneType.UiValue), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Warning);
+                        CMessageBox.Show(string.Format(LanguagePackage.FindKey("ZoneAtLeastTip"), zoneType.UiValue), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OK, CMessageBoxImage.Waring);
                     });
                     e.Cancel = true;
                     return;
@@ -625,8 +625,8 @@ namespace WELRITO.ParamControls
             CMessageBoxResult result =
                     CMessageBox.Show(
                         string.Format(LanguagePackage.FindKey("SureToDel"), ""),
-                        LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNO,
-                        CMessageBoxImage.Warning);
+                        LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNo,
+                        CMessageBoxImage.Waring);
             // Only No or Cancel stop the removal. Any other result goes ahead.
             if (result == CMessageBoxResult.No || result==CMessageBoxResult.Cancel)
             {

@@ -39,7 +39,7 @@ namespace WELRITO.ParamTemplateBiz
 
             //找出当前激活的修改项确认的对话框，将它设为对话框的所有者，总有一个激活着
             InformationListView activeWindow = Application.Current.Windows.OfType<InformationListView>().LastOrDefault();
-            var msgResult = CMessageBox.Show(this.ItemClickTip, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.YesNO, CMessageBoxImage.Warning, false, false, activeWindow);
+            var msgResult = CMessageBox.Show(this.ItemClickTip, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.YesNo, CMessageBoxImage.Warning, false, false, activeWindow);
 
             // An OK result closes the list. Any other result clears the selection so the same item
             // can be picked again.

@@ -133,7 +133,7 @@ namespace WELRITO.ParamTemplateBiz
                     {
                         if (Data.BusinessData.ParamBase.IsParamModified)
                         {
-                            var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveChanged"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Error);
+                            var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveChanged"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Hand);
                             if (result == CMessageBoxResult.Yes)
                             {
                                 e.Cancel = true;
@@ -150,7 +150,7 @@ namespace WELRITO.ParamTemplateBiz
                 {
                     if (isClickClose)
                     {
-                        var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Error);
+                        var result = CMessageBox.Show(LanguagePackage.FindKey("IsSaveTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.YesNoCancel, CMessageBoxImage.Hand);
                         if (result == CMessageBoxResult.Yes)
                         {
                             e.Cancel = true;
@@ -392,13 +392,13 @@ namespace WELRITO.ParamTemplateBiz
         {
             if (string.IsNullOrWhiteSpace(name))
             {
-                CMessageBox.Show(LanguagePackage.FindKey("TemplateNameNone"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Error);
+                CMessageBox.Show(LanguagePackage.FindKey("TemplateNameNone"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Hand);
                 return false;
             }
             if (template == null) return false;
             if (DataCenter.Instance.TemplateHeaderFiles.Any(e => e.Name == name && e.Guid != template.Guid))
             {
-                CMessageBox.Show(LanguagePackage.FindKey("NameExisit"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Error);
+                CMessageBox.Show(LanguagePackage.FindKey("NameExisit"), LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Hand);
                 return false;
             }
             return true;

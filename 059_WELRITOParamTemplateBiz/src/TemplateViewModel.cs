@@ -1349,7 +1349,7 @@ namespace WELRITO.ParamTemplateBiz
             }
 
             var result = CMessageBox.Show(LanguagePackage.FindKey("SureDelSelctedTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OKCancel,
-                        CMessageBoxImage.Warning, false, false);
+                        CMessageBoxImage.Exclamation, false, false);
 
             if (result == CMessageBoxResult.OK)
             {
@@ -1412,7 +1412,7 @@ namespace WELRITO.ParamTemplateBiz
         /// <param name="guid"></param>
         private async void OnDeleteTemplateCommand(string guid)
         {
-            var dione = CMessageBox.Show(LanguagePackage.FindKey("SureDelCurTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OKCancel, CMessageBoxImage.Warning,false,false);
+            var dione = CMessageBox.Show(LanguagePackage.FindKey("SureDelCurTemplate"), LanguagePackage.FindKey("Warning"), CMessageBoxButton.OKCancel, CMessageBoxImage.Exclamation,false,false);
 
             if (dione == CMessageBoxResult.OK)
             {

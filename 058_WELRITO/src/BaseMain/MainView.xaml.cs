@@ -123,7 +123,7 @@ namespace WELRITO.BaseMain
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 //询问用户重新启动对话框
-                if (CMessageBox.Show(LanguagePackage.FindKey("ChangeCPSVersion"), CMessageBoxButton.YesNO) == CMessageBoxResult.Yes)
+                if (CMessageBox.Show(LanguagePackage.FindKey("ChangeCPSVersion"), CMessageBoxButton.YesNo) == CMessageBoxResult.Yes)
                 {
                     //启动starter
                     StarCPSStar(starCPSPath);

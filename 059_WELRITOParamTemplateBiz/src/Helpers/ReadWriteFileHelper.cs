@@ -161,7 +161,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
         {
             GalaSoft.MvvmLight.Threading.DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
-                var cMsg = new WELRITO.Controls.CMessage(msgResult.GetErrorMessage(), LanguagePackage.FindKey("ErrorMessage"), Controls.CMessageBoxButton.OK, Controls.CMessageBoxImage.Error);
+                var cMsg = new WELRITO.Controls.CMessage(msgResult.GetErrorMessage(), LanguagePackage.FindKey("ErrorMessage"), Controls.CMessageBoxButton.OK, Controls.CMessageBoxImage.Hand);
                 BaseLog.Info(cMsg.Message);
                 Controls.CMessageBox.Show(cMsg.Message, cMsg.Caption, cMsg.CMessageBoxButton, cMsg.CMessageBoxImage);
             });
