@@ -322,7 +322,18 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", result);
         }
 
+        /// <summary>
+        /// Mono's type loader can fail a type that two threads load at once (mono/mono#20369), and
+        /// the DAL's load runs its queries on two tasks: in a cold domain that rarely ends in a
+        /// TypeLoadException, so such a run is repeated once in a new domain.
+        /// </summary>
         private static string InProgramFolder(CrossAppDomainDelegate job)
+        {
+            string result = InNewProgramFolder(job);
+            return result.Contains("System.TypeLoadException") ? InNewProgramFolder(job) : result;
+        }
+
+        private static string InNewProgramFolder(CrossAppDomainDelegate job)
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             string dir = Path.Combine(Path.GetTempPath(), "biz-" + Guid.NewGuid().ToString("N"));
