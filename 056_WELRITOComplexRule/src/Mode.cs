@@ -8,6 +8,6 @@ namespace WELRITO.ComplexRule
         DRANONO = 0,
         DMO = 1,
         // members the 056 rules use
-        Element = 2, Template,
+        Element = DMO, Template = DRANONO,
     }
 }
