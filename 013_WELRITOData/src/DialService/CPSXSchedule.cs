@@ -9,7 +9,9 @@ namespace WELRITO.Data.DialService
         SecondTeam = 2,
         ThirdTeam = 3,
         FourTeam = 4,
-        EmptyTeam = 5
+        EmptyTeam = 5,
+        // names 056's QueryCPSXScheme uses
+        FourthTeam = FourTeam, OutofTeam = EmptyTeam
     }
 
     /// <summary>

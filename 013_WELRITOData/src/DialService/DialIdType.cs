@@ -29,6 +29,7 @@ namespace WELRITO.Data.DialService
         AllCall = NormalAll, GroupContact = Group, GroupId = Group, Indiv = Private, Null = None, PSTNPhone = PSTN,
         Pabx = PABX, PrivateCall = Private, Pstn = PSTN, dialAll = NormalAll, NoNum = None,
         TelephoneNum = TelephoneNumber,
+        CpsxPrivateContactId = Private, CpsxGroupContactId = Group, FormationChannelNum = CrossTeamGroup, FormationGroupCallNum = NormalAll,
         Active = 10, BroadcastGroup, CallIdType, Contact, ContactIds, Control, Coordinate, Customize, Dealy, Default,
         Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotAllocate, NotSort,
         PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,

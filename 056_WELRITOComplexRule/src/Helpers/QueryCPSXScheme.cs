@@ -160,7 +160,7 @@ namespace WELRITO.ComplexRule.Helpers
 
                 ClassifyCreatFormation(FormationPlan, TeamLevel.ThirdTeam, FormationNumOfThird);
 
-                ClassifyCreatFormation(FormationPlan, TeamLevel.FourTeam, FormationNumOfFourth);
+                ClassifyCreatFormation(FormationPlan, TeamLevel.FourthTeam, FormationNumOfFourth);
 
                 // Team numbers run 20..79, and FourthTeam always ends at team 79. Padding is
                 // needed only when S is 10. Example: L=M=S=10 leaves teams 20..39, and 40..79
@@ -174,7 +174,7 @@ namespace WELRITO.ComplexRule.Helpers
                     for (int NO = FormationPlan.Last().ContractionTeamNO + 1; NO < TotalNumTeam + 20; NO++)
                     {
                         FormationNumOfFifth = new CPSXSchedule();
-                        FormationNumOfFifth.TeamScale = TeamLevel.EmptyTeam; //预留剩余几类编队的预留状态
+                        FormationNumOfFifth.TeamScale = TeamLevel.OutofTeam; //预留剩余几类编队的预留状态
                         FormationNumOfFifth.PrivCallStartNo = PrivCallInitialNum;
                         FormationNumOfFifth.ContractionTeamNO = NO;
                         FormationNumOfFifth.PrivCallNumber = 0;
@@ -223,25 +223,25 @@ namespace WELRITO.ComplexRule.Helpers
             string iDstart = "";
 
 
-            if (dialIdType == DialIdType.Private)
+            if (dialIdType == DialIdType.CpsxPrivateContactId)
             {
                 return _defaultCpsxPrivateContactId;
             }
-            if (dialIdType == DialIdType.Group)
+            if (dialIdType == DialIdType.CpsxGroupContactId)
             {
                 return _defaultCpsxGroupContactId;
             }
-            if (dialIdType == DialIdType.PSTN)
+            if (dialIdType == DialIdType.Pstn)
             {
                 return _defaultPSTNIdUiValue;
             }
-            if (dialIdType == DialIdType.PABX)
+            if (dialIdType == DialIdType.Pabx)
             {
                 return _defaultPABXIdUiValue;
             }
 
             //组概配置状态                    
-            if (dialIdType == DialIdType.NormalAll)
+            if (dialIdType == DialIdType.FormationGroupCallNum)
             {
                 return LanguagePackage.FindKey("FleetCall");
             }
@@ -375,7 +375,7 @@ namespace WELRITO.ComplexRule.Helpers
                         {
                             CPSXSchedule newFillItem = new CPSXSchedule();
 
-                            newFillItem.TeamScale = TeamLevel.EmptyTeam;
+                            newFillItem.TeamScale = TeamLevel.OutofTeam;
                             newFillItem.PrivCallStartNo = PrivCallInitialNum;
                             newFillItem.ContractionTeamNO = j;
                             newFillItem.PrivCallNumber = 0;
@@ -404,7 +404,7 @@ namespace WELRITO.ComplexRule.Helpers
         public bool JudgeDialNoInFormationPlan(string dialId, DialIdType idType)
         {
             // Only CPSX private and group contact ids are checked; every other type passes.
-            if (idType != DialIdType.Private && idType != DialIdType.Group)
+            if (idType != DialIdType.CpsxPrivateContactId && idType != DialIdType.CpsxGroupContactId)
             {
                 return true;
             }
@@ -451,11 +451,11 @@ namespace WELRITO.ComplexRule.Helpers
             // get no bound here.
             if ((cPSXSchedule.TeamScale == TeamLevel.SecondTeam && TerminalNumber > 405 + 148) ||
                 (cPSXSchedule.TeamScale == TeamLevel.ThirdTeam && TerminalNumber > 270 + 165) ||
-                (cPSXSchedule.TeamScale == TeamLevel.FourTeam && TerminalNumber > 135 + 182))
+                (cPSXSchedule.TeamScale == TeamLevel.FourthTeam && TerminalNumber > 135 + 182))
             {
                 return false;
             }
-            if (idType == DialIdType.Private)
+            if (idType == DialIdType.CpsxPrivateContactId)
             {
                 if (TerminalNumber < 200 || TerminalNumber > 899)
                 {
@@ -466,18 +466,18 @@ namespace WELRITO.ComplexRule.Helpers
                     return false;
                 }
             }
-            else if (idType == DialIdType.Group)
+            else if (idType == DialIdType.CpsxGroupContactId)
             {
                 // Only the second entry of a FirstTeam unit has 10 group calls, since ScheduleFill
                 // gives 51, 34 or 17. That entry is checked as a channel number.
                 if (cPSXSchedule.GroupCallNumber == 10)//这条记录是npanz
                 {
-                    if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.CrossTeamGroup, TerminalNumber))
+                    if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.FormationChannelNum, TerminalNumber))
                     {
                         return false;
                     }
                 }
-                else if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.Group, TerminalNumber))
+                else if (!CPSXDial.Instance.GetIdent(cPSXSchedule, ref ident, DialIdType.CpsxGroupContactId, TerminalNumber))
                 {
                     return false;
                 }
