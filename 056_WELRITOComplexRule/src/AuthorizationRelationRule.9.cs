@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELRITO.Data.BusinessData;
+using BusinessData = WELRITO.Data.BusinessData;
 using WELRITO.DataManager;
 using WELRITO.Data;
 using WELRITO.Config;
@@ -59,10 +60,10 @@ namespace WELRITO.ComplexRule
             }
 
             BlockData finalBlockDataCross = BlockDataFactory.Instance.FindBlockData(633, template, false);
-            ParamBase param136 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6500);
-            ParamBase param137 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6501);
-            ParamBase param138 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6248);
-            ParamBase param139 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6258);
+            BusinessData.ParamBase param136 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6500);
+            BusinessData.ParamBase param137 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6501);
+            BusinessData.ParamBase param138 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6248);
+            BusinessData.ParamBase param139 = finalBlockDataCross.Params.FirstOrDefault(x => x.Id == 6258);
 
             // These two are reset and hidden whether or not pure analog is set.
             param136.Value = "0";
@@ -78,9 +79,9 @@ namespace WELRITO.ComplexRule
             param137.Visiable = false;
 
             BlockData finalBlockDataArc = BlockDataFactory.Instance.FindBlockData(904, template, false);
-            ParamBase param910 = finalBlockDataArc.Params.FirstOrDefault(x => x.Id == 6615);
-            ParamBase param912 = finalBlockDataArc.Params.FirstOrDefault(x => x.Id == 6665);
-            ParamBase param916 = finalBlockDataArc.Params.FirstOrDefault(x => x.Id == 6659);
+            BusinessData.ParamBase param910 = finalBlockDataArc.Params.FirstOrDefault(x => x.Id == 6615);
+            BusinessData.ParamBase param912 = finalBlockDataArc.Params.FirstOrDefault(x => x.Id == 6665);
+            BusinessData.ParamBase param916 = finalBlockDataArc.Params.FirstOrDefault(x => x.Id == 6659);
 
             if (pureAnalog.Value == "1")
             {
@@ -128,13 +129,13 @@ namespace WELRITO.ComplexRule
             sendingPointIndList.Add(sendingPointIndBlockData.Table.DataTemplate);
             foreach (var item in sendingPointIndList)
             {
-                ParamBase param935 = item.GetParamByParamId(6343);
+                BusinessData.ParamBase param935 = item.GetParamByParamId(6343);
                 string oldValue935 = param935.Value;
 
                 param935.Visiable = false;
-                ParamBase param938 = item.GetParamByParamId(6348);
+                BusinessData.ParamBase param938 = item.GetParamByParamId(6348);
                 param938.Visiable = false;
-                ParamBase param936 = item.GetParamByParamId(6345);
+                BusinessData.ParamBase param936 = item.GetParamByParamId(6345);
                 param936.Visiable = false;
                 // Linked rules fire only when the value actually changes, so rows already at "0"
                 // trigger nothing.
@@ -144,7 +145,7 @@ namespace WELRITO.ComplexRule
                     ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(item, param935.Id, oldValue935, null));
                 }
 
-                ParamBase param917 = item.GetParamByParamId(92);
+                BusinessData.ParamBase param917 = item.GetParamByParamId(92);
                 string oldValue917 = param917.Value;
                 var values = new Dictionary<string, string>(param917.CollectionRange.Values);
                 if (values.ContainsKey("2"))
@@ -171,19 +172,19 @@ namespace WELRITO.ComplexRule
                     param917.Value = "0";
                 }
 
-                ParamBase param919 = item.GetParamByParamId(102);
+                BusinessData.ParamBase param919 = item.GetParamByParamId(102);
                 // Fixed defaults are written before hiding. Hidden fields cannot be edited back,
                 // so they keep these values.
                 param919.Value = "00";
                 param919.Visiable = false;
-                ParamBase param920 = item.GetParamByParamId(103);
+                BusinessData.ParamBase param920 = item.GetParamByParamId(103);
                 param920.Value = "10";
                 param920.Enable = false;
                 param920.Visiable = false;
-                ParamBase param921 = item.GetParamByParamId(6346);
+                BusinessData.ParamBase param921 = item.GetParamByParamId(6346);
                 param921.Value = "0";
                 param921.Visiable = false;
-                ParamBase param922 = item.GetParamByParamId(6491);
+                BusinessData.ParamBase param922 = item.GetParamByParamId(6491);
                 param922.Value = "0";
                 param922.Visiable = false;
             }
