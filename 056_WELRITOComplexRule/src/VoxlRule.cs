@@ -37,7 +37,7 @@ namespace WELRITO.ComplexRule
             }
 
             // template defaults to null, but it must be supplied here; a null template throws.
-            if (!ModelNumberHelper.IsS35(template.ModelNumber))
+            if (!template.ModelNumber.IsS35())
             {
                 return null; 
             }
@@ -58,7 +58,7 @@ namespace WELRITO.ComplexRule
            {
                return null;
            }
-           if (!ModelNumberHelper.IsS35(template.ModelNumber))
+           if (!template.ModelNumber.IsS35())
            {
                return null;
            }

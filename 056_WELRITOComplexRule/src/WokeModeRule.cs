@@ -36,7 +36,7 @@ namespace WELRITO.ComplexRule
             {
                 return null;
             }
-            if (!ModelNumberHelper.IsS35(template.ModelNumber))
+            if (!template.ModelNumber.IsS35())
             {
                 return null;
             }
@@ -62,13 +62,13 @@ namespace WELRITO.ComplexRule
 
             ParamBase param = blockData.Params.First(x => x.Id == 1741);
             ParamBase scrambleParam = blockData.Params.First(x => x.Id == 1742);
-            if (ModelNumberHelper.IsS35B3(template.ModelNumber))
+            if (template.ModelNumber.IsS35B3())
             {
                 // S35B3: mode "0" sets 1741 to "3", and any other mode sets it to "0".
                 param.Value = workMode.Value == "0" ? "3" : "0";
                 scrambleParam.Value = "0";
             }
-            else if (ModelNumberHelper.IsS35CustomMN(template.ModelNumber))
+            else if (template.ModelNumber.IsS35CustomMN())
             {
                 // 1741 becomes the index, counted over all pages including hidden ones, of the
                 // first visible zone whose type equals the mode. For example, a match at page 6
@@ -81,7 +81,7 @@ namespace WELRITO.ComplexRule
                 scrambleParam.Value = "0";
 
 
-                if (ModelNumberHelper.IsS35U1B7(template.ModelNumber))
+                if (template.ModelNumber.IsS35U1B7())
                 {
                     //最多允许设置条数
                     IList<TableParam> repeaterTypeTableParams = S35Helper.GetZoneTypeTableParams(boxZoneTable, workMode.Value);
@@ -119,7 +119,7 @@ namespace WELRITO.ComplexRule
             {
                 return null;
             }
-            if (!ModelNumberHelper.IsS35(template.ModelNumber))
+            if (!template.ModelNumber.IsS35())
             {
                 return null;
             }
