@@ -2,7 +2,8 @@ namespace WELRITO.ComplexRule
 {
     /// <summary>
     /// Values of ComlpexRuleBase.RulePattern that the rules set in their Calculate*RulePattern step and read in the
-    /// same call. The numbers are those that PSTNToPABXRule.cs gives where its copy .2 names them.
+    /// same call. The first four are the numbers PSTNToPABXRule.cs gives where its copy .2 names them; the others
+    /// (DigitalEncryptRule, TrunkingEmergencyRule) are only told apart within their own rule.
     /// </summary>
     public static class RulePatternEnum
     {
