@@ -440,5 +440,25 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.TryAppliedLink(template);
             AppDomain.CurrentDomain.SetData("result", string.Join(" ", contacts.RowParams.Select(x => x.GetParamByParamId(2001).Value + ":" + x.GetParamByParamId(2002).Value)));
         }
+
+        // Trunking (TrunkingEmergencyRule, link type 3004): an emergency number held as a subscriber ID
+        // ("0", 013's Private, as the rule's copy reads it) makes the number a fixed static-group field of that kind.
+        [Fact]
+        public void TrunkingEmergencyRuleMakesASubscriberNumberAStaticGroupField()
+        {
+            Assert.Equal("True True", RunInOwnDomain(EmergencyNumberCase));
+        }
+
+        private static void EmergencyNumberCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"3004\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"100\" ParamId=\"1002\" Index=\"1\" /></InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(1001, 1002, 1003);
+            ParamBase kind = template.GetParamBase(1002), number = template.GetParamBase(1003);
+            number.DialIdType = WELRITO.Data.DialService.DialIdType.None;
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(kind, "1"));
+            AppDomain.CurrentDomain.SetData("result", (number.DialIdType == WELRITO.Data.DialService.DialIdType.Private) + " " + (number.UiType == ParamUiType.StaticGroupCall));
+        }
     }
 }

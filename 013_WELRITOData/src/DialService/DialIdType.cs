@@ -28,11 +28,11 @@ namespace WELRITO.Data.DialService
         // members the 056 rules use
         AllCall = NormalAll, GroupContact = Group, GroupId = Group, Indiv = Private, Null = None, PSTNPhone = PSTN,
         Pabx = PABX, PrivateCall = Private, Pstn = PSTN, dialAll = NormalAll, NoNum = None,
-        TelephoneNum = TelephoneNumber,
+        TelephoneNum = AllCall, SubscriberId = Private, TelephoneNumber = PABX, NotAllocate = None, // as the copies .2 of TrunkingEmergencyRule, TrunkOneTouchContactIdRule, PSTNToPABXRule name them
         CpsxPrivateContactId = Private, CpsxGroupContactId = Group, FormationChannelNum = CrossTeamGroup, FormationGroupCallNum = NormalAll,
         Active = 10, BroadcastGroup, CallIdType, Contact, ContactIds, Control, Coordinate, Customize, Dealy, Default,
-        Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotAllocate, NotSort,
-        PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,
+        Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotSort,
+        PTTNumber, Radio, RadioDial, StationPhoneDial, SystemLocalDial, Tel,
         ZonePhoneDial, dialID, GroupAddress, IPAddress, PhoneNumber, // and the trunk kinds of 048's P3InnerTableParam
         AllDial = NormalAll, // and 060's
         IndivudualTrunking = 300, GroupTrunking, // and 038's
