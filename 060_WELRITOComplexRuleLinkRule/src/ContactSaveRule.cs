@@ -76,8 +76,8 @@ namespace WELRITO.ComplexRule.LinkRule
             }
 
             //若用户修改单呼得到组呼则将单呼列表中这个ID的ITEM删除
-            if (sourceType.Value.AnalyzingDialIdType() == DialIdType.Private &&
-                currentType.Value.AnalyzingDialIdType() != DialIdType.Private)
+            if (sourceType.Value.AnalyzingDialIdType() == DialIdType.SingleDial &&
+                currentType.Value.AnalyzingDialIdType() != DialIdType.SingleDial)
             {
                 foreach (var tableParam in rxListBlockData.Table2D.TableParams)
                 {
@@ -87,7 +87,7 @@ namespace WELRITO.ComplexRule.LinkRule
 
             // The ID is renamed in every receive list only while the contact stays single-call;
             // other call types were already removed above.
-            if (sourceId.Value != currentId.Value && currentType.Value.AnalyzingDialIdType() == DialIdType.Private)
+            if (sourceId.Value != currentId.Value && currentType.Value.AnalyzingDialIdType() == DialIdType.SingleDial)
             {
                 foreach (var tableParam in rxListBlockData.Table2D.TableParams)
                 {

@@ -21,11 +21,11 @@ namespace WELRITO.Tests
     public class PdcRuleTests
     {
         // A row edit of an analog channel alias that a digital channel already holds runs 060's
-        // ADAliasNotSameRule (link type 9001), which marks the alias as a duplicate.
+        // ADAliasNotSameRule (link type 9001), which marks the alias in error.
         [Fact]
         public void AliasHeldByTheOtherChannelTableIsMarkedOnRowEdit()
         {
-            Assert.Equal(ErrorTypeEnum.Succeed + " " + ErrorTypeEnum.Exist, RunInDomain(AliasCase));
+            Assert.Equal(ErrorTypeEnum.Succeed + " " + ErrorTypeEnum.Error, RunInDomain(AliasCase));
         }
 
         // A row edit that turns TDMA on runs 060's TDMAColorCodeTXTimeoutRule (9022): colour code 15

@@ -33,7 +33,7 @@ namespace WELRITO.Data.DialService
         Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotAllocate, NotSort,
         PTTNumber, Radio, RadioDial, StationPhoneDial, SubscriberId, SystemLocalDial, Tel, TelephoneNumber,
         ZonePhoneDial, dialID, GroupAddress, IPAddress, PhoneNumber, // and the trunk kinds of 048's P3InnerTableParam
-        AllDial = NormalAll, // and 060's
+        AllDial = NormalAll, SingleDial = Private, // and 060's
         IndivudualTrunking = 300, GroupTrunking, // and 038's
     }
     

@@ -73,7 +73,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
                 // else resets it.
                 if (Args.CurrentParamBase.Value == aliasParam.Value)
                 {
-                    Args.CurrentParamBase.ValidationResult.ErrorType = ErrorTypeEnum.Exist;
+                    Args.CurrentParamBase.ValidationResult.ErrorType = ErrorTypeEnum.Error;
                 }
             }
         }

@@ -61,7 +61,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
                 && timeVar.Value == "0")
             {
                 var message = LanguagePackage.FindKey("OpenPriIntcodeTip");
-                var msg = new MessageEventArgs(message, MessageTypeEnum.Alert);
+                var msg = new MessageEventArgs(message, MessageTypeEnum.WARNING);
                 OnMessageHandler(msg);
                 rowArgs.CurrentParamBase.Value = rowArgs.ChangedValue;
             }

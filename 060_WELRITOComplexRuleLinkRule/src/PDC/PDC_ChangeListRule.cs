@@ -84,7 +84,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
             if (table.RowParams != null && table.RowParams.Count() > 1)
             {
                 var message = LanguagePackage.FindKey("ChtypeconflictTip");
-                var textArg = new MessageEventArgs(message, MessageTypeEnum.Info);
+                var textArg = new MessageEventArgs(message, MessageTypeEnum.Information);
                 this.OnMessageHandler(textArg);
 
                 // 恢复编辑修改
