@@ -118,7 +118,8 @@ namespace CommonBase.BaseDefine
         Less = 3,
         GreaterOrEqual = 4,
         LessOrEqual = 5,
-        Contain = 6
+        Contain = 6,
+        none = Equal, lessmore = Greater, // the names 016's AffectParamSetterImpl reads
     }
 
 }

@@ -66,7 +66,7 @@ namespace CommonBase.CommonLinkServer.Setters
             // the other parameter and the compare type.
             var cond = LinkItem.MultiConditions.MultiConditions.FirstOrDefault(x => x.ParamId == ParamId);
             ParamBase cmpParam = null;
-            CompareType dealType = CompareType.Equal;
+            CompareType dealType = CompareType.none;
             if (cond != null && cond is CommonParamCompareConditionImpl)
             {
                 var tempCond = cond as CommonParamCompareConditionImpl;
@@ -74,7 +74,7 @@ namespace CommonBase.CommonLinkServer.Setters
                 Enum.TryParse(tempCond.CmpType, out dealType);
             }
             // Without such a condition, the same ParamId parameter is used and dealType stays
-            // Equal, which selects the smaller-number message.
+            // none, which selects the smaller-number message.
             if (cmpParam == null)
             {
                 cmpParam = template.GetParamBase(ParamId);
@@ -88,9 +88,9 @@ namespace CommonBase.CommonLinkServer.Setters
                 return;
             }
             string msg;
-            // Greater selects the larger-number message; every other compare type selects the
+            // lessmore selects the larger-number message; every other compare type selects the
             // smaller one.
-            if (dealType == CompareType.Greater)
+            if (dealType == CompareType.lessmore)
             {
                 msg = string.Format(LanguagePackage.FindKey("LargerNumberMutex"), cmpValue, cmpValueNew);
             }
