@@ -10,6 +10,7 @@ using WELRITO.Data.ProductDataService;
 using WELRITO.DataManager;
 using WELRITO.PlugFrame;
 using Xunit;
+using static WELRITO.Tests.ComplexRuleTests;
 using BlockType = DBService.Common.EnumsDefine.BlockType;
 
 namespace WELRITO.Tests
@@ -25,7 +26,7 @@ namespace WELRITO.Tests
         [Fact]
         public void AliasHeldByTheOtherChannelTableIsMarkedOnRowEdit()
         {
-            Assert.Equal(ErrorTypeEnum.Succeed + " " + ErrorTypeEnum.Error, RunInDomain(AliasCase));
+            Assert.Equal(ErrorTypeEnum.Succeed + " " + ErrorTypeEnum.Error, RunInOwnDomain(AliasCase));
         }
 
         // A row edit that turns TDMA on runs 060's TDMAColorCodeTXTimeoutRule (9022): colour code 15
@@ -33,7 +34,7 @@ namespace WELRITO.Tests
         [Fact]
         public void TdmaRowEditNarrowsColourCodeAndTimeout()
         {
-            Assert.Equal("14 12 " + ParamUiType.RangeOrMinus, RunInDomain(TdmaCase));
+            Assert.Equal("14 12 " + ParamUiType.RangeOrMinus, RunInOwnDomain(TdmaCase));
         }
 
         // A receive-list row edit to an all-call type runs 060's ContactChangeRule (9012): the contact
@@ -41,21 +42,7 @@ namespace WELRITO.Tests
         [Fact]
         public void AllCallTypeLocksTheContactId()
         {
-            Assert.Equal("16777215 False " + ParamUiType.NoneOrAll, RunInDomain(AllCallCase));
-        }
-
-        private static object RunInDomain(CrossAppDomainDelegate job)
-        {
-            var domain = AppDomain.CreateDomain("PdcRuleTests", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(job);
-                return domain.GetData("result");
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            Assert.Equal("16777215 False " + ParamUiType.NoneOrAll, RunInOwnDomain(AllCallCase));
         }
 
         // The plug folder with 060's assembly and a ParamTemplate.config of the given relations, loaded
