@@ -34,7 +34,7 @@ namespace WELRITO.Data.DialService
         Dispatcher, Id, InterrogationCall, LocalDial, Maintain, MasterNumber, MicPhone, Mobile, NotSort,
         PTTNumber, Radio, RadioDial, StationPhoneDial, SystemLocalDial, Tel,
         ZonePhoneDial, dialID, GroupAddress, IPAddress, PhoneNumber, // and the trunk kinds of 048's P3InnerTableParam
-        AllDial = NormalAll, // and 060's
+        AllDial = NormalAll, SingleDial = Private, // and 060's
         IndivudualTrunking = 300, GroupTrunking, // and 038's
     }
     
