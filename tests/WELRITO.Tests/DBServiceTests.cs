@@ -16,7 +16,7 @@ namespace WELRITO.Tests
     /// </summary>
     public class DBServiceTests
     {
-        private static void Insert(SqliteConnection connection, string table, object row)
+        internal static void Insert(SqliteConnection connection, string table, object row)
         {
             var fields = row.GetType().GetProperties();
             using (var command = connection.CreateCommand())

@@ -13,6 +13,7 @@ using WELRITO.Service.AppService;
 using WELRITO.Service.DeviceService;
 using Xunit;
 using DataUnitType = DBService.Common.EnumsDefine.DataUnitType;
+using static WELRITO.Tests.DBServiceTests;
 
 namespace WELRITO.Tests
 {
@@ -63,20 +64,6 @@ namespace WELRITO.Tests
             Assert.Equal(CommandResult.C_SUCCESS, CpsServerice.Instance.CheckPassword(device, "1234"));
             Assert.True(device.Channel.IsConnected);
             device.Channel.Disconnect();
-        }
-
-        static void Insert(SqliteConnection connection, string table, object row)
-        {
-            var fields = row.GetType().GetProperties();
-            using (var command = connection.CreateCommand())
-            {
-                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
-                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
-                    string.Join(", ", fields.Select(f => "@" + f.Name)));
-                foreach (var field in fields)
-                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
-                command.ExecuteNonQuery();
-            }
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.ProductDataService;
 using WELRITO.PlugFrame;
 using Xunit;
+using static WELRITO.Tests.DBServiceTests;
 
 namespace WELRITO.Tests
 {
@@ -22,22 +23,6 @@ namespace WELRITO.Tests
     /// </summary>
     public class LinkTests
     {
-        private static void Insert(SqliteConnection connection, string table, object row)
-        {
-            var fields = row.GetType().GetProperties();
-            using (var command = connection.CreateCommand())
-            {
-                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
-                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
-                    string.Join(", ", fields.Select(f => "@" + f.Name)));
-                foreach (var field in fields)
-                {
-                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
-                }
-                command.ExecuteNonQuery();
-            }
-        }
-
         /// <summary>
         /// The model database the links run on: file 201 with a basic block (params 1001, 1002, 1004)
         /// and file 202 with the one-dimensional table block 102, whose rows hold param 1003.
