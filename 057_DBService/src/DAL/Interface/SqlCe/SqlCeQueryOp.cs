@@ -12,7 +12,7 @@ namespace XMLStudio.DBService.DAL.Interface.SqlCe
     /// <summary>
     /// Reads rows into the entity types of XMLStudio.DBService.DAL.Entities. The table of type T is
     /// its name in snake case (BlockParamLink: block_param_link); each column fills the property
-    /// of the same name (scalar properties only), and columns without one are skipped.
+    /// of the same name, and columns without one are skipped.
     /// </summary>
     public class SqlCeQueryOp
     {
@@ -77,10 +77,7 @@ namespace XMLStudio.DBService.DAL.Interface.SqlCe
                     var properties = new PropertyInfo[reader.FieldCount];
                     for (int i = 0; i < reader.FieldCount; i++)
                     {
-                        var property = typeof(T).GetProperty(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                        // Only scalar columns: the EF entities the DAL types derive from also hold navigation properties.
-                        var type = property == null ? null : Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                        properties[i] = type != null && (type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(decimal)) ? property : null;
+                        properties[i] = typeof(T).GetProperty(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                     }
                     while (reader.Read())
                     {
