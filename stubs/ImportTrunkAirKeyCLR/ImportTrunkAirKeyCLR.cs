@@ -1,9 +1,9 @@
 // Stand-in for the outside library ImportTrunkAirKeyCLR (the maker's trunk air-key wrapper, not in this
-// tree, not served by a registry), written from its caller (056 OTARRule): GetRandomData draws the random
+// tree, not served by a registry), written from its callers (056 OTARRule, 062 NrmService): GetRandomData draws the random
 // factor of an OTAR key, EncryptOTARKey encrypts a key in place with it. Own scheme, not the maker's:
 // the key is XORed with an HMAC-SHA256 key stream over (key type, key index, random factor, block
 // number), keyed by the password the wrapper is opened with; the same call again decrypts.
-// GetAirKey (caller: 045 InputPasswordMainViewModel) reads a radio's 32-byte air key out of the key file
+// GetAirKey (callers: 045 InputPasswordMainViewModel, 062 NrmService) reads a radio's 32-byte air key out of the key file
 // the wrapper is opened with: HMAC-SHA256 over (radio ID, random factor), keyed by the file's bytes and
 // the password; it returns 0, or -1 when the file can't be read.
 using System;
