@@ -8,6 +8,7 @@ using WELRITO.Data.BusinessData;
 using WELRITO.Data.DataParseService;
 using WELRITO.DataBaseService;
 using Xunit;
+using static WELRITO.Tests.DBServiceTests;
 
 namespace WELRITO.Tests
 {
@@ -25,17 +26,20 @@ namespace WELRITO.Tests
                 connection.Open();
                 using (var command = connection.CreateCommand())
                 {
-                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql")) +
-                        "INSERT INTO db_version (dbversion_id, is_current, rcdb_version) VALUES (1, 1, 'V4.0.00.000');" +
-                        "INSERT INTO product (product_id, id, nameEn, type) VALUES (1, 301, 'Radio', 1);" +
-                        "INSERT INTO product_file_link (product_id, file_id, \"index\") VALUES (1, 1, 0);" +
-                        "INSERT INTO file (file_id, id, name, visible) VALUES (1, 201, 'Channels', 1);" +
-                        "INSERT INTO block (block_id, id, alias_en, alias_cn, block_type) VALUES (1, 101, 'Channel', '信道', 1);" +
-                        "INSERT INTO file_block_link (file_id, block_id, \"index\") VALUES (1, 1, 0);" +
-                        "INSERT INTO param (param_id, id, alias_en, alias_cn, len, data_unit_type, default_value_en, default_value_cn) VALUES (1, 1001, 'Volume', '音量', 1, 5, '5', '5'), (2, 1002, 'Squelch', '静噪', 1, 5, '1', '1'), (3, 1003, 'Name', '名称', 8, 8, 'CH', 'CH');" +
-                        "INSERT INTO block_param_link (block_id, param_id, \"index\") VALUES (1, 1, 0), (1, 2, 1), (1, 3, 2);";
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBService.Schema.sql"));
                     command.ExecuteNonQuery();
                 }
+                Insert(connection, "db_version", new { dbversion_id = 1, is_current = 1, rcdb_version = "V4.0.00.000" });
+                Insert(connection, "product", new { product_id = 1, id = 301, nameEn = "Radio", type = 1 });
+                Insert(connection, "product_file_link", new { product_id = 1, file_id = 1, index = 0 });
+                Insert(connection, "file", new { file_id = 1, id = 201, name = "Channels", visible = 1 });
+                Insert(connection, "block", new { block_id = 1, id = 101, alias_en = "Channel", alias_cn = "信道", block_type = 1 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 1, index = 0 });
+                Insert(connection, "param", new { param_id = 1, id = 1001, alias_en = "Volume", alias_cn = "音量", len = 1, data_unit_type = 5, default_value_en = "5", default_value_cn = "5" });
+                Insert(connection, "param", new { param_id = 2, id = 1002, alias_en = "Squelch", alias_cn = "静噪", len = 1, data_unit_type = 5, default_value_en = "1", default_value_cn = "1" });
+                Insert(connection, "param", new { param_id = 3, id = 1003, alias_en = "Name", alias_cn = "名称", len = 8, data_unit_type = 8, default_value_en = "CH", default_value_cn = "CH" });
+                for (int i = 1; i <= 3; i++)
+                    Insert(connection, "block_param_link", new { block_id = 1, param_id = i, index = i - 1 });
             }
             DataBaseAdapter.SetDataBasePath(path);
             var result = DataBaseAdapter.Instance.Load();
