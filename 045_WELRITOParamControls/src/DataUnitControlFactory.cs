@@ -34,11 +34,6 @@ namespace WELRITO.ParamControls
     public class DataUnitControlFactory
     {
         /// <summary>
-        /// The Tag a parameter carries while its value is copied from the receive to the transmit frequency.
-        /// </summary>
-        private const string COPY_VALUE = "COPY_VALUE";
-
-        /// <summary>
         /// The instance is created lazily under a lock, with a second null check inside so two
         /// threads arriving together still build only one factory.
         /// </summary>
@@ -1781,7 +1776,7 @@ namespace WELRITO.ParamControls
                 doubleUpDown.IsShowCopy = true;
                 doubleUpDown.CopyRxToTxFrequency += (o, text) =>
                 {
-                    (o as ParamBase).Tag = COPY_VALUE;//锁定写开关量
+                    (o as ParamBase).Tag = ParamBase.COPY_VALUE;//锁定写开关量
                     (o as ParamBase).UiValue = (string)text;
                 };
             }

@@ -774,6 +774,11 @@ namespace WELRITO.Data.BusinessData
         }
 
         /// <summary>
+        /// The Tag that forces the complex handler for an unchanged value (UiValue's setter).
+        /// </summary>
+        public const string COPY_VALUE = "CopyValue";
+
+        /// <summary>
         /// for ui.
         /// </summary>
         private object _tag;
