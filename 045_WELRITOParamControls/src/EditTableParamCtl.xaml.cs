@@ -1167,7 +1167,7 @@ namespace WELRITO.ParamControls
 		{
 			// Starts as false, so every model or block not handled below refuses the add.
 			canAddRow = false;
-			if (!ModelNumberHelper.IsS35(CurrentTemplate.ModelNumber))
+			if (!CurrentTemplate.ModelNumber.IsS35())
 			{
 				return;
 			}
@@ -1206,7 +1206,7 @@ namespace WELRITO.ParamControls
 			contactTypeName = string.Empty;
 			// Copying is always allowed outside an IsS35 model on block 3. The first blocking row
 			// names its UiValue in the message.
-			if (!ModelNumberHelper.IsS35(CurrentTemplate.ModelNumber) || CurrentTableParam.BlockID != 3 || selectedRows == null)
+			if (!CurrentTemplate.ModelNumber.IsS35() || CurrentTableParam.BlockID != 3 || selectedRows == null)
 			{
 				return;
 			}

@@ -9,7 +9,7 @@ namespace WELRITO.Data.BusinessData
     /// 3 equal to '6' marks S35, and characters 17–18 hold the band code. Most checks assume the
     /// string is long enough; shorter non-empty input throws from Substring or the indexer.
     /// </summary>
-    public class ModelNumberHelper
+    public static class ModelNumberHelper
     {
         /// <summary>
         /// Keyed by the two characters at positions 15–16 of the model number; see
@@ -281,7 +281,7 @@ namespace WELRITO.Data.BusinessData
             return modelNumber.Substring(3, 1) == "6" && (modelNumber.Substring(17, 2) == "B1" || modelNumber.Substring(17, 2) == "U1");
         }
 
-        public static bool IsS35(string modelNumber)
+        public static bool IsS35(this string modelNumber)
         {
             if (string.IsNullOrEmpty(modelNumber))
             {
@@ -310,7 +310,7 @@ namespace WELRITO.Data.BusinessData
         /// </summary>
         /// <param name="modelNumber"></param>
         /// <returns></returns>
-        public static bool IsS35CustomMN(string modelNumber)
+        public static bool IsS35CustomMN(this string modelNumber)
         {
             if (string.IsNullOrEmpty(modelNumber))
             {
@@ -318,7 +318,7 @@ namespace WELRITO.Data.BusinessData
             }
             return modelNumber.Substring(3, 1) == "6" && S35CustomFrequencyBund.Contains(modelNumber.Substring(17, 2));
         }
-        public static bool IsS35B3(string modelNumber)
+        public static bool IsS35B3(this string modelNumber)
         {
             if (string.IsNullOrEmpty(modelNumber))
             {
@@ -374,7 +374,7 @@ namespace WELRITO.Data.BusinessData
             return modelNumber.Substring(3, 1) == "6" && modelNumber.Substring(17, 2) == "U1" && modelNumber.Substring(39, 2) == "11";
         }
 
-        public static bool IsS35U1B7(string modelNumber)
+        public static bool IsS35U1B7(this string modelNumber)
         {
             if (string.IsNullOrEmpty(modelNumber))
             {
