@@ -616,7 +616,7 @@ namespace WELRITO.ParamControls
 		private void SendWaittingMsg(bool isLoding)
 		{
 			// Calibration data blocks never show the waiting panel.
-			if (CurrentTableParam != null && CurrentTableParam.BlockID != (int)BlockInitType.CalibrationData)
+			if (CurrentTableParam != null && CurrentTableParam.BlockID != (int)DBService.DBData.BlockInitType.CalibrationData)
 			{
 				Messenger.Default.Send<WaitingMessage>(new WaitingMessage(isLoding, LanguagePackage.FindKey("DealData")), MessageToken.WarningPanel);
 			}

@@ -1,4 +1,4 @@
-namespace WELRITO.ParamControls
+namespace DBService.DBData
 {
     /// <summary>
     /// Blocks that the 2D-table content treats apart. The calibration block's id stands nowhere in
