@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WELRITO.Data.BusinessData;
-using WELRITO.Data.Language;
 
 namespace WELRITO.ParamControls
 {
@@ -19,7 +18,7 @@ namespace WELRITO.ParamControls
                 {
                     if (param != null && !param.IsRamValueInRange(param.Value))
                     {
-                        param.Value = LanguageSetting.CurrentLanguage == Language.CN ? param.DefaultValueCn : param.DefaultValueEn;
+                        param.Value = param.DefaultValue;
                     }
                 }
             }
