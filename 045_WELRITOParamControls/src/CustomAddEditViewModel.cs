@@ -170,7 +170,7 @@ namespace WELRITO.ParamControls
                     }
                     else
                     {
-                        var channelTable = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData(7, _currentTemplate).Table2D.TableParams[Convert.ToInt32(item.Value)];
+                        var channelTable = WELRITO.DataManager.BlockDataFactory.Instance.FindBlockData((int)RegionIndex.SelChn, _currentTemplate).Table2D.TableParams[Convert.ToInt32(item.Value)];
                         int canAddCount = channelTable.MaxRow - channelTable.RowParams.Count;
                         if (canAddCount - AddRowsCount < 0)
                         {
