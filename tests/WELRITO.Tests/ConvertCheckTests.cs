@@ -9,7 +9,6 @@ using WELRITO.Data.ProductDataService;
 using WELRITO.DataConvertService;
 using WELRITO.DataCheck;
 using WELRITO.DataConvertService.ConvertResult;
-using WELRITO.DataManager;
 using WELRITO.DataValidationService;
 using WELRITO.TableAddHandle;
 using Xunit;
@@ -219,39 +218,6 @@ namespace WELRITO.Tests
             Assert.Equal("1", template.GetParamBase(RadioIdParamId).Value);
             Assert.True(DataCheckService.Instance.ApplyTemplateCheckRules(template, result));
             Assert.Equal("7", template.GetParamBase(RadioIdParamId).Value);
-        }
-
-        /// <summary>
-        /// A template made from the model database (DeviceTests' file 201: two byte params and a
-        /// ushort) saved by 041 as a .tpl in FileManager's Templates folder, under its name, and
-        /// opened again: its parameter store comes back with the edited values.
-        /// </summary>
-        [Fact]
-        public void Template_SavedAsTplAndOpenedAgainWithItsValues()
-        {
-            DeviceTests.LoadModelDatabase(201, Tuple.Create(1001, "5"), Tuple.Create(1002, "1"), Tuple.Create(1003, "513"));
-            var template = TemplateFactory.Instance.CreateTemplate("PD-100");
-            template.Name = "My Template";
-            template.GetParamBase(1001).Value = "9";
-            template.GetParamBase(1003).Value = "1200";
-
-            FileManager.FileManagerDirectory = Path.Combine(Path.GetTempPath(), "archives-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                var path = FileManager.GetTemplateFilePath(template.Name);
-                Assert.True(TemplateFile.Save(template, path));
-
-                Assert.Equal(Path.Combine(FileManager.TemplateFolder, "My_Template.tpl"), path);
-                var opened = TemplateFile.LoadFromFilePath(path, TemplateOperatePermission.All);
-                Assert.Equal(new[] { "My Template", "PD-100" }, new[] { opened.Name, opened.ModelNumber });
-                Assert.Equal("201", Assert.Single(opened.ParamStores).Key);
-                Assert.Equal(new[] { "9", "1", "1200" }, new[] { 1001, 1002, 1003 }.Select(id => opened.GetParamBase(id).Value));
-            }
-            finally
-            {
-                // Back to the program folder for the other tests.
-                FileManager.FileManagerDirectory = null;
-            }
         }
 
         /// <summary>

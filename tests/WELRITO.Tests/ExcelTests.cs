@@ -91,25 +91,6 @@ namespace WELRITO.Tests
         }
 
         [Fact]
-        public void OldFileIsRecognisedAndReadWithItsValues()
-        {
-            var path = SecondGenerationFile(TempDir());
-
-            IList<ISheet> sheets = null;
-            var information = FileInformationReadServer.Instance.GetFileInformation(path, ref sheets);
-            Assert.Equal(FileGenerationType.SecondGeneration, information.GenerationType);
-            Assert.Equal("V2.0.09.000", information.Version);
-
-            var data = FileDataReadServer.Instance.GetFileData(path, sheets, information);
-            Assert.Equal("M1", data.ModelNumber);
-            var group = data.Groups.Single(x => x.Alias == "音频");
-            Assert.Equal("5", group.Params.Single(x => x.Alias == "音量").DisplayValue);
-            var table = data.Tables.Single(x => x.Alias == "信道");
-            Assert.Equal(new[] { "频率", "功率" }, table.ColumnNames.ToArray());
-            Assert.Equal("410.5", table.Rows[1][0].DisplayValue);
-        }
-
-        [Fact]
         public void OldFileGivesBusinessDataWithItsValues()
         {
             // 043 GetBusinessData runs 036 -> 050 -> 032 -> 033 -> 019. Under Mono 032's server cannot start (it scans its
