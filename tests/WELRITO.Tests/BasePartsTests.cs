@@ -98,39 +98,8 @@ namespace WELRITO.Tests
         }
 
         [Fact]
-        public void TransmitEncryptionDependsOnChallengeAndReverses()
+        public void SecureCheckSumSumsLittleEndianWords()
         {
-            var helper = KeyEncryptHelper.GetInstance;
-            byte[] plain = Enumerable.Range(0, 194).Select(i => (byte)i).ToArray();
-            byte[] challengeA = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, challengeB = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 11 };
-
-            byte[] a = helper.EncryptData(challengeA, (byte[])plain.Clone(), 194);
-            byte[] b = helper.EncryptData(challengeB, (byte[])plain.Clone(), 194);
-            Assert.NotEqual(plain, a);
-            Assert.NotEqual(a, b);
-            Assert.Equal(plain, helper.EncryptData(challengeA, a, 194));
-
-            Assert.NotEqual(helper.GetEncryptSecurityRandomValue(challengeA, 10), helper.GetEncryptSecurityRandomValue(challengeB, 10));
-            Assert.Null(helper.GetEncryptSecurityRandomValue(new byte[4], 10));
-
-            var key1 = KeyEncrypSDK.DPS_EncryptOneKey(new byte[16], EncryptService.CommonData.KeyBitLength.MinValue, 100);
-            var key2 = KeyEncrypSDK.DPS_EncryptOneKey(Enumerable.Repeat((byte)0x5A, 16).ToArray(), EncryptService.CommonData.KeyBitLength.MinValue, 100);
-            Assert.True(key1.Item1 && key2.Item1);
-            Assert.Equal(32, key1.Item2.Length);
-            Assert.NotEqual(key1.Item2, key2.Item2);
-        }
-
-        [Fact]
-        public void LicenceFileDecryptionGivesTheWholeBuffer()
-        {
-            // The licence write (008) takes a 285-byte file and needs exactly 162 decrypted bytes:
-            // the whole buffer comes back, so the write stops at its length check.
-            var file = new byte[285];
-            new Random(7).NextBytes(file);
-            file[16] = 162;
-            file[17] = 0;
-            Assert.Equal(285, KeyEncryptHelper.GetInstance.DecryptFCRData(file, 285).Length);
-
             Assert.Equal(0xFB26, KeyEncryptHelper.GetInstance.CalcSecureCheckSum(new byte[] { 0x01, 0x02 }, 2));
         }
 

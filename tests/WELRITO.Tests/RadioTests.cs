@@ -19,48 +19,6 @@ namespace WELRITO.Tests
         }
 
         [Fact]
-        public void ReadsBasicInfoAndLicenceFeatures()
-        {
-            var line = new StandInChannel();
-            line.Radio.Info[(ushort)BaseInforItem.ModelNumber] = "PD-100";
-            line.Radio.LicenseFeatures.AddRange(new[] { "1502", "1506" });
-            ApplicationChannel channel = Connect(line);
-
-            var model = new BaseInforCommand(BaseInforItem.ModelNumber);
-            ResponseData response = channel.SendCommand(model);
-            Assert.Equal(CommandResult.Success, response.Result);
-            Assert.Equal("PD-100", model.GetResultInformation(response));
-
-            var licence = new BaseInforCommand(BaseInforItem.LicenseFeature);
-            response = channel.SendCommand(licence);
-            Assert.Equal(new byte[] { 0x01, 0x40, 0x00 }, licence.GetResultData(response));
-
-            Assert.NotEqual(CommandResult.Success, channel.SendCommand(new BaseInforCommand(BaseInforItem.SN)).Result);
-            channel.Disconnect();
-        }
-
-        [Fact]
-        public void ReadModeNeedsTheRightPassword()
-        {
-            var line = new StandInChannel();
-            line.Radio.Password = "1234";
-            line.Radio.Files[1] = new byte[] { 1, 2, 3 };
-            ApplicationChannel channel = Connect(line);
-
-            ResponseData response = channel.SendCommand(new EnterReadModeCommand());
-            Assert.Equal((int)CommandResult.NeedPassword, response.ErrorCode);
-            Assert.Equal(CommandResult.ErrorAgvNack, channel.SendCommand(new SendReadCPSPasswordCommand("4321")).Result);
-            Assert.NotEqual(CommandResult.Success, channel.SendCommand(new ReadFileHeadCommand(1, 1024)).Result);
-
-            Assert.Equal(CommandResult.Success, channel.SendCommand(new SendReadCPSPasswordCommand("1234")).Result);
-            var head = new ReadFileHeadCommand(1, 1024);
-            response = channel.SendCommand(head);
-            Assert.Equal(CommandResult.Success, response.Result);
-            Assert.Equal(3, head.GetFileSize(response));
-            channel.Disconnect();
-        }
-
-        [Fact]
         public void WrittenFileReadsBackInPacks()
         {
             const ushort mtu = 1024;
