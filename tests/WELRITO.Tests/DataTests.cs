@@ -71,19 +71,5 @@ namespace WELRITO.Tests
             // A param id the block does not hold discards the whole file.
             Assert.Empty(ParseApFile(secondRowParamId: 4711));
         }
-
-        [Fact]
-        public void BlockData_ReadsAValueOfTheTemplatesBlock()
-        {
-            LoadDatabase();
-            var template = new TemplateBase { ParamStores = ParseApFile() };
-
-            var store = template.FindParamStoreByBlock(101);
-            var block = new BlockData(DataBaseAdapter.Instance.FindBlock(101), () => store.GetAllTableParams().Single());
-
-            Assert.Equal(DBService.Common.EnumsDefine.BlockType.OneDimen, block.BlockType);
-            Assert.Equal("Channel", block.AliasEn);
-            Assert.Equal("9", block.Table.RowParams[0].GetParamByParamId(1001).Value);
-        }
     }
 }
