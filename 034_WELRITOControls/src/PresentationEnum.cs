@@ -41,6 +41,7 @@ namespace WELRITO.Controls
         Warning,
         // the names the screens (045, 058, 059) use
         Waring = Warning, Exclamation = Warning, Hand = Error,
+        Information = OK, // and 047's
     }
 
     /// <summary>

@@ -129,7 +129,7 @@ namespace WELRITO.DataConvertService
                 }
                 // Regional all-call rows are dropped only outside trunking, matched on display
                 // text in zh-CN or en-US only.
-                if (!template.SubType.Equals("Trunking"))
+                if (!template.SubType.Equals(SubProductType.Trunking.ToString()))
                 {
 
                     if ((LanguagePackage.CurrentLanguageType == "zh-CN" && inContactIdParam.Value.Equals("地域全呼")) || (LanguagePackage.CurrentLanguageType == "en-US" && inContactIdParam.Value.Equals("All Call in Region")))

@@ -78,7 +78,7 @@ namespace WELRITO.ImportExport
             // delegate returns, so worker threads can call this.
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                CMessageBox.Show(showText, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.OK, false, false, null);
+                CMessageBox.Show(showText, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Information, false, false, null);
             }));
         }
     }

@@ -49,5 +49,6 @@ namespace WELRITO.Data.BusinessData
         P = 8, S = 9, M = 10, // the kinds 059's template search lists
         // members the 056 rules use
         Milefen_Edu = 11, NBDMP3, Nb, OPU1D,
+        Trunking, // and 040's
     }
 }
