@@ -11,6 +11,7 @@ using WELRITO.DataBaseService;
 using WELRITO.DataManager;
 using WELRITO.LanguageLib;
 using Xunit;
+using static WELRITO.Tests.DBServiceTests;
 
 namespace WELRITO.Tests
 {
@@ -33,22 +34,6 @@ namespace WELRITO.Tests
             DataCenter.Instance.TemplateHeaderFiles.Clear();
             FileManager.FileManagerDirectory = null;
             Directory.Delete(_folder, true);
-        }
-
-        private static void Insert(SqliteConnection connection, string table, object row)
-        {
-            var fields = row.GetType().GetProperties();
-            using (var command = connection.CreateCommand())
-            {
-                command.CommandText = string.Format("INSERT INTO \"{0}\" ({1}) VALUES ({2})", table,
-                    string.Join(", ", fields.Select(f => "\"" + f.Name + "\"")),
-                    string.Join(", ", fields.Select(f => "@" + f.Name)));
-                foreach (var field in fields)
-                {
-                    command.Parameters.Add(new SqliteParameter("@" + field.Name, field.GetValue(row, null)));
-                }
-                command.ExecuteNonQuery();
-            }
         }
 
         /// <summary>
