@@ -21,7 +21,7 @@ namespace WELRITO.ParamTemplateBiz
     /// <summary>
     /// The radio read behind ReadFrequencyView (written from its callers: the locator, the view's
     /// messages 513/532/544 and ReadFrequencyStep): reads the basic information and parameter
-    /// stores of the radio, saves them as a new template of its model number and refreshes the list.
+    /// stores of the radio (after its read password), saves them as a new template of its model number and refreshes the list.
     /// </summary>
     public class ReadFrequencyViewModel : ViewModelBase
     {
@@ -76,7 +76,13 @@ namespace WELRITO.ParamTemplateBiz
                 error = new MessageResult(ErrorType.ReadFrequence, ErrorCode.Model_Match_Fail);
                 return null;
             }
-            result = CpsServerice.Instance.ReadParamStoresData(device, ProductTypeParse.ProductTypeTryParse(template.Type), out List<ParamStore> stores);
+            // The radio's read password (flag 0), as the write checks its write password.
+            if (!ReadWriteFileHelper.CheckPassword(device, out bool entered, out result, out PassWordResult password, info))
+            {
+                error = new MessageResult(ErrorType.ReadFrequence, result);
+                return null;
+            }
+            result = CpsServerice.Instance.ReadParamStoresData(device, ProductTypeParse.ProductTypeTryParse(template.Type), out List<ParamStore> stores, !entered);
             if (result != CommandResult.SUCCESS)
             {
                 error = new MessageResult(ErrorType.ReadFrequence, result);
