@@ -14,7 +14,7 @@ namespace WELRITO.Special
         public static SpecialResult Delete(TemplateBase template, TableParam table, System.Collections.Generic.List<int> selectIndexs)
         {
             SpecialResult result = new SpecialResult();
-            if (!ModelNumberHelper.IsS35(template.ModelNumber)) return result;
+            if (!template.ModelNumber.IsS35()) return result;
             // The analog check runs only when the digital check passes, so at most one message is
             // returned.
             result = DigitalCHInterception(template, table, selectIndexs);
