@@ -652,6 +652,8 @@ namespace WELRITO.ParamTemplateBiz
             ImportTemplateCommand = new RelayCommand(OnImportTemplateCommand);
 
             ConvertTemplateCommand = new RelayCommand(OnConvertTemplateCommand);
+            CopyTemplatesCommand = new RelayCommand(OnCopyTemplatesCommand);
+            PasteTemplateCommand = new RelayCommand(OnPasteTemplateCommand);
             CloneTemplateCommand = new RelayCommand(OnCloneTemplateCommand);
            
             SearchTemplateCommand = new RelayCommand(OnSearchTemplateCommand);
@@ -829,7 +831,8 @@ namespace WELRITO.ParamTemplateBiz
                         _copyedTemplates.Add(copyModel);
                     }
                 });
-                await task;
+                // The lambda is async: Unwrap waits until the copy is done, not only started.
+                await task.Unwrap();
 
                 IsBusy = false;
                 AutoCloseWindow.ShowDialog(LanguagePackage.FindKey("CopySuccess"), 100, 300);
