@@ -9,6 +9,8 @@ using Mono.Data.Sqlite;
 using WELRITO.Data.BusinessData;
 using WELRITO.DataBaseService;
 using WELRITO.DataManager;
+using WELRITO.Data.Language;
+using DotNet.Language;
 using WELRITO.LanguageLib;
 using Xunit;
 using static WELRITO.Tests.DBServiceTests;
@@ -116,6 +118,44 @@ namespace WELRITO.Tests
             // The model number's rule gives a new template the model number's default.
             ModelNumberAdapter.Instance.ApplyModelNumberRule(template, true);
             Assert.Equal("7", block.Params[0].Value);
+        }
+
+        /// <summary>
+        /// The language switch (058 MainViewViewModel.SelectedItem) as far as it runs without WPF: the
+        /// current language, DotNet.Language's texts from Language/en-US.xaml, then the default stores
+        /// made again: a new template's param shows its English name and range texts.
+        /// </summary>
+        [Fact]
+        public void LanguageSwitchGivesTheOtherLanguagesTextsAndDefaultStores()
+        {
+            var path = MakeDatabase();
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                var texts = new[] { "关", "开", "Off", "On" };
+                for (int i = 0; i < texts.Length; i++)
+                    Insert(connection, "default_range_value", new { default_range_value_id = i % 2, param_id = 2, language_type = i / 2, range_value = texts[i], different_version = 0, Index = i % 2 });
+            }
+            DataBaseAdapter.SetDataBasePath(path);
+            Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
+            LanguageSetting.CurrentLanguage = Language.Chinese;
+            try
+            {
+                TemplateFactory.Instance.LoadRCDBFiles();
+                var chinese = BlockDataFactory.Instance.FindBlockData(101, TemplateFactory.Instance.CreateTemplate("AB-12")).Params[1];
+                Assert.Equal(new[] { "关于", "静噪", "关", "开" }, new[] { LanguagePackage.FindKey("About"), chinese.Alias }.Concat(chinese.PBRanges.Values));
+
+                LanguageSetting.CurrentLanguage = Language.English;
+                TemplateFactory.Instance.LoadRCDBFiles();
+                var english = BlockDataFactory.Instance.FindBlockData(101, TemplateFactory.Instance.CreateTemplate("AB-12")).Params[1];
+
+                Assert.Equal("en-US", LanguagePackage.CurrentLanguageType);
+                Assert.Equal(new[] { "About", "Squelch", "Off", "On" }, new[] { LanguagePackage.FindKey("About"), english.Alias }.Concat(english.PBRanges.Values));
+            }
+            finally
+            {
+                LanguageSetting.CurrentLanguage = Language.Chinese;
+            }
         }
 
         /// <summary>
