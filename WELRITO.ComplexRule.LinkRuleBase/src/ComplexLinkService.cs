@@ -123,12 +123,29 @@ namespace WELRITO.ComplexRule
 
         /// <summary>
         /// Applies the rules of the relations that the change triggers (null: all relations, as on
-        /// loading the template) and gives what each affected. A failing rule is logged; the others
-        /// still run.
+        /// loading the template), then the links of the link managers (025 LinkManager: 016's and
+        /// 046's), and gives what each affected. A failing rule is logged; the others still run.
+        /// The rows of a row delete leave the table here: the editor's delete paths leave them in.
         /// </summary>
         public List<LinkAffectedCollection> TryAppliedLink(TemplateBase template, BaseSourceArgs args = null)
         {
-            return Apply(template, args, relation => args == null || IsTriggered(relation, args));
+            // Rules first (054 reads deleted rows by index while still in the table), link managers after the rows left (046 shifts indexes and reads the table without them, as its own delete args are made).
+            var result = Apply(template, args, relation => args == null || IsTriggered(relation, args));
+            if (args is DeleteRowArgs)
+            {
+                var deleteArgs = (DeleteRowArgs)args;
+                deleteArgs.CurrentTable.DeleteRow(deleteArgs.DeletedIndex);
+            }
+            else if (args is BatchDeleteRowArgs)
+            {
+                var batchArgs = (BatchDeleteRowArgs)args;
+                foreach (int index in batchArgs.DeletedIndexs.Distinct().OrderByDescending(x => x))
+                {
+                    batchArgs.CurrentTable.DeleteRow(index);
+                }
+            }
+            result.AddRange(CommonBase.LinkManager.LinkManager.Instance.TryAppliedLink(template, args));
+            return result;
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using System.Linq;
 using CommonBase.BaseDefine;
 using Mono.Data.Sqlite;
 using WELRITO.DataBaseService;
-using CommonBase.LinkManager;
+using WELRITO.ComplexRule;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.ProductDataService;
@@ -15,9 +15,10 @@ using static WELRITO.Tests.DBServiceTests;
 namespace WELRITO.Tests
 {
     /// <summary>
-    /// The link engines as the program joins them: 025's LinkManager composes the ILinkManager plugs
-    /// (016 CommonLinkManager, 046 SourceLinkManager) from the plug folder through 020's
-    /// PlugCollector, and each reads its config from the program folder. The plug collector, the
+    /// The link engines as the program joins them: the editor's ComplexLinkService hands its calls to
+    /// 025's LinkManager, which composes the ILinkManager plugs (016 CommonLinkManager, 046
+    /// SourceLinkManager) from the plug folder through 020's PlugCollector; each reads its config
+    /// from the program folder. The plug collector, the
     /// link manager and the model database are singletons, so each test runs in a fresh application
     /// domain over the same program folder.
     /// </summary>
@@ -125,14 +126,17 @@ namespace WELRITO.Tests
         }
 
         [Fact]
-        public void TryAppliedLink_RunsTheCommonLinkAndTheSourceLinkOfTheShippedConfigs()
+        public void ComplexLinkService_RunsTheCommonLinkAndTheSourceLinkOfTheShippedConfigs()
         {
             RunIsolated(TryAppliedLink);
         }
 
-        private static void TryAppliedLink()
+        /// <summary>
+        /// The plug folder holds the link plug assemblies, as the program's plug folder does; the
+        /// template's table 102 gets rows whose parameter 1003 holds the given values.
+        /// </summary>
+        internal static TemplateBase LinkedTemplate(params string[] listValues)
         {
-            // The plug folder holds the link plug assemblies, as the program's plug folder does.
             string plugDir = Path.Combine(Path.GetTempPath(), "welrito-links-" + Guid.NewGuid().ToString("N"), "plug");
             Directory.CreateDirectory(plugDir);
             foreach (var plug in new[] { "CommonBase.CommonLinkServer.dll", "CommonBase.SourceLinkServer.dll" })
@@ -143,18 +147,25 @@ namespace WELRITO.Tests
             LoadDatabase();
             TemplateBase template = Template();
             TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
-            list.AddDefaultRow().GetParamByParamId(1003).Value = "5";
-            list.AddDefaultRow().GetParamByParamId(1003).Value = "6";
+            foreach (string value in listValues)
+            {
+                list.AddDefaultRow().GetParamByParamId(1003).Value = value;
+            }
+            // The load pass runs the source link: parameter 1004 takes its range from the rows of 102.
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            return template;
+        }
 
-            // The init pass runs the source link: parameter 1004 takes its range from the rows of 102.
-            LinkManager.Instance.TryAppliedLink(template, null);
+        private static void TryAppliedLink()
+        {
+            TemplateBase template = LinkedTemplate("5", "6");
             Assert.Equal(new[] { "5", "6" }, template.GetParamBase(1004).CollectionRange.Values.Values);
 
-            // The common link: parameter 1001 set to 1 sets parameter 1002 to 1.
+            // The common link, through the editor's call: parameter 1001 set to 1 sets parameter 1002 to 1.
             ParamBase trigger = template.GetParamBase(1001), dependent = template.GetParamBase(1002);
             Assert.NotEqual("1", dependent.Value);
             trigger.Value = "1";
-            var affected = LinkManager.Instance.TryAppliedLink(template, new ValueChangedArgs(trigger, "1"));
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(trigger, "1"));
 
             Assert.Equal("1", dependent.Value);
             Assert.Contains(Assert.Single(affected).AffectedParamBases, p => p.Id == 1002);

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using CommonBase.BaseDefine;
 using WELRITO.ComplexRule;
 using WELRITO.Data.BusinessData;
@@ -39,6 +41,27 @@ namespace WELRITO.Tests
             target.UiValue = "7";
             trigger.UiValue = "1";
             AppDomain.CurrentDomain.SetData("result", afterOtherValue + " " + afterMetValue + " " + target.Value);
+        }
+
+        // EditTableParamCtl.OnDeleteRow's non-WPF step: the selected rows' indexes and their rows,
+        // still in the table, go to ComplexLinkService as a BatchDeleteRowArgs (with the link
+        // managers of LinkTests joined); the service removes those rows, highest index first, in
+        // whatever order the indexes come (ascending here, as FastProgramViewModel's SortedSet).
+        [Fact]
+        public void DeletingTwoRowsThroughComplexLinkServiceRemovesThem()
+        {
+            LinkTests.RunIsolated(DeleteCase);
+        }
+
+        private static void DeleteCase()
+        {
+            TemplateBase template = LinkTests.LinkedTemplate("5", "6", "7", "8");
+            TableParam table = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            var delIndexs = new List<int> { 1, 2 };
+
+            ComplexLinkService.Instance.TryAppliedLink(template, new BatchDeleteRowArgs(delIndexs, delIndexs.Select(table.GetRow).ToList(), table));
+
+            Assert.Equal(new[] { "5", "8" }, table.RowParams.Select(x => x.GetParamByParamId(1003).Value));
         }
     }
 }
