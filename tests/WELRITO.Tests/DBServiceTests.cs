@@ -16,6 +16,9 @@ namespace WELRITO.Tests
     /// </summary>
     public class DBServiceTests
     {
+        // The program's model number rule (XML Model Number Rule.xml, shipped beside the program) reads 80 characters.
+        internal static readonly string ModelNumberAB = "AB" + new string('0', 78);
+
         internal static void Insert(SqliteConnection connection, string table, object row)
         {
             var fields = row.GetType().GetProperties();
@@ -77,9 +80,6 @@ namespace WELRITO.Tests
         [Fact]
         public void Load_ReadsBlocksParamsFilesAndModelNumberGroups()
         {
-            // The model-number rule (read from the program folder): two columns of two characters.
-            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
-                "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
             var adapter = DataBaseAdapter.Instance;
 
             var result = Load(MakeDatabase("V4.0.00.000"));
@@ -95,10 +95,10 @@ namespace WELRITO.Tests
             var link = Assert.Single(adapter.Table2DLinkDatas);
             Assert.Equal(new[] { 101, 102 }, new[] { link.OneDimenBlockId, link.TwoDimenBlockId });
             Assert.Equal(102, adapter.FindRelationBlock(101).Id);
-            var modelParam = Assert.Single(adapter.GetParamsByModelNumber("AB-12"));
+            var modelParam = Assert.Single(adapter.GetParamsByModelNumber(ModelNumberAB));
             Assert.Equal(1001, modelParam.Id);
             Assert.Equal("7", modelParam.DefaultValueEn);
-            Assert.Null(adapter.GetParamsByModelNumber("CD-12"));
+            Assert.Null(adapter.GetParamsByModelNumber("CD" + ModelNumberAB.Substring(2)));
         }
 
         /// <summary>

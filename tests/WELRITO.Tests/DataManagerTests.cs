@@ -82,14 +82,11 @@ namespace WELRITO.Tests
 
         private TemplateBase CreateTemplate()
         {
-            // The model-number rule (read from the program folder): two columns of two characters.
-            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
-                "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
             DataBaseAdapter.SetDataBasePath(MakeDatabase());
             var load = DataBaseAdapter.Instance.Load();
             Assert.True(load.IsLoadSuccess, string.Join("; ", load.ExceptionDetails));
             TemplateFactory.Instance.LoadRCDBFiles();
-            return TemplateFactory.Instance.CreateDefaultTemplate("AB-12", TemplateOperatePermission.All);
+            return TemplateFactory.Instance.CreateDefaultTemplate(ModelNumberAB, TemplateOperatePermission.All);
         }
 
         [Fact]

@@ -9,7 +9,9 @@ using WELRITO.Data.BusinessData;
 using WELRITO.ErrorService;
 using WELRITO.FileDataConvertService;
 using WELRITO.FileDataUpgradeManage;
+using WELRITO.DataBaseService;
 using WELRITO.DataIntegrityService;
+using WELRITO.DataMapService;
 using WELRITO.FileDataDefine;
 using WELRITO.FileDataReadService;
 using WELRITO.FileInformationReadService;
@@ -97,9 +99,9 @@ namespace WELRITO.Tests
             // own assembly, whose WPF views do not load), so this runs the steps around it in the program's order.
             var path = SecondGenerationFile(TempDir());
             // The table map reads the template's aliases, which look up its model number by the program's rule file
-            // (as DataManagerTests writes it).
-            File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
-                "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
+            // (XML Model Number Rule.xml, shipped beside the program) and its product in the model database the program loads.
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
             var template = new TemplateBase { Type = "Radio", RcdbVersion = "V4.0.00.000" };
             IList<ISheet> sheets = null;
             var information = FileInformationReadServer.Instance.GetFileInformation(path, ref sheets);
@@ -112,6 +114,9 @@ namespace WELRITO.Tests
             Assert.Equal("5", group.ParamsData.Single(x => x.Name == "音量").Value);
             var table = data.TablesData.Single(x => x.Name == "信道");
             Assert.Equal("410.5", table.TableData[1].ParamsData.Single(x => x.Name == "频率").Value);
+            // Exported again (039), its last sheet is the terminal information, read back by the shipped AliasTranslate configs.
+            var terminal = ((Groups)DataMapServer.Instance.MapToFileData(data, template).Last().SheetData).GroupList.Single();
+            Assert.Equal("M1", DataMapServer.Instance.GetTerminalData(terminal, (int)TerminalDataAliasType.ModelNumber));
         }
 
         [Fact]

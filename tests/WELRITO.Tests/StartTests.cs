@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using WELRITO.DataManager;
+using WELRITO.ParamControls;
+using WELRITO.ParamTemplateBiz.Helpers;
 using WELRITO.PlugFrame;
 using Xunit;
 
@@ -40,6 +43,9 @@ namespace WELRITO.Tests
                     domain.GetData("result"));
                 // CPSPlugStarter has made the folder of the RCDB version with the product rule plug.
                 Assert.True(File.Exists(Path.Combine(dir, "CPSPlugins", "V4.0.00.000", "WELRITO.ComplexRule.GaltaVia.dll")));
+                // Then a template of the model number the program ships, as the create wizard makes it.
+                domain.DoCallBack(CreateTemplate);
+                Assert.Equal("Radio V4.0.00.000 1 zhCN,enUS 0", domain.GetData("result"));
             }
             finally
             {
@@ -62,6 +68,32 @@ namespace WELRITO.Tests
                 results.Add(starter.GetType().Name + " " + starter.Status);
             }
             AppDomain.CurrentDomain.SetData("result", string.Join(", ", results));
+        }
+
+        // MainView reads the model number library; the wizard's next step (CreateTemplateView.ShowTemplateMessage) loads the
+        // plug of the chosen version, makes the template, sets its languages from DeviceLanguagePackages/ and builds its
+        // editor pages (none: the model database ships no UI layout).
+        private static void CreateTemplate()
+        {
+            string result;
+            try
+            {
+                ModelNumberFactory.Instance.ReadLoadModelNumbers();
+                var model = ModelNumberFactory.Instance.ModelNumbers.Single();
+                var version = model.VersionModelNumberDic.Single();
+                if (!PlugHelper.ReloadPlug(version.Key, true).Result.Result)
+                    throw new InvalidOperationException("the plug of " + version.Key + " did not load");
+                var template = TemplateFactory.Instance.CreateDefaultTemplate(version.Value, version.Key);
+                ComponentHelper.Instance.SetLanguages("DeviceLanguagePackages", template);
+                var pages = UIPageNodeEntityFactory.CreateUIPageNodeEntities(template);
+                result = string.Join(" ", model.Model, template.RcdbVersion, template.ParamStores.Count,
+                    string.Join(",", ComponentHelper.Instance.GetLatestLangIds("DeviceLanguagePackages")), pages.Count);
+            }
+            catch (Exception e)
+            {
+                result = e.ToString();
+            }
+            AppDomain.CurrentDomain.SetData("result", result);
         }
 
         internal static void Copy(string from, string to)

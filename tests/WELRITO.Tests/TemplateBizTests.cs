@@ -34,8 +34,8 @@ namespace WELRITO.Tests
     public class TemplateBizTests
     {
         private const string Version = "V1.2.00.000";
-        // ModelNumberHelper.IsMatchModelNumber compares model numbers of 83 characters.
-        private static readonly string ModelNumber = "PD-100" + new string('0', 77);
+        // The model number the program ships (ModelNumber.csv beside it), of the 83 characters ModelNumberHelper.IsMatchModelNumber compares.
+        private static readonly string ModelNumber = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ModelNumber.csv"))[1].Split(',')[1];
 
         [Fact]
         public void CreatedTemplateIsFoundBySearchOfItsName()
@@ -120,7 +120,6 @@ namespace WELRITO.Tests
 
             // OnImportTemplateCommand: the header first, its model number in the library and its
             // version's plug folder, then the plug and the whole file.
-            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ModelNumber.csv"), "Model,ModelNumber\nPD-100," + ModelNumber + "\n");
             ModelNumberFactory.Instance.ReadLoadModelNumbers();
             var header = TemplateHeaderFile.LoadHeadFileFromFilePath(path);
             Check(ModelNumberFactory.Instance.ModelNumbers.SelectMany(x => x.VersionModelNumberDic.Values).Any(x => ModelNumberHelper.IsMatchModelNumber(x, header.ModelNumber)));
