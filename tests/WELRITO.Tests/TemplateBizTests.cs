@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CommonBase.BaseDefine;
 using DotNet.Language;
+using G2CPSRcdbService;
 using GalaSoft.MvvmLight.Messaging;
 using Mono.Data.Sqlite;
 using RadioStandIn;
@@ -139,6 +140,62 @@ namespace WELRITO.Tests
 
             var opened = TemplateFile.Load(template.Guid, TemplateOperatePermission.All);
             return opened.Name + " " + Value(opened, 1003) + " " + DataCenter.Instance.TemplateHeaderFiles.Count + " " + (opened.RcdbVersion == VersionInfo.RCDBVersion);
+        });
+
+        /// <summary>
+        /// TemplateViewModel.UpgradeTemplate to a version whose file 18 gained a parameter (1004, an
+        /// int) ahead of the others: the .tpl's RCDB files, unpacked, go through the merge with each
+        /// version's layout and the new version's default files (RcdbLayoutWriter's, as 058's build
+        /// writes them; the new one's in CPSPlugins/&lt;version&gt;/DMR, as CPSPlugStarter copies them).
+        /// </summary>
+        [Fact]
+        public void UpgradedTemplateKeepsItsValuesWhereTheNewVersionAddedAParameter()
+        {
+            Assert.Equal("0 600 7", InProgramFolder(UpgradeCase));
+        }
+
+        private static void UpgradeCase() => Run(() =>
+        {
+            const string newVersion = "V1.3.00.000";
+            string dir = AppDomain.CurrentDomain.BaseDirectory, plugs = Path.Combine(dir, "CPSPlugins", newVersion);
+            LoadDatabase();
+            RcdbLayoutWriter.Write(dir);
+            var source = Create("Alpha", "600");
+            Directory.CreateDirectory(plugs);
+            foreach (var file in Directory.GetFiles(Path.Combine(dir, "CPSPlugins", Version)))
+                File.Copy(file, Path.Combine(plugs, Path.GetFileName(file)));
+            using (var connection = new SqliteConnection("Data Source=" + Path.Combine(plugs, "XMLToolCompactData.sqlite") + ";Version=3;"))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = "UPDATE db_version SET rcdb_version = @version; UPDATE block_param_link SET \"index\" = \"index\" + 1";
+                command.Parameters.AddWithValue("@version", newVersion);
+                command.ExecuteNonQuery();
+                DBServiceTests.Insert(connection, "param", new { param_id = 4, id = 1004, len = 1, data_unit_type = (int)DBService.Common.EnumsDefine.DataUnitType.Int, alias_en = "P4", alias_cn = "P4", default_value_en = "7", default_value_cn = "7", visible = 1 });
+                DBServiceTests.Insert(connection, "block_param_link", new { block_id = 1, param_id = 4, index = 0 });
+            }
+            Check(PlugHelper.ReloadPlug(newVersion).Result.Result);
+            RcdbLayoutWriter.Write(dir);
+            Directory.Move(Path.Combine(dir, "RCDB", "DMR"), Path.Combine(plugs, "DMR"));
+
+            // UnzipTPL, UnzipHPS and GetRcdbPath (the data file of each store), CopyFolder, the merge.
+            string unpacked = Path.Combine(FileManager.TempFolder, Guid.NewGuid().ToString());
+            string oldRcdb = Directory.CreateDirectory(Path.Combine(FileManager.TempFolder, Guid.NewGuid().ToString())).FullName;
+            string newDmr = Directory.CreateDirectory(Path.Combine(FileManager.TempFolder, Guid.NewGuid().ToString())).FullName;
+            Check(ZipFileHelper.UnZipFile(Path.Combine(dir, "Templates", source.Guid + ".tpl"), unpacked));
+            foreach (var hps in Directory.GetFiles(unpacked).Where(x => Path.GetFileName(x) != FileNames.TemplateHeaderFile))
+            {
+                string store = hps.Substring(0, hps.Length - 4);
+                Check(ZipFileHelper.UnZipFile(hps, store));
+                File.Copy(Path.Combine(store, Path.GetFileName(store)), Path.Combine(oldRcdb, Path.GetFileName(store)));
+            }
+            foreach (var file in Directory.GetFiles(Path.Combine(plugs, "DMR")))
+                File.Copy(file, Path.Combine(newDmr, Path.GetFileName(file)));
+            int merged = new CRcdbMerge { ModelNumber = source.ModelNumber }.UpgradeRcdb(oldRcdb,
+                Path.Combine(dir, "RcdbJsons", source.RcdbVersion + ".txt"), newDmr, Path.Combine(dir, "RcdbJsons", newVersion + ".txt"));
+            Check(PlugHelper.ReloadPlug(newVersion).Result.Result);
+            var upgraded = new TemplateBase { ParamStores = ParamStoreFile.LoadRCDBFiles(Directory.GetFiles(newDmr).ToList()) };
+            return merged + " " + Value(upgraded, 1003) + " " + Value(upgraded, 1004);
         });
 
         [Fact]
