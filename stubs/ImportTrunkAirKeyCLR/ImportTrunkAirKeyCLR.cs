@@ -4,9 +4,12 @@
 // the key is XORed with an HMAC-SHA256 key stream over (key type, key index, random factor, block
 // number), keyed by the password the wrapper is opened with; the same call again decrypts.
 // GetAirKey (callers: 045 InputPasswordMainViewModel, 062 NrmService) reads a radio's 32-byte air key out of the key file
-// the wrapper is opened with: HMAC-SHA256 over (radio ID, random factor), keyed by the file's bytes and
-// the password; it returns 0, or -1 when the file can't be read.
+// the wrapper is opened with. Key file (this stand-in's format): check[32] | key material (one byte or more), where
+// check = HMAC-SHA256 of the material keyed by the password's 8 digits (ASCII, as the callers take it). The air key is
+// HMAC-SHA256 over (radio ID, random factor) keyed by the material. Returns 0; -1 when the file can't be read or is
+// too short; -2 when the password does not give the check (the callers' "file or password wrong").
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -16,11 +19,13 @@ namespace ImportTrunkAirKeyNS
     {
         private readonly byte[] _secret;
         private readonly string _keyFilePath;
+        private readonly uint _password;
 
         public ImportTrunkAirKeyCLR(string keyFilePath, uint password)
         {
             _secret = Encoding.UTF8.GetBytes((keyFilePath ?? string.Empty) + ":" + password);
             _keyFilePath = keyFilePath;
+            _password = password;
         }
 
         public uint GetRandomData()
@@ -68,10 +73,20 @@ namespace ImportTrunkAirKeyNS
             {
                 return -1;
             }
-            var secret = new byte[file.Length + _secret.Length];
-            file.CopyTo(secret, 0);
-            _secret.CopyTo(secret, file.Length);
-            using (var hmac = new HMACSHA256(secret))
+            if (file.Length <= 32)
+            {
+                return -1;
+            }
+            var material = new byte[file.Length - 32];
+            Array.Copy(file, 32, material, 0, material.Length);
+            using (var check = new HMACSHA256(Encoding.ASCII.GetBytes(_password.ToString("D8"))))
+            {
+                if (!check.ComputeHash(material).SequenceEqual(file.Take(32)))
+                {
+                    return -2;
+                }
+            }
+            using (var hmac = new HMACSHA256(material))
             {
                 key = hmac.ComputeHash(Encoding.UTF8.GetBytes((radioIdHex ?? string.Empty) + ":" + randomData));
             }
