@@ -7,7 +7,8 @@
  *   CaculateAuthResponseSDK: response = stream("Auth", challenge, len); returns 1.
  *   DealWithTransmitFuncSDK: out = in XOR stream("Transmit", 10-byte challenge, len); returns 1.
  *   DecryptFileDataFcr:      file = salt[16] | n (16-bit LE) | n bytes XOR stream("Fcr", salt) | any padding;
- *                            writes the n plain bytes; returns 1, or 0 when n does not fit. */
+ *                            writes the n plain bytes; returns 1, or 0 when n does not fit. A licence file as
+ *                            008's WriteLicenseFile takes it is 285 bytes with n = 162. */
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>

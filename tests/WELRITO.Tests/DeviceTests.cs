@@ -67,6 +67,22 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
+        /// The licence file write (008 WriteLicenseFile): the radio's challenge is answered
+        /// (AuthorityRandom: random value, CheckRandom), then a file of another length than the 285
+        /// bytes the service takes is refused, and the radio holds no licence.
+        /// </summary>
+        [Fact]
+        public void LicenceFileOfAnotherLengthIsRefusedAfterTheChallenge()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[200]);
+            var line = new StandInChannel();
+            Assert.Equal(CommandResult.DATA_LEN_ERROR, CpsServerice.Instance.WriteLicenseFile(Device(line), file));
+            Assert.Null(line.Radio.License);
+            File.Delete(file);
+        }
+
+        /// <summary>
         /// A model database with one radio product (type IXSANIX) holding one file the CPS reads
         /// (region fileId) with one block of a byte, a byte and a ushort param (ids and defaults
         /// given): 4 bytes, as a block must close on a 4-byte boundary.
