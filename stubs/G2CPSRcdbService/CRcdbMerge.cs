@@ -49,7 +49,7 @@ namespace G2CPSRcdbService
                     foreach (var block in newFile.Blocks)
                     {
                         var oldBlock = oldFile.Blocks.FirstOrDefault(x => x.Id == block.Id);
-                        if (oldBlock != null && from.GetBlockType(block.Id) >= 0 && to.GetBlockType(block.Id) >= 0)
+                        if (oldBlock != null && from.GetBlockSize(block.Id) >= 0 && to.GetBlockSize(block.Id) >= 0)
                             MergeBlock(from, to, oldBlock, block);
                     }
                     byte[] data = null;
