@@ -45,7 +45,7 @@ namespace WELRITO.Tests
                 Assert.True(File.Exists(Path.Combine(dir, "CPSPlugins", "V4.0.00.000", "WELRITO.ComplexRule.GaltaVia.dll")));
                 // Then a template of the model number the program ships, as the create wizard makes it.
                 domain.DoCallBack(CreateTemplate);
-                Assert.Equal("Radio V4.0.00.000 1 zhCN,enUS 0", domain.GetData("result"));
+                Assert.Equal("Radio V4.0.00.000 1 zhCN,enUS 基本 > 音频:1001", domain.GetData("result"));
             }
             finally
             {
@@ -72,7 +72,7 @@ namespace WELRITO.Tests
 
         // MainView reads the model number library; the wizard's next step (CreateTemplateView.ShowTemplateMessage) loads the
         // plug of the chosen version, makes the template, sets its languages from DeviceLanguagePackages/ and builds its
-        // editor pages (none: the model database ships no UI layout).
+        // editor pages from the model database's UI layout (each page's path and the parameters of its groups).
         private static void CreateTemplate()
         {
             string result;
@@ -87,7 +87,8 @@ namespace WELRITO.Tests
                 ComponentHelper.Instance.SetLanguages("DeviceLanguagePackages", template);
                 var pages = UIPageNodeEntityFactory.CreateUIPageNodeEntities(template);
                 result = string.Join(" ", model.Model, template.RcdbVersion, template.ParamStores.Count,
-                    string.Join(",", ComponentHelper.Instance.GetLatestLangIds("DeviceLanguagePackages")), pages.Count);
+                    string.Join(",", ComponentHelper.Instance.GetLatestLangIds("DeviceLanguagePackages")),
+                    string.Join(",", pages.SelectMany(c => c.Nodes).Select(p => p.Path + ":" + string.Join("/", p.Tag.Groups.SelectMany(g => g.ChildParams).Select(x => x.Id)))));
             }
             catch (Exception e)
             {
