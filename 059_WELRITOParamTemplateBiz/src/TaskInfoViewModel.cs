@@ -974,6 +974,17 @@ namespace WELRITO.ParamTemplateBiz
                         aliasParam.Value = basicInfo.RadioAlias;
                         radioId.Value = basicInfo.RadioId;
                     }
+                    // The radio keys (block 897) are encrypted for this radio before the stores
+                    // are sent; keys it may not take stop the write.
+                    if (!SetRandom(paramStores, basicInfo))
+                    {
+                        DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                        {
+                            var msgResult = new MessageResult(ErrorType.WriteFrequence, ErrorCode.Write_Failed);
+                            device.SetProcessingResult(false, msgResult.GetErrorMessage());
+                        });
+                        return;
+                    }
                     // The language path writes the font and fixed-string packages together with
                     // the data. Otherwise only the data is written, at high baud rate when the
                     // firmware version allows it.
@@ -1297,9 +1308,15 @@ namespace WELRITO.ParamTemplateBiz
         #endregion
         #endregion
         #region 执行任务2
-        private void ExecuteTask2()
+        private async void ExecuteTask2()
         {
-
+            foreach (var dev in DeviceCollection.Where(a => a.IsSelected).ToList())
+            {
+                if (_cts.IsCancellationRequested)
+                    break;
+                await ExecuteTask(dev);
+            }
+            ExcutingAllTasksComplete();
         }
 
 
