@@ -25,6 +25,7 @@ namespace WELRITO.ParamTemplateBiz
             SimpleIoc.Default.Register<TaskInfoViewModel>();
             SimpleIoc.Default.Register<TemplateEditorViewModel>();
             SimpleIoc.Default.Register<InputPasswordViewModel>();
+            SimpleIoc.Default.Register<ConvertTemplateViewModel>();
         }
 
         public TemplateEditorViewModel TemplateEditorView
@@ -86,6 +87,14 @@ namespace WELRITO.ParamTemplateBiz
             get
             {
                 return ServiceLocator.Current.GetInstance<InputPasswordViewModel>();
+            }
+        }
+
+        public ConvertTemplateViewModel ConvertTemplateView
+        {
+            get
+            {
+                return ServiceLocator.Current.GetInstance<ConvertTemplateViewModel>();
             }
         }
 
