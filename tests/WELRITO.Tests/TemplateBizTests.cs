@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using CommonBase.BaseDefine;
 using DotNet.Language;
+using DotNet.Serialize;
 using GalaSoft.MvvmLight.Messaging;
 using Mono.Data.Sqlite;
 using RadioStandIn;
@@ -22,6 +24,8 @@ using WELRITO.Service;
 using WELRITO.Service.AppService;
 using WELRITO.Service.DeviceService;
 using Xunit;
+using DataUnitType = DBService.Common.EnumsDefine.DataUnitType;
+using static WELRITO.Tests.DBServiceTests;
 
 namespace WELRITO.Tests
 {
@@ -141,21 +145,120 @@ namespace WELRITO.Tests
             return opened.Name + " " + Value(opened, 1003) + " " + DataCenter.Instance.TemplateHeaderFiles.Count + " " + (opened.RcdbVersion == VersionInfo.RCDBVersion);
         });
 
+        /// <summary>
+        /// TaskInfoView's write (a radio's Write, and Write-all: the same ExecuteTask for each
+        /// ticked radio) to two radios, each read back: the parameter and the key table's key.
+        /// </summary>
         [Fact]
-        public void TemplateWrittenAfterTheTaskChecksIsReadBack()
+        public void TemplateWrittenToEachTickedRadioIsReadBack()
         {
-            Assert.Equal("C_SUCCESS 600", InProgramFolder(WriteCase));
+            Assert.Equal("C_SUCCESS 600 305419896 C_SUCCESS 600 305419896", InProgramFolder(WriteCase));
         }
 
         private static void WriteCase() => Run(() =>
         {
-            LoadDatabase();
-            var line = Radio();
-            var device = DeviceTests.Device(line);
-            string written = Write(device, Create("Alpha", "600"));
+            LoadDatabase(KeyTable);
+            var saved = Create("Alpha", "600");
+            string results = "";
+            foreach (var device in new[] { DeviceTests.Device(Radio()), DeviceTests.Device(Radio()) })
+            {
+                results += Write(device, saved) + " ";
+                var read = new ReadFrequencyViewModel().Read(device).Result;
+                results += Value(read, 1003) + " " + read.ParamStores.SelectMany(x => x.ProductFiles).SelectMany(x => x.Tables)
+                    .Single(x => x.BlockID == 897).RowParams.Single().GetParamByParamId(6132).Value + " ";
+            }
+            return results.Trim();
+        });
 
-            var read = new ReadFrequencyViewModel().Read(device).Result;
-            return written + " " + Value(read, 1003);
+        /// <summary>
+        /// Write-all (ExecuteTaskCommand -> ExecuteTask2) runs a radio's Write (ExecuteTask) for each
+        /// ticked row only and ends the run; a row's own Write (ExecuteWriteCommand) runs it for that
+        /// row. With the radio ID out of range, each row written gets ExecuteTask's answer. (Past its
+        /// checks the write goes on in ReadBasicInfomation, which names WPF types that Mono can't
+        /// load; the tests above run its steps.)
+        /// </summary>
+        [Fact]
+        public void WriteAllAndARowsWriteRunTheWriteOfTheirRadios()
+        {
+            Assert.Equal("Auto_INC_Config_Fail Auto_INC_Config_Fail - None, Auto_INC_Config_Fail Auto_INC_Config_Fail Auto_INC_Config_Fail", InProgramFolder(WriteAllCase));
+        }
+
+        private static void WriteAllCase() => Run(() =>
+        {
+            var window = new TaskInfoViewModel { RadioId = 0 };
+            foreach (var port in new[] { "COM1", "COM2", "COM3" })
+                window.DeviceCollection.Add(new DeviceItemViewModel(new DeviceBase(port), window));
+            Func<string> results = () => string.Join(" ", window.DeviceCollection.Select(x => x.WriteFrequencyResult?.Split('[')[0] ?? "-"));
+            window.DeviceCollection[0].IsSelected = window.DeviceCollection[1].IsSelected = true;
+            window.ExecuteTaskCommand.Execute(null);
+            string all = results() + " " + window.TaskStatus;
+            window.DeviceCollection[2].ExecuteWriteCommand.Execute(null);
+            window.Cleanup();
+            return all + ", " + results();
+        });
+
+        /// <summary>
+        /// The convert window (ConvertTemplateViewModel's Convert) over a folder of an old .tcf (a
+        /// template and its readme) and an old .tdcf (a .tcf and its .dcf): each lands in the target
+        /// folder with the model number's 15th letter switched (D/P), in the template and its readme.
+        /// Convert's folder check shows a WPF message box that Mono can't load, so the test runs the
+        /// loop after it: TranslateTemplate for each file of the source folder.
+        /// </summary>
+        [Fact]
+        public void ConvertSwitchesTheModelNumberOfEachOldFile()
+        {
+            Assert.Equal("P P P P", InProgramFolder(ConvertCase));
+        }
+
+        private static void ConvertCase() => Run(() =>
+        {
+            LoadDatabase();
+            var saved = Create("Alpha");
+            string source = Path.Combine(FileManager.FileManagerDirectory, "old"), work = Path.Combine(FileManager.FileManagerDirectory, "work");
+            var window = new ConvertTemplateViewModel { SourceFolder = source, TargetFolder = Path.Combine(FileManager.FileManagerDirectory, "new") };
+            foreach (var dir in new[] { source, work, window.TargetFolder })
+                Directory.CreateDirectory(dir);
+            File.Copy(FileManager.GetTemplateFilePath(saved.Guid), Path.Combine(work, "Alpha.tpl"));
+            File.WriteAllText(Path.Combine(work, "readme.xml"), XmlSerialize.Instance.Serialize(new Readme { ModelNumber = ModelNumber }));
+            Check(ZipFileHelper.CreateZipFile(Directory.GetFiles(work).ToList(), Path.Combine(work, "B.tcf")));
+            File.Copy(Path.Combine(work, "B.tcf"), Path.Combine(source, "A.tcf"));
+            File.WriteAllText(Path.Combine(work, "B.dcf"), "");
+            Check(ZipFileHelper.CreateZipFile(new List<string> { Path.Combine(work, "B.tcf"), Path.Combine(work, "B.dcf") }, Path.Combine(source, "B.tdcf")));
+
+            var translate = typeof(ConvertTemplateViewModel).GetMethod("TranslateTemplate", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (var file in new DirectoryInfo(window.SourceFolder).GetFiles())
+                translate.Invoke(window, new object[] { file });
+
+            string results = "";
+            foreach (var dir in new[] { Unzip(Path.Combine(window.TargetFolder, "A.tcf")), Unzip(Path.Combine(Unzip(Path.Combine(window.TargetFolder, "B.tdcf")), "B.tcf")) })
+                results += TemplateHeaderFile.LoadHeadFileFromFilePath(Path.Combine(dir, "Alpha.tpl")).ModelNumber[14] + " " +
+                    XmlSerialize.Instance.Deserialize<Readme>(File.ReadAllText(Path.Combine(dir, "readme.xml"))).ModelNumber[14] + " ";
+            return results.Trim();
+        });
+
+        private static string Unzip(string zip)
+        {
+            string dir = Path.Combine(FileManager.TempFolder, Guid.NewGuid().ToString("N"));
+            Check(ZipFileHelper.UnZipFile(zip, dir));
+            return dir;
+        }
+
+        /// <summary>
+        /// The write's key check (TaskInfoViewModel.SetRandom): keys encrypted for the template's
+        /// radio (its serial number) are not written to another radio.
+        /// </summary>
+        [Fact]
+        public void WriteStopsWhenTheKeysWereEncryptedForAnotherRadio()
+        {
+            Assert.Equal("keys 0", InProgramFolder(OtherRadioCase));
+        }
+
+        private static void OtherRadioCase() => Run(() =>
+        {
+            LoadDatabase(KeyTable);
+            var line = Radio();
+            line.Radio.Info[(ushort)BaseInforItem.CCU_SN] = "SN-B";
+            return Write(DeviceTests.Device(line), Create("Alpha"), "SN-A") + " " + line.Radio.Files.Count;
         });
 
         /// <summary>
@@ -237,11 +340,13 @@ namespace WELRITO.Tests
         /// <summary>
         /// TaskInfoViewModel's write of a saved template to a radio without a port chosen: its
         /// stores (ExecuteTask's check, ValidateAndGetExecutingRcdb2), then ReadBasicInfomation's
-        /// checks in its order; the first check that stops it, or the write's result. A radio
+        /// checks in its order, then the keys for the radio (SetRandom, on a TaskInfoViewModel of
+        /// the template, cleaned up as the window's close does: its progress handler marshals
+        /// through WPF); the first check that stops it, or the write's result. A radio
         /// without the template's language (1033) would get the language package over 921600
         /// baud, which needs a serial line.
         /// </summary>
-        private static string Write(DeviceBase device, TemplateBase saved)
+        private static string Write(DeviceBase device, TemplateBase saved, string serialNumber = null)
         {
             var template = saved.SimpleClone();
             Check(TemplateFile.LoadParamStorFromFilePath(template));
@@ -261,6 +366,11 @@ namespace WELRITO.Tests
                 return "licence plug";
             if (!ReadWriteFileHelper.CheckPassword(device, out bool entered, out CommandResult result, out PassWordResult password, basicInfor: info, Flag: 1))
                 return "password " + result;
+            var window = new TaskInfoViewModel { CurrentTemplateModel = new TemplateModel(template) { SN = serialNumber } };
+            bool keys = (bool)typeof(TaskInfoViewModel).GetMethod("SetRandom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { stores, info });
+            window.Cleanup();
+            if (!keys)
+                return "keys";
             return CpsServerice.Instance.WriteParamStoresData(device, stores, ReadWriteFileHelper.CanHigeBaurdWrite(info.FirmwareVersion), !entered).ToString();
         }
 
@@ -282,19 +392,51 @@ namespace WELRITO.Tests
         /// whose format type holds a WPF field that Mono can't load. Also laid where PlugHelper
         /// loads it: CPSPlugins/&lt;version&gt;/, under the DataBase setting's default name.
         /// </summary>
-        private static void LoadDatabase()
+        private static void LoadDatabase(Action<SqliteConnection> more = null)
         {
             DeviceTests.LoadModelDatabase(18, Tuple.Create(6645, "0"), Tuple.Create(6652, "0"), Tuple.Create(1003, "513"));
             using (var connection = new SqliteConnection("Data Source=" + DataBaseAdapter.Instance.ConnectPath + ";Version=3;"))
             using (var command = connection.CreateCommand())
             {
                 connection.Open();
+                more?.Invoke(connection);
                 command.CommandText = "UPDATE param SET visible = 1";
                 command.ExecuteNonQuery();
             }
             Check(DataBaseAdapter.Instance.Load().IsLoadSuccess);
             TemplateFactory.Instance.LoadRCDBFiles();
             File.Copy(DataBaseAdapter.Instance.ConnectPath, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CPSPlugins", Version, "XMLToolCompactData.sqlite"));
+        }
+
+        /// <summary>
+        /// The files the write's key check (TaskInfoViewModel.SetRandom) reads: file 5 (block 105:
+        /// the radio ID 116 and 1688) and the key table, block 897 (key 6132, its number 6133, 6134,
+        /// the encrypted flag 6135, the key length 6185; here in file 97: in file 5 beside block 105
+        /// the saved template lost file 5), one key, marked encrypted (6135 = 1). A key not yet
+        /// encrypted has its length read through 6185's UiValue, which Mono can't load (README).
+        /// </summary>
+        private static void KeyTable(SqliteConnection connection)
+        {
+            Insert(connection, "file", new { file_id = 2, id = 5, name = "Basic", cps_no_read_flag = 0, visible = 1 });
+            Insert(connection, "product_file_link", new { product_id = 1, file_id = 2, index = 1 });
+            Insert(connection, "block", new { block_id = 2, id = 105, alias_en = "Basic", alias_cn = "基本", block_type = 0, x_length = 1, default_count = 1, visible = 1 });
+            Insert(connection, "block", new { block_id = 3, id = 897, alias_en = "Keys", alias_cn = "密钥", block_type = 1, x_length = 2, default_count = 1, visible = 1 });
+            Insert(connection, "file_block_link", new { file_id = 2, block_id = 2, index = 0 });
+            Insert(connection, "file", new { file_id = 3, id = 97, name = "Keys", cps_no_read_flag = 0, visible = 1 });
+            Insert(connection, "product_file_link", new { product_id = 1, file_id = 3, index = 2 });
+            Insert(connection, "file_block_link", new { file_id = 3, block_id = 3, index = 0 });
+            var parameters = new[]
+            {
+                Tuple.Create(2, 116, DataUnitType.Ushort, "1"), Tuple.Create(2, 1688, DataUnitType.Ushort, "0"),
+                Tuple.Create(3, 6132, DataUnitType.Uint, "305419896"), Tuple.Create(3, 6133, DataUnitType.Byte, "1"),
+                Tuple.Create(3, 6134, DataUnitType.Byte, "0"), Tuple.Create(3, 6135, DataUnitType.Byte, "1"), Tuple.Create(3, 6185, DataUnitType.Byte, "0"),
+            };
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                var p = parameters[i];
+                Insert(connection, "param", new { param_id = 10 + i, id = p.Item2, len = 1, data_unit_type = (int)p.Item3, alias_en = "P" + p.Item2, alias_cn = "P" + p.Item2, default_value_en = p.Item4, default_value_cn = p.Item4 });
+                Insert(connection, "block_param_link", new { block_id = p.Item1, param_id = 10 + i, index = i });
+            }
         }
 
         private static string Value(TemplateBase template, int id)
