@@ -16,13 +16,15 @@ namespace WELRITO.DataManager
     /// Makes new templates from the model database. LoadRCDBFiles makes the default RCDB file of
     /// every database file with blocks (GenFile's MakeRcdb: the database's defaults, tables with
     /// their default rows) and parses it into a default parameter store keyed by the file id; this
-    /// runs once per language. Each new template gets deep copies of those stores.
+    /// runs once per language and loaded database. Each new template gets deep copies of those
+    /// stores.
     /// </summary>
     public class TemplateFactory
     {
         private static readonly object _lock = new object();
         private static TemplateFactory _instance;
         private List<ParamStore> _defaultParamStores;
+        private List<DBService.DBData.DBFile> _defaultStoresFiles;
 
         public static TemplateFactory Instance
         {
@@ -54,10 +56,11 @@ namespace WELRITO.DataManager
         public void LoadRCDBFiles()
         {
             var stores = new List<ParamStore>();
+            var files = DataBaseAdapter.Instance.Files.ToList();
             try
             {
                 var rcdbVersion = DataBaseAdapter.Instance.GetCurrentRcdbVersion();
-                foreach (var dbFile in DataBaseAdapter.Instance.Files.Where(x => x.Blocks != null && x.Blocks.Count > 0))
+                foreach (var dbFile in files.Where(x => x.Blocks != null && x.Blocks.Count > 0))
                 {
                     var store = new ParamStore(ParamBase.ModelNumber, dbFile.Id.ToString());
                     store.Seqo = dbFile.Name;
@@ -86,6 +89,7 @@ namespace WELRITO.DataManager
             {
                 var old = _defaultParamStores;
                 _defaultParamStores = stores;
+                _defaultStoresFiles = files;
                 old?.ForEach(x => x.Dispose());
             }
         }
@@ -126,7 +130,9 @@ namespace WELRITO.DataManager
         /// </summary>
         public TemplateBase CreateDefaultTemplate(string modelNumber, TemplateOperatePermission permission)
         {
-            if (_defaultParamStores == null)
+            // Made again when another database has been loaded since (PlugHelper.ReloadPlug loads
+            // the one of the template's RCDB version): a copy converts through the loaded one.
+            if (_defaultParamStores == null || !_defaultStoresFiles.SequenceEqual(DataBaseAdapter.Instance.Files))
             {
                 LoadRCDBFiles();
             }

@@ -87,10 +87,15 @@ namespace WELRITO.Tests
             // The model-number rule (read from the program folder): two columns of two characters.
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML Model Number Rule.xml"),
                 "<Rule><Block Index=\"1\"><ModelNumberColumn StartIndex=\"1\" Length=\"2\" /><ModelNumberColumn StartIndex=\"3\" Length=\"2\" /></Block></Rule>");
+            // As after the start: MainView's language box has made the default stores from the program
+            // folder's database (here another one), then the create wizard loads the database of the
+            // template's RCDB version (PlugHelper.ReloadPlug).
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V3.9.00.000"));
+            Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
+            TemplateFactory.Instance.LoadRCDBFiles();
             DataBaseAdapter.SetDataBasePath(MakeDatabase());
             var load = DataBaseAdapter.Instance.Load();
             Assert.True(load.IsLoadSuccess, string.Join("; ", load.ExceptionDetails));
-            TemplateFactory.Instance.LoadRCDBFiles();
             return TemplateFactory.Instance.CreateDefaultTemplate("AB-12", TemplateOperatePermission.All);
         }
 
