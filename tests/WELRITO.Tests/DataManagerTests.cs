@@ -84,10 +84,15 @@ namespace WELRITO.Tests
 
         private TemplateBase CreateTemplate()
         {
+            // As after the start: MainView's language box has made the default stores from the program
+            // folder's database (here another one), then the create wizard loads the database of the
+            // template's RCDB version (PlugHelper.ReloadPlug).
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V3.9.00.000"));
+            Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
+            TemplateFactory.Instance.LoadRCDBFiles();
             DataBaseAdapter.SetDataBasePath(MakeDatabase());
             var load = DataBaseAdapter.Instance.Load();
             Assert.True(load.IsLoadSuccess, string.Join("; ", load.ExceptionDetails));
-            TemplateFactory.Instance.LoadRCDBFiles();
             return TemplateFactory.Instance.CreateDefaultTemplate(ModelNumberAB, TemplateOperatePermission.All);
         }
 
