@@ -832,7 +832,7 @@ namespace GenFile
                                 t = BitConverter.GetBytes(t6);
                             }
                             break;
-                        case DataUnitType.UnicodeString:
+                        case DataUnitType.AsciiString:
                             // ASCII text: characters outside ASCII become '?'. A default longer
                             // than Len is treated as a list, and item i is copied starting at byte
                             // i.
@@ -880,7 +880,7 @@ namespace GenFile
                             bytes.ToArray().CopyTo(temp, 0);
                             recSize = 5;
                             break;
-                        case DataUnitType.AsciiString:
+                        case DataUnitType.UnicodeString:
                             // Text longer than Len characters is rejected; shorter text leaves the
                             // remaining bytes zero.
                             if (param.DefaultValueEn.Length > param.Len)
@@ -1082,7 +1082,7 @@ namespace GenFile
                             t6 = uint.Parse(param.DefaultValueEn);
                             t = BitConverter.GetBytes(t6);
                             break;
-                        case DataUnitType.UnicodeString:
+                        case DataUnitType.AsciiString:
                             // Text longer than Len characters is rejected. Len bytes are reserved,
                             // one per ASCII character, and the rest stay zero.
                             if (param.DefaultValueEn.Length > param.Len)
@@ -1109,7 +1109,7 @@ namespace GenFile
                             break;
                         // Both types are stored as UTF-16 little-endian, two bytes per character.
                         // Len 10 with "Zone 1" writes 12 bytes and moves 20.
-                        case DataUnitType.AsciiString:
+                        case DataUnitType.UnicodeString:
                         case DataUnitType.Utf8:
                             if (param.DefaultValueEn.Length > param.Len)
                             {
@@ -1236,8 +1236,8 @@ namespace GenFile
                         var t6 = uint.Parse(childParam.DefaultValueEn);
                         t = BitConverter.GetBytes(t6);
                         break;
-                    case DataUnitType.UnicodeString:
-                    // Here UnicodeString is converted like a sequence code: Len bytes of 0xFF with
+                    case DataUnitType.AsciiString:
+                    // Here AsciiString is converted like a sequence code: Len bytes of 0xFF with
                     // the converted bytes in front.
                     case DataUnitType.BCD:
                         temp = new byte[childParam.Len];
@@ -1255,7 +1255,7 @@ namespace GenFile
                         recSize = 5;
                         recSize = 5;
                         break;
-                    case DataUnitType.AsciiString:
+                    case DataUnitType.UnicodeString:
                     case DataUnitType.Utf8:
                         if (childParam.DefaultValueEn.Length > childParam.Len)
                         {

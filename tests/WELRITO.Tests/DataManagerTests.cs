@@ -39,8 +39,8 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
-        /// A model database with a file holding one basic block (101) of two byte params and a ushort
-        /// (a block fills whole 4-byte words), and a file holding a one-dimensional table block (102)
+        /// A model database with a file holding one basic block (101) of two byte params, a ushort and
+        /// a two-character Unicode text (a block fills whole 4-byte words), and a file holding a one-dimensional table block (102)
         /// of two ushort params, one row by default.
         /// </summary>
         private string MakeDatabase()
@@ -66,6 +66,8 @@ namespace WELRITO.Tests
                 Insert(connection, "param", new { param_id = 3, id = 1003, alias_en = "Timer", alias_cn = "定时", len = 1, data_unit_type = (int)EnumsDefine.DataUnitType.Ushort, default_value_en = "300", default_value_cn = "300" });
                 Insert(connection, "block_param_link", new { block_id = 1, param_id = 2, index = 1 });
                 Insert(connection, "block_param_link", new { block_id = 1, param_id = 3, index = 2 });
+                Insert(connection, "param", new { param_id = 6, id = 1004, alias_en = "Name", alias_cn = "名称", len = 2, data_unit_type = (int)EnumsDefine.DataUnitType.UnicodeString, default_value_en = "Hi", default_value_cn = "Hi" });
+                Insert(connection, "block_param_link", new { block_id = 1, param_id = 6, index = 3 });
                 Insert(connection, "file", new { file_id = 2, id = 22, name = "Channels", file_type = 0, fileexport_type = 0, visible = 1 });
                 Insert(connection, "product_file_link", new { product_id = 1, file_id = 2, index = 1 });
                 Insert(connection, "block", new { block_id = 2, id = 102, alias_en = "Channel", alias_cn = "信道", block_type = 1, x_length = 3, default_count = 1 });
@@ -104,8 +106,8 @@ namespace WELRITO.Tests
             Assert.Equal(new[] { "21", "22" }, template.ParamStores.Select(x => x.Key));
             var store = template.ParamStores[0];
             var block = BlockDataFactory.Instance.FindBlockData(101, template);
-            Assert.Equal(new[] { "Volume", "Squelch", "Timer" }, block.Params.Select(p => p.AliasEn));
-            Assert.Equal(new[] { "5", "1", "300" }, block.Params.Select(p => p.Value));
+            Assert.Equal(new[] { "Volume", "Squelch", "Timer", "Name" }, block.Params.Select(p => p.AliasEn));
+            Assert.Equal(new[] { "5", "1", "300", "Hi" }, block.Params.Select(p => p.Value));
             // The block data is the template's own: an edit through it is an edit of the template.
             block.Params[0].Value = "9";
             Assert.Equal("9", store.ProductFiles.Single().FindParamById(1001).Value);
@@ -176,7 +178,7 @@ namespace WELRITO.Tests
 
             Assert.Equal("Beta", opened.Name);
             Assert.Equal(TemplateOperatePermission.NB, opened.OperatePermission);
-            Assert.Equal(new[] { "5", "1", "120" }, BlockDataFactory.Instance.FindBlockData(101, opened).Params.Select(p => p.Value));
+            Assert.Equal(new[] { "5", "1", "120", "Hi" }, BlockDataFactory.Instance.FindBlockData(101, opened).Params.Select(p => p.Value));
         }
 
         [Fact]
