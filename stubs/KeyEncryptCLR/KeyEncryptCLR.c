@@ -1,6 +1,7 @@
 /* Stand-in for the native key-encryption library KeyEncryptCLR.dll (outside code, not in this tree).
  * Own scheme, written from 053's callers: every answer is derived from the inputs through
- * HMAC-SHA256 (OpenSSL) under the stand-in key below.
+ * HMAC-SHA256 (OpenSSL) under the stand-in key below; the radio stand-in (stubs/RadioStandIn) answers
+ * through the same library.
  *   stream(label, seed, n) = HMAC(Key, label | seed | counter32le) for counter 0, 1, ... cut to n bytes.
  *   DPS_EncryptOneKeySdk:    16/24/32 key bytes (bit length 0/1/2) XOR stream("OneKey", random32le),
  *                            written as upper-case hex, 2 characters a byte; returns 0 on success.

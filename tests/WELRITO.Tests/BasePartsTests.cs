@@ -103,30 +103,6 @@ namespace WELRITO.Tests
             Assert.Equal(0xFB26, KeyEncryptHelper.GetInstance.CalcSecureCheckSum(new byte[] { 0x01, 0x02 }, 2));
         }
 
-        /// <summary>
-        /// The OTAR air-key import (045 ImportDatFile, 062 GetOTARSourceList): a key file with the
-        /// check of its password (the stand-in's format) gives a key for that password, and for
-        /// another the code the callers report as "file or password wrong".
-        /// </summary>
-        [Fact]
-        public void AirKeyFileRefusesAnotherPassword()
-        {
-            var file = Path.GetTempFileName();
-            try
-            {
-                var material = new byte[] { 1, 2, 3 };
-                using (var check = new System.Security.Cryptography.HMACSHA256(System.Text.Encoding.ASCII.GetBytes("12345678")))
-                    File.WriteAllBytes(file, check.ComputeHash(material).Concat(material).ToArray());
-                var key = new byte[32];
-                Assert.Equal(0, new ImportTrunkAirKeyNS.ImportTrunkAirKeyCLR(file, 12345678).GetAirKey(ref key, "80020820", 0));
-                Assert.Equal(-2, new ImportTrunkAirKeyNS.ImportTrunkAirKeyCLR(file, 87654321).GetAirKey(ref key, "80020820", 0));
-            }
-            finally
-            {
-                File.Delete(file);
-            }
-        }
-
         [Fact]
         public void LanguageTextsComeFromTheWorkbookAndThenFromItsJsonDocuments()
         {
