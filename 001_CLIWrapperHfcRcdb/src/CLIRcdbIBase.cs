@@ -69,6 +69,7 @@ namespace CLIWrapperHfcRcdb
                 // would run cleanup on freed memory.
                 pItemRcdbIBase->Dispose();
                 NativeModule.delete((void*)pItemRcdbIBase);
+                pItemRcdbIBase = null;
             }
         }
 
