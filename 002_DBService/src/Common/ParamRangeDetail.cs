@@ -175,8 +175,8 @@ namespace DBService.Common
             int indexOfSplitSymbol;
             if (this.Type == RangeType.Point) //Point TH,0000,00
             {
-                // Drops a fixed four characters ("RAM:"); a part shorter than that throws instead
-                // of returning false.
+                // Drops a fixed four characters ("RAM:"); a part shorter than that returns false.
+                if (splitRange[0].Trim().Length < 4) return false;
                 this.StoragePointValue = splitRange[0].Trim().Substring(4);
 
                 string uiValue = splitRange[1].Trim();
@@ -190,8 +190,9 @@ namespace DBService.Common
                 this.StorageRangeMinValue = splitRange[0].Trim().Substring(5);
                 this.UiRangeMinValue = splitRange[2].Trim().Substring(4);
 
-                // A max part without ']' gives -1 here, and Substring then throws.
+                // A storage max part without ']' gives -1 here and returns false.
                 int indexOfSplitRangeSymbol = splitRange[1].Trim().IndexOf("]");
+                if (indexOfSplitRangeSymbol < 0) return false;
                 this.StorageRangeMaxValue = splitRange[1].Trim().Substring(0, indexOfSplitRangeSymbol);
                 indexOfSplitRangeSymbol = splitRange[3].Trim().IndexOf("]");
                 this.UiRangeMaxValue = splitRange[3].Trim().Substring(0, indexOfSplitRangeSymbol);
@@ -288,7 +289,8 @@ namespace DBService.Common
 
         /// <summary>
         /// Parses every item into this same instance, so its fields end up holding the last item
-        /// that parsed. Returns the items whose comma count is neither 2 nor 5. A malformed item
+        /// that parsed. Returns the items that fail to parse, such as those whose comma count is
+        /// neither 2 nor 5. A malformed item
         /// that throws stops the whole check.
         /// </summary>
         public List<DbDefaultRangeValue> CheckRangeValueList(List<DbDefaultRangeValue> RangeValuelist)
