@@ -182,6 +182,8 @@ namespace DBService.Services
                 return DBErrorCode.DB_FAILED;
             var currentModel = _entities.UiAppearanceModelEntities
                                         .FirstOrDefault(x => x.Id == dbAppearanceModel.Id);
+            if (currentModel == null)
+                return DBErrorCode.DB_FAILED;
             // The two models swap places. For example, current at index 3 and the one at 2 become
             // 2 and 3.
             var nextModel = _entities.UiAppearanceModelEntities
@@ -212,6 +214,8 @@ namespace DBService.Services
             }
             var currentModel = _entities.UiAppearanceModelEntities
                                         .FirstOrDefault(x => x.Id == dbAppearanceModel.Id);
+            if (currentModel == null)
+                return DBErrorCode.DB_FAILED;
             // For example, current at 4 and the one at 5 become 5 and 4.
             var nextModel = _entities.UiAppearanceModelEntities
                                             .FirstOrDefault(x => x.Index == (currentModel.Index + 1));
