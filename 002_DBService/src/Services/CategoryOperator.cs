@@ -151,16 +151,22 @@ namespace DBService.Services
                     _entities.UiModelCategoryLinkEntities.Remove(modelCategoryEntities.FirstOrDefault());
                 }
 
+                //delete parent-connect table record
+                UiCategoriesLinkEntity parentLink = _entities.UiCategoriesLinkEntities.FirstOrDefault(x => x.ChildId == deleteCategory.Id);
+                if (null != parentLink)
+                    _entities.UiCategoriesLinkEntities.Remove(parentLink);
+
                 //delete child-connect table record
                 IQueryable<UiCategoriesLinkEntity> settingLinkCategories = _entities.UiCategoriesLinkEntities.Where(x => x.ParentId == deleteCategory.Id);
                 if (settingLinkCategories.Any())
                 {
-                    // Only direct children and their link rows are removed here. Their own
-                    // sub-categories and pages are not visited by this method.
+                    // Direct children and their link rows are removed here, after their own
+                    // sub-categories and pages.
                     foreach (var categorylink in settingLinkCategories)
                     {
                         //delete child at UiCategoryEntity
                         UiCategoryEntity settingCategory = _entities.UiCategoryEntities.FirstOrDefault(x => x.Id == categorylink.ChildId);
+                        RemoveChildTree(categorylink.ChildId);
                         _entities.UiCategoryEntities.Remove(settingCategory);
                         //delete child-connect table record
                         _entities.UiCategoriesLinkEntities.Remove(categorylink);
@@ -206,6 +212,25 @@ namespace DBService.Services
             }
 
             return Common.DBErrorCode.DB_SUCCESSFULLY;
+        }
+
+        /// <summary>
+        /// remove sub-categories and pages below a category, with their link records
+        /// </summary>
+        /// <param name="categoryId">category whose descendants are removed</param>
+        private void RemoveChildTree(int categoryId)
+        {
+            foreach (var link in _entities.UiCategoriesLinkEntities.Where(x => x.ParentId == categoryId).ToList())
+            {
+                RemoveChildTree(link.ChildId);
+                _entities.UiCategoryEntities.Remove(_entities.UiCategoryEntities.FirstOrDefault(x => x.Id == link.ChildId));
+                _entities.UiCategoriesLinkEntities.Remove(link);
+            }
+            foreach (var pageLink in _entities.UiCategoryPageLinkEntities.Where(x => x.CategoryId == categoryId).ToList())
+            {
+                _entities.UiPageEntities.Remove(_entities.UiPageEntities.FirstOrDefault(x => x.Id == pageLink.PageId));
+                _entities.UiCategoryPageLinkEntities.Remove(pageLink);
+            }
         }
 
         /// <summary>
@@ -496,32 +521,54 @@ namespace DBService.Services
             if (null == pastecategory)
                 return;
             UiModelCategoryLinkEntity modelCategoryEntity = new UiModelCategoryLinkEntity();
-            // The model's ProductId is used as the ModelOnlyId key here, while AddCategory uses
-            // OnlyId.
-            var modelCategoryEntities = this._entities.UiModelCategoryLinkEntities.Where(x => x.ModelOnlyId == model.ProductId);
+            // The model's OnlyId is used as the ModelOnlyId key here, as in AddCategory.
+            var modelCategoryEntities = this._entities.UiModelCategoryLinkEntities.Where(x => x.ModelOnlyId == model.OnlyId);
             int len = modelCategoryEntities.Count();
             modelCategoryEntity.CategoryId = pastecategory.Id;
-            modelCategoryEntity.ModelOnlyId = model.ProductId;
+            modelCategoryEntity.ModelOnlyId = model.OnlyId;
             // Appends the pasted category at the end of the target model's list.
             modelCategoryEntity.Index = len;
             this._entities.UiModelCategoryLinkEntities.Add(modelCategoryEntity);
             //remove category-category connet record
             UiCategoriesLinkEntity categoryLink = _entities.UiCategoriesLinkEntities.FirstOrDefault(x => x.ChildId == pastecategory.Id);
-            // The old index and parent are read before the link is removed, because they are
-            // needed to close the gap among the former siblings.
-            int nowIndex = categoryLink.Index;
-            int oldParentId = categoryLink.ParentId;
-            _entities.UiCategoriesLinkEntities.Remove(categoryLink);
-            //update all-connect index
-            IQueryable<UiCategoriesLinkEntity> brotherEntities = _entities.UiCategoriesLinkEntities.Where(x => x.ParentId == oldParentId);
-            // The former siblings below the removed position shift up by one, as in a delete.
-            Parallel.ForEach(brotherEntities, brotherEntity =>
+            if (null != categoryLink)
             {
-                if (brotherEntity.Index > nowIndex)
+                // The old index and parent are read before the link is removed, because they are
+                // needed to close the gap among the former siblings.
+                int nowIndex = categoryLink.Index;
+                int oldParentId = categoryLink.ParentId;
+                _entities.UiCategoriesLinkEntities.Remove(categoryLink);
+                //update all-connect index
+                IQueryable<UiCategoriesLinkEntity> brotherEntities = _entities.UiCategoriesLinkEntities.Where(x => x.ParentId == oldParentId);
+                // The former siblings below the removed position shift up by one, as in a delete.
+                Parallel.ForEach(brotherEntities, brotherEntity =>
                 {
-                    brotherEntity.Index -= 1;
+                    if (brotherEntity.Index > nowIndex)
+                    {
+                        brotherEntity.Index -= 1;
+                    }
+                });
+            }
+            else
+            {
+                //remove old model-category connect record
+                UiModelCategoryLinkEntity oldModelLink = _entities.UiModelCategoryLinkEntities.FirstOrDefault(x => x.CategoryId == pastecategory.Id);
+                if (null != oldModelLink)
+                {
+                    int oldIndex = oldModelLink.Index;
+                    _entities.UiModelCategoryLinkEntities.Remove(oldModelLink);
+                    IQueryable<UiModelCategoryLinkEntity> oldBrothers = _entities.UiModelCategoryLinkEntities.Where(x => x.ModelOnlyId == oldModelLink.ModelOnlyId);
+                    Parallel.ForEach(oldBrothers, brotherEntity =>
+                    {
+                        if (brotherEntity.Index > oldIndex)
+                        {
+                            brotherEntity.Index -= 1;
+                        }
+                    });
+                    if (oldModelLink.ModelOnlyId == modelCategoryEntity.ModelOnlyId)
+                        modelCategoryEntity.Index -= 1;
                 }
-            });
+            }
             // The new model link, the removed category link and the index shifts are all written
             // in one save.
             this._entities.SaveChanges();
@@ -571,10 +618,10 @@ namespace DBService.Services
                     }
                 });
             }
-            // The new parent's children are counted after the old link is removed, and the pasted
+            // The new parent's children other than the pasted category are counted, and the pasted
             // category is appended at index equal to that count.
             UiCategoriesLinkEntity categoriesLink = new UiCategoriesLinkEntity();
-            var categoryEntities = this._entities.UiCategoriesLinkEntities.Where(x => x.ParentId == selectcategory.Id);
+            var categoryEntities = this._entities.UiCategoriesLinkEntities.Where(x => x.ParentId == selectcategory.Id && x.ChildId != pastecategory.Id);
             int len = categoryEntities.Count();
             categoriesLink.ChildId = pastecategory.Id;
             categoriesLink.ParentId = selectcategory.Id;
