@@ -237,24 +237,24 @@ namespace DBService.Services.CheckParamServices
 				return;
 			if (ParamErrorData.DbParam.DataUnitType == (int)ParamValueType.Union)
 				return;
-			// Only the counts are compared, not the contents. RangeCns and RangeIxsanix are
-			// dereferenced without null checks here.
-			if (ParamErrorData.DbParam.RangeCns.Count != ParamErrorData.DbParam.RangeIxsanix.Count)
+			// Only the counts are compared, not the contents. RangeCns is dereferenced without a
+			// null check here, and a null RangeIxsanix counts as empty.
+			if (ParamErrorData.DbParam.RangeCns.Count != (ParamErrorData.DbParam.RangeIxsanix?.Count ?? 0))
 			{
 				ParamErrorData.ParamErrorType.Add((int)ParamErrorTypeEnum.RangeMatchedError);
 				ParamErrorData.ParamRepairType.Add((int)ParamRepairTypeEnum.Prompt);
 			}
 			if (ParamErrorData.DbParam.RangeCns.Count > 0
-				&& ParamErrorData.DbParam.RangeIxsanix.Count > 0
-				&& ParamErrorData.DbParam.DataUnitType == (int)ParamValueType.Bool
-				&& ParamErrorData.DbParam.DataUnitType == (int)ParamValueType.Hex)
+				&& (ParamErrorData.DbParam.RangeIxsanix?.Count ?? 0) > 0
+				&& (ParamErrorData.DbParam.DataUnitType == (int)ParamValueType.Bool
+				|| ParamErrorData.DbParam.DataUnitType == (int)ParamValueType.Hex))
 			{
 				ParamErrorData.ParamErrorType.Add((int)ParamErrorTypeEnum.RangeError);
 				ParamErrorData.ParamRepairType.Add((int)ParamRepairTypeEnum.Prompt);
 			}
 			// Any Enum parameter that has both Chinese and English ranges gets this error type.
 			if (ParamErrorData.DbParam.RangeCns.Count > 0
-				&& ParamErrorData.DbParam.RangeIxsanix.Count > 0
+				&& (ParamErrorData.DbParam.RangeIxsanix?.Count ?? 0) > 0
 				&& ParamErrorData.DbParam.DataUnitType == (int)ParamValueType.Enum)
 			{
 				ParamErrorData.ParamErrorType.Add((int)ParamErrorTypeEnum.UI8EnumRangeError);
@@ -905,7 +905,7 @@ namespace DBService.Services.CheckParamServices
 					// past position 0.
 					if (storageRangeMinValuePointIndex > 0 || storageRangeMaxValuePointIndex > 0)
 					{
-						maxlength = rangeData.RangeDetail.StorageRangeMinValue.Length - storageRangeMinValuePointIndex >= rangeData.RangeDetail.StorageRangeMaxValue.Length - storageRangeMaxValuePointIndex ?
+						maxlength = (storageRangeMinValuePointIndex < 0 ? 0 : rangeData.RangeDetail.StorageRangeMinValue.Length - storageRangeMinValuePointIndex) >= (storageRangeMaxValuePointIndex < 0 ? 0 : rangeData.RangeDetail.StorageRangeMaxValue.Length - storageRangeMaxValuePointIndex) ?
 							rangeData.RangeDetail.StorageRangeMinValue.Length - storageRangeMinValuePointIndex -1
 								: rangeData.RangeDetail.StorageRangeMaxValue.Length - storageRangeMaxValuePointIndex - 1;
 					}
@@ -1001,18 +1001,18 @@ namespace DBService.Services.CheckParamServices
 					rangeData.RangeDetail.StorageRangeMaxValue.IndexOf(".", System.StringComparison.Ordinal);
 				int uiRangeMinValuePointIndex = rangeData.RangeDetail.UiRangeMinValue.IndexOf(".", System.StringComparison.Ordinal);
 				int uiRangeMaxValuePointIndex = rangeData.RangeDetail.UiRangeMaxValue.IndexOf(".", System.StringComparison.Ordinal);
-				// perMaxlength is the largest of (length - index of '.') over the four bounds.
+				// perMaxlength is the largest of (length - index of '.') over the bounds that have a '.'.
 				// Because of the sort it counts the '.' as well, so it is one more than the
 				// decimal digits.
 				if (storageRangeMinValuePointIndex > 0 || storageRangeMaxValuePointIndex > 0 || uiRangeMinValuePointIndex > 0 || uiRangeMaxValuePointIndex > 0)
 				{
 					int[] lentghList =
 						{
-							rangeData.RangeDetail.StorageRangeMinValue.Length - storageRangeMinValuePointIndex,
-							rangeData.RangeDetail.StorageRangeMaxValue.Length -
+							storageRangeMinValuePointIndex < 0 ? 0 : rangeData.RangeDetail.StorageRangeMinValue.Length - storageRangeMinValuePointIndex,
+							storageRangeMaxValuePointIndex < 0 ? 0 : rangeData.RangeDetail.StorageRangeMaxValue.Length -
 							storageRangeMaxValuePointIndex,
-							rangeData.RangeDetail.UiRangeMinValue.Length - uiRangeMinValuePointIndex,
-							rangeData.RangeDetail.UiRangeMaxValue.Length - uiRangeMaxValuePointIndex
+							uiRangeMinValuePointIndex < 0 ? 0 : rangeData.RangeDetail.UiRangeMinValue.Length - uiRangeMinValuePointIndex,
+							uiRangeMaxValuePointIndex < 0 ? 0 : rangeData.RangeDetail.UiRangeMaxValue.Length - uiRangeMaxValuePointIndex
 						};
 					int[] nints = lentghList;
 					BubbleSort(nints);
@@ -1088,7 +1088,7 @@ namespace DBService.Services.CheckParamServices
 			if (rangeDetail.Type == ParamRangeDetail.RangeType.Point)
 			{
 				//检查参数类型Point是否有越界
-				if (!RegexHelper.IsInt(rangeDetail.StoragePointValue))
+				if (!RegexHelper.IsInt(value))
 				{
 					strResult += string.Format("检测值{0}必须为整数！", value);
 					result = true;
@@ -1098,7 +1098,7 @@ namespace DBService.Services.CheckParamServices
 					strResult += string.Format("范围Key值{0}必须为整数！", rangeDetail.StoragePointValue);
 					result = true;
 				}
-				if (!(Convert.ToInt32(value) == Convert.ToInt32(rangeDetail.StoragePointValue)))
+				if (!result && !(Convert.ToInt32(value) == Convert.ToInt32(rangeDetail.StoragePointValue)))
 				{
 					strResult += string.Format("值{0}不在Key-Value范围内！", value);
 					result = true;
@@ -1112,6 +1112,7 @@ namespace DBService.Services.CheckParamServices
 				{
 					strResult += string.Format("范围值必须为数字！");
 					result = true;
+					return result;
 				}
 				// When either storage bound is negative, the method returns early and the value is
 				// not compared against the range.
