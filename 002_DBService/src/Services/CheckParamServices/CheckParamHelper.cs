@@ -151,6 +151,7 @@ namespace DBService.Services.CheckParamServices
                                              errorData.LanguageDescription, errorData.DbRangeValue.RangeValue,
                                              errorData.ErrorDescription);
             }
+            if (paramErrorData.ParamRangeDatas != null)
             foreach (var rangeErrorData in paramErrorData.ParamRangeDatas)
             {
                 var errorData = rangeErrorData;
@@ -252,6 +253,7 @@ namespace DBService.Services.CheckParamServices
             }
             // Per-range lines here leave out the Id and AliasEn and give only language, range text
             // and description.
+            if (checkCollection.ParamErrorData.ParamRangeDatas != null)
             foreach (var rangeErrorData in checkCollection.ParamErrorData.ParamRangeDatas)
             {
                 var errorData = rangeErrorData;
