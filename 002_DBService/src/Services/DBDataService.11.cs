@@ -171,11 +171,11 @@ namespace DBService.Services
                     if (node == null) continue;
                     var newDBTableTwoDlink = DbDataConvert.Convert(node);
                     if (newDBTableTwoDlink == null) continue;
-                    var oneDimenFile = Files.FirstOrDefault(x => x.id == node.one_dimen_file_id);
-                    var twoDimenFile = Files.FirstOrDefault(x => x.id == node.two_dimen_file_id);
-                    var oneDimenBlock = Blocks.FirstOrDefault(x => x.id == node.one_dimen_block_id);
-                    var twoDimenBlock = Blocks.FirstOrDefault(x => x.id == node.two_dimen_block_id);
-                    var oneDimennameparam = Params.FirstOrDefault(x => x.id == node.one_dimenname_param_id);
+                    var oneDimenFile = Files.FirstOrDefault(x => x.file_id == node.one_dimen_file_id);
+                    var twoDimenFile = Files.FirstOrDefault(x => x.file_id == node.two_dimen_file_id);
+                    var oneDimenBlock = Blocks.FirstOrDefault(x => x.block_id == node.one_dimen_block_id);
+                    var twoDimenBlock = Blocks.FirstOrDefault(x => x.block_id == node.two_dimen_block_id);
+                    var oneDimennameparam = Params.FirstOrDefault(x => x.param_id == node.one_dimenname_param_id);
                     // A link is dropped silently when any of its files, blocks or name parameter
                     // is missing.
                     if (oneDimenFile == null || twoDimenFile == null || oneDimenBlock == null || twoDimenBlock == null || oneDimennameparam == null) continue;
@@ -187,9 +187,9 @@ namespace DBService.Services
                     var productFileLinkEntity = this._entities.ProductFileLinkEntities.Where(x => x.file_id == newDBTableTwoDlink.TwoDimenFile.FileId).FirstOrDefault();
                     // ProductName takes the product of the first product link for the
                     // two-dimension file; a file with no product link, or a link whose product is
-                    // not in Products, throws here, the catch logs it, and every link built so far
-                    // is returned while later links are skipped and DimenLinkTable stays empty.
-                    newDBTableTwoDlink.ProductName = Products.Where(x => x.ProductId == productFileLinkEntity.product_id).FirstOrDefault().NameEn;
+                    // not in Products, leaves ProductName null.
+                    var product = productFileLinkEntity == null ? null : Products.FirstOrDefault(x => x.ProductId == productFileLinkEntity.product_id);
+                    newDBTableTwoDlink.ProductName = product == null ? null : product.NameEn;
                     UIDBTableTwoDlinks.Add(newDBTableTwoDlink);
                 }
                 // DimenLinkTable is only filled after the whole loop succeeds, so it holds exactly
@@ -218,12 +218,14 @@ namespace DBService.Services
                     case (int)DBBlockType.OneDimen:
                     case (int)DBBlockType.OneDimenname:
                         link = _entities.TableTwoDLinkDataEntities.FirstOrDefault(x => x.one_dimen_block_id == blockFind.block_id);
-                        // A block of a linking type with no link row makes link null and throws
-                        // here; the exception is logged and rethrown.
+                        // A block of a linking type with no link row has no partner, so null is
+                        // returned.
+                        if (link == null) return null;
                         entityTargetBlock = _entities.BlockEntities.FirstOrDefault(x => x.block_id == link.two_dimen_block_id);
                         break;
                     case (int)DBBlockType.TwoDimen:
                         link = _entities.TableTwoDLinkDataEntities.FirstOrDefault(x => x.two_dimen_block_id == blockFind.block_id);
+                        if (link == null) return null;
                         entityTargetBlock = _entities.BlockEntities.FirstOrDefault(x => x.block_id == link.one_dimen_block_id);
                         break;
                     case (int)DBBlockType.CountryLanguage:
