@@ -49,7 +49,7 @@ namespace DBService.Services
                 {
                     // Each link is removed and saved on its own. If one save fails, the error is
                     // logged and the loop goes on with the next link.
-                    foreach (var entity in deleteEntity3)
+                    foreach (var entity in deleteEntity3.ToList())
                     {
                         try
                         {
@@ -120,7 +120,7 @@ namespace DBService.Services
                 if (file != null)
                     file.RemoveBlock(blockid);
 
-                var temp = Blocks.FirstOrDefault(b => b.BlockId == blockid);
+                var temp = Blocks.FirstOrDefault(b => b.BlockId == blockEntity.block_id);
                 if (temp != null)
                     Blocks.Remove(temp);
 
@@ -420,7 +420,7 @@ namespace DBService.Services
                 Params.Add(addParam); // UI need
                 //MainWindow UI update.Because the UI cached in ViewData.
                 //Update the view all 
-                var viewBlock = Blocks.FirstOrDefault(x => x.BlockId == blockid);
+                var viewBlock = Blocks.FirstOrDefault(x => x.BlockId == blockEntity.block_id);
                 if (viewBlock != null)
                     viewBlock.AddParam(addParam); 
                 result = DBErrorCode.DB_SUCCESSFULLY;
