@@ -87,7 +87,7 @@ namespace DBService.Services
                     // Every child of this parameter is removed through DeleteMemberParam, which
                     // calls SaveChanges itself, so parts of the work are written while this loop
                     // is still running.
-                    foreach (var item in paramParamQuery)
+                    foreach (var item in paramParamQuery.ToList())
                     {
                         int paramChildId = item.param_child_id;
                         _entities.ParamParamLinkEntities.Remove(item);
