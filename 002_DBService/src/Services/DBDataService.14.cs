@@ -189,8 +189,8 @@ namespace DBService.Services
         /// <summary>
         /// Brings the stored child links of paramEntity in line with dbParam.ChildMembers: each
         /// member is updated or added, missing links are created and links to dropped members are
-        /// removed. Every exception in here is swallowed, so the caller sees success even when the
-        /// sync fails part way.
+        /// removed. Every exception in here is passed on to the caller, so a sync that fails part
+        /// way is reported as an error.
         /// </summary>
         private void UpdateParamMembers(DBParam dbParam, ParamEntity paramEntity)
         {
@@ -284,6 +284,7 @@ namespace DBService.Services
             }
             catch (Exception)
             {
+                throw;
 
             }
         }
@@ -411,10 +412,9 @@ namespace DBService.Services
             foreach (DefaultRangeValueEntity paramRangeEntity in changedList)
             {
                 var tempLocal = newLocalList.FirstOrDefault(x => x.default_range_value_id == paramRangeEntity.default_range_value_id);
-                // The list holds at most one entity per id after this Where, so the index found is
-                // 0 whenever tempLocal is set, and -1 when it is null; the null case is skipped on
-                // the next line, so Index is only ever set to 0 here.
-                int index = newLocalList.Where(x => x.default_range_value_id == paramRangeEntity.default_range_value_id).ToList().IndexOf(tempLocal);
+                // The index is the range's position in the submitted list; it is -1 when tempLocal
+                // is null, and that case is skipped on the next line.
+                int index = newLocalList.IndexOf(tempLocal);
                 if (tempLocal == null)
                     continue;
 
