@@ -370,6 +370,11 @@ namespace DBService.Services
                 }
 
 
+                // A file with no folder link fails here, before any field of the entity is changed.
+                var FileFolderLink = _entities.FileFolderLinkEntities.FirstOrDefault(x => x.file_id == file.FileId);
+                if (FileFolderLink == null)
+                    return DBErrorCode.DB_FAILED;
+
                 fileEntity.id = file.Id;
                 fileEntity.name = file.Name;
                 fileEntity.description = file.Description;
@@ -380,19 +385,12 @@ namespace DBService.Services
                 fileEntity.fileexport_type = file.ExportFileType;
                 fileEntity.visible = file.Visible;
 
-                // A file with no folder link fails here; the field changes set above stay tracked
-                // in the context but are not saved by this call.
-                var FileFolderLink = _entities.FileFolderLinkEntities.FirstOrDefault(x => x.file_id == file.FileId);
-                if (FileFolderLink == null)
-                    return DBErrorCode.DB_FAILED;
-
                 FileFolderLink.index = file.FolderIndex;
 
                 _entities.SaveChanges();
 
-                // Matches on the new business Id, so after an Id change this finds the cached
-                // entry only if it already carried that Id.
-                DBFile dbFile = Files.FirstOrDefault(x => x.Id == file.Id);
+                // Matches on FileId, so the cached entry is found even after a business Id change.
+                DBFile dbFile = Files.FirstOrDefault(x => x.FileId == file.FileId);
                 if (dbFile != null)
                     dbFile.CopyFile(file);
 
