@@ -46,7 +46,7 @@ namespace DBService.Services
         /// </summary>
         private void SetVersionIsCurrent(DbVersion dbVersion)
         {
-            var dbVersionEntities = _entities.DBVersionEntities.Where(c => c.dbversion_id != dbVersion.DbVersionId);
+            var dbVersionEntities = _entities.DBVersionEntities.Where(c => c.dbversion_id != dbVersion.DbVersionId).ToList();
             foreach (var dbVersionEntity in dbVersionEntities)
             {
                 if (dbVersionEntity.is_current == 1)
