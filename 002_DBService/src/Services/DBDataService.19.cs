@@ -115,7 +115,15 @@ namespace DBService.Services
                 if (entity == null)
                     return DBErrorCode.DB_OBJECT_INVALID;
                 Entities.UserEntities.Add(entity);
-                Entities.SaveChanges();
+                try
+                {
+                    Entities.SaveChanges();
+                }
+                catch
+                {
+                    Entities.UserEntities.Remove(entity);
+                    throw;
+                }
 
                 // The key is only known after SaveChanges, so it is copied back here before
                 // caching.
