@@ -369,7 +369,8 @@ namespace DBService.Services
 
                 var conditions = modelNumberLinkData.ModelNumberConditions;
                 var conList = new List<ModelNumberMainGroupEntity>();
-                foreach (var i in conditions.OrderBy(x => x.StartIndex))
+                var orderedConditions = conditions.OrderBy(x => x.StartIndex).ToList();
+                foreach (var i in orderedConditions)
                 {
                     var ele = DbDataConvert.Convert(i);
                     ele.model_number_group_id = modelNumberLinkData.ModelNumberGroupId;
@@ -381,12 +382,11 @@ namespace DBService.Services
                 // there leaves these condition rows already stored.
                 _entities.SaveChanges();
 
-                // conList is filled in StartIndex order, but conditions is indexed in its own
-                // order. The keys line up with the right conditions only if the list is already
-                // sorted by StartIndex.
+                // conList is filled in StartIndex order, so each key is matched with the
+                // condition at the same position in that order.
                 for (var i = 0; i < conList.Count; i++)
                 {
-                    conditions[i].PrimeryKeyId = conList[i].model_number_main_group_id;
+                    orderedConditions[i].PrimeryKeyId = conList[i].model_number_main_group_id;
                 }
                 var returnDefault = AddModelNumberDefault(modelNumberLinkData);
                 if(returnDefault != DBErrorCode.DB_SUCCESSFULLY)
@@ -439,7 +439,8 @@ namespace DBService.Services
 
                 var conditions = modelNumberLinkData.ModelNumberConditions;
                 var conList = new List<ModelNumberUIMainGroup>();
-                foreach (var i in conditions.OrderBy(x => x.StartIndex))
+                var orderedConditions = conditions.OrderBy(x => x.StartIndex).ToList();
+                foreach (var i in orderedConditions)
                 {
                     var ele = DbDataConvert.Convert(i,1);
                     ele.model_number_group_id = modelNumberLinkData.ModelNumberGroupId;
@@ -450,11 +451,11 @@ namespace DBService.Services
                 }
                 _entities.SaveChanges();
 
-                // This has the same ordering rule as the product version: conditions must already
-                // be in StartIndex order for each key to reach its own condition.
+                // As in the product version, keys are matched with the conditions in StartIndex
+                // order.
                 for (var i = 0; i < conList.Count; i++)
                 {
-                    conditions[i].PrimeryKeyId = conList[i].id;
+                    orderedConditions[i].PrimeryKeyId = conList[i].id;
                 }
                 var returnVisible = AddUiModelNumberVisible(modelNumberLinkData);
                 if (returnVisible != DBErrorCode.DB_SUCCESSFULLY)
