@@ -190,7 +190,7 @@ namespace DBService.Services
             var result = new List<DbUiPage>();
             // Pages from deeper levels are added before the category's own pages, so they come
             // first in the result.
-            var childPages = category.ChildCategories.SelectMany(x => GetPages(x));
+            var childPages = category.ChildCategories.SelectMany(x => GetCategoryUiPages(x));
             result.AddRange(childPages);
             result.AddRange(category.Pages);
             return result;
