@@ -498,6 +498,7 @@ namespace DBService.Services
                 {
                     var group = item;
                     _entities.UiGroupEntities.Remove(group);
+                    RemoveCachedGroup(group);
                 }
                 for (int i = 0; i < uiGroup.ChildGroups.Count; i++)
                 {
@@ -528,6 +529,7 @@ namespace DBService.Services
                 {
                     var group = item;
                     _entities.UiGroupEntities.Remove(group);
+                    RemoveCachedGroup(group);
                 }
             }
             _entities.SaveChanges();
@@ -596,6 +598,15 @@ namespace DBService.Services
             return ret;
         }
 
+        private void RemoveCachedGroup(UiGroupEntity entity)
+        {
+            var cached = _dbDataService.UiGroups.FirstOrDefault(g => g.Id == entity.Id);
+            if (cached != null)
+            {
+                _dbDataService.UiGroups.Remove(cached);
+            }
+        }
+
         private int DeleteGroupParamLink(DbUiGroup uiGroup)
         {
             if (uiGroup == null)
@@ -651,6 +662,7 @@ namespace DBService.Services
                 if (uiGroupEntity != null)
                 {
                     _entities.UiGroupEntities.Remove(uiGroupEntity);
+                    RemoveCachedGroup(uiGroupEntity);
                 }
             }
             _entities.SaveChanges();
@@ -723,8 +735,8 @@ namespace DBService.Services
         }
 
         /// <summary>
-        /// Closes the gap left by a removed group: every page link with Index above uiGroup.Index
-        /// moves down by one. For example, deleting index 1 from 0..3 turns 2 and 3 into 1 and 2.
+        /// Closes the gap left by a removed group: every link on the same page with Index above
+        /// uiGroup.Index moves down by one. For example, deleting index 1 from 0..3 turns 2 and 3 into 1 and 2.
         /// The caller saves.
         /// </summary>
         private void UpdatePageGroupLink(DbUiGroup uiGroup)
@@ -741,7 +753,9 @@ namespace DBService.Services
             }
 
             // This uses uiGroup.Index as passed in, not the Index stored on the removed link.
-            var links = _entities.UiPageGroupLinkEntities.Where(x => x.Index > uiGroup.Index);
+            var pageId = _entities.UiPageGroupLinkEntities.Where(x => x.GroupId == uiGroup.Id)
+                .Select(x => x.PageId).FirstOrDefault();
+            var links = _entities.UiPageGroupLinkEntities.Where(x => x.PageId == pageId && x.Index > uiGroup.Index);
             foreach (var link in links)
             {
                 if (link != null) link.Index -= 1;
