@@ -205,9 +205,9 @@ namespace DBService.Services.ModelNumberServices
                         modelNumberBlock.Index = index;
                 }
             }
-            // Units are ordered by StartIndex as text, so "12" sorts before "3".
+            // Units are ordered by StartIndex as a number; units without a valid StartIndex sort first.
             List<XmlElement> unitElements = element.ChildNodes.Cast<XmlElement>().
-                OrderBy(x => { var att = x.GetAttributeNode("StartIndex"); return att == null ? null : att.Value; }).ToList();
+                OrderBy(x => { var att = x.GetAttributeNode("StartIndex"); int value; return att != null && int.TryParse(att.Value, out value) ? value : int.MinValue; }).ToList();
             foreach (XmlElement unitElement in unitElements)
             {
                 ModelNumberUnit modelNumberUnit = ConvertToModelNumberUnit(unitElement);
