@@ -149,8 +149,22 @@ namespace DBService.Services
             }
             catch (System.Exception ex)
             {
-                // Any failure after earlier Remove calls leaves those removals pending in the
-                // shared context until the next SaveChanges.
+                // Any failure after earlier Remove calls is logged and the pending changes are
+                // rolled back in the shared context so a later SaveChanges does not commit them.
+                LogBuilder.Logger.Error(string.Format(@"Error:
+{0}", ex));
+                foreach (var entry in _entities.ChangeTracker.Entries().ToList())
+                {
+                    if (entry.State == System.Data.Entity.EntityState.Added)
+                    {
+                        entry.State = System.Data.Entity.EntityState.Detached;
+                    }
+                    else if (entry.State == System.Data.Entity.EntityState.Modified || entry.State == System.Data.Entity.EntityState.Deleted)
+                    {
+                        entry.CurrentValues.SetValues(entry.OriginalValues);
+                        entry.State = System.Data.Entity.EntityState.Unchanged;
+                    }
+                }
                 return DBErrorCode.DB_UNKNON_EXCEPTION;
             }
 
