@@ -76,8 +76,10 @@ namespace DBService.Services.ParamLinkCheckServices
             if (!linkDefaults.Any())
                 return CheckRangeAndDefaultResultType.RangeWithNotDefault;
 
-            // Only the first default is checked. Unlike the no-range branch, several defaults are
-            // not reported as MultiDefault here.
+            // As in the no-range branch, several defaults are reported as MultiDefault.
+            if (linkDefaults.Count > 1)
+                return CheckRangeAndDefaultResultType.MultiDefault;
+
             var defaultLinkPassivity = linkDefaults.FirstOrDefault();
 
             if(defaultLinkPassivity == null)
@@ -297,12 +299,10 @@ namespace DBService.Services.ParamLinkCheckServices
 
                 foreach (var point in points)
                 {
-                    // A point that is not an integer ends the search and reports in range, so such
-                    // a point can never produce an out-of-range result.
+                    // A point that is not an integer cannot equal an integer value and is skipped.
                     if (!RegexHelper.IsInt(point.StoragePointValue))
                     {
-                        result = false;
-                        break;
+                        continue;
                     }
 
                     if (Convert.ToInt32(point.StoragePointValue) == Convert.ToInt32(value))
@@ -575,8 +575,9 @@ namespace DBService.Services.ParamLinkCheckServices
             // If the summed widths reach the full span, the ranges are treated as overlapping. For
             // 0~5 and 5~10 the sum is 10 and the span is 10, so they count as overlapping; for 0~4
             // and 6~10 the sum is 8 and the span is 10, so they do not. Either the storage or the
-            // UI values alone can flag an overlap.
-            if (sum >= maxMin - minMax || sum2 >= maxMin2 - minMax2)
+            // UI values alone can flag an overlap. Any two ranges that share a value also count as
+            // overlapping.
+            if (sum >= maxMin - minMax || sum2 >= maxMin2 - minMax2 || HasPairOverlap(rangeDetails))
             {
                 return true;
             }
@@ -600,6 +601,38 @@ namespace DBService.Services.ParamLinkCheckServices
             var b1 = Convert.ToDouble(b);
 
             return a1 <= b1;
+        }
+
+        private static bool HasPairOverlap(List<ParamRangeDetail> rangeDetails)
+        {
+            var numeric = rangeDetails.Where(x => RegexHelper.IsNumeric(x.StorageRangeMinValue) &&
+                                                  RegexHelper.IsNumeric(x.StorageRangeMaxValue) &&
+                                                  RegexHelper.IsNumeric(x.UiRangeMinValue) &&
+                                                  RegexHelper.IsNumeric(x.UiRangeMaxValue)).ToList();
+
+            for (int i = 0; i < numeric.Count; i++)
+            {
+                for (int j = i + 1; j < numeric.Count; j++)
+                {
+                    if (IsSpanOverlap(numeric[i].StorageRangeMinValue, numeric[i].StorageRangeMaxValue,
+                            numeric[j].StorageRangeMinValue, numeric[j].StorageRangeMaxValue) ||
+                        IsSpanOverlap(numeric[i].UiRangeMinValue, numeric[i].UiRangeMaxValue,
+                            numeric[j].UiRangeMinValue, numeric[j].UiRangeMaxValue))
+                        return true;
+                }
+            }
+
+            return false;
+        }
+
+        private static bool IsSpanOverlap(string aMin, string aMax, string bMin, string bMax)
+        {
+            var a1 = Convert.ToDouble(aMin);
+            var a2 = Convert.ToDouble(aMax);
+            var b1 = Convert.ToDouble(bMin);
+            var b2 = Convert.ToDouble(bMax);
+
+            return Math.Min(a1, a2) <= Math.Max(b1, b2) && Math.Min(b1, b2) <= Math.Max(a1, a2);
         }
 
         /// <summary>
