@@ -201,11 +201,12 @@ namespace DBService.Services.ServiceInterface
 
                         var ioDefineParam = DbDataConvert.Convert(param);
 
-                        // FirstOrDefault is dereferenced without a check, so an id with no
-                        // parameter row throws, and that aborts the whole update before
-                        // SaveChanges.
+                        // An id with no parameter row gets no rebuilt definition row, matching
+                        // the first pass, which only changes rows that already exist.
                         var paramEntity = _entities.ParamEntities.Where(c => param.ParamId == c.param_id);
-                        paramEntity.FirstOrDefault().current_offset_address = param.CurrentOffsetAddress == null ? (object)DBNull.Value : param.CurrentOffsetAddress.Value;
+                        var storedParamEntity = paramEntity.FirstOrDefault();
+                        if (storedParamEntity == null) continue;
+                        storedParamEntity.current_offset_address = param.CurrentOffsetAddress == null ? (object)DBNull.Value : param.CurrentOffsetAddress.Value;
 
 
                         AddIODefineParam(ioDefineParam);
