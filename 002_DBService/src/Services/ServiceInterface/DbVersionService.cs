@@ -107,8 +107,8 @@ namespace DBService.Services.ServiceInterface
         }
 
         /// <summary>
-        /// Removals are only staged; they are written on the next SaveChanges of the shared
-        /// context, and success is returned even when no row matches.
+        /// Removals are saved on the shared context before returning, and success is returned
+        /// even when no row matches.
         /// </summary>
         public int DeleteDbVersion(int versionId)
         {
@@ -117,6 +117,7 @@ namespace DBService.Services.ServiceInterface
             {
                 XMLStudioDataEntities.GetInstance().VersionRecordEntities.Remove(entity);
             }
+            XMLStudioDataEntities.GetInstance().SaveChanges();
 
             return DBErrorCode.DB_SUCCESSFULLY;
         }
