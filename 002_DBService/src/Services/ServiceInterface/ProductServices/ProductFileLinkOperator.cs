@@ -50,6 +50,7 @@ namespace DBService.Services.ServiceInterface.ProductServices
             {
                 return DBErrorCode.DB_OBJECT_NOEXIST;
             }
+            var addedEntities = new System.Collections.Generic.List<ProductFileLinkEntity>();
             try
             {
                 // Iterating the query runs it against the database a second time after Any().
@@ -68,13 +69,19 @@ namespace DBService.Services.ServiceInterface.ProductServices
                     // ProductIndex sets the position of this file among the product's files.
                     entity.index = file.ProductIndex;
                     _entities.ProductFileLinkEntities.Add(entity);
+                    addedEntities.Add(entity);
                 }
                 _entities.SaveChanges();
                 return DBErrorCode.DB_SUCCESSFULLY;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                var argumentException = new ArgumentException("[Error]Add ProductFileLink Failed");
+                var argumentException = new ArgumentException("[Error]Add ProductFileLink Failed", ex);
+                DotNet.Log4Net.LogBuilder.Logger.Error(argumentException.ToString());
+                foreach (var added in addedEntities)
+                {
+                    _entities.ProductFileLinkEntities.Remove(added);
+                }
                 return DBErrorCode.DB_UNKNON_EXCEPTION;
             }
         }
