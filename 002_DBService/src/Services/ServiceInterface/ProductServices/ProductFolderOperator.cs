@@ -126,7 +126,7 @@ namespace DBService.Services.ServiceInterface.ProductServices
                     select c;
                 if (queryProductFolder.Any())
                 {
-                    foreach (var productFolderEntity1 in queryProductFolder)
+                    foreach (var productFolderEntity1 in queryProductFolder.ToList())
                     {
                         // The recursive call saves each child on its own, so one failure can leave
                         // earlier children already deleted.
