@@ -49,7 +49,16 @@ namespace DBService.Services.ServiceInterface.RelationServices
                 if (ent == null)
                     return DBErrorCode.DB_OBJECT_INVALID;
                 _entities.LinkInitiativeConditionEntities.Add(ent);
-                _entities.SaveChanges();
+                try
+                {
+                    _entities.SaveChanges();
+                }
+                catch
+                {
+                    // Drop the unsaved row from the shared context so later saves do not retry it.
+                    _entities.LinkInitiativeConditionEntities.Remove(ent);
+                    throw;
+                }
                 // The generated key is written back into the caller's object so that later updates
                 // and the parent's comparison of condition ids can find this row.
                 dbLinkInitiativeCondition.LinkInitiativeConditionId = ent.link_condition_id;
