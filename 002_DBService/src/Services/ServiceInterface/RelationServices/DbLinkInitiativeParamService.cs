@@ -179,11 +179,10 @@ namespace DBService.Services.ServiceInterface.RelationServices
             // adds. For example, new {0, 5, 7} against stored {5, 9} adds 0, removes 9 and updates
             // 5, with 7 also added.
             CollectionCompare.FindDiffrence(dbNewConditionIds, dbConditionIds, ret);
-            foreach (var i in ret)
+            foreach (var dbLinkInitiativeCondition in dbLinkInitiativeParam.Conditions.Where(x => ret.Contains(x.LinkInitiativeConditionId)).ToList())
             {
-                // If several new conditions share id 0, only the first one is found for each id
-                // that the diff returns.
-                var dbLinkInitiativeCondition = dbLinkInitiativeParam.Conditions.FirstOrDefault(x => x.LinkInitiativeConditionId== i);
+                // Every new condition whose id is in the add set is added, including several that
+                // share id 0.
                 var retCode = _dbLinkInitiativeConditionService.AddDbLinkInitiativeCondition(dbLinkInitiativeCondition);
             }
             //delete 
