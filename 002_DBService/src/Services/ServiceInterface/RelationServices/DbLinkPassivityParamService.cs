@@ -215,12 +215,15 @@ namespace DBService.Services.ServiceInterface.RelationServices
 
             //增加新的linkResult
             List<int> newAddLinkResult = new List<int>();
+            int failedRet = DBErrorCode.DB_SUCCESSFULLY;
             CollectionCompare.FindDiffrence(linkResultIds, oldLinkResultIds, newAddLinkResult);
             foreach (var i in newAddLinkResult)
             {
                 // If the caller's list repeats an id, only the first entry with that id is used.
                 var add = dbpLinkPassivityParam.LinkResults.FirstOrDefault(x => x.LinkPassivityResultId == i);
                 int iRet = _dbLinkPassivityResultService.AddDbLinkPassivityResult(add);
+                if (iRet != DBErrorCode.DB_SUCCESSFULLY)
+                    failedRet = iRet;
             }
 
             //删除多余了linkResult
@@ -241,9 +244,13 @@ namespace DBService.Services.ServiceInterface.RelationServices
             {
                 var update = dbpLinkPassivityParam.LinkResults.FirstOrDefault(x => x.LinkPassivityResultId == i);
                 int iRet = _dbLinkPassivityResultService.UpdateDbLinkPassivityResult(update);
+                if (iRet != DBErrorCode.DB_SUCCESSFULLY)
+                    failedRet = iRet;
             }
             //save
             _entities.SaveChanges();
+            if (failedRet != DBErrorCode.DB_SUCCESSFULLY)
+                throw new InvalidOperationException(string.Format("Storing link results failed with code {0}", failedRet));
         }
 
         /// <summary>
