@@ -52,6 +52,7 @@ namespace DBService.Services.ServiceInterface.RelationServices
 		{
 			var list = new List<DBParam>();
 			var findLinkMainEntity = _entities.LinkMainEntities.FirstOrDefault(x => x.link_id == dbLinkRelationId);
+			if (findLinkMainEntity == null) return list;
 			var paramEntities = _entities.LinkInitiativeParamEntities
 				.Where(c => c.link_main_id == findLinkMainEntity.link_main_id)
 				.Select(c => c.Param);
@@ -82,6 +83,7 @@ namespace DBService.Services.ServiceInterface.RelationServices
 		{
 			var list = new List<DBParam>();
 			var findLinkMainEntity = _entities.LinkMainEntities.FirstOrDefault(x => x.link_id == dbLinkRelationId);
+			if (findLinkMainEntity == null) return list;
 			var paramEntities = _entities.LinkPassivityParamEntities
 				.Where(c => c.link_main_id == findLinkMainEntity.link_main_id)
 				.Select(c => c.Param);
