@@ -64,7 +64,15 @@ namespace DBService.Services.ServiceInterface.RelationServices
                 _entities.LinkRecordEntities.Add(linkRecordEntity);
                 // SaveChanges must run before the ID is read back, because link_record_id is only
                 // filled in once the row is stored.
-                _entities.SaveChanges();
+                try
+                {
+                    _entities.SaveChanges();
+                }
+                catch
+                {
+                    _entities.LinkRecordEntities.Remove(linkRecordEntity);
+                    throw;
+                }
                 //更新数据库连接记录ID
                 dbLinkRecord.LinkRecordId = linkRecordEntity.link_record_id;
             }
@@ -154,6 +162,7 @@ namespace DBService.Services.ServiceInterface.RelationServices
         public int UpdateDbLinkRecord(DbLinkRecord dbLinkRecord)
         {
             var errId = DBErrorCode.DB_SUCCESSFULLY;
+            object trackedEntity = null;
             try
             {
                 //查询该数据库连接记录，如果不存在该数据库连接记录直接返回
@@ -163,6 +172,7 @@ namespace DBService.Services.ServiceInterface.RelationServices
                 var dbLinkRecordEntity = temp.FirstOrDefault();
                 if (dbLinkRecordEntity == null)
                     return DBErrorCode.DB_OBJECT_INVALID;
+                trackedEntity = dbLinkRecordEntity;
                 dbLinkRecordEntity.link_record_id    = dbLinkRecord.LinkRecordId;
                 dbLinkRecordEntity.link_main_id      = dbLinkRecord.LinkMainId;
                 dbLinkRecordEntity.time              = dbLinkRecord.Time;
@@ -179,6 +189,8 @@ namespace DBService.Services.ServiceInterface.RelationServices
             catch (Exception ex)
             {
                 Logger.Info(ex.ToString());
+                if (trackedEntity != null)
+                    _entities.Entry(trackedEntity).CurrentValues.SetValues(_entities.Entry(trackedEntity).OriginalValues);
                 errId = DBErrorCode.DB_UNKNON_EXCEPTION;
             }
             return errId;
