@@ -74,19 +74,31 @@ namespace DBService.Services.ServiceInterface.RelationServices
                 dbLinkRelationMain.SetLinkPropertyLinkMainId();
 
                 // Children are added one service at a time; if a later step fails, the main row
-                // and the children already added stay saved and the relation is not cached.
+                // and the children already added are deleted again and the relation is not cached.
                 var r1 = _dbLinkInitiativeParamService.AddDbLinkInitiativeParam(dbLinkRelationMain.InitiativeParams.ToList());
                 if (r1 != DBErrorCode.DB_SUCCESSFULLY)
+                {
+                    DeleteDbLinkRelation(dbLinkRelationMain.LinkMainId);
                     return r1;
+                }
                 var r2 = _dbLinkPassivityParamService.AddDbLinkPassivityParam(dbLinkRelationMain.PassivityParams.ToList());
                 if (r2 != DBErrorCode.DB_SUCCESSFULLY)
+                {
+                    DeleteDbLinkRelation(dbLinkRelationMain.LinkMainId);
                     return r2;
+                }
                 var r3 = _dbLinkRecordService.AddDbLinkRecord(dbLinkRelationMain.LinkRecords.ToList());
                 if (r3 != DBErrorCode.DB_SUCCESSFULLY)
+                {
+                    DeleteDbLinkRelation(dbLinkRelationMain.LinkMainId);
                     return r3;
+                }
                 var r4 = _dbLinkModelNumberService.AddDbLinkModelNumber(dbLinkRelationMain.LinkModelNumberCollection.ToList());
                 if (r4 != DBErrorCode.DB_SUCCESSFULLY)
+                {
+                    DeleteDbLinkRelation(dbLinkRelationMain.LinkMainId);
                     return r4;
+                }
 
                 _dbLinkRelations.Add(dbLinkRelationMain);
             }
@@ -203,16 +215,14 @@ namespace DBService.Services.ServiceInterface.RelationServices
         private void UpdateLinkPassivityParam(DbLinkRelationMain dbLinkRelationMain,LinkMainEntity linkRelationMainEntity)
         {
             // A new item still carrying id 0 counts as new only while no stored row has id 0, and
-            // two new items both with id 0 give a single add.
+            // every item carrying a new id is added.
             var list1 = dbLinkRelationMain.PassivityParams.Select(x => x.LinkPassivityParamId).ToList();
             var list2 = linkRelationMainEntity.LinkPassivityParams.Select(c => c.link_passivity_param_id).ToList();
 
             var newIntegers = new List<int>();
             CollectionCompare.FindDiffrence(list1, list2, newIntegers);
-            foreach (var i in newIntegers)
+            foreach (var param in dbLinkRelationMain.PassivityParams.Where(x => newIntegers.Contains(x.LinkPassivityParamId)).ToList())
             {
-                var param =
-                   dbLinkRelationMain.PassivityParams.FirstOrDefault(x => x.LinkPassivityParamId == i);
                 var id = _dbLinkPassivityParamService.AddDbLinkPassivityParam(param);
             }
 
@@ -382,10 +392,13 @@ namespace DBService.Services.ServiceInterface.RelationServices
                     var dbLinkInitiativeParam = DbDataConvert.Convert(linkInitiativeParamEntity);
                     if (dbLinkInitiativeParam == null) continue;
                     var param = _entities.ParamEntities.FirstOrDefault(x => x.param_id == linkInitiativeParamEntity.param_id);
-                    // A link that points at a missing parameter aborts the load with the cache
-                    // only partly rebuilt, so relations after this one are missing.
+                    // A link that points at a missing parameter is skipped and the load reports
+                    // DB_OBJECT_NOEXIST once the rest of the cache is rebuilt.
                     if (param == null)
-                        return DBErrorCode.DB_OBJECT_NOEXIST;
+                    {
+                        code = DBErrorCode.DB_OBJECT_NOEXIST;
+                        continue;
+                    }
                     var paramConvert = DbDataConvert.Convert(param);
                 
                     dbLinkInitiativeParam.InitiativeParam = new DBParam(paramConvert);
@@ -406,7 +419,10 @@ namespace DBService.Services.ServiceInterface.RelationServices
                         continue;
                     var param = _entities.ParamEntities.FirstOrDefault(x => x.param_id == linkPassivityParamEntity.param_id);
                     if (param == null)
-                        return DBErrorCode.DB_OBJECT_NOEXIST;
+                    {
+                        code = DBErrorCode.DB_OBJECT_NOEXIST;
+                        continue;
+                    }
                     
                     var dbParam = DbDataConvert.Convert(param);
                     // Driven parameters also get their child members filled in; triggering
