@@ -252,7 +252,7 @@ namespace WELRITO.FileDataDefine
 
             // customAttributeItemName belongs to the matched property here, because the loop stops
             // on the match and a miss has already thrown.
-            object objectData = ParseElement(element, customAttributeItemName.Type);
+            object objectData = ParseElement(element, customAttributeItemName.Type ?? targetProperty.PropertyType.GetGenericArguments().FirstOrDefault());
             // Each element appends one item, so repeated sibling elements build the list in
             // document order.
             targetProperty.PropertyType.GetMethod("Add").Invoke(listData, new object[] { objectData });
@@ -272,7 +272,7 @@ namespace WELRITO.FileDataDefine
             }
 
             object newObject = null;
-            if (XmlNodeType.Text == element.NodeType)
+            if (null != targetType && !element.HasElements && typeof(IConvertible).IsAssignableFrom(Nullable.GetUnderlyingType(targetType) ?? targetType))
             {
                 try
                 {
