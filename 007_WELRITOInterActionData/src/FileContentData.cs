@@ -59,6 +59,11 @@ namespace WELRITO.InterActionData
         {
             List<Int32> ids = new List<Int32>();
 
+            if (ParamGroupsData == null)
+            {
+                return ids;
+            }
+
             List<Int32> lst = ParamGroupsData.SelectMany(x => x.ParamsData).Select(p => p.Id).ToList();
 
             if (lst.Any())
