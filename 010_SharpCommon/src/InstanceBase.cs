@@ -9,11 +9,13 @@ namespace Sharp.Common
     public abstract class InstanceBase<T>
     {
         private static T _instance;
+        private static readonly object _syncRoot = new object();
 
         public static T Instance
         {
             get
             {
+                lock (InstanceBase<T>._syncRoot)
                 if (InstanceBase<T>._instance == null)
                 {
                     try
