@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace Sharp.Common
 {
     /// <summary>
-    /// Writes, TryGetValue, Keys, Values and CopyTo take the lock. The indexer read, ContainsKey,
-    /// ContainsValue, Count, Contains and enumeration do not.
+    /// Writes, TryGetValue, Keys, Values, CopyTo, the indexer read, ContainsKey and Count take the
+    /// lock. ContainsValue, Contains and enumeration do not.
     /// </summary>
     public class SafeDictionary<TKey, TValue> : System.Collections.Generic.IDictionary<TKey, TValue>
     {
@@ -56,7 +56,7 @@ namespace Sharp.Common
         {
             get
             {
-                return _valueDic[key];
+                lock (_locker) { return _valueDic[key]; }
             }
             set
             {
@@ -73,7 +73,7 @@ namespace Sharp.Common
 
         public bool ContainsKey(TKey key)
         {
-            return _valueDic.ContainsKey(key);
+            lock (_locker) { return _valueDic.ContainsKey(key); }
         }
 
         public bool ContainsValue(TValue value)
@@ -102,7 +102,7 @@ namespace Sharp.Common
 
         public int Count
         {
-            get { return _valueDic.Count; }
+            get { lock (_locker) { return _valueDic.Count; } }
         }
 
         public bool IsReadOnly
