@@ -57,11 +57,12 @@ namespace CommonBase.CommonLib
                 return false;
             try
             {
-                // The value is converted to its own runtime type, not to the property type. A
-                // mismatched type, or a null value (GetType throws), is logged and returns false.
+                // A null value or one already of the property type is passed as is; otherwise the
+                // value is converted to the property type. A failed conversion is logged and returns false.
+                var targetType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
                 obj.GetType()
                     .InvokeMember(propertyName, BindingFlags.SetProperty, null, obj,
-                        new[] { Convert.ChangeType(value, value.GetType()) });
+                        new[] { value == null || targetType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, targetType) });
             }
             catch (Exception e)
             {
