@@ -9,11 +9,13 @@ namespace CommonBase.CommonLib
     public abstract class InstanceBase<T>
     {
         private static T _instance;
+        private static readonly object _sync = new object();
 
         public static T Instance
         {
             get
             {
+                lock (_sync)
                 if (_instance == null)
                 {
                     try
