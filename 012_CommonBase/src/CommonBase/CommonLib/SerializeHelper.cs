@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -8,6 +9,7 @@ namespace CommonBase.CommonLib
 {
     public class SerializeHelper : InstanceBase<SerializeHelper>
     {
+        private static readonly ConcurrentDictionary<Type, XmlSerializer> serializers = new ConcurrentDictionary<Type, XmlSerializer>();
         /// <summary>
         /// 反序列化XML
         /// </summary>
@@ -23,7 +25,7 @@ namespace CommonBase.CommonLib
                 {
                     // T's nested types are registered as extra types so they can appear in the
                     // XML.
-                    XmlSerializer s = new XmlSerializer(typeof(T), typeof(T).GetNestedTypes());
+                    XmlSerializer s = serializers.GetOrAdd(typeof(T), t => new XmlSerializer(t, t.GetNestedTypes()));
                     // DTDs are rejected and no resolver is set, so any document with a DOCTYPE
                     // fails.
                     var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
