@@ -222,19 +222,21 @@ namespace CommonLibrary.Zip
             }
             try
             {
-                var s = new ZipOutputStream(File.Create(zipFilePath));
-                s.SetLevel(9);
-                if (!String.IsNullOrEmpty(password)) s.Password = password;
-                if (fileFolderPath != string.Empty)
+                using (var s = new ZipOutputStream(File.Create(zipFilePath)))
                 {
-                    // zipfolername is the folder path minus its first three characters, e.g.
-                    // "C:\data\in" gives "data\in". A path shorter than three characters throws
-                    // and ends up in Msg.
-                    CompressFolder(fileFolderPath, s, fileFolderPath.Substring(3), zipFilePath);
+                    s.SetLevel(9);
+                    if (!String.IsNullOrEmpty(password)) s.Password = password;
+                    if (fileFolderPath != string.Empty)
+                    {
+                        // zipfolername is the folder path minus its first three characters, e.g.
+                        // "C:\data\in" gives "data\in". A path shorter than three characters throws
+                        // and ends up in Msg.
+                        CompressFolder(fileFolderPath, s, fileFolderPath.Substring(3), zipFilePath);
+                    }
+                    s.Finish();
+                    s.Close();
+                    result.Success = true;
                 }
-                s.Finish();
-                s.Close();
-                result.Success = true;
             }
             catch (Exception ex)
             {
