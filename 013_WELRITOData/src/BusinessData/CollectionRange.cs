@@ -142,7 +142,7 @@ namespace WELRITO.Data.BusinessData
             CollectionRange copy = new CollectionRange();
             foreach (KeyValuePair<String, String> kvp in this._values)
             {
-                copy._values.Add(kvp.Key, (String)kvp.Value.Clone());
+                copy._values.Add(kvp.Key, kvp.Value == null ? null : (String)kvp.Value.Clone());
             }
             return copy;
         }
