@@ -208,7 +208,8 @@ namespace WELRITO.Data.BusinessData
             else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value) ||
                      typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                obj = Convert.ToUInt32(data1.Value) + Convert.ToUInt32(data2.Value);
+                long sum = Convert.ToInt64(data1.Value) + Convert.ToInt64(data2.Value);
+                obj = sum >= 0 ? (object)(uint)sum : (int)sum;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -417,7 +418,8 @@ namespace WELRITO.Data.BusinessData
             else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value) ||
                      typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                obj = Convert.ToUInt32(data1.Value) - Convert.ToUInt32(data2.Value);
+                long diff = Convert.ToInt64(data1.Value) - Convert.ToInt64(data2.Value);
+                obj = diff >= 0 ? (object)(uint)diff : (int)diff;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -559,7 +561,11 @@ namespace WELRITO.Data.BusinessData
             }
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                result = (uint)data1.Value < Convert.ToUInt32((int)data2.Value);
+                result = (uint)data1.Value < (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value < (uint)data2.Value;
             }
 
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
@@ -640,7 +646,11 @@ namespace WELRITO.Data.BusinessData
 
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                result = (uint)data1.Value <= Convert.ToUInt32((int)data2.Value);
+                result = (uint)data1.Value <= (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value <= (uint)data2.Value;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -729,7 +739,11 @@ namespace WELRITO.Data.BusinessData
 
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                result = (uint)data1.Value > Convert.ToUInt32((int)data2.Value);
+                result = (uint)data1.Value > (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value > (uint)data2.Value;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -798,7 +812,11 @@ namespace WELRITO.Data.BusinessData
             }
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                result = (uint)data1.Value >= Convert.ToUInt32((int)data2.Value);
+                result = (uint)data1.Value >= (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value >= (uint)data2.Value;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
