@@ -198,8 +198,8 @@ namespace WELRITO.Data.BusinessData
 
         /// <summary>
         /// Returns null when either operand is null or when the pair of types has no branch, such
-        /// as float with int. A mixed int and uint are both converted to uint, and Convert.ToUInt32
-        /// throws OverflowException for a negative int. Nothing here catches that exception.
+        /// as float with int. A mixed int and uint are summed as long, and the sum is kept as uint
+        /// when non-negative and as int when negative.
         /// </summary>
         public static CommonObject operator +(CommonObject data1, CommonObject data2)
         {
@@ -221,7 +221,8 @@ namespace WELRITO.Data.BusinessData
             else if ((typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
                 || (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value)))
             {
-                newValue = Convert.ToUInt32(data1.Value) + Convert.ToUInt32(data2.Value);
+                long sum = Convert.ToInt64(data1.Value) + Convert.ToInt64(data2.Value);
+                newValue = sum >= 0 ? (object)(uint)sum : (int)sum;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -403,7 +404,7 @@ namespace WELRITO.Data.BusinessData
         }
         /// <summary>
         /// Same dispatch as +, plus float minus int, which gives a float. A mixed int and uint are
-        /// converted to uint here too, so a negative int throws OverflowException.
+        /// subtracted as long here too, giving a uint when non-negative and an int when negative.
         /// </summary>
         public static CommonObject operator -(CommonObject data1, CommonObject data2)
         {
@@ -427,7 +428,8 @@ namespace WELRITO.Data.BusinessData
             else if ((typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
                 || (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value)))
             {
-                newValue = Convert.ToUInt32(data1.Value) - Convert.ToUInt32(data2.Value);
+                long diff = Convert.ToInt64(data1.Value) - Convert.ToInt64(data2.Value);
+                newValue = diff >= 0 ? (object)(uint)diff : (int)diff;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -568,9 +570,12 @@ namespace WELRITO.Data.BusinessData
             }
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                // Convert.ToUInt32 throws OverflowException for a negative int operand, and this
-                // operator does not catch it.
-                result = (uint)data1.Value < Convert.ToUInt32((int)data2.Value);
+                // Both operands widen to long, so a negative int operand compares by value.
+                result = (uint)data1.Value < (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value < (uint)data2.Value;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -620,7 +625,7 @@ namespace WELRITO.Data.BusinessData
             }
             else
             {
-               // Pairs with no numeric branch, such as two strings or an int left of a uint, are
+               // Pairs with no numeric branch, such as two strings, are
                // compared as ordinal text, so "10" sorts before "9".
                result  = string.CompareOrdinal(data1.Value.ToString(), data2.Value.ToString()) < 0;
             }
@@ -646,7 +651,11 @@ namespace WELRITO.Data.BusinessData
             }
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                result = (uint)data1.Value <= Convert.ToUInt32((int)data2.Value);
+                result = (uint)data1.Value <= (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value <= (uint)data2.Value;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -733,7 +742,11 @@ namespace WELRITO.Data.BusinessData
             }
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                result = (uint)data1.Value > Convert.ToUInt32((int)data2.Value);
+                result = (uint)data1.Value > (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value > (uint)data2.Value;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
@@ -805,7 +818,11 @@ namespace WELRITO.Data.BusinessData
             }
             else if (typeof(uint).IsInstanceOfType(data1.Value) && typeof(int).IsInstanceOfType(data2.Value))
             {
-                result = (uint)data1.Value >= Convert.ToUInt32((int)data2.Value);
+                result = (uint)data1.Value >= (int)data2.Value;
+            }
+            else if (typeof(int).IsInstanceOfType(data1.Value) && typeof(uint).IsInstanceOfType(data2.Value))
+            {
+                result = (int)data1.Value >= (uint)data2.Value;
             }
             else if (typeof(short).IsInstanceOfType(data1.Value) && typeof(short).IsInstanceOfType(data2.Value))
             {
