@@ -185,11 +185,11 @@ namespace WELRITO.Data.BusinessData {
 
             if (rangeData.UiData.Min == newUIValue)
             {
-                ramValue = rRange.Min.Value.ToString();
+                ramValue = rangeData.UiData.IsSigned ? rRange.Max.Value.ToString() : rRange.Min.Value.ToString();
             }
             else if (rangeData.UiData.Max == newUIValue)
             {
-                ramValue = rRange.Max.Value.ToString();
+                ramValue = rangeData.UiData.IsSigned ? rRange.Min.Value.ToString() : rRange.Max.Value.ToString();
             }
             else
             {
