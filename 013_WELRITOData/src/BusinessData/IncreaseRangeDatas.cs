@@ -165,8 +165,8 @@ namespace WELRITO.Data.BusinessData
         }
 
         /// <summary>
-        /// Same lookup for a typed value, returning empty for null. Unlike the string overload,
-        /// signed ranges are not crossed at the ends and the value is not re-parsed to the step
+        /// Same lookup for a typed value, returning empty for null. As in the string overload,
+        /// signed ranges are crossed at the ends; unlike it, the value is not re-parsed to the step
         /// type.
         /// </summary>
         public string GetRamValue(CommonObject newUIValue)
@@ -200,11 +200,11 @@ namespace WELRITO.Data.BusinessData
 
             if (findRange.UiData.Min == newUIValue)//如果是最小值按最小值算
             {
-                value = UIDataRange.Min.Value.ToString();
+                value = findRange.UiData.IsSigned ? UIDataRange.Max.Value.ToString() : UIDataRange.Min.Value.ToString();
             }
             else if (findRange.UiData.Max == newUIValue)//如果是最大值按最大值算
             {
-                value = UIDataRange.Max.Value.ToString();
+                value = findRange.UiData.IsSigned ? UIDataRange.Min.Value.ToString() : UIDataRange.Max.Value.ToString();
             }
             else
             {
@@ -398,7 +398,12 @@ namespace WELRITO.Data.BusinessData
 
             if (isOctalUI)
             {
-                ramValueString = Convert.ToString(Convert.ToInt32(ramValueString), 8);
+                int octalSource = 0;
+                if (ramValueString != null && !int.TryParse(ramValueString, out octalSource))
+                {
+                    return result;
+                }
+                ramValueString = Convert.ToString(octalSource, 8);
             }
 
             CommonObject ramValueObject = CommonObject.CreateIntObejct(type, ramValueString);
