@@ -76,6 +76,8 @@ namespace WELRITO.Data.BusinessData
                 return false;
             if (string.IsNullOrEmpty(modelnumber2) || modelnumber2.Length < 83)
                return false;
+            if (modelnumber1.Length != modelnumber2.Length)
+                return false;
 
             for (int index = 0; index < modelnumber1.Length; index++)
             {
