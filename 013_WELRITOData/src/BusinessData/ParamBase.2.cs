@@ -1278,7 +1278,7 @@ namespace WELRITO.Data.BusinessData
             }
             else if (UiType == ParamUiType.UiFloatType)
             {
-                CurrentObject = CommonObject.CreateDoubleObject(Convert.ToDouble(DefaultValue, NumberExtension.Culture));
+                CurrentObject = CommonObject.CreateDoubleObject(Convert.ToDouble(DefaultValue == string.Empty ? "0" : DefaultValue, NumberExtension.Culture));
             }
         }
 
@@ -1916,7 +1916,12 @@ namespace WELRITO.Data.BusinessData
             }
             else if (this.UiType == ParamUiType.UiFloatType)
             {
-                CurrentObject = CommonObject.CreateDoubleObject(Convert.ToDouble(value, NumberExtension.Culture));
+                double doubleValue;
+                if (!double.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, NumberExtension.Culture, out doubleValue) && value != null)
+                {
+                    return false;
+                }
+                CurrentObject = CommonObject.CreateDoubleObject(doubleValue);
             }
             else
             {
