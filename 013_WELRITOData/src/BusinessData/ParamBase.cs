@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -1351,7 +1352,7 @@ namespace WELRITO.Data.BusinessData
             }
             else if (UiType == ParamUiType.UiFloatType)
             {
-                this.CurrentObject = CommonObject.CreateDoubleObject(Convert.ToDouble(this.DefaultValue, NumberExtension.Culture));
+                this.CurrentObject = CommonObject.CreateDoubleObject(Convert.ToDouble(this.DefaultValue == "" ? "0" : this.DefaultValue, NumberExtension.Culture));
             }
         }
 
@@ -2052,7 +2053,12 @@ namespace WELRITO.Data.BusinessData
             }
             else if (this.UiType == ParamUiType.UiFloatType)
             {
-                this.CurrentObject = CommonObject.CreateDoubleObject(Convert.ToDouble(value, NumberExtension.Culture));
+                double doubleValue;
+                if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, NumberExtension.Culture, out doubleValue) && value != null)
+                {
+                    return false;
+                }
+                this.CurrentObject = CommonObject.CreateDoubleObject(doubleValue);
             }
             else if (this.UiType == ParamUiType.UiHexType)
             {
@@ -2235,7 +2241,7 @@ namespace WELRITO.Data.BusinessData
                 else
                 {
                     ramValue = this._increaseRanges.GetRamValue((EnumsDefine.DataUnitType)this.DataUnitType, newValue);
-                    if (this.IsOctalUI)
+                    if (this.IsOctalUI && ramValue != null)
                     {
                         // In octal mode the mapped digits are read as base 8, for example "17" is
                         // stored as 15.
