@@ -9,7 +9,8 @@ namespace WELRITO.Data.BusinessData
         public static ProductType ProductTypeTryParse(string value)
         {
             ProductType type = ProductType.IXSANIX;
-            System.Enum.TryParse<ProductType>(value, out type);
+            if (!System.Enum.TryParse<ProductType>(value, out type))
+                type = ProductType.IXSANIX;
             return type;
         }
 
