@@ -186,7 +186,7 @@ namespace WELRITO.Data.BusinessData {
             // Only a literal "0" is caught here. uiData.Increase is not yet set at this point.
             if (tempIn == "0")//步进是0，则UI的步进和Ram步进一致
             {
-                ramData.Increase = uiData.Increase;
+                uiData.Increase = ramData.Increase;
                 return;
             }
 
