@@ -81,6 +81,7 @@ namespace WELRITO.Data.BusinessData
                 var tbs = from a in this.TableParams
                           select (TableParam)a.DeepClone(isRefresh);
                 sourceT2d.TableParams = new ObservableCollection<TableParam>(tbs);
+                sourceT2d.TableParams.CollectionChanged += new NotifyCollectionChangedEventHandler(sourceT2d.TableParams_CollectionChanged);
             }
             if (this.AttachDataTemplate != null)
             {
