@@ -51,9 +51,10 @@ namespace WELRITO.Data.BusinessData
         public TableParam DeepClone(bool isRefresh = false)
         {
             // MemberwiseClone copies references only: DataTemplate, AttachedData and RowParams are
-            // replaced below, while curUIPage and _currentRowItemParam stay shared with the
-            // source.
+            // replaced below, curUIPage stays shared with the source, and _currentRowItemParam is
+            // cleared so the clone does not hold the source's current row.
             TableParam clone = MemberwiseClone() as TableParam;
+            clone._currentRowItemParam = null;
             if (DataTemplate != null)
             {
                 clone.DataTemplate = DataTemplate.DeepClone(isRefresh);
