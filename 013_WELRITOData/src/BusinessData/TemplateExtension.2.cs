@@ -58,7 +58,7 @@ namespace WELRITO.Data.BusinessData
                 // The store contains table file ,so add table 2D parameters
             else if (store.ProductFiles.Exists(p => p.Tables != null && p.Tables.Any()))
             {
-                List<TableParam> allTables = store.ProductFiles.SelectMany(p => p.Tables).ToList();
+                List<TableParam> allTables = store.ProductFiles.Where(p => p.Tables != null).SelectMany(p => p.Tables).ToList();
 
                 // Normal table can't contain edit 2D table link data
                 foreach (var table in allTables)
