@@ -51,7 +51,7 @@ namespace WELRITO.Data.BusinessData
             }
             else if (store.ProductFiles.Exists(p => (p.Tables != null) && p.Tables.Any()))
             {
-                List<TableParam> tableParams = store.ProductFiles.SelectMany(p => p.Tables).ToList<TableParam>();
+                List<TableParam> tableParams = store.ProductFiles.Where(p => p.Tables != null).SelectMany(p => p.Tables).ToList<TableParam>();
                 foreach (TableParam table in tableParams)
                 {
                     // Tables whose BlockID is linked as the one-dimensional block of a 2D table
