@@ -110,9 +110,10 @@ namespace WELRITO.Data.DataConvertService
             }
             catch (Exception ex)
             {
-                // An exception is logged and swallowed, so the caller receives whatever blocks
-                // were added before it, with no sign the list is incomplete.
+                // An exception is logged and null is returned, so the caller never receives a
+                // partial list.
                 Logger.Error("[Exception]:ConvertToRcdbs exception. " + ex.Message);
+                return null;
             }
             return rcdbs;
         }
@@ -435,13 +436,13 @@ namespace WELRITO.Data.DataConvertService
                     if (param.Id == 5720 || param.Id == 5721)
                     {
                         // For these two ids an unspaced string is also accepted and split into
-                        // pairs, e.g. "0AFF" gives "0A","FF"; an odd length never reaches the loop
-                        // end.
+                        // pairs, e.g. "0AFF" gives "0A","FF"; with an odd length the last
+                        // character is not used.
                         if (param.Value.IndexOf(' ') == -1)
                         {
                             int i = 0;
                             tmp = new string[param.Value.Length / 2];
-                            for (; i * 2 != param.Value.Length; i++)
+                            for (; i < tmp.Length; i++)
                             {
                                 tmp[i] = param.Value.Substring(i * 2, 2);
                             }
@@ -572,12 +573,12 @@ namespace WELRITO.Data.DataConvertService
             }
             else if ("UnicodeString" == EnumDatas.DataUnitTypes[paramInfo.DataUnitType])
             {
-                // The whole field is cleared first so a shorter string is zero-padded; this copy
-                // is not clipped to len.
+                // The whole field is cleared first so a shorter string is zero-padded; the copy
+                // is clipped to len.
                 int len = DBConfigCommon.CalculateParamLen(paramInfo);
                 Array.Clear(blockData, paramOffset, len);
                 byte[] tmp = Encoding.Unicode.GetBytes(param.Value);
-                Array.Copy(tmp, 0, blockData, paramOffset, tmp.Length);
+                Array.Copy(tmp, 0, blockData, paramOffset, Math.Min(tmp.Length, len));
             }
             else if ("AsciiString" == EnumDatas.DataUnitTypes[paramInfo.DataUnitType])
             {
