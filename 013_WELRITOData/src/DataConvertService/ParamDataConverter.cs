@@ -88,8 +88,8 @@ namespace WELRITO.Data.DataConvertService
                     foreach(var paramBlock in ps.ProductFiles)
                         {
                             var rcdb = ConvertProductFile(paramBlock);
-                            // A failed file returns null. Exceptions, though, are only logged, and
-                            // the list built so far is returned.
+                            // A failed file returns null. Exceptions are logged and also return
+                            // null.
                             if (rcdb == null)
                                 return null;
 
@@ -102,6 +102,7 @@ namespace WELRITO.Data.DataConvertService
             catch (Exception ex)
             {
                 LogBuilder.Logger.Error("[Exception]:ConvertToRcdbs exception. " + ex.Message);
+                return null;
             }
            
 
@@ -409,15 +410,15 @@ namespace WELRITO.Data.DataConvertService
 				{
 					var strTempVal = param.Value.Trim().Split(' ');
 					// For these two ids a value with no spaces is split into two-character pairs.
-					// For example, "0A1B" becomes "0A" and "1B". An odd length never reaches the
-					// loop's end condition.
+					// For example, "0A1B" becomes "0A" and "1B". With an odd length the last
+					// character is not used.
 					if (param.Id == 5720 || param.Id == 5721)
 					{
 						if (param.Value.IndexOf(' ') == -1)
 						{
 							var index = 0;
 							strTempVal = new string[param.Value.Length / 2];
-							for (; index * 2 != param.Value.Length; index++)
+							for (; index < strTempVal.Length; index++)
 							{
 								strTempVal[index] = param.Value.Substring(index * 2, 2);
 							}
@@ -540,7 +541,7 @@ namespace WELRITO.Data.DataConvertService
 				Array.Clear(blockData, paramOffset, arrLen);
 
                 var bytes = Encoding.Unicode.GetBytes(param.Value);
-				Array.Copy(bytes, 0, blockData, paramOffset, bytes.Length);
+				Array.Copy(bytes, 0, blockData, paramOffset, Math.Min(bytes.Length, arrLen));
 
 			}
             else if ("AsciiString" == EnumDatas.DataUnitTypes[paramInfo.DataUnitType])//字符串
