@@ -250,6 +250,12 @@ namespace WELRITO.Data.DialService
                 return -1;
             }
 
+            long groupNum = 0;
+            if (!long.TryParse(dialId, out groupNum))
+            {
+                return -22;
+            }
+
             int tmpICRConvert = int.Parse(dialId.Substring(0, 3));
 
             int FN = int.Parse(dialId.Substring(3, 2));
@@ -557,10 +563,10 @@ namespace WELRITO.Data.DialService
                         // number. A team number from 20 to 79 prints two digits, giving 8 digits
                         // in all.
                         dialId = convertCentString + CurrentTeam.ContractionTeamNO.ToString() + UN;
-                        break;
+                        return 0;
                     }
                 }
-                return 0;
+                return -17;
             }
             catch
             {
@@ -637,10 +643,10 @@ namespace WELRITO.Data.DialService
                             return -17;
                         }
                         dialId = convertCentString + CurrentTeam.ContractionTeamNO.ToString() + UN;
-                        break;
+                        return 0;
                     }
                 }
-                return 0;
+                return -17;
             }
             catch
             {
@@ -823,11 +829,11 @@ namespace WELRITO.Data.DialService
             if (nextPrivEntryDN < 0 && nextGrpEntryDN < 0)
             {
                 // When Icent is at or past every team's last ident, the next ICR offset is used
-                // together with the first team's start. The offset wraps to 0 on reaching 127.
+                // together with the first team's start. The offset wraps to 0 after 127.
                 Ccent++;
 
                 //恰好走一圈，将Ccent赋0
-                if (127 == Ccent)
+                if (Ccent > 127)
                 {
                     Ccent = 0;
                 }
