@@ -258,6 +258,11 @@ namespace WELRITO.Data.DialService
             {
                 return -1;//长度不为8位
             }
+            long active = 0;
+            if (!long.TryParse(dialId, out active))
+            {
+                return -22;//非字节0-9
+            }
 
             int fn = int.Parse(dialId.Substring(0, 3));
             int FN = int.Parse(dialId.Substring(3, 2));
@@ -572,8 +577,8 @@ namespace WELRITO.Data.DialService
                 {
                     return -20;//编队方案错误
                 }
-                // The first team whose private range holds the ident wins. When none does, the
-                // method still returns 0 and dialId keeps the value passed in.
+                // The first team whose private range holds the ident wins. When none does, -17 is
+                // returned and dialId keeps the value passed in.
                 foreach (CPSXSchedule teamSchedule in FormationPlan)
                 {
                     if (airUI >= teamSchedule.PrivCallStartNo && airUI < teamSchedule.PrivCallStartNo + teamSchedule.PrivCallNumber)
@@ -587,10 +592,10 @@ namespace WELRITO.Data.DialService
                         // 20-79. Example: fn 201, team 25 and a first-level ident 11 give
                         // "201"+"25"+"210".
                         dialId = FN + teamSchedule.ContractionTeamNO + temp1;
-                        break;
+                        return 0;
                     }
                 }
-                return 0;
+                return -17;
             }
             catch (Exception)
             {
@@ -637,7 +642,7 @@ namespace WELRITO.Data.DialService
                 {
                     return -20;//编队方案错误
                 }
-                // As in the private case, no match leaves dialId unchanged and still returns 0.
+                // As in the private case, no match leaves dialId unchanged and returns -17.
                 foreach (CPSXSchedule teamSchedule in FormationPlan)
                 {
                     if (airUI >= teamSchedule.GroupCallStartNo && airUI < teamSchedule.GroupCallStartNo + teamSchedule.GroupCallNumber)
@@ -658,10 +663,10 @@ namespace WELRITO.Data.DialService
                             return -17;//转换失败
                         }
                         dialId = FN + teamSchedule.ContractionTeamNO + temp1;
-                        break;
+                        return 0;
                     }
                 }
-                return 0;
+                return -17;
             }
             catch (Exception)
             {
@@ -825,12 +830,12 @@ namespace WELRITO.Data.DialService
             }
 
             // Past the last team the fn part moves on and the ident restarts at the first team's
-            // start; incrementing from 126 wraps to 0. Count > 0 was checked, so FirstOrDefault is
+            // start; incrementing from 127 wraps to 0. Count > 0 was checked, so FirstOrDefault is
             // not null here.
             if (UI < 0)
             {
                 tempFN++;
-                if (0x7f == tempFN) { tempFN = 0x00; }
+                if (0x7f < tempFN) { tempFN = 0x00; }
                 UI = (idType == DialIdType.Private)
                          ? FormationPlan.FirstOrDefault().PrivCallStartNo
                          : FormationPlan.FirstOrDefault().GroupCallStartNo;
