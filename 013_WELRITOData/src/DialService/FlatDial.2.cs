@@ -373,12 +373,18 @@ namespace WELRITO.Data.DialService
             // PABX方案中第一个数必需为8
             if (!isCustomizedPhoneDial)
             {
-                // Here only the leading '8' is checked before the digits are converted, so a
-                // non-digit reaching the loop below makes Convert.ToByte throw.
+                // Here only the leading '8' is checked. The digits are checked before the loop
+                // below converts them.
                 if (!dialId.StartsWith("8"))
                 {
                     return (int)EG2CPSError.PABXFirstNumberIsNotFitInRange;
                 }
+            }
+
+            // 检查输入的数字是否合法
+            if (!IsNumbers(dialId))
+            {
+                return (int)EG2CPSError.DialIdIsNotNumber;
             }
 
             for (int i = 0; i < dialLength; i++)
@@ -840,8 +846,8 @@ namespace WELRITO.Data.DialService
                 decimal maxId = 9999999999999999999m;
                 int firstDialId = int.Parse(dialId.Substring(0, 1));
                 // The digits after the leading one are incremented as a number. For example,
-                // "9123" becomes "9124". Leading zeros inside that part are lost, and only the
-                // three-digit padding below restores width.
+                // "9123" becomes "9124". Leading zeros inside that part are restored by padding
+                // the result back to its original width.
                 decimal others = decimal.Parse(dialId.Substring(1, dialId.Length - 1));
                 if (DialIdType.PSTN == idType)
                 {
@@ -865,7 +871,7 @@ namespace WELRITO.Data.DialService
                 }
                 else if (others < maxId)
                 {
-                    responseId = (others + 1).ToString();
+                    responseId = (others + 1).ToString().PadLeft(dialId.Length - 1, '0');
                 }
                 else if (DialIdType.PSTN == idType)
                 {
