@@ -331,6 +331,11 @@ namespace WELRITO.Data.DialService
             {
                 airId[i] = (byte)0xFF;
             }
+            //檢查號碼是否都是數字
+            if ( !IsNumbers(dialId) )
+            {
+                return (int)ErrorCode.E_DIALRULE_HANGZHOU_INVALID_DIALID;
+            }
             // Unless customized, PABX numbers must start with 8.
             if (!isCustomizedPhoneDial && !dialId.StartsWith("8"))
             {
@@ -801,7 +806,7 @@ namespace WELRITO.Data.DialService
             }
             else if (dialId_Int64 < end)
             {
-                temp_str = (dialId_Int64 + 1).ToString();
+                temp_str = (dialId_Int64 + 1).ToString().PadLeft(dialId.Length - 1, '0');
             }
             else
             {
