@@ -59,7 +59,7 @@ namespace WELRITO.Data.DialService
                 // A 10-digit id keeps its last seven digits and drops the three index digits. For
                 // example, 2002001250 gives 2001250, and 2001250 / 1000 = 2001.
                 attachInfo.FleetNumber = (int)((dpid) % 10000000L) / 1000;
-                attachInfo.FleetSize = FleetSize.Large;
+                attachInfo.FleetSize = FleetSize.VelveRix;
             }
             if (dialId.Length == 7)
             {
@@ -221,8 +221,12 @@ namespace WELRITO.Data.DialService
             {
                 return -1;
             }
-            // This path has no TryParse guard, so the dial id must be all digits or int.Parse
-            // throws.
+            // A non-numeric dial id returns -22 before any int.Parse.
+            long dialIdLong = 0;
+            if (!long.TryParse(dialId, out dialIdLong))
+            {
+                return -22;
+            }
             int siteNumInt = int.Parse(dialId.Substring(0, 3));
             int unitNumInt = int.Parse(dialId.Substring(3, 4));
             int unitIndexInt = 0;
@@ -264,6 +268,10 @@ namespace WELRITO.Data.DialService
                         return -4;
                     }
                     fleetHeadInt = (unitNumInt - 2000) * 2 + (unitIndexInt - 90);
+                }
+                if (fleetHeadInt < 1 || fleetHeadInt > 8191)
+                {
+                    return -17;
                 }
                 // Group ids of 9 or 10 digits shift the site down by 200, as private ids do. For
                 // example, "200200190" gives fleet head 2 and air id 2.
