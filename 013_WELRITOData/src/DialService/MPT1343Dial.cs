@@ -251,8 +251,13 @@ namespace WELRITO.Data.DialService
                 return -1;
             }
 
-            // Non-digit characters are not screened in this method, so Int32.Parse throws to the
-            // caller instead of returning a code.
+            long dialId_l = 0;
+            // Guards the Int32.Parse calls below against non-digit input.
+            if (!Int64.TryParse(dialId, out dialId_l))
+            {
+                return -22;
+            }
+
             int fleetNum = Int32.Parse(dialId.Substring(0, 3));
             int FleedCallNumOrGroupNum = Int32.Parse(dialId.Substring(3, 4));
             int FleedLen2 = 0;
@@ -311,6 +316,12 @@ namespace WELRITO.Data.DialService
                     // Example: "200200190" gives 2, the same air value as "2002001900".
                     // Small-fleet group ends 90-99 are distinct from private ends 20-89.
                     FleedOrGroupNum2 = (FleedCallNumOrGroupNum - 2000) * 2 + FleedLen2 - 90;
+                }
+
+                //Group Ident取值范围为[1,8191]
+                if (FleedOrGroupNum2 < 1 || FleedOrGroupNum2 > 8191)
+                {
+                    return -17;
                 }
 
                 basehead = Convert.ToString(fleetNum - 200, 2);
