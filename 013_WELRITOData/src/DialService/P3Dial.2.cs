@@ -236,7 +236,7 @@ int tmpRadioAirId = Convert.ToInt32(radioAirId);
 // The radio's address part plus 0x7FFF gives the address-scoped emergency all-call. The reverse
 // conversion matches this only by checking that the low 15 bits are all ones and that the address
 // equals the radio's own.
-int tmpValue = (tmpRadioAirId >> 15) + 0x7FFF;
+int tmpValue = ((tmpRadioAirId >> 15) << 15) + 0x7FFF;
 airId = tmpValue.ToString();
 return 0;
 }
@@ -320,6 +320,10 @@ private int CalcPABX_Bytes_AirId(out byte[] airId, string dialId, bool isCustomi
 {
 int length = dialId.Length;
 airId = new byte[12];
+if (!IsNumbers(dialId))
+{
+return -22;
+}
 //PABX AirId初始化
 for (int i = 0; i < airId.Count(); i++)
 {
@@ -331,8 +335,7 @@ if (!isCustomizedPhoneDial)
 if (!dialId.StartsWith("02"))
 return -14;
 }
-// Same nibble packing as PSTN. This path does not check that all characters are digits, so
-// Convert.ToByte throws on a non-digit.
+// Same nibble packing as PSTN; the digits were checked above.
 for (int i = 0; i < length; i++)
 {
 string tmpStr = dialId.Substring(i, 1);
@@ -749,8 +752,8 @@ else
 iHead = 1;
 }
 }
-// The tail is left-padded to 4 digits, the minimum that makes a 6-digit standard number.
-tailStr = iHead.ToString().PadLeft(2, '0') + tailStr.PadLeft(4, '0');
+// The tail is left-padded to its original length, and to at least 4 digits, the minimum that makes a 6-digit standard number.
+tailStr = iHead.ToString().PadLeft(2, '0') + tailStr.PadLeft(Math.Max(4, dialId.Length - 2), '0');
 CalcPSTNOrPABX_AirId(tailStr, idType, ref nextAirId, false);
 return nextAirId;
 }
