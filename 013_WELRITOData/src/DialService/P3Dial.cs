@@ -445,9 +445,9 @@ namespace WELRITO.Data.DialService
 
                 int aid = Convert.ToInt32(str);
 
-                // Zone part plus 0x7fff. Example: radio 32820200 gives air 1048577; 1048577 >> 15
-                // = 32, and 32 + 32767 = 32799.
-                airId = ((aid >> 15) + 0x7fff).ToString();
+                // Zone part in the upper bits plus 0x7fff. Example: radio 32820200 gives air 1048577;
+                // 1048577 >> 15 = 32, and (32 << 15) + 32767 = 1081343.
+                airId = (((aid >> 15) << 15) + 0x7fff).ToString();
 
                 return (int)EResult.Succeed;
             }
@@ -564,6 +564,11 @@ namespace WELRITO.Data.DialService
         {
             int dialLen = dialId.Length;
             airId = new byte[12];
+            if (!IsNumbers(dialId))
+            {
+                return (int)EResult.InputRule_DialIdTypeNotMatchIdType;
+            }
+
             for (int i = 0; i < airId.Count(); i++)
             {
                 airId[i] = (byte)0xFF;
@@ -848,11 +853,12 @@ namespace WELRITO.Data.DialService
                 string str = string.Empty;
                 int result = this.CalcAirId(RadioDialId, DialIdType.Private, true, ref str);
 
-                int radioAirId = Convert.ToInt32(str);
                 if (0 > result)
                 {
                     return result;
                 }
+
+                int radioAirId = Convert.ToInt32(str);
 
                 // Only the local radio's zone part is accepted for *1979.
                 if ((radioAirId >> 15) != (i >> 15))
@@ -1238,8 +1244,9 @@ namespace WELRITO.Data.DialService
                     }
                 }
 
-                // The remainder is padded to 4 digits, the shortest standard form.
-                dialIdValue = stix.ToString().PadLeft(2, '0') + dialIdValue.PadLeft(4, '0');
+                // The remainder is padded to its original length, and to at least 4 digits, the
+                // shortest standard form.
+                dialIdValue = stix.ToString().PadLeft(2, '0') + dialIdValue.PadLeft(Math.Max(4, dialId.Length - 2), '0');
                 this.CalcPSTNOrPABX_AirId(dialIdValue, idType, ref airId, false);
             }
 
