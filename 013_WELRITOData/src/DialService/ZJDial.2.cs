@@ -848,7 +848,7 @@ namespace WELRITO.Data.DialService
                     }
                 }
 
-                var fullId = $"{DialIdTyep.ToString().PadLeft(2, '0')}{newNumPart.PadLeft(4, '0')}";
+                var fullId = $"{DialIdTyep.ToString().PadLeft(2, '0')}{newNumPart.PadLeft(Math.Max(4, dialId.Length - 2), '0')}";
                 CalcPSTNOrPABX_AirId(fullId, idType, ref newAirId,false);
                 return newAirId;
             }
