@@ -81,8 +81,8 @@ namespace WELRITO.Data.Helpers
                 throw new Exception("IP format wrong!");
             }
             byte part4 = 0, part3 = 0, part2 = 0, part1 = 0;
-            // Parts are parsed from last to first. If one fails, the parts already parsed keep
-            // their values, the rest stay 0, and no error is raised.
+            // Parts are parsed from last to first. If one fails, the same error as for a wrong
+            // part count is raised.
             try
             {
                 part4 = byte.Parse(parts[3]);
@@ -92,6 +92,7 @@ namespace WELRITO.Data.Helpers
             }
             catch
             {
+                throw new Exception("IP format wrong!");
             }
 
             return ((uint)part4 << 24) +
