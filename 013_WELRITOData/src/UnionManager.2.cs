@@ -173,8 +173,12 @@ namespace WELRITO.Data
                 foreach (var cond in initiativeParam.Conditions)
                 {
                     var temp = passivityParam.LinkResults.FirstOrDefault((a) => { return a.ResultIndex == cond.ConditionIndex; });
-                    // temp is null when no result index matches the condition, and then this line
-                    // throws.
+                    // temp is null when no result index matches the condition, and then the
+                    // condition is skipped.
+                    if (temp == null)
+                    {
+                        continue;
+                    }
                     item.Configs.Add(new KeyValuePair<string, string>(cond.Condition, temp.LinkResult));
                 }
                 res.Add(item);
