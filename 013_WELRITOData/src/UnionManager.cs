@@ -158,6 +158,7 @@ namespace WELRITO.Data
                         // Each condition is paired with the passive result that has the same
                         // index.
                         var result = passivity.LinkResults.FirstOrDefault(a => a.ResultIndex == con.ConditionIndex);
+                        if (result == null) continue;
 
                         config.Configs.Add(new KeyValuePair<string, string>(con.Condition, result.LinkResult));
                     }
