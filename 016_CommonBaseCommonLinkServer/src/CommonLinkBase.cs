@@ -142,7 +142,7 @@ namespace CommonBase.CommonLinkServer
             var infos = new TriggerInformation();
             this.Conditons.MultiConditions.ToList().ForEach(con =>
                 {
-                    infos.Triggers.ToList().AddRange(con.GetTriggerData());
+                    infos.Triggers.AddRange(con.GetTriggerData());
                 }
             );
             return infos;
