@@ -215,16 +215,15 @@ namespace CommonBase.CommonLinkServer.Conditions
             {
                 var cmpParam = template.GetParamBase(this.CmpParamId);
                 cmpValue = InstanceBase<ClassHelper>.Instance.GetPropertyValue(cmpParam, cmpProperty) as string;
-                // The comparison uses the copy taken before this assignment, so this call compares
-                // the earlier Value. The stored Value now holds the current parameter's property
-                // for later calls.
+                // The stored Value now holds the current parameter's property, which this call
+                // and later calls compare.
                 this.Value = InstanceBase<ClassHelper>.Instance.GetPropertyValue(currentParam, this.Property) as string;
             }
             else
             {
                 cmpValue = InstanceBase<ClassHelper>.Instance.GetPropertyValue(currentParam, this.Property) as string;
             }
-            return CompareHelper.CompareValue(value, cmpValue, this.CmpType);
+            return CompareHelper.CompareValue(this.Value, cmpValue, this.CmpType);
         }
 
         protected bool DoCommonCheckCondition(TemplateBase template, BaseSourceArgs args)
@@ -289,17 +288,17 @@ namespace CommonBase.CommonLinkServer.Conditions
                 this.CmpProperty = this.CmpProperty??this.Property;
                 var cmpParam = template.GetParamBase(this.CmpParamId);
 
-                if (this.BlockId != 0)
+                if (this.BlockId != 0 && args is IAffectedRow)
                 {
-                    // For block conditions the compare parameter comes from the changed row, so
-                    // args must be an IAffectedRow here.
+                    // For block conditions the compare parameter comes from the changed row when
+                    // the arguments carry one.
                     cmpParam = (args as IAffectedRow).CurrentRow.GetParamByParamId(this.CmpParamId);
                 }
                     
                 cmpValue = InstanceBase<ClassHelper>.Instance.GetPropertyValue(cmpParam, this.CmpProperty) as string;
-                // CmpProperty is read on both sides. The result is stored in Value, which is the
+                // Property is read on the current parameter. The result is stored in Value, which is the
                 // first operand below.
-                this.Value = InstanceBase<ClassHelper>.Instance.GetPropertyValue(currentParam, this.CmpProperty) as string;
+                this.Value = InstanceBase<ClassHelper>.Instance.GetPropertyValue(currentParam, this.Property) as string;
             }
             else
             {
@@ -611,8 +610,8 @@ namespace CommonBase.CommonLinkServer.Conditions
 
                 if(args != null)
                 {
-                    // Non-null args must be an IAffectedRow; a row lacking ParamId is skipped.
-                    var param = (args as IAffectedRow).CurrentRow.GetParamByParamId(this.ParamId);
+                    // Row args use the row's ParamId, other args the template's; a missing parameter is skipped.
+                    var param = args is IAffectedRow ? (args as IAffectedRow).CurrentRow.GetParamByParamId(this.ParamId) : template.GetParamBase(this.ParamId);
                     if(param != null)
                         InstanceBase<ClassHelper>.Instance.SetPropertyValue(param, this.Property, this.Value);
                 }
@@ -648,7 +647,7 @@ namespace CommonBase.CommonLinkServer.Conditions
             {
                 // Every row must contain ConditionParamId, because its Value is read without a
                 // null check.
-                string cmpValue = rowParam.GetParamByParamId(this.ConditionParamId).Value;
+                string cmpValue = rowParam.GetParamByParamId(this.ConditionParamId != 0 ? this.ConditionParamId : (con as IRadioTypeCondition).ParamId).Value;
                 var isRadioType = (con as IRadioTypeCondition).GetRadioType(cmpValue);
                 // Value is overwritten for each row and ends with the last row's result.
                 this.Value = isRadioType ? this.TrueValue : this.FalseValue;
