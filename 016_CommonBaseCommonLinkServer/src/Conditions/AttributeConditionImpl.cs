@@ -27,9 +27,9 @@ namespace CommonBase.CommonLinkServer.Conditions
         {
             object obj1 = InstanceBase<ClassHelper>.Instance.GetPropertyValue<ParamBase>(pa1, Property);
             object obj2 = InstanceBase<ClassHelper>.Instance.GetPropertyValue<ParamBase>(pa2, Property);
-            // Both values are compared as strings; a property that is not a string compares as
-            // null.
-            return CompareHelper.CompareValue(obj1 as string, obj2 as string, CmpType);
+            // Both values are compared as strings; a property that is not a string compares by its
+            // string form.
+            return CompareHelper.CompareValue(obj1 == null ? null : obj1.ToString(), obj2 == null ? null : obj2.ToString(), CmpType);
         }
 
         protected virtual bool IsTriggerParam(int id)
