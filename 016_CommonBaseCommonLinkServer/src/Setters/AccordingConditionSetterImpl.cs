@@ -48,8 +48,7 @@ namespace CommonBase.CommonLinkServer.Setters
             if (cond is CommonParamEqualCondition)
             {
                 var temp = cond as CommonParamEqualCondition;
-                // If the changed parameter matches neither side, curParamId stays 0 and
-                // curProperty stays empty.
+                // If the changed parameter matches neither side, nothing is set.
                 if (temp.ParamId == curParam.Id)
                 {
                     curParamId = ParamId;
@@ -59,6 +58,10 @@ namespace CommonBase.CommonLinkServer.Setters
                 {
                     curParamId = CmpParamId;
                     curProperty = CmpProperty;
+                }
+                else
+                {
+                    return;
                 }
                 ParamBase sourceParam = template.GetParamBase(curParamId);
                 Value = InstanceBase<ClassHelper>.Instance.GetPropertyValue(sourceParam, curProperty).ToString();
