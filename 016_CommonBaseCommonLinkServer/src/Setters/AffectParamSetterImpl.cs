@@ -101,7 +101,11 @@ namespace CommonBase.CommonLinkServer.Setters
             AutoCloseWindow.ShowDialog(msg, 100, 300);
             // The as-cast gives null for args that are not ValueChangedArgs, and only
             // ValueChangedArgs carries ChangedValue.
-            curParam.Value = (args as ValueChangedArgs).ChangedValue;
+            var changedArgs = args as ValueChangedArgs;
+            if (changedArgs != null)
+            {
+                curParam.Value = changedArgs.ChangedValue;
+            }
         }
 
         /// <summary>
