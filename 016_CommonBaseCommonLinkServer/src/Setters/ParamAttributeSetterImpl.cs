@@ -53,8 +53,8 @@ namespace CommonBase.CommonLinkServer.Setters
                 {
                     source = template.GetParamBase(this.ParamId);
                 }
-                // If GetPropertyValue returns null, ToString throws here.
-                this.Value = InstanceBase<ClassHelper>.Instance.GetPropertyValue(source, SourceProperty).ToString();
+                // If GetPropertyValue returns null, Value becomes null.
+                this.Value = InstanceBase<ClassHelper>.Instance.GetPropertyValue(source, SourceProperty)?.ToString();
             }
             // All three callbacks write the same Property and Value to the parameter they receive.
             DoCommonSetter(template, (pb) =>
