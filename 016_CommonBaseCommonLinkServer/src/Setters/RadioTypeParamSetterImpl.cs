@@ -153,7 +153,7 @@ namespace CommonBase.CommonLinkServer.Setters
                      });
                 }
                 var targetParam = template.GetParamBase(base.ParamId, false);
-                var range = targetParam.CollectionRange;
+                var range = targetParam?.CollectionRange;
             }
         }
     }//end class RadioTypeRangeAttributeSetterImpl
