@@ -86,12 +86,16 @@ namespace CommonBase.CommonLinkServer.Setters
                     foreach (TableParam tp in bd.Table2D.TableParams)
                     {
                         InstanceBase<ClassHelper>.Instance.SetPropertyValue(tp, Property, Value); 
+                        DoClearRowsData(tp);
+                        DoKeepSpecificRowsData(tp);
                     }
                 }
                 else
                 {
                     TableParam tp = bd.Table;
                     InstanceBase<ClassHelper>.Instance.SetPropertyValue(tp, Property, Value); 
+                    DoClearRowsData(tp);
+                    DoKeepSpecificRowsData(tp);
                 }
             }
         }
