@@ -66,6 +66,7 @@ namespace WELRITO.Starter {
                     // already exists is never refreshed.
                     if (!Directory.Exists(cpsVersionDir)) {
                         Directory.CreateDirectory(cpsVersionDir);
+                        try {
 
                         string ruleSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plug", "ComplexRule", "WELRITO.ComplexRule.GaltaVia.dll");
                         string templateSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ParamTemplate.config");
@@ -95,6 +96,11 @@ namespace WELRITO.Starter {
                         // errors and its result is ignored, so a failure here still ends in
                         // Running.
                         CopyFolder(dmrSource,cpsVersionDir);//复制解码规则
+                        }
+                        catch {
+                            Directory.Delete(cpsVersionDir,true);
+                            throw;
+                        }
                     }
                 }
                 Status = StarterStatus.Running;
