@@ -113,9 +113,10 @@ namespace Ralmevik.Host
                                         continue;
                                     }
 
-                                    if (HostContact.ValidateRxPacket(packetRead.ReceiveData, packetRead.ReceiveData.Length, frameID) != 0)
+                                    if (HostContact.ValidateRxPacket(packetRead.ReceiveData, packetRead.ReceiveData.Length, frameID) == 0)
                                     {
                                         this.ReceiveData = packetRead.ReceiveData;
+                                        return HOST_RESULT.ERROR_INVALID_VALUE;
                                     }
 
 
