@@ -102,7 +102,8 @@ namespace Ralmevik.Host.HostSerialPort
             }
             else
             {
-                threadToKill.Abort();
+                if (threadToKill != null)
+                    threadToKill.Abort();
                 throw new TimeoutException();
             }
         }
@@ -131,7 +132,8 @@ namespace Ralmevik.Host.HostSerialPort
             }
             else
             {
-                threadToKill.Abort();
+                if (threadToKill != null)
+                    threadToKill.Abort();
                 throw new TimeoutException();
             }
         }
