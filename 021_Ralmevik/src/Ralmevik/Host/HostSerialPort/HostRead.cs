@@ -73,11 +73,12 @@ namespace Ralmevik.Host.HostSerialPort
                 bw.Write(data);
  
                 dataLen++;
-                // A frame whose fourth byte is not SXS_DEBUG_RMC is dropped; headerFlags stays
-                // set, so collection restarts at the next byte without a new start byte.
+                // A frame whose fourth byte is not SXS_DEBUG_RMC is dropped; headerFlags is
+                // cleared, so collection waits for a new start byte.
                 if (dataLen == 4 && (data != HostContact.SXS_DEBUG_RMC))
                 { 
                     dataLen = 0;
+                    headerFlags = 0;
                     bw.Dispose();
                     ms.Dispose();
                     ms = new MemoryStream();
