@@ -56,7 +56,7 @@ namespace Ralmevik.Host.HostSerialPort
                 DataPayLen = DataPay.Length;
             }
             // Length is 6 plus the payload length, so a 4-byte payload gives 10.
-            Length = (UInt16)(6 + DataPay.Length);
+            Length = (UInt16)(6 + (DataPay != null ? DataPay.Length : 0));
 
             using (MemoryStream ms = new MemoryStream())
             {
