@@ -502,7 +502,11 @@ namespace WELRITO.Communication
                     // earlier block or attempt is not matched to this one.
                     HrnppQueueClearAll();
                     _channel.Write(data, data.Length);
-                    _newHrcppMsgEvent.Reset();
+                    lock (LockHrcpp)
+                    {
+                        if (_recvHrcppQueue.Count == 0)
+                            _newHrcppMsgEvent.Reset();
+                    }
                     // Three attempts of 3 × _ackWaitTime each: about 2.7 s by default before
                     // WaitResponseTimeOut.
                     if (_newHrnppMsgEvent.WaitOne(_ackWaitTime * 3))
@@ -611,7 +615,7 @@ namespace WELRITO.Communication
                 HrnppPackageError error = HrnppPackageError.Undefined;
                 if (!_recerviedPackage.IsPackageCompleted(ref error))
                 {
-                    if (HrnppPackageError.OutOfSequenceNumber != error)
+                    if (HrnppPackageError.OutOfSequenceNumber == error)
                     {
                         _recerviedPackage.RemoveLast();
                         Byte[] ackData = _hrnpp.MakeAckData(dataBlock, dataBlock.Length, HrnppAckError.OutOfSequenceNumber);
