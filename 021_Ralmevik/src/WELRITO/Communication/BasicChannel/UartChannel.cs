@@ -120,7 +120,7 @@ namespace WELRITO.Communication.BasicChannel
                 Logger.Warn("EnumPort: " + e.Message);
                 Logger.Warn("EnumPort: " + e.Source);
                 Logger.Warn("EnumPort: " + e.StackTrace);
-                results = null;
+                results.Clear();
             }
 
             return results.ToArray();
