@@ -128,8 +128,8 @@ namespace CommonBase.BaseDefine
                             {
                                 throw new ArgumentException("无法理解传入的比较内容:" + val2);
                             }
-                            ret = MultiRangeCompare(val1, conditionSub);
-                            if (!ret)
+                            ret = conditionSub.Length == 1 ? conditionSub[0].Equals(val1) : MultiRangeCompare(val1, conditionSub);
+                            if (ret)
                             {
                                 break;
                             }
