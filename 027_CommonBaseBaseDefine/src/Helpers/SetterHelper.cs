@@ -214,7 +214,7 @@ namespace CommonBase.BaseDefine.Helpers
                     return;
                 }
 
-                parambase.Value = newCollections.FirstOrDefault().Key.ToString();
+                parambase.Value = newCollections.FirstOrDefault().Key?.ToString();
             }
         }
 
@@ -335,7 +335,7 @@ namespace CommonBase.BaseDefine.Helpers
 
                 var firstKey = newCollection.FirstOrDefault();
 
-                parambase.Value = firstKey.Key.ToString();
+                parambase.Value = firstKey.Key?.ToString();
             }
         }
 
