@@ -60,9 +60,16 @@ namespace WELRITO.DataValidationService
             }
 
             List<BlockData> linkBlocks = new List<BlockData>();
-            // A source whose block is not found adds null here, and reading BlockType on it in the
-            // next step throws.
+            // A source whose block is not found adds null here, and such a config is rejected
+            // before BlockType is read.
             linkSources.ForEach(x => linkBlocks.Add(BlockDataFactory.Instance.FindBlockData(x.BlockId,template)));
+            if (linkBlocks.Any(x => x == null))
+            {
+                string msg = string.Format("TableDependencyItem {0} linkSources block is not found!",
+                    tableDependencyItem.BlockId);
+                Logger.Error("AppliedImportData Error:" + msg);
+                return false;
+            }
             if (linkBlocks.Select(x => x.BlockType).Distinct().Count() > 1)
             {
                 string msg = string.Format("TableDependencyItem {0} linkSources  type is wrong!",
