@@ -41,9 +41,12 @@ namespace WELRITO.DataValidationService
                     var param =
                         paramInformation.ParamsData.FirstOrDefault(p => p.Id == _folderListAliaseParamId);
                     // Rows without the alias param, or whose alias is not a background-group
-                    // member, are left unchanged.
+                    // member, lose an earlier flag.
                     if (param == null || !uids.Contains(param.Value))
+                    {
+                        paramInformation.ValidationItems.RemoveAll(p => DataValidationResultType.DeleteUidInBackGroundGroup == p.Result);
                         continue;
+                    }
                     // The Exists check keeps repeated runs from stacking duplicate flags on the
                     // same row.
                     if (!paramInformation.ValidationItems.Exists(p => DataValidationResultType.DeleteUidInBackGroundGroup == p.Result))
@@ -89,7 +92,10 @@ namespace WELRITO.DataValidationService
                     var param =
                         paramInformation.ParamsData.FirstOrDefault(p => p.Id == _scanListAliaseParamId);
                     if (param == null || !uids.Contains(param.Value))
+                    {
+                        paramInformation.ValidationItems.RemoveAll(p => DataValidationResultType.DeleteUidInBackGroundGroup == p.Result);
                         continue;
+                    }
                     if (!paramInformation.ValidationItems.Exists(p => DataValidationResultType.DeleteUidInBackGroundGroup == p.Result))
                     {
                         var item = new ValidationItem { Result = DataValidationResultType.DeleteUidInBackGroundGroup };
@@ -218,6 +224,7 @@ namespace WELRITO.DataValidationService
                     // These errors are cleared before re-checking so that earlier results do not
                     // persist. The call-type error is added again below when the type is still
                     // unknown.
+                    callTypeParam.ValidationResult.RemoveValidationError(DataValidationResultType.InitParamDataError);
                     paramId.ValidationResult.RemoveValidationError(DataValidationResultType.InitParamDataError);
                     phoneParam.ValidationResult.RemoveValidationError(DataValidationResultType.InitParamDataError);
                     groupAliseParam.ValidationResult.RemoveValidationError(DataValidationResultType.InitParamDataError);
