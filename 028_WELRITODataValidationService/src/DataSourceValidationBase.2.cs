@@ -379,7 +379,7 @@ namespace WELRITO.DataValidationService
                     // Only Table2D tables that passed the table-level filter, meaning they have a
                     // key in tableDataValues, provide rows, and their table value becomes the uid
                     // header.
-                    if (tableDataValues.ContainsKey(curTable2DIndex))//格式条件过滤
+                    if (tableDataValues != null && tableDataValues.ContainsKey(curTable2DIndex))//格式条件过滤
                     {
                         sourceTables.Add(tableInfo2d.TablesData[curTable2DIndex]);
                         sourceTablesHeaderTexts.Add(tableDataValues[curTable2DIndex]);
@@ -789,9 +789,9 @@ namespace WELRITO.DataValidationService
             // are not looked at.
             if (tableParamInfo != null)//table 类型的依赖
             {
-                // All earlier validation errors on this param are cleared, not only dependency
-                // errors, before the check runs again.
-                tableParamInfo.ValidationResult.ValidationErrors.Clear();
+                // Only earlier dependency errors are removed before the check runs again. Other
+                // error types are kept.
+                tableParamInfo.ValidationResult.ValidationErrors.RemoveWhere(x => x == DataValidationResultType.ParamDependency_Pending);
                 if (sourceBlockTable != null)
                 {
                     TableParam_Checkout(tableParamInfo, businessData, dependencyItem, sourceBlockTable);
@@ -807,7 +807,7 @@ namespace WELRITO.DataValidationService
                 var paramInfo = row.GetParamInformation(dependencyItem.ParamId);
                 if (paramInfo != null)
                 {
-                    paramInfo.ValidationResult.ValidationErrors.Clear();
+                    paramInfo.ValidationResult.ValidationErrors.RemoveWhere(x => x == DataValidationResultType.ParamDependency_Pending);
                     if (sourceBlockTable != null)
                     {
                         TableParam_Checkout(paramInfo, businessData, dependencyItem, sourceBlockTable);
