@@ -380,7 +380,7 @@ namespace WELRITO.DataValidationService
             {
                 for (int i = 0; i < table2DInfo.TablesData.Count; i++)
                 {
-                    if (tableDataValues.ContainsKey(i))
+                    if (tableDataValues != null && tableDataValues.ContainsKey(i))
                     {
                         tableInfos.Add(table2DInfo.TablesData[i]);
                         tableDataAfterFilters.Add(tableDataValues[i]);
@@ -760,8 +760,8 @@ namespace WELRITO.DataValidationService
             ParamInformation tableParam = table.AttachParamInformations.FirstOrDefault(p => p.Id == dependencyItem.ParamId);
             if (tableParam != null)
             {
-                // Every error on the parameter is cleared here, not only source-dependency errors.
-                tableParam.ValidationResult.ValidationErrors.Clear();
+                // Only earlier source-dependency errors are removed. Other error types are kept.
+                tableParam.ValidationResult.ValidationErrors.RemoveWhere(x => x == DataValidationResultType.NotFindSourceData);
                 if (sourceTable != null)
                 {
                     this.TableParam_Checkout(tableParam, businessData, dependencyItem, sourceTable);
@@ -776,7 +776,7 @@ namespace WELRITO.DataValidationService
                     ParamInformation pb = tmpTableGroupInfo.GetParamInformation(dependencyItem.ParamId);
                     if (pb != null)
                     {
-                        pb.ValidationResult.ValidationErrors.Clear();
+                        pb.ValidationResult.ValidationErrors.RemoveWhere(x => x == DataValidationResultType.NotFindSourceData);
                         if (sourceTable != null)
                         {
                             this.TableParam_Checkout(pb, businessData, dependencyItem, sourceTable);
