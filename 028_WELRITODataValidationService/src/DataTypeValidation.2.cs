@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using DotNet.Log4Net.LogBuilder;
 using WELRITO.BusinessData;
 using WELRITO.Data.BusinessData;
@@ -351,12 +352,12 @@ namespace WELRITO.DataValidationService
         {
             float TempIntNum = 0.0f;
             var bCorrect = true;
-            // Increase is parsed but not used, so there is no step check for floats. The value is
-            // parsed with the current culture while the bounds use NumberExtension.Culture.
+            // Increase is parsed but not used, so there is no step check for floats. The value and
+            // the bounds are parsed with NumberExtension.Culture.
             var MaxValue = Convert.ToSingle(param.Max, NumberExtension.Culture);
             var MinValue = Convert.ToSingle(param.Min, NumberExtension.Culture);
             var Increase = Convert.ToSingle(param.Increase, NumberExtension.Culture);
-            if (!float.TryParse(FilePb.Value, out TempIntNum))
+            if (!float.TryParse(FilePb.Value, NumberStyles.Float | NumberStyles.AllowThousands, NumberExtension.Culture, out TempIntNum))
             {
                 bCorrect = false;
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.TypeNotMatch);
@@ -476,7 +477,7 @@ namespace WELRITO.DataValidationService
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.NullValue);
                 return bCorrect;
             }
-            if (!double.TryParse(FilePb.Value, out dInt))
+            if (!double.TryParse(FilePb.Value, NumberStyles.Float | NumberStyles.AllowThousands, NumberExtension.Culture, out dInt))
             {
                 bCorrect = false;
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.TypeNotMatch);
