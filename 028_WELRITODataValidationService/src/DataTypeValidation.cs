@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DotNet.Language;
 using DotNet.Log4Net.LogBuilder;
@@ -371,12 +372,11 @@ namespace WELRITO.DataValidationService
 
             float TempSumPb_val = 0;
             bool ErrType = true;
-            // Template bounds use NumberExtension.Culture, but the value is parsed with the
-            // current culture.
+            // Template bounds and the value are both parsed with NumberExtension.Culture.
             float PbMax = Convert.ToSingle(param.Max, NumberExtension.Culture);
             float PbMin = Convert.ToSingle(param.Min, NumberExtension.Culture);
             float PbIncre = Convert.ToSingle(param.Increase, NumberExtension.Culture);
-            if (!float.TryParse(FilePb.Value, out TempSumPb_val))
+            if (!float.TryParse(FilePb.Value, NumberStyles.Float | NumberStyles.AllowThousands, NumberExtension.Culture, out TempSumPb_val))
             {
                 ErrType = false;
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
@@ -504,7 +504,7 @@ namespace WELRITO.DataValidationService
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.IsEmpty);
                 return ErrType;
             }
-            else if (!double.TryParse(FilePb.Value, out TempSumPb_val))
+            else if (!double.TryParse(FilePb.Value, NumberStyles.Float | NumberStyles.AllowThousands, NumberExtension.Culture, out TempSumPb_val))
             {
                 ErrType = false;
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.FormatWrong);
