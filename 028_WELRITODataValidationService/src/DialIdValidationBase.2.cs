@@ -61,6 +61,7 @@ namespace WELRITO.DataValidationService
                 // Stale dial errors are removed before the check, so a value that now passes comes
                 // out clean.
                 param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.Dial == p);
+                param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.GoDialIdValidation == p);
                 ValidationParamDialId(template, param, businessData, DataValidationConfigHelper.Instance.GetDialParam(param.Id));
             }
             else if (destData is TableInformation)
@@ -163,8 +164,8 @@ namespace WELRITO.DataValidationService
                     break;
                 }
                 param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.Dial == p);
-                // This one-level path also clears earlier GoDialIdValidation results; the
-                // parameter and two-level paths only clear Dial.
+                // This one-level path also clears earlier GoDialIdValidation results, as do the
+                // parameter and two-level paths.
                 param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.GoDialIdValidation == p);
                 var callTypeParam = data.GetParamInformation(dialParamItem.CallTypeParamId);
                 if (callTypeParam == null)
@@ -210,6 +211,7 @@ namespace WELRITO.DataValidationService
                         break;
                     }
                     param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.Dial == p);
+                    param.ValidationResult.ValidationErrors.RemoveWhere(p => DataValidationResultType.GoDialIdValidation == p);
                     var callTypeParam = paramGroup.GetParamInformation(dialParamItem.CallTypeParamId);
                     if (callTypeParam == null)
                     {
