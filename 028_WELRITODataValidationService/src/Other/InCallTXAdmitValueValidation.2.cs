@@ -79,12 +79,14 @@ namespace WELRITO.DataValidationService.Other
                     continue;
                 }
                 var onText = _onTexts[data.TerminalData.Language];
-                // The Contains check keeps Invalid from being added twice; when it is already
-                // present, the else branch removes it, so a repeat run on a failing row clears the
-                // error.
-                if (!priorityInterruptEncodeParam.Value.Equals(onText) && !inCallTXAdmitParam.ValidationResult.ValidationErrors.Contains(DataValidationResultType.Invalid))
+                // The Contains check keeps Invalid from being added twice; the else branch removes
+                // it only when the encode option is on.
+                if (!priorityInterruptEncodeParam.Value.Equals(onText))
                 {
-                    inCallTXAdmitParam.ValidationResult.AddValidationError(DataValidationResultType.Invalid);
+                    if (!inCallTXAdmitParam.ValidationResult.ValidationErrors.Contains(DataValidationResultType.Invalid))
+                    {
+                        inCallTXAdmitParam.ValidationResult.AddValidationError(DataValidationResultType.Invalid);
+                    }
                 }
                 else
                 {
