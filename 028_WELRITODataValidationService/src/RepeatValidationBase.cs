@@ -85,7 +85,10 @@ namespace WELRITO.DataValidationService
 
             // Unique groups from the row-add config are checked first, and each duplicated group
             // adds its own RepeatError.
-            CustomAddItem customAddItem = SerializeRowAddHandleConfig.Instance.Config.CustomAddItems.FirstOrDefault(i => i.BlockId == tableInfo.BlockId);
+            TableRowAddHandleConfig rowAddHandleConfig = SerializeRowAddHandleConfig.Instance.Config;
+            CustomAddItem customAddItem = rowAddHandleConfig == null || rowAddHandleConfig.CustomAddItems == null
+                ? null
+                : rowAddHandleConfig.CustomAddItems.FirstOrDefault(i => i.BlockId == tableInfo.BlockId);
             if (customAddItem != null && customAddItem.UniqueGroups != null && customAddItem.UniqueGroups.Any())
             {
                 foreach (var uniqueGroupItem in customAddItem.UniqueGroups)
