@@ -180,7 +180,10 @@ namespace WELRITO.DataValidationService
                     }
                     return;
                 }
-
+                if (targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
+                {
+                    targetRow.ValidationItems.Remove(targetRow.ValidationItems.FirstOrDefault(p => p.Result == DataValidationResultType.NotFindSourceData));
+                }
             }
 
 
