@@ -43,9 +43,12 @@ namespace WELRITO.DataValidationService.Validation.DataSourceValidation.Trunking
             fixedTSCCTable.TableData.ForEach(table =>
             {
                 var chanelParam = table.ParamsData.FirstOrDefault(p => p.Id == _ChannelNumberParamID).Value;
-                // Keys are channel values, so a duplicate channel in the list throws here, as does
-                // a list row that has no channel number parameter.
-                dic.Add(chanelParam, chanelParam);
+                // Keys are channel values, so a duplicate channel in the list, or "0", is kept once;
+                // a list row that has no channel number parameter throws here.
+                if (!dic.ContainsKey(chanelParam))
+                {
+                    dic.Add(chanelParam, chanelParam);
+                }
             });
 
             // Errors are cleared only when the current value is in the list; a value outside it
