@@ -43,8 +43,9 @@ namespace WELRITO.DataValidationService.Validation.DataSourceValidation.Trunking
             tabel.TableData.ForEach(table =>
                 {
                     string value = table.ParamsData.FirstOrDefault(p => p.Id == _ChannelNumberParamID).Value;
-                 // Channel numbers must be unique and never "0", or Add throws ArgumentException.
-                 dic.Add(value, value);
+                 // A repeated channel number, or "0", is kept only once.
+                 if (!dic.ContainsKey(value))
+                     dic.Add(value, value);
                 });
           
             //homechannel1
