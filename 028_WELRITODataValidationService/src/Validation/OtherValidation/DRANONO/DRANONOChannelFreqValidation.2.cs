@@ -155,9 +155,9 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             var downSpace = GetParamInformation(group, idlist,2);
             
            int space =0;
-            // "7" selects the custom duplex spacing, read from another block and scaled by 1000
-            // rather than by 1000000.
-            if (downSpace.Value == "7")
+            // The custom label selects the custom duplex spacing, read from another block and
+            // scaled by 1000 rather than by 1000000.
+            if (downSpace.Value == LanguagePackage.FindKey("DUXDuplex"))
             {
                 #region 获取自定定义双工间隔
                 var blockData = BlockDataFactory.Instance.FindBlockData(DuplexSpacingCustomizeBlockId, template, false);
@@ -171,8 +171,8 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             }
             else
             {
-                int spacevalue=0;
-                if (!int.TryParse(downSpace.Value, out spacevalue))
+                double spacevalue=0;
+                if (!double.TryParse(downSpace.Value, out spacevalue))
                 {
                     downSpace.ValidationResult.AddValidationError(DataValidationResultType.Invalid);
                     return;
