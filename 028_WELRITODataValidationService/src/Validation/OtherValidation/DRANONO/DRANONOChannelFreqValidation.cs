@@ -215,9 +215,9 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             ParamInformation doubleSpaceIdValue = GetParamInformation(group, idlist, 2);
 
             int dlexSpaceValue = 0;
-            // Option 7 takes the custom spacing from block 35 and multiplies it by 1000. If that
+            // The custom label takes the custom spacing from block 35 and multiplies it by 1000. If that
             // parameter is absent, the spacing stays 0.
-            if (doubleSpaceIdValue.Value == "7")
+            if (doubleSpaceIdValue.Value == LanguagePackage.FindKey("DUXDuplex"))
             {
                 ParamBase flexDoubleSpaceParam = DataManager.BlockDataFactory.Instance.FindBlockData(DuplexSpacingCustomizeBlockId, template, false).Params.FirstOrDefault(x => x.Id == DuplexSpacingCustomizeFlexsibleDuplexSpace);
                 if (flexDoubleSpaceParam != null)
@@ -228,10 +228,10 @@ namespace WELRITO.DataValidationService.Validation.OtherValidation.DRANONO
             else
             {
 
-                int iDoubleSpaceValue = 0;
-                // Only whole-number text passes. Anything else is flagged ErrorValue and the
+                double iDoubleSpaceValue = 0;
+                // Only numeric text passes. Anything else is flagged ErrorValue and the
                 // frequency checks for this row are skipped.
-                if (!int.TryParse(doubleSpaceIdValue.Value, out iDoubleSpaceValue))
+                if (!double.TryParse(doubleSpaceIdValue.Value, out iDoubleSpaceValue))
                 {
                     doubleSpaceIdValue.ValidationResult.AddValidationError(DataValidationResultType.ValueWrong);
                     return;
