@@ -117,7 +117,7 @@ namespace WELRITO.Link.Services
             {
                 // Null here, not an empty list, for a missing template, no stores, no changes or
                 // no parent block. The public caller passes this result straight to subscribers,
-                // and the table loop that calls this adds it to a list.
+                // and the table loop that calls this skips it.
                 return null;
             }
             List<ParamBase> appliedParams = new List<ParamBase>();
@@ -407,7 +407,7 @@ namespace WELRITO.Link.Services
                     }
                 }
                 var attachList = item.AttachedData;
-                if (attachList.Any(a => paramUniqueIds.Contains(a.UniqueId)))
+                if (attachList != null && attachList.Any(a => paramUniqueIds.Contains(a.UniqueId)))
                 {
                     tableLocation = tb => tb.UniqueId == item.UniqueId;
                     return item;
@@ -550,9 +550,11 @@ namespace WELRITO.Link.Services
                     var changes = ParamBaseHelper.GetUsableParamList(table.AttachedData).ToArray();
                     var appliedParams = InternalApplyTemplateChanges(template, isMatchAdjustingRelations, changes);
 
-                    // InternalApplyTemplateChanges can return null, and AddRange then throws on
-                    // it.
-                    appliedStoreParams.AddRange(appliedParams);
+                    // InternalApplyTemplateChanges can return null, which is skipped here.
+                    if (appliedParams != null)
+                    {
+                        appliedStoreParams.AddRange(appliedParams);
+                    }
                 }
 
                 // 1-3： 调整 RowList
@@ -561,7 +563,10 @@ namespace WELRITO.Link.Services
                     var changes = ParamBaseHelper.GetUsableParamList(row.GetParamList()).ToArray();
                     var appliedParams = InternalApplyTemplateChanges(template, isMatchAdjustingRelations, changes);
 
-                    appliedStoreParams.AddRange(appliedParams);
+                    if (appliedParams != null)
+                    {
+                        appliedStoreParams.AddRange(appliedParams);
+                    }
                 }
             }
             return appliedStoreParams;
