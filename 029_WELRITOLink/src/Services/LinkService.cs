@@ -703,7 +703,8 @@ namespace WELRITO.Link.Services
                 {
                     var attchedParams = ParamBaseHelper.GetUsableParamList(table.AttachedData).ToArray();
                     var adjustedAttachedParams = InternalApplyTemplateChanges(template, isMatchAdjustingRelations, attchedParams);
-                    retList.AddRange(adjustedAttachedParams);
+                    if (adjustedAttachedParams != null)
+                        retList.AddRange(adjustedAttachedParams);
                 }
 
                 //处理表格Row一方的关系
@@ -711,7 +712,8 @@ namespace WELRITO.Link.Services
                 {
                     var rowParams = ParamBaseHelper.GetUsableParamList(row.GetParamList()).ToArray();
                     var adjustedRowParams = InternalApplyTemplateChanges(template, isMatchAdjustingRelations, rowParams);
-                    retList.AddRange(adjustedRowParams);
+                    if (adjustedRowParams != null)
+                        retList.AddRange(adjustedRowParams);
                 }
             }
 
@@ -769,7 +771,7 @@ namespace WELRITO.Link.Services
                         return table;
                     }
                 }
-                if (table.AttachedData.Any(a => paramUniqueIds.Contains(a.UniqueId)))
+                if (table.AttachedData != null && table.AttachedData.Any(a => paramUniqueIds.Contains(a.UniqueId)))
                 {
                     tableLocation = tb => tb.UniqueId == table.UniqueId;
                     return table;
