@@ -83,7 +83,7 @@ namespace WELRITO.Plug.Excle.Service
             var datas = rows.Where(x => x != null);
 
             var tableName = LanguagePackage.FindKey("TableName");
-            var isTable2D = datas.SelectMany(x => x).Any(x => x.Contains(tableName));
+            var isTable2D = datas.SelectMany(x => x).Any(x => x != null && x.Contains(tableName));
 
             // Row widths joined with commas, with null rows counted as 0. Rows of widths 2, null,
             // 1, 1 give "2,0,1,1".
@@ -192,8 +192,8 @@ namespace WELRITO.Plug.Excle.Service
             {
                 // Drops null rows and rows whose cells are all empty before measuring widths.
                 tableAndGroup = tableAndGroup.Where(x => x != null && x.Any(p => !string.IsNullOrEmpty(p))).ToList();
-                var max = tableAndGroup.Max(x => x.Length);
-                var min = tableAndGroup.Min(x => x.Length);
+                var max = tableAndGroup.Select(x => x.Length).DefaultIfEmpty(0).Max();
+                var min = tableAndGroup.Select(x => x.Length).DefaultIfEmpty(0).Min();
                 if (max == min && max > 0)
                 {
                     //依据Table
@@ -214,10 +214,10 @@ namespace WELRITO.Plug.Excle.Service
                 endIndex = rows.IndexOf(null);
                 if (endIndex == -1)
                 {
-                    endIndex = rows.Count;
+                    endIndex = rows.Count - 1;
                 }
-                tableAndGroup = rows.Take(endIndex).ToList();
-                rows.RemoveRange(0, endIndex);
+                tableAndGroup = rows.Take(endIndex + 1).ToList();
+                rows.RemoveRange(0, endIndex + 1);
             }
             return tableWrite;
         }
