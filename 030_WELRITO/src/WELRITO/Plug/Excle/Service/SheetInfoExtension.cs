@@ -143,6 +143,7 @@ namespace WELRITO.Plug.Excle.Service
                 // A sheet with no tables still gets the label cell, which the reader uses to
                 // recognise Table_2D sheets.
                 sheet.CreateRow(0).CreateCell(0).SetCellValue(LanguagePackage.FindKey("TableName"));
+                return;
             }
             foreach (var table in table2d.Tables)
             {
