@@ -56,6 +56,7 @@ namespace WELRITO.Protocal.Basic
         /// taken for a duplicate unless it is 65535 itself.
         /// </summary>
         private ushort _LastRecvPN = 65535;
+        private ushort _LastRecvBN;
 
         /// <summary>
         /// 会话Id
@@ -325,7 +326,7 @@ namespace WELRITO.Protocal.Basic
         public byte[] CalcCheckSum(byte[] receivedData, short receivedDataLen)
         {
             // Recomputes the checksum of a received frame with its checksum field zeroed. PN, BN,
-            // BTN and msgLen are in host order when the sum is taken here.
+            // BTN and msgLen are back in wire order when the sum is taken here.
             HrnppHead headStruct = (HrnppHead)ProtocolCommon.ByteToStruct(receivedData, typeof(HrnppHead));
             headStruct.PN = ProtocolCommon.ConvertBig_LittleEnd(headStruct.PN);
             headStruct.BN = ProtocolCommon.ConvertBig_LittleEnd(headStruct.BN);
@@ -337,6 +338,10 @@ namespace WELRITO.Protocal.Basic
             Array.Copy(receivedData, Marshal.SizeOf(typeof(HrnppHead)), payload, 0, dataLen);
 
             headStruct.checkSum = 0;
+            headStruct.PN = ProtocolCommon.ConvertBig_LittleEnd(headStruct.PN);
+            headStruct.BN = ProtocolCommon.ConvertBig_LittleEnd(headStruct.BN);
+            headStruct.BTN = ProtocolCommon.ConvertBig_LittleEnd(headStruct.BTN);
+            headStruct.msgLen = ProtocolCommon.ConvertBig_LittleEnd(headStruct.msgLen);
             uint checkSum = CalcCheckSum(headStruct, payload, dataLen);
 
             // The ushort result is widened to uint, so the four bytes hold the checksum in the low
@@ -529,9 +534,9 @@ namespace WELRITO.Protocal.Basic
         }
 
         /// <summary>
-        /// Compares only against the PN from the previous call, and every call with a full header
-        /// overwrites that value. Since all blocks of one message share a PN, the second and later
-        /// blocks of a message passed here in turn are reported as repeats.
+        /// Compares against the PN and BN from the previous call, and every call with a full header
+        /// overwrites them. All blocks of one message share a PN, so the block number tells the
+        /// next block of a message from a block sent again.
         /// </summary>
         public bool IsDuplicateData(byte[] receivedData)
         {
@@ -544,12 +549,14 @@ namespace WELRITO.Protocal.Basic
 
             HrnppHead checkHrnppHeader = (HrnppHead)ProtocolCommon.ByteToStruct(receivedData, typeof(HrnppHead));
             checkHrnppHeader.PN = ProtocolCommon.ConvertBig_LittleEnd(checkHrnppHeader.PN);
+            checkHrnppHeader.BN = ProtocolCommon.ConvertBig_LittleEnd(checkHrnppHeader.BN);
 
-            if (checkHrnppHeader.PN == this._LastRecvPN)
+            if (checkHrnppHeader.PN == this._LastRecvPN && checkHrnppHeader.BN == this._LastRecvBN)
             {
                 repeat = true;
             }
             this._LastRecvPN = checkHrnppHeader.PN;
+            this._LastRecvBN = checkHrnppHeader.BN;
 
             
             return repeat;
