@@ -52,8 +52,8 @@ namespace WELRITO.Protocol.AppProtocol
                 return 0x20000002;
             }
 
-            // A payload of 1 to 3 bytes passes this check but makes the index read below throw.
-            if (responseData.RecPayload.Length == 0)
+            // A payload shorter than the 4-byte status and index header is reported as a length error.
+            if (responseData.RecPayload.Length < 4)
             {
                 return 0x20000003;
             }
