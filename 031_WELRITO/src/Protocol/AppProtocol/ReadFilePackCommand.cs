@@ -52,7 +52,7 @@ namespace WELRITO.Protocol.AppProtocol
             if (responseData == null || responseData.RecPayload == null)
                 return (int)CommandResult.ResponseDataError;
 
-            if (responseData.RecPayload.Length == 0)
+            if (responseData.RecPayload.Length < 4)
                 return (int)CommandResult.ResponseDataLengthError;
 
             ushort rcvPackIndex = ProtocolCommon.ConvertBig_LittleEnd(BitConverter.ToUInt16(responseData.RecPayload, 2));
