@@ -851,6 +851,10 @@ namespace WELRITO.FileDataPretreatmentService
                 List<ParamData> rowUi = new List<ParamData>();
                 foreach (var p in paramList)
                 {
+                    if (departmentList[i] == null || departmentList[i].DepartmentName == null)
+                    {
+                        continue;
+                    }
                     var cell = new ParamData();
                     rowUi.Add(cell);
                     cell.Alias = AliasMapHelper.Instance.GetParamAlias(p.Id);
@@ -864,8 +868,8 @@ namespace WELRITO.FileDataPretreatmentService
                         if (p.Id == _groupListGssiParamId)
                         {
                             cell.DisplayValue = p.GetUIValue(groupListGssiUnrepeatValueList[i]);
-                            // Unlike the IXSANIX path, null department names are not skipped here. A
-                            // duplicate or null key makes Add throw.
+                            // As in the IXSANIX path, null department names are skipped above. A
+                            // duplicate key makes Add throw.
                             groupNameGssiDicionary.Add(departmentList[i].DepartmentName, cell.DisplayValue);
                         }
                         else
@@ -1099,9 +1103,12 @@ namespace WELRITO.FileDataPretreatmentService
                 }
 
                 // Empty segments are removed so that the join below never makes doubled "-"
-                // separators. If every segment was empty, sAry is empty and Aggregate without a
-                // seed throws.
+                // separators. A row with no segment left is skipped.
                 sAry.RemoveAll(p => string.IsNullOrEmpty(p));
+                if (!sAry.Any())
+                {
+                    continue;
+                }
 
                 // The whole path joined with "-" is the duplicate key. For example, [Dept, Team]
                 // becomes "Dept-Team", so the same OU path seen in several rows builds the tree
