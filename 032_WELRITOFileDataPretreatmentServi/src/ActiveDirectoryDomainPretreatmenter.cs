@@ -703,6 +703,10 @@ namespace WELRITO.FileDataPretreatmentService
                 var row = new List<ParamData>();
                 foreach (var templateParam in templateParams)
                 {
+                    if (allSubgroups[i] == null || allSubgroups[i].DepartmentName == null)
+                    {
+                        continue;
+                    }
                     var paramData = new ParamData();
                     row.Add(paramData);
                     paramData.Alias = AliasMapHelper.Instance.GetParamAlias(templateParam.Id);
@@ -905,6 +909,10 @@ namespace WELRITO.FileDataPretreatmentService
                     }
                 }
                 departmentPaths.RemoveAll(p => string.IsNullOrEmpty(p));
+                if (!departmentPaths.Any())
+                {
+                    continue;
+                }
                 var key = departmentPaths.Aggregate((m, n) => m + "-" + n);
                 // A row whose cleaned path was already seen is skipped, so duplicate rows add no
                 // departments.
