@@ -43,8 +43,8 @@ namespace WELRITO.FileDataPretreatmentService
         /// <param name="fileData">文件数据</param>
         public override void Pretreatment(FileData fileData)
         {
-            // Returns when there is no table of either kind; later lookups still assume both
-            // collections are non-null.
+            // Returns when there is no table of either kind; either collection may still be
+            // null below.
             if (fileData == null ||
                 (fileData.Tables == null || !fileData.Tables.Any()) &&
                 (fileData.Table2Ds == null || !fileData.Table2Ds.Any()))
@@ -81,8 +81,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            TableData table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            TableData2D table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData2D table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             // A plain table takes precedence over a 2D table with the same alias.
             if (table != null && table.Params.Any())
             {
