@@ -52,8 +52,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            var table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            var table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            var table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            var table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             // A plain table with parameters takes precedence over the 2D table of the same alias.
             if (table != null && table.Params.Any())
             {
@@ -70,7 +70,7 @@ namespace WELRITO.FileDataPretreatmentService
             else if (table2d != null && table2d.Tables.Any())
             {
                 table = table2d.Tables.FirstOrDefault(p => p.Rows.Any());
-                if (!table.Params.Any())
+                if (table == null || !table.Params.Any())
                 {
                     return;
                 }
