@@ -43,8 +43,8 @@ namespace WELRITO.FileDataPretreatmentService
             if (paramAliass == null || !paramAliass.Any() || string.IsNullOrEmpty(tableAlias))
                 return;
 
-            var table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            var table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            var table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            var table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             // A row table with rows takes precedence; the two-dimensional table is used only when
             // no such row table is found.
             if (table != null && table.Rows.Any())//行模式
@@ -84,9 +84,9 @@ namespace WELRITO.FileDataPretreatmentService
             var match = regex.Match(param.DisplayValue);
             if (match == null)
                 return;
-            // Drops as many leading characters as the match is long, e.g. a 5-character match on
+            // Removes the matched text, e.g. a 5-character match on
             // "[A01]产品报告" leaves "产品报告". With no match Value is empty and nothing is removed.
-            param.DisplayValue = param.DisplayValue.Substring(match.Value.Length);
+            param.DisplayValue = param.DisplayValue.Remove(match.Index, match.Length);
         }
     }
 }
