@@ -119,10 +119,10 @@ namespace WELRITO.FileDataPretreatmentService
                 return false;
             }
 
-            // The pattern is compiled on every call, and a null DisplayValue here makes IsMatch
-            // throw.
+            // The pattern is compiled on every call, and a null DisplayValue is matched as an
+            // empty string.
             Regex regex = new Regex(this.MatchRegex);
-            if (regex.IsMatch(param.DisplayValue)) return true;
+            if (regex.IsMatch(param.DisplayValue ?? string.Empty)) return true;
             return false;
         }
     }
