@@ -162,6 +162,10 @@ namespace WELRITO.FileDataPretreatmentService
             // More than one top child: those children are the top level. Otherwise the single
             // child is treated as a wrapper and its children are counted, e.g. root→X→{A,B,C}
             // gives 3.
+            if (Children == null)
+            {
+                return 0;
+            }
             if (Children.Count > 1)
             {
                 return Children.Count;
@@ -169,7 +173,7 @@ namespace WELRITO.FileDataPretreatmentService
 
             {
                 int count = 0;
-                Children.ForEach(p => { count += p.Children.Count; });
+                Children.ForEach(p => { count += p.Children != null ? p.Children.Count : 0; });
                 return count;
             }
         }
