@@ -121,8 +121,7 @@ namespace WELRITO.FileDataPretreatmentService
             if (this._checkerDic.ContainsKey(uid)) return this._checkerDic[uid];
 
             List<SupportConvertCheckBase> checkers = new List<SupportConvertCheckBase>();
-            // The list is cached before it is filled, so a data type with no checker leaves an
-            // empty or partly filled list in the cache.
+            // The list is cached before it is filled; a data type with no checker empties it.
             this._checkerDic.Add(uid, checkers);
 
             var tempCheckers = this._convertCheckers.Where(p => p.GenerationType == fileInformation.GenerationType);
@@ -133,12 +132,16 @@ namespace WELRITO.FileDataPretreatmentService
                         Where(
                             p =>
                             p.DataType == dataType && fileInformation.IsMatchedVersion(p.StartVersion) &&
-                            !(fileInformation.Version.CompareTo(p.StartVersion) < 0)).Where(
+                            !(FileInformation.CompareVersion(fileInformation.Version, p.StartVersion) < 0)).Where(
                                         p =>
-                                        string.IsNullOrEmpty(p.EndVersion) || !(fileInformation.Version.CompareTo(p.EndVersion) > 0));
-                // If any data type has no checker, this call returns an empty list, so the file
-                // passes; later calls return the cached partial list instead.
-                if (!checker.Any()) return new List<SupportConvertCheckBase>();
+                                        string.IsNullOrEmpty(p.EndVersion) || !(FileInformation.CompareVersion(fileInformation.Version, p.EndVersion) > 0));
+                // If any data type has no checker, the cached list is emptied and returned, so the
+                // file passes on this and later calls.
+                if (!checker.Any())
+                {
+                    checkers.Clear();
+                    return checkers;
+                }
 
                 // A checker matching several data types is added once per data type, so it runs
                 // more than once.
@@ -164,9 +167,9 @@ namespace WELRITO.FileDataPretreatmentService
                         Where(
                             p =>
                             p.DataType == dataType && fileInformation.IsMatchedVersion(p.StartVersion) &&
-                            !(fileInformation.Version.CompareTo(p.StartVersion) < 0)).Where(
+                            !(FileInformation.CompareVersion(fileInformation.Version, p.StartVersion) < 0)).Where(
                                         p =>
-                                        string.IsNullOrEmpty(p.EndVersion) || !(fileInformation.Version.CompareTo(p.EndVersion) > 0));
+                                        string.IsNullOrEmpty(p.EndVersion) || !(FileInformation.CompareVersion(fileInformation.Version, p.EndVersion) > 0));
                 // Unlike the checkers, a data type with no pretreatmenter is simply skipped.
                 if (!pretreatmentBase.Any()) continue;
 
@@ -175,5 +178,10 @@ namespace WELRITO.FileDataPretreatmentService
 
             return pretreatmentBases;
         }
+
+        /// <summary>
+        /// Versions compare part by part, numerically where both parts are numbers (a leading V
+        /// aside, as in "V2.0.09.000").
+        /// </summary>
     }
 }
