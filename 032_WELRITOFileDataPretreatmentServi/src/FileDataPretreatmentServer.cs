@@ -145,11 +145,12 @@ namespace WELRITO.FileDataPretreatmentService
             var convertCheckItems = _convertCheckers.Where(p => p.GenerationType == fileInformation.GenerationType);
             foreach (var dataType in fileInformation.DataTypes)
             {
-                // Versions compare as strings, not numbers, so "9.0" ranks above "10.0".
+                // Versions compare part by part, numerically where both parts are numbers (a
+                // leading V aside, as in "V2.0.09.000").
                 var convertCheckers = convertCheckItems.Where(p => p.DataType == dataType &&
                         fileInformation.IsMatchedVersion(p.StartVersion) &&
-                        fileInformation.Version.CompareTo(p.StartVersion) >= 0);
-                convertCheckers = convertCheckers.Where(p => string.IsNullOrEmpty((p.EndVersion)) || (fileInformation.Version.CompareTo(p.EndVersion) <= 0));
+                        FileInformation.CompareVersion(fileInformation.Version, p.StartVersion) >= 0);
+                convertCheckers = convertCheckers.Where(p => string.IsNullOrEmpty((p.EndVersion)) || (FileInformation.CompareVersion(fileInformation.Version, p.EndVersion) <= 0));
                 if (!convertCheckers.Any())
                 {
                     // Cleared in place because the cache already holds this list. If any data type
@@ -184,8 +185,8 @@ namespace WELRITO.FileDataPretreatmentService
             {
                 var pretreatmenters = pretreatmenterItems.Where(p => p.DataType == dataType &&
                         fileInformation.IsMatchedVersion(p.StartVersion) &&
-                        fileInformation.Version.CompareTo(p.StartVersion) >= 0);
-                pretreatmenters = pretreatmenters.Where(p => string.IsNullOrEmpty((p.EndVersion)) || (fileInformation.Version.CompareTo(p.EndVersion) <= 0));
+                        FileInformation.CompareVersion(fileInformation.Version, p.StartVersion) >= 0);
+                pretreatmenters = pretreatmenters.Where(p => string.IsNullOrEmpty((p.EndVersion)) || (FileInformation.CompareVersion(fileInformation.Version, p.EndVersion) <= 0));
                 if (pretreatmenters.Any())
                 {
                     result.AddRange(pretreatmenters);
