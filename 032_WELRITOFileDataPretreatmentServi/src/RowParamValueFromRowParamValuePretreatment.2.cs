@@ -21,7 +21,7 @@ namespace WELRITO.FileDataPretreatmentService
         public override void Pretreatment(FileData fileData)
         {
             // Returns only when both table lists are null or empty. Either list may still be null
-            // past this point, and the lookups below use both.
+            // past this point; the lookups below skip a null list.
             if (fileData == null || (fileData.Tables == null || !fileData.Tables.Any()) && (fileData.Table2Ds == null || !fileData.Table2Ds.Any()))
             {
                 return;
@@ -53,8 +53,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            TableData table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            TableData2D table2D = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData2D table2D = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())
             {
                 var paramAliasRow = table.Rows.FirstOrDefault();
