@@ -59,8 +59,8 @@ namespace WELRITO.FileDataPretreatmentService
             if (destParamAliass == null || !destParamAliass.Any() || string.IsNullOrEmpty(tableAlias))
                 return;
 
-            var table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            var table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            var table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            var table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())//行模式
             {
                 // Both params are looked up in the first row only; their positions are then
