@@ -17,8 +17,8 @@ namespace WELRITO.FileDataPretreatmentService
         public string HeadMatchRegex { get; set; }
         public override void Pretreatment(FileData fileData)
         {
-            // Passes when only one table list is non-empty; the other list may be null at the
-            // lookups below.
+            // Passes when only one table list is non-empty; the other list may be null and is
+            // skipped by the lookups below.
             if (fileData == null || (fileData.Tables == null || !fileData.Tables.Any()) && (fileData.Table2Ds == null || !fileData.Table2Ds.Any()))
             {
                 return;
@@ -46,8 +46,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            TableData table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            TableData2D table2D = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData2D table2D = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())
             {
                 List<ParamData> paramAliasRow = table.Rows.FirstOrDefault();
@@ -104,11 +104,10 @@ namespace WELRITO.FileDataPretreatmentService
             {
                 return;
             }
-            // Only the match's length is used, not where it starts. With pattern "^\d+-" on
-            // "12-abc" the first 3 characters go, leaving "abc". A match found later in the text
-            // would still cut that many characters from the front. A failed match has length 0, so
-            // the value stays unchanged.
-            param.DisplayValue = param.DisplayValue.Substring(text.Value.Length);
+            // The matched text is removed where it stands. With pattern "^\d+-" on "12-abc" the
+            // first 3 characters go, leaving "abc". A failed match has length 0, so the value stays
+            // unchanged.
+            param.DisplayValue = param.DisplayValue.Remove(text.Index, text.Length);
         }
     }
 }
