@@ -41,8 +41,8 @@ namespace WELRITO.FileDataPretreatmentService
             if (paramAliass == null || !paramAliass.Any() || string.IsNullOrEmpty(tableAlias))
                 return;
 
-            var table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            var table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            var table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            var table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())//行模式
             {
                 // The param is located in the first row only; its position is then used for every
@@ -91,10 +91,9 @@ namespace WELRITO.FileDataPretreatmentService
             var match = regex.Match(param.DisplayValue);
             if (match == null)
                 return;
-            // Drops as many leading characters as the match is long, e.g. a 7-character match on
-            // "[A01_E]数据库完结报告" leaves "数据库完结报告". With no match Value is empty and nothing is
-            // removed.
-            param.DisplayValue = param.DisplayValue.Substring(match.Value.Length);
+            // Removes the matched text, e.g. a 7-character match on
+            // "[A01_E]数据库完结报告" leaves "数据库完结报告". With no match nothing is removed.
+            param.DisplayValue = param.DisplayValue.Remove(match.Index, match.Length);
         }
     }
 }
