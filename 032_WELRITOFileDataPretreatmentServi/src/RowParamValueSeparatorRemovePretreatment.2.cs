@@ -17,8 +17,8 @@ namespace WELRITO.FileDataPretreatmentService
         public string Separator { get; set; }
         public override void Pretreatment(FileData fileData)
         {
-            // This passes when only one of the two table lists is filled. The other list may be
-            // null when the lookups below read it.
+            // This passes when only one of the two table lists is filled. The lookups below allow
+            // the other list to be null.
             if (fileData == null || (fileData.Tables == null || !fileData.Tables.Any()) && (fileData.Table2Ds == null || !fileData.Table2Ds.Any()))
             {
                 return;
@@ -47,8 +47,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            TableData table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            TableData2D table2D = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData2D table2D = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())
             {
                 List<ParamData> paramAliasRow = table.Rows.FirstOrDefault();
