@@ -39,8 +39,8 @@ namespace WELRITO.FileDataPretreatmentService
             if (paramAliass == null || !paramAliass.Any() || string.IsNullOrEmpty(tableAlias))
                 return;
 
-            var table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            var table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            var table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            var table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())//行模式
             {
                 // The param is located in the first row only and its position is reused for all
