@@ -44,8 +44,8 @@ namespace WELRITO.FileDataPretreatmentService
 
             // A plain table with rows takes precedence. The 2D table is used only when that plain
             // table is missing or empty.
-            var table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            var table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            var table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            var table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())
             {
                 // The column position comes from the first row. The same position is used for
@@ -77,7 +77,7 @@ namespace WELRITO.FileDataPretreatmentService
                 // The column position is taken from the first inner table that has rows and
                 // applied to every inner table.
                 table = table2d.Tables.FirstOrDefault(p => p.Rows.Any());
-                var param = table.Rows.FirstOrDefault().FirstOrDefault(p => aliass.Contains(p.Alias));
+                var param = table?.Rows.FirstOrDefault().FirstOrDefault(p => aliass.Contains(p.Alias));
                 if (param == null)
                 {
                     return;
@@ -117,7 +117,7 @@ namespace WELRITO.FileDataPretreatmentService
 
             // The match is unanchored, so "5" matches "15" unless the pattern uses ^ and $.
             var regex = new Regex(MatchRegex);
-            if (regex.IsMatch(param.DisplayValue))
+            if (regex.IsMatch(param.DisplayValue ?? string.Empty))
             {
                 return true;
             }
