@@ -38,8 +38,8 @@ namespace WELRITO.FileDataPretreatmentService
             // Only the first table carrying the configured alias is renamed; after that it no
             // longer carries the alias unless the new name equals it, so a second run finds
             // nothing.
-            var table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            var table2d = fileData.Table2Ds.FirstOrDefault(p=> tableAlias == p.Alias);
+            var table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            var table2d = fileData.Table2Ds?.FirstOrDefault(p=> tableAlias == p.Alias);
             if (table != null && table.Rows.Any())//行模式
             {
                 var param = table.Params.FirstOrDefault(p=>paramAliass.Contains(p.Alias));
