@@ -89,7 +89,7 @@ namespace WELRITO.FileDataConvertService
 
             List<string> increaseValues = null;
 
-            if (ValueAddType.Increase == this.AddType)
+            if (ValueAddType.Increase == this.AddType && toFillValue != null)
             {
                 // Increase with a null start value gets no list and returns early, so nothing is
                 // written.
