@@ -101,6 +101,11 @@ namespace WELRITO.FileDataConvertService
                 return values;
             }
 
+            if (startValue == null)
+            {
+                return null;
+            }
+
             string valueHead = GetTextValueHead(startValue);
             // Without trailing digits, the head is the whole string and the number starts at 0.
             // For example, "X" with 3 gives "X", "X1", "X2".
