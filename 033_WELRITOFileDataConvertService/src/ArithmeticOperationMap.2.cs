@@ -102,7 +102,7 @@ namespace WELRITO.FileDataConvertService
                 {
                     // A zero divisor returns the default instead of throwing. The result below
                     // truncates toward zero, for example 7 / 2 gives "3".
-                    if (rightValue == 0 || leftValue % rightValue == 0)
+                    if (rightValue == 0)
                     {
                         return (this.DefaultValue);
                     }
