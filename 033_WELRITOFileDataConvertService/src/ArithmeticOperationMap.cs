@@ -72,7 +72,7 @@ namespace WELRITO.FileDataConvertService
                 }
                 else if (OperationType.Division == OperationType)
                 {
-                    if (param % operationValue == 0)
+                    if (operationValue == 0)
                     {
                         return DefaultValue;
                     }
