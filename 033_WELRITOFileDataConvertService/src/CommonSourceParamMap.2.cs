@@ -254,17 +254,17 @@ namespace WELRITO.FileDataConvertService
                 return;
             }
 
+            int defaultIndex = DefaultSourceIndex.GetValueOrDefault();
             if ((!DefaultSourceIndex.HasValue) ||
                               (DefaultSourceIndex.HasValue && DefaultSourceIndex.Value < 0) ||
                               (DefaultSourceIndex.HasValue && DefaultSourceIndex.Value >= sourceTable.Rows.Count))
             {
-                // This writes back into the configured property, so an out-of-range index is
-                // replaced by 0 for the rest of this instance's life, and later tables see 0
-                // instead of the configured value.
-                DefaultSourceIndex = 0;
+                // An out-of-range index is replaced by 0 for this table only; the configured
+                // value is kept for later tables.
+                defaultIndex = 0;
             }  
 
-            destParam.Value = sourceTable.Rows[DefaultSourceIndex.Value][sourceParamIndex].DisplayValue;
+            destParam.Value = sourceTable.Rows[defaultIndex][sourceParamIndex].DisplayValue;
         }
 
         /// <summary>
@@ -277,23 +277,24 @@ namespace WELRITO.FileDataConvertService
                 return;
             }
 
+            int defaultIndex = DefaultSourceIndex.GetValueOrDefault();
             if ((!DefaultSourceIndex.HasValue) ||
                               (DefaultSourceIndex.HasValue && DefaultSourceIndex.Value < 0) ||
                               (DefaultSourceIndex.HasValue && DefaultSourceIndex.Value >= sourceTable2D.Tables.Count))
             {
-                // As in the one-dimensional case, the reset to 0 persists on the instance. Here
+                // As in the one-dimensional case, the reset to 0 applies to this table only. Here
                 // the bound is the number of sub-tables, not rows.
-                DefaultSourceIndex = 0;
+                defaultIndex = 0;
             } 
 
             if (sourceParamIndex < 0)
             {
                 // 还是取二维表的alias
-                destParam.Value = sourceTable2D.Tables[DefaultSourceIndex.Value].Alias;
+                destParam.Value = sourceTable2D.Tables[defaultIndex].Alias;
                 return;
             }
 
-            destParam.Value = sourceTable2D.Tables[DefaultSourceIndex.Value].Params[sourceParamIndex].DisplayValue;
+            destParam.Value = sourceTable2D.Tables[defaultIndex].Params[sourceParamIndex].DisplayValue;
         }
 
         #endregion
