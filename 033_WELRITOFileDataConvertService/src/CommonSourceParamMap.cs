@@ -260,15 +260,16 @@ namespace WELRITO.FileDataConvertService
                 return;
             }
 
-            // An unset or out-of-range index is written back as 0 and stays 0 for later files. For
-            // example, DefaultSourceIndex 5 on a 3-row table becomes 0, and a later 6-row table
-            // then also reads row 0.
-            if (!DefaultSourceIndex.HasValue || DefaultSourceIndex.Value < 0 || DefaultSourceIndex.Value >= sourceTable.Rows.Count)
+            // An unset or out-of-range index is read as 0 for this table only. For example,
+            // DefaultSourceIndex 5 on a 3-row table reads row 0, and a later 6-row table
+            // still reads row 5.
+            var defaultSourceIndex = DefaultSourceIndex.HasValue ? DefaultSourceIndex.Value : 0;
+            if (defaultSourceIndex < 0 || defaultSourceIndex >= sourceTable.Rows.Count)
             {
-                DefaultSourceIndex = 0;
+                defaultSourceIndex = 0;
             }
 
-            destParam.Value = sourceTable.Rows[DefaultSourceIndex.Value][sourceParamIndex].DisplayValue;
+            destParam.Value = sourceTable.Rows[defaultSourceIndex][sourceParamIndex].DisplayValue;
         }
 
         /// <summary>
@@ -284,22 +285,23 @@ namespace WELRITO.FileDataConvertService
                 return;
             }
 
-            // Here the range is the number of tables, not rows. The reset to 0 is stored on the
-            // property in the same way.
-            if (!DefaultSourceIndex.HasValue || DefaultSourceIndex.Value < 0 || DefaultSourceIndex.Value >= sourceTable2D.Tables.Count)
+            // Here the range is the number of tables, not rows. The fallback to 0 applies to
+            // this call only in the same way.
+            var defaultSourceIndex = DefaultSourceIndex.HasValue ? DefaultSourceIndex.Value : 0;
+            if (defaultSourceIndex < 0 || defaultSourceIndex >= sourceTable2D.Tables.Count)
             {
-                DefaultSourceIndex = 0;
+                defaultSourceIndex = 0;
             }
 
             // -1 means no source alias is configured or found, so the table alias itself is the
             // value.
             if (sourceParamIndex < 0)
             {
-                destParam.Value = sourceTable2D.Tables[DefaultSourceIndex.Value].Alias;
+                destParam.Value = sourceTable2D.Tables[defaultSourceIndex].Alias;
             }
             else
             {
-                destParam.Value = sourceTable2D.Tables[DefaultSourceIndex.Value].Params[sourceParamIndex].DisplayValue;
+                destParam.Value = sourceTable2D.Tables[defaultSourceIndex].Params[sourceParamIndex].DisplayValue;
             }
         }
 
