@@ -142,9 +142,10 @@ namespace WELRITO.FileDataConvertService
                 destTableInfo.TableData.Clear();
             }
             // Column headers come from the row items in their configured order, so a header
-            // entry's position matches its item. Headers are only appended, and a reused table
-            // keeps its earlier headers.
-            foreach (RowParamMapBase item in RowParamItems)
+            // entry's position matches its item. Headers are rebuilt on every call, so a reused
+            // table does not keep its earlier headers.
+            destTableInfo.TableColumnHeader.ParamsData.Clear();
+            foreach (RowParamMapBase item in RowParamItems ?? new List<RowParamMapBase>())
             {
                 ParamInformation paramInfo = new ParamInformation();
                 if (fileData.LanguageType == LanguageType.Chinese)
