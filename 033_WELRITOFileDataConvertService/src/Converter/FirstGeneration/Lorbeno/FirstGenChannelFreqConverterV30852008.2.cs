@@ -181,6 +181,11 @@ namespace WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno
                     break;
                 }
             }
+            if (off_int == -1)
+            {
+                off_int = 0;
+                this.GetOffset(off_int, ref offsetVal);
+            }
 
             ParamInformation offset = GetParamInformation(group, namelist, namelistV35, 5);
             ParamInformation carr = GetParamInformation(group, namelist, namelistV35, 3);
