@@ -254,7 +254,7 @@ namespace WELRITO.FileDataConvertService
                     }
                 }
             }
-            else if (sourceTable.Rows != null && sourceTable.Rows.Any())//采用行数据的第一行的别名,否则取空
+            else if (sourceTable.Rows != null && sourceTable.Rows.Any() && sourceTable.Rows.FirstOrDefault() != null)//采用行数据的第一行的别名,否则取空
             {
                 foreach (ParamData rowParam in sourceTable.Rows.FirstOrDefault())
                 {
