@@ -225,10 +225,10 @@ namespace WELRITO.FileDataConvertService
                 {
                     // Newest start version first, so the first entry not above the file version is
                     // the latest one that applies.
-                    configList.Sort((m,n)=> n.FileInformation.StartVersion.CompareTo(m.FileInformation.StartVersion));
+                    configList.Sort((m,n)=> FileInformation.CompareVersion(n.FileInformation.StartVersion, m.FileInformation.StartVersion));
 
                     // 取数据处于哪个版本起始版本范围内
-                    var maperconfig = configList.FirstOrDefault(p => fileInformation.Version.CompareTo(p.FileInformation.StartVersion) >= 0);
+                    var maperconfig = configList.FirstOrDefault(p => FileInformation.CompareVersion(fileInformation.Version, p.FileInformation.StartVersion) >= 0);
                     if (maperconfig != null)
                     {
                         fileDataMapConfigs.Add(maperconfig);
