@@ -81,6 +81,11 @@ namespace WELRITO.FileDataConvertService
             {
                 return false;
             }
+
+            if (!destPrivateCallTable.TableData.Any())
+            {
+                return true;
+            }
             
             ParamInformation callTypeDestParam = null; 
             ParamInformation callIdDestParam = null;
@@ -88,8 +93,8 @@ namespace WELRITO.FileDataConvertService
 
             if (fileData.LanguageType == LanguageType.Chinese)
             {
-                // The first row supplies the column positions for all rows. An empty table gives
-                // null here and throws.
+                // The first row supplies the column positions for all rows. An empty table has
+                // already returned above.
                 callTypeDestParam = destPrivateCallTable.TableData.FirstOrDefault().ParamsData.FirstOrDefault(p => p.Name == _destPrivateCallTypeCn);
                 callIdDestParam = destPrivateCallTable.TableData.FirstOrDefault().ParamsData.FirstOrDefault(p => p.Name == _destPrivateCallIdCn);
                 numberDestParam = destPrivateCallTable.TableData.FirstOrDefault().ParamsData.FirstOrDefault(p => p.Name == _destPhoneNumberCn);
