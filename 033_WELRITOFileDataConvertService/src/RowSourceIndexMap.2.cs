@@ -90,9 +90,10 @@ namespace WELRITO.FileDataConvertService
 
                 //获取来源备用数据表
                 var sourceTable = GetSourceTable(fileData);
-                // This checks the rows of tableData, not of the looked-up source table, so an
-                // empty source table still reaches GetSourceParamIndex.
+                // This checks the rows of both tableData and the looked-up source table, so an
+                // empty source table falls back to defaults.
                 if (sourceTable == null ||                  //来源表检验
+                !sourceTable.Rows.Any() ||
                 !tableData.Rows.Any())                      //数据检验）
                 {
                     //没有就设置为默认值
