@@ -72,9 +72,9 @@ namespace WELRITO.FileDataConvertService
             if (this.TableType == TableDataType.OneDimensional)
             {
                 TableData sourceTable = this.GetSourceTable(fileData);
-                // This test reads the rows of tableData, not of sourceTable. A missing source
-                // table or an empty tableData fills every destination row with the default.
-                if (sourceTable == null || !tableData.Rows.Any())
+                // This test reads the rows of both sourceTable and tableData. A missing or empty
+                // source table or an empty tableData fills every destination row with the default.
+                if (sourceTable == null || !sourceTable.Rows.Any() || !tableData.Rows.Any())
                 {
                     //填充目的表格所有行的默认值
                     this.SetAllRowDefaultValue(destTableInfo, destParamIndex, fileData.LanguageType);
