@@ -100,7 +100,10 @@ namespace WELRITO.Controls
         public void Close(bool b = true)
         {
             if (CurrentPopupWindow != null)
+            {
+                CurrentPopupWindow.DialogResult = b;
                 CurrentPopupWindow.Close();
+            }
         }        
         
         /// <summary>
