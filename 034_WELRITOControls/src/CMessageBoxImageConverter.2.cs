@@ -37,7 +37,7 @@ namespace WELRITO.Controls
                     image = new BitmapImage(new Uri("pack://application:,,,/WELRITO.Controls;component/Images/ticon_warn.png", UriKind.Absolute));
                     break;
                 case CMessageBoxImage.None:
-                    image = new BitmapImage(new Uri("", UriKind.Relative));
+                    image = null;
                     break;
             }
             return image;
