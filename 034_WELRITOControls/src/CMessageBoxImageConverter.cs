@@ -34,7 +34,7 @@ namespace WELRITO.Controls
                     imageSource = new BitmapImage(new Uri("pack://application:,,,/G2CPS.Controls;component/Images/ticon_warn.png", UriKind.Absolute));
                     break;
                 case CMessageBoxImage.None:
-                    imageSource = new BitmapImage(new Uri("", UriKind.Relative));
+                    imageSource = null;
                     break;
             }
             return imageSource;
