@@ -189,6 +189,18 @@ namespace WELRITO.Controls
         public CommonEditComboBox()
         {
             this.Unloaded += new RoutedEventHandler(CommonEditComboBox_Unloaded);
+            this.Loaded += new RoutedEventHandler(CommonEditComboBox_Loaded);
+        }
+
+        private void CommonEditComboBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (editBox != null && _delayTimer == null)
+            {
+                _delayTimer = new System.Timers.Timer(this._delayTime);
+                _delayTimer.Elapsed += new ElapsedEventHandler(DelayTimer_Elapsed);
+                editBox.TextChanged += new TextChangedEventHandler(EditBox_TextChanged);
+                editBox.Loaded += new RoutedEventHandler(EditBox_Loaded);
+            }
         }
 
         public override void OnApplyTemplate()
@@ -205,13 +217,13 @@ namespace WELRITO.Controls
             {
                 editBox.Loaded += new RoutedEventHandler(EditBox_Loaded);
                 editBox.TextChanged += new TextChangedEventHandler(EditBox_TextChanged);
-                // Seeding the box raises TextChanged, which starts the delayed check on the
-                // initial PreText.
-                editBox.Text = PreText;
                 // The interval is read once here, so setting DelayTime after the template is
                 // applied leaves this timer's interval unchanged.
                 _delayTimer = new System.Timers.Timer(this._delayTime);
                 _delayTimer.Elapsed += new ElapsedEventHandler(DelayTimer_Elapsed);
+                // Seeding the box raises TextChanged, which starts the delayed check on the
+                // initial PreText.
+                editBox.Text = PreText;
             }
 
         }
@@ -226,8 +238,11 @@ namespace WELRITO.Controls
                 _delayTimer = null;
             }
 
-            editBox.TextChanged -= new TextChangedEventHandler(EditBox_TextChanged);
-            editBox.Loaded -= new RoutedEventHandler(EditBox_Loaded);
+            if (editBox != null)
+            {
+                editBox.TextChanged -= new TextChangedEventHandler(EditBox_TextChanged);
+                editBox.Loaded -= new RoutedEventHandler(EditBox_Loaded);
+            }
         }
 
         private void EditBox_Loaded(object sender, RoutedEventArgs e)
@@ -246,6 +261,8 @@ namespace WELRITO.Controls
         protected override void OnLostKeyboardFocus(System.Windows.Input.KeyboardFocusChangedEventArgs e)
         {
             base.OnLostKeyboardFocus(e);
+            if (editBox != null)
+                TextChangedHandle();
             // Text that failed validation is not committed, so PreText keeps the last valid value.
             if (!IsCorrect)//验证没通过，丢失焦点时不更新文本
                 return;
