@@ -100,7 +100,7 @@ namespace WELRITO.Controls
                 DependencyProperty.Register(
                     "DeleteTabItemCommand"
                     , typeof(ICommand)
-                    , typeof(DGCTabControl));
+                    , typeof(DGCTabItem));
 
         public object DeleteTabItemCommandParameter
         {
@@ -113,7 +113,7 @@ namespace WELRITO.Controls
                 DependencyProperty.Register(
                     "DeleteTabItemCommandParameter"
                     , typeof(object)
-                    , typeof(DGCTabControl));
+                    , typeof(DGCTabItem));
         #endregion
         #region overrides
 
