@@ -391,10 +391,10 @@ namespace WELRITO.Controls
             else
             {
                 // Otherwise the window is centred on the current page; with 10 shown and page 15
-                // it lists 9 to 20.
+                // it lists 10 to 19.
                 if (showCount % 2 == 0)
                 {
-                    for (i = CurrentPage - halfCount - 1; i <= CurrentPage + halfCount; i++)
+                    for (i = CurrentPage - halfCount; i <= CurrentPage + halfCount - 1; i++)
                     {
                         srcList.Add(new PagerData(i, this));
                     }
