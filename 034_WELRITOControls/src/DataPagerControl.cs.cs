@@ -341,7 +341,7 @@ namespace WELRITO.Controls
             {
                 if (showCount % 2 == 0)//显示偶数个时
                 {
-                    for (int itemIndex = CurrentPage - halfCount - 1; itemIndex <= CurrentPage + halfCount; itemIndex++)
+                    for (int itemIndex = CurrentPage - halfCount + 1; itemIndex <= CurrentPage + halfCount; itemIndex++)
                     {
                         result.Add(new PagerData(itemIndex, this));
                     }
