@@ -54,7 +54,7 @@ namespace WELRITO.Controls
             get
             {
                 string str = (string)GetValue(DateTimeStrProperty);
-                return GetStringLen(str, 2);
+                return str;
             }
             set { SetValue(DateTimeStrProperty, value); }
         }
@@ -252,6 +252,7 @@ namespace WELRITO.Controls
             if (datetimerUc == null || string.IsNullOrEmpty(e.OldValue.ToString()) || string.IsNullOrEmpty(e.NewValue.ToString())) return;
             int oldMon = Convert.ToInt32(e.OldValue), newMon = Convert.ToInt32(e.NewValue);
             datetimerUc.MonthChanged(oldMon, newMon);
+            datetimerUc.DateTimerChanged();
         }
         /// <summary>
         /// Day/Hour/Minute/Second 改变
