@@ -55,7 +55,7 @@ namespace WELRITO.Controls
             {
                 var str = (string)GetValue(DateTimeStrProperty);
 
-                return GetStringLen(str, 2);
+                return str;
             }
             set
             {
@@ -325,6 +325,7 @@ namespace WELRITO.Controls
                 int oldValue = Convert.ToInt32(e.OldValue);
                 int newValue = Convert.ToInt32(e.NewValue);
                 thisControl.MonthChanged(oldValue, newValue);
+                thisControl.DateTimerChanged();
             }
         }
 
