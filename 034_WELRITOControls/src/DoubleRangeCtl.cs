@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -91,7 +92,7 @@ namespace WELRITO.Controls
         private bool CheckRangeValue(System.Collections.Generic.List<MathRange<double>> mathRanges, string text)
         {
             double value;
-            var tryParseResult = Double.TryParse(this.Text, out value);
+            var tryParseResult = Double.TryParse(this.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 
             if (!tryParseResult)
                 return false;
@@ -157,7 +158,7 @@ namespace WELRITO.Controls
             }
             // Works in millionths. With Min 0.5, Step 0.25 and value 1.0: (1000000 - 500000) %
             // 250000 = 0, so it is accepted. A value of 1.1 leaves 100000 and is rejected.
-            var data = (value * 1000000 - Math.Round(mathRange.Min, 6) * 1000000) % (Math.Round(mathRange.Step, 6) * 1000000);
+            var data = (Math.Round(value * 1000000) - Math.Round(Math.Round(mathRange.Min, 6) * 1000000)) % Math.Round(Math.Round(mathRange.Step, 6) * 1000000);
             if (data == 0)
                 return true;
             else
