@@ -54,6 +54,12 @@ namespace WELRITO.DataValidationService
                linkBlocks.Add(BlockDataFactory.Instance.FindBlockData(x.BlockId, template));
 
            });
+           if (linkBlocks.Any(x => x == null))
+           {
+               string msg = string.Format("TableDependencyItem {0} linkSources block is not found!", tableDependencyItem.BlockId);
+               LogBuilder.Logger.Error("AppliedImportData Error:" + msg);
+               return false;
+           }
 
            // All linked blocks must share one block type, so two sources of different types reject
            // the item.
