@@ -68,6 +68,7 @@ namespace WELRITO.DataValidationService
 
                     // These params are cleared here so that only errors found in this pass remain
                     // on them.
+                    callTypeParam.ValidationResult.RemoveValidationError(DataValidationResultType.NotFindSourceData);
                     callIdParam.ValidationResult.RemoveValidationError(DataValidationResultType.NotFindSourceData);
                     phoneNumParam.ValidationResult.RemoveValidationError(DataValidationResultType.NotFindSourceData);
                     groupAliasParam.ValidationResult.RemoveValidationError(DataValidationResultType.NotFindSourceData);
