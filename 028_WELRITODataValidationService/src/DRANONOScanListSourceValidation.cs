@@ -45,14 +45,17 @@ namespace WELRITO.DataValidationService
                     if (scanListAliaseParamInformation != null &&
                         backGroundGroupAliaseValues.Contains(scanListAliaseParamInformation.Value))
                     {
-                        // This class never removes the flag, so the check keeps repeated runs from
-                        // adding it twice to one entry.
+                        // The check keeps repeated runs from adding the flag twice to one entry.
                         if (!paramGroupInformation.ValidationItems.Exists(p => DataValidationResultType.NotFindSourceData == p.Result))
                         {
                             var validationItem = new ValidationItem();
                             validationItem.Result = DataValidationResultType.NotFindSourceData;
                             paramGroupInformation.ValidationItems.Add(validationItem);
                         }
+                    }
+                    else
+                    {
+                        paramGroupInformation.ValidationItems.RemoveAll(p => DataValidationResultType.NotFindSourceData == p.Result);
                     }
                 }
             }
