@@ -52,6 +52,10 @@ namespace WELRITO.DataValidationService
                             paramGroupInformation.ValidationItems.Add(validationItem);
                         }
                     }
+                    else
+                    {
+                        paramGroupInformation.ValidationItems.RemoveAll(p => DataValidationResultType.NotFindSourceData == p.Result);
+                    }
                 }
             }
         }
