@@ -70,7 +70,8 @@ namespace WELRITO.DataValidationService
             }
 
             // 针对数据项组合去验证
-            var item = SerializeRowAddHandleConfig.Instance.Config.CustomAddItems.FirstOrDefault(
+            var config = SerializeRowAddHandleConfig.Instance.Config;
+            var item = config == null || config.CustomAddItems == null ? null : config.CustomAddItems.FirstOrDefault(
                    i => i.BlockId == tableInfo.BlockId);
             if (item != null && item.UniqueGroups != null && item.UniqueGroups.Any())
             {
