@@ -164,6 +164,10 @@ namespace WELRITO.DataValidationService
                     return;
                 }
             }
+            if (targetRow.ValidationItems.Exists(p => p.Result == DataValidationResultType.NONEXISTENT))
+            {
+                targetRow.ValidationItems.Remove(targetRow.ValidationItems.FirstOrDefault(p => p.Result == DataValidationResultType.NONEXISTENT));
+            }
         }
     }
 }
