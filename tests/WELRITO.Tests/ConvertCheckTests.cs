@@ -178,6 +178,44 @@ namespace WELRITO.Tests
             Assert.Empty(good.ValidationResult.ValidationErrors);
             Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
         }
+
+        /// <summary>
+        /// A float parameter's value is read in the fixed number culture its bounds are read in
+        /// (NumberExtension.Culture), whatever the machine's culture: under de-DE, where "." groups
+        /// thousands, 200000.0 is still in range (-262140..262140) and 300000.0 still out of it.
+        /// </summary>
+        [Fact]
+        public void Validation_ReadsAFloatValueInTheFixedCultureOnAnyMachine()
+        {
+            const int PowerParamId = 1003;
+            var basic = new DBBlock { Id = BasicBlockId, BlockType = 0 };
+            basic.Params.Add(MakeParam(PowerParamId, "Power", DataUnitType.Float, "0"));
+            var template = new TemplateBase { Name = "Floats" };
+            template.ParamStores.Add(MakeStore(201, basic, out _));
+            var good = new ParamInformation { Id = PowerParamId, Value = "200000.0" };
+            var bad = new ParamInformation { Id = PowerParamId, Value = "300000.0" };
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(good);
+            group.ParamsData.Add(bad);
+            var page = new ParamPageInformation();
+            page.GroupData.Add(group);
+            var data = new FileBusinessData();
+            data.ParamPagesData.Add(page);
+
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                DataValidationServer.Instance.ValidationData(data, template);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Empty(good.ValidationResult.ValidationErrors);
+            Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
+        }
         /// <summary>
         /// The import's data check (037) with the test's rules file (static constructor): the
         /// conventional parameter rule (1001) takes parameter 1001 (here the template's Volume) as
