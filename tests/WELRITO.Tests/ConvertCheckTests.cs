@@ -216,6 +216,45 @@ namespace WELRITO.Tests
             Assert.Empty(good.ValidationResult.ValidationErrors);
             Assert.Contains(DataValidationResultType.OutRange, bad.ValidationResult.ValidationErrors);
         }
+
+        /// <summary>
+        /// The trunking home channels (2115, 2116) are offered the channels of the fixed control
+        /// channel list (block 555, channel number 333); a channel listed twice is offered once,
+        /// and each home channel is not offered the other's channel.
+        /// </summary>
+        [Fact]
+        public void Validation_OffersAChannelListedTwiceOnceToTheHomeChannels()
+        {
+            var basic = new DBBlock { Id = BasicBlockId, BlockType = 0 };
+            basic.Params.Add(MakeParam(2115, "Home Channel 1", DataUnitType.Short, "0"));
+            basic.Params.Add(MakeParam(2116, "Home Channel 2", DataUnitType.Short, "0"));
+            var template = new TemplateBase { Name = "Trunking" };
+            template.ParamStores.Add(MakeStore(201, basic, out _));
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(new ParamInformation { Id = 2115, Value = "5" });
+            group.ParamsData.Add(new ParamInformation { Id = 2116, Value = "6" });
+            var page = new ParamPageInformation();
+            page.GroupData.Add(group);
+            var list = new TableInformation { BlockId = 555, Name = "Fixed TSCC List" };
+            foreach (var channel in new[] { "5", "5", "6" })
+            {
+                var row = new ParamGroupInformation();
+                row.ParamsData.Add(new ParamInformation { Id = 333, Value = channel });
+                list.TableData.Add(row);
+            }
+            var data = new FileBusinessData();
+            data.ParamPagesData.Add(page);
+            data.TablesData.Add(list);
+
+            DataValidationServer.Instance.ValidationData(data, template);
+
+            var channel1 = template.GetParamBase(2115, false).CollectionRange.Values.Values;
+            var channel2 = template.GetParamBase(2116, false).CollectionRange.Values.Values;
+            Assert.Equal(1, channel1.Count(x => x == "5"));
+            Assert.DoesNotContain("6", channel1);
+            Assert.Equal(1, channel2.Count(x => x == "6"));
+            Assert.DoesNotContain("5", channel2);
+        }
         /// <summary>
         /// The import's data check (037) with the test's rules file (static constructor): the
         /// conventional parameter rule (1001) takes parameter 1001 (here the template's Volume) as
