@@ -97,6 +97,33 @@ namespace WELRITO.Tests
             }
         }
 
+        public class XValueSet
+        {
+            public int Count { get; set; }
+            public List<string> Names { get; set; }
+
+            [XmlArrayItem("Tag")]
+            public List<string> Tags { get; set; }
+        }
+
+        [Fact]
+        public void LinkConfigReadsValuesWrittenAsElementText()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(file, "<XValueSet><Count>3</Count><Names><Name>a</Name><Name>b</Name></Names><Tag>x</Tag></XValueSet>");
+            try
+            {
+                var set = XmlParseHelper.Instance.ParseXml<XValueSet>(file, new List<string> { "WELRITO.Tests" });
+                Assert.Equal(3, set.Count);
+                Assert.Equal(new[] { "a", "b" }, set.Names);
+                Assert.Equal(new[] { "x" }, set.Tags);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void SecureCheckSumSumsLittleEndianWords()
         {
