@@ -172,6 +172,15 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void ContainConditionHoldsForAValueInAnyOfItsRanges()
+        {
+            Assert.True(CompareHelper.CompareValue("2", "1-3|7-9", CompareType.Contain));
+            Assert.True(CompareHelper.CompareValue("8", "1-3|7-9", CompareType.Contain));
+            Assert.True(CompareHelper.CompareValue("5", "1-3|5", CompareType.Contain));
+            Assert.False(CompareHelper.CompareValue("4", "1-3|5", CompareType.Contain));
+        }
+
+        [Fact]
         public void ApplyParamBaseChanges_AppliesTheDatabaseLinkRelation()
         {
             RunIsolated(ApplyParamBaseChanges);
