@@ -9,11 +9,13 @@ namespace WELRITO.FileDataDefine
     public abstract class InstanceBase<T>
     {
         static T _instance;
+        static readonly object _sync = new object();
 
         public static T Instance
         {
             get
             {
+                lock (_sync)
                 if (null == _instance)
                 {
                     try
