@@ -120,8 +120,10 @@ namespace WELRITO.FileDataConvertService
 
             // The header must be complete before any row is cloned from it. Each row in TableData
             // is a deep clone, so its params line up with the header positions that
-            // GetDestParamIndex uses.
-            foreach (var param in RowParamItems)
+            // GetDestParamIndex uses. It is rebuilt on every call, so a reused table does not keep
+            // its earlier headers.
+            destTableInfo.TableColumnHeader.ParamsData.Clear();
+            foreach (var param in RowParamItems ?? new List<RowParamMapBase>())
             {
                 ParamInformation pi = new ParamInformation();
                 if (LanguageType.Chinese == fileData.LanguageType)
@@ -190,7 +192,7 @@ namespace WELRITO.FileDataConvertService
                 }
             }
 
-            foreach (var rp in RowParamItems)
+            foreach (var rp in RowParamItems ?? new List<RowParamMapBase>())
             {
                 rp.MapRowParamData(fileData, filterTable, destTableInfo);
             }
