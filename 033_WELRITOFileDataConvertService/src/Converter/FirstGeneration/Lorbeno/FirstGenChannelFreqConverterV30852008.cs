@@ -197,13 +197,17 @@ namespace WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno
                     break;
                 }
             }
+            if (infromat == -1)
+            {
+                infromat = 0;
+                GetOffset(infromat, ref offsetram);
+            }
 
             var offsetParam = GetParamInformation(group, namelist, namelistV35, 5);
             var chlParam = GetParamInformation(group, namelist, namelistV35, 3);
             var freqbandParam = GetParamInformation(group, namelist, namelistV35, 4);
 
-            // If no code fits, infromat stays -1 while offsetram keeps 0.0125 from the last
-            // GetOffset call.
+            // If no code fits, code 0 is used, so the frequency is rounded to the nearest step.
             int channel = (int)System.Math.Round((initValueFreq2 - fceiling_fld * 100 - offsetram) / 0.0250);
             // Example: 400 + 601 * 0.025 - 0.00625 = 415.01875.
             paramFreq.Value = (fceiling_fld * 100 + (channel * 0.0250) + offsetram).ToString();
