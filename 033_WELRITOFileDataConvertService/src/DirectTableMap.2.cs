@@ -217,9 +217,8 @@ namespace WELRITO.FileDataConvertService
                     }
                 }
             }
-            else if (sourceTable.Rows != null && sourceTable.Rows.Any())
+            else if (sourceTable.Rows != null && sourceTable.Rows.Any() && sourceTable.Rows.FirstOrDefault() != null)
             {
-                // Throws if the first row is null, since only the row count is checked.
                 foreach (ParamData rowParam in sourceTable.Rows.FirstOrDefault())
                 {
                     ParamInformation destParam = new ParamInformation();
