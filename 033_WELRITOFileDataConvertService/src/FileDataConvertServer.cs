@@ -82,10 +82,10 @@ namespace WELRITO.FileDataConvertService
             {
                 var filteredConverter = filterCollections.Where(p => p.DataType == dataType 
                                                                      && fileInformation.IsMatchedVersion(p.StartVersion)
-                                                                     && !(fileInformation.Version.CompareTo(p.StartVersion) < 0));
+                                                                     && !(FileInformation.CompareVersion(fileInformation.Version, p.StartVersion) < 0));
 
                 filteredConverter = filteredConverter.Where(p =>string.IsNullOrEmpty(p.EndVersion) ||
-                    !(fileInformation.Version.CompareTo(p.EndVersion) > 0));
+                    !(FileInformation.CompareVersion(fileInformation.Version, p.EndVersion) > 0));
 
 
                 // A converter matching several of the file's data types is added once per type and
