@@ -140,6 +140,62 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
+        /// The old-file maps (033) on plain values: a whole division gives its quotient, and a
+        /// counted-up column without a start value is left as it is rather than ending the table.
+        /// </summary>
+        [Fact]
+        public void OldFileMaps_DivideWholeAndCountWithoutAStartValue()
+        {
+            var division = new WELRITO.FileDataConvertService.ArithmeticOperationMap
+            {
+                OperationType = WELRITO.FileDataConvertService.OperationType.Division,
+                OperationValue = "2",
+                DefaultValue = "0",
+            };
+            Assert.Equal("3", division.GetParamValue("6", WELRITO.FileDataDefine.LanguageType.English));
+
+            var fileData = new WELRITO.FileDataDefine.FileData { LanguageType = WELRITO.FileDataDefine.LanguageType.English };
+            var source = new WELRITO.FileDataDefine.TableData();
+            var dest = new TableInformation();
+            for (int i = 0; i < 2; i++)
+            {
+                source.Rows.Add(new System.Collections.Generic.List<WELRITO.FileDataDefine.ParamData> { new WELRITO.FileDataDefine.ParamData { Alias = "No.", DisplayValue = "1" } });
+                var row = new ParamGroupInformation();
+                row.ParamsData.Add(new ParamInformation { Name = "No.", Value = "7" });
+                dest.TableData.Add(row);
+            }
+            var count = new WELRITO.FileDataConvertService.AddRowParamMap { DestAliasEn = "No.", AddType = WELRITO.FileDataConvertService.ValueAddType.IncreaseValue };
+
+            count.MapRowParamData(fileData, source, dest);
+            Assert.All(dest.TableData, row => Assert.Equal("7", row.ParamsData.Single().Value));
+        }
+
+        /// <summary>
+        /// A first generation channel (033 FirstGenChannelFreqConverterV30852008) whose frequency
+        /// fits no offset on the 0.025 grid is rounded to the nearest step with offset code 0.
+        /// </summary>
+        [Fact]
+        public void OldFileChannel_OffTheGridFrequencyTakesOffsetZero()
+        {
+            var row = new ParamGroupInformation();
+            foreach (var name in new[] { "Frequency", "Carrier No.", "Frequency Band", "Offset", "Network" })
+            {
+                row.ParamsData.Add(new ParamInformation { Name = name, Value = name == "Frequency" ? "415.003" : "1-A" });
+            }
+            var table = new TableInformation { Name = "Fixed Channel List" };
+            table.TableData.Add(row);
+            var data = new FileBusinessData();
+            data.TablesData.Add(table);
+
+            var fileData = new WELRITO.FileDataDefine.FileData { LanguageType = WELRITO.FileDataDefine.LanguageType.English };
+            Assert.True(new WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno.FirstGenChannelFreqConverterV30852008().ConvertFileData(fileData, data, null));
+
+            Assert.Equal("0", row.ParamsData.Single(x => x.Name == "Offset").Value);
+            Assert.Equal("600", row.ParamsData.Single(x => x.Name == "Carrier No.").Value);
+            Assert.Equal(415.0, double.Parse(row.ParamsData.Single(x => x.Name == "Frequency").Value), 6);
+        }
+
+        /// <summary>
         /// The way back ends with 040's export converters (ExportConverterHelper), which run on the
         /// exported data without reading UiValue: a DRANONO home folder (3798) that the template's
         /// folder list (block 25) does not hold is cleared to None, with its home group (3797).
