@@ -233,14 +233,14 @@ namespace WELRITO.FileDataConvertService
         private void MapSourceParamValueAsDefaultSourceIndex(TableData sourceTable, List<ParamInformation> destParams, int sourceParamIndex)
         {
             if (!sourceTable.Rows.Any()) return;
-            // An unset or out-of-range index is written back as 0 and stays 0 for later calls on
-            // this rule object. Example: index 5 with 3 rows picks row 0 and leaves
-            // DefaultSourceIndex at 0.
-            if (!DefaultSourceIndex.HasValue || DefaultSourceIndex.Value < 0 || DefaultSourceIndex.Value >= sourceTable.Rows.Count)
+            // An unset or out-of-range index is read as 0 for this table only. Example: index 5
+            // with 3 rows picks row 0, and DefaultSourceIndex stays 5 for later calls.
+            var defaultSourceIndex = DefaultSourceIndex.HasValue ? DefaultSourceIndex.Value : 0;
+            if (defaultSourceIndex < 0 || defaultSourceIndex >= sourceTable.Rows.Count)
             {
-                DefaultSourceIndex = 0;
+                defaultSourceIndex = 0;
             }
-            string defaultValue = sourceTable.Rows[DefaultSourceIndex.Value][sourceParamIndex].DisplayValue;
+            string defaultValue = sourceTable.Rows[defaultSourceIndex][sourceParamIndex].DisplayValue;
             destParams.ForEach(p => p.Value = defaultValue);
         }
 
@@ -254,9 +254,10 @@ namespace WELRITO.FileDataConvertService
         {
             if (!sourceTable2D.Tables.Any()) return;
             // Same range rule as the one-dimensional case, counted in sub-tables.
-            if (!DefaultSourceIndex.HasValue || DefaultSourceIndex.Value < 0 || DefaultSourceIndex.Value >= sourceTable2D.Tables.Count)
+            var defaultSourceIndex = DefaultSourceIndex.HasValue ? DefaultSourceIndex.Value : 0;
+            if (defaultSourceIndex < 0 || defaultSourceIndex >= sourceTable2D.Tables.Count)
             {
-                DefaultSourceIndex = 0;
+                defaultSourceIndex = 0;
             }
             string defaultValue = null;
             // A negative column index means no parameter alias matched, so the sub-table alias
@@ -264,11 +265,11 @@ namespace WELRITO.FileDataConvertService
             // values.
             if (sourceParamIndex < 0)
             {
-                defaultValue = sourceTable2D.Tables[DefaultSourceIndex.Value].Alias;
+                defaultValue = sourceTable2D.Tables[defaultSourceIndex].Alias;
             }
             else
             {
-                defaultValue = sourceTable2D.Tables[DefaultSourceIndex.Value].Params[sourceParamIndex].DisplayValue;
+                defaultValue = sourceTable2D.Tables[defaultSourceIndex].Params[sourceParamIndex].DisplayValue;
             }
             destParams.ForEach(p => p.Value = defaultValue);
         }
