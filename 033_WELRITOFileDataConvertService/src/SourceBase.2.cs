@@ -24,7 +24,7 @@ namespace WELRITO.FileDataConvertService
         public string DefaultValueEn { get; set; }
         /// <summary>
         /// Row index (one-dimensional) or sub-table index (two-dimensional) used when nothing
-        /// matches. Out-of-range or null values are reset to 0 and written back to this property.
+        /// matches. Out-of-range or null values are read as 0; the property keeps its value.
         /// </summary>
         public int? DefaultSourceIndex { get; set; }
         public TableDataType SourceTableType { get; set; }
@@ -229,14 +229,15 @@ namespace WELRITO.FileDataConvertService
                 return;
             }
 
-            // Resets a null or out-of-range index to 0, so later calls see 0 and not the
-            // configured value.
+            // Reads a null or out-of-range index as 0 for this table only; later calls still see
+            // the configured value.
+            int defaultIndex = this.DefaultSourceIndex.GetValueOrDefault();
             if (!this.DefaultSourceIndex.HasValue || this.DefaultSourceIndex < 0 || this.DefaultSourceIndex >= sourceTable.Rows.Count)
             {
-                this.DefaultSourceIndex = 0;
+                defaultIndex = 0;
             }
 
-            string defaultValue = sourceTable.Rows[this.DefaultSourceIndex.Value][sourceParamIndex].DisplayValue;
+            string defaultValue = sourceTable.Rows[defaultIndex][sourceParamIndex].DisplayValue;
             destParams.ForEach(p =>
             {
                 p.Value = defaultValue;
@@ -250,9 +251,10 @@ namespace WELRITO.FileDataConvertService
                 return;
             }
 
+            int defaultIndex = this.DefaultSourceIndex.GetValueOrDefault();
             if (!this.DefaultSourceIndex.HasValue || this.DefaultSourceIndex < 0 || this.DefaultSourceIndex >= sourceTable2D.Tables.Count)
             {
-                this.DefaultSourceIndex = 0;
+                defaultIndex = 0;
             }
 
             string defaultValue = null;
@@ -260,11 +262,11 @@ namespace WELRITO.FileDataConvertService
             // value.
             if (sourceParamIndex < 0)
             {
-                defaultValue = sourceTable2D.Tables[this.DefaultSourceIndex.Value].Alias;
+                defaultValue = sourceTable2D.Tables[defaultIndex].Alias;
             }
             else
             {
-                defaultValue = sourceTable2D.Tables[this.DefaultSourceIndex.Value].Params[sourceParamIndex].DisplayValue;
+                defaultValue = sourceTable2D.Tables[defaultIndex].Params[sourceParamIndex].DisplayValue;
             }
 
             destParams.ForEach(p =>
