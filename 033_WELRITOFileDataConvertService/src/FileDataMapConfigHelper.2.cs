@@ -60,9 +60,9 @@ namespace WELRITO.FileDataConvertService
                     // not above the file version, e.g. starts 1.0 and 2.0 with file 1.5 pick 1.0.
                     results1.Sort((m, n) =>
                         {
-                            return n.FileInformation.StartVersion.CompareTo(m.FileInformation.StartVersion);
+                            return FileInformation.CompareVersion(n.FileInformation.StartVersion, m.FileInformation.StartVersion);
                         });
-                    var result = results1.Where(p => fileInformation.Version.CompareTo(p.FileInformation.StartVersion) >= 0).FirstOrDefault();
+                    var result = results1.Where(p => FileInformation.CompareVersion(fileInformation.Version, p.FileInformation.StartVersion) >= 0).FirstOrDefault();
                     if (result != null)
                     {
                         results.Add(result);
