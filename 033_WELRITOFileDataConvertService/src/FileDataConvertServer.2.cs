@@ -114,8 +114,8 @@ namespace WELRITO.FileDataConvertService
             {
                 // A converter applies from its start version on; an empty EndVersion means no
                 // upper bound.
-                var results1 = results.Where(p => p.DataType == dataType && fileInformation.IsMatchedVersion(p.StartVersion) && fileInformation.Version.CompareTo(p.StartVersion) >= 0);
-                results1 = results1.Where(p => string.IsNullOrEmpty(p.EndVersion) || fileInformation.Version.CompareTo(p.EndVersion) <= 0);
+                var results1 = results.Where(p => p.DataType == dataType && fileInformation.IsMatchedVersion(p.StartVersion) && FileInformation.CompareVersion(fileInformation.Version, p.StartVersion) >= 0);
+                results1 = results1.Where(p => string.IsNullOrEmpty(p.EndVersion) || FileInformation.CompareVersion(fileInformation.Version, p.EndVersion) <= 0);
                 if (results1.Any())
                 {
                     converters.AddRange(results1);
