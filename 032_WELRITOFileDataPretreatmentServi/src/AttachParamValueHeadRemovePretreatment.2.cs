@@ -32,8 +32,8 @@ namespace WELRITO.FileDataPretreatmentService
         /// <param name="fileData">文件数据</param>
         public override void Pretreatment(FileData fileData)
         {
-            // Returns when there is no table of either kind; later lookups still assume both
-            // collections are non-null.
+            // Returns when there is no table of either kind; either collection may still be
+            // null below.
             if (fileData == null ||
                 (fileData.Tables == null || !fileData.Tables.Any()) &&
                 (fileData.Table2Ds == null || !fileData.Table2Ds.Any()))
@@ -65,8 +65,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            TableData table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            TableData2D table2d = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData2D table2d = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             // A plain table is used only when it has rows; otherwise a 2D table with the same
             // alias is tried.
             if (table != null && table.Rows.Any())
@@ -120,10 +120,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            // Removes as many leading characters as the match length. This strips the head only
-            // when the pattern is anchored at the start; with an unanchored pattern, a match found
-            // later in the value still removes that many characters from the front.
-            param.DisplayValue = param.DisplayValue.Substring(match.Value.Length);
+            // Removes the matched text where it stands, at the start or later in the value.
+            param.DisplayValue = param.DisplayValue.Remove(match.Index, match.Length);
         }
     }
 }
