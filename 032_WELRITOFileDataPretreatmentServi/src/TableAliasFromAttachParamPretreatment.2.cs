@@ -15,8 +15,8 @@ namespace WELRITO.FileDataPretreatmentService
 
         public override void Pretreatment(FileData fileData)
         {
-            // Passes when only one table list is non-empty; the other list may be null at the
-            // lookups below.
+            // Passes when only one table list is non-empty; the other list may be null and is
+            // skipped by the lookups below.
             if (fileData == null || (fileData.Tables == null || !fileData.Tables.Any()) && (fileData.Table2Ds == null || !fileData.Table2Ds.Any()))
             {
                 return;
@@ -40,8 +40,8 @@ namespace WELRITO.FileDataPretreatmentService
                 return;
             }
 
-            TableData table = fileData.Tables.FirstOrDefault(p => tableAlias == p.Alias);
-            TableData2D table2D = fileData.Table2Ds.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData table = fileData.Tables?.FirstOrDefault(p => tableAlias == p.Alias);
+            TableData2D table2D = fileData.Table2Ds?.FirstOrDefault(p => tableAlias == p.Alias);
             if (table != null && table.Rows.Any())
             {
                 // Uses the table's Params, not its rows. A plain table still needs at least one
