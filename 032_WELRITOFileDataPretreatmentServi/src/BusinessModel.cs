@@ -173,7 +173,9 @@ namespace WELRITO.FileDataPretreatmentService
         public int GetTopDepartmentCount()
         {
             // With one child, that child is treated as a wrapper and its children are counted
-            // instead; Children must not be null here or on that child.
+            // instead; a missing Children list counts as none.
+            if (Children == null)
+                return 0;
             if (Children.Count > 1)
                 return Children.Count;
             else
@@ -181,7 +183,7 @@ namespace WELRITO.FileDataPretreatmentService
                 int count = 0;
                 Children.ForEach(p =>
                 {
-                    count += p.Children.Count;
+                    count += p.Children != null ? p.Children.Count : 0;
                 });
                 return count;
             }
