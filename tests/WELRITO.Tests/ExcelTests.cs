@@ -120,6 +120,47 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void HeadRemoveStepsCutOnlyTheMatchedTag()
+        {
+            // 032's configured steps strip a tag such as [A01.27_01_V1.0] from a value; where the tag stands after the
+            // text, only the tag goes, not as many characters from the front.
+            const string tag = @"\[A\d+[^\]]*\]";
+            var table = new TableData { Alias = "报告" };
+            table.Params.Add(new ParamData { Alias = "名称", DisplayValue = "产品报告[A01]" });
+            table.Rows.Add(new List<ParamData> { new ParamData { Alias = "名称", DisplayValue = "数据库完结报告[A01_E]" } });
+            table.Rows.Add(new List<ParamData> { new ParamData { Alias = "名称", DisplayValue = "[A01.27_01_V1.0]产品报告" } });
+            var fileData = new FileData { LanguageType = WELRITO.FileDataDefine.LanguageType.Chinese };
+            fileData.Tables.Add(table);
+            var aliases = new List<string> { "名称" };
+
+            new WELRITO.FileDataPretreatmentService.AttachParamValueHeadRemovePretreatment { TableAliasCn = "报告", AliasCn = aliases, HeadMatchRegex = tag }.Pretreatment(fileData);
+            new WELRITO.FileDataPretreatmentService.RowParamValueHeadRemovePretreatment { TableAliasCn = "报告", AliasCn = aliases, HeadMatchRegex = tag }.Pretreatment(fileData);
+
+            Assert.Equal("产品报告", table.Params[0].DisplayValue);
+            Assert.Equal(new[] { "数据库完结报告", "产品报告" }, table.Rows.Select(r => r[0].DisplayValue).ToArray());
+        }
+
+        [Fact]
+        public void DirectoryFileRowOfTheDomainAloneAddsNoDepartment()
+        {
+            // An exported directory lists the domain itself (only DC= parts) beside its units; 032's directory step
+            // builds its department tree from the other rows (its GetDepartmentDate, reached as its Pretreatment does).
+            var workbook = new XSSFWorkbook();
+            AddRows(workbook, "Sheet1", new[] { "DistinguishedName" }, new[] { "DC=corp,DC=local" },
+                new[] { "OU=Team A,OU=Sales,DC=corp,DC=local" }, new[] { "OU=Sales,DC=corp,DC=local" });
+            var sheets = Enumerable.Range(0, workbook.NumberOfSheets).Select(workbook.GetSheetAt).ToList();
+            var fileData = new ActiveDirectoryDomainFileDataReader().GetFileData("ad.xlsx", sheets);
+
+            var getDepartments = typeof(WELRITO.FileDataPretreatmentService.ActiveDirectoryDomainPretreatmenter).GetMethod("GetDepartmentDate",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var root = (WELRITO.FileDataPretreatmentService.Department)getDepartments.Invoke(
+                new WELRITO.FileDataPretreatmentService.ActiveDirectoryDomainPretreatmenter(), new object[] { fileData });
+
+            Assert.Equal("Sales", root.DepartmentName);
+            Assert.Equal(new[] { "Sales", "Team A" }, root.GetAllDepartments().Select(d => d.DepartmentName).ToArray());
+        }
+
+        [Fact]
         public void FileOfNoKnownKindIsRefusedAsUnreadable()
         {
             // 043 runs under Mono as far as 036: a workbook whose sheets match no FileInformationReadConfig item.
