@@ -44,7 +44,7 @@ namespace WELRITO.FileDataReadService
                             }
                         )
                     && item.SuportFileInformation.IsMatchedVersion(fileInformation.Version)
-                    && item.SuportFileInformation.Version.CompareTo(fileInformation.Version) <= 0)
+                    && FileInformation.CompareVersion(item.SuportFileInformation.Version, fileInformation.Version) <= 0)
                 {
                     reader = item;
                     break;
@@ -106,7 +106,7 @@ namespace WELRITO.FileDataReadService
             // Sorted by supported version, descending (n compared to m).
             _readers.Sort(new Comparison<FileDataReaderBase>((m, n) => 
                                                             { 
-                                                                return n.SuportFileInformation.Version.CompareTo(m.SuportFileInformation.Version); 
+                                                                return FileInformation.CompareVersion(n.SuportFileInformation.Version, m.SuportFileInformation.Version); 
                                                             }));
         }
     }    
