@@ -124,7 +124,7 @@ namespace DBService.DBData
             private set
             {
                 _languageDescription = value;
-                RaisePropertyChanged("LanguageString");
+                RaisePropertyChanged("LanguageDescription");
 
             }
         }
