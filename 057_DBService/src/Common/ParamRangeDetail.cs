@@ -409,7 +409,7 @@ namespace DBService.Common
         public bool Range2ParamRangeDetail(string singleRange)
         {
             // Parses text in the format ParamRangeDetail2Range writes. Type is set from the comma
-            // count first. The result is false only for UnKnow, and the fields are then unchanged.
+            // count first. The result is false for UnKnow, the fields then unchanged, and for the parts below.
             // A comma inside a value changes the part count.
             bool successFlag = true;
             string[] range = singleRange.Split(',');
@@ -418,7 +418,8 @@ namespace DBService.Common
             {
                 case RangeType.Point:
                     // Substring(4) drops "RAM:". For example, "RAM:5, UI:Five" splits into "RAM:5"
-                    // and " UI:Five", giving "5" and "Five".
+                    // and " UI:Five", giving "5" and "Five". A part shorter than "RAM:" returns false.
+                    if (range[0].Trim().Length < 4) return false;
                     StoragePointValue = range[0].Trim().Substring(4);
                     string tmpui = range[1].Trim();
                     int tmpuilength = tmpui.IndexOf(':');
@@ -431,9 +432,9 @@ namespace DBService.Common
                     // and "Step:1". Substring(5) drops "RAM:[" and Substring(4) drops "UI:[".
                     StorageRangeMinValue = range[0].Trim().Substring(5);
                     UiRangeMinValue = range[2].Trim().Substring(4);
-                    // A part without ']' gives -1 here, and Substring(0, -1) then throws instead
-                    // of returning false.
+                    // A storage max part without ']' gives -1 here and returns false.
                     int storagemax = range[1].Trim().IndexOf(']');
+                    if (storagemax < 0) return false;
                     StorageRangeMaxValue = range[1].Trim().Substring(0, storagemax);
                     storagemax = range[3].Trim().IndexOf(']');
                     UiRangeMaxValue = range[3].Trim().Substring(0, storagemax);
