@@ -132,22 +132,22 @@ namespace DBService.Services.CheckParamServices
             if (ParamErrorData == null || ParamErrorData.DbParam == null) return;
             if (ParamErrorData.DbParam.DataUnitType == 10) return;
 
-            // RangeCns and RangeIxsanix are read without a null test here.
-            if (ParamErrorData.DbParam.RangeCns.Count != ParamErrorData.DbParam.RangeIxsanix.Count)
+            // RangeCns is read without a null test here, and a null RangeIxsanix counts as empty.
+            if (ParamErrorData.DbParam.RangeCns.Count != (ParamErrorData.DbParam.RangeIxsanix?.Count ?? 0))
             {
                 ParamErrorData.ParamErrorType.Add(ParamErrorTypes.Range_Count_Not_Matched);
                 ParamErrorData.ParamRepairType.Add(ParamRepairTypes.UserRepair);
             }
 
             // A range-point (9) or enum (8) parameter with ranges in both languages is reported.
-            if (ParamErrorData.DbParam.RangeCns.Count > 0 && ParamErrorData.DbParam.RangeIxsanix.Count > 0 &&
+            if (ParamErrorData.DbParam.RangeCns.Count > 0 && (ParamErrorData.DbParam.RangeIxsanix?.Count ?? 0) > 0 &&
                 ParamErrorData.DbParam.DataUnitType == 9)
             {
                 ParamErrorData.ParamErrorType.Add(ParamErrorTypes.Range_PointRange_Type_Error);
                 ParamErrorData.ParamRepairType.Add(ParamRepairTypes.UserRepair);
             }
 
-            if (ParamErrorData.DbParam.RangeCns.Count > 0 && ParamErrorData.DbParam.RangeIxsanix.Count > 0 &&
+            if (ParamErrorData.DbParam.RangeCns.Count > 0 && (ParamErrorData.DbParam.RangeIxsanix?.Count ?? 0) > 0 &&
                 ParamErrorData.DbParam.DataUnitType == 8)
             {
                 ParamErrorData.ParamErrorType.Add(ParamErrorTypes.Range_Enum_Type_Error);
@@ -636,11 +636,11 @@ namespace DBService.Services.CheckParamServices
                         {
                             // Counts the characters after the '.' on whichever bound has more of
                             // them. For min "0.5" and max "10.25": 3-1=2 against 5-2=3, so
-                            // flag=5-2-1=2 and pow=100. A bound without a '.' has IndexOf -1, so
-                            // its count is its whole length. The step's own decimals are not
+                            // flag=5-2-1=2 and pow=100. A bound without a '.' counts 0, so the
+                            // other bound decides. The step's own decimals are not
                             // counted.
-                            flag = (rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue) >=
-                            (rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue)
+                            flag = (storageMinIndexValue < 0 ? 0 : rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue) >=
+                            (storageMaxIndexValue < 0 ? 0 : rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue)
                                 ? (rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue-1)
                                 : (rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue - 1);
                         }
@@ -1057,14 +1057,14 @@ namespace DBService.Services.CheckParamServices
                         if (storageMaxIndexValue > 0 || storageMinIndexValue > 0 || uiMinIndexValue > 0 || uiMaxIndexValue > 0)
                         {
                             // Each entry is the number of decimals plus one for that bound, or
-                            // length plus one when there is no '.'. BubbleSort orders them largest
+                            // 0 when there is no '.'. BubbleSort orders them largest
                             // first, so values[0] is the widest precision. For storage 0..255 and
-                            // UI 0..25.5 the entries are 2, 4, 2 and 2, so prNumber=4.
+                            // UI 0..25.5 the entries are 0, 0, 0 and 2, so prNumber=2.
                             var values = new int[] {
-                                       (rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue),
-                                       (rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue),
-                                       (rangeData.RangeDetail.UiRangeMinValue.Length - uiMinIndexValue),
-                                       (rangeData.RangeDetail.UiRangeMaxValue.Length - uiMaxIndexValue)
+                                       storageMinIndexValue < 0 ? 0 : (rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue),
+                                       storageMaxIndexValue < 0 ? 0 : (rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue),
+                                       uiMinIndexValue < 0 ? 0 : (rangeData.RangeDetail.UiRangeMinValue.Length - uiMinIndexValue),
+                                       uiMaxIndexValue < 0 ? 0 : (rangeData.RangeDetail.UiRangeMaxValue.Length - uiMaxIndexValue)
                             };
                             //排序取最大值  对应的精度
                             BubbleSort(values);
@@ -1074,8 +1074,8 @@ namespace DBService.Services.CheckParamServices
                         try
                         {
                             // The larger of the RAM and UI spans must be a whole multiple of the
-                            // smaller one after scaling. With spans 255 and 25.5 at 10^4: 2550000
-                            // % 255000 = 0, so it passes. A zero span gives a zero divisor.
+                            // smaller one after scaling. With spans 255 and 25.5 at 10^2: 25500
+                            // % 2550 = 0, so it passes. A zero span gives a zero divisor.
                             // IsHaveUiRelation then throws, the catch swallows it, and no error is
                             // recorded.
                             int prDif_MaxResult = prStorageDifference > prUIDifference
