@@ -83,10 +83,10 @@ namespace DBService.Services
                         // file, not the one-dimension file.
                         var productFileLinkEntity = allProductFileLinks.Where(x => x.file_id == newDBTableTwoDlink.TwoDimenFile.FileId)
                             .FirstOrDefault();
-                        newDBTableTwoDlink.ProductName =
-                            Products.Where(x => x.ProductId == productFileLinkEntity.product_id)
-                                    .FirstOrDefault()
-                                    .NameEn;
+                        // A file with no product link, or a product missing from Products, leaves
+                        // ProductName null.
+                        var product = productFileLinkEntity == null ? null : Products.FirstOrDefault(x => x.ProductId == productFileLinkEntity.product_id);
+                        newDBTableTwoDlink.ProductName = product == null ? null : product.NameEn;
                         dimenTableList.Add(newDBTableTwoDlink);
                     }
                 }
