@@ -211,10 +211,10 @@ namespace DBService.Services
                 case BlockType.OneDimenBlock:
                 case BlockType.BothBlock:
                     link = DimenLinkTable.FirstOrDefault(x => x.OneDimenBlockId == blockId);
-                    return Blocks.FirstOrDefault(x => x.Id == link.TwoDimenBlockId);
+                    return link == null ? null : Blocks.FirstOrDefault(x => x.Id == link.TwoDimenBlockId);
                 case BlockType.TwoDimenBlock:
                     link = DimenLinkTable.FirstOrDefault(x => x.TwoDimenBlockId == blockId);
-                    return Blocks.FirstOrDefault(x => x.Id == link.OneDimenBlockId);
+                    return link == null ? null : Blocks.FirstOrDefault(x => x.Id == link.OneDimenBlockId);
                 default:
                     return null;
             }
