@@ -211,13 +211,14 @@ namespace DBService.Services.ModelNumberServices
                     }
                 }
             }
-            // Columns are sorted by StartIndex as text, and columns without it come first.
+            // Columns are sorted by StartIndex as a number, and columns without a valid one come first.
             // Elements that are not ModelNumberColumn are dropped.
             IEnumerable<XmlElement> units = element.ChildNodes.Cast<XmlElement>()
              .OrderBy(x =>
              {
                  var startIndex = x.GetAttributeNode("StartIndex");
-                 return startIndex != null ? startIndex.Value : null;
+                 int value;
+                 return startIndex != null && int.TryParse(startIndex.Value, out value) ? value : int.MinValue;
              });
             foreach (XmlElement child in units)
             {
