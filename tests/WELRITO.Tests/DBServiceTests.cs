@@ -102,6 +102,37 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
+        /// A table link whose files belong to no product is still loaded, and a one-dimensional
+        /// block with no link row has no partner block (null, no exception).
+        /// </summary>
+        [Fact]
+        public void Load_KeepsLinksOfFilesWithoutProductAndFindsNoPartnerForUnlinkedBlock()
+        {
+            var adapter = DataBaseAdapter.Instance;
+            var path = MakeDatabase("V4.0.00.000");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                Insert(connection, "file", new { file_id = 2, id = 202, name = "Extra", file_type = 5, fileexport_type = 7, visible = 1 });
+                Insert(connection, "block", new { block_id = 3, id = 103, alias_en = "Zone", alias_cn = "区域", block_type = 1 });
+                Insert(connection, "block", new { block_id = 4, id = 104, alias_en = "Zone 2D", alias_cn = "区域表", block_type = 2 });
+                Insert(connection, "block", new { block_id = 5, id = 105, alias_en = "Contact", alias_cn = "联系人", block_type = 1 });
+                Insert(connection, "file_block_link", new { file_id = 2, block_id = 3, index = 0 });
+                Insert(connection, "file_block_link", new { file_id = 2, block_id = 4, index = 1 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 5, index = 2 });
+                Insert(connection, "table_two_d_link_data", new { table_two_dlink_data_id = 2, one_dimen_file_id = 2, two_dimen_file_id = 2, one_dimen_block_id = 3, two_dimen_block_id = 4, one_dimen_name_param_id = 1 });
+            }
+
+            var result = Load(path);
+
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+            Assert.Equal(2, adapter.Table2DLinkDatas.Count);
+            Assert.Equal(102, adapter.FindRelationBlock(101).Id);
+            Assert.Equal(104, adapter.FindRelationBlock(103).Id);
+            Assert.Null(adapter.FindRelationBlock(105));
+        }
+
+        /// <summary>
         /// The digits of the RCDB version pick the database generation: below 2501000 V251, below
         /// 3007000 V250, below 3501000 V36, else V40. Only V251 takes a file's export type from
         /// file_type; the others read fileexport_type.
