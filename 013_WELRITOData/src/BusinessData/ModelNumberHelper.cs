@@ -116,7 +116,7 @@ namespace WELRITO.Data.BusinessData
         /// <summary>
         /// Two model numbers match when every character agrees except positions 1 and 12–14, so
         /// they may differ in the region digit and those three characters. Both must be at least 83
-        /// characters.
+        /// characters and of the same length.
         /// </summary>
         public static bool IsMatchModelNumber(string modelnumber1,string modelnumber2)
         {
@@ -126,6 +126,11 @@ namespace WELRITO.Data.BusinessData
             }
 
             if (string.IsNullOrEmpty(modelnumber2) || modelnumber2.Length < 83)
+            {
+                return false;
+            }
+
+            if (modelnumber1.Length != modelnumber2.Length)
             {
                 return false;
             }
