@@ -52,12 +52,13 @@ namespace WELRITO.Data.BusinessData
     {
         /// <summary>
         /// Enum.TryParse is case-sensitive and accepts numeric strings even when no member has that
-        /// value. On failure it overwrites result with the enum's zero value.
+        /// value. On failure the result is IXSANIX.
         /// </summary>
         public static ProductType ProductTypeTryParse(string value)
         {
             ProductType result = ProductType.IXSANIX;
-            Enum.TryParse<ProductType>(value, out result);
+            if (!Enum.TryParse<ProductType>(value, out result))
+                result = ProductType.IXSANIX;
 
             return result;
         }
