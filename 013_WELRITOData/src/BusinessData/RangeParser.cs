@@ -207,10 +207,10 @@ namespace WELRITO.Data.BusinessData
             //设定递增量
             ramData.Increase = CommonObject.CreateIntObejct(dataType, incrementStr);
 
-            // A raw step of "0" copies the UI range's current step and derives no UI step.
+            // A raw step of "0" is taken as the UI step too, and no UI step is derived.
             if (incrementStr == "0")
             {
-                ramData.Increase = uiData.Increase;
+                uiData.Increase = ramData.Increase;
                 return; //special case   
             }
             //过滤
