@@ -73,6 +73,7 @@ namespace WELRITO.Data.BusinessData
             if (TableParams != null)
             {
                 o.TableParams = new ObservableCollection<TableParam>(from a in TableParams select a.DeepClone(isRefresh));
+                o.TableParams.CollectionChanged += o.TableParams_CollectionChanged;
             }
 
             if (AttachDataTemplate != null)
