@@ -89,9 +89,10 @@ namespace WELRITO.Data.BusinessData
         public TableParam DeepClone(bool isRefresh = false)
         {
             // MemberwiseClone shares reference fields, so the template and attached data are
-            // cloned explicitly. The clone gets a fresh UniqueId so it is not taken for the
-            // source.
+            // cloned explicitly, and the source's current row is not kept. The clone gets a fresh
+            // UniqueId so it is not taken for the source.
             var clone = this.MemberwiseClone() as TableParam;
+            clone._currentRowItemParam = null;
 
             if (this.DataTemplate != null)
             {
