@@ -968,9 +968,9 @@ namespace WELRITO.Data.DialService
                 }
             }
 
-            // The suffix is padded to at least four digits, so the result keeps the six-digit
-            // minimum.
-            strnumbersuffix = flagPrefixI.ToString().PadLeft(2, '0') + strnumbersuffix.PadLeft(4, '0');
+            // The suffix is padded to its original length, and to at least four digits, so the
+            // result keeps the six-digit minimum.
+            strnumbersuffix = flagPrefixI.ToString().PadLeft(2, '0') + strnumbersuffix.PadLeft(Math.Max(4, dialId.Length - 2), '0');
 
             // The encode result is not checked; airId holds whatever it wrote.
             CalcPSTNOrPABX_AirId(strnumbersuffix, idType, ref airId, isCustomizedPhoneDial: false);
