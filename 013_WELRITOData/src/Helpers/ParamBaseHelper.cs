@@ -85,7 +85,7 @@ namespace WELRITO.Data.Helpers
                 bIP3 = byte.Parse(strNums[1]);
                 bIP4 = byte.Parse(strNums[0]);
             }
-            catch { }
+            catch { throw new Exception("IP format wrong!"); }
 
 
 
