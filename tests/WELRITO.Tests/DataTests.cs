@@ -18,7 +18,8 @@ namespace WELRITO.Tests
     /// </summary>
     public class DataTests
     {
-        private static void LoadDatabase()
+        /// <summary>floatDefault given: block 101 also holds the Float param 1004 with that default.</summary>
+        private static void LoadDatabase(string floatDefault = null)
         {
             var path = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N") + ".sdf");
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
@@ -38,7 +39,9 @@ namespace WELRITO.Tests
                 Insert(connection, "param", new { param_id = 1, id = 1001, alias_en = "Volume", alias_cn = "音量", len = 1, data_unit_type = 5, default_value_en = "5", default_value_cn = "5" });
                 Insert(connection, "param", new { param_id = 2, id = 1002, alias_en = "Squelch", alias_cn = "静噪", len = 1, data_unit_type = 5, default_value_en = "1", default_value_cn = "1" });
                 Insert(connection, "param", new { param_id = 3, id = 1003, alias_en = "Name", alias_cn = "名称", len = 8, data_unit_type = 8, default_value_en = "CH", default_value_cn = "CH" });
-                for (int i = 1; i <= 3; i++)
+                if (floatDefault != null)
+                    Insert(connection, "param", new { param_id = 4, id = 1004, alias_en = "Gain", alias_cn = "增益", len = 1, data_unit_type = 4, default_value_en = floatDefault, default_value_cn = floatDefault });
+                for (int i = 1; i <= (floatDefault != null ? 4 : 3); i++)
                     Insert(connection, "block_param_link", new { block_id = 1, param_id = i, index = i - 1 });
             }
             DataBaseAdapter.SetDataBasePath(path);
@@ -74,6 +77,23 @@ namespace WELRITO.Tests
             Assert.Equal(new[] { "0", "1" }, table.RowParams.Select(r => r.GetParamByParamId(1002).Value));
             // A param id the block does not hold discards the whole file.
             Assert.Empty(ParseApFile(secondRowParamId: 4711));
+        }
+
+        // A Float param whose database default is empty starts at 0; text set into it that is no
+        // number is rejected and the value stays, a number is taken (SetUIValue's step without
+        // the link rules: its UiValue read back takes WPF, which Mono lacks).
+        [Fact]
+        public void FloatParamWithEmptyDefault_StartsAtZeroAndRejectsText()
+        {
+            LoadDatabase(floatDefault: "");
+
+            var table = Assert.Single(Assert.Single(Assert.Single(ParseApFile()).ProductFiles).Tables);
+            ParamBase gain = table.RowParams[0].GetParamByParamId(1004);
+            Assert.Equal("0", gain.Value);
+            Assert.False(gain.SetUIValueWithoutLink("abc"));
+            Assert.Equal("0", gain.Value);
+            Assert.True(gain.SetUIValueWithoutLink("2.5"));
+            Assert.Equal("2.5", gain.Value);
         }
     }
 }
