@@ -70,6 +70,11 @@ namespace WELRITO.Protocol.AppProtocol
                 return 0x20000002;
             }
 
+            if (responseData.RecPayload.Length < 4)
+            {
+                return 0x20000003;
+            }
+
             // Reply layout, all big-endian: bytes 0–1 result code, 2–3 echoed item, 4–5 data
             // length, and data from byte 6. A reply for another item is rejected with the same
             // code as a missing one.
