@@ -68,6 +68,37 @@ namespace WELRITO.Tests
             Assert.Equal(2, table.RowItems.Count);
             Assert.Equal("410.5", table.RowItems[1].Single(x => x.Name == "Freq").Value);
         }
+
+        // A Table sheet with two groups above its table, one that starts on a blank row, and one
+        // whose row has an empty cell between filled ones: every block is read.
+        [Fact]
+        public void ExcleServiceReadsEveryBlockOfATableSheet()
+        {
+            var dir = TempDir();
+            var source = Path.Combine(dir, "blocks.xlsx");
+            var workbook = new XSSFWorkbook();
+            AddRows(workbook, "Grouped", new[] { "Radio" }, new[] { "Name", "R1" }, null, new[] { "Zone" }, new[] { "Count", "2" }, null,
+                new[] { "No", "Freq", "Power" }, new[] { "1", "400.125", "High" }, new[] { "2", "410.5", "Low" });
+            AddRows(workbook, "BlankFirst", null, new[] { "No", "Freq", "Power" }, new[] { "1", "400.125", "High" });
+            var gap = workbook.CreateSheet("EmptyCell");
+            var header = gap.CreateRow(0);
+            header.CreateCell(0).SetCellValue("No");
+            header.CreateCell(1).SetCellValue("Freq");
+            header.CreateCell(2).SetCellValue("Power");
+            var data = gap.CreateRow(1);
+            data.CreateCell(0).SetCellValue("1");
+            data.CreateCell(2).SetCellValue("High");
+            using (var fs = File.Create(source)) workbook.Write(fs);
+
+            var sheets = new ExcleService().Import(source);
+
+            var grouped = (Table)sheets[0].SheetData;
+            Assert.Equal(new[] { "Radio", "Zone" }, grouped.AttachGroups.GroupList.Select(x => x.Name).ToArray());
+            Assert.Equal(2, grouped.RowItems.Count);
+            Assert.Equal("410.5", grouped.RowItems[1].Single(x => x.Name == "Freq").Value);
+            Assert.Equal("400.125", ((Table)sheets[1].SheetData).RowItems.Single().Single(x => x.Name == "Freq").Value);
+            Assert.Equal("High", ((Table)sheets[2].SheetData).RowItems.Single().Single(x => x.Name == "Power").Value);
+        }
     
         private static void AddRows(IWorkbook workbook, string sheetName, params string[][] rows)
         {
