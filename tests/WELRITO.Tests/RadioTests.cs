@@ -53,5 +53,23 @@ namespace WELRITO.Tests
             Assert.Equal(file, read);
             channel.Disconnect();
         }
+
+        [Fact]
+        public void APackLongerThanOneProtocolBlockReadsBackWhole()
+        {
+            const ushort mtu = 2048;
+            byte[] file = Enumerable.Range(0, 2500).Select(i => (byte)(i * 3)).ToArray();
+            var line = new StandInChannel();
+            line.Radio.Files[4] = file;
+            ApplicationChannel channel = Connect(line);
+
+            Assert.Equal(CommandResult.Success, channel.SendCommand(new EnterReadModeCommand()).Result);
+            channel.SendCommand(new ReadFileHeadCommand(4, mtu));
+            var readPack = new ReadFilePackCommand(1);
+            ResponseData response = channel.SendCommand(readPack);
+            Assert.Equal(CommandResult.Success, response.Result);
+            Assert.Equal(file.Take(mtu), readPack.GetPackData(response));
+            channel.Disconnect();
+        }
     }
 }
