@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using DotNet.Language;
 using System.Linq;
+using System.Globalization;
 using System.ComponentModel;
 using WELRITO.Controls.Helpers;
 using Controls = System.Windows.Controls;
@@ -173,7 +174,7 @@ namespace WELRITO.Controls
            // Snapshot taken before the key is processed, so a rejected change can be undone.
            _index = editBox.CaretIndex;
             _everString = Text; 
-            base.OnPreviewKeyUp(e);
+            base.OnPreviewKeyDown(e);
        }
 
         private void RemoveInput(RoutedEventArgs e)
@@ -339,8 +340,8 @@ namespace WELRITO.Controls
         {
             double max = mathRange.Max;
             double min = mathRange.Min;
-            // With a negative step, a range whose Max is below Min accepts nothing.
-            if (max < min || value < min || value > max)
+            // With a negative step, the range runs down from Min to Max.
+            if (value > min || value < max)
                 return false;
             return true;
         }
@@ -369,7 +370,7 @@ namespace WELRITO.Controls
             // The distance from Min must be a whole number of steps, within the threshold.
             // Example: Min 0, Step 0.5: 2.5 leaves 0 and is accepted; 2.3 leaves about 0.3, which
             // is not below 0.1, so it is rejected.
-            double ySIn = Math.Abs((value - mathRange.Min) % mathRange.Step);
+            double ySIn = (double)Math.Abs(((decimal)value - (decimal)mathRange.Min) % (decimal)mathRange.Step);
             if (ySIn == 0 || ySIn < GetDoubleThreshold(maxNumberOfDecimalDigits))
                 return true;
             return false;
@@ -387,7 +388,7 @@ namespace WELRITO.Controls
             }
             thresholdStr += "1";
 
-            return double.Parse(thresholdStr);
+            return double.Parse(thresholdStr, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -411,12 +412,12 @@ namespace WELRITO.Controls
         /// <returns></returns>
         private int GetDoubleDecimalDigital(double value)
         {
-            // Counts the digits after '.' in the current-culture string, with trailing zeros
+            // Counts the digits after '.' in the invariant-culture string, with trailing zeros
             // dropped. Example: 0.25 gives 2 and 3 gives 0.
-            int poinIndex = value.ToString().IndexOf('.');
+            int poinIndex = value.ToString(CultureInfo.InvariantCulture).IndexOf('.');
             if (poinIndex < 0)
                 return 0;
-            string decimalValue = value.ToString().Substring(poinIndex + 1);
+            string decimalValue = value.ToString(CultureInfo.InvariantCulture).Substring(poinIndex + 1);
             while (decimalValue.EndsWith("0"))
             {
                 decimalValue = decimalValue.Remove(decimalValue.Length - 1);
