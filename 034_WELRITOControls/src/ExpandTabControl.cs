@@ -880,7 +880,11 @@ namespace WELRITO.Controls
                 // changes checks changes what is removed.
                 foreach (var id in list)
                 {
-                    this.Items.Remove(GetTabItemByhashCode(id.ID));
+                    var removeTab = GetTabItemByhashCode(id.ID);
+                    if (this.ItemsSource != null)
+                        (this.ItemsSource as IList).Remove(this.ItemContainerGenerator.ItemFromContainer(removeTab));
+                    else
+                        this.Items.Remove(removeTab);
                 }
                 UpdatePopUpItemsSource();
 
@@ -1062,8 +1066,9 @@ namespace WELRITO.Controls
             {
                 var items = (IList)this.ItemsSource;
 
-                items.Remove(expandTabItem);
-                items.Insert(index, expandTabItem);
+                var dataItem = this.ItemContainerGenerator.ItemFromContainer(expandTabItem);
+                items.Remove(dataItem);
+                items.Insert(index, dataItem);
 
                 var arg = new TabItemMoveEventArgs(expandTabItem, index);
                 if (this.TabItemMove != null)
