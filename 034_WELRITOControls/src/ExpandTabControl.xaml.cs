@@ -211,10 +211,10 @@ namespace WELRITO.Controls
             base.OnItemsChanged(e);
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
-                // Every added or removed item must be an ExpandTabItem, or Cast throws. The
+                // Only added or removed items that are ExpandTabItem are handled. The
                 // registry of hash codes keeps a tab from being subscribed twice when it is added
                 // again.
-                List<ExpandTabItem> newAddTabItemList = e.NewItems.Cast<ExpandTabItem>().ToList();
+                List<ExpandTabItem> newAddTabItemList = e.NewItems.OfType<ExpandTabItem>().ToList();
                 if (newAddTabItemList != null) newAddTabItemList.ForEach(tab =>
                 {
                     if (!ExpandTabItemRegistList.Contains(tab.GetHashCode()))
@@ -226,7 +226,7 @@ namespace WELRITO.Controls
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
-                List<ExpandTabItem> removeTabItemList = e.OldItems.Cast<ExpandTabItem>().ToList();
+                List<ExpandTabItem> removeTabItemList = e.OldItems.OfType<ExpandTabItem>().ToList();
                 if (removeTabItemList != null) removeTabItemList.ForEach(tab =>
                 {
                     if (ExpandTabItemRegistList.Contains(tab.GetHashCode()))
@@ -407,8 +407,8 @@ namespace WELRITO.Controls
             // The tab being left stops editing its name.
             if (e.RemovedItems != null && e.RemovedItems.Count > 0)
             {
-                ExpandTabItem lastTabItem = e.RemovedItems[0] as ExpandTabItem;
-                lastTabItem.IsEdit = false;
+                ExpandTabItem lastTabItem = e.RemovedItems[0] as ExpandTabItem ?? ItemContainerGenerator.ContainerFromItem(e.RemovedItems[0]) as ExpandTabItem;
+                if (lastTabItem != null) lastTabItem.IsEdit = false;
             }
 
             UpdatePagerInfo();
@@ -716,7 +716,7 @@ namespace WELRITO.Controls
                     {
                         int index = SelectedIndex;
                         int incremental = (e.KeyboardDevice.Modifiers == (ModifierKeys.Control | ModifierKeys.Shift)) ? -1 : 1;
-                        while (true)
+                        for (int n = 0; n < count; n++)
                         {
                             index += incremental;
                             if (index < 0) index = count - 1;
@@ -858,7 +858,14 @@ namespace WELRITO.Controls
                 }
                 foreach (var item in allNeedDelete)
                 {
-                    this.Items.Remove(GetTabItemByhashCode(item.ID));
+                    var tab = GetTabItemByhashCode(item.ID);
+                    if (ItemsSource != null)
+                    {
+                        IList source = ItemsSource as IList;
+                        object dataElement = tab != null ? ItemContainerGenerator.ItemFromContainer(tab) : null;
+                        if (dataElement != null && source != null) source.Remove(dataElement);
+                    }
+                    else this.Items.Remove(tab);
                 }
                 UpdatePopUpItemsSource();
                 // Keeps the old selected index while it is still in range. Otherwise it selects
@@ -894,7 +901,7 @@ namespace WELRITO.Controls
             for (int i = 0; i < count; i++)
             {
                 ExpandTabItem item = GetTabItem(i);
-                if (item.GetHashCode() == hashCode) return item;
+                if (item != null && item.GetHashCode() == hashCode) return item;
             }
             return null;
         }
