@@ -141,12 +141,12 @@ namespace WELRITO.Controls
         }
 
         /// <summary>
-        /// The static coerce wrappers cast to ExpandTabControl, not to this base type. Coercing
-        /// these properties on any other subclass throws InvalidCastException.
+        /// The static coerce wrappers cast to this base type, so coercing these properties works
+        /// on any subclass.
         /// </summary>
         private static object OnCoerceAllowAddNewCallback(System.Windows.DependencyObject d, object basevalue)
         {
-            return ((ExpandTabControl)d).OnCoerceAllowAddNewCallback(basevalue);
+            return ((ExpandTabControlBase)d).OnCoerceAllowAddNewCallback(basevalue);
         }
 
 
@@ -184,7 +184,7 @@ namespace WELRITO.Controls
 
         private static object OnCoerceAllowAllowRemoveTabsCallback(System.Windows.DependencyObject d, object baseValue)
         {
-            return ((ExpandTabControl)d).OnCoerceAllowAllowRemoveTabsCallback(baseValue);
+            return ((ExpandTabControlBase)d).OnCoerceAllowAllowRemoveTabsCallback(baseValue);
         }
         #endregion
 
@@ -206,7 +206,7 @@ namespace WELRITO.Controls
 
         private static object OnCoerceAllowDeleteNewCallback(System.Windows.DependencyObject d, object basevalue)
         {
-            return ((ExpandTabControl)d).OnCoerceAllowDeleteCallback(basevalue);
+            return ((ExpandTabControlBase)d).OnCoerceAllowDeleteCallback(basevalue);
         }
         #endregion
 
@@ -266,7 +266,7 @@ namespace WELRITO.Controls
         /// </summary>
         private static object CoerceMinWidth(System.Windows.DependencyObject d, object value)
         {
-            ExpandTabControl ctl = (ExpandTabControl)d;
+            ExpandTabControlBase ctl = (ExpandTabControlBase)d;
             double v = (double)value;
             if (v > ctl.TabItemMaxWidth)
                 return ctl.TabItemMaxWidth;
@@ -298,7 +298,7 @@ namespace WELRITO.Controls
         /// </summary>
         private static object CoerceMinHeight(System.Windows.DependencyObject d, object value)
         {
-            ExpandTabControl ctl = (ExpandTabControl)d;
+            ExpandTabControlBase ctl = (ExpandTabControlBase)d;
             double v = (double)value;
             if (v > ctl.TabItemMaxHeight)
                 return ctl.TabItemMaxHeight;
@@ -330,7 +330,7 @@ namespace WELRITO.Controls
         /// </summary>
         private static object CoerceMaxWidth(System.Windows.DependencyObject d, object value)
         {
-            ExpandTabControl ctl = (ExpandTabControl)d;
+            ExpandTabControlBase ctl = (ExpandTabControlBase)d;
             double v = (double)value;
             if (v < ctl.TabItemMinWidth)
                 return ctl.TabItemMinWidth;
@@ -361,7 +361,7 @@ namespace WELRITO.Controls
         /// </summary>
         private static object CoerceMaxHeight(System.Windows.DependencyObject d, object value)
         {
-            ExpandTabControl ctl = (ExpandTabControl)d;
+            ExpandTabControlBase ctl = (ExpandTabControlBase)d;
             double v = (double)value;
             if (v < ctl.TabItemMinHeight)
                 return ctl.TabItemMinHeight;
@@ -374,7 +374,7 @@ namespace WELRITO.Controls
         /// </summary>
         private static void OnMinMaxChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
-            ExpandTabControl ctl = (ExpandTabControl)d;
+            ExpandTabControlBase ctl = (ExpandTabControlBase)d;
             if (ctl.Template == null)
                 return;
 
@@ -421,7 +421,7 @@ namespace WELRITO.Controls
 
         private static object OnCoerceIsShowDropDownButtonCallback(System.Windows.DependencyObject d, object basevalue)
         {
-            return ((ExpandTabControl)d).OnCoerceIsShowDropDownButtonCallback(basevalue);
+            return ((ExpandTabControlBase)d).OnCoerceIsShowDropDownButtonCallback(basevalue);
         }
         #endregion
 
@@ -443,7 +443,7 @@ namespace WELRITO.Controls
 
         private static object OnCoerceIsShowRepeatLeftButtonCallback(System.Windows.DependencyObject d, object basevalue)
         {
-            return ((ExpandTabControl)d).OnCoerceIsShowRepeatLeftButtonCallback(basevalue);
+            return ((ExpandTabControlBase)d).OnCoerceIsShowRepeatLeftButtonCallback(basevalue);
         }
         #endregion
 
@@ -465,7 +465,7 @@ namespace WELRITO.Controls
 
         private static object OnCoerceIsShowRepeatRightButtonCallback(System.Windows.DependencyObject d, object basevalue)
         {
-            return ((ExpandTabControl)d).OnCoerceIsShowRepeatRightButtonCallback(basevalue);
+            return ((ExpandTabControlBase)d).OnCoerceIsShowRepeatRightButtonCallback(basevalue);
         }
         #endregion
 
@@ -1109,22 +1109,40 @@ namespace WELRITO.Controls
                 ParentWindow.PreviewKeyDown -= ParentWindow_PreviewKeyDown;
             }
             // GetWindow returns null while the control is not yet inside a window. In that case no
-            // key hook is made until the template is applied again.
+            // key hook is made until the control is loaded or the template is applied again.
             ParentWindow = Window.GetWindow(this);
             if (ParentWindow != null)
             {
                 ParentWindow.PreviewKeyDown += ParentWindow_PreviewKeyDown;
             }
-            // Same remove-then-add pattern, so the Unloaded handler is attached once no matter how
-            // often InitControl runs.
+            // Same remove-then-add pattern, so the Loaded and Unloaded handlers are attached once
+            // no matter how often InitControl runs.
+            this.Loaded -= ExpandTabControlBase_Loaded;
+            this.Loaded += ExpandTabControlBase_Loaded;
             this.Unloaded -= ExpandTabControlBase_Unloaded;
             this.Unloaded += ExpandTabControlBase_Unloaded;
         }
         #endregion 根据模板病获取模板内的控件
 
+        private void ExpandTabControlBase_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (ParentWindow != null)
+            {
+                ParentWindow.PreviewKeyDown -= ParentWindow_PreviewKeyDown;
+            }
+            ParentWindow = Window.GetWindow(this);
+            if (ParentWindow != null)
+            {
+                ParentWindow.PreviewKeyDown += ParentWindow_PreviewKeyDown;
+            }
+        }
+
         private void ExpandTabControlBase_Unloaded(object sender, RoutedEventArgs e)
         {
-
+            if (ParentWindow != null)
+            {
+                ParentWindow.PreviewKeyDown -= ParentWindow_PreviewKeyDown;
+            }
         }
 
         /// <summary>
