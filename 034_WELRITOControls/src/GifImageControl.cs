@@ -72,7 +72,7 @@ namespace WELRITO.Controls
             _testThread = new Thread(() =>
             {
                 VisualTarget visualTarget = new VisualTarget(hostVisual);
-                _testImage = new UniversalImage();
+                UniversalImage image = new UniversalImage();
 
                 string tempPath = string.Empty;
                 // Dependency properties are readable only on their owner thread, so the worker
@@ -80,12 +80,13 @@ namespace WELRITO.Controls
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     tempPath = GifImagePath;
+                    _testImage = image;
                 }));
-                _testImage.UniversalImagePath = tempPath;
+                image.UniversalImagePath = tempPath;
 
-                _testImage.Arrange(new Rect(new Point(), content.RenderSize));
+                image.Arrange(new Rect(new Point(), content.RenderSize));
 
-                visualTarget.RootVisual = _testImage;
+                visualTarget.RootVisual = image;
 
                 // Keeps the worker pumping messages for the image. As a background thread, it does
                 // not keep the process alive.
