@@ -64,8 +64,8 @@ namespace WELRITO.Controls
 
         /// <summary>
         /// Captures ShowTime on the UI thread before the background task starts, because dependency
-        /// properties cannot be read from another thread. After the wait the control is always made
-        /// visible, whatever AllowShow is.
+        /// properties cannot be read from another thread. After the wait the control is made
+        /// visible only if AllowShow is true at that moment.
         /// </summary>
         private void ShowByTime() {
             var showTime = ShowTime;
@@ -77,7 +77,8 @@ namespace WELRITO.Controls
                 // the dispatcher after the sleep.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    this.Visibility = Visibility.Visible;
+                    if (this.AllowShow)
+                        this.Visibility = Visibility.Visible;
                 }));
             });
         }
