@@ -58,10 +58,11 @@ namespace WELRITO.Controls
         /// </summary>
         private void ShowByTime()
         {
+            var showTime = ShowTime;
             // 线程异步方式 访问控件
             Task.Factory.StartNew(() =>
             {
-                if (ShowTime > 0) Thread.Sleep(ShowTime);
+                if (showTime > 0) Thread.Sleep(showTime);
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
