@@ -95,7 +95,7 @@ namespace WELRITO.Controls
 
             // The step is checked in decimal so steps like 0.1 divide exactly. With MinValue 0 and
             // Increment 0.5, "1.25" gives 2.5 and fails as ErrorStep, while "1.5" gives 3.
-            decimal decimalValue = ((Convert.ToDecimal(text) - Convert.ToDecimal(MinValue)) / Convert.ToDecimal(Increment));
+            decimal decimalValue = ((Convert.ToDecimal(text) - StepBase()) / Convert.ToDecimal(Increment));
             if (decimalValue % 1 > 0)
             {
                 return ValidationResult.ErrorStep;
@@ -139,7 +139,7 @@ namespace WELRITO.Controls
             if (result == ValidationResult.Succeed)
             {
                 // 检查是否符合步长
-                decimal decimalValue = (Convert.ToDecimal(val) - Convert.ToDecimal(MinValue)) / Convert.ToDecimal(Increment);
+                decimal decimalValue = (Convert.ToDecimal(val) - StepBase()) / Convert.ToDecimal(Increment);
                 // 为了避免精度误差，检查步长是否为合法值时，以6位小数位数值比较进行
                 if (Math.Round(decimalValue, 6) != Math.Round(decimalValue))
                 {
@@ -148,6 +148,13 @@ namespace WELRITO.Controls
             }
 
             return result;
+        }
+
+        private decimal StepBase()
+        {
+            if (Math.Abs(MinValue) >= (double)decimal.MaxValue)
+                return 0m;
+            return Convert.ToDecimal(MinValue);
         }
 
         protected override bool IsCanChanged(string text, ICollection<TextChange> textChangedArgs)
