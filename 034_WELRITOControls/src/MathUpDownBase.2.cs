@@ -537,7 +537,8 @@ namespace WELRITO.Controls
                     // The caret index is read before the text is replaced, because assigning Text
                     // moves it.
                     int index = isLastCaret ? _textBox.Text.Length : _textBox.CaretIndex;
-                    _textBox.Text = Value.ToString();
+                    if (ConvertTextToTypeValue(_textBox.Text).CompareTo(Value) != 0)
+                        _textBox.Text = Value.ToString();
                     _textBox.CaretIndex = index;
                     CheckResult = true;
                     break;
@@ -724,9 +725,9 @@ namespace WELRITO.Controls
             else
             {
                 // The text must be a whole number of steps from MinValue, for example MinValue 0
-                // and step 0.5 accept 1.5 but reject 1.2. Convert.ToDecimal(MinValue) throws when
-                // MinValue is outside decimal's range, which includes the double.MinValue default.
-                decimal step = (Convert.ToDecimal(text) - Convert.ToDecimal(MinValue)) / Convert.ToDecimal(Increment);
+                // and step 0.5 accept 1.5 but reject 1.2. A MinValue outside decimal's range, such
+                // as the double.MinValue default, counts the steps from 0.
+                decimal step = (Convert.ToDecimal(text) - ToStepBase(MinValue)) / Convert.ToDecimal(Increment);
                 if (step % 1m > 0)
                 {
                     return ValidationResult.ErrorStep;
@@ -772,13 +773,18 @@ namespace WELRITO.Controls
             var result = base.CheckValue(val);
             if (result == ValidationResult.Succeed)
             {
-                decimal a = (Convert.ToDecimal(val) - Convert.ToDecimal(MinValue)) / Convert.ToDecimal(Increment);
+                decimal a = (Convert.ToDecimal(val) - ToStepBase(MinValue)) / Convert.ToDecimal(Increment);
                 if (Math.Round(a, 6) != Math.Round(a))
                 {
                     result = ValidationResult.OverMax;
                 }
             }
             return result;
+        }
+
+        private static decimal ToStepBase(double v)
+        {
+            return Math.Abs(v) >= (double)decimal.MaxValue ? 0m : Convert.ToDecimal(v);
         }
 
         /// <summary>
