@@ -746,6 +746,7 @@ namespace WELRITO.Controls
                 case ValidationResult.OverMin:
                     {
                         Value = MinValue;
+                        _textBox.Text = Value.ToString();
                         _textBox.CaretIndex = _textBox.Text.Length;
                         CheckResult = true;
                     }
@@ -753,6 +754,7 @@ namespace WELRITO.Controls
                 case ValidationResult.OverMax:
                     {
                         Value = MaxValue;
+                        _textBox.Text = Value.ToString();
                         _textBox.CaretIndex = _textBox.Text.Length;
                         CheckResult = true;
                     }
