@@ -216,11 +216,13 @@ namespace WELRITO.Controls
             if (string.IsNullOrEmpty(text.Trim())) return MinValue;
 
             // After a failed check, the text is snapped toward MinValue onto the step grid. With
-            // MinValue 0, Increment 5 and text "13": 13 / 5 = 2, which gives 10. int.Parse throws
-            // FormatException when the text is not a valid int.
+            // MinValue 0, Increment 5 and text "13": 13 / 5 = 2, which gives 10. Text that is not
+            // a valid int falls back to the committed Value.
             if (!CheckResult)
             {
-                int steps = (int.Parse(text) - this.MinValue) / this.Increment;
+                int parsed;
+                if (!int.TryParse(text, out parsed)) return Value;
+                int steps = (parsed - this.MinValue) / this.Increment;
                 return steps * this.Increment + this.MinValue;
             }
             else return int.Parse(text);
@@ -231,7 +233,7 @@ namespace WELRITO.Controls
         /// </summary>
         /// <param name="val"></param>
         /// <returns></returns>
-        protected virtual ValidationResult CheckValue(int val)
+        protected override ValidationResult CheckValue(int val)
         {
             var result = base.CheckValue(val);
             if (result == ValidationResult.Succeed)
