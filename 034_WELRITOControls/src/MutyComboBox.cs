@@ -113,7 +113,7 @@ namespace WELRITO.Controls
             else
             {
                 int i = 0;
-                IEnumerator enumerator = ItemsSource.GetEnumerator();
+                IEnumerator enumerator = (ItemsSource ?? Items).GetEnumerator();
                 while (enumerator.MoveNext())
                 {
                     if (i == index)
