@@ -46,6 +46,7 @@ namespace WELRITO.Controls
                 // characters. Bindings and XAML call SetValue directly, so the masking below runs
                 // only when this setter is called from code.
                 SetValue(TextProperty, value);
+                if (textbox == null) return;
 
                 string chars = GetPwdChars(value.Length);
                 if (MaxLength > 0 && chars.Count() > MaxLength)
@@ -188,6 +189,7 @@ namespace WELRITO.Controls
                 // its own click logic. Without it these handlers would not run.
                 pwdBtn.AddHandler(UIElement.MouseLeftButtonDownEvent, pwdBtnDown, true);
                 pwdBtn.AddHandler(UIElement.MouseLeftButtonUpEvent, pwdBtnUp, true);
+                if (!_isEyeEnable) pwdBtn.Visibility = Visibility.Collapsed;
             }
 
             if (textbox != null)
@@ -273,6 +275,7 @@ namespace WELRITO.Controls
                 // Application.Current and a template that has Btn_eye.
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    if (pwdBtn == null) return;
                     if (value) pwdBtn.Visibility = Visibility.Visible;
                     else pwdBtn.Visibility = Visibility.Collapsed;
                 }), DispatcherPriority.ContextIdle);
