@@ -127,6 +127,10 @@ namespace WELRITO.Controls
 
         private bool CheckChange(string addChars)
         {
+            if (string.IsNullOrEmpty(CharPattern))
+            {
+                return true;
+            }
             Regex chkRegex = new Regex(CharPattern);
             var matches = chkRegex.Matches(addChars).Cast<System.Text.RegularExpressions.Match>();
             return matches.Any(x => x.Groups[0].Value.Equals(addChars));
