@@ -14,7 +14,7 @@ namespace WELRITO.Controls
     /// </summary>
     public class RegexStringHelper
     {
-        public static readonly DependencyProperty RegexStringProperty = DependencyProperty.RegisterAttached("RegexString", typeof(bool), typeof(RegexStringHelper), new PropertyMetadata(true, OnRegexStringChangedCallback));
+        public static readonly DependencyProperty RegexStringProperty = DependencyProperty.RegisterAttached("RegexString", typeof(string), typeof(RegexStringHelper), new PropertyMetadata(null, OnRegexStringChangedCallback));
 
         /// <summary>
         /// Static, so one pattern is shared by every text box using this helper; the value set last
@@ -39,7 +39,7 @@ namespace WELRITO.Controls
         /// </summary>
         /// <param name="obj"></param>
         /// <param name="value"></param>
-        public static void SetRegexString(DependencyObject obj, bool value)
+        public static void SetRegexString(DependencyObject obj, string value)
         {
             obj.SetValue(RegexStringProperty, value);
         }
@@ -94,8 +94,8 @@ namespace WELRITO.Controls
                 // with the selection taken out first.
                 var str = tb.Text;
                 if (!string.IsNullOrWhiteSpace(tb.SelectedText))
-                    str = tb.Text.Replace(tb.SelectedText, "");
-                str = str.Insert(tb.CaretIndex, e.Text);
+                    str = tb.Text.Remove(tb.SelectionStart, tb.SelectionLength);
+                str = str.Insert(tb.SelectionStart, e.Text);
                 if (!Regex.IsMatch(str, RegexString))
                     e.Handled = true;
             }
