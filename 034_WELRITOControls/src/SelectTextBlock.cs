@@ -11,7 +11,7 @@ namespace WELRITO.Controls
         /// <summary>
         /// 文本属性
         /// </summary>
-        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(SelectTextBlock), new PropertyMetadata(null));
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(SelectTextBlock), new PropertyMetadata(null, TextPropertyChanged));
 
         /// <summary>
         /// 需要高亮显示文本属性
@@ -86,6 +86,15 @@ namespace WELRITO.Controls
         }
 
         /// <summary>
+        /// 总文本改变处理
+        /// </summary>
+        private static void TextPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            SelectTextBlock selectTextBlock = sender as SelectTextBlock;
+            selectTextBlock.SelectTextChanged(selectTextBlock.SelectText);
+        }
+
+        /// <summary>
         /// 文本属性改变处理
         /// </summary>
         private static void SelectTextPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -104,10 +113,10 @@ namespace WELRITO.Controls
         private void SelectTextChanged(string txt)
         {
             // Null or empty input leaves StartText and EndText as they were.
-            if (string.IsNullOrEmpty(txt))
+            if (string.IsNullOrEmpty(txt) || Text == null)
                 return;
 
-            // Case-insensitive, first occurrence only. Text must be non-null. Example: Text "Hello
+            // Case-insensitive, first occurrence only. A null Text is skipped. Example: Text "Hello
             // World" with "WORLD" gives index 6, so StartText is "Hello ", SelectText "World" and
             // EndText "".
             int index = Text.ToLower().IndexOf(txt.ToLower());
