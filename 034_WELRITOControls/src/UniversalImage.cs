@@ -51,11 +51,21 @@ namespace WELRITO.Controls
         private void StartAnimatedImage(string path)
         {
             _isExit = false;
+            if (_bitmap != null)
+            {
+                ImageAnimator.StopAnimate(_bitmap, OnFrameChanged);
+                _bitmap.Dispose();
+                _bitmap = null;
+            }
             // An existing file path is loaded directly. Anything else is treated as a pack or
             // siteoforigin URI.
             if (File.Exists(path))
             {
                 _bitmap = (Bitmap)Bitmap.FromFile(path);
+            }
+            else if (path == null)
+            {
+                _isExit = true;
             }
             else
             {
@@ -135,6 +145,8 @@ namespace WELRITO.Controls
 
         private void OnFrameChangedInMainThread()
         {
+            if (_bitmap == null)
+                return;
             // Advances the bitmap to its current frame before it is copied.
             ImageAnimator.UpdateFrames();
             if (_bitmapSource != null)
