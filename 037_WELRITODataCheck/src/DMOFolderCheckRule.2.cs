@@ -155,7 +155,8 @@ namespace WELRITO.DataCheck
             var sourceParamGroups = contentData.ParamGroupsData;
             // All parameter ids from every imported group are resolved against the template in one
             // lookup.
-            var srcParamIds = sourceParamGroups.SelectMany(x => x.ParamsData)
+            var srcParamIds = sourceParamGroups.Where(x => x != null && x.ParamsData != null)
+                                                .SelectMany(x => x.ParamsData)
                                                 .Select(p => p.Id)
                                                 .ToList();
             var targetParams = template.FindParamBase(srcParamIds);
