@@ -211,7 +211,7 @@ namespace WELRITO.DataCheck
             offsetPB.SetRamValue(ramOffsetValue.ToString(), false);
             int currentChannel = (int)Math.Round((double.Parse(downFreqPB.UiValue) - group * 100 - ramValue) / 0.025);//当前频道号
 
-            result = channelNoPB.CheckRamValue(group.ToString());
+            result = channelNoPB.CheckRamValue(currentChannel.ToString());
             if (!result)
             {
                 SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
@@ -220,7 +220,7 @@ namespace WELRITO.DataCheck
             //外置版本没有实现同步机制，修改了数据后必须要设置以下Ram值确保index pb的值有效
             //频道号- 属性区间:无效，属性连接:“DNへのダウン周波数値”属性（IndexPb）实际上非db接口:<周波数Index 値>，能否存储，但有检查规则
             //设置UI值无法实现绑定，只能设置Ram值
-            channelNoPB.SetRamValue(group.ToString(), false);
+            channelNoPB.SetRamValue(currentChannel.ToString(), false);
             return true;
         }
 
