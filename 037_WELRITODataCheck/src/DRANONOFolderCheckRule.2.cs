@@ -209,7 +209,7 @@ namespace WELRITO.DataCheck
             ParamGroupsInformation paramGroupsData = contentData.ParamGroupsData;
             // Template params are found once for all groups; params with no template match are
             // skipped below and never reach the group result.
-            var foundParamBaseCollection = template.FindParamBase(paramGroupsData.SelectMany(x => x.ParamsData)
+            var foundParamBaseCollection = template.FindParamBase(paramGroupsData.Where(x => x != null && x.ParamsData != null).SelectMany(x => x.ParamsData)
                 .Select(p => p.Id).ToList());
             var exParamGroupsData = paramGroupsData.Where(x => x != null && x.ParamsData != null);
             if (exParamGroupsData == null) return;
@@ -257,13 +257,12 @@ namespace WELRITO.DataCheck
             if (selectedFolderIndexParam == null || defaultGroupIndexParam == null ||
                 selectedSLIndexndexParam == null) return groupData;
             List<ParamInformation> sortedGroupData = new List<ParamInformation>();
-            // First throws InvalidOperationException when the group lacks any of the three ids, so
-            // the null check below is reached only with all three present; the three are moved to
-            // the front so the folder and group values exist before the scan-list and remaining
-            // params that follow.
-            ParamInformation packageGroupFileIndexParam = groupData.First(x => x.Id == selectedFolderIndexParam.ParamId);
-            ParamInformation packageGroupIndexParam = groupData.First(x => x.Id == defaultGroupIndexParam.ParamId);
-            ParamInformation selectedSLIndexIndexParam = groupData.First(x => x.Id == selectedSLIndexndexParam.ParamId);
+            // A group lacking any of the three ids gives an empty list; otherwise the three are
+            // moved to the front so the folder and group values exist before the scan-list and
+            // remaining params that follow.
+            ParamInformation packageGroupFileIndexParam = groupData.FirstOrDefault(x => x.Id == selectedFolderIndexParam.ParamId);
+            ParamInformation packageGroupIndexParam = groupData.FirstOrDefault(x => x.Id == defaultGroupIndexParam.ParamId);
+            ParamInformation selectedSLIndexIndexParam = groupData.FirstOrDefault(x => x.Id == selectedSLIndexndexParam.ParamId);
             if (packageGroupFileIndexParam == null || packageGroupIndexParam == null || selectedSLIndexIndexParam == null) return sortedGroupData;
             sortedGroupData.Add(packageGroupFileIndexParam);
             sortedGroupData.Add(packageGroupIndexParam);
