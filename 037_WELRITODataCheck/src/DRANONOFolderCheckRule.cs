@@ -258,7 +258,7 @@ namespace WELRITO.DataCheck
             var groups = contentData.ParamGroupsData;
             // Holds template params for the ids of all groups. Each processed param is swapped for
             // its updated clone below, so later lookups in this list see updated values.
-            var blockAndParamIds = template.FindParamBase(groups.SelectMany(x => x.ParamsData).Select(p => p.Id).ToList());
+            var blockAndParamIds = template.FindParamBase(groups.Where(x => x != null && x.ParamsData != null).SelectMany(x => x.ParamsData).Select(p => p.Id).ToList());
             var validGroups = groups.Where(x => x != null && x.ParamsData != null);
             if (validGroups == null)
             {
