@@ -37,9 +37,10 @@ namespace WELRITO.DataCheck
                 if (table2DInfo.Tables.Any())
                 {
                     // The selected folder index value is used as a position in Tables, so it has
-                    // to parse as an integer within 0 to Count - 1; a value of -1 or one past the
-                    // end throws.
-                    var table = table2DInfo.Tables.ToArray()[Convert.ToInt32(tableIndexParam.Value)];
+                    // to parse as an integer; a value outside 0 to Count - 1, such as -1, selects
+                    // no table.
+                    var tableIndex = Convert.ToInt32(tableIndexParam.Value);
+                    var table = tableIndex >= 0 && tableIndex < table2DInfo.Tables.Count ? table2DInfo.Tables.ToArray()[tableIndex] : null;
                     if (table != null)
                     {
                         totalRows = table.Rows.ToList();
@@ -69,11 +70,10 @@ namespace WELRITO.DataCheck
         {
             IDictionary<string, string> indexValuesPaires = new Dictionary<string, string>();
 
-            if (paramBase.CollectionRange != null)
+            if (paramBase.CollectionRange != null && paramBase.CollectionRange.Values.Any(x => x.Key == "-1"))
             {
                 // The "-1" entry from the existing range is carried over so that a no-selection
-                // choice stays available; if no such key exists, FirstOrDefault returns a pair
-                // with a null key and Add throws.
+                // choice stays available; if no such key exists, nothing is carried over.
                 indexValuesPaires.Add(paramBase.CollectionRange.Values.FirstOrDefault(x => x.Key == "-1"));
             }
             for (int i = 0; i < tableInfos.Count; i++)
@@ -131,7 +131,7 @@ namespace WELRITO.DataCheck
         {
             IDictionary<string, string> indexValuesPaires = new Dictionary<string, string>();
 
-            if (paramBase.CollectionRange != null)
+            if (paramBase.CollectionRange != null && paramBase.CollectionRange.Values.Any(x => x.Key == "-1"))
             {
                 indexValuesPaires.Add(paramBase.CollectionRange.Values.FirstOrDefault(x => x.Key == "-1"));
             }
