@@ -56,8 +56,10 @@ namespace WELRITO.DataCheck
                 if (table2DInfo.Tables.Any())
                 {
                     // The folder cell's value is used as a position in Tables. A value outside
-                    // 0..Count-1 makes this index throw.
-                    var table = table2DInfo.Tables.ToArray()[Convert.ToInt32(exsistParam.Value)];
+                    // 0..Count-1 selects no table.
+                    var tables = table2DInfo.Tables.ToArray();
+                    int tableIndex = Convert.ToInt32(exsistParam.Value);
+                    var table = tableIndex >= 0 && tableIndex < tables.Length ? tables[tableIndex] : null;
                     if (table != null)
                     {
                         rows = table.Rows.ToList();
