@@ -99,17 +99,20 @@ namespace WELRITO.DataCheck
         private void SetSpecialParamsValue(ParamGroupsInformation paramGroupsData, CheckResult result, DataCheckRule rule, DialRuleType ruleType, TemplateBase template)
         {
             // FirstOrDefault returns null if the rule has no Index 1 entry, so this line would
-            // throw. The contact-type parameter is also used without a null check, unlike the
-            // parameters further down.
+            // throw. The contact-type parameter is skipped when it is not among the imported
+            // parameters.
             int contactTypeParamId = rule.CheckParamCollection.FirstOrDefault(x => x.Index == 1).ParamId;
             ParamBase contactTypePb = result.GetBasicParamById(contactTypeParamId);
             ParamInformation contactInfo = paramGroupsData.GetParamInformationById(contactTypeParamId);
             // The rule type must be set before the value, because the value set below is read
             // under this rule type and ID type.
-            contactTypePb.DialRuleType = ruleType;
-            contactTypePb.DialIdType = DialIdType.Normal;
-            contactTypePb.SetUiType(ParamUiType.SelfIdComplexTextBox);
-            contactTypePb.SetUIValueWithoutLink(contactInfo.Value);
+            if (contactTypePb != null)
+            {
+                contactTypePb.DialRuleType = ruleType;
+                contactTypePb.DialIdType = DialIdType.Normal;
+                contactTypePb.SetUiType(ParamUiType.SelfIdComplexTextBox);
+                contactTypePb.SetUIValueWithoutLink(contactInfo.Value);
+            }
 
             int typeParamId = rule.CheckParamCollection.FirstOrDefault(x => x.Index == 5).ParamId;
             int contactRuleTypeParamId = rule.CheckParamCollection.FirstOrDefault(x => x.Index == 6).ParamId;
