@@ -32,7 +32,11 @@ namespace WELRITO.DataCheck
 
             var blockId = rule.BlockId;
             var datablock = BlockDataFactory.Instance.FindBlockData(blockId, template, false);
-            // FindBlockData can return null here, and datablock is read without a null check.
+            // FindBlockData can return null here.
+            if (datablock == null)
+            {
+                return;
+            }
             var templateRow = datablock.Table.DataTemplate; //1-子表记录模板
             if (templateRow == null)
             {
