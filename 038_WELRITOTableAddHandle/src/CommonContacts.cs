@@ -77,6 +77,7 @@ namespace WELRITO.TableAddHandle
                 return false;
             }
             if (!CallTypeInfo.CurrentValue.Equals(allCallTypeValue) &&
+                CallIdInfo.UsedValues.ContainsKey(CallTypeInfo.CurrentValue) &&
                 CallIdInfo.UsedValues[CallTypeInfo.CurrentValue].Contains(allCallIdValue))//如果出现呼叫类型不是全呼，呼叫ID=16777215时候进行下列操作
             {
                 CallIdInfo.UsedValues[CallTypeInfo.CurrentValue].Remove(allCallIdValue);//把16777215从当前类型下已经使用的呼叫ID中移除
