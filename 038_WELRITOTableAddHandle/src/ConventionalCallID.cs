@@ -44,9 +44,12 @@ namespace WELRITO.TableAddHandle
                 }
 
                 // Counts upward, wrapping from the max back to the min, and skips used ids until
-                // addCount ids are found.
-                while (number < addCount)
+                // addCount ids are found or every id in the span has been checked once.
+                long scanned = 0;
+                long span = (long)id_max - id_min;
+                while (number < addCount && scanned < span)
                 {
+                    scanned += 1;
                     nextId += 1;
                     if (nextId > id_max)
                     {
