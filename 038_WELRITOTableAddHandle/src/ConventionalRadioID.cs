@@ -44,9 +44,11 @@ namespace WELRITO.TableAddHandle
                 }
 
                 // Counts upward, wrapping from the max back to the min, and skips used ids until
-                // addCount ids are found.
-                while(number < addCount)
+                // addCount ids are found or every id in the span has been tried once.
+                long tried = 1;
+                while(number < addCount && tried < (long)id_max - id_min + 1)
                 {
+                    tried += 1;
                     nextId += 1;
                     if(nextId > id_max )
                     {
