@@ -42,6 +42,7 @@ namespace WELRITO.TableAddHandle
             // lastId advances on its own so that nextId keeps the start value for the repeat
             // check.
             string lastId = nextId;
+            HashSet<string> seenIds = new HashSet<string> { nextId };
             ParamBase schemeParam = template.GetParamBase(_ignoreSchemeParamId, false);
             while (number < addCount)
             {
@@ -56,7 +57,7 @@ namespace WELRITO.TableAddHandle
                     schedule = param.GetCPSXSchedules();
                 }
                 lastId = dialBase.GetNextAirId(lastId, param.DialIdType, schedule);
-                if (string.IsNullOrEmpty(lastId))
+                if (string.IsNullOrEmpty(lastId) || !seenIds.Add(lastId))
                 {
                     break;
                 }
