@@ -42,6 +42,7 @@ namespace WELRITO.TableAddHandle
             // lastId advances on its own so that nextId keeps the start value for the repeat
             // check.
             string lastId = nextId;
+            HashSet<string> visitedIds = new HashSet<string> { nextId };
             ParamBase schemeParam = template.GetParamBase(_ignoreSchemeParamId, false);
             while (number < addCount)
             {
@@ -57,6 +58,10 @@ namespace WELRITO.TableAddHandle
                 }
                 lastId = dialBase.GetNextAirId(lastId, param.DialIdType, schedule);
                 if (string.IsNullOrEmpty(lastId))
+                {
+                    break;
+                }
+                if (!visitedIds.Add(lastId))
                 {
                     break;
                 }
