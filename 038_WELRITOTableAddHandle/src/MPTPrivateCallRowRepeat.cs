@@ -83,7 +83,8 @@ namespace WELRITO.TableAddHandle
 
         /// <summary>
         /// Reports the call ID as repeated when any table row has the same call ID UiValue and the
-        /// same type Value. Every row must carry both parameters.
+        /// same type Value, and the phone number likewise for the same phone number UiValue.
+        /// Every row must carry all three parameters.
         /// </summary>
         public List<int> GetRepeatRowIds(TableParam table, RowItemParam DataTemplateRow, List<List<int>> uniqueItems)
         {
@@ -92,8 +93,10 @@ namespace WELRITO.TableAddHandle
             var TemplateID = DataTemplateRow.GetParamByParamId(_privateCallIDParamId);
             var TemplateType = DataTemplateRow.GetParamByParamId(_privateCallTypeParamId);
             var repeatRows = table.RowParams.ToList().Where(x => x.GetParamByParamId(_privateCallIDParamId).UiValue.Equals(TemplateID.UiValue)&&x.GetParamByParamId(_privateCallTypeParamId).Value.Equals(TemplateType.Value));
-            if (repeatRows == null || !repeatRows.Any()) return list;
-            list.Add(_privateCallIDParamId);
+            if (repeatRows != null && repeatRows.Any()) list.Add(_privateCallIDParamId);
+            var TemplatePhone = DataTemplateRow.GetParamByParamId(_phoneNumParamId);
+            var repeatPhoneRows = table.RowParams.ToList().Where(x => x.GetParamByParamId(_phoneNumParamId).UiValue.Equals(TemplatePhone.UiValue)&&x.GetParamByParamId(_privateCallTypeParamId).Value.Equals(TemplateType.Value));
+            if (repeatPhoneRows.Any()) list.Add(_phoneNumParamId);
             return list;
         }
        
