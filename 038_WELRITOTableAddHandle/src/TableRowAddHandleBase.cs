@@ -175,7 +175,7 @@ namespace WELRITO.TableAddHandle
             }
 
 
-            string nextValue = string.Empty;
+            string nextValue = null;
 
             // Hex string parameters are generated from param.Value with the given step, not from
             // startValue.
