@@ -718,12 +718,12 @@ namespace WELRITO.TableAddHandle
             {
                 List<string> increaseValues = newIncreseValuesHandler(template, item.Param, item.UsedValues, addCount, 1);
 
-                // For a visible parameter whose default value is already used, or that has no used
-                // set, the default value is put first, which shifts the generated values one row
-                // later.
+                // For a visible parameter that has no used set, the default value is put first,
+                // which shifts the generated values one row later. A used default is not put
+                // first, and an unused one is already the first generated value.
                 if (item.Param.Visiable)
                 {
-                    if (null == item.UsedValues || item.UsedValues.Contains(item.Param.Value))
+                    if (null == item.UsedValues)
                     {
                         increaseValues.Insert(0, item.Param.Value);
                     }                   
