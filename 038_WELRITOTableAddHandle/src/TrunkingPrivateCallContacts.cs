@@ -75,7 +75,7 @@ namespace WELRITO.TableAddHandle
                 int callType = 0;
                 // Rows whose call type does not parse are never removed, so their values still
                 // count.
-                if (!int.TryParse(typeParam.Value, out callType))//无法解析
+                if (typeParam == null || !int.TryParse(typeParam.Value, out callType))//无法解析
                 {
                     continue;
                 }
