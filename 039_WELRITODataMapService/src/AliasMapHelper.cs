@@ -704,12 +704,15 @@ namespace WELRITO.DataMapService
                         _tableAliasItems.Add(table.BlockID, new AliasItem());
                     }
                     AliasItem aliasItem = _tableAliasItems[table.BlockID];
-                    // For these tables the database block names replace the export names even on
-                    // configured items. Only IgnoreOriginalName keeps the configured ones.
+                    // For these tables the database block names replace the export names only on
+                    // entries that do not come from a configuration file.
                     if (!aliasItem.IgnoreOriginalName)
                     {
-                        aliasItem.ExportAliasCn = block.AliasCn;
-                        aliasItem.ExportAliasEn = block.AliasEn;
+                        if (!aliasItem.IsConfigItem)
+                        {
+                            aliasItem.ExportAliasCn = block.AliasCn;
+                            aliasItem.ExportAliasEn = block.AliasEn;
+                        }
                         if (!aliasItem.AliasesCn.Contains(block.AliasCn))
                         {
                             aliasItem.AliasesCn.Add(block.AliasCn);
