@@ -182,7 +182,7 @@ namespace WELRITO.DataConvertService
                 if (index < 0) 
                     continue;
 
-                dicNames.Add(index.ToString(), alias);
+                dicNames[index.ToString()] = alias;
             }
 
             destDefaultGroupParam.SetUiType(ParamUiType.UiIntRangesComboxType);
