@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using WELRITO.BusinessData;
 using WELRITO.Data;
@@ -62,7 +63,7 @@ namespace WELRITO.DataConvertService
 
             // This is a MHz-scale value, since the write-back multiplies by 1000000. The band is
             // the hundreds part, so 410.0125 gives band 4.
-            double freq = double.Parse(sourceFreqParam.Value);
+            double freq = double.Parse(sourceFreqParam.Value, CultureInfo.InvariantCulture);
             int freqBand = (int)(freq/100);
 
             int chOffSetIndex = -1;
