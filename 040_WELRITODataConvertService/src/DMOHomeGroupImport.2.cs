@@ -118,7 +118,7 @@ namespace WELRITO.DataConvertService
 			}
 
 			var folderAliases = sourceFolderList.TablesData.Select(p => p.Name).ToList();
-			var folderIndex = folderAliases.IndexOf(sourceHomeFolderParam.Value);
+			var folderIndex = sourceHomeFolderParam == null ? -1 : folderAliases.IndexOf(sourceHomeFolderParam.Value);
 			if (folderIndex < 0)
 			{
 				SetParamValueToNone(groupParamBase);
@@ -145,9 +145,9 @@ namespace WELRITO.DataConvertService
 			{
 				var index = groupAliases.IndexOf(alias);
 				// Folder groups missing from the group list are left out. A name repeated in the
-				// folder list would add the same key again, and Dictionary.Add throws on that.
+				// folder list maps to the same key and is kept once.
 				if (index >= 0)
-					range.Add(index.ToString(), alias);
+					range[index.ToString()] = alias;
 			}
 
 			groupParamBase.SetUiType(Data.BusinessData.ParamUiType.Select);
