@@ -130,7 +130,7 @@ namespace WELRITO.DataConvertService
             }
 
             var folderList = sourceFolderList.TablesData.Select(p => p.Name).ToList();
-            var folderIndex = folderList.IndexOf(sourceHomeFolderParam.Value);
+            var folderIndex = sourceHomeFolderParam == null ? -1 : folderList.IndexOf(sourceHomeFolderParam.Value);
             if (folderIndex < 0)
             {
                 SetParamValueToNone(homeGroupParam);
@@ -150,7 +150,7 @@ namespace WELRITO.DataConvertService
 
             // Keys are positions in the whole group list, not in the folder. For example, groups
             // [G1, G2, G3] and folder [G3, G1] give {"-1": None, "2": G3, "0": G1}. A folder that
-            // lists the same group twice repeats a key, and Add throws.
+            // lists the same group twice repeats a key, which keeps a single entry.
             var range = new Dictionary<string, string>
             {
                 { _noneValue.ToString(), noneString }
@@ -160,7 +160,7 @@ namespace WELRITO.DataConvertService
                 var groupIndex = groupAliases.IndexOf(folderAlias);
                 if (groupIndex >= 0)
                 {
-                    range.Add(groupIndex.ToString(), folderAlias);
+                    range[groupIndex.ToString()] = folderAlias;
                 }
             }
 
@@ -168,7 +168,7 @@ namespace WELRITO.DataConvertService
             homeGroupParam.SetRange(range);
             // Read from the whole group list so the value lines up with the range keys above.
             var index = groupAliases.IndexOf(sourceHomeGroupParam.Value);
-            if (index < 0)
+            if (index < 0 || !range.ContainsKey(index.ToString()))
             {
                 homeGroupParam.SetRamValue(_noneValue.ToString());
             }
