@@ -150,7 +150,10 @@ namespace WELRITO.DataConvertService
             // A folder with no groups leaves nothing to default to.
             if (!folderGroupParam.RowParams.Any())
             {
-                defaultGroupParam.Value = noneKey;
+                if (defaultGroupParam != null)
+                {
+                    defaultGroupParam.Value = noneKey;
+                }
                 return;
             }
 
@@ -160,7 +163,7 @@ namespace WELRITO.DataConvertService
             var folderGroupAliases = folderGroupParam.RowParams.Select(p => p.VirtualParams[index].Value).ToList();
 
             //判断可选默认组是否在当前选中folder下
-            if (!folderGroupAliases.Contains(defaultGroupParam.Value) || !groupAliases.Contains(defaultGroupParam.Value))
+            if (defaultGroupParam != null && (!folderGroupAliases.Contains(defaultGroupParam.Value) || !groupAliases.Contains(defaultGroupParam.Value)))
             {
                 defaultGroupParam.Value = noneKey;
             }
