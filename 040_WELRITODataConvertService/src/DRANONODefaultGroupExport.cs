@@ -159,7 +159,10 @@ namespace WELRITO.DataConvertService
             // A folder page with no rows holds no groups, so no default group can be valid.
             if (!folderTableParam.RowParams.Any())
             {
-                defaultGroupParam.Value = noneStr;
+                if (defaultGroupParam != null)
+                {
+                    defaultGroupParam.Value = noneStr;
+                }
                 return;
             }
             // As with the group table, the first row fixes the position of virtual parameter -15
@@ -172,7 +175,7 @@ namespace WELRITO.DataConvertService
             // The default group must be both in the selected folder and in the group table. For
             // example, alias "G1" present in the folder but not in the group table is reset to
             // None.
-            if (!values.Contains(defaultGroupParam.Value) || !groupAliases.Contains(defaultGroupParam.Value))
+            if (defaultGroupParam != null && (!values.Contains(defaultGroupParam.Value) || !groupAliases.Contains(defaultGroupParam.Value)))
             {
                 defaultGroupParam.Value = noneStr;
             }
