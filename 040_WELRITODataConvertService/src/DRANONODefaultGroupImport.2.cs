@@ -146,9 +146,9 @@ namespace WELRITO.DataConvertService
                 var index = sourceGroupNames.IndexOf(item);  //index is default group id
                 if (index >= 0)
                 {
-                    // If a folder lists the same group name twice, the second Add throws because
-                    // its key repeats.
-                    choices.Add(index.ToString(), item);
+                    // If a folder lists the same group name twice, the repeated key keeps a
+                    // single entry.
+                    choices[index.ToString()] = item;
                 }
             }
             
