@@ -218,13 +218,13 @@ namespace WELRITO.DataConvertService
                 };
             // Only groups present in both lists are offered. The key is the position in the global
             // list, so keys can be sparse. For example, global ["G1","G2","G3"] and folder
-            // ["G3","G1"] give {-1:None, 2:G3, 0:G1}. A name repeated in the folder throws on Add.
+            // ["G3","G1"] give {-1:None, 2:G3, 0:G1}. A name repeated in the folder is offered once.
             foreach (string alias in folderGroupNameAlias)
             {
                 int aliasIndex = groupNameAlias.IndexOf(alias);
                 if (aliasIndex >= 0)
                 {
-                    groupListTableDictionary.Add(aliasIndex.ToString(), alias);
+                    groupListTableDictionary[aliasIndex.ToString()] = alias;
                 }
             }
 
