@@ -136,7 +136,7 @@ namespace WELRITO.DataConvertService
             Dictionary<string, string> aliasesDictionary = new Dictionary<string, string>();
 
             // The None entry always comes first under key -1. A row whose group id parses to -1
-            // makes the Add below throw.
+            // is left out below.
             aliasesDictionary.Add(_noneValue.ToString(), DotNet.Language.LanguagePackage.FindKey("None"));
 
             if (table == null
@@ -154,8 +154,9 @@ namespace WELRITO.DataConvertService
                 {
                     int groupId = 0;
                     // Rows whose group id is not an integer are left out. A group id that appears
-                    // twice throws on Add.
-                    if (int.TryParse(groupIdParam.Value, out groupId))
+                    // twice keeps its first entry.
+                    if (int.TryParse(groupIdParam.Value, out groupId)
+                        && !aliasesDictionary.ContainsKey(groupId.ToString()))
                     {
                         aliasesDictionary.Add(groupId.ToString(), groupNameParam.UiValue);
                     }
