@@ -88,10 +88,14 @@ namespace WELRITO.DataConvertService
 
         /// <summary>
         /// Sets the type on every group list row whose name equals pi's value, compared as exact
-        /// strings. pi and the template's group list block must not be null.
+        /// strings. A null pi changes nothing. The template's group list block must not be null.
         /// </summary>
         private void ChangeGroupType(ParamInformation pi, string type, TemplateBase template)
         {
+            if (pi == null)
+            {
+                return;
+            }
             var block = BlockDataFactory.Instance.FindBlockData(_groupListBlockId, template, false);
             block.Table.RowParams.ToList().ForEach(
                 (row) =>
@@ -196,7 +200,7 @@ namespace WELRITO.DataConvertService
 
             // Keys are positions in the whole group list, not in the folder. For example, groups
             // [G1, G2, G3] and folder [G3, G1] give {"-1": None, "2": G3, "0": G1}. A folder that
-            // lists a group twice repeats a key, and Add throws.
+            // lists a group twice repeats a key, which keeps a single entry.
             var range = new Dictionary<string, string>
             {
                 { _noneValue.ToString(), noneString }
@@ -206,7 +210,7 @@ namespace WELRITO.DataConvertService
                 var groupIndex = groupAliases.IndexOf(folderAlias);
                 if (groupIndex >= 0)
                 {
-                    range.Add(groupIndex.ToString(), folderAlias);
+                    range[groupIndex.ToString()] = folderAlias;
                 }
             }
 
