@@ -62,9 +62,9 @@ namespace WELRITO.DataConvertService.Helper
                 {
                    return null;
                 }
-                // Value pairs are searched across all dependencies, not only the table-index one,
-                // and the first pair whose value matches wins.
-                var paramValueConfig = dependencyParams.SelectMany(x => x.ParamValues).FirstOrDefault(x => x.Value == tableIndexParamInRow.Value);
+                // Value pairs are searched in the table-index dependency only, and the first pair
+                // whose value matches wins.
+                var paramValueConfig = tableIdKeyParamConfig.ParamValues.FirstOrDefault(x => x.Value == tableIndexParamInRow.Value);
                 if (paramValueConfig == null)
                 {
                     return null;
@@ -279,8 +279,8 @@ namespace WELRITO.DataConvertService.Helper
                      gotRow = null;
                      continue;
                 }
-                // Once the keys match, this row is final: if an extra condition rejects it, null
-                // is returned and later rows are not tried.
+                // Once the keys match, the row is returned unless an extra condition rejects it,
+                // in which case later rows are tried.
                 gotRow = table.RowParams[i];
                 if (extraCondition == null || !extraCondition.Any())
                 {
@@ -314,7 +314,10 @@ namespace WELRITO.DataConvertService.Helper
                         }
                     }
                 }
-                return gotRow;
+                if (gotRow != null)
+                {
+                    return gotRow;
+                }
             }
             return gotRow;
         }
