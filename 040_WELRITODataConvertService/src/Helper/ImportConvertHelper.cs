@@ -244,8 +244,9 @@ namespace WELRITO.DataConvertService.Helper
         public bool GetSourceBlock(ParamGroupInformation importRowData, DependencyParam tableIdKeyParamConfig, BlockData x)
         {
             var importTableValue = importRowData.ParamsData.FirstOrDefault(inPut => inPut.Id == tableIdKeyParamConfig.ParamId);
+            if (importTableValue == null) return false;
             var tableKeyParamValue = tableIdKeyParamConfig.ParamValues.FirstOrDefault(p => p.Value == importTableValue.Value);
-            return x.ID == tableKeyParamValue.BlockId;
+            return tableKeyParamValue != null && x.ID == tableKeyParamValue.BlockId;
         }
 
         /// <summary>
