@@ -108,25 +108,25 @@ namespace WELRITO.DataConvertService
         private void ImportData(FileBusinessData fileData, TemplateBase template, ImportConvertBase converter)
         {
             IEnumerable<ImportConvertBase> converterer = null;
-            // Each dependency item replaces the previous match, so only the last item in
-            // DependencyItems decides which converters run first.
+            // Matches from every dependency item are collected, so the converters for all items in
+            // DependencyItems run first.
             foreach (var dependencyItem in converter.DependencyItems)
             {
                 if (dependencyItem.ParamId != null)
                 {
                     converterer =
-                        _converters.Where(
-                            p => p.ParamIds != null && p.ParamIds.Contains(dependencyItem.ParamId.Value));
+                        (converterer ?? Enumerable.Empty<ImportConvertBase>()).Concat(_converters.Where(
+                            p => p.ParamIds != null && p.ParamIds.Contains(dependencyItem.ParamId.Value)));
                 }
                 else if (dependencyItem.BlockId != null)
                 {
                     // A block dependency matches only converters that work on the whole block,
                     // meaning they have a BlockId and no ParamIds.
                     converterer =
-                        _converters.Where(
+                        (converterer ?? Enumerable.Empty<ImportConvertBase>()).Concat(_converters.Where(
                             p =>
                             p.BlockId.HasValue && (p.ParamIds == null || !p.ParamIds.Any()) &&
-                            p.BlockId == dependencyItem.BlockId);
+                            p.BlockId == dependencyItem.BlockId));
                 }
             }
 
