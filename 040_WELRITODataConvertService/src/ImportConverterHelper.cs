@@ -114,9 +114,9 @@ namespace WELRITO.DataConvertService
                 // whether it works on a table or on common parameters.
                 if (dependencyItem.ParamId != null)
                 {
-                    childItems = from p in this._converters
+                    childItems = (childItems ?? Enumerable.Empty<ImportConvertBase>()).Concat(from p in this._converters
                                  where p.ParamIds != null && p.ParamIds.Contains(dependencyItem.ParamId.Value)
-                                 select p;
+                                 select p);
                 }
                 else
                 {
@@ -124,9 +124,9 @@ namespace WELRITO.DataConvertService
                     {
                         // A block dependency matches only whole-table converters for that block,
                         // meaning those with no ParamIds.
-                        childItems = from p in this._converters
+                        childItems = (childItems ?? Enumerable.Empty<ImportConvertBase>()).Concat(from p in this._converters
                                      where p.BlockId != null && (p.ParamIds == null || p.ParamIds.Any() == false) && p.BlockId == dependencyItem.BlockId
-                                     select p;
+                                     select p);
                     }
                 }
             }
@@ -360,7 +360,7 @@ namespace WELRITO.DataConvertService
                 {
                     // Only the first inner table is reset, because it is the only one the 2D
                     // import inspects.
-                    if (paramTable2D.TablesData.Any())
+                    if (paramTable2D.TablesData != null && paramTable2D.TablesData.Any())
                     {
                         paramTable = paramTable2D.TablesData.FirstOrDefault();
                         ReSetDataImportState(paramTable, converter);
