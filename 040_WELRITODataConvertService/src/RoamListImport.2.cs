@@ -647,9 +647,9 @@ namespace WELRITO.DataConvertService
                 int index = currentGroupNames.IndexOf(groupName);
                 if (index >= 0)
                 {
-                    // A group name that appears twice in the folder adds the same key again, and
-                    // Dictionary.Add then throws.
-                    dictValue.Add(index.ToString(), groupName);
+                    // A group name that appears twice in the folder maps to the same key, so it
+                    // is offered once.
+                    dictValue[index.ToString()] = groupName;
                 }
             }
 
