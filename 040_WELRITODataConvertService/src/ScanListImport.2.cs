@@ -237,24 +237,20 @@ namespace WELRITO.DataConvertService
                 return;
             }
 
-            // Start index 0 makes keys the 0-based row positions within this page. They are not
-            // channel indexes.
-            var aliases = GetAliases(destTable, _scanAliasParamId, 0);
-
-            var aliasIds = new List<string>(aliases.Keys);
-            // Keys are copied first because removing from a dictionary while enumerating it
-            // throws. Rows whose alias is not a real channel, such as the current-channel row, are
-            // removed.
-            foreach (var key in aliasIds)
+            // The page's real channels are numbered 1, 2, ... in row order, as the scan list's
+            // priority channel rules number them. Rows whose alias is not a real channel, such as
+            // the current-channel row, are left out.
+            var aliases = new Dictionary<string, string>();
+            foreach (var alias in GetAliases(destTable, _scanAliasParamId, 0).Values)
             {
-                if (!digitalChannelAliases.Contains(aliases[key]) && 
-                    !analogChannelAliases.Contains(aliases[key]))
+                if (digitalChannelAliases.Contains(alias) || 
+                    analogChannelAliases.Contains(alias))
                 {
-                    aliases.Remove(key);
+                    aliases.Add((aliases.Count + 1).ToString(), alias);
                 }
             }
-            // Adds "None" under key "0" and current channel under 65535. Add throws on a duplicate
-            // key, so a page whose row 0 survived the filter makes this Add fail.
+            // Adds "None" under key "0" and current channel under 65535. Channel keys start at 1,
+            // so neither collides with them.
             aliases.Add(0.ToString(), LanguagePackage.FindKey("None"));
             aliases.Add(_currentChanelIndex.ToString(), LanguagePackage.FindKey("CurrentChanel"));
             // An unmatched priority name leaves both the range and the type parameter unchanged.
