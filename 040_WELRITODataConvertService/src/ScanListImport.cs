@@ -255,16 +255,15 @@ namespace WELRITO.DataConvertService
         return;
       }
 
-      // Keys here start at 0, unlike the 1-based channel keys. Entries whose name is not a digital
-      // or analog channel name are dropped.
-      var scanIndexAliases = GetAliases(destTable, _scanAliasParamId, 0);
-      // The keys are copied to a list so entries can be removed while iterating.
-      var keyList = new List<string>(scanIndexAliases.Keys);
-      foreach (var key in keyList)
+      // The page's digital and analog channels are numbered 1, 2, ... in row order, as the scan
+      // list's priority channel rules number them, so 0 stays free for None. Entries whose name is
+      // not a digital or analog channel name (the current channel) are dropped.
+      var scanIndexAliases = new Dictionary<string, string>();
+      foreach (var alias in GetAliases(destTable, _scanAliasParamId, 0).Values)
       {
-        if (!digitalChannelAliases.Contains(scanIndexAliases[key]) && !analogChannelAliases.Contains(scanIndexAliases[key]))
+        if (digitalChannelAliases.Contains(alias) || analogChannelAliases.Contains(alias))
         {
-          scanIndexAliases.Remove(key);
+          scanIndexAliases.Add((scanIndexAliases.Count + 1).ToString(), alias);
         }
       }
 
