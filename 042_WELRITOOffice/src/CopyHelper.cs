@@ -29,8 +29,8 @@ namespace WELRITO.Office
         public static T CopyValue<T>(this T obj, T sourceObj)
         {
             // Returns obj unchanged when either side is null or both are the same instance.
-            // Otherwise every public property of obj is overwritten with DeepClone of the source
-            // value.
+            // Otherwise every public property of obj is overwritten with the source value, using
+            // DeepClone for reference types other than string.
             if (obj == null || sourceObj == null)
             {
                 return obj;
@@ -46,7 +46,8 @@ namespace WELRITO.Office
             {
                 for (int i = 0; i < properties.Length; i++)
                 {
-                    properties[i].SetValue(obj, properties[i].GetValue(sourceObj, null).DeepClone(), null);
+                    var value = properties[i].GetValue(sourceObj, null);
+                    properties[i].SetValue(obj, value == null || value is string || value.GetType().IsValueType ? value : value.DeepClone(), null);
                 }
             }
 
