@@ -38,7 +38,9 @@ namespace WELRITO.Office
 
         public static DataModel Merge(DataModel data1, DataModel data2)
         {
-            var result = data1.DeepClone();
+            var result = new DataModel();
+            result.TableDataModels.AddRange(data1.TableDataModels);
+            result.Table2dDataModels.AddRange(data1.Table2dDataModels);
             result.BasicDataModels = MergeDictionary(data1.BasicDataModels, data2.BasicDataModels);
             result.TableDataModels.AddRange(data2.TableDataModels);
             result.Table2dDataModels.AddRange(data2.Table2dDataModels);
@@ -75,10 +77,10 @@ namespace WELRITO.Office
 
             if (dic2 == null)
             {
-                return dic1.DeepClone();
+                return CopyDictionary(dic1);
             }
 
-            var result = dic1.DeepClone();
+            var result = CopyDictionary(dic1);
             foreach (var keyValueItem in dic2)
             {
                 // Only keys already in dic1 receive groups from dic2. Keys found only in dic2 are
@@ -94,6 +96,17 @@ namespace WELRITO.Office
             }
 
             return result;
+        }
+
+        private static Dictionary<string, List<BasicDataModel>> CopyDictionary(Dictionary<string, List<BasicDataModel>> source)
+        {
+            var copy = new Dictionary<string, List<BasicDataModel>>(source.Comparer);
+            foreach (var item in source)
+            {
+                copy.Add(item.Key, item.Value == null ? null : new List<BasicDataModel>(item.Value));
+            }
+
+            return copy;
         }
     }
     public class BasicDataModel
