@@ -130,6 +130,10 @@ namespace WELRITO.Office
                         model.TableDataModels.Add(tableModel);
                         rowInfos.Clear();
                     }
+                    else
+                    {
+                        rowInfos.Clear();
+                    }
                 }
                 else if (rowInfo != null)
                 {
@@ -456,7 +460,7 @@ namespace WELRITO.Office
                 return rowInfo;
             }
 
-            for (int j = 0; j < row.Cells.Count; j++)
+            for (int j = 0; j < row.LastCellNum; j++)
             {
                 string value = GetValueTypeForXLS(row.GetCell(j) as HSSFCell);
                 // Empty values are left out, so ColumnsCount and RowValues.Count always match.
