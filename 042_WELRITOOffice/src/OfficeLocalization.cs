@@ -17,8 +17,8 @@ namespace WELRITO.Office
     public class OfficeLocalization
     {
         /// <summary>
-        /// Returns the read status. result is always reassigned to the converted content, so the
-        /// object created for a null argument is discarded.
+        /// Returns the read status. When the read succeeds, result is reassigned to the converted
+        /// content, so the object created for a null argument is discarded.
         /// </summary>
         public static ExcleOperateResult Import(string file, ref FileContentData result)
         {
@@ -26,6 +26,8 @@ namespace WELRITO.Office
                 result = new FileContentData();
             DataModel dataModel = new DataModel();
             ExcleOperateResult op= NpoiExcleExportHelper.ReadExcel(file,ref dataModel);
+            if (op != ExcleOperateResult.Sucesses)
+                return op;
 
             result= DataModel2FileContentData(dataModel); 
             return op;
@@ -45,8 +47,9 @@ namespace WELRITO.Office
                 return ExcleOperateResult.PathNotEmpty;
 
             // The writer needs the folder to exist before it can create the file.
-            if (!Directory.Exists(Path.GetDirectoryName(file)))
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
+            string folder = Path.GetDirectoryName(file);
+            if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
+                Directory.CreateDirectory(folder);
 
             DataModel dataModel = FileContentData2DataModel(data);
             if (dataModel != null)
@@ -321,7 +324,8 @@ namespace WELRITO.Office
                             Table2DInformation table2DInformation = new Table2DInformation();
                             table2DInformation.Name = tableInfoExtend.Name;
                             table2DInformation.TablesData = new List<TableInformation>();
-                            table2DInformation.TablesData.Add(tableInfoExtend.TableInfo);
+                            if (!HasNoSubTables(tableModel))
+                                table2DInformation.TablesData.Add(tableInfoExtend.TableInfo);
                             fileContentData.Table2DsData.Add(tableInfoExtend.ID, table2DInformation);
                         }
                         else
@@ -331,6 +335,15 @@ namespace WELRITO.Office
                     }
                 }
             }
+        }
+
+        private static bool HasNoSubTables(TableDataModel tableModel)
+        {
+            return tableModel.BasicData.Any(b => b.ParamInfo.Any(p =>
+            {
+                var info = ParamTitleInfo.ConvertParamTitleInfo(p.Key);
+                return info.IsTrue && info.IDStr.Contains("N");
+            }));
         }
         /// <summary>
         /// Keys are classified by the letter in their id. G or N makes the model a 2D block and
@@ -467,7 +480,7 @@ namespace WELRITO.Office
 
         /// <summary>
         /// "Speed(7)" gives Name "Speed" and Id 7. A key without parentheses keeps the default Id.
-        /// The text inside the parentheses must be an integer, or int.Parse throws.
+        /// The text inside the parentheses must be an integer, optionally after a "V", or int.Parse throws.
         /// </summary>
         static ParamGroupInformation BasicModel2ParamGroupInfo(BasicDataModel basicModel)
         {
@@ -481,7 +494,7 @@ namespace WELRITO.Office
                 var temp = itemPara.Key.Replace(")", "").Replace("(", "|").Split('|');
                 param.Name = temp[0].Trim();
                 if (temp.Length > 1)
-                    param.Id = int.Parse(temp[1].Trim());
+                    param.Id = int.Parse(temp[1].Trim().TrimStart('V'));
                 paramInfo.ParamsData.Add(param);
             }
             return paramInfo;
