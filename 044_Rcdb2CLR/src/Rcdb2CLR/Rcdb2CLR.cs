@@ -240,16 +240,19 @@ namespace Rcdb2CLR
                 try
                 {
                     int r = Module1.RCDB_GetBlockType(_regionData, (Int32)blockId);
+                    if (0 > r) return r;
                     // The native type only separates 0 from the rest. A type-0 block counts as 1d
                     // when its maximum child count exceeds 1, and as basic otherwise. For example,
                     // a max child count of 1 gives 0 and a max child count of 8 gives 1.
                     if (0 == r)
                     {
-                        r = ((1 < Module1.RCDB_GetMaxChildCount(_regionData, (Int32)blockId, (Int32)(-1))) ? 1 : 0);
+                        int maxCount = GetBlockMaxIeCount(blockId);
+                        if (0 > maxCount) return maxCount;
+                        r = ((1 < maxCount) ? 1 : 0);
                     }
                     else
                     {
-                        // Any native type other than 0 is reported as 2.
+                        // Any other non-negative native type is reported as 2.
                         r = 2;
                     }
                     return r;
