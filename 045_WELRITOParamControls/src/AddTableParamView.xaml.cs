@@ -78,8 +78,8 @@ namespace WELRITO.ParamControls
         private void dgTableParam_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int index = CurrentViewItem.Index - 1;
-            bool b = !RowParams.ElementAt(index).IsSelected;
-            RowParams.ElementAt(index).IsSelected = !RowParams.ElementAt(index).IsSelected;
+            bool b = !CurrentViewItem.Row.IsSelected;
+            CurrentViewItem.Row.IsSelected = b;
             ViewSource[index].IsSelected = b;
             if (!b && IsSelectAll)
             {
