@@ -37,9 +37,9 @@ namespace WELRITO.ParamControls
 
         private FrameworkElement CreateMultiRowElement(int columnCount, List<ParamBase> paramss, out ICollection<ParamSelectionItem> paramSelectionItems)
         {
-            // With 5 parameters and 2 columns this gives (5 + 1) / 2 = 3 rows. columnCount must be
+            // With 5 parameters and 2 columns this gives (5 + 2 - 1) / 2 = 3 rows. columnCount must be
             // above zero, or the division throws.
-            int rowCount = (paramss.Count + 1) / columnCount;
+            int rowCount = (paramss.Count + columnCount - 1) / columnCount;
 
             // Filled in the same order as paramss, so the caller can match each selection to its
             // parameter by position.
