@@ -66,7 +66,7 @@ namespace WELRITO.ParamControls.Behaviors
 
             // Sizing uses the grid's Width property, keeping 5 units of margin.
             var controlDisplayWidth = dataGrid.Width - 5;
-            if (controlDisplayWidth < 0)
+            if (double.IsNaN(controlDisplayWidth) || controlDisplayWidth < 0)
             {
                 return;
             }
