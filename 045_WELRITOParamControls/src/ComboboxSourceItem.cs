@@ -162,7 +162,7 @@ namespace WELRITO.ParamControls
         public string ShowValue
         {
             // ShowValue raises no change of its own, so a binding doesn't refresh when TypeId,
-            // Min, Max or ValueItem change. The single-value branches need ValueItem to be set.
+            // Min, Max or ValueItem change. The default branch needs ValueItem to be set.
             get
             {
                 string result = "";
@@ -170,7 +170,7 @@ namespace WELRITO.ParamControls
                 {
                     case 0:
                     case 2:
-                        result = _valueItem.ToString();
+                        result = _valueItem ?? "";
                         break;
                     case 1:
                     case 3:
