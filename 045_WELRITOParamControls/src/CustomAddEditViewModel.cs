@@ -139,6 +139,10 @@ namespace WELRITO.ParamControls
             {
                 return;
             }
+            if (HasS35ChannelError(CurrentRowItem))
+            {
+                return;
+            }
             bool addNew = true;
             // A count of 0 passes the checks but closes the dialog as "nothing added".
             if(0 == AddRowsCount)
