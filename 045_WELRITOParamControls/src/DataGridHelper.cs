@@ -309,9 +309,8 @@ namespace WELRITO.ParamControls
             buttonfactory.SetValue(ContentControl.ContentProperty, new DynamicResourceExtension("EditeMore").ProvideValue(null));
             buttonfactory.AddHandler(Button.ClickEvent, new RoutedEventHandler((sender, e) =>
             {
-                // The index is read from the grid's current selection when the click happens, not
-                // from the row that holds the clicked button.
-                UIPageNodeEntityFactory.SendEditeNodeMsg(dataGrid.SelectedIndex, DbUiGroup);
+                // The index is taken from the row that holds the clicked button.
+                UIPageNodeEntityFactory.SendEditeNodeMsg(dataGrid.Items.IndexOf(((FrameworkElement)sender).DataContext), DbUiGroup);
             }));
             dataTemplate.VisualTree = buttonfactory;
 
