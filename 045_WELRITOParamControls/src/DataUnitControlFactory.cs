@@ -272,7 +272,7 @@ namespace WELRITO.ParamControls
                         element = CreateRangeEditComBoxCtl(param);
                         break;
                     case ParamUiType.Block:
-                        element = CreateElement(param, ElementMode.Normal, "");
+                        element = CreateTextBox(param);
                         break;
                     case ParamUiType.DiaInputComboBox:
                         element = CreateDialInputBox(param);//Range UiType.DiaInputComboBox
