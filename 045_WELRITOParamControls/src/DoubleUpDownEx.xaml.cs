@@ -2,6 +2,7 @@ using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.ParamControls;
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
 using DotNet.Language;
@@ -108,7 +109,7 @@ namespace WELRITO.ParamControls
             base.OnLostKeyboardFocus(e);
             // Saves unless focus moved to an element that HasControl counts as part of this
             // control. Moving focus within the control therefore does not commit half-typed text.
-            if (e == null || !DependencyObjectHelper.HasControl(this, (FrameworkElement)e.NewFocus))
+            if (e == null || !DependencyObjectHelper.HasControl(this, e.NewFocus as FrameworkElement))
             {                
                 SaveValue();
             }
@@ -256,7 +257,7 @@ namespace WELRITO.ParamControls
             // Steps count from MinValue, not from the matched range's Min. Example: with Min 0.5
             // and Increment 0.25, "1.0" gives 2 and is accepted, while "1.1" gives 2.4 and returns
             // NotSameIncrese. Increment must not be zero, because decimal division by zero throws.
-            if (((Convert.ToDecimal(text) - Convert.ToDecimal(this.MinValue)) / Convert.ToDecimal(this.Increment)) % 1 > 0)
+            if (((decimal.Parse(text, NumberStyles.Float | NumberStyles.AllowThousands) - Convert.ToDecimal(this.MinValue)) / Convert.ToDecimal(this.Increment)) % 1 > 0)
             {
                 return ValidationResult.NotSameIncrese;
             }
