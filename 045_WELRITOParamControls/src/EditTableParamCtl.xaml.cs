@@ -608,20 +608,27 @@ namespace WELRITO.ParamControls
 							item = dataGrid.Items[x];
 						}
 						// Under virtualization, rows scrolled out of view have no container. Such
-						// a row is scrolled in and a 50 ms timer polls for the container before
-						// reading its validation state.
+						// a row is scrolled in and laid out before reading its validation state;
+						// if it still has none, a 50 ms timer polls for it for up to 15 s.
 						var row = dataGrid.ItemContainerGenerator.ContainerFromIndex(x) as DataGridRow;
 						if (item != null)
 						{
 							if (row == null)
 							{
 								dataGrid.ScrollIntoView(dataGrid.Items[x]);
+								dataGrid.UpdateLayout();
+								row = dataGrid.ItemContainerGenerator.ContainerFromIndex(x) as DataGridRow;
+								if (row != null)
+								{
+									hasError = Validation.GetHasError(row);
+								}
 								var timer = new DispatcherTimer();
 								timer.Interval = TimeSpan.FromMilliseconds(50);
 								var allSpanTime = 0;
 								timer.Tick += (sender, e) =>
 								{
 									row = dataGrid.ItemContainerGenerator.ContainerFromIndex(x) as DataGridRow;
+									allSpanTime += 50;
 									if (allSpanTime > 15000)
 									{
 										timer.Stop();
@@ -633,7 +640,10 @@ namespace WELRITO.ParamControls
 										hasError = Validation.GetHasError(row);
 									}
 								};
-								timer.Start();
+								if (row == null)
+								{
+									timer.Start();
+								}
 							}
 							else
 							{
@@ -942,8 +952,14 @@ namespace WELRITO.ParamControls
 				return;
 			}
 
-			// Requires a selected row and indexes RowParams with the grid's SelectedIndex.
-			var curRow = CurrentTableParam.RowParams[dataGrid.SelectedIndex];
+			// Without a selected row nothing is done. The row is found by the selected view's
+			// position in DataRowViews, which keeps RowParams' order, hidden rows included.
+			var selectedRealIndex = DataRowViews.IndexOf(dataGrid.SelectedItem as ParamRowView);
+			if (selectedRealIndex < 0)
+			{
+				return;
+			}
+			var curRow = CurrentTableParam.RowParams[selectedRealIndex];
 
 			var curRowClone = curRow.DeepClone(false);
 
