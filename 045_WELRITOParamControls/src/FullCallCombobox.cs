@@ -15,7 +15,7 @@ namespace WELRITO.ParamControls
         public static readonly DependencyProperty IsErrorProperty =
             DependencyProperty.Register("IsError", typeof(bool),
                                         typeof(FullCallCombobox),
-                                        new PropertyMetadata(null));
+                                        new PropertyMetadata(false));
 
 
         public bool IsError
@@ -36,7 +36,7 @@ namespace WELRITO.ParamControls
         {
             // The comparison uses the language package text for the "None" key, so it follows the
             // current UI language. Any other value clears the error.
-            if ((sender as FullCallCombobox).SelectedValue.ToString().Equals(DotNet.Language.LanguagePackage.FindKey("None")))
+            if (Convert.ToString((sender as FullCallCombobox).SelectedValue).Equals(DotNet.Language.LanguagePackage.FindKey("None")))
             {
                 this.IsError = true;
             }
