@@ -138,9 +138,9 @@ namespace WELRITO.ParamControls.Helpers
             var vm = (ViewModelBase)Activator.CreateInstance(this.GetViewModelType(typeof(T)));
             ele.DataContext = vm;
             this.singleMap.Add(ele, vm);
-            // When the view leaves the tree, the first tracked pair of type T is dropped and its
+            // When the view leaves the tree, its own tracked pair is dropped and its
             // view-model cleaned up.
-            ele.Unloaded += new RoutedEventHandler((s, e) => { UnLoadView<T>(); return; });
+            ele.Unloaded += new RoutedEventHandler((s, e) => { if (singleMap.ContainsKey(ele)) { singleMap[ele].Cleanup(); singleMap.Remove(ele); } return; });
             return (T)ele;
         }
 
