@@ -100,7 +100,7 @@ namespace WELRITO.ParamControls.Helpers
 
         /// <summary>
         /// Returns at once if Init was never called. Otherwise it blocks the caller until every
-        /// task reports RanToCompletion, then empties the task list.
+        /// task has completed, faulted or been cancelled, then empties the task list.
         /// </summary>
         public void Start()
         {
@@ -112,7 +112,7 @@ namespace WELRITO.ParamControls.Helpers
             bool Mark = true;
             while (Mark)
             {
-                if (manager.Tasks.Where(p => p.Status != TaskStatus.RanToCompletion).Count() == 0)
+                if (manager.Tasks.Where(p => !p.IsCompleted).Count() == 0)
                 {
                     Mark = false;
                 }
