@@ -20,8 +20,8 @@ namespace WELRITO.ParamControls
                 }
             }
 
-            // A value that matches no text throws instead of falling back to false.
-            throw new ArgumentException("Value not found in lookup.", "value");
+            // A value that matches no text falls back to false.
+            return false;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, 
