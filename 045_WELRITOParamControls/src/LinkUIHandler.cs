@@ -31,7 +31,7 @@ namespace WELRITO.ParamControls
         {
             LinkService.Instance.AppliedParamChangesHandler += HandleLinkRelationAppliedParamChanges;
             // The value-changed handler is a single static slot. The most recently created
-            // instance receives every change, and any instance's Dispose clears it for all.
+            // instance receives every change, and only that instance's Dispose clears it.
             ParamBase.ParamBaseChangedValueHandler = HandleParamBaseValueChanged;
         }
 
@@ -200,8 +200,9 @@ namespace WELRITO.ParamControls
 
         public void Dispose()
         {
-            // Clears the static slot even if a later instance had set it.
-            ParamBase.ParamBaseChangedValueHandler = null;
+            // Clears the static slot only while it still points at this instance.
+            if (ParamBase.ParamBaseChangedValueHandler != null && ReferenceEquals(ParamBase.ParamBaseChangedValueHandler.Target, this))
+                ParamBase.ParamBaseChangedValueHandler = null;
             LinkService.Instance.AppliedParamChangesHandler -= HandleLinkRelationAppliedParamChanges;
         }
     }
