@@ -154,7 +154,13 @@ namespace WELRITO.ParamControls
             dynamic doubleResult = Math.Abs(((dynamic)value - controlRange.Min) % controlRange.Step);
             // Any remainder below 10^-digits is treated as zero. Example: with 2 digits the
             // threshold is 0.01.
-            var result = doubleResult == 0 || doubleResult < GetDoubleThreshold<T>(maxNumberOfDecimalDigits);
+            // A remainder just below Step is also on the grid. Step less the remainder is a
+            // multiple of the threshold too, so only a float error under half of it counts:
+            // with Step 0.03, 0.03 - 0.02 comes out just under 0.01 in double.
+            double remainder = Convert.ToDouble((object)doubleResult);
+            double threshold = GetDoubleThreshold<double>(maxNumberOfDecimalDigits);
+            double absStep = Math.Abs(Convert.ToDouble((object)controlRange.Step));
+            var result = remainder == 0 || remainder < threshold || absStep - remainder < threshold / 2;
             return result;
         }
 
