@@ -92,7 +92,7 @@ namespace WELRITO.ParamControls
         public static readonly DependencyProperty IsErrorProperty =
             DependencyProperty.Register("IsError", typeof(bool),
                                         typeof(OneTouchCallIdCombobox),
-                                        new PropertyMetadata(null));
+                                        new PropertyMetadata(false));
 
 
 
