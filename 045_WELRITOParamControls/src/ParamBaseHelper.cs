@@ -147,11 +147,11 @@ namespace WELRITO.ParamControls
             if (info.Ram != null)
                 return false;
             
-            var ramMax=int.Parse(info.RamMax);
-            var ramMin=int.Parse(info.RamMin);
-            var uiMax = int.Parse(info.UIMax);
-            var uiMin = int.Parse(info.UIMin);
-            var stepRam = int.Parse(info.RamStep);
+            var ramMax=double.Parse(info.RamMax);
+            var ramMin=double.Parse(info.RamMin);
+            var uiMax = double.Parse(info.UIMax);
+            var uiMin = double.Parse(info.UIMin);
+            var stepRam = double.Parse(info.RamStep);
             var stepUI = (uiMax - uiMin) / (ramMax - ramMin) * stepRam;
             if ((uiMax - uiMin) / stepUI > 20000)
                 return true;
@@ -290,7 +290,7 @@ namespace WELRITO.ParamControls
             {
                 dic.Add(startRam, startUI);
                 startRam = startRam + stepRam;
-                startUI = startUI+ stepUI;
+                startUI = uiMin + (int)((long)(startRam - ramMin) * (uiMax - uiMin) / (ramMax - ramMin));
                 if (startRam > ramMax)
                     go = false;
             }
@@ -324,7 +324,7 @@ namespace WELRITO.ParamControls
             {
                 dic.Add(startRam, startUI);
                 startRam = startRam + stepRam;
-                startUI = startUI + stepUI;
+                startUI = uiMin + (startRam - ramMin) * (uiMax - uiMin) / (ramMax - ramMin);
                 if (startRam > ramMax)
                     go = false;
             }
