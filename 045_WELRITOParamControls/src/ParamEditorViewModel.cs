@@ -551,9 +551,8 @@ namespace WELRITO.ParamControls
                 return new TemplateSaveResult { IsSuccess = true };
             }
             TemplateSaveResult tempalteResult = new TemplateSaveResult();
-            // Ordinary groups return on their first failure. Table and 2D table checks do not
-            // return early. Each later table group overwrites the result, so the value returned
-            // comes from the last table group checked.
+            // Every group type returns on its first failure. When nothing fails, the value
+            // returned comes from the last table group checked.
             foreach (var @group in tag.Groups)
             {
                 var blockdata = BlockDataFactory.Instance.FindBlockData(@group.BlockId, CurrentTemplate, false);
@@ -582,12 +581,20 @@ namespace WELRITO.ParamControls
                         if (blockdata != null && blockdata.Table != null)
                         {
                             tempalteResult = TempalateHelper.CheckTableParam(blockdata.Table);
+                            if (tempalteResult != null && !tempalteResult.IsSuccess)
+                            {
+                                return tempalteResult;
+                            }
                         }
                         break;
                     case DBService.DBData.GroupType.Table2D:
                         if (blockdata != null && blockdata.Table2D != null)
                         {
                             tempalteResult = TempalateHelper.CheckTable2DParam(blockdata.Table2D);
+                            if (tempalteResult != null && !tempalteResult.IsSuccess)
+                            {
+                                return tempalteResult;
+                            }
                         }
                         break;
                     default:
@@ -808,7 +815,7 @@ namespace WELRITO.ParamControls
         private void SetUiVisibility(ComplexRule.AuthorizationRelationEventArgs args)
         {
             ProductType pt = ProductType.apx800pm;
-            Enum.TryParse(CurrentTemplate.Type.ToUpper(), out pt);
+            Enum.TryParse(CurrentTemplate.Type, true, out pt);
             var categorys = WELRITO.DataManager.UIConfigManager.Instance.GetCategory((int)pt);
             // The lookup key drops the character at index 1, then three characters at index 11 of
             // the shortened string. For example, "ABCDEFGHIJKLMNOP" becomes "ACDEFGHIJKLMNOP" and
@@ -884,6 +891,10 @@ namespace WELRITO.ParamControls
                         return page;
                     }
                 }
+            }
+            if (catalog.ChildCategories == null)
+            {
+                return null;
             }
             foreach (var child in catalog.ChildCategories)
             {
@@ -984,10 +995,10 @@ namespace WELRITO.ParamControls
                         }
                     }
                 });
-            if (tables.Any())
+            if (tables.Any() && SelectItem != null && SelectItem.Tag != null)
             {
-                // Only tables on the current page are refreshed. SelectItem and its Tag must be
-                // set here. Any group whose parent is a table group lets every collected table
+                // Only tables on the current page are refreshed, and only when a page is
+                // selected. Any group whose parent is a table group lets every collected table
                 // through.
                 var ts = tables.Where(pb => SelectItem.Tag.Groups.Any(group =>
                  ((group.Type == GroupType.Table && pb is TableParam && group.BlockId == (pb as TableParam).BlockID) ||
@@ -1111,7 +1122,7 @@ namespace WELRITO.ParamControls
             // the current row gets row-level links and a row save. One that only matches the
             // backup clone by value is treated as a backup row. Anything else gets ordinary value
             // links.
-            if (affectParam.UniqueId == _curRowNodeRowItemParam.GetParamByParamId(affectParam.Id).UniqueId)
+            if (affectParam.UniqueId == _curRowNodeRowItemParam.GetParamByParamId(affectParam.Id)?.UniqueId)
             {
                 rowItemParam = _curRowNodeRowItemParam;
             }
@@ -1521,6 +1532,12 @@ namespace WELRITO.ParamControls
 
                         //refresh rownodeItem number
                         var blockId = item.Tag.Groups.FirstOrDefault().BlockId;
+
+                        if (!UIPageNodeEntityFactory.RowItemAliesId.ContainsKey(blockId))
+                        {
+                            SetTreeViewItemSource(new List<UIPageNodeEntity>(this.Nodes));
+                            return true;
+                        }
 
                         var aliasId = UIPageNodeEntityFactory.RowItemAliesId[blockId];
 
