@@ -125,9 +125,9 @@ namespace WELRITO.ParamControls
         /// <param name="n"></param>
         public void CreateMultiRowElement(ICollection<FrameworkElement> elements, int n)
         {
-            // Example: 5 elements in 2 columns give (5 + 1) / 2 = 3 rows, with element 4 at row 2,
+            // Example: 5 elements in 2 columns give (5 + 2 - 1) / 2 = 3 rows, with element 4 at row 2,
             // column 0. With n of 0 the grid is still cleared, but no element is placed.
-            int rowCount = n == 0 ? 0 : (elements.Count + 1) / n;
+            int rowCount = n == 0 ? 0 : (elements.Count + n - 1) / n;
             Grid grd = CreateGrid(rowCount, n);
             grd.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             grd.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
@@ -229,9 +229,9 @@ namespace WELRITO.ParamControls
 
             outGrid.Children.Add(bdr);
             outGrid.Children.Add(bt);
-            outGrid.SetValue(Grid.ColumnProperty, 1);
+            outGrid.SetValue(Grid.ColumnProperty, ParentParams.ColumnDefinitions.Count - 1);
             outGrid.SetValue(Grid.RowProperty, 0);
-            // Spans all n parameter rows from the top of column 1.
+            // Spans all n parameter rows from the top of the picture column.
             outGrid.SetValue(Grid.RowSpanProperty, n);
             outGrid.VerticalAlignment = System.Windows.VerticalAlignment.Top;
             outGrid.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
