@@ -67,12 +67,11 @@ namespace WELRITO.ParamControls
                         Min = minUi,
                         Max = maxUi
                     };
-                    // The stored step is converted to shown units by dividing by the
-                    // stored-per-shown ratio. RAM [0,1000], UI [0,100], Step 10 gives ratio 10 and
-                    // a shown step of 1. With an integer T every division truncates, so a stored
-                    // span narrower than the shown span makes the ratio 0 and the step division
-                    // throws.
-                    controlRange.Step = step / ((maxRam - minRam) / (maxUi - minUi));
+                    // The stored step is converted to shown units by scaling it by the shown span
+                    // over the stored span. RAM [0,1000], UI [0,100], Step 10 gives a shown step
+                    // of 1. Multiplying before dividing keeps an integer T from truncating the
+                    // span ratio to zero.
+                    controlRange.Step = step * (maxUi - minUi) / (maxRam - minRam);
                     returnValue.Add(controlRange);
                 }
                 else
@@ -125,7 +124,7 @@ namespace WELRITO.ParamControls
                         Min = minUi,
                         Max = maxUi
                     };
-                    controlRange.Step = step / ((maxRam - minRam) / (maxUi - minUi));
+                    controlRange.Step = step * (maxUi - minUi) / (maxRam - minRam);
                     returnValue.Add(controlRange);
                 }
                 else
