@@ -80,7 +80,7 @@ namespace WELRITO.ParamControls
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
-            var regex = new Regex(RegexString);
+            var regex = new Regex(RegexString ?? string.Empty);
             // Empty text is always allowed, whatever the pattern.
             if (string.IsNullOrEmpty(Text))
             {
