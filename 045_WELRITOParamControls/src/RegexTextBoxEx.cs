@@ -94,6 +94,10 @@ namespace WELRITO.ParamControls
              base.Unloaded -= RegexTextBoxEx_Unloaded;
              base.Unloaded += RegexTextBoxEx_Unloaded;
              var paramBase = base.Tag as ParamBase;
+             if (paramBase == null)
+             {
+                 return;
+             }
              // base.Text takes Value only while the parameter's Value and UiValue are equal.
              if (paramBase.Value == paramBase.UiValue)
              {
