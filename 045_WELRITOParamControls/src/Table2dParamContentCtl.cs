@@ -346,7 +346,7 @@ namespace WELRITO.ParamControls
 
 		private async void OnMoveToRight()
 		{
-			AddButton.IsEnabled = false;
+			AddButton.SetCurrentValue(IsEnabledProperty, false);
 			var moveRows = new List<RowItemParam>();
 			var rowViews = UsableRowViews.Where(x => x.IsSelected).ToList();
 			// Captured before appending, so SelectedIndex = memberCount selects the first of the
@@ -377,14 +377,14 @@ namespace WELRITO.ParamControls
 			// The waiting panel covers the background link recalculation. It is hidden again only
 			// after the task completes.
 			SendWaittingMsg(true);
-			AddButton.IsEnabled = true;
+			AddButton.GetBindingExpression(IsEnabledProperty)?.UpdateTarget();
 			await Task.Factory.StartNew(() => { ComplexLinkService.Instance.TryAppliedLink(CurrentTemplate, new BatchAddRowArgs(moveRows.Count, CurrentTableParam, moveRows)); });
 			SendWaittingMsg(false);
 		}
 
 		private async void OnMoveToLeft()
 		{
-			RemoveButton.IsEnabled = false;
+			RemoveButton.SetCurrentValue(IsEnabledProperty, false);
 			var moveRows = new List<RowItemParam>();
 			var indexs = new List<int>();
 			var rowViews = MemberRows.Where(x => x.IsSelected).ToList();
@@ -422,7 +422,7 @@ namespace WELRITO.ParamControls
 				else
 					RowDataGrid.ScrollIntoView(RowDataGrid.Items[RowDataGrid.SelectedIndex]);
 			}
-			RemoveButton.IsEnabled = true;
+			RemoveButton.GetBindingExpression(IsEnabledProperty)?.UpdateTarget();
 		}
 
 		private async void OnDownRow()
