@@ -158,7 +158,7 @@ namespace WELRITO.ParamControls
 
                     // The same width is applied in tbParam_TabItemAdded, so added tabs match the
                     // ones loaded here.
-                    if (ModelNumberHelper.IsS35B3(CurrentTemplate.ModelNumber))
+                    if (CurrentTemplate != null && ModelNumberHelper.IsS35B3(CurrentTemplate.ModelNumber))
                     {
                         tabItem.Width = 160;
                     }
@@ -599,7 +599,9 @@ namespace WELRITO.ParamControls
         private void tbParam_ShowMessage(object sender, NewTabItemEventArgs e)
         {
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(this.CurrentTable2dParam.BlockID, this.CurrentTemplate, false);
-            string tableName = CurrentDbUiGroup.GetName();
+            string tableName = CurrentDbUiGroup != null
+                ? CurrentDbUiGroup.GetName()
+                : (LanguagePackage.CurrentLanguageType == "zh-CN" ? CurrentTable2dParam.AliasCn : CurrentTable2dParam.AliasEn);
             AutoCloseWindow.ShowDialog(TableParamOverLimiteMessageHelper.TwoDimenMessage(LanguagePackage.CurrentLanguageType, blockData, this.CurrentTable2dParam.MaxPages, tableName), 100, 300);
         }
 
