@@ -168,10 +168,14 @@ namespace WELRITO.ParamControls {
                     var index = tableParam.Name.Length - len;
                     tableParam.Name = tableParam.Name.Substring(index, len);
                 }
-                // The index keeps rising while CanAddTableParam returns true for the current name.
+                // CanAddTableParam returns true while the name is taken, so the index keeps rising
+                // until a free name is found; each new name is cut to the limit like the first.
                 while (ComplexRule.G2SpecialHelper.CanAddTableParam(CurrentTemplate, tableParam.Name, tableParam.BlockID)) {
                     ++nameIndex;
                     tableParam.Name = Regex.Replace(tempName, @"\d", "") + nameIndex;
+                    if (tableParam.Name.Length > len) {
+                        tableParam.Name = tableParam.Name.Substring(tableParam.Name.Length - len, len);
+                    }
                 }
                 // Linked rules hear about the new page only after its final name is set.
                 ComplexLinkService.Instance.TryAppliedLink(CurrentTemplate, new AddTableArgs(tableParam, CurrentTable2dParam));
