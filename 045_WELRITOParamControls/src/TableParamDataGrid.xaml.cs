@@ -32,6 +32,10 @@ namespace WELRITO.ParamControls
         private void PageSizeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             GetPageShowCount();
+            if (!(ItemsSource is DataView))
+            {
+                return;
+            }
             DataView dataView = (DataView)ItemsSource;
             int count = FilterItemSource.Count;
             if (PageShowCount > 0)
@@ -301,7 +305,7 @@ namespace WELRITO.ParamControls
         private void SetSelectedIndex(int index)
         {
             index = GetGridRealIndex(index, new List<int>(this.HiddenIndexs));
-            if (index < 0)
+            if (index < 0 || this.PageShowCount <= 0)
             {
                 dataGrid.SelectedIndex = -1;
                 return;
