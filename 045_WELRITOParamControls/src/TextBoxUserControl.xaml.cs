@@ -100,6 +100,9 @@ namespace WELRITO.ParamControls
         {
             base.OnLostKeyboardFocus(e);
 
+            // The pending delayed check may not have run yet, so the current text is checked now.
+            TextChangedHandle();
+
             // CheckResult must be set before the control is used, because this method and
             // TextChangedHandle both read it without a null check.
             if (CheckResult.ErrorType != ErrorTypeEnum.Correct)
