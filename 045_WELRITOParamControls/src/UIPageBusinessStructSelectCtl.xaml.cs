@@ -6,6 +6,7 @@ namespace WELRITO.ParamControls
     {
         public UIPageBusinessStructSelectCtl()
         {
+            InitializeComponent();
         }
     }
 }
