@@ -157,7 +157,7 @@ namespace WELRITO.ParamControls
             var nodesContent = UIConfigManager.Instance.GetCategory((int)type);
             // Returns an empty collection when the first category has neither child categories nor
             // pages.
-            if (nodesContent == null || (nodesContent.First().ChildCategories == null && nodesContent.First().Pages == null))
+            if (nodesContent == null || !nodesContent.Any() || (nodesContent.First().ChildCategories == null && nodesContent.First().Pages == null))
             {
                 return nodes;
             }
@@ -166,14 +166,23 @@ namespace WELRITO.ParamControls
             var firstItem = nodesContent.First();
 
             // 翻译目录名称
-            GetCategoryTranslation(firstItem.ChildCategories, type);
+            if (firstItem.ChildCategories != null)
+            {
+                GetCategoryTranslation(firstItem.ChildCategories, type);
+            }
             foreach (var catalog in nodesContent)
             {
-                GetCategoryTranslation(catalog.ChildCategories, type);
+                if (catalog.ChildCategories != null)
+                {
+                    GetCategoryTranslation(catalog.ChildCategories, type);
+                }
             }
 
             // 翻译界面名称
-            GetPageTranslation(firstItem.Pages, type);
+            if (firstItem.Pages != null)
+            {
+                GetPageTranslation(firstItem.Pages, type);
+            }
 
             // 生成整个树节点界面
             nodes = CreateCategoryNodeEntities(template, firstItem);
@@ -334,16 +343,22 @@ namespace WELRITO.ParamControls
         {
             var nodes = new List<UIPageNodeEntity>() as ICollection<UIPageNodeEntity>;
 
-            root.Pages.OrderBy(x => x.Index).ToList().ForEach(
-                    p =>
-                    {
-                        SetPageNodeEntities(template, nodes, p);
-                    });
-            root.ChildCategories.OrderBy(x => x.Index).ToList().ForEach(
-                    x =>
-                    {
-                        SetCategoryNodeEntities(template, nodes, x);
-                    });
+            if (root.Pages != null)
+            {
+                root.Pages.OrderBy(x => x.Index).ToList().ForEach(
+                        p =>
+                        {
+                            SetPageNodeEntities(template, nodes, p);
+                        });
+            }
+            if (root.ChildCategories != null)
+            {
+                root.ChildCategories.OrderBy(x => x.Index).ToList().ForEach(
+                        x =>
+                        {
+                            SetCategoryNodeEntities(template, nodes, x);
+                        });
+            }
 
             return nodes;
         }
