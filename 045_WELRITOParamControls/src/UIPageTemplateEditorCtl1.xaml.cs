@@ -46,7 +46,7 @@ namespace WELRITO.ParamControls
 
             this.LinkUIHandle = new LinkUIHandler();
             // The hook is static, so the most recently constructed editor receives complex-link
-            // changes. Dispose sets it back to null.
+            // changes. Dispose sets it back to null when it still points at this editor.
             LinkUIHelper.HandleComplexLinkAppliedParamChanges = this.HandleComplexLinkAppliedParamChanges;
 
             this.Unloaded += UIPageTemplateEditorCtl1_Unloaded;
@@ -163,7 +163,10 @@ namespace WELRITO.ParamControls
             this.LinkUIHandle.Dispose();
             ComplexLinkService.Instance.ClearAppliedParamChangesHandler();
             ComplexLinkService.Instance.MessageHandler = null;
-            LinkUIHelper.HandleComplexLinkAppliedParamChanges = null;
+            if (LinkUIHelper.HandleComplexLinkAppliedParamChanges != null && LinkUIHelper.HandleComplexLinkAppliedParamChanges.Target == this)
+            {
+                LinkUIHelper.HandleComplexLinkAppliedParamChanges = null;
+            }
             // The template data is removed by Guid before the template is disposed. Nulling the
             // property keeps a second Dispose from removing or disposing it again.
             if (CurrentTemplate != null)
