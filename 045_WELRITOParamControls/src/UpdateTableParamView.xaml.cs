@@ -14,7 +14,7 @@ namespace WELRITO.ParamControls
         #region 依赖属性
         public static readonly DependencyProperty UpdateGridHeightProperty = DependencyProperty.Register(
     "UpdateGridHeight", typeof(Double), typeof(CustomAddEditView),
-    new PropertyMetadata(null));
+    new PropertyMetadata(Double.NaN));
         public Double UpdateGridHeight
         {
             get { return (Double)GetValue(UpdateGridHeightProperty); }
@@ -23,7 +23,7 @@ namespace WELRITO.ParamControls
 
         public static readonly DependencyProperty UpdateGridWidthProperty = DependencyProperty.Register(
     "UpdateGridWidth", typeof(Double), typeof(CustomAddEditView),
-    new PropertyMetadata(null));
+    new PropertyMetadata(Double.NaN));
         public Double UpdateGridWidth
         {
             get{ return (Double)GetValue(UpdateGridWidthProperty); }
