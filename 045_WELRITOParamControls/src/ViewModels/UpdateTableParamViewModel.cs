@@ -472,13 +472,14 @@ namespace WELRITO.ParamControls.ViewModels
             // Decides which row the changed parameter belongs to. A matching UniqueId means the
             // edited row. Otherwise, the row from DeepClone is used if it holds the same value. If
             // neither applies, the change is applied to the parameter alone.
-            if (appliedParamBase.UniqueId == this.CurrentRowItemParam.GetParamByParamId(appliedParamBase.Id).UniqueId)
+            ParamBase currentParam = this.CurrentRowItemParam == null ? null : this.CurrentRowItemParam.GetParamByParamId(appliedParamBase.Id);
+            if (currentParam != null && appliedParamBase.UniqueId == currentParam.UniqueId)
             {
                 rowItemParam = this.CurrentRowItemParam;
             }
             else
             {
-                ParamBase pb = _backRowItemTmp.GetParamByParamId(appliedParamBase.Id);
+                ParamBase pb = _backRowItemTmp == null ? null : _backRowItemTmp.GetParamByParamId(appliedParamBase.Id);
                 if (pb != null && appliedParamBase.Value.Equals(pb.Value))
                 {
                     rowItemParam = _backRowItemTmp;
