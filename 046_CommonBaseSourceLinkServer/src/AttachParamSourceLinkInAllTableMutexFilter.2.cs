@@ -62,9 +62,9 @@ namespace CommonBase.SourceLinkServer
                 }
                 else
                 {
-                    // The data is requested with targetTable on every pass, not with filterTable,
-                    // so each pass asks for the same data.
-                    var datas = CommonBase.CommonLib.InstanceBase<ParamLinkItemHelper>.Instance.GetOrientateSourcedData(template, filterSourceItem, targetTable);
+                    // The data is requested with filterTable, so each pass asks for the data of
+                    // the looped table.
+                    var datas = CommonBase.CommonLib.InstanceBase<ParamLinkItemHelper>.Instance.GetOrientateSourcedData(template, filterSourceItem, filterTable);
                     if (datas != null)
                     {
                         filteredDatas.AddRange(datas);
