@@ -58,7 +58,7 @@ namespace CommonBase.SourceLinkServer
                 if (SourceLinkType.RowLink != sourceLinkType || item != targetTable)
                 {
                     var dataSoourceSets = InstanceBase<ParamLinkItemHelper>.Instance.
-                        GetOrientateSourcedData(template, filteredLinkItem, targetTable);
+                        GetOrientateSourcedData(template, filteredLinkItem, item);
                     if (dataSoourceSets != null)
                     {
                         res.AddRange(dataSoourceSets);
