@@ -124,7 +124,7 @@ namespace CommonBase.SourceLinkServer
                     break;
             }
             //attach data
-            if (!NeedAsynData) return;
+            if (!NeedAsynData) { ParseDataRight = true; return; }
             foreach (var mapItem in MapBlockItems)
             {
                 // The first entry for a block wins; a repeated block id is skipped rather than
@@ -147,7 +147,7 @@ namespace CommonBase.SourceLinkServer
                     _blockParamIds.Add(mapItem.BlockId, paramId);
                 }
             }
-            // Not set when NeedAsynData is false, because the method returns early.
+            // Also set before the early return when NeedAsynData is false.
             ParseDataRight = true;
         }
 
