@@ -189,6 +189,7 @@ namespace CommonBase.SourceLinkServer
             // Mapping blocks are only read into _blockParamIds when NeedAsynData is set.
             if (!NeedAsynData)
             {
+                ParseDataRight = true;
                 return;
             }
 
