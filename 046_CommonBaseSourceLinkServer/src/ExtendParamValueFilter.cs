@@ -85,9 +85,9 @@ namespace CommonBase.SourceLinkServer
             {
                 ThrowParseDataError();
             }
-            // Equal and OutCollection take a '|' list, e.g. "1|3|5" gives ["1","3","5"]. Other
+            // Equal, InCollection and OutCollection take a '|' list, e.g. "1|3|5" gives ["1","3","5"]. Other
             // types pass no list.
-            if (FilterType == ValueFilterType.Equal || ValueFilterType.OutCollection == this.FilterType)
+            if (FilterType == ValueFilterType.Equal || ValueFilterType.InCollection == this.FilterType || ValueFilterType.OutCollection == this.FilterType)
             {
                 _rangeValues = FilterValue.Split('|').ToList();
             }
