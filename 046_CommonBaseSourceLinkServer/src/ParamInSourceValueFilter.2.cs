@@ -181,8 +181,9 @@ namespace CommonBase.SourceLinkServer
                 ThrowParseDataError();
             }
 
-            // For these two filter types, FilterValue is a "|"-separated list of values.
-            if (ValueFilterType.NormalMatch == FilterType || ValueFilterType.OutCollection == FilterType)
+            // For these filter types, FilterValue is a "|"-separated list of values.
+            if (ValueFilterType.NormalMatch == FilterType || ValueFilterType.InCollection == FilterType ||
+                ValueFilterType.OutCollection == FilterType)
             {
                 //解析范围数据
                 _rangeValues = FilterValue.Split('|').ToList();
