@@ -22,7 +22,7 @@ namespace CommonBase.SourceLinkServer
         public ValueFilterType FilterType { get; set; }
 
         /// <summary>
-        /// Filled only for MustEqual and OutCollection; stays null for other filter types.
+        /// Filled only for MustEqual, InCollection and OutCollection; stays null for other filter types.
         /// </summary>
         private List<string> _rangeValues;
 
@@ -74,7 +74,8 @@ namespace CommonBase.SourceLinkServer
             {
                 ThrowParseDataError();
             }
-            if (this.FilterType == ValueFilterType.MustEqual || this.FilterType == ValueFilterType.OutCollection)
+            if (this.FilterType == ValueFilterType.MustEqual || this.FilterType == ValueFilterType.InCollection
+                || this.FilterType == ValueFilterType.OutCollection)
             {
                 // "|" separates the allowed values, so "A|B|C" becomes three range values.
                 this._rangeValues = this.FilterValue.Split('|').ToList();
