@@ -616,7 +616,7 @@ namespace CommonBase.SourceLinkServer
             // neither a TableBlock nor a LargeTableBlock, table stays null, GetSourceRow still
             // runs, and then null is returned.
             RowItemParam rowItem = rowOrientate.GetSourceRow(template, table, targetTable, targetRow);
-            if (table == null)
+            if (table == null || rowItem == null)
             {
                 return null;
             }
