@@ -534,7 +534,7 @@ namespace CommonBase.SourceLinkServer
                     subTable, targetTable, targetRow);
             // For any other block type subTable stays null, so the method returns null after the
             // row lookup.
-            if (subTable == null)
+            if (subTable == null || rowParam == null)
             {
                 return null;
             }
