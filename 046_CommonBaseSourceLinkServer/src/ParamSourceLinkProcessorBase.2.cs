@@ -1945,7 +1945,7 @@ namespace CommonBase.SourceLinkServer
             else if (ParamType.TableAttachParam == changedParamType)
             {
                 populatedArgs = new List<BaseSourceArgs>();
-                var table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, changeParam.Id);
+                var table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, InstanceBase<ParamHelper>.Instance.GetBlockByParamId(changeParam.Id).Value);
                 var changeParamTable = InstanceBase<ParamHelper>.Instance.GetTableInTable2d(table2d, changeParam);
                 if (ParamType.TableAttachParam == linkParamType)
                 {
