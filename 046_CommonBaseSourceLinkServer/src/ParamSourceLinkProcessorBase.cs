@@ -1695,8 +1695,8 @@ namespace CommonBase.SourceLinkServer
 		/// <summary>
 		/// Value given to a reset target. The link's default data, if configured, supplies its
 		/// first key, and otherwise the parameter's own default is used. Either falls back to the
-		/// first entry of the current range when it is not allowed. The range must already be
-		/// rebuilt, so call this after SetRange.
+		/// first entry of the current range when it is not allowed and the range is not empty. The
+		/// range must already be rebuilt, so call this after SetRange.
 		/// </summary>
 		private string GetDefaultParamValue(TemplateBase template, SourceLinkItem linkItem, ParamBase param)
 		{
@@ -1721,7 +1721,10 @@ namespace CommonBase.SourceLinkServer
 
             if (!param.CollectionRange.ContainsRamValue(result))
             {
-                result = param.CollectionRange.Values.FirstOrDefault().Key.ToString();
+                if (param.CollectionRange.Values.Any())
+                {
+                    result = param.CollectionRange.Values.FirstOrDefault().Key.ToString();
+                }
             }
 
 			return result;
@@ -1832,7 +1835,7 @@ namespace CommonBase.SourceLinkServer
             {
                 resultList = new List<BaseSourceArgs>();
 
-                Table2dParam changedBlock = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, changeParam.Id);
+                Table2dParam changedBlock = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, InstanceBase<ParamHelper>.Instance.GetBlockByParamId(changeParam.Id).Value);
                 TableParam changedTable = InstanceBase<ParamHelper>.Instance.GetTableInTable2d(changedBlock, changeParam);
 
                 if (ParamType.TableAttachParam == paramType)
