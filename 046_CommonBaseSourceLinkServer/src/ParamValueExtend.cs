@@ -74,9 +74,9 @@ namespace CommonBase.SourceLinkServer
                 return null;
             }
 
-            // The collection wraps _values itself, so filters that remove entries shrink this
-            // extend's own values too.
-            RamUiValueCollection collection = new RamUiValueCollection(_values);
+            // The collection wraps a copy of _values, so filters that remove entries leave this
+            // extend's own values intact.
+            RamUiValueCollection collection = new RamUiValueCollection(new Dictionary<string, string>(_values));
 
             if (!doFilter)
             {
