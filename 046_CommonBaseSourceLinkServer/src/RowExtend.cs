@@ -157,7 +157,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             // _affectByLanguageType is only set later, in GetRealValue during InitExtendRows, so
-            // the language is not recorded on the first parse.
+            // the language is also recorded there when the rows are built.
             if (_affectByLanguageType)
             {
                 //记录下当前语言化类型
@@ -198,6 +198,7 @@ namespace CommonBase.SourceLinkServer
         {
             //没有获取过数据
             _rows = new List<RowItemParam>();
+            _currentLanguageType = InstanceBase<LinkHelper>.Instance.GetCurrentLanguageType();
 
             //获取临期表的行模版
             var templateRow = InstanceBase<CommonBase.LinkBase.TemplateHelper>.Instance.GetTableDataTemplate(template, LinkItem.BlockId.Value);
