@@ -78,7 +78,7 @@ namespace CommonBase.SourceLinkServer
                 // duplicate code are never returned.
                 for (j = 0; j < sourceRowsOrientateCodes.Count; j++)
                 {
-                    if (sourceRowsOrientateCodes[j].Equals(code))
+                    if (sourceRowsOrientateCodes[j] != null && sourceRowsOrientateCodes[j].Equals(code))
                     {
                         result.Add(sourceRowCollection.Rows[j]);
                         find = true;
