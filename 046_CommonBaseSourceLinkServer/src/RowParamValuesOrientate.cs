@@ -77,7 +77,7 @@ namespace CommonBase.SourceLinkServer
                 bool exist = false;
                 for (int i = 0; i < sourceOrientateCodes.Count; i++)
                 {
-                    if (sourceOrientateCodes[i].Equals(targetCode))
+                    if (string.Equals(sourceOrientateCodes[i], targetCode))
                     {
                         sourceRows.Add(sourceRowCollection.Rows[i]);
                         exist = true;
