@@ -371,13 +371,13 @@ namespace CommonBase.SourceLinkServer
             {
                 Table2dParam sourceTable2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlockId);
                 sourceTableIndex = sourceTable2d.TableParams.IndexOf(rowChangedArgs.CurrentTable);
+                sourceTable = rowChangedArgs.CurrentTable;
             }
             else if (BlockType.Table == blockType)
             {
                 sourceTable = InstanceBase<TemplateHelper>.Instance.GetTable(template, sourceBlockId);
             }
-            // Only a Table source gets past this check. The Table2d branch sets only the table
-            // index.
+            // Only a Table or Table2d source gets past this check.
             if (sourceTable == null)
             {
                 return null;
@@ -921,9 +921,8 @@ namespace CommonBase.SourceLinkServer
                 {
                     TableParam sourceTable = item.Key;
                     int tableIndex = sourceTable2d.TableParams.IndexOf(sourceTable);
-                    // The whole target collection is passed for each source table, not only the
-                    // rows grouped under it.
-                    this.MapOneDimenSourceData(template, linkItem, targetRowCollection, item.Key, tableIndex);
+                    // Only the target rows grouped under this source table are passed.
+                    this.MapOneDimenSourceData(template, linkItem, new RowCollection(targetRowCollection.Table, item.Value), item.Key, tableIndex);
                 }
             }
         }
@@ -1090,7 +1089,7 @@ namespace CommonBase.SourceLinkServer
                     }
                 }
             }
-            return true;
+            return false;
         }
 
         private bool IsTriggerSourceFilterWhenSourceParamValueChange(TemplateBase template, SourceLinkItem linkItem, ValueChangedArgs valueChangedArgs)
@@ -2077,11 +2076,11 @@ namespace CommonBase.SourceLinkServer
             {
                 return null;
             }
-            // Counts deleted positions p, with p - startIndex < indexValue, that lie in front of
+            // Counts deleted positions p, with p + startIndex < indexValue, that lie in front of
             // the row's displayed index. Example: startIndex 1, indexValue 4 and deleted positions
-            // 0 and 2 give offsets -1 and 1, both below 4, so the count is 2 and the new value is
+            // 0 and 2 give displayed values 1 and 3, both below 4, so the count is 2 and the new value is
             // 2.
-            int deleteCount = deleteIndexs.Count(p => p >= 0 && (p - startIndex) < indexValue);
+            int deleteCount = deleteIndexs.Count(p => p >= 0 && (p + startIndex) < indexValue);
             // No change is made when nothing was deleted in front of the row, or when the shifted
             // value would fall below startIndex.
             if (deleteCount <= 0 || (indexValue - deleteCount) < startIndex)
