@@ -218,9 +218,9 @@ namespace CommonBase.SourceLinkServer
                     SourceRowItemParam sourceDataRow = new SourceRowItemParam(row, row.VirtualParams);
                     addTableArgs.AddTable.RowParams[i] = sourceDataRow;
                     defaultTable.Rows.Add(sourceDataRow);
-
-                    MapTargetRowDataAndGetSourceDataCode(template, linkItem, addTableArgs.AddTable);
                 }
+
+                MapTargetRowDataAndGetSourceDataCode(template, linkItem, addTableArgs.AddTable);
             }
 
             // Only the first row is reported, and it is null when the collection is empty.
@@ -1101,7 +1101,7 @@ namespace CommonBase.SourceLinkServer
                 foreach (KeyValuePair<TableParam, List<RowItemParam>> pair in sourceTable2IdentifyRows)
                 {
                     int tableIndex = sourceTable2d.TableParams.IndexOf(pair.Key);
-                    MapOneDimenSourceData(template, linkItem, targetRowCollection, pair.Key, tableIndex);
+                    MapOneDimenSourceData(template, linkItem, new RowCollection(targetRowCollection.Table, pair.Value), pair.Key, tableIndex);
                 }
             }
         }
@@ -1319,7 +1319,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             int? sourceBlockId = InstanceBase<ParamHelper>.Instance.GetBlockByParamId(valueChangedArgs.CurrentParamBase.Id);
-            SourceBlock sourceBlock = linkItem.SourceBlocks.FirstOrDefault(p => p.BlockId == sourceBlockId.Value);
+            SourceBlock sourceBlock = linkItem.SourceBlocks.FirstOrDefault(p => p.BlockId == sourceBlockId);
             if (null == sourceBlock || null == sourceBlock.FilterItems)
             {
                 return false;
@@ -2445,10 +2445,10 @@ namespace CommonBase.SourceLinkServer
             }
 
             // This counts the deleted positions that lie before this row's value once startIndex
-            // is taken off them. Negative deleted indexes are ignored. Example with startIndex 1,
-            // value 5 and deleted indexes 2 and 7: 2-1=1 is below 5 and counts, while 7-1=6 does
+            // is added to them. Negative deleted indexes are ignored. Example with startIndex 1,
+            // value 5 and deleted indexes 2 and 7: 2+1=3 is below 5 and counts, while 7+1=8 does
             // not. The value becomes 4.
-            int value = deleteIndexs.Count(p => p >= 0 && p - startIndex < index);
+            int value = deleteIndexs.Count(p => p >= 0 && p + startIndex < index);
             // When nothing was deleted before the row, or the result would fall below the start of
             // the range, the param is left as it is and null is returned.
             if (value <= 0 || index - value < startIndex)
