@@ -63,7 +63,7 @@ namespace CommonBase.SourceLinkServer
 					BlockType? blockType3 = blockType;
 					// A Row block listed under row orientation also has to be listed under table
 					// orientation. Without that, it gets no orientation.
-					if (BlockType.Row == blockType3.GetValueOrDefault() && blockType3.HasValue && !linkItem.TableOrientateItems.Exists((ITableOrientate p) => p.GetOrientateBlockItems().Exists((OrientateBlockItem q) => q.BlockId == blockId)))
+					if (BlockType.Row == blockType3.GetValueOrDefault() && blockType3.HasValue && (linkItem.TableOrientateItems == null || !linkItem.TableOrientateItems.Exists((ITableOrientate p) => p.GetOrientateBlockItems().Exists((OrientateBlockItem q) => q.BlockId == blockId))))
 					{
 						return null;
 					}
@@ -417,7 +417,8 @@ namespace CommonBase.SourceLinkServer
 				triggerInformation.Triggers.AddRange(this.GetSourceItemTriggers(linkItem, current));
 			}
 			triggerInformation.Triggers.AddRange(this.GetOrientateTriggers(linkItem));
-			// DataMapItems is enumerated without a null check, so it has to be non-null here.
+			// DataMapItems may be null, in which case no map triggers are added.
+			if (linkItem.DataMapItems != null)
 			using (List<IDataMap>.Enumerator enumerator2 = linkItem.DataMapItems.GetEnumerator())
 			{
 				while (enumerator2.MoveNext())
@@ -680,11 +681,12 @@ namespace CommonBase.SourceLinkServer
 			}
 			return list;
 		}
+		private Dictionary<Tuple<int?, int?, int>, long> _sourceOrientateTypeCodes = new Dictionary<Tuple<int?, int?, int>, long>();
 		/// <summary>
-		/// Builds the cache key for GetSourceBlockOrientateType from the link's BlockId shifted
-		/// left 16 bits, its ParamId shifted left 8 bits, and the source block id. For example,
-		/// BlockId 3, ParamId 5 and block 7 give 196608 + 1280 + 7 = 197895. It returns null when
-		/// the block is not one of the link's source blocks or blockId is not positive.
+		/// Builds the cache key for GetSourceBlockOrientateType. Each distinct combination of the
+		/// link's BlockId, its ParamId and the source block id gets its own sequential code. It
+		/// returns null when the block is not one of the link's source blocks or blockId is not
+		/// positive.
 		/// </summary>
 		private long? GetSourceBlockOrientateTypeCode(SourceLinkItem linkItem, int blockId)
 		{
@@ -696,16 +698,13 @@ namespace CommonBase.SourceLinkServer
 			{
 				return null;
 			}
-			long num = 0L;
-			if (linkItem.BlockId.HasValue)
+			Tuple<int?, int?, int> key = Tuple.Create(linkItem.BlockId, linkItem.ParamId, blockId);
+			long num;
+			if (!this._sourceOrientateTypeCodes.TryGetValue(key, out num))
 			{
-				num += linkItem.BlockId.Value << 16;
+				num = (long)this._sourceOrientateTypeCodes.Count;
+				this._sourceOrientateTypeCodes.Add(key, num);
 			}
-			if (linkItem.ParamId.HasValue)
-			{
-				num += linkItem.ParamId.Value << 8;
-			}
-			num += (long)blockId;
 			return new long?(num);
 		}
 	}
