@@ -387,32 +387,28 @@ namespace CommonBase.SourceLinkServer
             for (var i = 0; i < datas.Count; i++)
             {
                 var table = datas[i];
+                var codeStart = sourceDataCodes.Count;
                 // sourceDataCodes is passed by ref and appended per row of each sub-table, so its
                 // length follows the total number of one-dimensional rows.
                 var maprtn = GetTargetParamValuesFromOneDimenSourceRow(template, linkItem, table, targetTable, ref sourceDataCodes);
 
                 foreach (var orientateValue in orientateValues)
                 {
-                    // count is read but not used below; maprtn must be non-empty or FirstOrDefault
-                    // yields a default pair and .Value is null.
+                    // count is the row count of this sub-table; maprtn must be non-empty or
+                    // FirstOrDefault yields a default pair and .Value is null.
                     var count = Enumerable.FirstOrDefault(maprtn).Value.Count;
-                    var newValue = Enumerable.FirstOrDefault(orientateValue.Value);
-                    // For the i-th source table the first orientation value is appended i more
-                    // times. Example: i = 2 with list ["A"] gives ["A","A","A"]. The list object
-                    // is shared across iterations, so it keeps growing from earlier passes.
-                    var repeatCount = i;
-                    while (repeatCount-- > 0)
-                    {
-                        orientateValue.Value.Add(newValue as string);
-                    }
+                    var newValue = Enumerable.ElementAtOrDefault(orientateValue.Value, i);
+                    // For the i-th source table its own orientation value is repeated once per
+                    // row of that table, in a new list so the shared list is not changed.
+                    var repeated = Enumerable.Repeat(newValue as string, count).ToList();
 
                     if (rtn.ContainsKey(orientateValue.Key))
                     {
-                        rtn[orientateValue.Key].AddRange(orientateValue.Value);
+                        rtn[orientateValue.Key].AddRange(repeated);
                     }
                     else
                     {
-                        rtn.Add(orientateValue.Key, orientateValue.Value);
+                        rtn.Add(orientateValue.Key, repeated);
                     }
                 }
 
@@ -428,13 +424,13 @@ namespace CommonBase.SourceLinkServer
                     }
                 }
 
-                // Every code collected so far, including codes from earlier tables, is given table
-                // index i on each pass, so the last pass writes the final index.
-                foreach (var sdc in sourceDataCodes)
+                // Only the codes added for this table are given table index i; SetTableIndex
+                // returns the new code, so it is written back in place.
+                for (var j = codeStart; j < sourceDataCodes.Count; j++)
                 {
-                    if (sdc.HasValue)
+                    if (sourceDataCodes[j].HasValue)
                     {
-                        InstanceBase<SourceDataCodeHelper>.Instance.SetTableIndex(sdc.Value, i);
+                        sourceDataCodes[j] = InstanceBase<SourceDataCodeHelper>.Instance.SetTableIndex(sourceDataCodes[j].Value, i);
                     }
                 }
             }
