@@ -410,28 +410,32 @@ namespace CommonBase.SourceLinkServer
 
                 // sourceDataCodes is shared by all sub-tables, and each call appends the codes for
                 // that sub-table's valid rows.
+                var codeStart = sourceDataCodes.Count;
+
                 var tempParamValueDict = GetTargetParamValuesFromOneDimenSourceRow(template, linkItem, item, targetTable, ref sourceDataCodes);
 
                 foreach (var orientateParamValue in orientateParamValueDict)
                 {
                     var tempCount = tempParamValueDict.FirstOrDefault().Value.Count;
 
-                    var tempParamValue = orientateParamValue.Value.FirstOrDefault();
+                    var tempParamValue = orientateParamValue.Value.ElementAtOrDefault(tableIndex);
 
-                    int index = tableIndex;
+                    var tempValues = new List<string>();
+
+                    int index = tempCount;
 
                     while (index-- > 0)
                     {
-                        orientateParamValue.Value.Add(tempParamValue);
+                        tempValues.Add(tempParamValue);
                     }
 
                     if (paramValueDict.ContainsKey(orientateParamValue.Key))
                     {
-                        paramValueDict[orientateParamValue.Key].AddRange(orientateParamValue.Value);
+                        paramValueDict[orientateParamValue.Key].AddRange(tempValues);
                     }
                     else
                     {
-                        paramValueDict.Add(orientateParamValue.Key, orientateParamValue.Value);
+                        paramValueDict.Add(orientateParamValue.Key, tempValues);
                     }
                 }
 
@@ -447,11 +451,12 @@ namespace CommonBase.SourceLinkServer
                     }
                 }
 
-                foreach (var sourceDataCode in sourceDataCodes)
+                // SetTableIndex returns the new code, so it is written back in place.
+                for (var codeIndex = codeStart; codeIndex < sourceDataCodes.Count; codeIndex++)
                 {
-                    if (sourceDataCode.HasValue)
+                    if (sourceDataCodes[codeIndex].HasValue)
                     {
-                        InstanceBase<SourceDataCodeHelper>.Instance.SetTableIndex(sourceDataCode.Value, tableIndex);
+                        sourceDataCodes[codeIndex] = InstanceBase<SourceDataCodeHelper>.Instance.SetTableIndex(sourceDataCodes[codeIndex].Value, tableIndex);
                     }
                 }
             }
@@ -669,7 +674,7 @@ namespace CommonBase.SourceLinkServer
 
                 if (param == null)
                 {
-                    param = InstanceBase<RowLinkItemHelper>.Instance.GetSourceDataCode(template, linkItem, targetTable, row);
+                    (row as SourceRowItemParam).SourceDataCode = param = InstanceBase<RowLinkItemHelper>.Instance.GetSourceDataCode(template, linkItem, targetTable, row);
                 }
             }
 
