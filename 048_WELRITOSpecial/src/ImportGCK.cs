@@ -69,7 +69,9 @@ namespace WELRITO.Special
                 if (gssi_param == null || gckn_param == null)
                     return;
 
-                var gssi = int.Parse(gssi_param.Value);
+                int gssi;
+                if (!int.TryParse(gssi_param.Value, out gssi))
+                    return;
 
                 var material = materials.FirstOrDefault(x => x.GTSI.GSSI == gssi);
                 if (material == null)
