@@ -41,18 +41,24 @@ namespace WELRITO.Special
         /// </summary>
         public int? GetBlockIdByParamId(int paramId)
         {
-            if (_paramBlocks.ContainsKey(paramId))
+            lock (_paramBlocks)
             {
-                return _paramBlocks[paramId];
+                if (_paramBlocks.ContainsKey(paramId))
+                {
+                    return _paramBlocks[paramId];
+                }
             }
             var block = DataBaseAdapter.Instance.FindBlockByParamId(paramId);
             if (null == block)
             {
                 return null;
             }
-            if (!_paramBlocks.ContainsKey(paramId))
+            lock (_paramBlocks)
             {
-                _paramBlocks.Add(paramId, block.Id);
+                if (!_paramBlocks.ContainsKey(paramId))
+                {
+                    _paramBlocks.Add(paramId, block.Id);
+                }
             }
             return block.Id;
         }
