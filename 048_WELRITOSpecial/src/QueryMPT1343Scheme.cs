@@ -332,7 +332,7 @@ namespace WELRITO.Special
 			var str_32 = Convert.ToString(id, 2).PadLeft(20, '0');
 			var byte_high_7 = Convert.ToInt32(str_32.Substring(0, 7), 2);
 			var byte_low_13 = Convert.ToInt32(str_32.Substring(7, 13), 2);
-			return !((byte_high_7 < 0 || byte_high_7 > 127) && (byte_low_13 < 0 || byte_low_13 > 8100));
+			return !((byte_high_7 < 0 || byte_high_7 > 127) || (byte_low_13 < 0 || byte_low_13 > 8100));
 		}
 
 		private bool CheckAirIdString(string airId, out long id)
@@ -561,6 +561,10 @@ namespace WELRITO.Special
 				}
 			}
 			var currentItem = rowItems.FirstOrDefault(x => x.GetParamByParamId(MPT1343Scheme_FleetNumber).Value == info.FN.ToString());
+			if (currentItem == null)
+			{
+				return dialIds;
+			}
 
 			GetCurrentItemDialIds(dialIds, count, currentItem, info, addedDialIds, dialIdType);
 			// Walks the rows after the current fleet, wrapping from the last to the first. It
