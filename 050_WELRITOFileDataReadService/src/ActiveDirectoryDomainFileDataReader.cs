@@ -75,7 +75,7 @@ namespace WELRITO.FileDataReadService
                 // After that, every row contributes its value at that column index.
                 if (distinguishedNameIndex < 0)
                 {
-                    distinguishedNameIndex = rowValues.IndexOf(_distinguishedName);                    
+                    distinguishedNameIndex = rowValues == null ? -1 : rowValues.IndexOf(_distinguishedName);
                 }
                 else
                 {
@@ -93,7 +93,9 @@ namespace WELRITO.FileDataReadService
 
                     ParamData param = new ParamData();
                     param.Alias = _distinguishedName;
-                    param.DisplayValue = rowValues[distinguishedNameIndex];
+                    param.DisplayValue = rowValues != null && distinguishedNameIndex < rowValues.Count
+                                            ? rowValues[distinguishedNameIndex]
+                                            : string.Empty;
                     result.Rows.Add(new List<ParamData>() { param });
                 }
             }
