@@ -107,7 +107,7 @@ namespace WELRITO.FileDataReadService
                 {
                     break;
                 }
-                param.DisplayValue = displayValues.ElementAt(i);
+                param.DisplayValue = displayValues.Count > i ? displayValues.ElementAt(i) : string.Empty;
 
                 tabledata.Params.Add(param);
             }
@@ -161,7 +161,7 @@ namespace WELRITO.FileDataReadService
             // names.
             while (true)
             {
-                if (index == datanum)
+                if (index == datanum || curbegin > sheet.LastRowNum)
                 {
                     break;
                 }
