@@ -346,7 +346,7 @@ namespace WELRITO.FileDataReadService
         {
             string[] feature = languageType == LanguageType.Chinese ? tableFeature.AliasCns.Trim().Split('|') : tableFeature.AliasIxsanix.Trim().Split('|');
             TableData2D tableData2D = new TableData2D();
-            List<string> rowValues = null;
+            List<string> rowValues = new List<string>();
             for (int rowIndex = 0; rowIndex < sheet.LastRowNum + 1; rowIndex++)
             {
                 IRow row = sheet.GetRow(rowIndex);
