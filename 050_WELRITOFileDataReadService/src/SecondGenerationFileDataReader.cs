@@ -168,7 +168,7 @@ namespace WELRITO.FileDataReadService
                     if (firstGroupData != null)
                     {
                         this.ReadCommonData(fileData, sheet, firstGroupData, j);
-                        break;
+                        return;
                     }
 
                     firstGroupData = new GroupData();
