@@ -12,13 +12,13 @@ namespace WELRITO.DataViewService.Converter
     public class ValidationResultToColorConverter : IValueConverter
     {
         /// <summary>
-        /// Passes on a value that is not a ValidationResult as null, which then fails on reading
-        /// Result; bind this only to a ValidationResult.
+        /// Passes on a value that is not a ValidationResult as null, which draws no colour;
+        /// bind this only to a ValidationResult.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             var val = value as ValidationResult;
-            if (val.Result)
+            if (val == null || val.Result)
             {
                 // A passed result draws no colour, so only failures show, in red.
                 return new SolidColorBrush(Colors.Transparent);
