@@ -148,9 +148,13 @@ namespace WELRITO.DataViewService.Helpers
 
             paramGroup.Params.ForEach(paramId =>
             {
-                // A parameter id that GetParamBase does not resolve leaves tp null, and reading
-                // tp.Value then throws.
+                // A parameter id that GetParamBase does not resolve leaves tp null, and that id
+                // is skipped.
                 var tp = template.GetParamBase(paramId, false);
+                if (tp == null)
+                {
+                    return;
+                }
                 group.ParamsData.Add(new ParamInformation()
                 {
                     Name = GetName(tp),
@@ -276,8 +280,8 @@ namespace WELRITO.DataViewService.Helpers
         /// <returns></returns>
         private ParamGroupInformation GetGroup(IEnumerable<ParamBase> parambases)
         {
-            // Returns null when no item is visible, but once any item is visible it copies every
-            // item, including hidden ones; a null item then throws.
+            // Returns null when no item is visible; otherwise it copies only the visible items,
+            // skipping hidden and null ones.
             if (parambases == null)
             {
                 return null;
@@ -290,7 +294,7 @@ namespace WELRITO.DataViewService.Helpers
                 return null;
             }
 
-            foreach (var tempparam in parambases)
+            foreach (var tempparam in visableItems)
             {
                 ParamInformation param = new ParamInformation
                 {
