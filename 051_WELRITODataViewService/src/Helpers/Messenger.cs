@@ -46,8 +46,8 @@ namespace WELRITO.DataViewService.Helpers
         public void Send<TMessage>(TMessage message, object token)
         {
             // Matching needs the exact generic type, not a base type, plus a token equal by
-            // Equals; a null token in the list throws here.
-            var messageDatas = _map.Where(x => x.ParamType == typeof(TMessage) && x.Token.Equals(token)).Cast<MessageData<TMessage>>();
+            // Equals; null tokens match only a null token.
+            var messageDatas = _map.Where(x => x.ParamType == typeof(TMessage) && object.Equals(x.Token, token)).Cast<MessageData<TMessage>>();
             //线程池
             messageDatas.AsParallel().ForAll(messageData =>
             {
@@ -70,9 +70,8 @@ namespace WELRITO.DataViewService.Helpers
        /// <param name="token"></param>
         public void Unregister(object recipient, object token)
         {
-            // Here the tokens are compared by reference with ==, whereas Send matches by Equals; a
-            // boxed enum token is a new object on each call, so it never matches.
-            _map.RemoveAll(x => x.Recipient == recipient && x.Token == token);
+            // Here the tokens are compared by Equals, as in Send.
+            _map.RemoveAll(x => x.Recipient == recipient && object.Equals(x.Token, token));
         }
        /// <summary>
        /// 删除同一个标识且消息参数相同的接受者
