@@ -51,7 +51,7 @@ namespace WELRITO.DataViewService.UserControls
         }
         private void Content_SizeChanged(object sender, EventArgs e)
         {
-            UpdatePagerView(false);
+            UpdatePagerView();
 
         }
         void UpdatePagerView(bool isInit = true)
@@ -72,8 +72,8 @@ namespace WELRITO.DataViewService.UserControls
                 return;
             }
 
-            // Totals are only recalculated on init, so paging and resizing keep the page count
-            // computed for the earlier row size.
+            // Totals are only recalculated on init and resize, so paging keeps the page count
+            // computed for the current row size.
             if (isInit)
             {
                 pager.TotalCount = datacontext.TableData.Count();
@@ -82,6 +82,7 @@ namespace WELRITO.DataViewService.UserControls
                 if (totalPage <= 0)
                 {
                     totalPage = 1;
+                    pager.TotalPage = totalPage;
                 }
                 else
                 {
@@ -99,6 +100,7 @@ namespace WELRITO.DataViewService.UserControls
             if (temp.Count() == 0)
             {
                 datacontext.ShowItems = datacontext.TableData;
+                return;
             }
 
             var items = ConvertToTs(temp);
