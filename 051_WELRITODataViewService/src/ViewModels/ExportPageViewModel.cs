@@ -28,6 +28,7 @@ namespace WELRITO.DataViewService.ViewModels
             // This binds the current TreeData instance, so if TreeData is replaced later the
             // command still calls the old one.
             SelectItemChangedCommand = new RelayCommand<Models.TreeNodeBase>(TreeData.OnSelected);
+            RaisePropertyChanged("SelectItemChangedCommand");
         }
 
         public Models.TreeNodeModels.TreeData TreeData
