@@ -78,9 +78,12 @@ namespace WELRITO.DataViewService.ViewModels
 
         private void ShowContent(ViewInfo viewinfo)
         {
-            // Every message replaces the stored info, including the wait messages, so Close and
-            // OnContentLoaded act on whichever message came last.
-            _viewInfo = viewinfo;
+            // A wait message is stored only while no page message has come, so Close and
+            // OnContentLoaded act on the last page message.
+            if (_viewInfo == null || viewinfo.ViewType != ViewType.OpenWait && viewinfo.ViewType != ViewType.CloseWait)
+            {
+                _viewInfo = viewinfo;
+            }
 
             switch (viewinfo.ViewType)
             {
@@ -116,7 +119,7 @@ namespace WELRITO.DataViewService.ViewModels
                 case ViewType.ImportView:
                     InstanceBase<Messenger>.Instance.Send(_viewInfo, MessageTopic.ImportInfo);
                     break;
-                // Nothing is sent when the last message was a wait message, so the save flag set
+                // Nothing is sent for any other view type, so the save flag set
                 // above reaches no listener.
                 default:
                     break;
