@@ -72,9 +72,10 @@ namespace WELRITO.DataViewService.ViewModels
             }
             if (oldValue != null)
             {
-                // This keeps the previous table instance, not the matching table from the new
-                // list, so it may not be an item of TablesData.
-                datasource.CurrentTable = oldValue.CurrentTable;
+                // This picks the table from the new list whose name matches the previous current
+                // table, so it is an item of TablesData.
+                var oldTable = oldValue.CurrentTable;
+                datasource.CurrentTable = oldTable == null ? null : datasource.TablesData.FirstOrDefault(tb => tb.Name == oldTable.Name);
             }
             
         }
