@@ -107,10 +107,13 @@ namespace WELRITO.DataViewService.ViewModels
                 return null;
             }
             var subPage = new ParamPageInfo();
-            // Once the page qualifies, every group is converted, including groups whose Display
-            // flag is off.
+            // Once the page qualifies, only groups whose Display flag is set are converted.
             foreach (var item in page.GroupData)
             {
+                if (!item.Display)
+                {
+                    continue;
+                }
                 var group = ConvertToGroupInfo(item);
                 subPage.GroupData.Add(group);
             }
