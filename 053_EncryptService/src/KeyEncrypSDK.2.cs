@@ -68,10 +68,19 @@ namespace EncryptService
         public static Tuple<bool, string> DPS_EncryptOneKey(byte[] pData, CommonData.KeyBitLength keyLength, int randomNumber)
         {
             byte[] output = new byte[pData.Length * 2];  /// 加密后输出的结果（一个字节变成两个字符，两个字节，并且以 ASC II 码形式返回）
-            // UnsafeAddrOfPinnedArrayElement does not pin, so the array can move during the call
-            // unless the caller keeps it pinned.
-            IntPtr pointer = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(pData, 0);
-            int iRtn = KeyEncrypSDK.DPS_EncryptOneKeySdk(pointer, (int)keyLength, randomNumber, ref output[0]);
+            // UnsafeAddrOfPinnedArrayElement does not pin, so the array is pinned here for the
+            // duration of the call.
+            GCHandle pinHandle = GCHandle.Alloc(pData, GCHandleType.Pinned);
+            int iRtn;
+            try
+            {
+                IntPtr pointer = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(pData, 0);
+                iRtn = KeyEncrypSDK.DPS_EncryptOneKeySdk(pointer, (int)keyLength, randomNumber, ref output[0]);
+            }
+            finally
+            {
+                pinHandle.Free();
+            }
             // The output is decoded even on failure, but it is only returned when the native code
             // reports 0.
             string strResult = System.Text.Encoding.Default.GetString(output, 0, output.Length);
