@@ -35,9 +35,18 @@ namespace EncryptService
             // The output buffer is twice the input length, e.g. an 8-byte key gets 16 bytes, all
             // decoded into the returned string.
             byte[] output = new byte[pData.Length*2];
-            //取得要加密的密钥所在的内存地址
-            IntPtr pinpData = Marshal.UnsafeAddrOfPinnedArrayElement(pData, 0);
-            byte returnValue = DPS_EncryptOneKeySdk(pinpData, (int)keyLength, randomNumber, ref output[0]);
+            GCHandle hData = GCHandle.Alloc(pData, GCHandleType.Pinned);
+            byte returnValue;
+            try
+            {
+                //取得要加密的密钥所在的内存地址
+                IntPtr pinpData = Marshal.UnsafeAddrOfPinnedArrayElement(pData, 0);
+                returnValue = DPS_EncryptOneKeySdk(pinpData, (int)keyLength, randomNumber, ref output[0]);
+            }
+            finally
+            {
+                hData.Free();
+            }
             // Text is decoded before the status check and discarded on failure. Encoding.Default
             // follows the machine's ANSI code page.
             string strKey = Encoding.Default.GetString(output, 0, output.Length);
