@@ -874,13 +874,14 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule {
                 RowItemParam temp = null;
                 List<RowItemParam> allrowparams = new List<RowItemParam>();
                 if (blockData.Table != null) {
-                    // For a 2D block, temp stays null, so this rule never fills anything from a 2D
-                    // table.
+                    // For a 2D block, temp is taken from the 2D table's template row in the
+                    // branch below.
                     temp = blockData.Table.DataTemplate;
                     allrowparams.AddRange(blockData.Table.RowParams);
                 }
                 else {
                     allrowparams.AddRange(blockData.Table2D.TableParams.SelectMany(x => x.RowParams));
+                    temp = blockData.Table2D.DataTemplate;
                 }
                 if (temp == null || temp.GetParamByParamId(keyId) == null || temp.GetParamByParamId(valueId) == null) {
                     return;
