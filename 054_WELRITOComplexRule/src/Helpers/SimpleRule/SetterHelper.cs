@@ -1303,6 +1303,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                 else
                 {
                     rowparams.AddRange(blockData.Table2D.TableParams.SelectMany(x => x.RowParams));
+                    dataTemplate = blockData.Table2D.DataTemplate;
                 }
 
                 if (dataTemplate == null
