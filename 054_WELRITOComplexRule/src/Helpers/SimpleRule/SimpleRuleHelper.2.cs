@@ -349,9 +349,10 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
                 }
             }
 
-            // Reports the block of the first row range so the caller can re-link it. The ranges
+            // Reports the block of the first row range that has a row, or the condition block
+            // otherwise, so the caller can re-link it. The ranges
             // are known to be non-empty here. The block id is set even if no row matched.
-            updateBlockId = rowRanges.FirstOrDefault().TargetRow.BlockID;
+            updateBlockId = rowRanges.FirstOrDefault(x => x.TargetRow != null)?.TargetRow.BlockID ?? blockId;
             return retVals;
         }
     }
