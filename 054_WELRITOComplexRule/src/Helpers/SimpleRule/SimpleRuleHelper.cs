@@ -321,7 +321,8 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
 
             // The list is non-empty here, per the check above. The block id is reported even when
             // no row matched.
-            updateBlockId = newTableRows.FirstOrDefault().TargetRow.BlockID;
+            var firstTargetTabRow = newTableRows.FirstOrDefault(x => x.TargetRow != null);
+            updateBlockId = firstTargetTabRow != null ? firstTargetTabRow.TargetRow.BlockID : blockId;
             return passvityParambases;
         }
 
