@@ -99,8 +99,9 @@ namespace WELRITO.ComplexRule.LinkRule
                     paramBase.SetRange(dicSource);
                     if (args is DeleteRowArgs)
                     {
-                        // The deleted index is compared as text with the trimmed stored value.
-                        if (((DeleteRowArgs)args).DeletedIndex.ToString() == preValue.Trim())
+                        // The deleted index plus the mode's start value is compared as text with
+                        // the trimmed stored value.
+                        if ((((DeleteRowArgs)args).DeletedIndex + GetStartRamValue(relation.Mode)).ToString() == preValue.Trim())
                         {
                             paramBase.SetRamValue(GetModelNoneRamValue(relation.Mode).ToString());
                         }
@@ -109,7 +110,7 @@ namespace WELRITO.ComplexRule.LinkRule
                     {
                         // Convert.ToInt32 throws FormatException when the stored value is not an
                         // integer.
-                        if (((BatchDeleteRowArgs)args).DeletedIndexs.Contains(Convert.ToInt32(preValue)))
+                        if (((BatchDeleteRowArgs)args).DeletedIndexs.Contains(Convert.ToInt32(preValue) - GetStartRamValue(relation.Mode)))
                         {
                             paramBase.SetRamValue(GetModelNoneRamValue(relation.Mode).ToString());
                         }
