@@ -92,21 +92,14 @@ namespace WELRITO.ComplexRule.LinkRule
                             // block, so rows after it are not updated.
                             break;
                         }
-                        // When the choice count is unchanged, only the labels are refreshed and
-                        // the stored key is kept, so a rename keeps the same selection.
-                        if (column.PBRanges != null && column.PBRanges.Count == dic.Count)
-                        {
-                            column.SetRange(dic);
-                            continue;
-                        }
-                        // When the count changes, the shown text is remembered so the choice can
-                        // be found again under its new key.
+                        // The shown text is remembered so the choice can be found again under its
+                        // new key; a renamed choice keeps its stored key.
                         var preValue = column.UiValue;//切换Mode记录当前值是否在枚举值范围内（下拉菜单会情况）
                         column.SetRange(dic);
-                        if (!dic.ContainsValue(column.UiValue))
+                        if (column.UiValue != preValue)
                         {
-                            // If the old text is no longer in range, it is looked up by name. If
-                            // it was deleted, the column keeps whatever SetRange left it with.
+                            // If the stored key now shows other text, the old text is looked up by
+                            // name. If it was deleted, the column keeps whatever SetRange left it with.
                             var keyString = dic.FirstOrDefault(x => x.Value == preValue).Key;
                             if (keyString != null)
                             {
