@@ -123,6 +123,10 @@ namespace WELRITO.ComplexRule
             foreach (RelatedBlock relatedBlock in rule.RelatedBlockCollection)
             {
                 BlockData sourceBlockData = BlockDataFactory.Instance.FindBlockData(relatedBlock.BlockID, template, false);
+                if (sourceBlockData == null)
+                {
+                    continue;
+                }
 
                 // 字段“类型”的ID
                 int TypeId_Source = relatedBlock.TypeParamId;
@@ -280,11 +284,6 @@ namespace WELRITO.ComplexRule
                 RowItemParam row = sourceBlockData.Table.RowParams[targetIndex];
                 if (row == null)
                 {
-                    ParamBase indexPb_source = row.GetParamByParamId(relateBlock.IndexParamId);
-                    if (indexPb_source != null)
-                    {
-                        targetAlias = indexPb_source.UiValue;
-                    }
                     return targetAlias;
                 }
                 ParamBase aliasPb_source = row.GetParamByParamId(relateBlock.AliasParamId);
