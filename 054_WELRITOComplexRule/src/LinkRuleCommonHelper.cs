@@ -115,6 +115,8 @@ namespace WELRITO.ComplexRule
             foreach (var item in rule.RelatedBlockCollection)
             {
                 BlockData block = BlockDataFactory.Instance.FindBlockData(item.BlockID, template, false);
+                if (block == null)
+                    continue;
                 int Id_Source = item.IndexParamId;
                 int TypeId_Source = item.TypeParamId;
                 string TypeValue_Source = item.TypeValue;
