@@ -93,7 +93,6 @@ namespace WELRITO.ComplexRule
             {
                 if (BlockTypeBase.IsBlockOneDimen((int)relatedBlockTemplate.BlockType))
                 {
-                    List<CanUseItem> dic = GetVirtualInfoByRows(template, relatedBlockTemplate.BlockId, relatedBlock, complexRule.ParamIsID, 0, selectRows, complexRule.VirtualParamId);
                     int minIndex = 0;
                     ParamBase paramPb = relatedBlockTemplate.Table.DataTemplate.GetParamByParamId(complexRule.IndexParamId);
                     if (paramPb != null)
@@ -101,6 +100,7 @@ namespace WELRITO.ComplexRule
                         // If Min is not an integer, TryParse leaves minIndex at 0.
                         int.TryParse(paramPb.Min.ToString(), out minIndex);
                     }
+                    List<CanUseItem> dic = GetVirtualInfoByRows(template, relatedBlockTemplate.BlockId, relatedBlock, complexRule.ParamIsID, minIndex, selectRows, complexRule.VirtualParamId);
                     RemoveItemsInTable(template, relatedBlock, relatedBlockTemplate.Table, complexRule.IndexParamId, complexRule.ParamIsID, selectRows, dic, minIndex);
                 }
                 else if (relatedBlockTemplate.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
@@ -347,7 +347,8 @@ namespace WELRITO.ComplexRule
                         item.Type = "0";
                     }
                     item.SourceItem = row;
-                    item.Value = value.UiValue;
+                    if (value != null)
+                        item.Value = value.UiValue;
                     item.Id = virtualParamId;
                     temp.Add(item);
                 }
