@@ -149,7 +149,7 @@ namespace WELRITO.ComplexRule
                     if (block.FilterParamId != 0)
                     {
                         //配置公司内科目和公司间科目,需要筛选
-                        ParamBase filterType = rowItem.GetParamByParamId(block.TypeParamId);
+                        ParamBase filterType = rowItem.GetParamByParamId(block.FilterParamId);
                         if (filterType != null
                             && ((block.EqualFilterValue == 1 && filterType.Value != block.FilterParamValue)
                                 || (block.EqualFilterValue != 1 && filterType.Value == block.FilterParamValue)))
@@ -315,8 +315,9 @@ namespace WELRITO.ComplexRule
                     virtualParam.IndexPb = rowItem.GetParamByParamId(complexRule.IndexParamId);
                     // These two index values show the localized CurrentChanel text instead of the
                     // alias.
-                    if (virtualParam.IndexPb.Value == "65535" ||
-                        virtualParam.IndexPb.Value == "65534")
+                    if (virtualParam.IndexPb != null &&
+                        (virtualParam.IndexPb.Value == "65535" ||
+                        virtualParam.IndexPb.Value == "65534"))
                     {
                         virtualParam.Value = LanguagePackage.FindKey("CurrentChanel");
                     }
@@ -333,7 +334,7 @@ namespace WELRITO.ComplexRule
                     {
                         deleteRowIndex.Add(sn); //仅仅针对外币处理
                     }
-                    uivalue = rowItem.GetParamByParamId(complexRule.IndexParamId).UiValue;
+                    uivalue = rowItem.GetParamByParamId(complexRule.IndexParamId)?.UiValue;
                     virtualParam.Value = uivalue;
                 }
 
