@@ -138,8 +138,8 @@ namespace WELRITO.ComplexRule
                         if (isneedfilter)
                         {
                             pb = row.GetParamByParamId(relatedBlock.FilterParamId);
-                            if ((relatedBlock.EqualFilterValue == 1 && pb.Value != relatedBlock.FilterParamValue)
-                            || (relatedBlock.EqualFilterValue != 1 && pb.Value == relatedBlock.FilterParamValue))
+                            if ((relatedBlock.EqualFilterValue == 1 && pb?.Value != relatedBlock.FilterParamValue)
+                            || (relatedBlock.EqualFilterValue != 1 && pb?.Value == relatedBlock.FilterParamValue))
                             {
                                 continue;
                             }
@@ -187,7 +187,7 @@ namespace WELRITO.ComplexRule
                     }
 
                     item.SourceItem = row;
-                    item.Value = aliasPb.UiValue;
+                    item.Value = aliasPb?.UiValue;
 
                     dependencies.Add(item);
                 }
