@@ -191,7 +191,7 @@ namespace WELRITO.ComplexRule
                     item.SourceItem = rowItem;
                     // A blank alias, or one equal to the localized "None" text, shows the index
                     // string instead.
-                    item.Value = string.IsNullOrWhiteSpace(aliasPb.UiValue) || aliasPb.UiValue == LanguagePackage.FindKey("None") ? indexString : aliasPb.UiValue;
+                    item.Value = aliasPb == null || string.IsNullOrWhiteSpace(aliasPb.UiValue) || aliasPb.UiValue == LanguagePackage.FindKey("None") ? indexString : aliasPb.UiValue;
                     canUseItems.Add(item);
                 }
             }
