@@ -200,6 +200,12 @@ namespace WELRITO.ComplexRule
                     }
                 });
 
+                //3.行数小于示教表所定义的最小行数
+                if (data.Table.RowParams.Count() < data.Table.MinRowCount)
+                {
+                    //添加行，赋默认值
+                    data.Table.AddDefaultRows(data.Table.MinRowCount);
+                }
                 var updateVirtualArgs = new UpdateVirtualArgs(data.Table);
                 ComplexLinkService.Instance.TryAppliedLink(template, updateVirtualArgs);
             }
