@@ -164,6 +164,11 @@ namespace WELRITO.ComplexRule
                    
 
                 });
+                //保证最小行数
+                if (blockData.Table.RowParams.Count() < blockData.Table.MinRowCount)
+                {
+                    blockData.Table.AddDefaultRows(blockData.Table.MinRowCount);
+                }
                 UpdateVirtualArgs updateVirtualArgs = new UpdateVirtualArgs(blockData.Table);
                 ComplexLinkService.Instance.TryAppliedLink(template, updateVirtualArgs);
 
