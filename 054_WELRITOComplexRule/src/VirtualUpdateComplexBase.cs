@@ -23,9 +23,9 @@ namespace WELRITO.ComplexRule
             {
                 return null;
             }
-            // This early return happens before the type checks below, so no row deletion is
-            // handled for this source.
-            if (args != null && args.Source == UpdateSource.DeleteRow)
+            // This early return happens before the type checks below; row deletion arguments
+            // are still handled by the delete branch.
+            if (args != null && args.Source == UpdateSource.DeleteRow && !(args is DeleteRowArgs || args is BatchDeleteRowArgs || args is DeleteTableArgs))
             {
                 return null;
             }
