@@ -525,6 +525,7 @@ namespace GenFile.DefaultData
                 m_listUS34BA.Add(new Tuple<string, string>("404569500", "404569500"));
                 m_listUS34BA.Add(new Tuple<string, string>("424569500", "424569500"));
                 m_listUS34BA.Add(new Tuple<string, string>("439569500", "439569500"));
+                diFrequence = new Dictionary<string, List<Tuple<string, string>>>(diFrequence);
                 diFrequence[modelNumberArgs.FrequencyBand] = m_listUS34BA;
             }
             if (diFrequence.ContainsKey(modelNumberArgs.FrequencyBand))
@@ -556,7 +557,7 @@ namespace GenFile.DefaultData
                 {
                     // The row picks its color code from the per-code list: with CustomCode "31",
                     // row 0 gets "0" and row 2 gets "2".
-                    colorCodeParam.DefaultValueCn = _S35ColorCode[modelNumberArgs.CustomCode][currentRow];
+                    colorCodeParam.DefaultValueEn = _S35ColorCode[modelNumberArgs.CustomCode][currentRow];
                 }
             }
 
@@ -605,6 +606,7 @@ namespace GenFile.DefaultData
                 m_listUS34BA.Add(new Tuple<string, string>("404569500", "404569500"));
                 m_listUS34BA.Add(new Tuple<string, string>("424569500", "424569500"));
                 m_listUS34BA.Add(new Tuple<string, string>("439569500", "439569500"));
+                diFrequence = new Dictionary<string, List<Tuple<string, string>>>(diFrequence);
                 diFrequence[modelNumberArgs.FrequencyBand] = m_listUS34BA;
             }
             if (diFrequence.ContainsKey(modelNumberArgs.FrequencyBand))
