@@ -895,7 +895,7 @@ namespace GenFile
                             {
                                 dataPadding = false;
                             }
-                            t = Encoding.Unicode.GetBytes(param.DefaultValueEn);
+                            t = Encoding.UTF8.GetBytes(param.DefaultValueEn);
                             recSize = IsLorbenoPT3 ? 1 : 2;
                             break;
                         case DataUnitType.Union:
@@ -1936,6 +1936,7 @@ namespace GenFile
                 // here.
                 for (int i = 20; i < 80; i++)
                 {
+                    byteParams = new byte[blockSize];
                     var blk = cpsx.SetBlockData(dbBlock, i);
                     if (blk != null)
                     {
