@@ -163,9 +163,9 @@ namespace WELRITO.ComplexRule
                         currentRange = dic_all;
                     }
 
-                    // Keys are dense from "0", so a numeric value at or beyond the count is
-                    // outside the range, e.g. value 5 with 4 entries resets to "1".
-                    if (int.Parse(param.Value) >= currentRange.Count)
+                    // Keys may have gaps, so a value that is not a key of the range is
+                    // outside it and resets to "1".
+                    if (!currentRange.ContainsKey(param.Value))
                     {
                         param.SetRange(currentRange);
                         param.SetRamValue("1");
