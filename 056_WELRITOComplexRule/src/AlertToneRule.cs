@@ -184,10 +184,10 @@ namespace WELRITO.ComplexRule
                     param_all = dic_all;
                 }
 
-                // int.Parse throws if Value is not an integer. A value at or above the choice
-                // count is reset to "1"; e.g. with four choices, 0 to 3 are kept and 4 is reset.
+                // int.Parse throws if Value is not an integer. A value whose key is not among the
+                // choices is reset to "1"; e.g. with keys 0, 1, 2 and 4, 4 is kept and 3 is reset.
                 var Value = int.Parse(temp.Value);
-                if (Value >= param_all.Count)
+                if (!param_all.ContainsKey(temp.Value))
                 {
                     //超范围设置
                     temp.SetRange(param_all, true);
