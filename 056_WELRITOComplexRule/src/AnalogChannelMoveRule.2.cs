@@ -215,11 +215,11 @@ namespace WELRITO.ComplexRule
                                 }
 
                                 var indexRowItemWhere = table.RowParams.Where(x => x.GetParamByParamId(typeId).Value == "1");
-                                var beforeRow = indexRowItemWhere.FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (currentRowIndex).ToString());
+                                var beforeRow = indexRowItemWhere.FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (currentRowIndex + minValue - 1).ToString());
 
                                 if (currentRow is not null)
                                 {
-                                    currentRow.GetParamByParamId(indexId).Value = (currentRowIndex).ToString();
+                                    currentRow.GetParamByParamId(indexId).Value = (currentRowIndex + minValue - 1).ToString();
                                 }
 
                                 if (beforeRow is not null)
