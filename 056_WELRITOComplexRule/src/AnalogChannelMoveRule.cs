@@ -178,10 +178,10 @@ namespace WELRITO.ComplexRule
                                 return;
                             }
 
-                            var movePb = tableParam.RowParams.Where(x => x.GetParamByParamId(typeId).Value == "1").FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (currentRowIndex).ToString());
+                            var movePb = tableParam.RowParams.Where(x => x.GetParamByParamId(typeId).Value == "1").FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (currentRowIndex + min - 1).ToString());
                             if (currentPb != null)
                             {
-                                currentPb.GetParamByParamId(indexId).Value = (currentRowIndex).ToString();
+                                currentPb.GetParamByParamId(indexId).Value = (currentRowIndex + min - 1).ToString();
                             }
 
                             if (movePb != null)
