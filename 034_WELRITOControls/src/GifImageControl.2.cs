@@ -69,15 +69,15 @@ namespace WELRITO.Controls
             {
                 VisualTarget target = new VisualTarget(hostVisual);
 
-                _testImage = new UniversalImage();
+                var image = new UniversalImage();
                 string tempPath = string.Empty;
                 // The dependency property belongs to the UI thread, so it is read through that
                 // thread's dispatcher.
-                this.Dispatcher.Invoke(new Action(() => { tempPath = this.GifImagePath; }));
-                _testImage.UniversalImagePath = tempPath;
-                _testImage.Arrange(new Rect(new Point(), content.RenderSize));
+                this.Dispatcher.Invoke(new Action(() => { tempPath = this.GifImagePath; _testImage = image; }));
+                image.UniversalImagePath = tempPath;
+                image.Arrange(new Rect(new Point(), content.RenderSize));
 
-                target.RootVisual = _testImage;
+                target.RootVisual = image;
 
                 // Keeps this thread pumping messages for the image's lifetime. Without it the
                 // thread would exit after setup.
