@@ -1026,8 +1026,9 @@ namespace WELRITO.Controls
             if (ItemsSource != null)
             {
                 IList source = (IList)ItemsSource;
-                source.Remove(expandTabItem);
-                source.Insert(index, expandTabItem);
+                object dataElement = ItemContainerGenerator.ItemFromContainer(expandTabItem);
+                source.Remove(dataElement);
+                source.Insert(index, dataElement);
                 TabItemMoveEventArgs e = new TabItemMoveEventArgs(expandTabItem, index);
                 if (TabItemMove != null) TabItemMove(this, e);
             }
