@@ -66,7 +66,7 @@ namespace WELRITO.Controls
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    Visibility = System.Windows.Visibility.Visible;
+                    if (AllowShow) Visibility = System.Windows.Visibility.Visible;
                 }));
             });
         }
