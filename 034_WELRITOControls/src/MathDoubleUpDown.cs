@@ -125,8 +125,10 @@ namespace WELRITO.Controls
             {
                 // Text is snapped to the nearest step above MinValue, and Math.Round sends halves
                 // to even. With MinValue 0 and Increment 0.5, "1.3" gives 1.5 and "1.25" gives
-                // 1.0.
-                double v = Math.Round((double.Parse(text) - MinValue) / Increment);
+                // 1.0. Text that is not a number, such as "-", counts as MinValue.
+                double parsed;
+                if (!double.TryParse(text, out parsed)) return MinValue;
+                double v = Math.Round((parsed - MinValue) / Increment);
                 return v * Increment + MinValue;
             }
             else
