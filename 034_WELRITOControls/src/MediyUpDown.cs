@@ -396,12 +396,15 @@ namespace WELRITO.Controls
         public override long ConvertTextToTypeValue(string text)
         {
             // Blank text counts as MinValue. After a failed check, the text is snapped toward
-            // MinValue onto the step grid, as in the int control.
+            // MinValue onto the step grid, as in the int control; text that is not a valid long
+            // falls back to the committed Value.
             if (string.IsNullOrEmpty(text.Trim())) return MinValue;
 
             if (!CheckResult)
             {
-                long steps = (long.Parse(text) - this.MinValue) / this.Increment;
+                long parsed;
+                if (!long.TryParse(text, out parsed)) return Value;
+                long steps = (parsed - this.MinValue) / this.Increment;
                 return steps * this.Increment + this.MinValue;
             }
             else return long.Parse(text);
