@@ -734,9 +734,11 @@ namespace WELRITO.Controls
                     {
                         Value = val;
                         // The caret position is kept across the reformatting unless isLastCaret
-                        // asks for the end of the text.
+                        // asks for the end of the text. Text that already reads as Value, such as
+                        // "1." while typing "1.5", is left as typed.
                         var index = isLastCaret ? _textBox.Text.Length : _textBox.CaretIndex;
-                        _textBox.Text = Value.ToString();
+                        if (ConvertTextToTypeValue(_textBox.Text).CompareTo(Value) != 0)
+                            _textBox.Text = Value.ToString();
                         _textBox.CaretIndex = index;
                         CheckResult = true;
                     }
