@@ -138,10 +138,14 @@ namespace WELRITO.Controls
 
         /// <summary>
         /// True when some match covers the whole text. For example, Pattern \d+ accepts "42" but
-        /// not "4a2".
+        /// not "4a2". An empty Pattern accepts any text.
         /// </summary>
         private bool CheckText()
         {
+            if (string.IsNullOrEmpty(Pattern))
+            {
+                return true;
+            }
             Regex chkRegex = new Regex(Pattern);
             var matches = chkRegex.Matches(this.Text).Cast<System.Text.RegularExpressions.Match>();
             return matches.Any(x => x.Groups[0].Value.Equals(this.Text));
