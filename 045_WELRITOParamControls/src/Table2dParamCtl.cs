@@ -789,12 +789,15 @@ namespace WELRITO.ParamControls
                 this.TryAdjustSingleTableParams(CurrentTemplate, tableParam);
                 // CanAddTableParam returning true means the name is still taken, so the index is
                 // raised until a free name is found. Each attempt rebuilds the name from
-                // defaultName with every digit stripped, so the truncation applied above is not
-                // reapplied here.
+                // defaultName with every digit stripped and cuts it to MaxNameLen as above.
                 while (G2SpecialHelper.CanAddTableParam.Invoke(CurrentTemplate, tableParam.Name, tableParam.BlockID))
                 {
                     baseIndex++;
                     tableParam.Name = Regex.Replace(defaultName, "\\d", "") + baseIndex;
+                    if (tableParam.Name.Length > allowLen)
+                    {
+                        tableParam.Name = tableParam.Name.Substring(tableParam.Name.Length - allowLen, allowLen);
+                    }
                 }
                 
                 // The link pass runs off the UI thread. The await resumes on the UI thread, so
