@@ -63,5 +63,15 @@ namespace WELRITO.Tests
 
             Assert.Equal(new[] { "5", "8" }, table.RowParams.Select(x => x.GetParamByParamId(1003).Value));
         }
+
+        // The range text of DBService's own example (ParamRangeDetail), a stored span narrower
+        // than the shown one, gives the shown step for an integer type as for decimal.
+        [Fact]
+        public void ANarrowStoredSpanScalesTheShownStepUp()
+        {
+            var range = WELRITO.ParamControls.ParamRangeHelper.GetControlRanges<int>(new[] { "RAM:[0,10],UI:[0,100],Step:1" }).Single();
+
+            Assert.Equal(10, range.Step);
+        }
     }
 }
