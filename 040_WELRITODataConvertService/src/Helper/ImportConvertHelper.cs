@@ -232,7 +232,7 @@ namespace WELRITO.DataConvertService.Helper
                 var tableIndexParamInRow = rowItemParam.GetParamByParamId(key.ParamId);
                 if (tableIndexParamInRow == null) return null;
 
-                var paramValueConfig = dependencyParams.SelectMany(x => x.ParamValues).FirstOrDefault(x => x.Value == tableIndexParamInRow.Value);
+                var paramValueConfig = key.ParamValues.FirstOrDefault(x => x.Value == tableIndexParamInRow.Value);
                 if (paramValueConfig == null) return null;
 
                 result = linkSources.FirstOrDefault(x => x.BlockId == paramValueConfig.BlockId);
@@ -251,8 +251,8 @@ namespace WELRITO.DataConvertService.Helper
 
         /// <summary>
         /// Returns the first row whose params for paramIds equal values in order. When
-        /// extraCondition is given, that row must pass every condition or null is returned; later
-        /// rows are not tried.
+        /// extraCondition is given, a row that fails a condition is passed over and later rows are
+        /// tried.
         /// </summary>
         public RowItemParam GetSourceRow(TableParam table, List<int> paramIds, List<string> values, List<LinkParam> extraCondition = null)
         {
@@ -320,7 +320,10 @@ namespace WELRITO.DataConvertService.Helper
                         break;
                     }
                 }
-                break;
+                if (result != null)
+                {
+                    break;
+                }
             }
 
             return result;
