@@ -76,14 +76,14 @@ namespace WELRITO.DataConvertService.Helper
 
         /// <summary>
         /// Predicate telling whether block x is the block that the import row's table-index value
-        /// maps to. The import row must hold that param and the value must have a pair, because
-        /// neither lookup result is checked before use.
+        /// maps to. An import row without that param, or a value without a pair, matches no block.
         /// </summary>
         public bool GetSourceBlock(ParamGroupInformation importRowData, DependencyParam tableIdKeyParamConfig, BlockData x)
         {
             var importTableValue = importRowData.ParamsData.FirstOrDefault(inPut => inPut.Id == tableIdKeyParamConfig.ParamId);
+            if (importTableValue == null) { return false; }
             var gotValuePair = tableIdKeyParamConfig.ParamValues.FirstOrDefault(p => p.Value == importTableValue.Value);
-            return x.ID == gotValuePair.BlockId;
+            return gotValuePair != null && x.ID == gotValuePair.BlockId;
         }
 
         /// <summary>
