@@ -304,7 +304,7 @@ namespace WELRITO.DataConvertService
                     var toReSetTable2D = table2Ds.FirstOrDefault(p => p.BlockId == converter.BlockId);
                     // Mirrors ConvertTable2dData, which checks parameters only in the first inner
                     // table.
-                    if (toReSetTable2D != null && toReSetTable2D.TablesData.Any())
+                    if (toReSetTable2D != null && toReSetTable2D.TablesData != null && toReSetTable2D.TablesData.Any())
                     {
                         toReSetTable = toReSetTable2D.TablesData.FirstOrDefault();
                         ReSetDataImportState(toReSetTable, converter);
