@@ -180,7 +180,7 @@ namespace WELRITO.DataConvertService
             }
 
             var folderList = sourceFolderList.TablesData.Select(p => p.Name).ToList();
-            var folderIndex = folderList.IndexOf(sourceHomeFolderParam.Value);
+            var folderIndex = sourceHomeFolderParam == null ? -1 : folderList.IndexOf(sourceHomeFolderParam.Value);
             if (folderIndex < 0)
             {
                 SetParamValueToNone(homeGroupParam);
@@ -218,7 +218,7 @@ namespace WELRITO.DataConvertService
             homeGroupParam.SetRange(range);
             // Read from the whole group list so the value lines up with the range keys above.
             var index = groupAliases.IndexOf(sourceHomeGroupParam.Value);
-            if (index < 0)
+            if (index < 0 || !range.ContainsKey(index.ToString()))
             {
                 homeGroupParam.SetRamValue(_noneValue.ToString());
             }
