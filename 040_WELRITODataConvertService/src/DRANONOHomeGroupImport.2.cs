@@ -74,8 +74,7 @@ namespace WELRITO.DataConvertService
 				// is marked as type "1".
 				var pis=table.AttachParams.FirstOrDefault().ParamsData;
 				var ntggrpIDSpecialParam=pis.FirstOrDefault(p=>p.Id==_ntggrpIDParamId);
-				// pi may be null if the parameter is absent; ChangeGroupType then dereferences
-				// pi.Value inside the loop.
+				// pi may be null if the parameter is absent; ChangeGroupType then changes nothing.
 				ChangeGroupType(ntggrpIDSpecialParam,"1",template);
 				foreach (var row in table.TableData)
 				{
@@ -89,10 +88,13 @@ namespace WELRITO.DataConvertService
 		}
 		/// <summary>
 		/// Sets the type to the given value on every group-list row whose name equals pi.Value.
-		/// Matching is by name, so all rows that share the name are changed.
+		/// Matching is by name, so all rows that share the name are changed. A null pi changes
+		/// nothing.
 		/// </summary>
 		private void ChangeGroupType(ParamInformation pi, string type, TemplateBase template)
 		{
+			if (pi == null)
+				return;
 			var groupTable = BlockDataFactory.Instance.FindBlockData(_groupListBlockId, template);
 			groupTable.Table.RowParams.ToList().ForEach(row =>
 				{
@@ -160,7 +162,7 @@ namespace WELRITO.DataConvertService
 			}
 
 			var folderAliases = sourceFolderList.TablesData.Select(p => p.Name).ToList();
-			var folderIndex = folderAliases.IndexOf(sourceHomeFolderParam.Value);
+			var folderIndex = sourceHomeFolderParam == null ? -1 : folderAliases.IndexOf(sourceHomeFolderParam.Value);
 			if (folderIndex < 0)
 			{
 				SetParamValueToNone(groupParamBase);
@@ -179,22 +181,22 @@ namespace WELRITO.DataConvertService
 			}
 
 			// As in the direct version, keys are positions in the full group list, and a folder
-			// group name that appears twice would throw on Add.
+			// group name that appears twice is kept once.
 			var range = new Dictionary<string, string>() { { _noneValue.ToString(), none } };
 			foreach (var alias in folderGroupAliases)
 			{
 				var index = groupAliases.IndexOf(alias);
 				if (index >= 0)
-					range.Add(index.ToString(), alias);
+					range[index.ToString()] = alias;
 			}
 
 			groupParamBase.SetUiType(Data.BusinessData.ParamUiType.Select);
 			groupParamBase.SetRange(range);
 
-			// The selected key is the position in the full group list, which may be absent from
-			// the range when the folder does not list that group.
+			// The selected key is the position in the full group list. A group the folder does not
+			// list is absent from the range and becomes None.
 			var groupIndex = groupAliases.IndexOf(sourceHomeGroupParam.Value);
-			if (groupIndex < 0)
+			if (groupIndex < 0 || !range.ContainsKey(groupIndex.ToString()))
 			{
 				groupParamBase.SetRamValue(_noneValue.ToString());
 			}
