@@ -153,10 +153,10 @@ namespace WELRITO.DataConvertService
 			groupParamBase.SetUiType(Data.BusinessData.ParamUiType.Select);
 			groupParamBase.SetRange(range);
 
-			// The stored group is looked up in the full group list, so the value set can be a key
-			// that is absent from the range built above.
+			// The stored group is looked up in the full group list. A group that is absent from
+			// the range built above becomes None.
 			var groupIndex = groupAliases.IndexOf(sourceHomeGroupParam.Value);
-			if (groupIndex < 0)
+			if (groupIndex < 0 || !range.ContainsKey(groupIndex.ToString()))
 			{
 				groupParamBase.SetRamValue(_noneValue.ToString());
 			}
