@@ -107,8 +107,8 @@ namespace WELRITO.DataConvertService
 
         /// <summary>
         /// Keys are group ids, not row positions, normalized through int, so "007" becomes "7".
-        /// Rows with a missing or non-numeric id are skipped. Two rows with the same id, or a row
-        /// with id -1, repeat a key and Add throws.
+        /// Rows with a missing or non-numeric id are skipped. A second row with the same id, or a
+        /// row with id -1, repeats a key and is left out.
         /// </summary>
         private Dictionary<string, string> GetAliases(TableParam table)
         {
@@ -126,7 +126,7 @@ namespace WELRITO.DataConvertService
                 if (groupId != null && groupName != null)
                 {
                     int value = 0;
-                    if (int.TryParse(groupId.Value, out value))
+                    if (int.TryParse(groupId.Value, out value) && !result.ContainsKey(value.ToString()))
                     {
                         result.Add(value.ToString(), groupName.UiValue);
                     }
