@@ -109,10 +109,10 @@ namespace WELRITO.DataConvertService
 				if (groupId != null && groupName != null)
 				{
 					int value = 0;
-					if (int.TryParse(groupId.Value, out value))
+					// A second row with the same id, or a row whose id is -1, is left out, since
+					// that key is already present.
+					if (int.TryParse(groupId.Value, out value) && !dict.ContainsKey(value.ToString()))
 					{
-						// Two rows with the same id, or a row whose id is -1, would make Add
-						// throw, since that key is already present.
 						dict.Add(value.ToString(), groupName.UiValue);
 					}
 				}
