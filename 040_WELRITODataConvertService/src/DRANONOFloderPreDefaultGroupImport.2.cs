@@ -117,9 +117,9 @@ namespace WELRITO.DataConvertService
                 if (null == idParam || null == aliasParam)
                     continue;
                 int id = 0;
-                if (int.TryParse(idParam.Value, out id))
+                // A second row with the same id, or a row whose id is -1, is left out.
+                if (int.TryParse(idParam.Value, out id) && !result.ContainsKey(id.ToString()))
                 {
-                    // Dictionary.Add throws if two rows carry the same id, or if a row's id is -1.
                     result.Add(id.ToString(), aliasParam.UiValue);
                 }
             }
