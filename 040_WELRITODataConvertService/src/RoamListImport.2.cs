@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DotNet.Language;
 using WELRITO.BusinessData;
@@ -814,7 +815,7 @@ namespace WELRITO.DataConvertService
              * step3) ChannelOffset为X的序号, 没有找到时为-1
              */
 
-            double frequency = double.Parse(sourceFrequency.Value);
+            double frequency = double.Parse(sourceFrequency.Value, CultureInfo.InvariantCulture);
 
             #region step1) FrequencyBand等于F/100取整
 
