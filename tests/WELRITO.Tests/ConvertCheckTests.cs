@@ -140,6 +140,45 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
+        /// 040's DMO group list converter (block 561) splits an imported frequency in MHz into
+        /// band, carrier number and offset, reading the file's dotted number on a machine whose
+        /// culture writes decimals with a comma too: 410.0125 is band 4, carrier 400, offset 3.
+        /// </summary>
+        [Fact]
+        public void DmoGroupFrequency_IsSplitOnACommaDecimalMachine()
+        {
+            var block = new DBBlock { Id = 561, BlockType = 1, XLength = 16 };
+            block.Params.Add(MakeParam(2113, "Frequency", DataUnitType.Uint, "0"));
+            block.Params.Add(MakeParam(496, "Offset", DataUnitType.Char, "0"));
+            block.Params.Add(MakeParam(497, "Carrier", DataUnitType.Short, "0"));
+            block.Params.Add(MakeParam(498, "Band", DataUnitType.Char, "0"));
+            var template = new TemplateBase { Name = "DMO" };
+            template.ParamStores.Add(MakeStore(203, block, out var file));
+            var row = new ParamGroupInformation();
+            row.ParamsData.Add(new ParamInformation { Id = 2113, Value = "410.0125" });
+            var groups = new TableInformation { BlockId = 561 };
+            groups.TableData.Add(row);
+            var data = new FileBusinessData();
+            data.TablesData.Add(groups);
+
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            var converted = file.Tables.Single().RowParams.Single();
+            Assert.Equal("4", converted.GetParamByParamId(498).Value);
+            Assert.Equal("400", converted.GetParamByParamId(497).Value);
+            Assert.Equal("3", converted.GetParamByParamId(496).Value);
+        }
+
+        /// <summary>
         /// The old-file maps (033) on plain values: a whole division gives its quotient, and a
         /// counted-up column without a start value is left as it is rather than ending the table.
         /// </summary>
