@@ -179,6 +179,41 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
+        /// A file that holds the DMO home group (3795) and its group and folder lists but not the
+        /// home folder (3796) imports, with the home group set to None (-1).
+        /// </summary>
+        [Fact]
+        public void DmoHomeGroup_WithoutAHomeFolderImportsAsNone()
+        {
+            var basic = new DBBlock { Id = BasicBlockId, BlockType = 0 };
+            basic.Params.Add(MakeParam(3795, "Home Group", DataUnitType.Short, "0"));
+            basic.Params.Add(MakeParam(3796, "Home Folder", DataUnitType.Short, "0"));
+            var template = new TemplateBase { Name = "DMO" };
+            template.ParamStores.Add(MakeStore(201, basic, out _));
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(new ParamInformation { Id = 3795, Value = "G1" });
+            var page = new ParamPageInformation();
+            page.GroupData.Add(group);
+            var groupRow = new ParamGroupInformation();
+            groupRow.ParamsData.Add(new ParamInformation { Id = 173, Value = "G1" });
+            var groups = new TableInformation { BlockId = 561 };
+            groups.TableData.Add(groupRow);
+            var folderRow = new ParamGroupInformation();
+            folderRow.ParamsData.Add(new ParamInformation { Id = -13, Value = "G1" });
+            var folder = new TableInformation { Name = "F1" };
+            folder.TableData.Add(folderRow);
+            var folders = new Table2DInformation { BlockId = 24 };
+            folders.TablesData.Add(folder);
+            var data = new FileBusinessData();
+            data.ParamPagesData.Add(page);
+            data.TablesData.Add(groups);
+            data.Table2DsData.Add(folders);
+
+            Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+            Assert.Equal("-1", template.GetParamBase(3795).Value);
+        }
+
+        /// <summary>
         /// The old-file maps (033) on plain values: a whole division gives its quotient, and a
         /// counted-up column without a start value is left as it is rather than ending the table.
         /// </summary>
