@@ -155,7 +155,7 @@ namespace WELRITO.DataCheck
             ParamGroupsInformation paramGroupsData = contentData.ParamGroupsData;
             // pbs is fetched once for every parameter in every group, then updated as the groups
             // are processed.
-            ICollection<ParamBase> pbs = template.FindParamBase((from x in paramGroupsData.SelectMany(x => x.ParamsData) select x.Id).ToList());
+            ICollection<ParamBase> pbs = template.FindParamBase((from x in paramGroupsData.Where(x => x != null && x.ParamsData != null).SelectMany(x => x.ParamsData) select x.Id).ToList());
 
             IEnumerable<ParamGroupInformation> infos = paramGroupsData.Where(x => x != null && x.ParamsData != null);
             if (infos == null)
