@@ -307,7 +307,7 @@ namespace WELRITO.DataCheck
         /// <summary>
         /// Orders a group as selected folder index, default group index, selected scan-list index,
         /// then the rest in input order. Null input gives an empty list; a null check param returns
-        /// the input unchanged. All three ids have to be present, since First throws otherwise.
+        /// the input unchanged. A group lacking any of the three ids gives an empty list.
         /// Example: ids 7, 3, 9, 5 with folder 9, default 5, scan list 3 give 9, 5, 3, 7.
         /// </summary>
         private ICollection<ParamInformation> SortSpecialGroup(ICollection<ParamInformation> groupData, CheckParam selectedFolderIndexParam, CheckParam defaultGroupIndexParam, CheckParam selectedSLIndexndexParam)
@@ -328,9 +328,9 @@ namespace WELRITO.DataCheck
             ids.Add(defaultGroupIndexParam.ParamId);
             ids.Add(selectedSLIndexndexParam.ParamId);
 
-            var selectedFolderIndex = groupData.First(x => x.Id == selectedFolderIndexParam.ParamId);
-            var defaultGroupIndex = groupData.First(x => x.Id == defaultGroupIndexParam.ParamId);
-            var selectedSLIndex = groupData.First(x => x.Id == selectedSLIndexndexParam.ParamId);
+            var selectedFolderIndex = groupData.FirstOrDefault(x => x.Id == selectedFolderIndexParam.ParamId);
+            var defaultGroupIndex = groupData.FirstOrDefault(x => x.Id == defaultGroupIndexParam.ParamId);
+            var selectedSLIndex = groupData.FirstOrDefault(x => x.Id == selectedSLIndexndexParam.ParamId);
 
             if (selectedFolderIndex == null || defaultGroupIndex == null || selectedSLIndex == null)
             {
@@ -347,7 +347,7 @@ namespace WELRITO.DataCheck
             var others = groupData.Where(x => !existIds.Contains(x.Id)).ToList();
             result.AddRange(others);
 
-            // Distinct drops the repeat when two check params name the same id, since First then
+            // Distinct drops the repeat when two check params name the same id, since the lookups then
             // returns the same object twice.
             return result.Distinct().ToList();
         }
