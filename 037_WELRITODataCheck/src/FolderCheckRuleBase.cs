@@ -97,7 +97,7 @@ namespace WELRITO.DataCheck
         protected IDictionary<string, string> GetFolderIndexValuePairRanges(IList<TableInfo> tableInfos, ParamBase paramBase)
         {
             IDictionary<string, string> pairValues = new Dictionary<string, string>();
-            if (paramBase.CollectionRange != null)
+            if (paramBase.CollectionRange != null && paramBase.CollectionRange.Values.ContainsKey("-1"))
             {
                 // The "-1" entry is copied from the existing range and placed ahead of the table
                 // positions.
@@ -186,7 +186,7 @@ namespace WELRITO.DataCheck
         protected IDictionary<string, string> GetGroupIndexValuePairRanges(IList<RowItemParam> rows, int groupIndexParamId, IDictionary<string, string> groupIndexNameValues, ParamBase paramBase)
         {
             IDictionary<string, string> pairValues = new Dictionary<string, string>();
-            if (paramBase.CollectionRange != null)
+            if (paramBase.CollectionRange != null && paramBase.CollectionRange.Values.ContainsKey("-1"))
             {
                 pairValues.Add(paramBase.CollectionRange.Values.FirstOrDefault(x => x.Key == "-1"));
             }
