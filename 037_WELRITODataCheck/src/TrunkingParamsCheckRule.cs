@@ -111,12 +111,15 @@ namespace WELRITO.DataCheck
             ParamBase groupContactPb = result.GetBasicParamById(groupContactId);
             ParamInformation groupContactInfo = paramGroupsData.GetParamInformationById(groupContactId);
 
-            // The group contact is assumed to exist and is not null-checked. It always becomes a
-            // drop-down list with the ID dial id type.
-            groupContactPb.DialRuleType = ruleType;
-            groupContactPb.DialIdType = DialIdType.Private;
-            groupContactPb.SetUiType(ParamUiType.UiStringRangesType);
-            groupContactPb.SetUIValueWithoutLink(groupContactInfo.Value);
+            // A group contact that was not imported is skipped. It always becomes a drop-down list
+            // with the ID dial id type.
+            if (groupContactPb != null)
+            {
+                groupContactPb.DialRuleType = ruleType;
+                groupContactPb.DialIdType = DialIdType.Private;
+                groupContactPb.SetUiType(ParamUiType.UiStringRangesType);
+                groupContactPb.SetUIValueWithoutLink(groupContactInfo.Value);
+            }
 
             //各个号叫方式的Id
             int phoneNumValueId = rule.CheckParamCollection.FirstOrDefault(x => x.Index == 5).ParamId;
