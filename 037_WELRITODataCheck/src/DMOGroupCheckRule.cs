@@ -162,7 +162,7 @@ namespace WELRITO.DataCheck
             }
            int currentChannel = (int)Math.Round((double.Parse(downFreqPB.UiValue) - group * 100 - ramValue) / 0.025);//当前频道号
 
-            if (!channelNoPB.CheckRamValue(group.ToString()))
+            if (!channelNoPB.CheckRamValue(currentChannel.ToString()))
             {
                 SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.ValueError);
             }
