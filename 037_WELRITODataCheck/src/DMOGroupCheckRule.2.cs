@@ -141,7 +141,7 @@ namespace WELRITO.DataCheck
         //internal version 
         private void InternalVersion(ParamBase downFreqPB, ParamBase channelNoPB, ParamBase freqBandPB, ParamBase offsetPB, string frequencyValue)
         {
-            // The channel number is the frequency divided by 100 and truncated toward zero, so
+            // The band is the frequency divided by 100 and truncated toward zero, so
             // 412.5 gives 4 and the base of that channel is 400.
             int channelNo = (int)(double.Parse(downFreqPB.UiValue) / 100);
             var channelValid = freqBandPB.CheckRamValue(channelNo.ToString());
@@ -176,7 +176,7 @@ namespace WELRITO.DataCheck
 
             var lastSetHz = Math.Round((double.Parse(downFreqPB.UiValue) - (channelNo * 100) - ramValue) / 0.025);
 
-            var channelNoValid = channelNoPB.CheckRamValue(channelNo.ToString());
+            var channelNoValid = channelNoPB.CheckRamValue(lastSetHz.ToString());
             if (!channelNoValid)
             {
                 SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.InConform);
@@ -222,13 +222,13 @@ namespace WELRITO.DataCheck
 
             var lastSetHz = Math.Round((double.Parse(downFreqPB.UiValue) - (channelNo * 100) - ramValue) / 0.025);
 
-            var channelNoValid = channelNoPB.CheckRamValue(channelNo.ToString());
+            var channelNoValid = channelNoPB.CheckRamValue(lastSetHz.ToString());
             if (!channelNoValid)
             {
                 SetValidateResult(downFreqPB, frequencyValue, false, ErrorTypeEnum.InConform);
                 return channelNoValid;
             }
-            channelNoPB.SetRamValue(channelNo.ToString(), false);
+            channelNoPB.SetRamValue(lastSetHz.ToString(), false);
 
             return true;
         }
