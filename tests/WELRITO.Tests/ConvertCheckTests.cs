@@ -118,6 +118,25 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
+        /// A shown identity parameter (TableRowAddHelper's visible branch): new rows take no value
+        /// an old row holds, nor one another's, whether the default 1 is taken or free.
+        /// </summary>
+        [Fact]
+        public void NewTableRows_OfAShownIdentityRepeatNoValue()
+        {
+            foreach (var existing in new[] { new[] { "1", "2" }, new string[0] })
+            {
+                var template = MakeTemplate(existing);
+                template.ParamStores[1].ProductFiles[0].Tables.Single().DataTemplate.GetParamByParamId(CallIdParamId).Visiable = true;
+
+                var rows = TableRowAddHandleServer.Instance.GetNewTableRowData(template, TableBlockId, 2);
+
+                var values = rows.Select(x => x.GetParamByParamId(CallIdParamId).Value).ToList();
+                Assert.Equal(2, values.Concat(existing).Distinct().Count() - existing.Length);
+            }
+        }
+
+        /// <summary>
         /// The import path (040): a file's basic parameter goes into the template. The way back
         /// (ConvertToFileBusinessData) reads every value through ParamBase.UiValue, whose
         /// GetUIValue loads ParamUiValueFormatInfo, and that class's field _characterCasing is
