@@ -446,6 +446,32 @@ namespace WELRITO.Tests
             Assert.Equal("7", template.GetParamBase(RadioIdParamId).Value);
         }
 
+        private class FolderRule : FolderCheckRuleBase
+        {
+            public void SetDefaultGroupIndex(Table2DInfo folders, ParamBase folderIndex, ParamBase groupIndex, string imported) =>
+                SetDefaultGroupIndexParam(CallIdParamId, folders, new WELRITO.Config.CheckParam { ParamId = groupIndex.Id }, new[] { folderIndex },
+                    new Imported.ParamInformation { Id = groupIndex.Id, Value = imported }, groupIndex, new System.Collections.Generic.Dictionary<string, string>(),
+                    new WELRITO.Config.CheckParam { ParamId = folderIndex.Id });
+        }
+
+        /// <summary>
+        /// The folder rules' default group index (037 FolderCheckRuleBase): a selected folder of -1
+        /// (none) offers no group, and a group index without a "-1" choice takes none.
+        /// </summary>
+        [Fact]
+        public void DataCheck_NoSelectedFolderOffersTheDefaultGroupNoGroup()
+        {
+            var folders = new Table2DInfo(TableBlockId, "Folders");
+            folders.Tables.Add(new WELRITO.DataCheck.TableInfo(TableBlockId, "Folder 1"));
+            var folderIndex = new ParamBase(MakeParam(VolumeParamId, "Selected Folder", DataUnitType.Char, "0")) { Value = "-1" };
+            var groupIndex = new ParamBase(MakeParam(RadioIdParamId, "Default Group", DataUnitType.Char, "0"));
+            groupIndex.SetRange(new System.Collections.Generic.Dictionary<string, string> { { "0", "Group 1" } }, false);
+
+            new FolderRule().SetDefaultGroupIndex(folders, folderIndex, groupIndex, "0");
+
+            Assert.Empty(groupIndex.CollectionRange.Values);
+        }
+
         /// <summary>
         /// A .tpl is unpacked into a temporary folder: an entry that would land outside it stops
         /// the unpacking before anything is written.
