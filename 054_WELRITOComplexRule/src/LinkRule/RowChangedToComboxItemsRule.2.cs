@@ -85,13 +85,13 @@ namespace WELRITO.ComplexRule.LinkRule
                         paramByParamId.SetRange(dic, true);
                         if (args is DeleteRowArgs)
                         {
-                            int i = ((DeleteRowArgs)args).DeletedIndex;
-                            // The stored value is compared as text against the deleted row index,
-                            // so a value such as "03" does not match 3.
+                            int i = ((DeleteRowArgs)args).DeletedIndex + this.GetStartRamValue(relation.Mode);
+                            // The stored value is compared as text against the deleted row's key
+                            // (index plus the mode's start value), so "03" does not match 3.
                             if (i.ToString() == str.Trim())
                                 paramByParamId.SetRamValue(this.GetModelNoneRamValue(relation.Mode).ToString(), false);
                         }
-                        else if (args is BatchDeleteRowArgs && ((BatchDeleteRowArgs)args).DeletedIndexs.Contains(Convert.ToInt32(str)))
+                        else if (args is BatchDeleteRowArgs && ((BatchDeleteRowArgs)args).DeletedIndexs.Contains(Convert.ToInt32(str) - this.GetStartRamValue(relation.Mode)))
                             paramByParamId.SetRamValue(this.GetModelNoneRamValue(relation.Mode).ToString(), false);
                     }
                 }
