@@ -83,22 +83,15 @@ namespace WELRITO.ComplexRule.LinkRule
                         break;
                     }
 
-                    // Same choice count: only the range is replaced. Otherwise the value is
-                    // re-picked by text, taking the first key whose name equals the parameter's
-                    // UiValue, so duplicate table names resolve to the earliest entry.
-                    if (pb.PBRanges != null && pb.PBRanges.Count == dic.Count)
+                    // The shown text is kept before the range is replaced. When the stored key then
+                    // shows other text (a table moved or was deleted), the value is re-picked by
+                    // that text, taking the first key with that name; a renamed table keeps its key.
+                    string preValue = pb.UiValue;
+                    pb.SetRange(dic);
+                    if (pb.UiValue != preValue && dic.ContainsValue(preValue))
                     {
-                        pb.SetRange(dic);
-                    }
-                    else
-                    {
-                        //预存没有数据
-                        pb.SetRange(dic);
-                        if (dic.ContainsValue(pb.UiValue))
-                        {
-                            string rameValue = dic.FirstOrDefault(x => x.Value == pb.UiValue).Key.ToString();
-                            pb.SetRamValue(rameValue);
-                        }
+                        string rameValue = dic.FirstOrDefault(x => x.Value == preValue).Key.ToString();
+                        pb.SetRamValue(rameValue);
                     }
                 }
             }
