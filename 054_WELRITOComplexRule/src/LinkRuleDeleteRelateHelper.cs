@@ -110,9 +110,6 @@ namespace WELRITO.ComplexRule
             {
                 if (BlockTypeBase.IsBlockOneDimen((int)bd.BlockType))
                 {
-                    // The one-dimensional case builds the removed indexes from 0. The min value of
-                    // the index parameter is used only when a kept row is renumbered.
-                    List<CanUseItem> virtualInfo = GetVirtualInfoByRows(template, bd.BlockId, rBlock, complexRule.ParamIsID, 0, selectRows, complexRule.VirtualParamId);
                     int minIndex = 0;
                     ParamBase min = bd.Table.DataTemplate.GetParamByParamId(complexRule.IndexParamId);
                     if (min != null)
@@ -121,6 +118,9 @@ namespace WELRITO.ComplexRule
                         // stays 0.
                         int.TryParse(min.Min.ToString(), out minIndex);
                     }
+                    // The removed indexes are built from the index parameter's min value, as the
+                    // two-dimensional case and the renumbering of a kept row do.
+                    List<CanUseItem> virtualInfo = GetVirtualInfoByRows(template, bd.BlockId, rBlock, complexRule.ParamIsID, minIndex, selectRows, complexRule.VirtualParamId);
                     RemoveItemsInTable(template, rBlock, bd.Table, complexRule.IndexParamId, complexRule.ParamIsID, selectRows, virtualInfo, minIndex);
                 }
                 else if (bd.BlockType == DBService.Common.EnumsDefine.BlockType.TwoDimen)
@@ -461,9 +461,11 @@ namespace WELRITO.ComplexRule
                             cui.Type = "0";
                         }
                         cui.SourceItem = relatedRow;
-                        // Every selected row must have the alias parameter; a missing one throws
-                        // here.
-                        cui.Value = aliasPB.UiValue;
+                        // A row without the alias parameter gets no value.
+                        if (aliasPB != null)
+                        {
+                            cui.Value = aliasPB.UiValue;
+                        }
                         cui.Id = virtualParamId;
                         virtualInfo.Add(cui);
                     }
