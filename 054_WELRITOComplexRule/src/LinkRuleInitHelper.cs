@@ -303,7 +303,7 @@ namespace WELRITO.ComplexRule
                     currentVpb.IndexPb = row.GetParamByParamId(complexRule.IndexParamId);
                     // For these two index values the alias is replaced by the localized
                     // "CurrentChanel" text.
-                    if (currentVpb.IndexPb.Value == "65535" || currentVpb.IndexPb.Value == "65534")
+                    if (currentVpb.IndexPb != null && (currentVpb.IndexPb.Value == "65535" || currentVpb.IndexPb.Value == "65534"))
                     {
                         currentVpb.Value = LanguagePackage.FindKey("CurrentChanel");
                     }
@@ -322,7 +322,7 @@ namespace WELRITO.ComplexRule
                     {
                         indexList.Add(index);
                     }
-                    ret = row.GetParamByParamId(complexRule.IndexParamId).UiValue;
+                    ret = row.GetParamByParamId(complexRule.IndexParamId)?.UiValue;
                     currentVpb.Value = ret;
                 }
                
