@@ -143,8 +143,8 @@ namespace WELRITO.ComplexRule
                     if(  (relatedBlock.FilterParamId != 0 && !string.IsNullOrEmpty(relatedBlock.FilterParamValue))&& isneedfilter)
                     {
                         ParamBase filterParam = rowItem.GetParamByParamId(relatedBlock.FilterParamId);
-                        if ((1 == relatedBlock.EqualFilterValue && filterParam.Value != relatedBlock.FilterParamValue) ||
-                            (1 != relatedBlock.EqualFilterValue && filterParam.Value == relatedBlock.FilterParamValue))
+                        if ((1 == relatedBlock.EqualFilterValue && filterParam?.Value != relatedBlock.FilterParamValue) ||
+                            (1 != relatedBlock.EqualFilterValue && filterParam?.Value == relatedBlock.FilterParamValue))
                         {
                             continue;
                         }
