@@ -42,6 +42,15 @@ namespace WELRITO.Tests
             Assert.Equal("True False", RunInOwnDomain(SimpleRuleCase));
         }
 
+        // UpdateTable2dRelateRule (link type 2029): deleting the sub-tables of a 2D table removes
+        // the rows of the linked table that point at them, and, as for a single delete, a table
+        // left below its minimum row count gets default rows back.
+        [Fact]
+        public void Table2dRelateRuleRefillsTheLinkedTableAfterABatchTableDelete()
+        {
+            Assert.Equal("1", RunInOwnDomain(BatchTableDeleteCase));
+        }
+
         internal static string RunInOwnDomain(CrossAppDomainDelegate testCase)
         {
             var domain = AppDomain.CreateDomain("ComplexRuleTests", null, AppDomain.CurrentDomain.SetupInformation);
@@ -84,6 +93,21 @@ namespace WELRITO.Tests
             trigger.Value = "1";
             ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(trigger, "2"));
             AppDomain.CurrentDomain.SetData("result", enabledAfterOtherValue + " " + target.Enable);
+        }
+
+        private static void BatchTableDeleteCase()
+        {
+            LoadRulePlug("<ComplexLink LinkType=\"2029\"><InitiativeParamCollection><InitiativeParam BlockId=\"300\" ParamId=\"3001\" Index=\"0\" /></InitiativeParamCollection>" +
+                "<PassivityBlockCollection><PassivityBlock BlockId=\"200\" ParamId=\"2001\" Index=\"0\" /></PassivityBlockCollection></ComplexLink>", null);
+            var template = NewTemplate();
+            TableParam table = BlockDataFactory.Instance.FindBlockData(TableBlockId, template).Table;
+            table.MinRowCount = 1;
+            foreach (string subTable in new[] { "0", "1" })
+            {
+                table.AddDefaultRow().GetParamByParamId(2001).Value = subTable;
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template, new BatchDeleteTableArgs(new List<int> { 0, 1 }, new List<TableParam>(), new Table2dParam(300, 4, 4, 0, 0, 0)));
+            AppDomain.CurrentDomain.SetData("result", table.RowParams.Count.ToString());
         }
 
         internal static void LoadRulePlug(string complexLinks, string simpleRules)
