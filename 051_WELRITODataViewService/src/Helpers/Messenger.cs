@@ -81,7 +81,7 @@ namespace WELRITO.DataViewService.Helpers
        /// <param name="token"></param>
         public void Unregister<TMessage>(object recipient, object token)
         {
-            _map.RemoveAll(x => x.Recipient == recipient && x.Token == token && x.ParamType == typeof(TMessage));
+            _map.RemoveAll(x => x.Recipient == recipient && object.Equals(x.Token, token) && x.ParamType == typeof(TMessage));
         }
        /// <summary>
        /// 同上，但需添加action相等
@@ -93,7 +93,7 @@ namespace WELRITO.DataViewService.Helpers
         public void Unregister<TMessage>(object recipient, object token, Action<TMessage> action)
         {
             // The action argument is not compared, so every matching callback is removed.
-            _map.RemoveAll(x => x.Recipient == recipient && x.Token == token && x.ParamType == typeof(TMessage));
+            _map.RemoveAll(x => x.Recipient == recipient && object.Equals(x.Token, token) && x.ParamType == typeof(TMessage));
         }
 
         public void Clear()
