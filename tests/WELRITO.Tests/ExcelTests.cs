@@ -151,6 +151,19 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void GroupsOfASecondGenerationSheetAreReadOnceEach()
+        {
+            // A parameter sheet of two groups apart (050): the first group is read once, not again after the rest.
+            var workbook = new XSSFWorkbook();
+            AddRows(workbook, "基本", new[] { "音频" }, new[] { "音量", "5" }, null, new[] { "显示" }, new[] { "亮度", "3" });
+            var sheets = Enumerable.Range(0, workbook.NumberOfSheets).Select(workbook.GetSheetAt).ToList();
+
+            var fileData = new SecondGenerationFileDataReader().GetFileData("old.xlsx", sheets);
+
+            Assert.Equal(new[] { "音频", "显示" }, fileData.Groups.Select(g => g.Alias).ToArray());
+        }
+
+        [Fact]
         public void HeadRemoveStepsCutOnlyTheMatchedTag()
         {
             // 032's configured steps strip a tag such as [A01.27_01_V1.0] from a value; where the tag stands after the
