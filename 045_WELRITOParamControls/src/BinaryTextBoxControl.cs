@@ -209,7 +209,7 @@ namespace WELRITO.ParamControls
         {
             _index = CaretIndex;
             _everString = Text;
-            base.OnPreviewKeyUp(e);
+            base.OnPreviewKeyDown(e);
         }
 
         protected override void OnMouseDown(MouseButtonEventArgs e)
