@@ -75,7 +75,7 @@ namespace CommonBase.SourceLinkServer
                     // also covers the same block. Otherwise the result is null, and the table
                     // branch is never reached.
                     if (BlockType.TwoDimen == sourceBlockType.Value
-                        && !linkItem.TableOrientateItems.Exists(p => p.GetOrientateBlockItems().Exists(q => q.BlockId == blockId)))
+                        && (linkItem.TableOrientateItems == null || !linkItem.TableOrientateItems.Exists(p => p.GetOrientateBlockItems().Exists(q => q.BlockId == blockId))))
                     {
                         return null;
                     }
@@ -576,10 +576,12 @@ namespace CommonBase.SourceLinkServer
         }
 
         /// <summary>
-        /// The get source orientate type code
-        /// 1) Link BlockId   shifted 16 bit
-        /// 2) Link ParamId   shifted 8 bit
-        /// 3) SourceBlockId
+        /// The codes given to each link BlockId, link ParamId and source block id
+        /// </summary>
+        private Dictionary<Tuple<int?, int?, int>, long> _sourceOrientateTypeCodes = new Dictionary<Tuple<int?, int?, int>, long>();
+        /// <summary>
+        /// The get source orientate type code: one sequential code for each distinct link
+        /// BlockId, link ParamId and SourceBlockId
         /// </summary>
         /// <param name="linkItem">link item</param>
         /// <param name="blockId">block id</param>
@@ -596,19 +598,15 @@ namespace CommonBase.SourceLinkServer
             {
                 return null;
             }
-            // Packs the link BlockId, the link ParamId and the source block id into one cache key.
-            // For example, BlockId 3, ParamId 5 and blockId 7 give 3<<16 + 5<<8 + 7 = 196608 +
-            // 1280 + 7 = 197895. A missing BlockId or ParamId adds nothing.
-            long typeCode = 0;
-            if (linkItem.BlockId != null)
+            // A new combination of the link BlockId, the link ParamId and the source block id gets
+            // the next free code, so two combinations never share a cache key.
+            var key = Tuple.Create(linkItem.BlockId, linkItem.ParamId, blockId);
+            long typeCode;
+            if (!_sourceOrientateTypeCodes.TryGetValue(key, out typeCode))
             {
-                typeCode += (linkItem.BlockId.Value << 16);
+                typeCode = _sourceOrientateTypeCodes.Count;
+                _sourceOrientateTypeCodes.Add(key, typeCode);
             }
-            if (linkItem.ParamId != null)
-            {
-                typeCode += (linkItem.ParamId.Value << 8);
-            }
-            typeCode += blockId;
             return typeCode;
         }
 
