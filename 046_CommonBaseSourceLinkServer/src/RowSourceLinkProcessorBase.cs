@@ -1293,14 +1293,14 @@ namespace CommonBase.SourceLinkServer
                         if (tr.BlockId != sourceBlockId)
                         {
                             ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(tr.ParamId);
-                            if (ParamType.TableAttachParam == paramType || ParamType.TableAttachParam == paramType)
+                            if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
                             {
                                 return true;
                             }
                         }
                     }
                 }
-                return true;
+                return false;
             }
 
             return true;
