@@ -179,8 +179,8 @@ namespace CommonBase.SourceLinkServer
                     SourceRowItemParam mapRow = new SourceRowItemParam(row, row.VirtualParams);
                     addTableArgs.AddTable.RowParams[j] = mapRow;
                     targetRows.Rows.Add(mapRow);
-                    this.MapTargetRowDataAndGetSourceDataCode(template, linkItem, addTableArgs.AddTable);
                 }
+                this.MapTargetRowDataAndGetSourceDataCode(template, linkItem, addTableArgs.AddTable);
             }
             // The event names the first row of the new table, or null when there are none.
             AddRowArgs addRowArgs = new AddRowArgs(targetRows.Rows.FirstOrDefault(), addTableArgs.AddTable);
@@ -1103,8 +1103,8 @@ namespace CommonBase.SourceLinkServer
             }
 
             int? sourceBlockId = InstanceBase<ParamHelper>.Instance.GetBlockByParamId(valueChangedArgs.CurrentParamBase.Id);
-            // The parameter must belong to a block. With no block id, .Value throws.
-            SourceBlock sourceBlock = linkItem.SourceBlocks.FirstOrDefault(p => p.BlockId == sourceBlockId.Value);
+            // A parameter that belongs to no block matches no source block.
+            SourceBlock sourceBlock = linkItem.SourceBlocks.FirstOrDefault(p => p.BlockId == sourceBlockId);
             if (sourceBlock == null || sourceBlock.FilterItems == null)
             {
                 return false;
