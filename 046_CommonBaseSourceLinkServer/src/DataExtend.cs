@@ -52,9 +52,9 @@ namespace CommonBase.SourceLinkServer
             {
                 return null;
             }
-            // The collection wraps _values itself, so a filter that edits Values also edits this
-            // cache until the next ParseData.
-            var dataCollection = new RamUiValueCollection(_values);
+            // The collection wraps a copy of _values, so a filter that edits Values leaves this
+            // cache intact.
+            var dataCollection = new RamUiValueCollection(new Dictionary<string, string>(_values));
             if (!doFilter)
             {
                 return dataCollection;
@@ -273,9 +273,8 @@ namespace CommonBase.SourceLinkServer
                 FilterItems.ForEach(p => p.ParseData(linkItem));
             }
 
-            // The flag is set by GetRealValue while InitExtendRows runs, which is after ParseData.
-            // On the first parse it is still false, so the language is recorded only on a later
-            // re-parse.
+            // The flag is set by GetRealValue while InitExtendRows runs, which is after ParseData,
+            // so InitExtendRows records the language too.
             if (_affectByLanguageType) //It's a language key.
             {
                 _currentLanguageType = LinkHelper.Instance.GetCurrentLanguageType();
@@ -299,6 +298,7 @@ namespace CommonBase.SourceLinkServer
         private void InitExtendRows(TemplateBase template)
         {
             _rows = new List<RowItemParam>();
+            _currentLanguageType = LinkHelper.Instance.GetCurrentLanguageType();
             var tableDataTemplate = TemplateHelper.Instance.GetTableDataTemplate(template, LinkItem.BlockId.Value);
             if (tableDataTemplate == null)
             {
