@@ -1823,11 +1823,9 @@ namespace CommonBase.SourceLinkServer
                 paramValue = valueItem.Key.ToString();
             }
             //如果基础参数值不在值范围内则用值范围中第一个值
-            if (!param.CollectionRange.ContainsRamValue(paramValue))
+            if (!param.CollectionRange.ContainsRamValue(paramValue) && param.CollectionRange.Values.Any())
             {
-                // The fallback is the first entry of the range. If the range is empty,
-                // FirstOrDefault yields a default pair whose Key is null, and ToString then
-                // throws.
+                // The fallback is the first entry of the range; an empty range keeps the value.
                 paramValue = param.CollectionRange.Values.FirstOrDefault().Key.ToString();
             }
             return paramValue;
