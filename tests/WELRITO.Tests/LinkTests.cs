@@ -172,6 +172,24 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void SourceLink_AnEmptySourceGivesTheTargetItsDefaultOnTheNextLoadPass()
+        {
+            RunIsolated(EmptySource);
+        }
+
+        /// <summary>
+        /// Table 102 holds no rows, so parameter 1004's range is empty; the second load pass finds
+        /// its value outside the range and, with no first entry to fall back to, keeps the default.
+        /// </summary>
+        private static void EmptySource()
+        {
+            TemplateBase template = LinkedTemplate();
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            Assert.Empty(template.GetParamBase(1004).CollectionRange.Values);
+            Assert.Equal("0", template.GetParamBase(1004).Value);
+        }
+
+        [Fact]
         public void ContainConditionHoldsForAValueInAnyOfItsRanges()
         {
             Assert.True(CompareHelper.CompareValue("2", "1-3|7-9", CompareType.Contain));
