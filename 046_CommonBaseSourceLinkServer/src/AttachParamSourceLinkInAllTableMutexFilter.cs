@@ -53,9 +53,9 @@ namespace CommonBase.SourceLinkServer
             var systemParamTable = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, blockId.Value);
             foreach (var item in systemParamTable.TableParams)
             {
-                // For a block-type link the target table itself is skipped. For a row-type link
+                // For a param-type link the target table itself is skipped. For a row-type link
                 // every table in the block contributes.
-                if (SourceLinkType.RowLink != sourceLinkType || item != targetTable)
+                if (SourceLinkType.ParamLink != sourceLinkType || item != targetTable)
                 {
                     var dataSoourceSets = InstanceBase<ParamLinkItemHelper>.Instance.
                         GetOrientateSourcedData(template, filteredLinkItem, item);
@@ -102,7 +102,7 @@ namespace CommonBase.SourceLinkServer
             {
                 ThrowParseDataError();
             }
-            if (SourceLinkType.RowLink == sourceLinkType)
+            if (SourceLinkType.ParamLink == sourceLinkType)
             {
                 ParseParamSourceLinkData(sourceLinkItem);
             }
