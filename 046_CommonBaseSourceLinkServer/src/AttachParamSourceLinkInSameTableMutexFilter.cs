@@ -74,8 +74,8 @@ namespace CommonBase.SourceLinkServer
             LinkItem = sourceLinkItem;
 
             // The parsed link must come from a parameter other than ParamId and must be
-            // block-type.
-            if (sourceLinkItem.ParamId == ParamId || SourceLinkType.RowLink !=
+            // param-type.
+            if (sourceLinkItem.ParamId == ParamId || SourceLinkType.ParamLink !=
                 InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(sourceLinkItem))
             {
                 ThrowParseDataError();
