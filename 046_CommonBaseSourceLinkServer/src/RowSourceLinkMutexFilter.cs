@@ -19,7 +19,7 @@ namespace CommonBase.SourceLinkServer
         public RowSourceLinkMutexFilter() { }
 
         /// <summary>
-        /// Needs a successful ParseData first. Only row-type links are filtered here; block-type or
+        /// Needs a successful ParseData first. Only row-type links are filtered here; param-type or
         /// undetermined link types throw.
         /// </summary>
         public override void FilterData(TemplateBase template, CollectionDataBase dataCollection,
@@ -34,7 +34,7 @@ namespace CommonBase.SourceLinkServer
                 throw new ErrorCodeException(1179667, "FilterData NotParseData!");
             }
             var sourceLinkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(LinkItem);
-            if (sourceLinkType == null || SourceLinkType.RowLink == sourceLinkType)
+            if (sourceLinkType == null || SourceLinkType.ParamLink == sourceLinkType)
             {
                 ThrowFilterDataError();
             }
@@ -87,7 +87,7 @@ namespace CommonBase.SourceLinkServer
             {
                 ThrowParseDataError();
             }
-            if (SourceLinkType.RowLink == sourceLinkType)
+            if (SourceLinkType.ParamLink == sourceLinkType)
             {
                 ParseParamSourceLinkData(sourceLinkItem);
             }
