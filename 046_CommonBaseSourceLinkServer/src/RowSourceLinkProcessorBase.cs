@@ -260,7 +260,7 @@ namespace CommonBase.SourceLinkServer
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
             // Index params are adjusted only when the source block is orientated by table. The
             // row-level case is handled in DeleteRows.
-            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Table != orientateType.Value)
             {
                 return changes;
             }
@@ -316,7 +316,7 @@ namespace CommonBase.SourceLinkServer
 
             SourceOrientateDataType? orientateType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceBlockOrientateType(linkItem, sourceBlockId);
 
-            if (!orientateType.HasValue || SourceOrientateDataType.Row != orientateType.Value)
+            if (!orientateType.HasValue || SourceOrientateDataType.Table != orientateType.Value)
             {
                 return changes;
             }
@@ -1068,7 +1068,7 @@ namespace CommonBase.SourceLinkServer
             // With table-level orientation a target row stands for a whole source table and gets
             // the table's code. Otherwise rows are matched to rows inside each table, with that
             // table's index.
-            if (SourceOrientateDataType.Row == orientateType.Value)
+            if (SourceOrientateDataType.Table == orientateType.Value)
             {
                 List<IDataMap> mapItems = null;
                 if (null != linkItem.DataMapItems)
@@ -1539,7 +1539,7 @@ namespace CommonBase.SourceLinkServer
             // A table-orientated source filters the one table holding the changed param and
             // reports the table code if the table drops out. Otherwise every row of that table is
             // run through the row filters.
-            if (SourceOrientateDataType.Row == orientateType)
+            if (SourceOrientateDataType.Table == orientateType)
             {
                 List<IDataFilter> filterItems = sourceBlock.FilterItems.Where(q => CollectionDataType.Table == q.GetFilterDataType()).ToList();
                 if (null == filterItems || !filterItems.Any())
@@ -1699,7 +1699,7 @@ namespace CommonBase.SourceLinkServer
                 return true;
             }
 
-            // A row change also triggers when any filter watches a table or 2D table property of a
+            // A row change also triggers when any filter watches a row or virtual param of a
             // different block.
             if (UpdateSource.RowChanged == args.Source)
             {
@@ -1712,7 +1712,7 @@ namespace CommonBase.SourceLinkServer
                         if (tr.BlockId != blockId)
                         {
                             ParamType? paramType = InstanceBase<ParamHelper>.Instance.GetParamType(tr.ParamId);
-                            if (ParamType.TableAttachParam == paramType || ParamType.TableAttachParam == paramType)
+                            if (ParamType.RowParam == paramType || ParamType.VirtualParam == paramType)
                             {
                                 return true;
                             }
@@ -1748,7 +1748,7 @@ namespace CommonBase.SourceLinkServer
                         filteredDataCodes.Add(rowCode.Value);
                     }
                 }
-                else if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimen == blockType)
+                else if (SourceOrientateDataType.Table == orientateType && BlockType.TwoDimen == blockType)
                 {
                     Table2dParam table2d = InstanceBase<TemplateHelper>.Instance.GetTable2d(template, sourceBlock.BlockId);
                     foreach (TableParam table in GetTwoDimenSourceTablesAfterFilter(template, linkItem, table2d))
