@@ -50,7 +50,7 @@ namespace CommonBase.SourceLinkServer
             List<CollectionDataBase> sourceDataList = new List<CollectionDataBase>();
 
             // 二维数据 归位方式为一维的归位, 归位 多张表格 或 多行数据
-            if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimen == sourceBlockType)
+            if (SourceOrientateDataType.Table == orientateType && BlockType.TwoDimen == sourceBlockType)
             {
                 TableCollection sourceTables = this.GetOrientateTablesInTwoDimenSource(template, linkItem, sourceBlockId);
                 if (sourceTables != null)
@@ -59,7 +59,7 @@ namespace CommonBase.SourceLinkServer
                 }
             }
             // 二维数据 归位方式为二维的归位, 归位 多次行数据. 意味着每行与表格配置中的每行对应
-            else if (SourceOrientateDataType.Table == orientateType && BlockType.TwoDimen == sourceBlockType)
+            else if (SourceOrientateDataType.Row == orientateType && BlockType.TwoDimen == sourceBlockType)
             {
                 //绑定多表格的 映射方式
                 List<RowCollection> rowsList = this.GetOrientateRowsInTwoDimenSource(template, linkItem, sourceBlockId);
@@ -80,7 +80,7 @@ namespace CommonBase.SourceLinkServer
                 }
             }
             // 一维数据  归位方式为二维的归位, 归位  一行数据. 意味着一行数据在一个表格中.
-            else if (SourceOrientateDataType.Table == orientateType && BlockType.OneDimen == sourceBlockType)
+            else if (SourceOrientateDataType.Row == orientateType && BlockType.OneDimen == sourceBlockType)
             {
                 RowCollection sourceRows = this.GetOrientateRowsInOneDimenSource(template, linkItem, sourceBlockId);
                 if (sourceRows != null)
@@ -161,7 +161,7 @@ namespace CommonBase.SourceLinkServer
                     return null;
                 }
                 int tableIndex = TemplateHelper.Instance.GetTable2d(template, sourceBlockId.Value).TableParams.IndexOf(sourceTable);
-                if (SourceOrientateDataType.Row == sourceOrientate)
+                if (SourceOrientateDataType.Table == sourceOrientate)
                 {
                     // With one-dimensional locating in a two-dimensional block, a whole table is
                     // the unit, so only the table index is coded.
@@ -1034,7 +1034,7 @@ namespace CommonBase.SourceLinkServer
                 // With one-dimensional locating in a two-dimensional block, maps read from the
                 // whole coded table. With two-dimensional locating, the single coded row below
                 // replaces it.
-                if (orientateType == SourceOrientateDataType.Row)
+                if (orientateType == SourceOrientateDataType.Table)
                 {
                     propertyDataCollection = new TableCollection(sourceTable2d) { Tables = { sourceTable } };
                 }
@@ -1043,7 +1043,7 @@ namespace CommonBase.SourceLinkServer
             {
                 sourceTable = TemplateHelper.Instance.GetTable(template, sourceBlockId.Value);
             }
-            if (orientateType == SourceOrientateDataType.Table)
+            if (orientateType == SourceOrientateDataType.Row)
             {
                 int? rowIndex = SourceDataCodeHelper.Instance.GetRowIndex(sourceDataCode);
                 if (rowIndex == null || rowIndex < 0 || rowIndex >= sourceTable.RowParams.Count)
