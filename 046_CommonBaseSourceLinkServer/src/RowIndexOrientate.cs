@@ -135,9 +135,9 @@ namespace CommonBase.SourceLinkServer
             //linkType
             SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(sourceLinkItem);
             if (linkType == null) ThrowParseDataError();
-            if (linkType == SourceLinkType.RowLink)
+            if (linkType == SourceLinkType.ParamLink)
             {
-                // A configured ParamId is kept; only a column link fills it in from the link item.
+                // A configured ParamId is kept; only a param link fills it in from the link item.
                 if (ParamId == null) ParamId = sourceLinkItem.ParamId;
             }
             if (sourceLinkItem.SourceBlocks == null || !sourceLinkItem.SourceBlocks.Any()) ThrowParseDataError();
