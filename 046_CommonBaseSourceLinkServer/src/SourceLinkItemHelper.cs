@@ -814,7 +814,7 @@ namespace CommonBase.SourceLinkServer
                 {
                     triggers.Add(new TableParamPropertyTrigger(ParamHelper.Instance.GetBlockByParamId(paramId).Value, paramId, "Value", false));
                 }
-                else if (paramType == ParamType.RowParam || paramType == ParamType.TableAttachParam)
+                else if (paramType == ParamType.RowParam || paramType == ParamType.VirtualParam)
                 {
                     int orientateBlockId = ParamHelper.Instance.GetBlockByParamId(paramId).Value;
                     //if value's in the same block, continue 
