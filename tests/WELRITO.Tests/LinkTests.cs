@@ -189,6 +189,33 @@ namespace WELRITO.Tests
             Assert.Equal("0", template.GetParamBase(1004).Value);
         }
 
+        /// <summary>
+        /// A program folder whose source link config leaves out the RowIndexOrientate's ParamId: the
+        /// orientation takes the param link's own (1004), and the links run as with the shipped config.
+        /// </summary>
+        [Fact]
+        public void SourceLink_ARowIndexOrientateWithoutParamIdTakesTheParamLinksOwn()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(bin))
+            {
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            }
+            string config = Path.Combine(dir, "SourceLinkConfig.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"RowIndexOrientate\" ParamId=\"1004\"", "\"RowIndexOrientate\""));
+            AppDomain domain = AppDomain.CreateDomain("links", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.Tests.dll.config") });
+            try
+            {
+                domain.DoCallBack(new Isolated { Body = TryAppliedLink }.Run);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void ContainConditionHoldsForAValueInAnyOfItsRanges()
         {
