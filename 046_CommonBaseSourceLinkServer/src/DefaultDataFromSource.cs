@@ -159,7 +159,7 @@ namespace CommonBase.SourceLinkServer
             BlockType? blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(BlockId);
             if (orientateDataType == SourceOrientateDataType.Row)
             {
-                if (blockType == BlockType.OneDimen)
+                if (blockType == BlockType.TwoDimen)
                 {
                     if (TableIndex == null)
                     {
