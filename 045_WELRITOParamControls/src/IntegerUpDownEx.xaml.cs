@@ -84,7 +84,7 @@ namespace WELRITO.ParamControls
             base.OnLostKeyboardFocus(e);
             // Saves only when focus moves to a known element outside this control and the text
             // passes CheckText. Losing focus with no new focus target saves nothing.
-            if (e != null && e.NewFocus != null && !DependencyObjectHelper.HasControl(this, (FrameworkElement)e.NewFocus))
+            if (e != null && e.NewFocus != null && !DependencyObjectHelper.HasControl(this, e.NewFocus as FrameworkElement))
             {
                 int tempValue = 0;
                 if (CheckText(_textBox.Text, out tempValue) == ValidationResult.Succeed)
