@@ -86,7 +86,7 @@ namespace WELRITO.ParamControls
             // Saves only when focus moves outside this control, or when no event data is given.
             // Moving focus between this control's own parts does not save.
             base.OnLostKeyboardFocus(e);
-            if (e == null || !DependencyObjectHelper.HasControl((DependencyObject)this, (FrameworkElement)e.NewFocus))
+            if (e == null || !DependencyObjectHelper.HasControl((DependencyObject)this, e.NewFocus as FrameworkElement))
             {
                 SaveValue(null);
             }
