@@ -9,6 +9,7 @@ using DotNet.Utility;
 using WELRITO.Archives;
 using WELRITO.ComplexRule;
 using WELRITO.Config;
+using WELRITO.Controls;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.Language;
 using WELRITO.DataBaseService;
@@ -153,6 +154,18 @@ namespace WELRITO.Tests
             initiative.Value = "0";
             initiative.Value = "1";
             Assert.True(passivity.Enable);
+        }
+
+        // 045's range check (MultiRangeValidation; 059's fast program checks its values in decimal): a value
+        // on the step grid from Min passes. In double 0.15 % 0.05 comes out just under the step; 0.02 is off
+        // a 0.03 grid.
+        [Fact]
+        public void TheRangeCheckTakesTheValuesOnTheStepGridOnly()
+        {
+            Assert.True(new MultiRangeValidation<double>(new[] { new ControlRange<double> { Min = 0, Max = 1, Step = 0.05 } }).Validate(0.15));
+            var range = new MultiRangeValidation<decimal>(new[] { new ControlRange<decimal> { Min = 0, Max = 1, Step = 0.03m } });
+            Assert.True(range.Validate(0.06m));
+            Assert.False(range.Validate(0.02m));
         }
     }
 }
