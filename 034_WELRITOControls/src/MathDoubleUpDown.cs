@@ -95,7 +95,7 @@ namespace WELRITO.Controls
 
             // The step is checked in decimal so steps like 0.1 divide exactly. With MinValue 0 and
             // Increment 0.5, "1.25" gives 2.5 and fails as ErrorStep, while "1.5" gives 3.
-            decimal decimalValue = ((Convert.ToDecimal(text) - StepBase()) / Convert.ToDecimal(Increment));
+            decimal decimalValue = ((decimal.Parse(text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands) - StepBase()) / Convert.ToDecimal(Increment));
             if (decimalValue % 1 > 0)
             {
                 return ValidationResult.ErrorStep;
