@@ -727,7 +727,7 @@ namespace WELRITO.Controls
                 // The text must be a whole number of steps from MinValue, for example MinValue 0
                 // and step 0.5 accept 1.5 but reject 1.2. A MinValue outside decimal's range, such
                 // as the double.MinValue default, counts the steps from 0.
-                decimal step = (Convert.ToDecimal(text) - ToStepBase(MinValue)) / Convert.ToDecimal(Increment);
+                decimal step = (decimal.Parse(text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands) - ToStepBase(MinValue)) / Convert.ToDecimal(Increment);
                 if (step % 1m > 0)
                 {
                     return ValidationResult.ErrorStep;
