@@ -968,7 +968,7 @@ namespace WELRITO.ParamControls
 			// The change applies to the selected row when UniqueId matches. Otherwise a clone with
 			// an equal value is used: link rules and renaming see it, but it is not stored in
 			// RowParams.
-			if (paramBase.UniqueId == curRow.GetParamByParamId(paramBase.Id).UniqueId)
+			if (paramBase.UniqueId == curRow.GetParamByParamId(paramBase.Id)?.UniqueId)
 			{
 				//当前行
 				refreshRow = curRow;
