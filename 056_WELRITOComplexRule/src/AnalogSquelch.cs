@@ -33,11 +33,21 @@ namespace WELRITO.ComplexRule
             if (relation.Mode == 0)
             {
                 ParamBase initiativeParamBase = initiativeParamBases.FirstOrDefault(u => u.Id == relation.InitiativeParamCollection.FirstOrDefault().ParamId);
+                if (initiativeParamBase == null)
+                {
+                    return null;
+                }
+
                 foreach (var passivityParam in relation.PassivityParamCollection)
                 {
                     if (passivityParam.Index == 0)
                     {
                         ParamBase passivityParamBase = passivityParamBases.FirstOrDefault(u => u.Id == passivityParam.ParamId);
+                        if (passivityParamBase == null)
+                        {
+                            continue;
+                        }
+
                         var passivityRange = new Dictionary<string, string>();
                         // If the initiative value is below Min, the range is empty.
                         for (int i = System.Convert.ToInt32(passivityParamBase.Min); i <= System.Convert.ToInt32(initiativeParamBase.Value); i++)
@@ -50,6 +60,11 @@ namespace WELRITO.ComplexRule
                     else if (1 == passivityParam.Index)
                     {
                         ParamBase passivityParamBase = passivityParamBases.FirstOrDefault(u => u.Id == passivityParam.ParamId);
+                        if (passivityParamBase == null)
+                        {
+                            continue;
+                        }
+
                         var passivityRange = new Dictionary<string, string>();
                         for (int i = System.Convert.ToInt32(initiativeParamBase.Value); i <= System.Convert.ToInt32(passivityParamBase.Max); i++)
                         {
