@@ -448,7 +448,7 @@ namespace WELRITO.ComplexRule
             rows.Add(AddAnalogChannel("432325000", "432325000", analogName + "33", "1", "1", "1", "825", "825"));
             rows.Add(AddAnalogChannel("432425000", "432425000", analogName + "34", "1", "1", "1", "825", "825"));
             rows.Add(AddAnalogChannel("432525000", "432525000", analogName + "35", "1", "1", "1", "825", "825"));
-            rows.Add(AddAnalogChannel("435125000", "435125000", analogName + "36", "1", "1", "1", "825", "825"));
+            rows.Add(AddAnalogChannel("435225000", "435225000", analogName + "36", "1", "1", "1", "825", "825"));
             rows.Add(AddAnalogChannel("433125000", "433125000", analogName + "37", "1", "1", "1", "770", "770"));
             rows.Add(AddAnalogChannel("433225000", "433225000", analogName + "38", "1", "1", "1", "770", "770"));
             rows.Add(AddAnalogChannel("433325000", "433325000", analogName + "39", "1", "1", "1", "770", "770"));
