@@ -263,7 +263,7 @@ namespace WELRITO.ComplexRule
                 // template is dereferenced here with no null check, so the block path needs a
                 // template even though the parameter defaults to null. ModelNumber must also have
                 // at least four characters, because its fourth character (index 3) is tested.
-                if (template.ModelNumber.Substring(3, 1) != "6")
+                if (null != pParam29 && template.ModelNumber.Substring(3, 1) != "6")
                 {
                     //ChannelDetails-TX Contact 在非A605下自定义显示值为 个呼/组呼和全呼
                     SetTxContactCustomRanges(pParam29);
