@@ -63,6 +63,7 @@ namespace WELRITO.ComplexRule
             string cachedRowIndex = (changeRowArgs.CurrentTable.RowParams.IndexOf(changeRowArgs.CurrentRow) + 1).ToString();
             string channelType = changeRowArgs.CurrentTable.BlockID == (int)BlockIDType.errLogCfg ? "0" : "1";
             Table2dParam zoneCfgTableParam2d = BlockDataFactory.Instance.FindBlockData((int)BlockIDType.zoneCfg, template, false).Table2D; 
+            bool foundInZone = false;
             // Only visible zones of the same channel type are searched. The list is materialized
             // first because rows are changed inside the loop.
             foreach (TableParam currentWorkingTableParam in zoneCfgTableParam2d.TableParams.Where(x=> x.AttachedData.First(m => m.Id == 6908).Value == channelType && x.Visiable).ToList())
@@ -73,6 +74,7 @@ namespace WELRITO.ComplexRule
                 RowItemParam currentWorkingRow = currentWorkingTableParam.RowParams.FirstOrDefault(x => x.GetParamByParamId(135).Value == cachedRowIndex);
                 if (currentWorkingRow != null)
                 {
+                    foundInZone = true;
                     // If the selected zone is the one already holding the row, nothing changes.
                     if(changedCellParamBase.Value != rowIndexCache)
                     {
@@ -80,6 +82,10 @@ namespace WELRITO.ComplexRule
                         // The delete and the later add go through the link service so that rules
                         // tied to those events run for the zone tables.
                         ComplexLinkService.Instance.TryAppliedLink(template, new BatchDeleteRowArgs(deleteFromIndex, new List<RowItemParam>() { currentWorkingRow }, currentWorkingTableParam));
+                        if (changedCellParamBase.Value == "65535")
+                        {
+                            break;
+                        }
 
                         //新增行
                         TableParam targetZoneTableParam = zoneCfgTableParam2d.TableParams[System.Convert.ToInt32(changedCellParamBase.Value)];
@@ -99,6 +105,17 @@ namespace WELRITO.ComplexRule
                         break;
                     }                    
                 }
+            }
+            if (!foundInZone && changedCellParamBase.Value != "65535")
+            {
+                TableParam targetZoneTableParam = zoneCfgTableParam2d.TableParams[System.Convert.ToInt32(changedCellParamBase.Value)];
+                RowItemParam newRow = zoneCfgTableParam2d.DataTemplate.DeepClone();
+                newRow.GetParamByParamId(135).Value = cachedRowIndex;
+                newRow.GetParamByParamId(136).Value = channelType;
+                targetZoneTableParam.RowParams.Add(newRow);
+                List<RowItemParam> rowItemParams = new List<RowItemParam>() { newRow };
+                ComplexLinkService.Instance.TryAppliedLink(template, new UpdateVirtualArgs(targetZoneTableParam));
+                ComplexLinkService.Instance.TryAppliedLink(template, new BatchAddRowArgs(rowItemParams.Count, targetZoneTableParam, rowItemParams));
             }
             #endregion
 
@@ -163,8 +180,13 @@ namespace WELRITO.ComplexRule
                 else
                 {
                     ParamBase tagRowZoneParam = tagRow.GetParamByParamId(id6999);
+                    if (tagRowZoneParam.Value == "65535")
+                    {
+                        return new List<BlockData>();
+                    }
                     // Every row in the batch goes into the zone selected on the first row.
                     TableParam targetZoneTableParam = zoneBlockData.Table2D.TableParams[System.Convert.ToInt32(tagRowZoneParam.Value)];
+                    List<RowItemParam> addedZoneRows = new List<RowItemParam>();
                     foreach (var item in batchAddRowArgs.AddRows)
                     {
                         if (tagRow.Tag == null || (item.Tag.ToString() != "isBackgroundAdded"))
@@ -178,11 +200,12 @@ namespace WELRITO.ComplexRule
                             newrRowStatusParam.Value = batchAddRowArgs.CurrentTable.BlockID == (int)BlockIDType.errLogCfg ? "0" : "1";//标记：通道1或通道2
 
                             targetZoneTableParam.RowParams.Add(newRow);
+                            addedZoneRows.Add(newRow);
                         }
                     }
 
                     //增加更新虚表
-                    List<RowItemParam> rowItemParams = new List<RowItemParam>(batchAddRowArgs.AddRows);
+                    List<RowItemParam> rowItemParams = new List<RowItemParam>(addedZoneRows);
                     ComplexLinkService.Instance.TryAppliedLink(template, new UpdateVirtualArgs(targetZoneTableParam));
                     ComplexLinkService.Instance.TryAppliedLink(template, new BatchAddRowArgs(rowItemParams.Count, targetZoneTableParam, rowItemParams));
                 }
