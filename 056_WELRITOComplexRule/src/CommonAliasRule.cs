@@ -425,7 +425,7 @@ namespace WELRITO.ComplexRule
                     while (!CheckValueRange(paramBase, newValue) || existsValues.Contains(newValue))
                     {
                         newValue = valueStart + (++startSeq).ToString();
-                        if (startSeq == endSeq)
+                        if (startSeq >= endSeq)
                         {
                             return newValue = valueStart + endSeq.ToString();
                         }
