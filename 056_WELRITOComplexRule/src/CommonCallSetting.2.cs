@@ -71,10 +71,10 @@ namespace WELRITO.ComplexRule
                             else if (1 == index)
                             {
                                 // Index 1 is enabled only when parameter 471 in block 557 is "0".
-                                // This path does not check whether the block or parameter exists.
+                                // A missing block or parameter disables it.
                                 var block = BlockDataFactory.Instance.FindBlockData(557, template);
-                                var paramItem = block.Params.Find(m => m.Id == 471);
-                                if (paramItem.Value.Equals("0"))
+                                var paramItem = block == null ? null : block.Params.Find(m => m.Id == 471);
+                                if (paramItem != null && paramItem.Value.Equals("0"))
                                 {
                                     x.Enable = true;
                                 }
