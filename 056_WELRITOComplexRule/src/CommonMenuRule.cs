@@ -325,8 +325,8 @@ namespace WELRITO.ComplexRule
         private void LinkRelationHandle(MenuRelationNode node, MenuRelationNode tempParentNode = null, MenuRelationNode tempChildNode = null, bool isInit = false)
         {
             // A node with an empty paramBases list counts as off here. This happens when none of
-            // its indexes map to a visible param. So an invisible branch can still switch its
-            // parent off.
+            // its indexes map to a visible param. Its parent is still only switched off when the
+            // parent's children hold at least one visible param, all of them off.
             if (!node.paramBases.Exists(x => x.Value == "1"))
             {
                 // Skipped when this call came down from the parent (tempChildNode == node). In
@@ -339,7 +339,7 @@ namespace WELRITO.ComplexRule
                         // Gathers the params of every child of the parent, not just this node. So
                         // the parent only goes off when all of its sub-items are off.
                         var result = node.ParentNode.ChildNodes.SelectMany(x => x.paramBases).ToList();
-                        if (!result.Exists(x => x.Value == "1"))
+                        if (result.Any() && !result.Exists(x => x.Value == "1"))
                         {
                             result.ForEach(x => x.Enable = false);
                             node.ParentNode.paramBases.ForEach(m => m.Value = "0");
