@@ -526,7 +526,7 @@ namespace WELRITO.ComplexRule
             {
                 // Here the IDs are unchanged and only aliases differ, so the keys stay the same as
                 // before the edit.
-                dicRange.Add(item.GetParamByParamId(callId).Value, item.GetParamByParamId(rowArgs.ParamId).Value);
+                dicRange[item.GetParamByParamId(callId).Value] = item.GetParamByParamId(rowArgs.ParamId).Value;
             }
             ParamBase grouplistid;
             foreach (var item in oneTouchCallRows)
