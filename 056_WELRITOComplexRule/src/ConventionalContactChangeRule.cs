@@ -135,7 +135,7 @@ namespace WELRITO.ComplexRule
             {
                 return x.Index == 0;
             }).ParamId;
-            relation.PassivityParamCollection.FirstOrDefault<PassivityParam>(x =>
+            int passivityCallTypeId = relation.PassivityParamCollection.FirstOrDefault<PassivityParam>(x =>
             {
                 return x.Index == 1;
             }).ParamId;
