@@ -101,9 +101,8 @@ namespace WELRITO.ComplexRule
                     var contact_alias = x.GetParamByParamId(contact_alias_pb.Id);
                     if (contact_id != null && contact_alias != null)
                     {
-                        // Dictionary.Add throws on a duplicate key, so two address book rows with
-                        // the same number and type abort the whole rule.
-                        dic.Add(contact_id.Value, contact_alias.Value);
+                        // A number that appears twice keeps the alias of its last row.
+                        dic[contact_id.Value] = contact_alias.Value;
                     }
                 });
                 // The number box becomes an editable combo box, so values outside the address book
@@ -125,7 +124,7 @@ namespace WELRITO.ComplexRule
                     var contact_alias = x.GetParamByParamId(contact_alias_pb.Id);
                     if (contact_id != null && contact_alias != null)
                     {
-                        phoneIdDic.Add(contact_id.Value, contact_alias.Value);
+                        phoneIdDic[contact_id.Value] = contact_alias.Value;
                     }
                 });
                 phoneIdPb.SetRange(phoneIdDic, true);
@@ -143,8 +142,8 @@ namespace WELRITO.ComplexRule
                 {
                     foreach (var row in _updateContactLinkDial.Table.RowParams)//遍历表的每行
                     {
-                        // Every list starts with a "0" entry labelled None, so an address book
-                        // number "0" would collide with it in Add.
+                        // Every list starts with a "0" entry labelled None. An address book
+                        // number "0", or a repeated number, keeps the alias of its last row.
                         Dictionary<string, string> dic = new Dictionary<string, string>() { { "0", LanguagePackage.FindKey("None") } };
                         var idPb = row.GetParamByParamId(_updateDialNoValue);
                         var updateTableParamType = row.GetParamByParamId(_updateTableParamType);
@@ -163,7 +162,7 @@ namespace WELRITO.ComplexRule
                                 {
                                     var contact_id = contactItem.GetParamByParamId(contact_id_pb.Id);
                                     var contact_alias = contactItem.GetParamByParamId(contact_alias_pb.Id);
-                                    dic.Add(contact_id.Value, contact_alias.Value);
+                                    dic[contact_id.Value] = contact_alias.Value;
                                 }
                                 // If no address book entries match, the old range is kept rather
                                 // than cut back to None.
