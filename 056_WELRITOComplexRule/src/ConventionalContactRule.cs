@@ -103,9 +103,9 @@ namespace WELRITO.ComplexRule
                             var @in = x.GetParamByParamId(contact_alias_pb.Id);
                             if (bd != null && @in != null)
                             {
-                                // A contact id that appears twice among the matching rows makes
-                                // Dictionary.Add throw.
-                                dic.Add(bd.Value, @in.Value);
+                                // A contact id that appears twice among the matching rows keeps
+                                // the alias of its last row.
+                                dic[bd.Value] = @in.Value;
                             }
                         });
                         // An empty dictionary is passed when no contact matches.
@@ -126,7 +126,7 @@ namespace WELRITO.ComplexRule
                     var @in = x.GetParamByParamId(contact_alias_pb.Id);
                     if (bd != null && @in != null)
                     {
-                        dic.Add(bd.Value, @in.Value);
+                        dic[bd.Value] = @in.Value;
                     }
                 });
                 emergencyParam.SetRange(dic, true);
@@ -148,7 +148,7 @@ namespace WELRITO.ComplexRule
                     foreach (var row in rxListBlockConfig.Table.RowParams)
                     {
                         // Each row's list starts with "0" mapped to the localized None text. A
-                        // contact whose id is "0" would collide with it and make Add throw.
+                        // repeated id, or a contact id "0", keeps the alias of its last row.
                         Dictionary<string, string> dic = new Dictionary<string, string>() { { "0", LanguagePackage.FindKey("None") } };
 
                         var rxEn = row.GetParamByParamId(rxContactAliasIndex);
@@ -166,7 +166,7 @@ namespace WELRITO.ComplexRule
                                 {
                                     var bd = row2.GetParamByParamId(contact_id_pb.Id);
                                     var @in = row2.GetParamByParamId(contact_alias_pb.Id);
-                                    dic.Add(bd.Value, @in.Value);
+                                    dic[bd.Value] = @in.Value;
                                 }
                                 // The range is set only when at least one contact matched. A type
                                 // with no contacts keeps its previous range instead of getting a
