@@ -73,9 +73,9 @@ namespace WELRITO.ComplexRule
                 // Every table in the 2D block is cleaned, not just the one currently shown.
                 foreach (var tableParam in contactAllTable.Table2D.TableParams)
                 {
-                    // The match value is the source row's contact type param, not its number,
+                    // The match value is the source row's contact number param,
                     // compared with the passive block's ParamId column.
-                    DelteTableRows(tableParam, passivierOfflineCall, sourceContactType);
+                    DelteTableRows(tableParam, passivierOfflineCall, sourceContactNo);
                 }
             }
             return passivityParamBases;
