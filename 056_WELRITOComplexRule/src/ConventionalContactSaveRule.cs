@@ -84,7 +84,7 @@ namespace WELRITO.ComplexRule
                 // Every table of the 2D block is purged, not only the first one.
                 foreach (var tableParam in rxListBlock.Table2D.TableParams)
                 {
-                    DelteTableRows(tableParam, rxListBlockConfig, sourceType);
+                    DelteTableRows(tableParam, rxListBlockConfig, sourceId);
                 }
             }
             return passivityParamBases;
