@@ -104,11 +104,10 @@ namespace WELRITO.ComplexRule
                        {
                            if (RulePattern == (int)RulePatternType.CascadeCalculate)
                            {
-                               // Only checks whether the stored index is below the number of
-                               // distinct values. Because keys can have gaps, an index below the
-                               // count may still not be a key. A Value that is not an integer
+                               // Resets the stored index when it is not a key in the list,
+                               // since keys can have gaps. A Value that is not an integer
                                // makes int.Parse throw.
-                               if (int.Parse(pb.Value) >= dic.Count)
+                               if (!dic.ContainsKey(int.Parse(pb.Value).ToString()))
                                {
                                    pb.Value = pb.DefaultValue;
                                }
