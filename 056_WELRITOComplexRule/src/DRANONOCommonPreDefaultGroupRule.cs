@@ -75,9 +75,9 @@ namespace WELRITO.ComplexRule
                     if (pb != null)
                     {
                         if (this.RulePattern == 0) {
-                            // Value must be an integer string, or int.Parse throws; at or past the
-                            // entry count it reverts to the default.
-                            if (int.Parse(pb.Value) >= dic.Count)
+                            // Value must be an integer string, or int.Parse throws; if it is not a
+                            // key of the map it reverts to the default.
+                            if (!dic.ContainsKey(int.Parse(pb.Value).ToString()))
                                 pb.Value = pb.DefaultValue;
                         }
                         else
