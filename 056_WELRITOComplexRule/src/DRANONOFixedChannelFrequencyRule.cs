@@ -508,7 +508,11 @@ namespace WELRITO.ComplexRule
                 }
             }
           
-            ModelNumberAdapter.Instance.GetModelNumber_NbFrequency(modelNumber, ref min, ref max);
+            if (ModelNumberAdapter.Instance.GetModelNumber_NbFrequency(modelNumber, ref min, ref max)
+                && (freqValue < min * 1000000.0 || freqValue > max * 1000000.0))
+            {
+                result = false;
+            }
 
             // The last test uses the field's Min and Max scaled by 1,000,000. It can only clear
             // result, so a failed RAM range test stands.
