@@ -773,7 +773,7 @@ namespace WELRITO.ComplexRule
                                             }
 
                                             groupName = GetDGNAGroupAlias(relation, template, groupIndexOfFolder.Value);
-                                            if (groupName != string.Empty)
+                                            if (groupName != string.Empty && !dic.ContainsKey(groupIndexOfFolder.Value))
                                             {
                                                 dic.Add(groupIndexOfFolder.Value, groupName);
                                             }
@@ -820,7 +820,7 @@ namespace WELRITO.ComplexRule
                                     }
 
                                     groupName = GetDGNAGroupAlias(relation, template, groupIndexOfFolder.Value);
-                                    if (groupName != string.Empty)
+                                    if (groupName != string.Empty && !dic.ContainsKey(groupIndexOfFolder.Value))
                                     {
                                         dic.Add(groupIndexOfFolder.Value, groupName);
                                     }
@@ -946,7 +946,7 @@ namespace WELRITO.ComplexRule
                                 }
 
                                 groupName = GetDGNAGroupAlias(relation, template, groupIndexOfFolder.Value);
-                                if (groupName != string.Empty)
+                                if (groupName != string.Empty && !dic.ContainsKey(groupIndexOfFolder.Value))
                                 {
                                     dic.Add(groupIndexOfFolder.Value, groupName);
                                 }
@@ -1339,7 +1339,7 @@ namespace WELRITO.ComplexRule
                             }
 
                             groupName = GetDGNAGroupAlias(relation, template, groupIndexOfFolder.Value);
-                            if (groupName != string.Empty)
+                            if (groupName != string.Empty && !dic.ContainsKey(groupIndexOfFolder.Value))
                             {
                                 dic.Add(groupIndexOfFolder.Value, groupName);
                             }
@@ -1988,7 +1988,7 @@ namespace WELRITO.ComplexRule
                                 }
 
                                 groupName = GetDGNAGroupAlias(relation, template, groupIndex.Value);
-                                if (groupName != string.Empty)
+                                if (groupName != string.Empty && !dicNew.ContainsKey(groupIndex.Value))
                                 {
                                     dicNew.Add(groupIndex.Value, groupName);
                                 }
