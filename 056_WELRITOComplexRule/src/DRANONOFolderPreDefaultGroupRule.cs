@@ -810,7 +810,7 @@ namespace WELRITO.ComplexRule
                         }
 
                         _tmp = this.GetDGNAGroupAlias(relation, template, preIndexParamBase.Value);
-                        if (_tmp != string.Empty)
+                        if (_tmp != string.Empty && !dic.ContainsKey(preIndexParamBase.Value))
                         {
                             dic.Add(preIndexParamBase.Value, _tmp);
                         }
@@ -860,7 +860,7 @@ namespace WELRITO.ComplexRule
                         }
 
                         _tmp = this.GetDGNAGroupAlias(relation, template, pb.Value);
-                        if (_tmp != string.Empty)
+                        if (_tmp != string.Empty && !dicNew.ContainsKey(pb.Value))
                         {
                             dicNew.Add(pb.Value, _tmp);
                         }
@@ -996,7 +996,7 @@ namespace WELRITO.ComplexRule
                     }
 
                     _tmp = this.GetDGNAGroupAlias(relation, template, pb.Value);
-                    if (_tmp != string.Empty)
+                    if (_tmp != string.Empty && !dicNew.ContainsKey(pb.Value))
                     {
                         dicNew.Add(pb.Value, _tmp);
                     }
@@ -1398,7 +1398,7 @@ namespace WELRITO.ComplexRule
                     }
 
                     _tmp = this.GetDGNAGroupAlias(relation, template, pb.Value);
-                    if (_tmp != string.Empty)
+                    if (_tmp != string.Empty && !dicNew.ContainsKey(pb.Value))
                     {
                         dicNew.Add(pb.Value, _tmp);
                     }
@@ -2007,7 +2007,7 @@ namespace WELRITO.ComplexRule
                     }
 
                     _tmp = this.GetDGNAGroupAlias(relation, template, pb.Value);
-                    if (_tmp != string.Empty)
+                    if (_tmp != string.Empty && !dicNew.ContainsKey(pb.Value))
                     {
                         dicNew.Add(pb.Value, _tmp);
                     }
