@@ -85,8 +85,8 @@ namespace WELRITO.ComplexRule
         }
 
         /// <summary>
-        /// Returns true when any pair in the table repeats, but only if the edited mcc/mnc params
-        /// belong to one of its rows; otherwise it returns false without checking.
+        /// Returns true when the edited row's pair repeats in the table, but only if the edited
+        /// mcc/mnc params belong to one of its rows; otherwise it returns false without checking.
         /// </summary>
         private bool AdjustTableParam(TableParam table, ParamBase mcc, ParamBase mnc, bool isUpdate)
         {
@@ -107,7 +107,7 @@ namespace WELRITO.ComplexRule
             // second row remains.
             var distinctInformation = mnccValue.Distinct(Equlaity<InnerTableParam>.CreateComparer(p => Tuple.Create(p.MCCValue, p.MNCValue)));
             var disctinctInformations = mnccValue.Except(distinctInformation);
-            if (disctinctInformations != null && disctinctInformations.Any())
+            if (disctinctInformations != null && disctinctInformations.Any(x => x.MCCValue == currentParam.MCCValue && x.MNCValue == currentParam.MNCValue))
             {
                 if (isUpdate)
                     UpdateParamData(mnccValue, currentParam, true);
@@ -189,8 +189,8 @@ namespace WELRITO.ComplexRule
         }
 
         /// <summary>
-        /// Lowest number in min..max that is not in existNumber. When all are taken it returns 1,
-        /// which the caller only accepts if 1 is not above max.
+        /// Lowest number in min..max that is not in existNumber. When all are taken it returns
+        /// max + 1, which the caller rejects.
         /// </summary>
         private int GetNumber(IEnumerable<int> existNumber, int min, int max)
         {
@@ -201,7 +201,7 @@ namespace WELRITO.ComplexRule
                     return i;
                 }
             }
-            return 1;
+            return max + 1;
         }
 
         /// <summary>
