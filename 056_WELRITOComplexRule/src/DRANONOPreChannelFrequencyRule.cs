@@ -16,8 +16,7 @@ namespace WELRITO.ComplexRule
     public class DRANONOPreChannelFrequencyRule : ComlpexRuleBase
     {
         /// <summary>
-        /// Set by CalculateRulePattern. Once it is set, AppliedPassivityBlockRule returns null and
-        /// no longer recomputes frequencies.
+        /// Set by CalculateRulePattern with the most recent relation.
         /// </summary>
         private ComplexLink _relation = null;
         /// <summary>
@@ -75,7 +74,7 @@ namespace WELRITO.ComplexRule
             BaseSourceArgs args,
             TemplateBase template = null)
         {
-            if (_relation != null || initiativeParamBases == null || passivityBlockDatas == null || relation == null || !initiativeParamBases.Any() || !passivityBlockDatas.Any())
+            if (initiativeParamBases == null || passivityBlockDatas == null || relation == null || !initiativeParamBases.Any() || !passivityBlockDatas.Any())
             {
                 return null;
             }
