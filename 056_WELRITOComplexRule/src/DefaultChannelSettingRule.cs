@@ -73,7 +73,7 @@ namespace WELRITO.ComplexRule
             int digitalTXContactIDId = relation.PassivityBlockCollection.FirstOrDefault(x => x.Index == 4).ParamId;
 
             //数字信道首个元素所在页ID
-            int firstBlockId = relation.PassivityBlockCollection.FirstOrDefault(x => x.Index == 0).ParamId;
+            int firstBlockId = relation.PassivityBlockCollection.FirstOrDefault(x => x.Index == 0).BlockId;
             var firstBlockData = BlockDataFactory.Instance.FindBlockData(firstBlockId, template, false);
             var digitalTable = firstBlockData.Table;
 
