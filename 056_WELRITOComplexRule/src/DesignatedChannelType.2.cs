@@ -351,13 +351,13 @@ namespace WELRITO.ComplexRule
 
         private bool SetParamEnable(ParamBase CTCorCDCScanModePB, ParamBase designatedCh)
         {
-            // Selected and LastActive disable the designated channel and reset it to its default.
-            // Designed, and any other value, enables it.
+            // Selected and LastActive disable the designated channel and reset it to its default,
+            // and the caller leaves it so. Designed, and any other value, enables it.
             if (CTCorCDCScanModePB.Value == ((int)ScanTxMode.Selected).ToString() || CTCorCDCScanModePB.Value == ((int)ScanTxMode.LastActive).ToString())
             {
                 designatedCh.Enable = false;
                 designatedCh.Value = designatedCh.DefaultValue;
-                return true;
+                return false;
             }
             designatedCh.Enable = true;
             return true;
