@@ -279,7 +279,7 @@ namespace WELRITO.ComplexRule
             {
                 designatedCh.Enable = false;
                 designatedCh.Value = designatedCh.DefaultValue;
-                return true;
+                return false;
             }
             designatedCh.Enable = true;
             return true;
