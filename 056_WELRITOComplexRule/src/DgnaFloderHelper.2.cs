@@ -207,7 +207,7 @@ namespace WELRITO.ComplexRule
             }
             if (!preDefaultGroupIndexDic.ContainsKey(key))
             {
-                key = noneIndexValue.ToString();
+                key = preDefaultGroupParam.DefaultValue;
             }
             preDefaultGroupParam.SetUIValue(preDefaultGroupIndexDic[key]);
         }
