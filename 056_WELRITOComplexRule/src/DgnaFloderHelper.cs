@@ -234,7 +234,7 @@ namespace WELRITO.ComplexRule
             }
             if (!groupNameDictionary.ContainsKey(displayIndexValue))
             {
-                displayIndexValue = indexValue.ToString();
+                displayIndexValue = preDefaultGroupParam.DefaultValue;
             }
             preDefaultGroupParam.SetUIValue(groupNameDictionary[displayIndexValue], setValueWithoutCheck: false);
             return;
