@@ -94,11 +94,11 @@ namespace WELRITO.ComplexRule
                 // ways read it from the passivity block links.
                 if (relation.TiggerWay == 7)
                 {
-                    param = relation.PassivityParamCollection.FirstOrDefault(x => x.BlockId == block.ID).ParamId;
+                    param = relation.PassivityParamCollection.FirstOrDefault(x => x.BlockId == block.ID)?.ParamId ?? -5;
                 }
                 else
                 {
-                    param = relation.PassivityBlockCollection.FirstOrDefault(x => x.BlockId == block.ID).ParamId;
+                    param = relation.PassivityBlockCollection.FirstOrDefault(x => x.BlockId == block.ID)?.ParamId ?? -5;
                 }
                 
                 if (param != -5)
@@ -208,7 +208,7 @@ namespace WELRITO.ComplexRule
                 return true;
             }
 
-            var res = CheckAliasAvailableNew(allNames, alias, ControlType.AddRow, table, newRows, param.ParamId);
+            var res = CheckAliasAvailableNew(allNames, alias, ControlType.AddRow, table, newRows, paramId);
             return res;
         }
 
@@ -242,10 +242,11 @@ namespace WELRITO.ComplexRule
             }
 
             var index = ExtractSeqIndexFrom(same.FirstOrDefault());
+            var indexLen = Regex.IsMatch(alias.Value, @"\d+$") ? index.ToString().Length : 0;
             // The matched name equals this alias after trimming, so its trailing number is also
             // the alias's. Cutting that many digits leaves the prefix: "Point12" with index 12
             // gives "Point".
-            var preFix = alias.Value.Substring(0, alias.Value.Length - index.ToString().Length);
+            var preFix = alias.Value.Substring(0, alias.Value.Length - indexLen);
             // Only the longest names with this prefix are kept. Among equal lengths, a descending
             // sort puts the largest number first, so "Point9" and "Point12" give 12 and not 9.
             var builds = names.OrderBy(x => x.Length).Where(x => x.StartsWith(preFix)).ToList();
@@ -263,11 +264,11 @@ namespace WELRITO.ComplexRule
             // highest existing one. "Point3" with "Point12" already taken becomes "Point13".
             if (index > max)
             {
-                alias.Value = alias.Value.Substring(0, alias.Value.Length - index.ToString().Length) + (index + 1).ToString();
+                alias.Value = alias.Value.Substring(0, alias.Value.Length - indexLen) + (index + 1).ToString();
             }
             else
             {
-                alias.Value = alias.Value.Substring(0, alias.Value.Length - index.ToString().Length) + (max + 1).ToString();
+                alias.Value = alias.Value.Substring(0, alias.Value.Length - indexLen) + (max + 1).ToString();
             }
 
             // The chosen name can still clash, for example with a shorter name the filter dropped.
