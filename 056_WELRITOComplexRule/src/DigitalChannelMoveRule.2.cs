@@ -180,13 +180,13 @@ namespace WELRITO.ComplexRule
                                 return;
                             }
                             var previousDic = item.RowParams.Where(x => x.GetParamByParamId(typeId).Value == "0");
-                            // This looks up the raw index, not index + paramB. With paramB 1 and
+                            // This looks up index + paramB - 1. With paramB 1 and
                             // index 4, rows holding "5" become "4" and rows holding "4" become
                             // "5".
-                            var previousRow = previousDic.FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (index).ToString());
+                            var previousRow = previousDic.FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (index + paramB - 1).ToString());
                             if (currentRow != null)
                             {
-                                currentRow.GetParamByParamId(indexId).Value = index.ToString();
+                                currentRow.GetParamByParamId(indexId).Value = (index + paramB - 1).ToString();
                             }
                             if (previousRow != null)
                             {
@@ -297,10 +297,10 @@ namespace WELRITO.ComplexRule
                             }
                             // Both partner rows are located before either is rewritten, so a row
                             // is never moved twice in one pass.
-                            var previousRow = item.RowParams.FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (index).ToString());
+                            var previousRow = item.RowParams.FirstOrDefault(x => x.GetParamByParamId(indexId).Value == (index + paramB - 1).ToString());
                             if (currentRow != null)
                             {
-                                currentRow.GetParamByParamId(indexId).Value = index.ToString();
+                                currentRow.GetParamByParamId(indexId).Value = (index + paramB - 1).ToString();
                             }
                             if (previousRow != null)
                             {
@@ -364,8 +364,12 @@ namespace WELRITO.ComplexRule
             {
                 return;
             }
-            // The offset is read from the first table's attached data. With no tables, or when the
-            // parameter is absent, this throws before anything is changed.
+            // The offset is read from the first table's attached data. With no tables nothing is
+            // changed; when the parameter is absent, this throws before anything is changed.
+            if (passivityBlock.Table2D.TableParams.FirstOrDefault() == null)
+            {
+                return;
+            }
             var paramB = Convert.ToInt32(passivityBlock.Table2D.TableParams.FirstOrDefault()
                                                                            .AttachedData.FirstOrDefault(x => x.Id == indexId).Min);
             // Keys are stored numbers (row position + paramB) and values are the alias display
