@@ -181,13 +181,13 @@ namespace WELRITO.ComplexRule
                             // Both rows are found before either is written. A lookup after the
                             // first write would find the row just changed.
                             var sameType2DUp = tableParam.RowParams.Where(x => x.GetParamByParamId(typeId).Value == "0").FirstOrDefault(
-                                            x => x.GetParamByParamId(indexId).Value == (currentRowIndex).ToString());
+                                            x => x.GetParamByParamId(indexId).Value == (currentRowIndex + minValue - 1).ToString());
                             // Example with Min 1 and currentRowIndex 3: stored 4 becomes 3 and
                             // stored 3 becomes 4. If either row is missing, only the other is
                             // renumbered.
                             if (sameType2D != null)
                             {
-                                sameType2D.GetParamByParamId(indexId).Value = (currentRowIndex).ToString();
+                                sameType2D.GetParamByParamId(indexId).Value = (currentRowIndex + minValue - 1).ToString();
                             }
                             if (sameType2DUp != null)
                             {
@@ -299,10 +299,10 @@ namespace WELRITO.ComplexRule
                             // Found before the writes below, for the same reason as in the 2D
                             // rule.
                             var sameType2DUp = tableParam.RowParams.FirstOrDefault(
-                                            x => x.GetParamByParamId(indexId).Value == (currentRowIndex).ToString());
+                                            x => x.GetParamByParamId(indexId).Value == (currentRowIndex + minValue - 1).ToString());
                             if (sameType2D != null)
                             {
-                                sameType2D.GetParamByParamId(indexId).Value = (currentRowIndex).ToString();
+                                sameType2D.GetParamByParamId(indexId).Value = (currentRowIndex + minValue - 1).ToString();
                             }
                             if (sameType2DUp != null)
                             {
@@ -362,8 +362,12 @@ namespace WELRITO.ComplexRule
             {
                 return;
             }
-            // The first table must exist and carry the index parameter; its Min is the offset for
-            // all numbers built below.
+            // With no tables nothing is changed. The first table must carry the index parameter;
+            // its Min is the offset for all numbers built below.
+            if (passivityBlock.Table2D.TableParams.FirstOrDefault() == null)
+            {
+                return;
+            }
             var minValue = Convert.ToInt32(passivityBlock.Table2D.TableParams.FirstOrDefault().AttachedData.FirstOrDefault(x => x.Id == indexId).Min);
             // Maps a stored number (position plus Min) to the channel alias text. Example: with
             // Min 1 and rows 0 and 2 in mode "0", the keys are "1" and "3"; row 1 is not offered.
