@@ -114,6 +114,7 @@ namespace WELRITO.ComplexRule
                         dicUsb.Add((i + 1).ToString(), pValue);
                     }
                 }
+            }
 
                 var passivityBlockList = passivityBlockDatas.ToList();
                 // Passive blocks are matched to PassivityBlockCollection by position, so the two
@@ -135,12 +136,12 @@ namespace WELRITO.ComplexRule
                             var param = rowItemParam.GetParamByParamId(relation.PassivityBlockCollection[block].ParamId);
                             if (param != null)
                             {
-                                // Pattern 0: a stored index not below the entry count goes back to
-                                // the default. With 3 entries, a value of 3 is reset.
+                                // Pattern 0: a stored index that is not a key of the new range goes
+                                // back to the default. With keys 0, 1 and 3, a value of 2 is reset.
                                 if (RulePattern == 0)   //原来是TableLoaded 在TableLoaded下从数据库载入数据后参数都是正确的,但是数据库载入后不会联动,Rx接收组是没有了,所以采用GridView
                                 {
                                     var count = dicUsb.Count;
-                                    if (int.Parse(param.Value) >= count)
+                                    if (dicUsb.ContainsKey(param.Value) == false)
                                     {
                                         param.Value = param.DefaultValue;
                                     }
@@ -172,7 +173,6 @@ namespace WELRITO.ComplexRule
 
                     }
                 }
-            }
             return passivityBlockDatas;
         }
 
