@@ -104,8 +104,8 @@ namespace WELRITO.ComplexRule
                             if (p1.Value == params1.Value && p2.Value == params2.Value)
                             {
                                 params1.SetValidateResult(ErrorTypeEnum.SendUniqueMcgNumberError);
-                                // Only the first duplicate is reported.
-                                break;
+                                // Every duplicate sets the same error; the scan goes on so every row's type is counted.
+                                continue;
                             }
                         }
                     }
