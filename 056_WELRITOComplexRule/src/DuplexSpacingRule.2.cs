@@ -133,9 +133,9 @@ namespace WELRITO.ComplexRule
             }
             if (args!=null)
             {
-                // For any non-null args this condition is always true, so block updates proceed
-                // only when args is null.
-                if (args.Source != UpdateSource.BlockVisible || args.Source != UpdateSource.BlockEnable)
+                // With non-null args, block updates proceed only for block-visible or block-enable
+                // sources.
+                if (args.Source != UpdateSource.BlockVisible && args.Source != UpdateSource.BlockEnable)
                 {
                     return null;
                 }
