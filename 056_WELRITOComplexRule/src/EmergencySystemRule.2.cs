@@ -91,7 +91,7 @@ namespace WELRITO.ComplexRule
             BlockData intiativeBlockData = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection[0].BlockId, template);
             // The data-service and voice-service blocks are read from their single parameter list
             // and not from a table, so the table check applies only to other blocks.
-            if (intiativeBlockData.ID != (int)BlockIDEnum.IXSANIX_DataServiceBlock &&
+            if (intiativeBlockData == null || intiativeBlockData.ID != (int)BlockIDEnum.IXSANIX_DataServiceBlock &&
                 intiativeBlockData.ID != (int)BlockIDEnum.IXSANIX_VoiceServiceBlock)
             { 
                 if (intiativeBlockData == null || intiativeBlockData.Table == null || intiativeBlockData.Table.RowParams == null)
@@ -183,7 +183,7 @@ namespace WELRITO.ComplexRule
             Dictionary<string, string> enumParamDic = new Dictionary<string, string>();
             enumParamDic.Add(DefaultValue.ToString(), LanguagePackage.FindKey("None"));
             BlockData intiativeBlock = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection[0].BlockId, template);
-            if (intiativeBlock.ID != (int)BlockIDEnum.IXSANIX_DataServiceBlock &&
+            if (intiativeBlock == null || intiativeBlock.ID != (int)BlockIDEnum.IXSANIX_DataServiceBlock &&
                 intiativeBlock.ID != (int)BlockIDEnum.IXSANIX_VoiceServiceBlock)
             {
                 if (intiativeBlock == null || intiativeBlock.Table == null || intiativeBlock.Table.RowParams == null)
