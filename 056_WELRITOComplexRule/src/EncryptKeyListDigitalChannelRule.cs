@@ -87,7 +87,7 @@ namespace WELRITO.ComplexRule
             // Lists are refreshed only on row adds, batch adds, deletes, or when there is no
             // event.
             if (args != null && !(args is BatchAddRowArgs) && !(args is BatchDeleteRowArgs)
-                && !(args is DeleteRowArgs))
+                && !(args is DeleteRowArgs) && !(args is AddRowArgs))
             {
                 return null;
             }
