@@ -271,8 +271,9 @@ namespace WELRITO.ComplexRule
                     string text = LanguagePackage.FindKey("Station");
                     // Only en-US puts a space between the localized "Station" text and the number.
                     string text2 = (LanguagePackage.CurrentLanguageType == "en-US") ? (text + " ") : text;
-                    // int.Parse throws when the value is not an integer.
-                    if (int.Parse(stationNumPB.Value) > 0)
+                    // A value that is not an integer gets no alias.
+                    int stationNo;
+                    if (int.TryParse(stationNumPB.Value, out stationNo) && stationNo > 0)
                     {
                         paramBase.SetRamValue(text2 + stationNumPB.Value, false);
                     }
@@ -285,6 +286,7 @@ namespace WELRITO.ComplexRule
                         string value = this.GetNewIndexValue((from x in blockData.Table.RowParams.ToList<RowItemParam>()
                                                               select x.GetParamByParamId(stationNumPB.Id).Value).ToList<string>(), 1, 4).ToString();
                         stationNumPB.SetRamValue(value, false);
+                        paramBase.SetRamValue(text2 + value, false);
                         base.OnMessageHandler(new MessageEventArgs(LanguagePackage.FindKey("BaseStationNumberExist"), MessageTypeEnum.Alert));
                         return initiativeParamBases;
                     }
