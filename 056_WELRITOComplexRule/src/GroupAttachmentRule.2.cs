@@ -45,9 +45,9 @@ namespace WELRITO.ComplexRule
             {
                 return null; //传入参数为空
             }
-            // Work continues only when args is null (initial load) or its Source is Init. Any
-            // other update source returns null and leaves every parameter untouched.
-            if (args != null && args.Source != UpdateSource.Init) //需求：切换模板时不生效组件更新
+            // A null args runs the initial load and a value change the update path. Any other
+            // update source, Init among them, returns null and leaves every parameter untouched.
+            if (args != null && args.Source != UpdateSource.ValueChanged) //需求：切换模板时不生效组件更新
             {
                 return null;
             }
@@ -316,9 +316,10 @@ namespace WELRITO.ComplexRule
             {
                 if (isSelected)//表明为勾选状态
                 {
-                    // Selecting clears every row and then forbids add, batch add, custom add,
-                    // delete and move. Deselecting keeps the rows and allows all five operations.
-                    UpdateTable(blockData,true, false, false, false, false, false);
+                    // Selecting clears every row (except on the initial load) and then forbids add,
+                    // batch add, custom add, delete and move. Deselecting keeps the rows and allows
+                    // all five operations.
+                    UpdateTable(blockData, !isInit, false, false, false, false, false);
                 }
                 else
                 {
