@@ -76,11 +76,11 @@ namespace WELRITO.ComplexRule
 				return null;
 			}
 
-			// 如果不为导入模板来源
-			if (args != null && args.Source != UpdateSource.DataLoad)
+			// 如果不为值改变来源
+			if (args != null && args.Source != UpdateSource.ValueChanged)
 			{
-				// Only a null args (the initial pass) or a data-load source gets past this point.
-				// Changes from any other update source are ignored by this rule.
+				// Only a null args (the initial pass) or a value change gets past this point.
+				// Changes from any other source, a data load among them, are ignored by this rule.
 				return null;
 			}
 
@@ -392,10 +392,10 @@ namespace WELRITO.ComplexRule
 
 			if (isSelected)
 			{
-				// For other tables, turning roaming on deletes all rows and blocks every kind of
-				// adding, deleting and moving. Turning it off keeps the rows and allows all of
-				// these.
-				this.UpdateTable(blockData, true, false, false, false, false, false);
+				// For other tables, turning roaming on deletes all rows (except on the initial
+				// pass) and blocks every kind of adding, deleting and moving. Turning it off keeps
+				// the rows and allows all of these.
+				this.UpdateTable(blockData, !isInit, false, false, false, false, false);
 			}
 			else
 			{
