@@ -162,7 +162,7 @@ namespace WELRITO.ComplexRule
                 // Four hex digits with leading zeros allowed. The value 0000 is rejected, and a
                 // four-digit ID whose first digit is E or F never matches. For example, "0A" is
                 // accepted and "0000" falls back to "0001".
-                systemRamIDPb.RegexString = "^0[1-9A-F][0-9A-F]{0,2}$|^00[1-9A-F][0-9A-F]{0,1}$|^000[1-9A-F]$|^[1-9A-F][0-9A-F]{0,2}$|^[1-9A-D][0-9A-E]{3}$";
+                systemRamIDPb.RegexString = "^0[1-9A-F][0-9A-F]{0,2}$|^00[1-9A-F][0-9A-F]{0,1}$|^000[1-9A-F]$|^[1-9A-F][0-9A-F]{0,2}$|^[1-9A-D][0-9A-F]{3}$";
                 systemRamIDPb.SetUiType(ParamUiType.ComboBoxText);
                 systemRamIDPb.DefaultValue = "0001";
                 systemRamIDPb.Enable = true;
