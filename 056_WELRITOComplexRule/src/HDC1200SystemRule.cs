@@ -179,6 +179,17 @@ namespace WELRITO.ComplexRule
             int passivityID2BlockId = relation.PassivityBlockCollection.FirstOrDefault(x => x.Index == 3).BlockId;
             BlockData passID2Block = BlockDataFactory.Instance.FindBlockData(passivityID2BlockId, template, false);
 
+            // On a full pass the system IDs are padded before they become choice keys, so the keys
+            // match the IDs the later rules read.
+            if (args == null)
+            {
+                foreach (RowItemParam row in initBlock.Table.RowParams)
+                {
+                    ParamBase idParam = row.GetParamByParamId(pSystemIDParamId);
+                    idParam.Value = idParam.Value.PadLeft(4, '0');
+                }
+            }
+
             List<RowItemParam> passivityID2Rows = new List<RowItemParam>(passSigBlock.Table.RowParams);
             passivityID2Rows.Add(passSigBlock.Table.DataTemplate);
 
@@ -270,6 +281,11 @@ namespace WELRITO.ComplexRule
             {
                 ParamBase passivityParam = passivityRow.GetParamByParamId(passivityParamId);
                 passivityParam.SetRange(dic, true);
+                // A value stored without leading zeros names the padded system ID.
+                if (!dic.ContainsKey(passivityParam.Value) && dic.ContainsKey(passivityParam.Value.PadLeft(4, '0')))
+                {
+                    passivityParam.Value = passivityParam.Value.PadLeft(4, '0');
+                }
                 if (!dic.ContainsKey(passivityParam.Value))
                 {
                     // Falls back to the first key the dictionary enumerates. With an empty
