@@ -677,11 +677,11 @@ namespace WELRITO.ComplexRule.Helpers
             var firstContactId = string.Empty;
             if (currentDialRule == DialRuleType.MPT1343)
             {
-                firstContactId = QueryMPT1343Scheme.Instance.GetFirstDialId(templateDialType);
+                firstContactId = QueryMPT1343Scheme.Instance.GetFirstDialId(callIdTemplate.DialIdType);
             }
             else
             {
-                firstContactId = QueryCPSXScheme.Instance.GetFirstDialId(templateDialType);
+                firstContactId = QueryCPSXScheme.Instance.GetFirstDialId(callIdTemplate.DialIdType);
             }
             callIdTemplate.SetUIValue(firstContactId, false);
             // The phone default follows the dial type that SetPrivateContactDialParams just gave
