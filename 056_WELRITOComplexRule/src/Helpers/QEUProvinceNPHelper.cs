@@ -131,6 +131,10 @@ namespace WELRITO.ComplexRule.Helpers
                 }
                 else
                 {
+                    while (currentRowDatas.Count <= Math.Max(areaColumnIndex, provinceColumnIndex))
+                    {
+                        currentRowDatas.Add(string.Empty);
+                    }
                     int areaCode = -1;
                     // A non-numeric area code becomes -1.
                     if (!int.TryParse(currentRowDatas[areaColumnIndex], out areaCode))
