@@ -417,10 +417,16 @@ namespace WELRITO.ComplexRule.Helpers
 
             List<CPSXSchedule> formationPlan = _cpsxSchemePlan;
             // The layout is 3 digits trunking, 2 digits fleet, 3 digits terminal. A non-digit
-            // among the first 8 characters makes int.Parse throw.
-            int trunking = int.Parse(dialId.Substring(0, 3));
-            int FleetNum = int.Parse(dialId.Substring(3, 2));
-            int TerminalNumber = int.Parse(dialId.Substring(5, 3));
+            // among the first 8 characters makes the id invalid.
+            int trunking;
+            int FleetNum;
+            int TerminalNumber;
+            if (!int.TryParse(dialId.Substring(0, 3), out trunking) ||
+                !int.TryParse(dialId.Substring(3, 2), out FleetNum) ||
+                !int.TryParse(dialId.Substring(5, 3), out TerminalNumber))
+            {
+                return false;
+            }
             string ident = string.Empty;
             if (dialId.Length != 8)
             {
