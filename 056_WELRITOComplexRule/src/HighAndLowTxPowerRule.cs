@@ -1,7 +1,9 @@
 namespace WELRITO.ComplexRule
 {
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
+    using System.Text.RegularExpressions;
     using Config;
     using CommonBase.BaseDefine;
     using Data;
@@ -53,20 +55,38 @@ namespace WELRITO.ComplexRule
             }
 
             var resultParamBases = new List<ParamBase>();
-            // Both current values must be keys of DefaultRange. Ordering compares display text
-            // with culture-sensitive string comparison, not numbers.
+            // Both current values must be keys of DefaultRange. Ordering compares the leading
+            // number of the display text, falling back to string comparison otherwise.
             var highTxPowerValue = DefaultRange[initiativeArg1.Value];
-            var rangeL = DefaultRange.Where(x => string.Compare(x.Value, highTxPowerValue) <= 0).ToDictionary(x => x.Key, x => x.Value);
+            var rangeL = DefaultRange.Where(x => CompareTxPower(x.Value, highTxPowerValue) <= 0).ToDictionary(x => x.Key, x => x.Value);
             initiativeArg2.SetRange(rangeL, true);
             resultParamBases.Add(initiativeArg2);
 
             // The low value is read after its range was narrowed.
             var lowTxPowerValue = DefaultRange[initiativeArg2.Value];
-            var rangeH = DefaultRange.Where(x => string.Compare(x.Value, lowTxPowerValue) >= 0).ToDictionary(x => x.Key, x => x.Value);
+            var rangeH = DefaultRange.Where(x => CompareTxPower(x.Value, lowTxPowerValue) >= 0).ToDictionary(x => x.Key, x => x.Value);
             initiativeArg1.SetRange(rangeH, true);
             resultParamBases.Add(initiativeArg1);
 
             return resultParamBases;
+        }
+
+        private static int CompareTxPower(string a, string b)
+        {
+            var ma = Regex.Match(a ?? string.Empty, @"^\s*[-+]?\d+(\.\d+)?");
+            var mb = Regex.Match(b ?? string.Empty, @"^\s*[-+]?\d+(\.\d+)?");
+            if (ma.Success && mb.Success)
+            {
+                var na = decimal.Parse(ma.Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
+                var nb = decimal.Parse(mb.Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
+                var c = na.CompareTo(nb);
+                if (c != 0)
+                {
+                    return c;
+                }
+            }
+
+            return string.Compare(a, b);
         }
     }
 }
