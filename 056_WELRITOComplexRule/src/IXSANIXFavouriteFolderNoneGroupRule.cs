@@ -125,9 +125,9 @@ namespace WELRITO.ComplexRule
                 else if ("1" == tempTypeParam.Value)
                 {
                     ParamBase tempBoardNoParam = row.GetParamByParamId(favouriteFolderBoardNoParamId);
-                    // A type "1" row counts as non-empty only when its board number equals 0xFF,
+                    // A type "1" row is skipped as empty when its board number equals 0xFF,
                     // which is compared as the string "255".
-                    if (tempBoardNoParam.Value != 0xFF.ToString())
+                    if (tempBoardNoParam.Value == 0xFF.ToString())
                     {
                         continue;
                     }
