@@ -132,8 +132,8 @@ namespace WELRITO.ComplexRule.LinkRule.Common
             var oldvalue = VoiceRegister.Value;
             VoiceRegister.SetRange(NewRange,true);
             // When the current value is no longer offered, it falls back to the smallest remaining
-            // key. For example, keys "3" and "1" give "1". At least one key must remain.
-            if (!NewRange.ContainsKey(oldvalue))
+            // key. For example, keys "3" and "1" give "1". When no key remains, the value is kept.
+            if (NewRange.Count > 0 && !NewRange.ContainsKey(oldvalue))
             {
                 List<string> chachedIndex = NewRange.Keys.ToList();
                 chachedIndex.Sort();
