@@ -128,7 +128,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 ApplyChannelModeStatusChange(rxFrequencyPB, txFrequencyPB,
                     rxCTCorCDCTypePB, txCTCorCDCTypePB,
                     rxCTCorCDCValuePB, txCTCorCDCValuePB,
-                    talkAroundPB, rxOnly, channelModeStatusPB, talkAroundStatusPB);
+                    channelModeStatusPB, talkAroundPB, rxOnly, talkAroundStatusPB);
             }
             else
             {
@@ -194,7 +194,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                         ApplyChannelModeStatusChange(rxFrequencyPB, txFrequencyPB,
                             rxCTCorCDCTypePB, txCTCorCDCTypePB,
                             rxCTCorCDCValuePB, txCTCorCDCValuePB,
-                            talkAroundPB, rxOnlyPB, channelModeStatusPB, talkAroundStatusPB);
+                            channelModeStatusPB, talkAroundPB, rxOnlyPB, talkAroundStatusPB);
                     }
                 }
             }
