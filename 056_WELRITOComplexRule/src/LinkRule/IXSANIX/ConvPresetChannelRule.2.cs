@@ -412,6 +412,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     // A zone index, or a stored 65535, maps to itself as a key.
                     if (zoneStringName.Value == 0.ToString() || copyIndexUiValue == _noneValue)
                     {
+                        if (!values.ContainsKey(copyIndexUiValue))
+                        {
+                            copyIndexUiValue = _noneValue;
+                        }
                         zoneindex.SetRamValue(copyIndexUiValue.ToString(), false);
                         zonetype.SetRamValue(copyIndexUiValue.ToString(), false);
                     }
