@@ -419,7 +419,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                             foreach (KeyValuePair<string, string> pair in range)
                             {
                                 // 在所有工作区预置区通道工作区域中找到与旧值相同的预制区名称
-                                if (pair.Value == currentKeyIndex)
+                                if (pair.Value == currentKeyIndex
+                                    && (Convert.ToInt32(pair.Key) < _indexNumber) == (Convert.ToInt32(type.Value) == (int)ZoneOrFolderType.Zone))
                                 {
                                     // 如果是有线预置区域，就设置喂预置区的序号
                                     if (Convert.ToInt32(type.Value) == (int)ZoneOrFolderType.Zone)
