@@ -40,7 +40,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.Convention
             {
                 return null;
             }
-            if (args != null && args.Source != UpdateSource.INIT && args.Source != UpdateSource.ADD)
+            if (args != null && args.Source != UpdateSource.ADD && !(args is ValueChangedArgs))
             {
                 return null;
             }
