@@ -123,8 +123,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 // A row that lacks any of these four parameters is skipped and left as it is.
                 if (rxPb != null && x1ContactsPb != null && txContactsPb != null && quickKeyPb != null)
                 {
-                    // "1" disables all three parameters and "0" enables them. Any other value
-                    // leaves the row's enable states untouched.
+                    // "1" disables all three parameters and "0" enables them when the call type
+                    // parameter is present. Any other case leaves the row's enable states untouched.
                     if (rxPb.Value == "1")
                     {
                         pbs.ForEach(pb =>
@@ -133,7 +133,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                             affectedParams.Add(pb);
                         });
                     }
-                    else if (rxPb.Value == "0")
+                    else if (rxPb.Value == "0" && DigtalChannelCallTypePb != null)
                     {
                         pbs.ForEach(pb =>
                         {
@@ -257,7 +257,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                             affectedParams.Add(pb);
                         });
                     }
-                    else if (rxPb.Value == "0")
+                    else if (rxPb.Value == "0" && DigtalChannelCallTypePb != null)
                     {
                         pbs.ForEach(pb =>
                         {
