@@ -56,7 +56,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             var RoipPB = passivityParamBases.FirstOrDefault(x => x.Id == Roip.ParamId);
 
             var RoipNb = relation.InitiativeParamCollection.FirstOrDefault(e => 2 == e.Index);
-            var RoipNbPB = passivityParamBases.FirstOrDefault(x => x.Id == RoipNb.ParamId);
+            var RoipNbPB = initiativeParamBases.FirstOrDefault(x => x.Id == RoipNb.ParamId);
 
             // Setting RoipNb to "1" forces the group encryption and every row's encryption to "0".
             // It then returns before the enable logic below runs.
