@@ -45,6 +45,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
         { "92"};
         private Dictionary<string, string> _addAnalogList = new Dictionary<string, string>() 
         { { "92", "私密通话"} };
+        /// <summary>
+        /// Range of passive parameter 26 as it was before mode "2" last cut it, so mode "0" can put it back.
+        /// </summary>
+        private CollectionRange _param26Range;
         public override int GetLinkType()
         {
             return 20154;
@@ -325,6 +329,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     // The range of parameter 26 is cut to the single 65535/None entry before the
                     // value is set, so the disabled field can show only None.
                     Dictionary<string, string> dic = new Dictionary<string, string> { { "65535", LanguagePackage.FindKey("None") } };
+                    if (passivityParam_26.Enable && passivityParam_26.CollectionRange != null)
+                    {
+                        _param26Range = (CollectionRange)(passivityParam_26.CollectionRange.Clone());
+                    }
                     passivityParam_26.SetRange(dic, true);
                     passivityParam_26.Enable = false;
                     passivityParam_26.Value = "65535";
@@ -361,6 +369,11 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     passivityParam_19.Visiable = true;
                     passivityParam_23.Value = "1";
                     passivityParam_23.Visiable = true;
+                    if (_param26Range != null)
+                    {
+                        passivityParam_26.SetRange(_param26Range.Values, true);
+                    }
+                    passivityParam_26.Enable = true;
                     var period = new Dictionary<string, int>();
                     period.Add("数字信道", 0);
                     period.Add("DMR服务", 0);
