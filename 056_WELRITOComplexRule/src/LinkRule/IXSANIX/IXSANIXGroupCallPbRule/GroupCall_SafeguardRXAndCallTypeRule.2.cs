@@ -126,6 +126,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                 if (AddRowArg.GetBlockId() == backgroupConfig.BlockId)
                 {
                     var GroupRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(AddRowArg.CurrentRow.GetParamByParamId(backgroupConfig.ParamId).Value));
+                   if (GroupRow != null)
                    SetRow_BgGroupProperty(GroupRow,relation,template);
                 }
                else if (AddRowArg.GetBlockId() == ACKGroupConfig.BlockId)
@@ -133,6 +134,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                     // Same lookup as the background case, keyed by the acknowledge table's group
                     // id parameter.
                     var GroupRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(AddRowArg.CurrentRow.GetParamByParamId(ACKGroupConfig.ParamId).Value));
+                    if (GroupRow != null)
                     SetRow_ACKGroupProperty(GroupRow,relation,template);
                 }
             }
@@ -151,6 +153,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                     foreach (var BgAddRow in AddRowArg.AddRows)
                     {
                         var GroupRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(BgAddRow.GetParamByParamId(backgroupConfig.ParamId).Value));
+                        if (GroupRow != null)
                         SetRow_BgGroupProperty(GroupRow, relation, template);
                     }
                     
@@ -160,6 +163,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                     foreach (var ACkAddRow in AddRowArg.AddRows)
                     {
                         var GroupRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(ACkAddRow.GetParamByParamId(ACKGroupConfig.ParamId).Value));
+                        if (GroupRow != null)
                         SetRow_ACKGroupProperty(GroupRow, relation, template);
                     }
                     
@@ -169,17 +173,18 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
             else if (args.Source == CommonBase.BaseDefine.UpdateSource.Delete_Row)
             {
                 var deleteRowArg = args as CommonBase.BaseDefine.DeleteRowArgs;
-                // Removing a group from either table returns its call row to the general state. No
-                // check is made whether the same id is still present in the other table.
+                // Removing a group from either table returns its call row to the general state,
+                // unless the same id is still listed in a group table or the attachment setting
+                // keeps the option disabled.
                 if (deleteRowArg.GetBlockId() == backgroupConfig.BlockId)
                 {
                     var BgRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(deleteRowArg.DeletedRow.GetParamByParamId(backgroupConfig.ParamId).Value));
-                    SetRow_ParticipationGroupProperty(BgRow, relation, template);
+                    SetRow_AfterGroupDelete(BgRow, new List<RowItemParam> { deleteRowArg.DeletedRow }, relation, template);
                 }
                 else if (deleteRowArg.GetBlockId() == ACKGroupConfig.BlockId)
                 {
                     var ACKRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(deleteRowArg.DeletedRow.GetParamByParamId(ACKGroupConfig.ParamId).Value));
-                    SetRow_ParticipationGroupProperty(ACKRow, relation, template);
+                    SetRow_AfterGroupDelete(ACKRow, new List<RowItemParam> { deleteRowArg.DeletedRow }, relation, template);
                 }
             }
             else if (args.Source == CommonBase.BaseDefine.UpdateSource.BatchDelete_Row)
@@ -190,7 +195,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                     foreach (var BgDeleteRow in deleteRowArg.DeletedRows)
                     {
                         var BgRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(BgDeleteRow.GetParamByParamId(backgroupConfig.ParamId).Value));
-                        SetRow_ParticipationGroupProperty(BgRow, relation, template);
+                        SetRow_AfterGroupDelete(BgRow, deleteRowArg.DeletedRows, relation, template);
                     }
                     
                 }
@@ -199,7 +204,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                     foreach (var ACkDeleteRow in deleteRowArg.DeletedRows)
                     {
                         var ACkRow = passivityBlock.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(ACkDeleteRow.GetParamByParamId(ACKGroupConfig.ParamId).Value));
-                        SetRow_ParticipationGroupProperty(ACkRow, relation, template);
+                        SetRow_AfterGroupDelete(ACkRow, deleteRowArg.DeletedRows, relation, template);
                     }
 
                     
@@ -213,26 +218,27 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
             return passivityBlockDatas;
         }
 
-        private bool IsInBgGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template)
+        private bool IsInBgGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template, ICollection<RowItemParam> deletedRows = null)
         {
             var backgroupConfig = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1);
             var backGroupBatch = BlockDataFactory.Instance.FindBlockData(backgroupConfig.BlockId, template);
             // Membership is an exact string-value match between the call row's id and any row of
-            // the background table.
-            if (backGroupBatch.Table.RowParams.ToList().Exists(x => x.GetParamByParamId(backgroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
+            // the background table. Rows being deleted, still in the table while the rules run,
+            // do not count.
+            if (backGroupBatch.Table.RowParams.ToList().Exists(x => (deletedRows == null || !deletedRows.Contains(x)) && x.GetParamByParamId(backgroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
             {
                 return true;
             }
             return false;
            
         }
-        private bool IsInACKGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template)
+        private bool IsInACKGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template, ICollection<RowItemParam> deletedRows = null)
         {
             var ACKGroupConfig = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 2);
             var ACKGroupBatch = BlockDataFactory.Instance.FindBlockData(ACKGroupConfig.BlockId, template);
             // Membership is an exact string-value match against the acknowledge table's group id
             // column.
-            if (ACKGroupBatch.Table.RowParams.ToList().Exists(x => x.GetParamByParamId(ACKGroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
+            if (ACKGroupBatch.Table.RowParams.ToList().Exists(x => (deletedRows == null || !deletedRows.Contains(x)) && x.GetParamByParamId(ACKGroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
             {
                 return true;
             }
@@ -251,6 +257,30 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
             // TX/RX. The receive option is enabled again without changing its current value.
             var GroupDic = new Dictionary<string, string>() { { "1", RXGroupStr },{ "2", RXOnlyStr },{"0",TXRXStr }};
             passivityObn.SetRange(GroupDic, true);
+        }
+        private void SetRow_AfterGroupDelete(RowItemParam GroupRow, ICollection<RowItemParam> deletedRows, ComplexLink relation, TemplateBase template)
+        {
+            if (GroupRow == null)
+            {
+                return;
+            }
+            SetRow_ParticipationGroupProperty(GroupRow, relation, template);
+            var GroupCallIdConfig = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 3);
+            var GroupCallPb = GroupRow.GetParamByParamId(GroupCallIdConfig.ParamId);
+            if (IsInBgGroup(GroupCallPb, relation, template, deletedRows))
+            {
+                SetRow_BgGroupProperty(GroupRow, relation, template);
+            }
+            else if (IsInACKGroup(GroupCallPb, relation, template, deletedRows))
+            {
+                SetRow_ACKGroupProperty(GroupRow, relation, template);
+            }
+            var passivityAttachConfig = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0);
+            var PassivityAttachmentPb = BlockDataFactory.Instance.FindBlockData(passivityAttachConfig.BlockId, template).Table.DataTemplate.GetParamByParamId(passivityAttachConfig.ParamId);
+            if (!PassivityAttachmentPb.Enable)
+            {
+                GroupRow.GetParamByParamId(passivityAttachConfig.ParamId).Enable = false;
+            }
         }
         private void SetRow_ACKGroupProperty(RowItemParam GroupRow, ComplexLink relation, TemplateBase template)
         {
@@ -315,11 +345,11 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                     var PassivityAttachPb = item.GetParamByParamId(passivityAttachConfig.ParamId);
                     var GroupCallPb = item.GetParamByParamId(backgroupConfig.ParamId);
                     PassivityAttachPb.Enable = true;
-                    // Once args is non-null, every row is enabled, even rows for groups still
-                    // listed in the background or acknowledge table.
+                    // Once args is non-null, rows for groups still listed in the background or
+                    // acknowledge table stay disabled and all other rows are enabled.
                     if (args != null)
                     {
-                        PassivityAttachPb.Enable = true;
+                        PassivityAttachPb.Enable = !(IsInGroup(GroupCallPb, relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1).ParamId, BgBatch) || IsInGroup(GroupCallPb, relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 2).ParamId, ACKBatch));
                     }
                     else
                     {
