@@ -121,7 +121,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                         x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                             AddRowArg.CurrentRow.GetParamByParamId(backgroupConfig.ParamId).Value));
 
-                    SetRow_BgGroupProperty(GroupCallPb_Row, relation, template);
+                    if (GroupCallPb_Row != null)
+                        SetRow_BgGroupProperty(GroupCallPb_Row, relation, template);
                 }
                 else if (args.GetBlockId() == ACKGroupConfig.BlockId)
                 {
@@ -129,7 +130,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                         x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                             AddRowArg.CurrentRow.GetParamByParamId(ACKGroupConfig.ParamId).Value));
 
-                    SetRow_ACKGroupProperty(GroupCallPb_Row, relation, template);
+                    if (GroupCallPb_Row != null)
+                        SetRow_ACKGroupProperty(GroupCallPb_Row, relation, template);
                 }
             }
             else if (args.Source == UpdateSource.BatchAddRow)
@@ -150,7 +152,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                             x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                                 BgAddRow.GetParamByParamId(backgroupConfig.ParamId).Value));
 
-                        SetRow_BgGroupProperty(GroupCallPb_Row, relation, template);
+                        if (GroupCallPb_Row != null)
+                            SetRow_BgGroupProperty(GroupCallPb_Row, relation, template);
                     }
                 }
                 else if (args.GetBlockId() == ACKGroupConfig.BlockId)
@@ -161,7 +164,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                             x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                             ACkAddRow.GetParamByParamId(ACKGroupConfig.ParamId).Value));
 
-                        SetRow_ACKGroupProperty(GroupCallPb_Row, relation, template);
+                        if (GroupCallPb_Row != null)
+                            SetRow_ACKGroupProperty(GroupCallPb_Row, relation, template);
                     }
                 }
             }
@@ -177,10 +181,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                         x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                             DeleteRowArg.DeletedRow.GetParamByParamId(backgroupConfig.ParamId).Value));
 
-                    // Removing an ID from the background or acknowledge table fully restores the
-                    // group-call row: safeguard editable and all three call types offered. Neither
-                    // the attachment setting nor the other table is checked here.
-                    SetRow_ParticipationGroupProperty(GroupCallPb_Row, relation, template);
+                    // Removing an ID from the background or acknowledge table restores the
+                    // group-call row, unless the ID is still listed in a group table or the
+                    // attachment setting keeps the safeguard locked.
+                    SetRow_AfterGroupDelete(GroupCallPb_Row, new List<RowItemParam> { DeleteRowArg.DeletedRow }, relation, template);
                 }
                 else if (args.GetBlockId() == ACKGroupConfig.BlockId)
                 {
@@ -188,7 +192,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                         x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                             DeleteRowArg.DeletedRow.GetParamByParamId(ACKGroupConfig.ParamId).Value));
 
-                    SetRow_ParticipationGroupProperty(GroupCallPb_Row, relation, template);
+                    SetRow_AfterGroupDelete(GroupCallPb_Row, new List<RowItemParam> { DeleteRowArg.DeletedRow }, relation, template);
                 }
             }
             else if (args.Source == UpdateSource.BatchDeleteRow)
@@ -203,7 +207,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                             x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                                 BgDeleteRow.GetParamByParamId(backgroupConfig.ParamId).Value));
 
-                        SetRow_ParticipationGroupProperty(GroupCallPb_Row, relation, template);
+                        SetRow_AfterGroupDelete(GroupCallPb_Row, BatchDeleteRowArg.DeletedRows, relation, template);
                     }
                 }
                 else if (args.GetBlockId() == ACKGroupConfig.BlockId)
@@ -214,7 +218,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
                             x => x.GetParamByParamId(GroupCallIdConfig.ParamId).Value.Equals(
                                 ACkDeleteRowArg.GetParamByParamId(ACKGroupConfig.ParamId).Value));
 
-                        SetRow_ParticipationGroupProperty(GroupCallPb_Row, relation, template);
+                        SetRow_AfterGroupDelete(GroupCallPb_Row, BatchDeleteRowArg.DeletedRows, relation, template);
                     }
                 }
             }
@@ -234,28 +238,29 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
         {
         }
 
-        private bool IsInBgGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template = null)
+        private bool IsInBgGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template = null, ICollection<RowItemParam> deletedRows = null)
         {
             InitiativeParam backgroupConfig = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1);
             BlockData backgroup = BlockDataFactory.Instance.FindBlockData(backgroupConfig.BlockId, template);
             List<RowItemParam> bgRows = backgroup.Table.RowParams.ToList();
 
             // Any background row whose ID value equals the group-call ID counts, compared with
-            // Equals on the values.
-            if (bgRows.Exists(x => x.GetParamByParamId(backgroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
+            // Equals on the values. Rows being deleted, still in the table while the rules run,
+            // do not count.
+            if (bgRows.Exists(x => (deletedRows == null || !deletedRows.Contains(x)) && x.GetParamByParamId(backgroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
             {
                 return true;
             }
             return false;
         }
 
-        private bool IsInACKGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template = null)
+        private bool IsInACKGroup(ParamBase GroupCallPb, ComplexLink relation, TemplateBase template = null, ICollection<RowItemParam> deletedRows = null)
         {
             InitiativeParam ACKGroupConfig = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 2);
             BlockData ACKgroup = BlockDataFactory.Instance.FindBlockData(ACKGroupConfig.BlockId, template);
             List<RowItemParam> ACKRows = ACKgroup.Table.RowParams.ToList();
 
-            if (ACKRows.Exists(x => x.GetParamByParamId(ACKGroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
+            if (ACKRows.Exists(x => (deletedRows == null || !deletedRows.Contains(x)) && x.GetParamByParamId(ACKGroupConfig.ParamId).Value.Equals(GroupCallPb.Value)))
             {
                 return true;
             }
@@ -287,6 +292,30 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
 
             // "0" (TXRX group) is offered again here, unlike the narrowed background-row range.
             GroupCallPb.SetRange(dicCallTypes, true);
+        }
+
+        private void SetRow_AfterGroupDelete(RowItemParam GroupRow, ICollection<RowItemParam> deletedRows, ComplexLink relation, TemplateBase template = null)
+        {
+            if (GroupRow == null)
+            {
+                return;
+            }
+            SetRow_ParticipationGroupProperty(GroupRow, relation, template);
+            InitiativeParam GroupCallIdConfig = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 3);
+            ParamBase GroupCallPb = GroupRow.GetParamByParamId(GroupCallIdConfig.ParamId);
+            if (IsInBgGroup(GroupCallPb, relation, template, deletedRows))
+            {
+                SetRow_BgGroupProperty(GroupRow, relation, template);
+            }
+            else if (IsInACKGroup(GroupCallPb, relation, template, deletedRows))
+            {
+                SetRow_ACKGroupProperty(GroupRow, relation, template);
+            }
+            PassivityParam SafeguardPb = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0);
+            if (!BlockDataFactory.Instance.FindBlockData(SafeguardPb.BlockId, template).Table.DataTemplate.GetParamByParamId(SafeguardPb.ParamId).Enable)
+            {
+                GroupRow.GetParamByParamId(SafeguardPb.ParamId).Enable = false;
+            }
         }
 
         private void SetRow_ACKGroupProperty(RowItemParam GroupRow, ComplexLink relation, TemplateBase template = null)
@@ -373,12 +402,11 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXGroupCallPbRule
 
                     IsSafeguardRxPb.Enable = true;
 
-                    // On an interactive attachment edit every row's safeguard is made editable.
-                    // Only during a full sync (args null) do rows whose ID is in the background or
-                    // acknowledge table stay disabled.
+                    // Rows whose ID is in the background or acknowledge table stay disabled, on an
+                    // interactive attachment edit as during a full sync (args null).
                     if (args != null)
                     {
-                        IsSafeguardRxPb.Enable = true;
+                        IsSafeguardRxPb.Enable = !(IsInGroup(GroupCallPb, bgIp.ParamId, bgGroupBlockData) || IsInGroup(GroupCallPb, ackIp.ParamId, ackGroupBlockData));
                     }
                     else if( !(IsInGroup(GroupCallPb, bgIp.ParamId, bgGroupBlockData) || IsInGroup(GroupCallPb, ackIp.ParamId, ackGroupBlockData)) )
                     {
