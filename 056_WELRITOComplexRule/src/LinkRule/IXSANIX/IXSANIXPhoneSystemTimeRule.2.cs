@@ -59,11 +59,15 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 // alias.
                 var refParamName = LanguagePackage.CurrentLanguageType == "zh-CN" ? refParamId.AliasCn : refParamId.AliasEn;
                 var localParamName = LanguagePackage.CurrentLanguageType == "zh-CN" ? localParamId.AliasCn : localParamId.AliasEn;
-                // UiValue must parse as an integer; an empty or non-numeric value makes int.Parse
-                // throw. Values are compared as shown, so equal values pass, e.g. 5 and 5 gives no
+                // UiValue must parse as an integer; an empty or non-numeric value skips the check.
+                // Values are compared as shown, so equal values pass, e.g. 5 and 5 gives no
                 // error.
-                int refParamValue = int.Parse(refParamId.UiValue);
-                int refLocalValue = int.Parse(localParamId.UiValue);
+                int refParamValue;
+                int refLocalValue;
+                if (!int.TryParse(refParamId.UiValue, out refParamValue) || !int.TryParse(localParamId.UiValue, out refLocalValue))
+                {
+                    return passivityParamBases;
+                }
                 if (paramId == refParamId.Id)
                 {
                     if (refParamValue > refLocalValue)
