@@ -157,6 +157,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXScanListRule
                 {
                     pCHInd.Enable = false;
                     pCh.Enable = false;
+                    scanRowCount.Enable = true;
                 }
                 else if (dmoOrdmo.Value == "0" && paramId == frequencyStepId && frequencyStep.Value == "0")
                 {
