@@ -198,13 +198,16 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     }
 
                     //加密存储密钥 
-                    RandomDataforStoreKeyParamBase.UiValue = RandomStoreKeyData.ToString();
-                    ENSAPI.EncryptOTARKey(plainStoreKey, 2, RandomStoreKeyData, TransmitLen);
+                    if (StoreKeyParamBase.Value != _initAllValue[StoreKeyParamBase.Id])
+                    {
+                        RandomDataforStoreKeyParamBase.UiValue = RandomStoreKeyData.ToString();
+                        ENSAPI.EncryptOTARKey(plainStoreKey, 2, RandomStoreKeyData, TransmitLen);
 
-                    StoreKeyParamBase.SetUiType(ParamUiType.G2Context);
-                    StoreKeyParamBase.RegexString = @"^[0-9a-fA-F]{64}";
-                    StoreKeyParamBase.Len = 64;
-                    StoreKeyParamBase.Value = GetHexString(plainStoreKey);
+                        StoreKeyParamBase.SetUiType(ParamUiType.G2Context);
+                        StoreKeyParamBase.RegexString = @"^[0-9a-fA-F]{64}";
+                        StoreKeyParamBase.Len = 64;
+                        StoreKeyParamBase.Value = GetHexString(plainStoreKey);
+                    }
 
                     // Re-snapshot the encrypted values so the next write with no edits hits the
                     // early return above.
