@@ -147,7 +147,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 byte[] btmp = GetByteArray(transmitkeyparambase.Value);
                 byte[] byTmp = GetByteArray(storekeyparambase.Value);
                 // The transmit key is re-encrypted only if its own Value changed. The store key
-                // below is re-encrypted on every change that reaches this point.
+                // below is likewise re-encrypted only if its own Value changed.
                 if (transmitkeyparambase.Value != _initAllValue[transmitkeyparambase.Id])
                 {
                     // The random data is stored as the decimal text of the uint.
@@ -159,13 +159,16 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     transmitkeyparambase.Len = 64;
                     transmitkeyparambase.Value = GetHexString(btmp);
                 }
-                RandomDataforStoreKeyParamBase.UiValue = storeRandom.ToString();
-                keyClr.EncryptOTARKey(byTmp, (byte)2, storeRandom, storeKeyIndex);
+                if (storekeyparambase.Value != _initAllValue[storekeyparambase.Id])
+                {
+                    RandomDataforStoreKeyParamBase.UiValue = storeRandom.ToString();
+                    keyClr.EncryptOTARKey(byTmp, (byte)2, storeRandom, storeKeyIndex);
 
-                storekeyparambase.SetUiType(ParamUiType.HexString);
-                storekeyparambase.RegexString = "^[0-9a-fA-F]{64}";
-                storekeyparambase.Len = 64;
-                storekeyparambase.Value = GetHexString(byTmp);
+                    storekeyparambase.SetUiType(ParamUiType.HexString);
+                    storekeyparambase.RegexString = "^[0-9a-fA-F]{64}";
+                    storekeyparambase.Len = 64;
+                    storekeyparambase.Value = GetHexString(byTmp);
+                }
 
                 // Snapshots the encrypted output, so the next identical SingleBlock pass returns
                 // early instead of encrypting again.
