@@ -96,7 +96,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
             // 快捷呼叫的参数集合
             var block_0302 = BlockDataFactory.Instance.FindBlockData(Block_0302, template, false);
             var oneTouchCallRows = new List<RowItemParam>(block_0302.Table.RowParams);
-
+            // Only rows in call mode "1" take their lists from contacts.
+            oneTouchCallRows = oneTouchCallRows.Where(x => x.GetParamByParamId(callModeId).Value == "1").ToList();
 
 
             // 联动的功能
@@ -247,9 +248,11 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
                                 var call_Id = r9100.GetParamByParamId(callIdId);
                                 var call_Alias = r9100.GetParamByParamId(cgalsaRexsId);
                                 // Same duplicate rule as the type-change pass: a repeated call ID,
-                                // or one equal to "0", makes Add throw and aborts the remaining
-                                // groups.
-                                dicCallList.Add(call_Id.Value, call_Alias.Value);
+                                // or one equal to "0", keeps its first entry.
+                                if (!dicCallList.ContainsKey(call_Id.Value))
+                                {
+                                    dicCallList.Add(call_Id.Value, call_Alias.Value);
+                                }
                             }
 
                             // The key is saved before SetRange replaces the options; a group keeps
@@ -340,10 +343,12 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
             {
                 var call_Id = r9100.GetParamByParamId(CallIdId);
                 var call_Alias = r9100.GetParamByParamId(CgalsaRexsId);
-                // Dictionary.Add throws on a duplicate key, so two contacts of the same type
-                // sharing a call ID, or a call ID of "0" (taken by the None entry), stop this pass
-                // with an exception.
-                dicCgalsaRexs.Add(call_Id.Value, call_Alias.Value);
+                // Two contacts of the same type sharing a call ID, or a call ID of "0" (taken by
+                // the None entry), keep the first entry.
+                if (!dicCgalsaRexs.ContainsKey(call_Id.Value))
+                {
+                    dicCgalsaRexs.Add(call_Id.Value, call_Alias.Value);
+                }
             }
 
             foreach (var r0302 in oneTouchCallRows)
@@ -351,12 +356,11 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
                 var callList = r0302.GetParamByParamId(callListId);
                 var oneTouchCallType = r0302.GetParamByParamId(oneTouchCallTypeId);
 
-                // The shown text is captured before the range is replaced, because the selection
-                // is matched again by alias text rather than by key; a group keeps its selection
-                // only if that alias still exists among contacts of its type.
-                var t = callList.UiValue;
+                // The selected key is captured before the range is replaced; a group keeps its
+                // selection only if that call ID still exists among contacts of its type.
+                var t = callList.Value;
                 callList.SetRange(dicCgalsaRexs, true);
-                if (!dicCgalsaRexs.ContainsValue(t))
+                if (!dicCgalsaRexs.ContainsKey(t))
                 {
                     callList.Value = "0";
                     oneTouchCallType.SetRange(dic9100Contact, true);
