@@ -93,6 +93,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
             var oneTouchCallBlockId = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).BlockId;
             var oneTouchCallRows = new List<RowItemParam>(BlockDataFactory.Instance.FindBlockData(oneTouchCallBlockId, template, false).Table.RowParams);
 
+            // Only rows in call mode "1" take their lists from contacts.
+            oneTouchCallRows = oneTouchCallRows.Where(x => x.GetParamByParamId(callModeId).Value == "1").ToList();
             // On a row change only contact call types "0" and "1" are refreshed. One-touch rows
             // whose contact type is "255" match neither pass and keep their lists.
             SetCallListWithContactCallTypeChanged(oneTouchCallRows, contactRows, contactCallIdId, contactCgalsaRexsId,
@@ -258,9 +260,12 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
                             {
                                 var contactCallId = contactEnableRow.GetParamByParamId(callIdId);
                                 var contactCgalsaRexs = contactEnableRow.GetParamByParamId(cgalsaRexsId);
-                                dicCallList.Add(contactCallId.Value, contactCgalsaRexs.Value);
+                                if (!dicCallList.ContainsKey(contactCallId.Value))
+                                {
+                                    dicCallList.Add(contactCallId.Value, contactCgalsaRexs.Value);
+                                }
                             }
-                            // The old key is read before SetRange. Unlike the check on change,
+                            // The old key is read before SetRange. Like the check on change,
                             // this one matches by call id (the key), not by alias.
                             var oldvalue = callList.Value;
                             callList.SetRange(dicCallList, true);
@@ -346,21 +351,24 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
             {
                 var callIdParam = contactRow.GetParamByParamId(CallIdId);
                 var cgalsaRexsParam = contactRow.GetParamByParamId(CgalsaRexsId);
-                // Dictionary.Add throws on a repeated key, so two contacts of one call type
-                // sharing a call id, or a contact with call id "0", will raise here.
-                dicCallList.Add(callIdParam.Value, cgalsaRexsParam.Value);
+                // Two contacts of one call type sharing a call id, or a contact with call id "0",
+                // keep the first entry.
+                if (!dicCallList.ContainsKey(callIdParam.Value))
+                {
+                    dicCallList.Add(callIdParam.Value, cgalsaRexsParam.Value);
+                }
             }
             foreach (RowItemParam oneTouchCallRow in oneTouchCallRows)
             {
                 var callListParam = oneTouchCallRow.GetParamByParamId(callListId);
                 var oneTouchCallTypeParam = oneTouchCallRow.GetParamByParamId(oneTouchCallTypeId);
-                // The displayed text is read before SetRange replaces the range. The check below
-                // compares it against contact aliases (the dictionary values), so a selection
-                // survives as long as some contact of this type still shows the same alias.
-                var value = callListParam.UiValue;
+                // The selected key is read before SetRange replaces the range. The check below
+                // compares it against contact call ids (the dictionary keys), so a selection
+                // survives as long as some contact of this type still has the same call id.
+                var value = callListParam.Value;
 
                 callListParam.SetRange(dicCallList, true);
-                if (!dicCallList.ContainsValue(value))
+                if (!dicCallList.ContainsKey(value))
                 {
                     callListParam.Value = "0";
                     oneTouchCallTypeParam.SetRange(dicOneTouchCallType, true);
