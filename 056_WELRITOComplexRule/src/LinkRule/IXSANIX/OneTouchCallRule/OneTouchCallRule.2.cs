@@ -175,10 +175,12 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
                 {
                     var param = row.GetParamByParamId(callIdId);
                     var param1 = row.GetParamByParamId(cgalsaRexsId);
-                    // Each row's callIdId value becomes a key. Dictionary.Add throws if two
-                    // matching rows share a value or if a row uses "0", since "0" is already taken
-                    // by None.
-                    dicCallList.Add(param.Value, param1.Value);
+                    // Each row's callIdId value becomes a key. A value already present, including
+                    // "0" taken by None, keeps its first entry.
+                    if (!dicCallList.ContainsKey(param.Value))
+                    {
+                        dicCallList.Add(param.Value, param1.Value);
+                    }
                 }
             }
             callList.SetRange(dicCallList, true);
