@@ -70,6 +70,11 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 return null;
             }
 
+            if (String.IsNullOrEmpty(RadioAliasParamBase.Value))
+            {
+                return null;
+            }
+
             // The alias is judged by its largest character code. For example, "Ab" gives 98 and
             // "Aé" gives 233.
             Char systemResult = RadioAliasParamBase.Value.ToArray<Char>().Max();
