@@ -73,7 +73,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             // missing or the text does not parse, so this treats "unset" and "unparsable" alike.
             DateTime defaultTime = new DateTime();
             DateTime info = PraseTime(YearPb, MonthPb, DayPb, HourPb, MinutePb, SecondPb);
-            if (defaultTime.Equals(info))
+            if (defaultTime.Equals(info) && YearPb != null && MonthPb != null && DayPb != null
+                && HourPb != null && MinutePb != null && SecondPb != null)
             {
                 // An unset start becomes 2000-01-01 00:00:00 and an unset stop becomes 2037-12-31
                 // 23:59:59, which covers the widest range these fields are given here.
@@ -199,7 +200,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     args.CurrentParamBase.UiValue = args.ChangedValue;
                   
                 }
-                else
+                else if (usedTimeSpan >= TimeSpan.Zero)
                 {
                     // When the start or stop time was the edited value, the interval is cut to the
                     // whole window. For example, a window of 2 days 3 hours with an interval of 5
@@ -332,7 +333,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 
             // Only the rule instance whose start-year parameter has Id 3225 adjusts the report
             // interval; for any other instance the interval parameters are left alone.
-            if (beginDateYearPb.Id==3225)
+            if (beginDateYearPb != null && beginDateYearPb.Id==3225)
             {
                 SetReportIntervalTime(startTime11, stopTime11, valueArgs, dataGatherTimeDayPb, dataGatherTimeHourPb, dataGatherTimeMinutePb, dataGatherTimeSecondPb, initiativeParamBases, relation);
             }
