@@ -100,7 +100,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             DateTime refrehStopTime = PraseTime(EndYearPb, EndMonthPb, EndDayPb, EndHourPb, EndMinutePb, EndSecondPb);
             // The report interval is limited only when the start-year parameter has Id 3225; for
             // any other start-year parameter the interval parameters are left alone.
-            if (YearPb.Id == 3225)
+            if (YearPb != null && YearPb.Id == 3225)
             {
                 //修改上报频度
                 SetReportIntervalTime(refrehStartTime, refrehStopTime, currentArgs,
@@ -121,7 +121,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             // empty here.
             DateTime initDateTime = new DateTime();
             DateTime currentDateTime = PraseTime(YearPb, MonthPb, DayPb, HourPb, MinutePb, SecondPb);
-            if (initDateTime.Equals(currentDateTime))
+            if (initDateTime.Equals(currentDateTime) && YearPb != null && MonthPb != null && DayPb != null
+                && HourPb != null && MinutePb != null && SecondPb != null)
             {
                 if (isStartTime)
                 {
@@ -261,7 +262,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     //修改值不合法的话还显示在界面上
                     args.CurrentParamBase.UiValue = args.ChangedValue;
                 }
-                else
+                else if (timeRange >= TimeSpan.Zero)
                 {
                     // When a time was edited, the interval UI is set to the whole range split into
                     // units. For example, start 2000-01-01 00:00:00 and end 2000-01-02 03:04:05
