@@ -460,11 +460,14 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 // duplicate channel names only the first matching key is removed.
                 var dic = PriorityChannel1dic.Where(q => q.Value.Equals(uiValue2)).Select(x => x.Key).ToList().First();
                 PriorityChannel1dic.Remove(dic);
+                // The stored key follows the shown channel to its new position.
+                param2Pb.Value = dic;
             }
             if (param1Pb.Value != "0")
             {
                 var dic = PriorityChannel2dic.Where(q => q.Value.Equals(uiValue)).Select(x => x.Key).ToList().First();
                 PriorityChannel2dic.Remove(dic);
+                param1Pb.Value = dic;
             }
 
             param1Pb.SetRange(PriorityChannel1dic, true);
