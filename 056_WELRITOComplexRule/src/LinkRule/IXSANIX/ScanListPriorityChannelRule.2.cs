@@ -119,13 +119,13 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                         if (!PriorityChannel2dic.ContainsValue(Pri1Ui) && isInitializationVirtualPara != false)
                         {
                             // When the text is not found, FirstOrDefault gives a null key, so
-                            // priority 2's value may become null here.
+                            // priority 2's value falls back to None here.
                             Pri1Param.Value = "0";
 
                             var PreChannel1KeyValue = PriorityChannel2dic.FirstOrDefault(x => x.Value.Equals(Pri2Ui));
                             //原始值键值
                             string Pri2Key = PreChannel1KeyValue.Key;
-                            Pri2Param.Value = Pri2Key;
+                            Pri2Param.Value = Pri2Key ?? "0";
                         }
                         //扫描波道优先级1的值在扫描波道优先级2的选择范围中
                         else if (PriorityChannel2dic.ContainsValue(Pri1Ui) && isInitializationVirtualPara != false)
@@ -166,7 +166,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                             var PreChannel2KeyValue = PriorityChannel1dic.FirstOrDefault(x => x.Value.Equals(Pri1Ui));
                             //原始值键值
                             string Pri1Key = PreChannel2KeyValue.Key;
-                            Pri1Param.Value = Pri1Key;
+                            Pri1Param.Value = Pri1Key ?? "0";
                         }
                         else if (PriorityChannel1dic.ContainsValue(Pri2Ui) && isInitializationVirtualPara != false)
                         {
