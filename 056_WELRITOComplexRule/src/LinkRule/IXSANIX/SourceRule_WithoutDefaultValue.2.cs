@@ -101,7 +101,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     {
                         UpdateVoiceListParam(initiativeParamBases, relation, template);
                     }
-                    if (args.GetBlockId() == VoiceListBlockId || args.GetBlockId() == HomeChannelBlockId)
+                    if (args.GetBlockId() == VoiceListBlockId || args.GetBlockId() == HomeChannelBlockId || args.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 2).BlockId)
                     {
                         UpdateHomeChannelParam(initiativeParamBases, relation, template);
                     }
@@ -117,7 +117,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 else if (args.Source == UpdateSource.AddRow || args.Source == UpdateSource.InsertRow)
                 {//adding or inserting new row
                     // Adding a row to any block other than the row block goes through the refresh
-                    // that has no upper bound check on the voice-list index.
+                    // that keeps each home channel on the channel it showed.
                     if (args.GetBlockId() != VoiceListBlockId)
                     {//以主动块的主键为主，主动块元素的变化，才会引起被动块值变化
                         Delete_UpdateHomeChannelParam(initiativeParamBases, relation, template);
@@ -213,7 +213,9 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 
                         if (args.Source == UpdateSource.DeleteRow)
                         {
-                            VoiceListpb.SetRamValue(count.ToString());
+                            // As for a batch delete, the old position is kept, now naming the list
+                            // that took the deleted one's place, unless no named list is left there.
+                            VoiceListpb.SetRamValue(dicVoice.ContainsKey(count.ToString()) ? count.ToString() : defaultValue.ToString());
                         }
                         else if (args.Source == UpdateSource.DeleteRows)
                         {
@@ -239,8 +241,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             }
         }
         /// <summary>
-        /// Same as UpdateHomeChannelParam, but without the upper bound check on the voice-list
-        /// index.
+        /// Like UpdateHomeChannelParam, but the home channel keeps the channel it showed where it
+        /// can.
         /// </summary>
         private void Delete_UpdateHomeChannelParam(ICollection<ParamBase> initiativeParamBases, ComplexLink relation, TemplateBase template)
         {
@@ -268,9 +270,9 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 
                 ParamBase VoiceListIndexParam = rowMan.GetParamByParamId(VoiceListIndexParamId);
                 int index = 0;
-                if (VoiceListIndexParam != null && int.TryParse(VoiceListIndexParam.Value, out index))
+                if (VoiceListIndexParam != null && int.TryParse(VoiceListIndexParam.Value, out index) && index >= 1 && index <= voiceTable.TableParams.Count)
                 {
-                    // The index is 1-based. A value of 0 or one above the list count throws here.
+                    // The index is 1-based. Values outside the list count are skipped above.
                     TableParam InitiativeBlockTmp = voiceTable.TableParams[index - 1];
 
                     if (InitiativeBlockTmp != null)
@@ -400,9 +402,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 
                 ParamBase VoiceListIndexPb = rowMan.GetParamByParamId(VoiceListIndexParamId);
                 int index = 0;
-                // Indexes above the list count are skipped. An index of 0 or below still passes
-                // this check and fails on index - 1.
-                if (VoiceListIndexPb != null && int.TryParse(VoiceListIndexPb.Value, out index) && index <= voiceTable.TableParams.Count)
+                // Indexes below 1 or above the list count are skipped.
+                if (VoiceListIndexPb != null && int.TryParse(VoiceListIndexPb.Value, out index) && index >= 1 && index <= voiceTable.TableParams.Count)
                 {
                     TableParam voiceRow = voiceTable.TableParams[index - 1];
 
