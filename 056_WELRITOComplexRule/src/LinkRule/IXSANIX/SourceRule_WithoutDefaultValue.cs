@@ -93,6 +93,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 // Table2D edits can rename, add or drop area tables, so the module list is
                 // rebuilt.
                 UpdateVoiceListParam(initiativeParamBases, relation, template);//更新区域更新 更新大区域路数                                    
+                UpdateHomeChannelParam(initiativeParamBases, relation, template);
             }
             else if (args.Source == UpdateSource.Undo ||
                 args.Source == UpdateSource.Redo)//Undo Redo
@@ -216,7 +217,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 
                         if (args.Source == UpdateSource.DeleteTableOrSubTables)
                         {
-                            VoiceListpb.SetRamValue(selectedIndex.ToString(), false);
+                            // The old position is kept unless no named area table is left there.
+                            VoiceListpb.SetRamValue(AreaDic.ContainsKey(selectedIndex.ToString()) ? selectedIndex.ToString() : defaultValue.ToString(), false);
                         }
                         else if (args.Source == UpdateSource.TableRowMove)
                         {
@@ -275,8 +277,9 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 ParamBase Homel_weithmModuleParam = row.GetParamByParamId(Home_paramId);
                 int Homel_width = 0;
                 // The module selection is 1-based: value 2 selects TableParams[1]. Rows whose
-                // selection does not parse keep their old range and value.
-                if (Homel_weithmModuleParam != null && int.TryParse(Homel_weithmModuleParam.Value, out Homel_width))
+                // selection does not parse or lies outside the tables keep their old range and value.
+                if (Homel_weithmModuleParam != null && int.TryParse(Homel_weithmModuleParam.Value, out Homel_width)
+                    && Homel_width >= 1 && Homel_width <= HomeChannel_BlockData.TableParams.Count)
                 {
                     TableParam param_restart = HomeChannel_BlockData.TableParams[Homel_width - 1];
                     if (param_restart != null)
@@ -407,10 +410,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 //通过接口类型参数查找接口大区域路数详细
                 ParamBase Homel_weithmModuleParam = row.GetParamByParamId(Home_paramId);
                 int Homel_width = 0;
-                // Selections above the table count are skipped, leaving that row's range and value
-                // as they were.
+                // Selections below 1 or above the table count are skipped, leaving that row's range
+                // and value as they were.
                 if (Homel_weithmModuleParam != null && int.TryParse(Homel_weithmModuleParam.Value, out Homel_width)
-                    && Homel_width <= HomeChannel_BlockData.TableParams.Count)
+                    && Homel_width >= 1 && Homel_width <= HomeChannel_BlockData.TableParams.Count)
                 {
                     TableParam param_restart = HomeChannel_BlockData.TableParams[Homel_width - 1];
                     if (param_restart != null)
