@@ -128,12 +128,12 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                             }
                             // Both rows are looked up before either is written. A lookup after the
                             // first write could match the row just changed.
-                            RowItemParam frontRow = item.RowParams.Where(x => x.GetParamByParamId(AimTableTypeId).Value == "0").FirstOrDefault(x => x.GetParamByParamId(AimTableIndexId).Value == currentRowIndex.ToString());
+                            RowItemParam frontRow = item.RowParams.Where(x => x.GetParamByParamId(AimTableTypeId).Value == "0").FirstOrDefault(x => x.GetParamByParamId(AimTableIndexId).Value == (currentRowIndex + minValue - 1).ToString());
 
                             // With Min 1 and currentRowIndex 3, references "4" and "3" swap.
                             if (currentRow != null)
                             {
-                                currentRow.GetParamByParamId(AimTableIndexId).Value = currentRowIndex.ToString();
+                                currentRow.GetParamByParamId(AimTableIndexId).Value = (currentRowIndex + minValue - 1).ToString();
                             }
                             if (frontRow != null)
                             {
