@@ -72,7 +72,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.XPTLinkRule
             {
                 var valueChangeArgs = args as ValueChangedArgs;
                 var paramId = valueChangeArgs.CurrentParamBase.Id;
-                var ltrid = int.Parse(initiativePb.Value);
+                int ltrid;
+                int.TryParse(initiativePb.Value, out ltrid);
                 // Reacts only when the changed param is the call ID itself. Other value changes
                 // leave the rows alone.
                 if (paramId == initiativePb.Id && ltrid > 65023)
