@@ -270,8 +270,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
         }
         /// <summary>
         /// Resets the selection to "-1" when its index is among the deleted rows. The value must
-        /// parse as an integer, otherwise FormatException is thrown. Remaining indexes are not
-        /// shifted down, and dic is not read.
+        /// parse as an integer, otherwise FormatException is thrown. Remaining indexes are
+        /// shifted down past the deleted rows, and dic is not read.
         /// </summary>
         private void BatchDeleteGatewayRow(ParamBase currentPXXX, Dictionary<string, string> dic, BatchDeleteRowArgs DeleteArgs)
         {
@@ -281,6 +281,14 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             {
                 currentPXXX.Value = "-1";
             }
+            else if (currentPXXX.Value != "127")
+            {
+                int shift = DeleteArgs.DeletedIndexs.Count(x => x < currentPXXXValue);
+                if (shift > 0)
+                {
+                    currentPXXX.Value = (currentPXXXValue - shift).ToString();
+                }
+            }
         }
         /// <summary>
         /// Single-row version: compares the stored text with the deleted index's string, so a value
@@ -288,10 +296,15 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
         /// </summary>
         private void DeleteGatewayRow(ParamBase currentPXXX, Dictionary<string, string> dic, DeleteRowArgs DeleteArgs)
         {
+            int currentPXXXValue;
             if (currentPXXX.Value.Equals(DeleteArgs.DeletedIndex.ToString()))
             {
                 currentPXXX.Value = "-1";
             } 
+            else if (currentPXXX.Value != "127" && int.TryParse(currentPXXX.Value, out currentPXXXValue) && currentPXXXValue > DeleteArgs.DeletedIndex)
+            {
+                currentPXXX.Value = (currentPXXXValue - 1).ToString();
+            }
         }
     }
 }
