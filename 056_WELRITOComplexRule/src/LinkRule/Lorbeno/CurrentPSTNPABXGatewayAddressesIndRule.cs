@@ -270,6 +270,15 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             {
                 currentPXXX.Value = "-1";
             }
+            else if (currentPXXXValue != 127)
+            {
+                // Rows removed before the selected row move it down by their count.
+                int shift = DeleteArgs.DeletedIndexs.Count(x => x < currentPXXXValue);
+                if (shift > 0)
+                {
+                    currentPXXX.Value = (currentPXXXValue - shift).ToString();
+                }
+            }
         }
         /// <summary>
         /// Compares the stored text with the deleted index as text. For example, a value of "2" is
@@ -280,6 +289,14 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             if (currentPXXX.Value.Equals(DeleteArgs.DeletedIndex.ToString()))
             {
                 currentPXXX.Value = "-1";
+            }
+            else
+            {
+                int currentPXXXValue;
+                if (int.TryParse(currentPXXX.Value, out currentPXXXValue) && currentPXXXValue != 127 && currentPXXXValue > DeleteArgs.DeletedIndex)
+                {
+                    currentPXXX.Value = (currentPXXXValue - 1).ToString();
+                }
             }
         }
     }
