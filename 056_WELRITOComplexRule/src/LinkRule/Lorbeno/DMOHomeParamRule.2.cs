@@ -331,26 +331,14 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                 return;
             }
 
-            var _args = args as Table2DMoveArgs;
-
-            // Position the moved table now holds; the folder selection follows the table it
-            // referred to before the move.
-            int curPos = _args.CurrentTable2dParam.TableParams.IndexOf(_args.CurrentTable);
-
-            int staticID = 0;
-            // A folder value that is not a number cannot be matched to a position, so it is reset
+            // Folder keys are static folder ids, which a move does not change, so the selection
+            // keeps its key whichever table moves. A folder value that is not a number is reset
             // to none rather than left pointing at an unknown table.
+            int staticID = 0;
             if (!int.TryParse(homeFloderParam.Value, out staticID))
             {
                 homeFloderParam.SetRamValue(this._noneValue.ToString(), false);
                 return;
-            }
-            // Only the selected table is tracked; for example, if folder 2 is selected and table 2
-            // moves to position 0, the selection becomes "0". Moves of other tables leave it as it
-            // is.
-            if (_args.PreviousPos == staticID)
-            {
-                homeFloderParam.SetRamValue(curPos.ToString(), false);
             }
         }
 
@@ -686,9 +674,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                         while (i < avaiablelist.Count)
                         {
                             var item = avaiablelist.ElementAt(i);
-                            // Every key here must parse as an integer, the none key "-1" included;
-                            // a key that does not parse throws.
-                            if (FavouriteFolderContains(relation, template, int.Parse(item.Key)))
+                            // The none key stays; every other key must parse as an integer, and a
+                            // key that does not parse throws.
+                            if (item.Key != this._noneValue.ToString() && FavouriteFolderContains(relation, template, int.Parse(item.Key)))
                             {
                                 avaiablelist.Remove(item.Key);
                             }
