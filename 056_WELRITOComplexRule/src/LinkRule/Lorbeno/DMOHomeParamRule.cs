@@ -222,10 +222,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
         }
 
         /// <summary>
-        /// When the folder table that the home folder value points at is moved, the value follows
-        /// it to its new position. For example, a value of 2 with PreviousPos 2 and the table now
-        /// at index 5 becomes 5. Any other value is left as is, and a value that is not a number is
-        /// reset to -1.
+        /// The home folder value is a static folder id, which a move does not change, so it is
+        /// left as is. A value that is not a number is reset to -1.
         /// </summary>
         private void MoveDRANONOHomeFloderTable(ParamBase homeFloderParam, ParamBase homeGroupParam, BaseSourceArgs args)
         {
@@ -233,17 +231,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             { return; }
             if (!(args is Table2DMoveArgs))
             { return; }
-            Table2DMoveArgs source = args as Table2DMoveArgs;
-            // Read after the move, so this is the table's new position.
-            int moveIndex = source.CurrentTable2dParam.TableParams.IndexOf(source.CurrentTable);
             int currentFloderIndex = 0;
             if (!int.TryParse(homeFloderParam.Value, out currentFloderIndex))
             {
                 homeFloderParam.SetRamValue(_noneValue.ToString(), false);
                 return;
             }
-            if (source.PreviousPos == currentFloderIndex)
-            { homeFloderParam.SetRamValue(moveIndex.ToString(), false); }
         }
         /// <summary>
         /// A folder table was deleted. If the home folder value equals the deleted position (or any
@@ -457,7 +450,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                         for (int i = 0; i < dict.Count;)
                         {
                             var c = dict.ElementAt(i);
-                            if (FavouriteFolderContains(relation, template, int.Parse(c.Key)))
+                            if ((c.Key != _noneValue.ToString()) && FavouriteFolderContains(relation, template, int.Parse(c.Key)))
                             { dict.Remove(c.Key); }
                             else { i++; }
                         }
