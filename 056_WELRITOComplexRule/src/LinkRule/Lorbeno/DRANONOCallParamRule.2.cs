@@ -285,11 +285,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                                     }
 
                                     var broadcastSsiNameParam = broadcastSSIRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 3 == x.Index).ParamId);
-                                    if (broadcastSsiNameParam != null && dranonoCallSSIParam.Value != null)
+                                    if (broadcastSsiNameParam != null && dranonoCallSSIParam.Value != null
+                                        && !mappingDic.ContainsKey(dranonoCallSSIParam.Value))
                                     {
                                         // Dictionary.Add throws ArgumentException on a repeated
-                                        // key. Two call rows pointing at the same SSI, or an SSI
-                                        // of "-1", would stop the rebuild.
+                                        // key, so two call rows pointing at the same SSI, or an
+                                        // SSI of "-1", keep only the first entry.
                                         mappingDic.Add(dranonoCallSSIParam.Value, broadcastSsiNameParam.UiValue);
                                     }
                                 }
