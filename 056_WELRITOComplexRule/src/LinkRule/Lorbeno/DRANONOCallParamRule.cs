@@ -216,9 +216,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                                     var paramByParamId5 = rowItemParam2.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 3 == x.Index).ParamId);
                                     if (paramByParamId5 != null && paramByParamId4.Value != null)
                                     {
-                                        // Dictionary.Add throws on a repeated key, so each address
-                                        // may come from one static row only.
-                                        okDicNameGroupAddress.Add(paramByParamId4.Value, paramByParamId5.UiValue);
+                                        // A repeated address keeps the name from the first static
+                                        // row that offered it.
+                                        if (!okDicNameGroupAddress.ContainsKey(paramByParamId4.Value))
+                                            okDicNameGroupAddress.Add(paramByParamId4.Value, paramByParamId5.UiValue);
                                     }
                                 }
                             }
