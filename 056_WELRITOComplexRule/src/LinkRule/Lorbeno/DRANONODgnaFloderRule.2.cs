@@ -86,6 +86,13 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             }
             else if (args is BatchDeleteRowArgs)
             {
+                var newParam1 = this.HandleDefaultGroupParamLink(args, template);
+
+                if (newParam1 != null)
+                {
+                    allNeedLinkIndexParams.Add(newParam1);
+                }
+
                 var newParam2 = this.HandlePreDefaultGroupParamLink(args, template);
 
                 if (newParam2 != null)
@@ -95,6 +102,13 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             }
             else if (args is DeleteRowArgs)
             {
+                var newParam1 = this.HandleDefaultGroupParamLink(args, template);
+
+                if (newParam1 != null)
+                {
+                    allNeedLinkIndexParams.Add(newParam1);
+                }
+
                 var newParam2 = this.HandlePreDefaultGroupParamLink(args, template);
 
                 if (newParam2 != null)
