@@ -102,6 +102,11 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                 {
                     results.Add(resultParam);
                 }
+                ParamBase defaultGroupResult = HandleDefaultGroupParamLink(args, template);
+                if (defaultGroupResult != null)
+                {
+                    results.Add(defaultGroupResult);
+                }
             }
             else if (args is DeleteRowArgs)
             {
@@ -109,6 +114,11 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                 if (resultParam != null)
                 {
                     results.Add(resultParam);
+                }
+                ParamBase defaultGroupResult = HandleDefaultGroupParamLink(args, template);
+                if (defaultGroupResult != null)
+                {
+                    results.Add(defaultGroupResult);
                 }
             }
 
