@@ -143,7 +143,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     // This runs before the rebuild, so it works with the APPOCContactDic left by
                     // the previous rebuild.
-                    ChangeSelectedFolderIndexDefaultGroupIndex(initiativeParamBases, passivityParamBases, relation, val.CurrentParamBase);
+                    ChangeSelectedFolderIndexDefaultGroupIndex(initiativeParamBases, passivityParamBases, relation, PTT_ContactParam);
                 }
 
                 //清0操作
@@ -346,10 +346,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             {
                 return;
             }
-            Table2DMoveArgs deleteArgs = args as Table2DMoveArgs;
-            // This is the table's position after the move. If the current folder sat at
-            // PreviousPos 2 and was moved to 5, the value becomes "5".
-            int curPos = deleteArgs.CurrentTable2dParam.TableParams.IndexOf(deleteArgs.CurrentTable);
+            // The folder value is a static folder id, which a move does not change, so the value
+            // is kept as it is.
             int folderindex = 0;
             // A non-numeric folder value is treated as no selection.
             if (!int.TryParse(CurrentFolderParam.Value,out folderindex))
@@ -357,10 +355,6 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 CurrentFolderParam.SetRamValue(_noneValue.ToString());
                 return ;
             }
-           else if (deleteArgs.PreviousPos == folderindex)                
-            {
-                CurrentFolderParam.SetRamValue(curPos.ToString());
-            }            
         }  
        
         /// <param name="CurrentFolderParam">DMO当前目录【DRANONO Home Folders.mo6_index】</param>
@@ -865,9 +859,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     if (sortswitch.Value == "1")
                     {                        
                         List<KeyValuePair<int, string>> resultlist = GetFavouriteAPList(relation, template, current_dmo_param.UiValue).ToList();
-                        // Add throws if a favourites group id equals -1, because "None" already
-                        // holds that key.
-                        resultlist.ForEach(pair => contactValue.Add(pair.Key.ToString(),pair.Value));
+                        // A favourites group id of -1 is left out, because "None" already holds
+                        // that key.
+                        resultlist.ForEach(pair => { if (!contactValue.ContainsKey(pair.Key.ToString())) contactValue.Add(pair.Key.ToString(),pair.Value); });
                     }
                 }
                 else/* 文件夹不为空时 存储的收藏联系人需要分组 */
