@@ -154,12 +154,11 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     needCalculatedParse = true;
                 }
-                // This runs before the rebuild at the end. It receives the changed parameter
-                // itself rather than the contact, so it works on the lists as they stood before
-                // this change.
+                // This runs before the rebuild at the end. It receives the contact, so it works
+                // on the lists as they stood before this change.
                 if (valueChangedArgs.CurrentParamBase.Id.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 122 == x.Index).ParamId))
                 {
-                    ChangeSelectedFolderIndexDefaultGroupIndex(initiativeParamBases, passivityParamBases, relation, valueChangedArgs.CurrentParamBase);
+                    ChangeSelectedFolderIndexDefaultGroupIndex(initiativeParamBases, passivityParamBases, relation, PTTContactParam);
                 }
                 // Both selections are cleared before the rebuild. The rebuild keeps any value that
                 // is still in range, so after a switch change it starts from None instead of a
@@ -347,8 +346,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             return null;
         }
         /// <summary>
-        /// Keeps the folder selection on the moved table when the folder value equals the table's
-        /// previous position. Values of other tables that the move shifted are left as they are.
+        /// The folder value is a static folder id, which a move does not change, so it is left as
+        /// it is.
         /// </summary>
         private void MoveDRANONOHomeFloderTable(ParamBase CurrentFolderParam, ParamBase PTTContactParam, BaseSourceArgs args)
         {
@@ -360,20 +359,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             {
                 return;
             }
-            Table2DMoveArgs table2dMoveArgs = args as Table2DMoveArgs;
-            // Position of the moved table after the move. IndexOf gives -1 if the table is not in
-            // the collection.
-            int currentpostion = table2dMoveArgs.CurrentTable2dParam.TableParams.IndexOf(table2dMoveArgs.CurrentTable);
             int CurrentFolderIndex = 0;//分组选中值
             // A non-numeric folder value is cleared to None.
             if (!int.TryParse(CurrentFolderParam.Value, out CurrentFolderIndex))
             {
                 CurrentFolderParam.SetRamValue(_noneValue.ToString(), false);
                 return;
-            }
-            if (table2dMoveArgs.PreviousPos == CurrentFolderIndex)
-            {
-                CurrentFolderParam.SetRamValue(currentpostion.ToString(), false);
             }
         }
         /// <summary>
@@ -922,7 +913,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     {
                         GetFavouriteAPList(relation, template, CurrentFavouriteParam.UiValue).ToList().ForEach(pair =>
                         {
-                            values.Add(pair.Key.ToString(), pair.Value);
+                            if (!values.ContainsKey(pair.Key.ToString()))
+                            {
+                                values.Add(pair.Key.ToString(), pair.Value);
+                            }
                         });
                     }
                 }
