@@ -203,11 +203,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 //需要将数值变更和选中项变更分开，当变更选中项的之后需要调整文件夹和小组选中项
                 if (valueChanged.CurrentParamBase.Id.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 122 == x.Index).ParamId))
                 {
-                    // Here the changed initiative param itself is passed as the contact argument.
-                    // Its value is what gets parsed and, on the locked path, what is copied into
-                    // field 124.
+                    // The current contact param is passed as the contact argument. Its value is
+                    // what gets parsed and, on the locked path, what is copied into field 124.
                     ChangeSelectedFolderIndexDefaultGroupIndex(
-                        initiativeParamBases, passivityParamBases, relation, valueChanged.CurrentParamBase);
+                        initiativeParamBases, passivityParamBases, relation, PTTContactParam);
                 }
                 // Clearing the contact before the rebuild means the rebuild keeps None instead of
                 // re-selecting the old key from the new list.
@@ -1164,7 +1163,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         // text, so renaming a folder changes which table is found.
                         GetFavouriteAPList(relation, template, CurrentFolderParam.UiValue).ToList().ForEach(pair =>
                         {
-                            values.Add(pair.Key.ToString(), pair.Value);
+                            if (!values.ContainsKey(pair.Key.ToString()))
+                            {
+                                values.Add(pair.Key.ToString(), pair.Value);
+                            }
                         });
                     }
                     var dgnaGroupTable = TemplateHelper.Instance.GetTable(template, DgnaFloderHelper.DgnaGroupBlockId);
