@@ -153,6 +153,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational {
                 if (changedArgs.ParamId == relation.InitiativeParamCollection.FirstOrDefault(x => 6 == x.Index).ParamId) {
                     SetGPSAction(initiativeParamBases, passivityParamBases, relation, changedArgs.CurrentRow, template);
                 }
+            } else if (args is AddRowArgs) {
+                // A single added row is its own copy source.
+                SetGPSAction(initiativeParamBases, passivityParamBases, relation, (args as AddRowArgs).CurrentRow, template);
             } else if (args is BatchAddRowArgs || args is AddRowArgs) {
                 var tableParam = (args as BatchAddRowArgs).CurrentTable;
                 var count = (args as BatchAddRowArgs).AddCount;
