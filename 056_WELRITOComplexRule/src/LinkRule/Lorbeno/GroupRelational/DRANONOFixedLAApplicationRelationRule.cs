@@ -240,12 +240,20 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             else if (args is CommonBase.BaseDefine.BatchAddRowArgs || args is AddRowArgs)
             {
                 //表添加行事件
-                TableParam table = (args as BatchAddRowArgs).CurrentTable;
-                int count = (args as BatchAddRowArgs).AddCount;
-                int rows = table.RowParams.Count;
-                // Rows are appended, so rows - count is the first new row. For example, with 10
-                // rows after adding 3, it is index 7. Only that row acts as the copy source.
-                SetGPSAction(initiativeParamBases, passivityParamBases, relation, table.RowParams[rows - count], template);
+                if (args is BatchAddRowArgs)
+                {
+                    TableParam table = (args as BatchAddRowArgs).CurrentTable;
+                    int count = (args as BatchAddRowArgs).AddCount;
+                    int rows = table.RowParams.Count;
+                    // Rows are appended, so rows - count is the first new row. For example, with 10
+                    // rows after adding 3, it is index 7. Only that row acts as the copy source.
+                    SetGPSAction(initiativeParamBases, passivityParamBases, relation, table.RowParams[rows - count], template);
+                }
+                else
+                {
+                    // A single added row is its own copy source.
+                    SetGPSAction(initiativeParamBases, passivityParamBases, relation, (args as AddRowArgs).CurrentRow, template);
+                }
             }
 
             // This is a separate if rather than an else, so table add and delete are checked
