@@ -141,7 +141,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         {
                             isCanEdit = false;
                         }
-                        var passivityBlockData = BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(e => 0 == e.Index).BlockId, template, false);
+                        var passivityBlockData = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection.FirstOrDefault(e => 0 == e.Index).BlockId, template, false);
                         var tablePara = passivityBlockData.Table;
                         tablePara.IsAllowEdit = isCanEdit;
                         tablePara.CanUpdateRow = isCanEdit;
