@@ -43,8 +43,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 var intid = 0;
                 if (sourceid != null && int.TryParse(sourceid.Value, out intid) && !deletedListBlock.Table.RowParams.Any(r => r.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 11).ParamId).Value.Equals(sourceid.Value)))
                 {
-                    // Dictionary.Add throws on a duplicate key, so one id appearing twice, or once
-                    // in each block, raises an exception here.
+                    // Dictionary.Add throws on a duplicate key, so one id appearing twice in this
+                    // block raises an exception here.
                     contactRange.Add(intid.ToString(), deleteName.Value);
                 }
 		    }
@@ -61,9 +61,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     var intid = 0;
                     if (sourceid != null && int.TryParse(sourceid.Value, out intid))
                     {
-                        // This adds to the same dictionary as the first loop, so an id found in
-                        // both blocks throws here.
-                        contactRange.Add(intid.ToString(), deleteName.Value);
+                        // This writes to the same dictionary as the first loop, so an id found in
+                        // both blocks keeps the name from this list.
+                        contactRange[intid.ToString()] = deleteName.Value;
                     }
                 }
             }
@@ -293,14 +293,17 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 					sourcenamepb.Visiable = false;
 					ParamBase sourceidpb = row.GetParamByParamId(sourceid.Id);
 					ParamBase numberid = row.GetParamByParamId(numbertype.Id);
-				    // The indexer throws KeyNotFoundException if a row's number type is missing
-				    // from the rebuilt range.
-				    var sourceCurRangeMapping = curRangeMapping[numberid.Value];
-
+				    // Rows whose number type is missing from the rebuilt range, or whose id is no
+				    // longer among that type's contacts, are left as they are.
+				    Dictionary<string, string> sourceCurRangeMapping;
 					string sourceidValue = sourceidpb.Value;
+				    if (!curRangeMapping.TryGetValue(numberid.Value, out sourceCurRangeMapping) || !sourceCurRangeMapping.ContainsKey(sourceidValue))
+				    {
+				        continue;
+				    }
+
 					// Narrowing the range to the single current value keeps the id visible while
-					// only allowing that contact. The indexer throws if the id is no longer among
-					// the contacts.
+					// only allowing that contact.
 					sourceidpb.SetRange(new Dictionary<string, string>() { { sourceidValue, sourceCurRangeMapping[sourceidValue] } }, true);
 					sourceidpb.SetRamValue(sourceidpb.Value, false);
 				}
