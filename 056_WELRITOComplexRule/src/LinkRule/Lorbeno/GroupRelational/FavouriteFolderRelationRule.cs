@@ -350,12 +350,16 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 
                         ParamBase channeltypepb = rowitem.GetParamByParamId(numbertype.ParamId);
 
-                        // Precondition: every row's type must be among the offered types, and its
-                        // contact must still be in that type's list. Otherwise either indexer
-                        // throws KeyNotFoundException.
-                        Dictionary<string, string> avalibleDic = curNumberTypeValueChooseRangeDic[channeltypepb.Value];
+                        // A row whose type is not among the offered types, or whose contact is no
+                        // longer in that type's list, keeps its current range.
+                        Dictionary<string, string> avalibleDic;
 
                         string contactValue = contactpb.Value;
+                        if (!curNumberTypeValueChooseRangeDic.TryGetValue(channeltypepb.Value, out avalibleDic)
+                            || !avalibleDic.ContainsKey(contactValue))
+                        {
+                            continue;
+                        }
 
                         // Narrowing the range to the row's own contact stops the contact cell from
                         // being switched to another entry. The type column keeps the wider range.
