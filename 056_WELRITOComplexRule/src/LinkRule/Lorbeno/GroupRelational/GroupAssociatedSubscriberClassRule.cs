@@ -23,8 +23,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
         List<ParamBase> affectedParamBases = new List<ParamBase>();
 
         /// <summary>
-        /// Maps each row's start value to its end value; keys must be unique, so two rows with the
-        /// same start value make Add throw.
+        /// Maps each row's start value to its end value; rows sharing a start value keep the
+        /// larger end value.
         /// </summary>
         Dictionary<int, int> groupGSSI = new Dictionary<int, int>();
         #endregion
@@ -213,12 +213,21 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             for (int i = 0; i < groupAssociatedSubscriberClass.Table.RowParams.Count; i++)
             {
                 var rowitem = groupAssociatedSubscriberClass.Table.RowParams[i];
+                if (ReferenceEquals(rowitem, currentRow))
+                {
+                    continue;
+                }
 
                 var groupssi = rowitem.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 3 == x.Index).ParamId);
                 var groupssimask = rowitem.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 4 == x.Index).ParamId);
-                // All rows are read, including the current row itself, so its own entry is in the
-                // dictionary when the comparison runs.
-                groupGSSI.Add(int.Parse(groupssi.Value), int.Parse(groupssimask.Value));
+                // All rows except the current row are read, so it is compared only with the others.
+                int startKey = int.Parse(groupssi.Value);
+                int endValue = int.Parse(groupssimask.Value);
+                int storedEnd;
+                if (!groupGSSI.TryGetValue(startKey, out storedEnd) || storedEnd < endValue)
+                {
+                    groupGSSI[startKey] = endValue;
+                }
             }
 
             foreach (var item in groupGSSI)
