@@ -236,7 +236,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 string dicKey = dic.FirstOrDefault(q => q.Value.Equals(NetWorkUI)).Key;
 
                 //以下条件表示：目的值原先是0，直接把源信息复制过去，就会出现非法值，此时就取最小值
-                if (dicKey == "0" && !NetWorkUI.Equals(LanguagePackage.FindKey("DefaultOption")))
+                if (dicKey == null)
                 {
                     if ( Convert.ToInt32(item.GetParamByParamId(pBlock.ParamId).Min)==1)
                     {
