@@ -193,7 +193,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 string tem = x.Key;
                 // A cell showing the default text matches the default entry, so it keeps its
                 // default key.
-                if ((tem == null || tem == "0") && !NetWorkUI.Equals(LanguagePackage.FindKey("DefaultOption")))
+                if (tem == null && !NetWorkUI.Equals(LanguagePackage.FindKey("DefaultOption")))
                 {
                     if (Convert.ToInt32(a.GetParamByParamId(relitionCellConfig.ParamId).Min) == 1)
                     {
