@@ -57,11 +57,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         BlockData folder = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection.FirstOrDefault(e => 1 == e.Index).BlockId, template);
                         BlockData dynfolder = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == 110).BlockId, template);
                         ParamBase foldername = passivityParamBases.FirstOrDefault(u => u.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);
-                        // With nothing chosen (-1) there is no folder to validate, so no rebuild
-                        // happens either.
+                        // With nothing chosen (-1) there is no folder to validate, so the list is
+                        // rebuilt at once.
                         if (foldername.Value == _noneValue.ToString())
                         {
-                            return null;
+                            InitAndUpdateTMODGNASpecifiedFloderParam(initiativeParamBases, passivityParamBases, relation, template);
+                            return passivityParamBases;
                         }
                         curTable = GetCurTable(folder, foldername.UiValue);
                         if (null != curTable)
@@ -86,12 +87,11 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         {
 
                             // Reached when no static folder row matches the chosen name, so the
-                            // name is looked up among the dynamic folders of block 110. curTable
-                            // is not null-checked here, so the name must exist in one of the two
-                            // blocks.
+                            // name is looked up among the dynamic folders of block 110. A name
+                            // found in neither block has nothing to validate.
                             curTable = GetCurTable(dynfolder, foldername.UiValue);
-                            ParamBase dynvisibility = curTable.AttachedData.FirstOrDefault(x => x.Id == relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 110).ParamId);
-                            if (dynvisibility.Value == "0")
+                            ParamBase dynvisibility = null == curTable ? null : curTable.AttachedData.FirstOrDefault(x => x.Id == relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 110).ParamId);
+                            if (null != dynvisibility && dynvisibility.Value == "0")
                             {
                                 string msgInfor = string.Format(LanguagePackage.FindKey("IsDynamicFolder"));
                                 OnMessageHandler(new MessageEventArgs(msgInfor, MessageTypeEnum.ErrorMessage));
@@ -215,7 +215,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 // Rows whose index-2 flag is "0" are dropped, as are rows with any hidden
                 // ancestor. The list key is the row's index-3 id, or -1 when that field is absent,
                 // and the first row wins when keys repeat.
-                if (!istempType.Value.Equals("0") && CheckParentVisibility(relation, folderBlock, istempparentid))
+                if (!istempType.Value.Equals("0") && (null == istempparentid || CheckParentVisibility(relation, folderBlock, istempparentid)))
                 {
                     List<ParamBase> istemp = geo2dParam.TableParams[i].AttachedData;
                     ParamBase tempType = istemp.FirstOrDefault(x => x.Id == _StaticFolderID);
