@@ -92,7 +92,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         else
                         {
                             cur = GetCurTable(cpsfolder, staticFolder.UiValue);
-                            if (cur.AttachedData.FirstOrDefault(x => x.Id == relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 110).ParamId).Value == "0")
+                            if (cur != null && cur.AttachedData.FirstOrDefault(x => x.Id == relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 110).ParamId).Value == "0")
                             {
                                 string message = string.Format(LanguagePackage.FindKey("IsDynamicFolder"));
                                 OnMessageHandler(new MessageEventArgs(message, MessageTypeEnum.INFORMATION));
@@ -187,7 +187,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 if (!dranonoFolderBlockTable.TableParams[index].AttachedData.FirstOrDefault(x => x.Id == relation.InitiativeParamCollection.FirstOrDefault(e => 2 == e.Index).ParamId).Value.Equals("0"))
                 {
                     ParamBase FatherID = (dranonoFolderBlock.Table2D.TableParams[index].AttachedData.Find(x => x.Id == relation.InitiativeParamCollection.FirstOrDefault(u => u.Index == 151).ParamId));
-                    if (!CheckParentVisibility(relation, dranonoFolderBlock, FatherID)) continue;
+                    if (FatherID != null && !CheckParentVisibility(relation, dranonoFolderBlock, FatherID)) continue;
                     ParamBase st = dranonoFolderBlockTable.TableParams[index].AttachedData.FirstOrDefault(x => x.Id == _StaticFolderID);
                     // A row without a static folder id is keyed "-1", the same key as None. For
                     // duplicate keys the first row's name is kept.
