@@ -122,10 +122,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         // RowParams.Clear(), delete 无关参数的isDelete已经进行串口提示确认
                         List<ParamBase> a = t.AttachedData;
                         ParamBase paramBase = a.FirstOrDefault(p => p.Id.Equals(ntgListPbID));
-                        // Only the first table whose list-type value equals the old value is
-                        // handled. The break stops any further matching tables from being cleared
-                        // or relocked.
-                        if (paramBase.Value == oldValue)
+                        // Only the table holding the changed list-type parameter is handled. The
+                        // break stops the search once it has been found.
+                        if (paramBase == valueChangeArgs.CurrentParamBase)
                         {
                             if (isDelete)
                             {
