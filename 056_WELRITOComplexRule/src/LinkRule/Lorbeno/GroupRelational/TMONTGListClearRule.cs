@@ -107,10 +107,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     foreach (TableParam torurus in torurusTable) //循环扭面组列表
                     {
                         ParamBase ntgListPb = torurus.AttachedData.FirstOrDefault(p => p.Id.Equals(ntgListPbID));
-                        // Only the first group whose selector equals the new value is handled, and
+                        // Only the group whose selector is the changed parameter is handled, and
                         // the loop stops there. Other groups with the same value keep their rows
                         // and flags.
-                        if (ntgListPb.Value == newValue)
+                        if (ReferenceEquals(ntgListPb, pb))
                         {
                             if (isClearNTGList)
                             {
