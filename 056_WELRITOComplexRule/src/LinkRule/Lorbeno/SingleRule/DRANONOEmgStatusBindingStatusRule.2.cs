@@ -39,7 +39,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                 var initiativeBD = BlockDataFactory.Instance.FindBlockData(initiativeParam.BlockId, template, false);
                 var initiativeRowitems = initiativeBD.Table.RowParams.ToList();
                 // "0" is always allowed, and rows with status "0" are skipped, so it is never
-                // added twice. Two rows with the same nonzero status make Dictionary.Add throw.
+                // added twice. Two rows with the same nonzero status give a single entry.
                 var rangedic = new Dictionary<string, string>();
                 rangedic.Add("0", 0.ToString());
                 if (initiativeRowitems != null && initiativeRowitems.Count() != 0)
@@ -49,7 +49,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                         var rangepb = initiativeRowitems[i].GetParamByParamId(statusparam.Id);
                         if (rangepb.Value != "0")
                         {
-                            rangedic.Add(rangepb.Value, rangepb.Value);
+                            rangedic[rangepb.Value] = rangepb.Value;
                         }
                     }
                 }
