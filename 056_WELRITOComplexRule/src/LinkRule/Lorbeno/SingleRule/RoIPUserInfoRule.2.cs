@@ -84,6 +84,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
              string radioIdName = LanguagePackage.CurrentLanguageType == "zh-CN" ? radioid.AliasCn : radioid.AliasEn;
 
 			ValueChangedArgs v = args as ValueChangedArgs;
+			if (v == null)
+			{
+				return null;
+			}
 
             // An empty value comes from importing an incomplete file. In that case no length or
             // range check runs, so blank fields are accepted.
