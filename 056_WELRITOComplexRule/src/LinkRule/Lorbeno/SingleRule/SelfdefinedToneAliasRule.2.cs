@@ -130,12 +130,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                         d = dic_all;
                     }
 
-					// This bound compares the value with Count and not with the key set. When
-					// dicBlock1 has gaps, a stored key that is still valid can be reset. For
-					// example, with keys {0,1,2,5}, Count is 4 and a value of 5 resets to "1".
-					if (Int32.Parse(item.Value) >= d.Count)
+					// The value is checked against the key set, so gaps in dicBlock1 keep
+					// still-valid keys. For example, with keys {0,1,2,5}, a value of 5 is kept
+					// and a value of 3 resets to "1".
+					if (d.ContainsKey(Int32.Parse(item.Value).ToString()) == false)
 					{
-						// A value past the list end falls back to "1" (Default). Otherwise the
+						// A value that is not a key falls back to "1" (Default). Otherwise the
 						// current value is saved before SetRange and reapplied after it.
 						item.SetRange(d,true);
 						item.SetRamValue("1", false);
