@@ -94,10 +94,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                     {
                         list = dic_all;
                     }
-                    // Value must be integer text or int.Parse throws. A value below the list count
-                    // is kept, any other is reset to "1" (Default). Example: three table rows give
-                    // five entries, so 0 to 4 are kept and 5 is reset.
-                    if (int.Parse(item.Value) < list.Count)
+                    // Value must be integer text or int.Parse throws. A value
+                    // that is a key in the list is kept, any other is reset to "1" (Default). Example:
+                    // three table rows give five entries, so 0 to 4 are kept and 5 is reset.
+                    if (list.ContainsKey(int.Parse(item.Value).ToString()))
                     {
                         string str = item.Value;
                         // The range is replaced first, then the saved value is set again against
