@@ -314,13 +314,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
 
             // The previously selected group returns to normal: its folder and scan rows follow,
             // coverage-high is editable again and background is disabled.
-            if (lastIndex >= 0 && lastIndex != _noneValue)
+            if (lastIndex >= 0 && lastIndex != _noneValue && ntgTable.RowParams.Any(x => x.GetParamByParamId(StaticGroupPbID).Value.Equals(lastIndex.ToString())))
             {
                 var groupStatusRow = ntgTable.RowParams.FirstOrDefault(x => x.GetParamByParamId(StaticGroupPbID).Value.Equals(lastIndex.ToString()));
                 if (groupStatusRow == null)
                 {
-                    // An early return here also skips promoting the new group below when the old
-                    // id is not in the list.
+                    // The outer check already requires the old id to be in the list.
                     return;
                 }
 
@@ -373,7 +372,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
 
         /// <summary>
         /// Sets the type cell of every row, in every folder or scan table, whose group column
-        /// equals the given group id. Only the first matching row per table is changed. Any id
+        /// equals the given group id. Any id
         /// other than the folder one selects the scan type column.
         /// </summary>
         private void UpdateGroupTypeParam(ObservableCollection<TableParam> folderListTable, int lastIndex, ComplexLink relation, int typeValue, int paramId)
@@ -395,8 +394,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
 
             foreach (var table in folderListTable)
             {
-                var row = table.RowParams.FirstOrDefault(x => x.GetParamByParamId(paramId).Value.Equals(lastIndex.ToString()));
-                if (row != null)
+                foreach (var row in table.RowParams.Where(x => x.GetParamByParamId(paramId).Value.Equals(lastIndex.ToString())))
                 {
                     var param = row.GetParamByParamId(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == typeParamIndex).ParamId);
                     param.SetRamValue(typeValue.ToString(), false);
@@ -639,6 +637,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             }
 
             var ntgTable = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == (int)EnumInitiativeIndex.NTGListBlockIndex).BlockId, template).Table;
+            var folderTable = BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == (int)EnumPassivityIndex.FolderListBlockIndex).BlockId, template).Table2D.TableParams;
+            var scanTable = BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == (int)EnumPassivityIndex.ScanListBlockIndex).BlockId, template).Table2D.TableParams;
             var deleteRowList = new List<RowItemParam>();
             if (args is DeleteRowArgs)
             {
@@ -653,8 +653,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
 
             foreach (var deleteRow in deleteRowList)
             {
-                // Removing a background row sets its group back to normal; folder and scan rows
-                // are not touched here and are reset later only if the type becomes non-zero.
+                // Removing a background row sets its group back to normal, and its folder and
+                // scan rows follow.
                 var param = deleteRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == (int)EnumInitiativeIndex.BGListGroupIndex).ParamId);
                 int index = _noneValue;
                 if (!int.TryParse(param.Value, out index) || index < 0)
@@ -671,6 +671,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                 var groupTypeParam = groupStatusRow.GetParamByParamId(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == (int)EnumPassivityIndex.NTGListGTBlockIndex).ParamId);
                 //组变为normal组
                 groupTypeParam.SetRamValue(_normalGroupTypeValue.ToString(), false);
+
+                UpdateGroupTypeParam(folderTable, index, relation, _normalGroupTypeValue, FolderGroupPbID);
+                UpdateGroupTypeParam(scanTable, index, relation, _normalGroupTypeValue, ScanGroupPbID);
             }
         }
 
