@@ -688,9 +688,11 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                     if (attachedDataRow != null)
                     {
                         var typeParam = attachedDataRow.GetParamByParamId(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 2).ParamId);//类型
-                        // Only the trigger table is reset here. The refresh pass does not copy
-                        // type 0, so the folder and scan tables are not touched by this path.
+                        // The trigger table is reset here, and the folder and scan tables with it,
+                        // because the refresh pass does not copy type 0.
                         typeParam.SetRamValue(_normalGroupTypeValue.ToString());
+                        UpdateGroupTypeParam(BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 3).BlockId, template).Table2D.TableParams, index, relation, _normalGroupTypeValue, FolderGroupPbID);
+                        UpdateGroupTypeParam(BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 4).BlockId, template).Table2D.TableParams, index, relation, _normalGroupTypeValue, ScanGroupPbID);
                     }
                 }
 
