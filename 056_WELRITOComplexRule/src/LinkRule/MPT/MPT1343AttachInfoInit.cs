@@ -274,7 +274,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
         private void SetIdAttachInformation(ParamBase Id, ParamBase FleetSizePb, ParamBase FleetNumPb)
         {
             MPT1343DialRuleAttachInfo item = new MPT1343DialRuleAttachInfo();
-            if (FleetSizePb == null || FleetNumPb == null)
+            if (Id == null || FleetSizePb == null || FleetNumPb == null)
                 return;
 
             item.FleetNumber = int.Parse(FleetNumPb.Value);
