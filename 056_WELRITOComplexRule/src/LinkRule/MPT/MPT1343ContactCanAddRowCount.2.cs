@@ -124,10 +124,10 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                         MPT1343SchemeIDBlock.Table.SetCanAddRowsCount(0);
 
                     }
-                    else if (count - MPT1343SchemeIDBlock.Table.RowParams.Count > MPT1343SchemeIDBlock.Table.MaxRow)
+                    else if (count - MPT1343SchemeIDBlock.Table.RowParams.Count > MPT1343SchemeIDBlock.Table.MaxRow - MPT1343SchemeIDBlock.Table.RowParams.Count)
                     {
-                        // This branch uses MaxRow minus the current rows, but its test compares
-                        // the remaining room with MaxRow itself. When current rows exceed MaxRow,
+                        // This branch uses MaxRow minus the current rows, and its test compares
+                        // the remaining room with that same value. When current rows exceed MaxRow,
                         // this value can be negative.
                         MPT1343SchemeIDBlock.Table.SetCanAddRowsCount(MPT1343SchemeIDBlock.Table.MaxRow - MPT1343SchemeIDBlock.Table.RowParams.Count);
                     }
@@ -161,7 +161,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                 {
                     MPT1343SchemeIDBlock.Table.SetCanAddRowsCount(0);
                 }
-                else if (blindCount - MPT1343SchemeIDBlock.Table.RowParams.Count > MPT1343SchemeIDBlock.Table.MaxRow)
+                else if (blindCount - MPT1343SchemeIDBlock.Table.RowParams.Count > MPT1343SchemeIDBlock.Table.MaxRow - MPT1343SchemeIDBlock.Table.RowParams.Count)
                 {
                     MPT1343SchemeIDBlock.Table.SetCanAddRowsCount(MPT1343SchemeIDBlock.Table.MaxRow - MPT1343SchemeIDBlock.Table.RowParams.Count);
                 }
