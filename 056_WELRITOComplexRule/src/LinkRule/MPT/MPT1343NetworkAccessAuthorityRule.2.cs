@@ -192,6 +192,14 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                             changeClassPB.Value = rowValueChangedArgs.ChangedValue;
                         }
                     }
+                    if (rowValueChangedArgs.ParamId == changeNetworkPB.Id || rowValueChangedArgs.ParamId == changeClassPB.Id)
+                    {
+                        if (changeIdentityPB != null && CorrespondingNetworkType != null && ClassPB != null && NetworkType != null)
+                        {
+                            EditNetSetIdentityRange(currNetWorkRows, CorrespondingNetworkType, ClassPB, currAccessRows,
+                                                    rowValueChangedArgs.CurrentRow, NetworkType, changeIdentityPB, relation);
+                        }
+                    }
                 }
                 
                 if (changeCorrespondingLA != null)
