@@ -148,8 +148,11 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                             passivityUpNetSetEndBase_row.Value = Province;
 
                             // The port range is recomputed from the first network row, not from
-                            // the deleted one. This needs at least one network row to remain.
-                            EditNetSetIdentityRange(passivityUpData_row, initiativeUpDatas[0], relation);
+                            // the deleted one. It is skipped when no network row remains.
+                            if (initiativeUpDatas.Count > 0)
+                            {
+                                EditNetSetIdentityRange(passivityUpData_row, initiativeUpDatas[0], relation);
+                            }
                         }
                         else if (int.Parse(passivityUpNetSetBase_row.Value) > deleteArg.DeletedIndex + 1)
                         {
@@ -205,7 +208,10 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                         {
                             passivityUpNetSetBase_row.Value = NationalNet;
                             passivityUpNetSetEndBase_row.Value = Province;
-                            EditNetSetIdentityRange(passivityUpData_row, initiativeUpDatas[0], relation);
+                            if (initiativeUpDatas.Count > 0)
+                            {
+                                EditNetSetIdentityRange(passivityUpData_row, initiativeUpDatas[0], relation);
+                            }
                         }//如果删除的是前面的，则编号调整为-n
                         else
                         {
