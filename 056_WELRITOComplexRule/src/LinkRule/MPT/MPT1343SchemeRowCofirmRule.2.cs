@@ -235,7 +235,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                         .Select(x => x.GetParamByParamId(fleetNumConfig.ParamId)).ToList();
                     var valuelist = currentGroupFleetParamBase.CollectionRange.Values.Select(x => x.Value).ToList();
                     // Position of the current choice in the old list; -1 if the value is not in
-                    // it, in which case the old value is kept.
+                    // it, in which case the first new entry is used.
                     var orgNum = valuelist.IndexOf(currentGroupFleetParamBase.Value);
                     var currentValue = currentGroupFleetParamBase.Value;
                     // Empty or repeated fleet numbers are skipped. For rows "12", "", "12", "15"
@@ -247,15 +247,16 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                             && !diclist.ContainsValue(planitemsNumParamValues[i].Value))
                         {
                             diclist.Add(planitemsNumParamValues[i].Value, planitemsNumParamValues[i].Value);
-                            // Compares the old position with the row index, not with the index in
-                            // the new list. A value that was 2nd before takes row 2's number only
-                            // if that row was not skipped.
-                            if (orgNum == i)
+                            // Compares the old position with the index in the new list, so a
+                            // value that was 2nd before takes the 2nd kept fleet number.
+                            if (orgNum == diclist.Count - 1)
                                 currentValue = planitemsNumParamValues[i].Value;
                         }
                     }
                     // The range is replaced before the value is set, so the kept value has to be
                     // one of the new entries.
+                    if (diclist.Count > 0 && (currentValue == null || !diclist.ContainsKey(currentValue)))
+                        currentValue = diclist.Keys.First();
                     currentGroupFleetParamBase.SetRange(diclist,true);
                     currentGroupFleetParamBase.SetRamValue(currentValue, false);
                     currentGroupFleetParamBase.SetUiType(ParamUiType.VHorHF);
