@@ -200,9 +200,9 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
                     if (ids.Count < errorParams.Count)
                     {
-                        // With 5 invalid params and only 3 new IDs, this keeps the last 3 entries
-                        // of errorParams, and their rows are then deleted from the table.
-                        errorParams = errorParams.Skip(errorParams.Count - ids.Count).ToList();
+                        // With 5 invalid params and only 3 new IDs, this keeps the last 2 entries
+                        // of errorParams, which got no ID, and their rows are then deleted from the table.
+                        errorParams = errorParams.Skip(ids.Count).ToList();
 
                         // Rows are matched by the UniqueId of the parameter whose Id equals that
                         // of the first entry in errorParams.
@@ -313,7 +313,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                     }
                     if (ids.Count < errorParams.Count)
                     {
-                        errorParams = errorParams.Skip(errorParams.Count - ids.Count).ToList();
+                        errorParams = errorParams.Skip(ids.Count).ToList();
 
                         var willDelRows = batchAddRowArgs.CurrentTable.RowParams.Where(r => errorParams.Exists(p => p.UniqueId == r.GetParamByParamId(errorParams.FirstOrDefault().Id).UniqueId)).ToList();
                         willDelRows.ForEach(x => batchAddRowArgs.CurrentTable.RowParams.Remove(x));
@@ -472,9 +472,9 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             var tails = cps.Select(x => long.Parse(x.Value));
             // The last `count` rows are the ones being numbered, so the starting point is the
             // highest Value among the earlier rows. For example, with 5 rows and count 1,
-            // numbering starts after the max of rows 1 to 4. Every Value must parse as a long, and
-            // at least one earlier row must exist, or Max throws.
-            long intialTail = tails.Take(tails.Count() - count).Max();
+            // numbering starts after the max of rows 1 to 4. Every Value must parse as a long. With
+            // no earlier rows, numbering starts from the first valid ID above 0.
+            long intialTail = tails.Take(tails.Count() - count).DefaultIfEmpty(0L).Max();
             // Candidates rise by one until `count` of them pass CheckAirId. Rejected numbers are
             // skipped, and an exception on a candidate is logged and that number skipped, so the
             // loop only ends once enough valid IDs are found.
@@ -523,7 +523,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             // As in the plain path, the last `count` rows are excluded from both the starting
             // maximum and the list of already-used IDs passed to GetNextDialId. UiValue must parse
             // as a long.
-            long intialTail = tails.Take(cps.Count() - count).Max();
+            long intialTail = tails.Take(cps.Count() - count).DefaultIfEmpty(0L).Max();
             // A connection ID is requested as the called side; a call ID as the calling side.
             var isCalling = (dialIdType == DialIdType.ConnectIdType) ? CallType.Called : CallType.Calling;
             List<string> dialIds = cps.Take(cps.Count() - count).Select(x => x.UiValue).ToList();
