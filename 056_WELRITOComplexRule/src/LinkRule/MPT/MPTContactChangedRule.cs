@@ -186,7 +186,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
                     if (temp.Count < errorParams.Count)
                     {
-                        errorParams = errorParams.Skip(errorParams.Count - temp.Count).ToList();
+                        errorParams = errorParams.Skip(temp.Count).ToList();
                         batchAddRowArgs.CurrentTable.RowParams.Where(r => errorParams.Exists(p => p.UniqueId == r.GetParamByParamId(errorParams.FirstOrDefault().Id).UniqueId)).ToList().ForEach(x =>
                         {
                             batchAddRowArgs.CurrentTable.RowParams.Remove(x);
@@ -482,9 +482,9 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             // New rows sit at the end of the table, so leaving out the last count rows takes the
             // maximum over the numbers that were there before the add. Example: values 100, 101,
             // 105 plus two new rows gives 105, and candidates are tried from 106 upward. Every
-            // row's Value must parse as a long, and at least one older row must remain, or Parse
-            // or Max throws.
-            long nextId = datas.Take(datas.Count() - count).Max();
+            // row's Value must parse as a long, or Parse throws. With no older rows the maximum
+            // is taken as 0.
+            long nextId = datas.Take(datas.Count() - count).DefaultIfEmpty().Max();
             while (nextIds.Count < count)
             {
                 nextId++;
@@ -523,7 +523,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             var datas = paramBases.Select(x => long.Parse(x.UiValue));
             // As in the air-id version, the last count rows are the new ones, so both the maximum
             // and the list of numbers already in use come only from the older rows.
-            long nextId = datas.Take(datas.Count() - count).Max();
+            long nextId = datas.Take(datas.Count() - count).DefaultIfEmpty().Max();
             var dialType = dialIdType == DialIdType.Group ? CallType.Group : CallType.Indiv;
             var popuDialIds = paramBases.Take(paramBases.Count() - count).Select(x => x.UiValue).ToList();//当前存在的号码
             nextIds = QueryMPT1343Scheme.Instance.GetNextDialId(nextId.ToString(), dialType, count, popuDialIds);
