@@ -390,8 +390,8 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 					
 					UpdateChannelNumberParamValueRange(template, relation, row);
 
-					// The last row stops the loop, so its base-frequency range is not refreshed
-					// here.
+					// The last row stops the loop, so its base-frequency range is refreshed here.
+					UpdateBaseFrequencyParamValueRange(row, relation, template.ModelNumber);
 					break;
 				}
 				else
@@ -683,7 +683,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 			}
 
 			//更新接收基准频率的约束范围和有效值
-			int rxMinRamValue = (rxMinFrequency - (endChannelNumber - startChannelNumber)*rxSpacing);
+			int rxMinRamValue = rxMinFrequency;
 			// The computed limit is then clamped to the RAM range the parameter itself declares.
 			if (rxMinRamValue < _rxBaseFrequencyMinRamValue)
 			{
@@ -708,7 +708,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 			}
 
 			//更新发射基准频率的约束范围和有效值
-			int txMinRamValue = (rxMinFrequency - (endChannelNumber - startChannelNumber) * txSpacing);
+			int txMinRamValue = rxMinFrequency;
 			if (txMinRamValue < _txBaseFrequencyMinRamValue)
 			{
 				txMinRamValue = _txBaseFrequencyMinRamValue;
