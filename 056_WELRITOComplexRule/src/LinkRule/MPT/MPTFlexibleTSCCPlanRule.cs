@@ -356,6 +356,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
                     //更改范围和， 判断开始大于结束
                     this.UpdateChannelNumberParamValueRange(template, relation, row);
+                    UpdateBaseFrequencyParamValueRange(row, relation, template.ModelNumber);
                     return;
                 }
                 var targetEndChannel = int.Parse(endChannelName.Value);
@@ -650,11 +651,12 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
             #region 当前行的接收基准频率范围设置
 
-            // Both bounds move down by span × increment, which keeps base + span × increment, the
+            // The base is the row's bottom channel, so its lower bound is the band's minimum. The
+            // upper bound moves down by span × increment, which keeps base + span × increment, the
             // row's top channel, inside the model band. The bounds are then clamped to the param's
-            // own range. Example: channels 1–11 with increment 12500 shift both bounds down by
+            // own range. Example: channels 1–11 with increment 12500 lower the upper bound by
             // 125000.
-            var minRxRamBaseFrequencyValue = minBaseFrequencyValue - unitCount * rxIngrStep;
+            var minRxRamBaseFrequencyValue = minBaseFrequencyValue;
             if (minRxRamBaseFrequencyValue < _rxBaseFrequencyMinRamValue)
             {
                 minRxRamBaseFrequencyValue = _rxBaseFrequencyMinRamValue;
@@ -681,7 +683,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             #region 发射同理
 
             // Transmit follows the same rule with its own increment and cached range.
-            var minTxRamBaseFrequencyValue = minBaseFrequencyValue - unitCount * txIngrStep;
+            var minTxRamBaseFrequencyValue = minBaseFrequencyValue;
             if (minTxRamBaseFrequencyValue < _txBaseFrequencyMinRamValue)
             {
                 minTxRamBaseFrequencyValue = _txBaseFrequencyMinRamValue;
