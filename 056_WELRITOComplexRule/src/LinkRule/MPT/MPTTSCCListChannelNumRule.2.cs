@@ -409,10 +409,10 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             {
                 var rowParamList = table.RowParams[rowIndex].GetParamList();
                 var param = rowParamList.FirstOrDefault(p => p.Id == paramId);
-                // Only rows whose range is missing or whose size differs are reset. The first such
-                // row, scanning from the end, takes the full dictionary, and later rows reuse that
-                // row's range values.
-                if (param.CollectionRange == null || param.CollectionRange.Values.Count != dic.Count)
+                // Every row is reset, since the valid channels can change while their number stays
+                // the same. The first row, scanning from the end, takes the full dictionary, and
+                // later rows reuse that row's range values.
+                if (param != null)
                 {
                     if (firstParam == null)
                     {
@@ -433,7 +433,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
         private void AddControlChannel(ComplexLink relation, List<int> referChNo, Dictionary<string, string> dic, int count, BlockData x, int maxCount)
         {
             ParamBase firstParam = null;
-            for (var rowIndex = maxCount; rowIndex >= count; rowIndex--)
+            for (var rowIndex = maxCount; rowIndex >= count && rowIndex >= 0; rowIndex--)
             {
                 // This guard is needed because rows can be removed inside this loop, so maxCount
                 // may be past the end.
