@@ -329,10 +329,10 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                 for (int i = table.RowParams.Count - 1; i >= 0; --i)
                 {
                     var paramBase = table.RowParams[i].GetParamList().FirstOrDefault(param => param.Id == (paramId));
-                    // A row is refreshed only when its range is missing or holds a different
-                    // number of entries than dic. The first such row from the bottom gets dic, and
-                    // later ones reuse its range values.
-                    if (null == paramBase.CollectionRange || paramBase.CollectionRange.Values.Count != dic.Count)
+                    // Every row is refreshed, since the valid channels can change while their
+                    // number stays the same. The first row from the bottom gets dic, and later
+                    // ones reuse its range values.
+                    if (null != paramBase)
                     {
                         if (null == cacheParam)
                         {
@@ -352,7 +352,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
         private void AddControlChannel(ComplexLink relation, List<int> referChNo, Dictionary<string, string> dic, int count, BlockData x, int maxCount)
         {
             ParamBase cacheParam = null;
-            for (int i = maxCount; i >= count; --i)
+            for (int i = maxCount; i >= count && i >= 0; --i)
             {
                 // Rows removed earlier in this loop shrink the table, so indices past the end are
                 // skipped.
