@@ -128,7 +128,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDT
                     }
 
                     // Turning reporting off resets each row's subgroup value to "0".
-                    if (!isSelected && !p.Value.Equals("0"))
+                    if (p != null && !isSelected && !p.Value.Equals("0"))
                     {
                         p.Value = "0";
                     }
