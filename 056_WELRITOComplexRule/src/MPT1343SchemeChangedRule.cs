@@ -655,7 +655,7 @@ namespace WELRITO.ComplexRule
             // table is too short for a new row to have a predecessor, that row is skipped.
             for (int i = args.AddCount; i > 0; i--)
             {
-                if (rowCount > (i + 1))
+                if (rowCount > i)
                 {
                     RowItemParam currentRow = args.CurrentTable.RowParams[rowCount - i];
                     RowItemParam preRow = args.CurrentTable.RowParams[rowCount - i - 1];
