@@ -168,9 +168,9 @@ namespace WELRITO.ComplexRule
                 return ids;
             }
             var idParams = block.Table.RowParams.Select(x => x.GetParamByParamId(paramId));
-            // Every existing ID must parse as a long. A non-numeric UiValue throws once idUis is
-            // enumerated.
-            var idUis = idParams.Select(x => long.Parse(x.UiValue));
+            // Existing IDs that do not parse as a long are skipped.
+            long parsedId;
+            var idUis = idParams.Where(x => long.TryParse(x.UiValue, out parsedId)).Select(x => long.Parse(x.UiValue));
 
             long lastId = 0;
             if (idUis == null || !idUis.Any())
@@ -213,7 +213,8 @@ namespace WELRITO.ComplexRule
                 return ids;
             }
             var idParams = block.Table.RowParams.Select(x => x.GetParamByParamId(paramId));
-            var idUis = idParams.Select(x => long.Parse(x.UiValue));
+            long parsedId;
+            var idUis = idParams.Where(x => long.TryParse(x.UiValue, out parsedId)).Select(x => long.Parse(x.UiValue));
             // Any type other than PSTN is treated as PABX here.
             var dialType = dialIdType == DialIdType.PSTN ? CallType.PSTN : CallType.PABX;
 
