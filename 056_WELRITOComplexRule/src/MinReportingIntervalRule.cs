@@ -15,6 +15,7 @@ namespace WELRITO.ComplexRule
     {
         const int DefaultValue = 0;
         Dictionary<string, string> _timeInterval;
+        Dictionary<string, string> _cycleTimeInterval;
         Dictionary<string,int> _timeSpan = new Dictionary<string,int>();
         const string _select = "1";
         /// <summary>
@@ -86,7 +87,11 @@ namespace WELRITO.ComplexRule
                      minInterval = GetTimeSpan(telemeteringIntervalPBInitiative.UiValue);
                     
                 }
-                SetTimeInterval(CycleTimeIntervalParamBase, minInterval);
+                if (_cycleTimeInterval == null || args1 == null)
+                {
+                    _cycleTimeInterval = CycleTimeIntervalParamBase.CollectionRange.Values.OrderBy(x => x.Key).ToDictionary(o => o.Key, p => p.Value);
+                }
+                SetTimeInterval(CycleTimeIntervalParamBase, minInterval, _cycleTimeInterval);
             }
             else
             {
@@ -94,7 +99,7 @@ namespace WELRITO.ComplexRule
                 // String concatenation, not addition: the new key is the largest key (in string
                 // order) with "1" appended, so "5" becomes "51".
                 var newKey = max + 1.ToString();
-                if (!telemeteringInterval.ContainsKey(newKey))
+                if (!telemeteringInterval.ContainsKey(newKey) && !telemeteringInterval.Values.Any(v => GetTimeSpan(v) == SecondsEightyEight))
                 {
                     var unit = GetUnit(telemeteringInterval[max]);
                     var value = MinuteEightyEight + unit;
