@@ -165,9 +165,8 @@ namespace WELRITO.ComplexRule
                 return data;
             }
 
-            // Every row's value is parsed with long.Parse, so one empty or non-numeric ID in the
-            // column throws instead of being skipped.
-            var ids = block.Table.RowParams.Select(x => x.GetParamByParamId(paramId)).Select(x => long.Parse(x.UiValue));
+            // Rows whose ID is empty or non-numeric are skipped.
+            var ids = block.Table.RowParams.Select(x => x.GetParamByParamId(paramId)).Where(x => IsNumericId(x.UiValue)).Select(x => long.Parse(x.UiValue));
 
             long goalValue = 0;
 
@@ -220,7 +219,7 @@ namespace WELRITO.ComplexRule
 
             var ps = block.Table.RowParams.Select(x => x.GetParamByParamId(paramId));
 
-            var ids = ps.Select(x => long.Parse(x.UiValue));
+            var ids = ps.Where(x => IsNumericId(x.UiValue)).Select(x => long.Parse(x.UiValue));
 
 
             // The 1343 scheme takes a call type, so every ID type other than PSTN is treated as
@@ -244,6 +243,12 @@ namespace WELRITO.ComplexRule
             var dialNumberList = ps.Select(x => x.UiValue).ToList();
             data = QueryMPT1343Scheme.Instance.GetNextDialId(goalValue.ToString(), dialType, count, dialNumberList);
             return data;
+        }
+
+        private static bool IsNumericId(string value)
+        {
+            long parsed;
+            return long.TryParse(value, out parsed);
         }
     }
 }
