@@ -226,9 +226,8 @@ namespace WELRITO.ComplexRule
             }
 
             groupContactIdBlockData.Table.RowParams.Clear();
-            // Block id 724 has its template made read-only when a scheme changes.
-            // InitialGroupContactData instead makes rows editable only for 724, so the two paths
-            // use opposite rules.
+            // Block id 724 has its template made read-only when a scheme changes, as
+            // InitialGroupContactData does with its rows.
             bool canEdit = groupContactIdBlockData.BlockId != 724;
             RowItemParam groupContactDataTemplate = groupContactIdBlockData.Table.DataTemplate;
             groupContactDataTemplate.CanEdit = canEdit;
@@ -422,9 +421,9 @@ namespace WELRITO.ComplexRule
 
             // Distinct
             Dictionary<string, string> disFleetNumberDictionary = new Dictionary<string, string>();
-            // fleetPlanList is filled by GetFirstValidMpt1343SchemeData through ref, so it is only
+            // apnPlanList is filled by GetFirstValidMpt1343SchemeData through ref, so it is only
             // populated after the call above.
-            IEnumerable<ParamBase> fleetNumberParamBases = fleetPlanList.Select(x => x.GetParamByParamId(fleetNumConfig.ParamId));
+            IEnumerable<ParamBase> fleetNumberParamBases = apnPlanList.Select(x => x.GetParamByParamId(fleetNumConfig.ParamId));
 
             foreach (ParamBase pb in fleetNumberParamBases)
             {
@@ -826,8 +825,8 @@ namespace WELRITO.ComplexRule
                 }
 
                 Dictionary<string, string> disBaseStationDictionary = new Dictionary<string, string>();
-                // The distinct list here comes from the group-contact plan rows. The fleet-number
-                // change rule builds it from the PSTN plan rows instead.
+                // The distinct list here comes from the group-contact plan rows. The system
+                // change rule builds it from the same rows.
                 IEnumerable<ParamBase> baseStationParamBases = apnPlanList.Select(x => x.GetParamByParamId(fleetNumConfig.ParamId));
 
                 foreach (ParamBase pb in baseStationParamBases)
@@ -1002,7 +1001,7 @@ namespace WELRITO.ComplexRule
             }
             // This is taken from the relation config's BlockId, while the change paths check the
             // block data's BlockId.
-            bool canEdit = groupContactIdConfig.BlockId == 724;
+            bool canEdit = groupContactIdConfig.BlockId != 724;
             // Only the block at index 3 gets true, so its rows can be added or deleted. The other
             // group tables are fixed.
             groupContactIdBlockData.Table.CanUpdateRow = CanUpodateRow;
