@@ -1168,8 +1168,8 @@ namespace WELRITO.ComplexRule
             var groupContactData = base.GetPassivityBlockDataByRelationIndex(relation, passivityBlockDatas, groupContactIdConfig.Index, template);
             if (groupContactData == null)
                 return;
-            // Existing rows become editable only when the block ID is 724.
-            var canDelete = groupContactIdConfig.BlockId ==
+            // Existing rows are editable unless the block ID is 724.
+            var canDelete = groupContactIdConfig.BlockId !=
                              724;
             //拿到 行、表格的 可编辑、 可插入、 可删除、 可修改 等状态来进行对 block，table的控制
             groupContactData.Table.CanUpdateRow = CanUpodateRow;
