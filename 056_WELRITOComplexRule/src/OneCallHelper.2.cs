@@ -453,14 +453,15 @@ namespace WELRITO.ComplexRule
         {
             TableParam currentTable = null;
 
-            var dicNew = GetOneCallGroupCallIndexList(folderBlock, groupBlock, groupNameParamId, groupIndexOfFolder, groupStaticIdParamId, paramSelectedFolderIndex, paramDefaultGroupIndex, out currentTable);
+            var dicNew = GetOneCallGroupCallIndexList(folderBlock, groupBlock, groupNameParamId, groupIndexOfFolder, groupStaticIdParamId, paramSelectedFolderIndex, paramDefaultGroupIndex, out currentTable, template);
             //如果当前值  在新集合里 无法找到,进行下一步处理.
             if (!dicNew.ContainsValue(paramDefaultGroupIndex.UiValue))
             {
                 return true;
             }
+            var preUiValue = paramDefaultGroupIndex.UiValue;
             paramDefaultGroupIndex.SetRange(dicNew, true);
-            paramDefaultGroupIndex.SetRamValue(GroupCallIndexDefaultValue.ToString(), false);
+            paramDefaultGroupIndex.SetRamValue(dicNew.FirstOrDefault(x => x.Value == preUiValue).Key, false);
             if (dicNew.ContainsValue(paramDefaultGroupIndex.UiValue))
             {
                 return false;
@@ -647,7 +648,7 @@ namespace WELRITO.ComplexRule
                         }
                         alias = GetDGNAGroupAlias(templatebase, groupind.Value);
                         {
-                            if (alias != string.Empty)//屏蔽名字为空值
+                            if (alias != string.Empty && !dicNew.ContainsKey(groupind.Value))//屏蔽名字为空值
                             {
                                 dicNew.Add(groupind.Value, alias);
                             }
