@@ -354,17 +354,18 @@ namespace WELRITO.ComplexRule
             ParamBase paramSelectedFolderIndex, ParamBase paramDefaultGroupIndex, TemplateBase template)
         {
             TableParam currentTable;
-            Dictionary<string, string> dicRange = GetOneCallGroupCallIndexList(folderBlock, groupBlock, groupNameParamId, groupIndexOfFolder, groupStaticIdParamId, paramSelectedFolderIndex, paramDefaultGroupIndex, out currentTable, null);
+            Dictionary<string, string> dicRange = GetOneCallGroupCallIndexList(folderBlock, groupBlock, groupNameParamId, groupIndexOfFolder, groupStaticIdParamId, paramSelectedFolderIndex, paramDefaultGroupIndex, out currentTable, template);
             // True means the selected group's display name is no longer offered and the caller
             // reverts the row. When the name is still offered, the range is refreshed and the
-            // index is set back to None before returning.
+            // index is re-selected by that name before returning.
             if (!dicRange.ContainsValue(paramDefaultGroupIndex.UiValue))
             {
                 return true;
             }
 
+            string preUiValue = paramDefaultGroupIndex.UiValue;
             paramDefaultGroupIndex.SetRange(dicRange, true);
-            paramDefaultGroupIndex.SetRamValue(GroupCallIndexDefaultValue.ToString(), false);
+            paramDefaultGroupIndex.SetRamValue(dicRange.FirstOrDefault(x => x.Value == preUiValue).Key, false);
             if (dicRange.ContainsValue(paramDefaultGroupIndex.UiValue))
             {
                 return false;
@@ -516,7 +517,7 @@ namespace WELRITO.ComplexRule
                             dicRange.Add(paramIndexOfFolder.Value, aliasName);
                         }
                         aliasName = GetDGNAGroupAlias(templatebase, paramIndexOfFolder.Value);
-                        if (aliasName != string.Empty)
+                        if (aliasName != string.Empty && !dicRange.ContainsKey(paramIndexOfFolder.Value))
                         {
                             dicRange.Add(paramIndexOfFolder.Value, aliasName);
                         }
