@@ -136,7 +136,11 @@ namespace WELRITO.ComplexRule
         private void UpdateParamData(List<P3InnerTableParam> innelValue, P3InnerTableParam currentParam)
         {
             // The duplicate row is moved to the call type of the highest-indexed row whose type is
-            // not 2; Max throws if every row has type 2.
+            // not 2; nothing is changed if every row has type 2.
+            if (!innelValue.Any(x => x.CallTypeValue != 2))
+            {
+                return;
+            }
             int maxCallTypeIndex = innelValue.Where(x => x.CallTypeValue != 2).Max(x => x.Index);
 
             var resChildren = innelValue.Find(x => x.Index == maxCallTypeIndex);
@@ -148,6 +152,7 @@ namespace WELRITO.ComplexRule
 
             int currentCallType = resChildren.CallTypeValue;
             currentParam.CallTypeParam.Value = currentCallType.ToString();
+            currentParam.CallTypeValue = currentCallType;
             var currentMax = innelValue.Where(u => u.CallTypeValue == currentCallType).Select(u => u.CallValue).Max();
 
             if (currentMax < currentParam.CallIdMax)
