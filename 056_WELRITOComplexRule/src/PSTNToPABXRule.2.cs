@@ -137,7 +137,7 @@ namespace WELRITO.ComplexRule
             }
             ICollection<ParamBase> assiveParams = null;
 
-            // Nothing and UIChanged both re-derive every row. Only Nothing also overwrites
+            // Nothing and UIChanged both re-derive every row. Only UIChanged also overwrites
             // existing phone-number values with defaults.
             if (RulePattern == RulePatternEnum.Nothing || RulePattern == RulePatternEnum.UIChanged)
             {
@@ -231,8 +231,8 @@ namespace WELRITO.ComplexRule
 
             int typeId = relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).ParamId;
             int contactId = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 2).ParamId;
-            // This is true only when no change event set a pattern. Values are then reset to
-            // defaults, while UIChanged keeps the phone numbers already entered.
+            // This is true only when no change event set a pattern. The phone numbers already
+            // entered are then kept, while UIChanged resets them to defaults.
             bool _setDefaultValue = (RulePatternEnum.Nothing == RulePattern);
             //根据不同的情况进行规则更改
             switch (block.BlockType)
@@ -546,9 +546,12 @@ namespace WELRITO.ComplexRule
             if (pbTypeParamValue != DialIdType.PABX && pbTypeParamValue != DialIdType.EmergencyTrunk)
             {
                 pbPhoneNum.DialIdType = DialIdType.PABX;
-                // This value is written even when setDefaultValue is false, because the flag is
-                // never read. Any non-Flat rule gets the P3 default.
-                pbPhoneNum.Value = ruleType == DialRuleType.Flat ? FlatDefaultPSTNValue : P3DefaultPSTNValue;
+                // This value is written only when setDefaultValue is true. Any non-Flat rule gets
+                // the P3 default.
+                if (setDefaultValue)
+                {
+                    pbPhoneNum.Value = ruleType == DialRuleType.Flat ? FlatDefaultPSTNValue : P3DefaultPSTNValue;
+                }
                 return;
             }
             //PABX内线或是非呼出
