@@ -334,7 +334,7 @@ namespace WELRITO.ComplexRule
                 phoneNum.IsIdentity = false;
                 phoneNum.IsDuplication = false;
                 var rowargs1 = args as RowValueChangedArgs;
-                var templateData1 = BlockDataFactory.Instance.FindBlockData(rowargs1.GetBlockId(), template);
+                var templateData1 = rowargs1 != null ? BlockDataFactory.Instance.FindBlockData(rowargs1.GetBlockId(), template) : null;
                 if (templateData1 != null && templateData1.Table != null)
                     templateData1.Table.IdentityFlagValueChangedEventRegister(rowargs1.CurrentRow);
                 
