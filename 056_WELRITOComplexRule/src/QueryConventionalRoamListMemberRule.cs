@@ -70,8 +70,8 @@ namespace WELRITO.ComplexRule
                         
                     // An entry counts as taken when a row holds the same index and either has no
                     // type parameter or has a matching type; a row with no virtual parameters
-                    // gives null here and throws.
-                    return !usedRelatedRows.Any(p => (p.TypePb == null || (p.TypePb != null && p.TypePb.Value == x.Type)) && (p.IndexPb != null && p.IndexPb.Value == x.Index));
+                    // gives null here and is skipped.
+                    return !usedRelatedRows.Any(p => p != null && (p.TypePb == null || (p.TypePb != null && p.TypePb.Value == x.Type)) && (p.IndexPb != null && p.IndexPb.Value == x.Index));
                 }).ToList();
 
                 return source;
