@@ -87,6 +87,7 @@ namespace WELRITO.ComplexRule
 
             Dictionary<string, string> ApdeparmentDic = new Dictionary<string, string>();
             Dictionary<int, Dictionary<string, string>> ApContactList = new Dictionary<int, Dictionary<string, string>>();
+            GetApData(ApdeparmentDic, ApContactList, relation, template, initiativeTable);
 
             Dictionary<string, string> PocdeparmentDic = new Dictionary<string, string>();
             Dictionary<int, Dictionary<string, string>> PocContactList = new Dictionary<int, Dictionary<string, string>>();
@@ -104,7 +105,7 @@ namespace WELRITO.ComplexRule
                     ParamBase Departmentindex = row.GetParamByParamId(DepartmentindexConfig.ParamId);
                     ParamBase Contactindex = row.GetParamByParamId(ContactindexConfig.ParamId);
                     ParamBase ContactParam = row.GetParamByParamId(ContactConfig.ParamId);
-                    ApContactIdConfig.Value = Departmentindex.Value;
+                    row.GetParamByParamId(ApContactIdConfig.ParamId).Value = Departmentindex.Value;
                     PassivityParam Contact = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 3);
                     BlockData ContactBlock = BlockDataFactory.Instance.FindBlockData(Contact.BlockId, template);
                     PassivityParam ApContact = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 4); ;
@@ -527,10 +528,13 @@ namespace WELRITO.ComplexRule
                     ContactindexParam.SetRamValue(ApContactList.FirstOrDefault().Value.FirstOrDefault().Key.ToString());
                     break;
                 case NetworkType.MPTT:
-                    DepartmentindexParam.SetRamValue(PocdeparmentDic.FirstOrDefault().Key.ToString());
-                    DepartmentindexParam.SetRange(PocdeparmentDic);
-                    ContactindexParam.SetRange(PocContactList.FirstOrDefault().Value);
-                    ContactindexParam.SetRamValue(PocContactList.FirstOrDefault().Value.FirstOrDefault().Key.ToString());
+                    if (PocdeparmentDic.Any())
+                    {
+                        DepartmentindexParam.SetRamValue(PocdeparmentDic.FirstOrDefault().Key.ToString());
+                        DepartmentindexParam.SetRange(PocdeparmentDic);
+                        ContactindexParam.SetRange(PocContactList.FirstOrDefault().Value);
+                        ContactindexParam.SetRamValue(PocContactList.FirstOrDefault().Value.FirstOrDefault().Key.ToString());
+                    }
                     break;
             }
             return true;
@@ -668,11 +672,10 @@ namespace WELRITO.ComplexRule
             }
             foreach (KeyValuePair<int, Dictionary<string, string>> ContactListItem in contactList)
             {
-                // Department keys are the groups' index values. A label is added only where a
-                // contact-list key equals one of them.
-                if (ContactListItem.Key == index_FullGroupIndex) deparmentDic.Add(index_FullGroupIndex.ToString(), LanguagePackage.FindKey("DigitalChannel"));
-                if (ContactListItem.Key == index_BroadGroupIndex) deparmentDic.Add(index_BroadGroupIndex.ToString(), LanguagePackage.FindKey("AnalogChannel"));
-                if (ContactListItem.Key == index_XPTGroupIndex) deparmentDic.Add(index_XPTGroupIndex.ToString(), LanguagePackage.FindKey("XPTChannel"));
+                // Department keys are the contact-list keys: 0 full group, 1 broad group, 2 XPT.
+                if (ContactListItem.Key == 0) deparmentDic.Add(ContactListItem.Key.ToString(), LanguagePackage.FindKey("DigitalChannel"));
+                if (ContactListItem.Key == 1) deparmentDic.Add(ContactListItem.Key.ToString(), LanguagePackage.FindKey("AnalogChannel"));
+                if (ContactListItem.Key == 2) deparmentDic.Add(ContactListItem.Key.ToString(), LanguagePackage.FindKey("XPTChannel"));
             }
 
         }
