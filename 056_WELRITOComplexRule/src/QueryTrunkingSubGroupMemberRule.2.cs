@@ -251,11 +251,11 @@ namespace WELRITO.ComplexRule
                 if (args.CurrentTable.BlockID == MPTSubGroupBlockId)
                 {
                     //mpt子群组使用组ID(ui)显示值作为组信息
-                    privateContacInfo = contacGroupIdPb.UiValue + "+" + contacMemberIdPb.Value + "+" + contacPhoneNumbPb.Value;
+                    privateContacInfo = contacGroupIdPb.UiValue + "+" + item.Type + "+" + contacPhoneNumbPb.Value;
                 }
                 else
                 {
-                    privateContacInfo = contacGroupIdPb.Value + "+" + contacMemberIdPb.Value + "+" + contacPhoneNumbPb.Value;
+                    privateContacInfo = contacGroupIdPb.Value + "+" + item.Type + "+" + contacPhoneNumbPb.Value;
                 }
 
                 //已被选择过的源数据集合中，是否包含当前私密联系人的组信息
