@@ -119,9 +119,9 @@ namespace WELRITO.ComplexRule
             }
 
             // Both dial rule branches read this block's parameter, so the relation is expected to
-            // include the product request address block.
+            // include the phone number block, the same block the all-call candidates read.
             PassivityBlock phonePassivityBlock = relation.PassivityBlockCollection.FirstOrDefault(
-                x => x.Index == (int)LinkRuleHelper.PassivityBlockIndex.ProductRequestAddress);
+                x => x.Index == (int)LinkRuleHelper.PassivityBlockIndex.PhoneNumber);
 
             DialRuleType dialRuleType;     // 拨号规则类型
             if (relation.Mode == LinkProductMode.TRUNKING)
