@@ -111,8 +111,8 @@ namespace WELRITO.ComplexRule
 
         /// <summary>
         /// Builds an ID-to-text map from every message row and sets it as the range of the target
-        /// parameter in each passive row. The map is keyed by ID, so two rows with the same message
-        /// ID make Add throw.
+        /// parameter in each passive row. The map is keyed by ID, so only the first row with a given
+        /// message ID is kept, and rows without an ID are skipped.
         /// </summary>
         private void SetParamBaseRanges(BlockData messageBlock,
             System.Collections.Generic.List<RowItemParam> passivityRows, Int32 messageIdId, Int32 textMessageContentId,
@@ -124,7 +124,10 @@ namespace WELRITO.ComplexRule
             {
                 var messageIdParamBase = rowItem.GetParamByParamId(messageIdId);
                 var textMessageContentParamBase = rowItem.GetParamByParamId(textMessageContentId);
-                messageIdTextMessgeDict.Add(messageIdParamBase.Value, textMessageContentParamBase.Value);
+                if (messageIdParamBase.Value != null && !messageIdTextMessgeDict.ContainsKey(messageIdParamBase.Value))
+                {
+                    messageIdTextMessgeDict.Add(messageIdParamBase.Value, textMessageContentParamBase.Value);
+                }
             }
 
             foreach (RowItemParam rowItem in passivityRows)
@@ -133,7 +136,7 @@ namespace WELRITO.ComplexRule
                 // The range is set before the value check so that a stale value is corrected
                 // against the new choices.
                 passivityParamBase.SetRange(messageIdTextMessgeDict);
-                if (!messageIdTextMessgeDict.ContainsKey(passivityParamBase.Value))
+                if (passivityParamBase.Value == null || !messageIdTextMessgeDict.ContainsKey(passivityParamBase.Value))
                 {
                     // A value that is no longer a valid ID falls back to the first ID in the map.
                     // If the message block has no rows, the map is empty and the value becomes
