@@ -94,9 +94,9 @@ namespace WELRITO.ComplexRule
             }
 
             // The dictionary holds Rows.Count + 1 entries only when every row is eligible;
-            // otherwise the current-channel entry is dropped. In the example of 5 rows with 2
-            // eligible, 3 < 6, so "0" is removed and only "2" and "4" remain.
-            if (dic.Count < Rows.Count + 1)
+            // otherwise the current-channel entry is dropped unless it is the only entry. In the
+            // example of 5 rows with 2 eligible, 3 < 6, so "0" is removed and only "2" and "4" remain.
+            if (dic.Count > 1 && dic.Count < Rows.Count + 1)
             {
                 dic.Remove("0");
             }
