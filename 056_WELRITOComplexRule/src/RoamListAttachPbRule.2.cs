@@ -84,7 +84,7 @@ namespace WELRITO.ComplexRule
                 // receives null and throws.
                 RoamTable = RoamBlock.Table2D.TableParams.FirstOrDefault(x =>
                 {
-                    return x.AttachedData.FirstOrDefault(u => u.Id == RoamingstayConfig.ParamId).UniqueId == rs.CurrentParamBase.UniqueId;
+                    return x.AttachedData.FirstOrDefault(u => u.Id == RoamingstayConfig.ParamId)?.UniqueId == rs.CurrentParamBase.UniqueId;
                 });
                 this.UpdatePbState(RoamTable, relation, args, template);
             }
