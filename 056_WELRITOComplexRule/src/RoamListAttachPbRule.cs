@@ -84,8 +84,8 @@ namespace WELRITO.ComplexRule
                 TableParam RoamTable =
                     RoamTableBlock.Table2D.TableParams.FirstOrDefault(
                         x =>
-                            x.AttachedData.FirstOrDefault(u => u.Id == RoamingstayConfig.ParamId).UniqueId ==
-                            vachanArg.CurrentParamBase.UniqueId);
+                            x.AttachedData.Any(u => u.Id == RoamingstayConfig.ParamId &&
+                            u.UniqueId == vachanArg.CurrentParamBase.UniqueId));
                 UpdatePbState(RoamTable, relation, args, template);
 
             }
