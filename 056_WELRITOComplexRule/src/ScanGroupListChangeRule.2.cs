@@ -144,7 +144,8 @@ namespace WELRITO.ComplexRule
 
                 // The template param is updated first so that rows added later get the new range,
                 // and then every existing row's copy is updated.
-                UpdateParam(param, block.Table2D.TableParams, args);
+                var blockArgs = null == args || args.GetBlockId().Equals(block.ID) ? args : null;
+                UpdateParam(param, block.Table2D.TableParams, blockArgs);
                 foreach (var table in subGroupBlock.Table2D.TableParams)
                 {
                     foreach (var row in table.RowParams)
@@ -152,7 +153,7 @@ namespace WELRITO.ComplexRule
                         var rowParam = row.GetParamByParamId(param.Id);
                         if (null != rowParam)
                         {
-                            UpdateParam(rowParam, block.Table2D.TableParams, args);
+                            UpdateParam(rowParam, block.Table2D.TableParams, blockArgs);
                         }
                     }
                 }
@@ -220,11 +221,10 @@ namespace WELRITO.ComplexRule
             }else if(UpdateSource.批量删除 == args.Source)
             {
                 var deletedArg = args as BatchDeleteTableArgs;
-                // Hits on the selected table are matched against the param's minimum, but the
+                // Hits on the selected table are matched against the zero-based pos, and the
                 // shift below counts deleted indexes that are lower than the zero-based pos; for
                 // example, value 4 with deletes {0,1} becomes 2.
-                var startIndex = Convert.ToInt32(param.Min);
-                if(deletedArg.DeletedIndexs.Count(p=>(p + startIndex).Equals(index)) > 0)
+                if(deletedArg.DeletedIndexs.Count(p=>(p + 1).Equals(index)) > 0)
                 {
                     param.SetRamValue("0", false);
                 }
