@@ -284,12 +284,12 @@ namespace WELRITO.ComplexRule
             dic.Add("65535", CurrChanelValue);
 
             // Keys "0" and "65535" are added first, so a row index that collides with either never
-            // overwrites them. The loop starts at 1, so row 0 gets no entry of its own. With four
-            // rows, keys "1" to "3" take the first virtual value of rows 1 to 3.
-            for (int i = 1; i < CurrSacnTable.RowParams.Count; i++)
+            // overwrites them. Keys are one-based row numbers. With four rows, keys "1" to "4"
+            // take the first virtual value of rows 0 to 3.
+            for (int i = 1; i <= CurrSacnTable.RowParams.Count; i++)
             {
                 ParamBase chparam = CurrSacnTable.RowParams[i - 1].GetParamByParamId(TypeId);
-                string CurrRowSetItem = CurrSacnTable.RowParams[i].GetVirtualParamList().FirstOrDefault().Value;
+                string CurrRowSetItem = CurrSacnTable.RowParams[i - 1].GetVirtualParamList().FirstOrDefault().Value;
                 if (!dic.ContainsKey(i.ToString()) && CurrRowSetItem != null)
                     dic.Add(i.ToString(), CurrRowSetItem);
             }
