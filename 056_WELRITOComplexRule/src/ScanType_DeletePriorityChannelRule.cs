@@ -183,8 +183,11 @@ namespace WELRITO.ComplexRule
                 ParamBase PriorityChannel1ParamBase = CurrSacnTable.AttachedData.FirstOrDefault(x => x.Id == relation.PassivityParamCollection.FirstOrDefault(u => u.Index == 2).ParamId);
                 ParamBase PriorityChannel2ParamBase = CurrSacnTable.AttachedData.FirstOrDefault(x => x.Id == relation.PassivityParamCollection.FirstOrDefault(u => u.Index == 3).ParamId);
 
-                PriorityChannel1ParamBase.Enable = true;
-                PriorityChannel2ParamBase.Enable = true;
+                if (PriorityChannel1ParamBase != null && PriorityChannel2ParamBase != null)
+                {
+                    PriorityChannel1ParamBase.Enable = true;
+                    PriorityChannel2ParamBase.Enable = true;
+                }
             }
             // Signals that the table content changed after rows were removed or retyped.
             Table2dContentEventHelper.Invoke(IsPriorityChannel);
