@@ -56,8 +56,8 @@ namespace WELRITO.ComplexRule
             {
                 return null;
             }
-            // Stays 0 when no column name matches, so a row storing "0" is then removed.
-            int initiativeValue =0;
+            // Stays -1 when no column name matches, and then no row is removed.
+            int initiativeValue =-1;
             for (int i = 0; i < passivityBlockData.Table2D.TableParams.Count; i++)
             {
                 TableParam x=passivityBlockData.Table2D.TableParams[i];
@@ -68,6 +68,11 @@ namespace WELRITO.ComplexRule
                     initiativeValue = i;
                     break;
                 }
+            }
+
+            if (initiativeValue < 0)
+            {
+                return null;
             }
 
             // The block at relation index 0 is the alias table being trimmed.
