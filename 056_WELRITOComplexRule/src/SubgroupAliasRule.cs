@@ -51,8 +51,8 @@ namespace WELRITO.ComplexRule
             {
                 return null;
             }
-            // If no key table name matches the alias, index 0 is used.
-            int deleteRowIndex = 0;
+            // If no key table name matches the alias, no reuse row is removed.
+            int deleteRowIndex = -1;
             for (int i = 0; i < block1.Table2D.TableParams.Count; i++)
             {
                 // The position of the matching key table stands for the subgroup index stored in
@@ -62,6 +62,10 @@ namespace WELRITO.ComplexRule
                     deleteRowIndex = i;
                     break;
                 }
+            }
+            if (deleteRowIndex < 0)
+            {
+                return null;
             }
             //按键复用块1D
             BlockData block2 = passivityBlockDatas.FirstOrDefault(x => x.ID == relation.PassivityBlockCollection.FirstOrDefault(y => y.Index == 0).BlockId);
