@@ -33,11 +33,19 @@ namespace WELRITO.ComplexRule
             if (relation.Mode == 0)
             {
                 var pb = initiativeParamBases.FirstOrDefault(u => u.Id == relation.InitiativeParamCollection.FirstOrDefault().ParamId);
+                if (pb == null)
+                {
+                    return null;
+                }
                 foreach (var item in relation.PassivityParamCollection)
                 {
                     if (item.Index == 0)
                     {
                         var minPb = passivityParamBases.FirstOrDefault(u => u.Id == item.ParamId);
+                        if (minPb == null)
+                        {
+                            continue;
+                        }
                         var range = new Dictionary<string, string>();
                         // Convert.ToInt32 throws on a non-numeric value. If the value is below
                         // Min, the range is empty.
@@ -50,6 +58,10 @@ namespace WELRITO.ComplexRule
                     else if(1 == item.Index)
                     {
                         var maxPb = passivityParamBases.FirstOrDefault(u => u.Id == item.ParamId);
+                        if (maxPb == null)
+                        {
+                            continue;
+                        }
                         var range = new Dictionary<string, string>();
                         for (int i = Convert.ToInt32(pb.Value); i <= Convert.ToInt32(maxPb.Max); i++)
                         {
