@@ -282,7 +282,7 @@ namespace WELRITO.ComplexRule
                 return x.GetParamByParamId(callTypeId).Value == rowArgs.CurrentRow.GetParamByParamId(callTypeId).Value;
             }))
             {
-                source.Add(param.GetParamByParamId(callId).Value, param.GetParamByParamId(rowArgs.ParamId).Value);
+                source[param.GetParamByParamId(callId).Value] = param.GetParamByParamId(rowArgs.ParamId).Value;
             }
             foreach (RowItemParam param in oneTouchCallRows)
             {
