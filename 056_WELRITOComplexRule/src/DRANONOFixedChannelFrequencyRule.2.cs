@@ -457,9 +457,13 @@ namespace WELRITO.ComplexRule
                 }
             }
 
-            // The model-specific limits loaded here are overwritten at once by the parameter's own
-            // Min and Max in MHz, scaled to Hz. That check can only clear flag, never set it.
-            ModelNumberAdapter.Instance.GetModelNumber_NbFrequency(modelNumber, ref minH, ref maxH);
+            // The model's band limits in MHz are checked, then the parameter's own Min and Max in
+            // MHz, scaled to Hz. Each check can only clear flag, never set it.
+            if (ModelNumberAdapter.Instance.GetModelNumber_NbFrequency(modelNumber, ref minH, ref maxH)
+                && (freqValue < minH * 1000000.0 || freqValue > maxH * 1000000.0))
+            {
+                flag = false;
+            }
             maxH = Convert.ToInt32(freParam.Max.ToString()) * 1000000;
             minH = Convert.ToInt32(freParam.Min.ToString()) * 1000000;
             if (freqValue < minH || freqValue > maxH)
