@@ -208,7 +208,7 @@ namespace WELRITO.ComplexRule
 			// give the third row as the duplicate.
 			IEnumerable<InnerTableParam> intParams = mnccValue.Distinct(Equlaity<InnerTableParam>.CreateComparer((InnerTableParam p) => new Tuple<int, int>(p.MCCValue, p.MNCValue)));
 			IEnumerable<InnerTableParam> duplicateInnerParams = mnccValue.Except(intParams);
-			if (duplicateInnerParams != null && duplicateInnerParams.Any())
+			if (duplicateInnerParams != null && duplicateInnerParams.Any((InnerTableParam x) => x.MCCValue == currentParam.MCCValue && x.MNCValue == currentParam.MNCValue))
 			{
 				if (isUpdate)
 				{
@@ -289,8 +289,8 @@ namespace WELRITO.ComplexRule
 		}
 
 		/// <summary>
-		/// Returns the lowest value in [min, max] that is not in existNumber, or 1 when all are
-		/// taken. Example: existing {0, 1, 3} with range 0..5 gives 2.
+		/// Returns the lowest value in [min, max] that is not in existNumber, or max + 1, which the
+		/// caller rejects, when all are taken. Example: existing {0, 1, 3} with range 0..5 gives 2.
 		/// </summary>
 		private int GetNumber(IEnumerable<int> existNumber, int min, int max)
 		{
@@ -301,7 +301,7 @@ namespace WELRITO.ComplexRule
 					return i;
 				}
 			}
-			return 1;
+			return max + 1;
 		}
 	}
 }
