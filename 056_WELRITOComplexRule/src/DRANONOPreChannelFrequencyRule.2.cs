@@ -28,8 +28,7 @@ namespace WELRITO.ComplexRule
         }
 
         /// <summary>
-        /// The relation is only stored here. Once it is set, AppliedPassivityBlockRule returns null
-        /// and no longer recalculates.
+        /// The relation is only stored here.
         /// </summary>
         public override void CalculateRulePattern(Config.ComplexLink relation, CommonBase.BaseDefine.ValueChangedArgs e)
         {
@@ -60,8 +59,8 @@ namespace WELRITO.ComplexRule
             ICollection<BlockData> passivityBlockDatas, 
             ComplexLink relation, BaseSourceArgs args, TemplateBase template = null)
         {
-            // Rows are only processed while _relation is unset. Null or empty inputs return null.
-            if (_relation == null && initiativeParamBases != null && passivityBlockDatas != null && relation != null &&
+            // Null or empty inputs return null.
+            if (initiativeParamBases != null && passivityBlockDatas != null && relation != null &&
                 initiativeParamBases.Any() && passivityBlockDatas.Any())
             {
                 var passivityBlock = passivityBlockDatas.FirstOrDefault();
