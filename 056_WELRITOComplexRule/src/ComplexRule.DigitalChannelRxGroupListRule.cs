@@ -95,6 +95,8 @@ namespace WELRITO.ComplexRule
                             }
                         }
                     }
+                }
+            }
 
                     //遍历被动联动
                     var pTarget = passivityBlockDatas.ToList();
@@ -117,9 +119,9 @@ namespace WELRITO.ComplexRule
                                 {
                                     if (RulePattern == 0)
                                     {
-                                        // The stored index is compared with the number of choices,
-                                        // and that count includes "None".
-                                        if (int.Parse(pb.Value) >= rules.Count)
+                                        // A stored index that is not a key of the new list goes
+                                        // back to the default.
+                                        if (!rules.ContainsKey(pb.Value))
                                             pb.Value = pb.DefaultValue;
                                     }
                                     else
@@ -141,8 +143,6 @@ namespace WELRITO.ComplexRule
                         }
 
                     }
-                }
-            }
 
             return passivityBlockDatas;
         }
