@@ -114,13 +114,13 @@ namespace WELRITO.ComplexRule
                 }
                 // A duplicate is another row with both the same value and the same mode. The row
                 // holding the source parameters is skipped. No check is made while adding rows.
-                // The first match marks KeySame and ends the scan.
+                // A match marks KeySame; the scan goes on so every row's mode is counted.
                 if (rowMode.UniqueId != sourceMode.UniqueId && rowParam.UniqueId != sourceParam.UniqueId &&
                     !(args is AddRowArgs) && !(args is BatchAddRowArgs) &&
                     rowParam.Value == sourceParam.Value && rowMode.Value == sourceMode.Value)
                 {
                     sourceParam.SetValidateResult(ErrorTypeEnum.KeySame);
-                    break;
+                    continue;
                 }
             }
             // If the template's mode is data-business, at most one row may use it. When a row
