@@ -77,7 +77,7 @@ namespace WELRITO.ComplexRule
             BlockData block = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection[0].BlockId, template, false);
             // Blocks 636 and 637 are read as single records, so the list gets at most one entry,
             // under key "1".
-            if (block.ID != 637 && block.ID != 636)
+            if (block == null || block.ID != 637 && block.ID != 636)
             {
                 #region 对规则组主动参数
                 if (block == null || block.Table == null || block.Table.RowParams == null)
@@ -175,7 +175,7 @@ namespace WELRITO.ComplexRule
             ranges.Add(DefaultValue.ToString(), LanguagePackage.FindKey("None"));
 
             BlockData block = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection[0].BlockId, template, false);
-            if (block.ID != 637 && block.ID != 636)
+            if (block == null || block.ID != 637 && block.ID != 636)
             {
                 #region 对规则组主动参数
                 if (block == null || block.Table == null || block.Table.RowParams == null)
