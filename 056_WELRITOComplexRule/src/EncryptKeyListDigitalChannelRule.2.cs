@@ -75,7 +75,8 @@ namespace WELRITO.ComplexRule
             if (args != null 
                 && !(args is BatchAddRowArgs) 
                 && !(args is BatchDeleteRowArgs) 
-                && !(args is DeleteRowArgs))
+                && !(args is DeleteRowArgs)
+                && !(args is AddRowArgs))
             {
                 return null;
             }
