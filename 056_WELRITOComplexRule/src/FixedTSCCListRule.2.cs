@@ -356,8 +356,9 @@ namespace WELRITO.ComplexRule
                     // other languages join them directly.
                     string msgValue = (LanguagePackage.CurrentLanguageType == "en-US") ? (msgstr + " ") : msgstr;
                     // A default name is written only for positive numbers and overwrites any name
-                    // the user typed before.
-                    if (int.Parse(stationNumPB.Value) > 0)
+                    // the user typed before. A value that is not an integer gets no name.
+                    int stationNo;
+                    if (int.TryParse(stationNumPB.Value, out stationNo) && stationNo > 0)
                     {
                         stationAliasPB.SetRamValue(msgValue + stationNumPB.Value, false);
                     }
@@ -371,6 +372,7 @@ namespace WELRITO.ComplexRule
                         int videValue = GetNewIndexValue(listValue, 1, 4);
                         var value = videValue.ToString();
                         stationNumPB.SetRamValue(value, false);
+                        stationAliasPB.SetRamValue(msgValue + value, false);
                         base.OnMessageHandler(new MessageEventArgs(LanguagePackage.FindKey("BaseStationNumberExist"), MessageTypeEnum.Warning));
                         // Returns right after the replacement, so the linked code and name of
                         // other rows are not synced to the rejected number.
