@@ -242,6 +242,68 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", homeGroups.CanUpdateRow + " " + (group.DialIdType == WELRITO.Data.DialService.DialIdType.Group) + " " + group.UiType);
         }
 
+        // GroupAttachmentRule (link type 3020): loading a template with group attachment on locks
+        // the attachment table but keeps its rows; switching attachment off unlocks it again.
+        [Fact]
+        public void GroupAttachmentRuleKeepsTheRowsOnLoadAndFollowsTheSwitch()
+        {
+            Assert.Equal("2 False True", RunInOwnDomain(GroupAttachmentCase));
+        }
+
+        private static void GroupAttachmentCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"3020\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"100\" ParamId=\"1002\" Index=\"1\" /></InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"0\" /><PassivityParam BlockId=\"100\" ParamId=\"1004\" Index=\"1\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1005\" Index=\"2\" /></PassivityParamCollection><PassivityBlockCollection>" +
+                "<PassivityBlock BlockId=\"200\" ParamId=\"2001\" Index=\"0\" /></PassivityBlockCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001) }, 1001, 1002, 1003, 1004, 1005);
+            TableParam groups = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            groups.AddDefaultRow();
+            groups.AddDefaultRow();
+            ParamBase attachment = template.GetParamBase(1002);
+            attachment.Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            string afterLoad = groups.RowParams.Count + " " + groups.CanAdd;
+            attachment.Value = "0";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(attachment, "1"));
+            AppDomain.CurrentDomain.SetData("result", afterLoad + " " + groups.CanAdd);
+        }
+
+        // DRANONONetworkRule (link type 4007): an edited MCC/MNC pair is flagged Duplicate only
+        // when that pair repeats, not when two other rows share a pair.
+        [Fact]
+        public void NetworkRuleFlagsOnlyARepeatedEditedPair()
+        {
+            Assert.Equal("False True", RunInOwnDomain(NetworkCase));
+        }
+
+        private static void NetworkCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"4007\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2002\" Index=\"1\" /></InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"200\" ParamId=\"2002\" Index=\"0\" /></PassivityParamCollection><PassivityBlockCollection>" +
+                "<PassivityBlock BlockId=\"200\" ParamId=\"2002\" Index=\"0\" /></PassivityBlockCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001);
+            TableParam networks = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            foreach (string pair in new[] { "460 1", "460 1", "460 2" })
+            {
+                RowItemParam row = networks.AddDefaultRow();
+                row.GetParamByParamId(2001).Value = pair.Split(' ')[0];
+                row.GetParamByParamId(2002).Value = pair.Split(' ')[1];
+            }
+            var flagged = new List<string>();
+            // Each change also renumbers the repeated second row, so it is put back before each edit.
+            foreach (int index in new[] { 2, 1 })
+            {
+                networks.RowParams[1].GetParamByParamId(2002).Value = "1";
+                RowItemParam edited = networks.RowParams[index];
+                ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(edited, 2002, "0", networks));
+                flagged.Add((edited.GetParamByParamId(2002).ValidationResult.ErrorType == ErrorTypeEnum.DUPLICATE).ToString());
+            }
+            AppDomain.CurrentDomain.SetData("result", string.Join(" ", flagged));
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
