@@ -223,9 +223,9 @@ namespace WELRITO.ComplexRule
                     systemIDParam.Tag = true;
                     systemIDParam.Len = 4;
                     // Accepts nonzero hex values up to four digits. A four-digit value must start
-                    // with 1-D and use only 0-E after that. For example, "001F" passes, while
-                    // "0000", "E000" and "FFFF" fail.
-                    systemIDParam.RegexString = @"^0[1-9A-F][0-9A-F]{0,2}$|^00[1-9A-F][0-9A-F]{0,1}$|^000[1-9A-F]$|^[1-9A-F][0-9A-F]{0,2}$|^[1-9A-D][0-9A-E]{3}$";
+                    // with 1-D. For example, "001F" and "1F00" pass, while "0000", "E000" and
+                    // "FFFF" fail.
+                    systemIDParam.RegexString = @"^0[1-9A-F][0-9A-F]{0,2}$|^00[1-9A-F][0-9A-F]{0,1}$|^000[1-9A-F]$|^[1-9A-F][0-9A-F]{0,2}$|^[1-9A-D][0-9A-F]{3}$";
                     systemIDParam.SetUiType(ParamUiType.InputText);
                     systemIDParam.DefaultValue = "0001";
                     systemIDParam.Enable = true;
