@@ -128,6 +128,15 @@ namespace WELRITO.ComplexRule
 
             int hdcidParamkid0 = relation.PassivityBlockCollection.FirstOrDefault(x => x.Index == 3).BlockId;
             BlockData hdcBlock = BlockDataFactory.Instance.FindBlockData(hdcidParamkid0, template, false);
+            // On a full refresh the system IDs are padded before they become choice keys.
+            if (args == null)
+            {
+                foreach (RowItemParam rowParam in idIdBlock.Table.RowParams)
+                {
+                    ParamBase systemRamIDPb = rowParam.GetParamByParamId(hdcidParamid0);
+                    systemRamIDPb.Value = systemRamIDPb.Value.PadLeft(4, '0');
+                }
+            }
             List<RowItemParam> rowParams = new List<RowItemParam>(nameBlock.Table.RowParams);
             rowParams.Add(nameBlock.Table.DataTemplate);
             Dictionary<string, string> dict = new Dictionary<string, string>();
@@ -219,6 +228,11 @@ namespace WELRITO.ComplexRule
 
                 passivitySystemIdPb.SetRange(dic, true); //设置符合范围
 
+                // A value stored without leading zeros names the padded system ID.
+                if (!dic.ContainsKey(passivitySystemIdPb.Value) && dic.ContainsKey(passivitySystemIdPb.Value.PadLeft(4, '0')))
+                {
+                    passivitySystemIdPb.Value = passivitySystemIdPb.Value.PadLeft(4, '0');
+                }
                 if (!dic.ContainsKey(passivitySystemIdPb.Value))
                 {
                     // Because "0" is inserted first for the PLESSET lists, an invalid value falls
