@@ -122,6 +122,10 @@ namespace WELRITO.ComplexRule.Helpers
                 }
                 else
                 {
+                    while (rowValues.Count <= Math.Max(appCodeCellIndex, provinceCellIndex))
+                    {
+                        rowValues.Add(string.Empty);
+                    }
                     // An area code that fails to parse becomes -1, so that row can still set the
                     // province but is stored under key -1 at most once.
                     var appCode = -1;
