@@ -62,7 +62,7 @@ namespace WELRITO.ComplexRule
                 table = (args as BatchDeleteRowArgs).CurrentTable;
             }
             #endregion
-            // A true result means some remaining row is invalid.
+            // A true result means some remaining row is not empty, so the deletion stands.
             if (ExistsNoNoneGroupOrNoNoneChannel(relation, table, template))
             {
                 return null;
@@ -85,14 +85,14 @@ namespace WELRITO.ComplexRule
             int chanNoId = relation.PassivityParamCollection.Find(e => e.Index == 2).ParamId;
             #endregion
             Dictionary<int, SortedSet<int>> nonSubgroupAll = null;
-            // The first invalid row ends the scan with true, and true means the check failed. The
-            // name reads the other way round, so go by the code.
+            // The first row that is not empty (no none group or none channel) ends the scan with
+            // true; false means every remaining row is empty.
             foreach (RowItemParam row in favouriteFolderTable.RowParams)
             {
                 ParamBase timerClassParam = row.GetParamByParamId(timerClassId);
-                // A timer class 0 row is valid only if its active type names a table in the
+                // A timer class 0 row is empty only if its active type names a table in the
                 // passivity block and its channel number names a row there marked "254" or "9".
-                // Any other value means the check fails.
+                // Any other value counts as not empty.
                 if (timerClassParam.Value == "0")
                 {
                     if (nonSubgroupAll == null)
@@ -101,7 +101,7 @@ namespace WELRITO.ComplexRule
                         // class 0 row exists.
                         nonSubgroupAll = GetSubgroupNoneGroupIndexs(relation, template);
                     }
-                    // An empty map means no table holds a "254" or "9" row, so the check fails.
+                    // An empty map means no table holds a "254" or "9" row, so the row is not empty.
                     if (!nonSubgroupAll.Any())
                     {
                         return true;
@@ -110,7 +110,7 @@ namespace WELRITO.ComplexRule
                     ParamBase chanNoParam = row.GetParamByParamId(chanNoId);
                     int activeTypeValue = 0;
                     int chanNoValue  =0;
-                    // A value that is not numeric cannot name a table or row, so the check fails.
+                    // A value that is not numeric cannot name a table or row, so the row is not empty.
                     if (!int.TryParse(activeTypeParam.Value, out activeTypeValue) || !int.TryParse(chanNoParam.Value, out chanNoValue))
                     {
                         return true;
@@ -124,17 +124,17 @@ namespace WELRITO.ComplexRule
                 else if (timerClassParam.Value == "1")
                 {
                     ParamBase activeTypeParam = row.GetParamByParamId(activeTypeId);
-                    // A timer class 1 row is valid unless its active type is "255".
-                    if (activeTypeParam.Value != "255")
+                    // A timer class 1 row is empty when its active type is "255".
+                    if (activeTypeParam.Value == "255")
                     {
                         continue;
                     }
                     return true;
                 }
-                // Timer class values other than "0" or "1" fail the check.
+                // Timer class values other than "0" or "1" count as not empty.
                 return true;
             }
-            // Reached only when every row passed, including when the table has no rows.
+            // Reached only when every row is empty, including when the table has no rows.
             return false;
         }
 
