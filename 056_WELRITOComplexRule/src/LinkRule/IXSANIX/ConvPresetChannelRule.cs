@@ -380,6 +380,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     // 新增加的数据，如果预置区不可用，预置区模式是有线，给序号赋缺省值
                     if (type.Value == ((int)ZoneOrFolderType.Zone).ToString() || indexOld == _noneValue)
                     {
+                        if (!range.ContainsKey(indexOld))
+                        {
+                            indexOld = _noneValue;
+                        }
                         index.SetRamValue(indexOld.ToString(), false);
                         cache.SetRamValue(indexOld.ToString(), false);
 
