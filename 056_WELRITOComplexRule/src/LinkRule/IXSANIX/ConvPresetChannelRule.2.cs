@@ -442,7 +442,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                         {
                             foreach (KeyValuePair<string, string> pair in values)
                             {
-                                if (pair.Value == copyIndexParamValue)
+                                if (pair.Value == copyIndexParamValue
+                                    && (Convert.ToInt32(pair.Key) < _indexNumber) == (Convert.ToInt32(zoneStringName.Value) == (Int32)ZoneOrFolderType.Zone))
                                 {
                                     if (Convert.ToInt32(zoneStringName.Value) == (Int32)ZoneOrFolderType.Zone)
                                     {
