@@ -34,9 +34,9 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.Convention
             if (initiativeParamBases == null || passivityParamBases == null
                 || relation == null || !initiativeParamBases.Any() || !passivityParamBases.Any() || relation.PassivityParamCollection == null || !relation.PassivityParamCollection.Any())
                 return null;
-            // Only user edits and file loads are handled. Every other update source is ignored,
+            // Only value edits and file loads are handled. Every other update source is ignored,
             // and a null args is treated as a load.
-            if (args != null && args.Source != UpdateSource.Change && args.Source != UpdateSource.XmlParse)
+            if (args != null && !(args is CommonBase.BaseDefine.ValueChangedArgs) && args.Source != UpdateSource.XmlParse)
                 return null;
 
             // Initiative indexes are fixed: 0 is the scan mode, 1 and 2 are the priority channels,
