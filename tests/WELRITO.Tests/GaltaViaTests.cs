@@ -304,6 +304,41 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", string.Join(" ", flagged));
         }
 
+        // IXSANIX (AnalogChannelModeStatusRule, link type 2031): a row edit that makes the receive and
+        // transmit sides equal puts the channel into direct mode ("0"), locks talk-around at "0" and
+        // leaves rx-only as it was.
+        [Fact]
+        public void IxsanixAnalogRowEditSetsDirectModeAndLeavesRxOnlyAlone()
+        {
+            Assert.Equal("0 0 False 0 True", RunInOwnDomain(AnalogChannelModeCase));
+        }
+
+        private static void AnalogChannelModeCase()
+        {
+            string links = "";
+            for (int i = 0; i < 7; i++)
+            {
+                links += "<InitiativeParam BlockId=\"200\" ParamId=\"" + (2001 + i) + "\" Index=\"" + i + "\" />";
+            }
+            string passive = "";
+            for (int i = 0; i < 4; i++)
+            {
+                passive += "<PassivityParam BlockId=\"200\" ParamId=\"" + (2008 + i) + "\" Index=\"" + i + "\" />";
+            }
+            LoadGaltaVia("<ComplexLink LinkType=\"2031\"><InitiativeParamCollection>" + links + "</InitiativeParamCollection>" +
+                "<PassivityParamCollection>" + passive + "</PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002, 2003, 2004, 2005, 2006, 2007, 2008, 2009, 2010, 2011) }, 1001);
+            TableParam channels = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            RowItemParam row = channels.AddDefaultRow();
+            ParamBase mode = row.GetParamByParamId(2007), talkAround = row.GetParamByParamId(2008), rxOnly = row.GetParamByParamId(2009);
+            mode.Value = "1";
+            talkAround.Value = "1";
+            row.GetParamByParamId(2001).Value = "4460";
+            row.GetParamByParamId(2002).Value = "4460";
+            ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(row, 2002, "4470", channels));
+            AppDomain.CurrentDomain.SetData("result", mode.Value + " " + talkAround.Value + " " + talkAround.Enable + " " + rxOnly.Value + " " + rxOnly.Enable);
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
