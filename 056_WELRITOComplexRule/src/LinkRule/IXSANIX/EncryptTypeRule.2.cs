@@ -49,11 +49,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             var WithoutE2EEIndicatorPB = passivityParamBases.FirstOrDefault(x => x.Id == WithoutE2EEIndicator.ParamId);
             var Roip = relation.PassivityParamCollection.FirstOrDefault(e => 1 == e.Index);
             var RoipPB = passivityParamBases.FirstOrDefault(x => x.Id == Roip.ParamId);
-            // RoipNb is looked up in the initiative collection at index 2 but its parameter is
-            // searched for among the passivity parameters; the two collections must agree for it
-            // to be found.
             var RoipNb = relation.InitiativeParamCollection.FirstOrDefault(e => 2 == e.Index);
-            var RoipNbPB = passivityParamBases.FirstOrDefault(x => x.Id == RoipNb.ParamId);
+            var RoipNbPB = initiativeParamBases.FirstOrDefault(x => x.Id == RoipNb.ParamId);
 
             if (args is ValueChangedArgs)
             {
