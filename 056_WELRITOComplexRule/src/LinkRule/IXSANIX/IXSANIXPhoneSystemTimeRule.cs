@@ -52,11 +52,14 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 //显示别名
                 var initiativeParamMinName = LanguagePackage.CurrentLanguageType == "zh-CN" ? initiativeParamBaseMin.AliasCn : initiativeParamBaseMin.AliasEn;
                 var initiativeParamMaxName = LanguagePackage.CurrentLanguageType == "zh-CN" ? initiativeParamBaseMax.AliasCn : initiativeParamBaseMax.AliasEn;
-                // Values are compared as integers parsed from UiValue, and a non-numeric value
-                // throws. Equal values are accepted: min 30 with max 30 passes, min 31 with max 30
-                // is rejected.
-                var min = int.Parse(initiativeParamBaseMin.UiValue);
-                var max = int.Parse(initiativeParamBaseMax.UiValue);
+                // Values are compared as integers parsed from UiValue; an empty or non-numeric value
+                // skips the check. Equal values are accepted: min 30 with max 30 passes, min 31 with
+                // max 30 is rejected.
+                int min, max;
+                if (!int.TryParse(initiativeParamBaseMin.UiValue, out min) || !int.TryParse(initiativeParamBaseMax.UiValue, out max))
+                {
+                    return passivityParamBases;
+                }
                 if (paramId == initiativeParamBaseMin.Id && min > max)
                 {
                     //最小值大于最大值，则最小值回退到原始值
