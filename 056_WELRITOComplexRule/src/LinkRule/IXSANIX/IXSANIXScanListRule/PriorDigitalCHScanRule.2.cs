@@ -184,6 +184,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.IXSANIXScanListRule
                 {
                     _dataTrasAllowStateParam.Enable = false;
                     _receStateAllowStateParam.Enable = false;
+                    _dmoTransAllowStateParam.Enable = true;
                     
                 }
                 //当RMOD为"否"且Dmo中继服务状态改为0时，允许应用服务状态及数据传输允许状态修改
