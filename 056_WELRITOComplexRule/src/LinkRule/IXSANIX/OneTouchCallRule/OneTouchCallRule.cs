@@ -189,8 +189,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
             Dictionary<string, string> dicCallList, Dictionary<string, string> dicCallType,
             Dictionary<string, string> dicCallTypeAll)
         {
-            // Only contacts whose call type equals the flag value become targets. Add throws on a
-            // duplicate ID or on an ID of "0", which is already taken by None.
+            // Only contacts whose call type equals the flag value become targets. A duplicate ID,
+            // or an ID of "0", which is already taken by None, keeps its first entry.
             var existRows = contactRows.Where(x => x.GetParamByParamId(contactCallTypeId).Value == contactType.Value);
             if (existRows != null && existRows.Count() > 0)
             {
@@ -199,7 +199,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.OneTouchCallRule
                     var paramId = row.GetParamByParamId(callIdId);
                     var paramName = row.GetParamByParamId(cgalsaRexsId);
 
-                    dicCallList.Add(paramId.Value, paramName.Value);
+                    if (!dicCallList.ContainsKey(paramId.Value))
+                    {
+                        dicCallList.Add(paramId.Value, paramName.Value);
+                    }
                 }
             }
             callList.SetRange(dicCallList, true);
