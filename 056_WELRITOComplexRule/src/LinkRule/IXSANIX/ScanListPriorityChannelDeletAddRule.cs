@@ -551,6 +551,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 var removeKey1 = PriorityChannel1dic.Where(q => q.Value.Equals(currentMuningPsValue)).Select(x => x.Key).ToList().First();
 
                 PriorityChannel1dic.Remove(removeKey1);
+                // The stored key follows the shown channel to its new position.
+                muningPsSetPb.Value = removeKey1;
             }
 
             if (muningPcSetPb.Value != "0")
@@ -558,6 +560,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                 var removeKey2 = PriorityChannel2dic.Where(q => q.Value.Equals(currentMuningPcValue)).Select(x => x.Key).ToList().First();
 
                 PriorityChannel2dic.Remove(removeKey2);
+                muningPcSetPb.Value = removeKey2;
             }
 
             muningPcSetPb.SetRange(PriorityChannel1dic, true);
