@@ -103,7 +103,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     {
                         PriorityChApassivityParamBE1.Value = None;
                         string newPriValue = PriorityChannel2dic.FirstOrDefault(x => x.Value.Equals(Pri2Ui)).Key;
-                        PriorityChApassivityParamBE2.Value = newPriValue;
+                        PriorityChApassivityParamBE2.Value = newPriValue ?? None;
                     }
                     //modify another non value
                     else if (PriorityChannel2dic.ContainsValue(Pri1Ui) & IsInitiative)
@@ -137,7 +137,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     {
                         PriorityChApassivityParamBE2.Value = None;
                         string newPriValue = PriorityChannel1dic.FirstOrDefault(x => (x.Value).Equals(Pri1Ui)).Key;
-                        PriorityChApassivityParamBE1.Value = newPriValue;
+                        PriorityChApassivityParamBE1.Value = newPriValue ?? None;
                     }
                     //modify the current value
                     else if (PriorityChannel1dic.ContainsValue(Pri2Ui) & IsInitiative)
