@@ -339,6 +339,39 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", mode.Value + " " + talkAround.Value + " " + talkAround.Enable + " " + rxOnly.Value + " " + rxOnly.Enable);
         }
 
+        // IXSANIX (ContactOneTouchCallRule, link type 20119): a contact's alias edited beside an
+        // unfilled contact (call ID "0") keeps the one-touch row's selection, which is its call ID,
+        // and offers the new alias.
+        [Fact]
+        public void ContactRuleKeepsTheOneTouchSelectionWhenAContactsAliasChanges()
+        {
+            Assert.Equal("100 0 Robert", RunInOwnDomain(ContactAliasCase));
+        }
+
+        private static void ContactAliasCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"20119\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2002\" Index=\"1\" /><InitiativeParam BlockId=\"200\" ParamId=\"2003\" Index=\"2\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"300\" ParamId=\"3001\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"300\" ParamId=\"3002\" Index=\"1\" /><PassivityParam BlockId=\"300\" ParamId=\"3003\" Index=\"2\" />" +
+                "<PassivityParam BlockId=\"300\" ParamId=\"3004\" Index=\"3\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002, 2003), NewBlock(300, BlockType.OneDimen, 3001, 3002, 3003, 3004) }, 1001);
+            TableParam contacts = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            RowItemParam bob = contacts.AddDefaultRow();
+            bob.GetParamByParamId(2001).Value = "100";
+            ParamBase alias = bob.GetParamByParamId(2003);
+            alias.SetUiType(ParamUiType.UiStringType);
+            alias.Value = "Robert";
+            contacts.AddDefaultRow();
+            RowItemParam oneTouch = BlockDataFactory.Instance.FindBlockData(300, template).Table.AddDefaultRow();
+            ParamBase callList = oneTouch.GetParamByParamId(3001);
+            callList.SetRange(new Dictionary<string, string> { { "0", "None" }, { "100", "Bob" } }, true);
+            callList.Value = "100";
+            oneTouch.GetParamByParamId(3003).Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new RowChangedArgs(contacts, bob, bob));
+            AppDomain.CurrentDomain.SetData("result", callList.Value + " " + oneTouch.GetParamByParamId(3004).Value + " " + callList.CollectionRange.Values["100"]);
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
