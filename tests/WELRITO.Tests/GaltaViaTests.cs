@@ -372,6 +372,33 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", callList.Value + " " + oneTouch.GetParamByParamId(3004).Value + " " + callList.CollectionRange.Values["100"]);
         }
 
+        // IXSANIX (OTARRule, link type 2100): after one write encrypted both keys, a write that
+        // changes only the transmit key leaves the stored (encrypted) store key as it is.
+        [Fact]
+        public void OtarRuleEncryptsOnlyTheKeyThatChanged()
+        {
+            Assert.Equal("True False", RunInOwnDomain(OtarCase));
+        }
+
+        private static void OtarCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"2100\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"1\" /><PassivityParam BlockId=\"100\" ParamId=\"1004\" Index=\"3\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1005\" Index=\"4\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(1001, 1002, 1003, 1004, 1005);
+            ParamBase transmitKey = template.GetParamBase(1002), storeKey = template.GetParamBase(1003);
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            var write = new ValueChangedArgs(template.GetParamBase(1001), "0") { Source = UpdateSource.SingleBlock };
+            transmitKey.Value = new string('1', 64);
+            storeKey.Value = new string('2', 64);
+            ComplexLinkService.Instance.TryAppliedLink(template, write);
+            string storedKey = storeKey.Value, sentKey = transmitKey.Value;
+            transmitKey.Value = new string('3', 64);
+            ComplexLinkService.Instance.TryAppliedLink(template, write);
+            AppDomain.CurrentDomain.SetData("result", (storeKey.Value == storedKey) + " " + (transmitKey.Value == sentKey));
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
