@@ -159,10 +159,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                         // entry "5" becomes "4" and the entry "4" becomes "5". Both are looked up
                         // before either is written, so the second lookup does not pick up the
                         // first change.
-                        var aimUpRow = tableParam.RowParams.Where(x => x.GetParamByParamId(AimTableTypeId).Value == "0").FirstOrDefault(x => x.GetParamByParamId(AimTableIndexId).Value == currentRowIndex.ToString());
+                        var aimUpRow = tableParam.RowParams.Where(x => x.GetParamByParamId(AimTableTypeId).Value == "0").FirstOrDefault(x => x.GetParamByParamId(AimTableIndexId).Value == (currentRowIndex + currentTableIndex - 1).ToString());
                         if (xptRow != null)
                         {
-                            xptRow.GetParamByParamId(AimTableIndexId).Value = currentRowIndex.ToString();
+                            xptRow.GetParamByParamId(AimTableIndexId).Value = (currentRowIndex + currentTableIndex - 1).ToString();
                         }
                         if (aimUpRow != null)
                         {
