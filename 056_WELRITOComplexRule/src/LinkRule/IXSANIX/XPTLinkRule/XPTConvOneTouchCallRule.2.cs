@@ -84,7 +84,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.XPTLinkRule
             {
                 var valueChangedArgs = args as ValueChangedArgs;
                 int updateParamId = valueChangedArgs.CurrentParamBase.Id;
-                int value = int.Parse(initiativeParamBase.Value);
+                int value;
+                int.TryParse(initiativeParamBase.Value, out value);
                 // Acts only when the changed parameter is the forwarding address itself, so edits
                 // to other parameters never trigger the reset.
                 if (updateParamId == initiativeParamBase.Id && value > 65023)
