@@ -157,11 +157,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     curBlockChanged = true;
 
-                    // Index 122 carries a contact chosen directly, so the lock state is worked out
-                    // from the new param instead of the stored contact.
+                    // A change of index 122 works out the lock state from the current contact.
                     if (changedArgs.CurrentParamBase.Id.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 122 == x.Index).ParamId))
                     {
-                        ChangeSelectedFolderIndexDefaultGroupIndex(initiativeParamBases, passivityParamBases, relation, changedArgs.CurrentParamBase);
+                        ChangeSelectedFolderIndexDefaultGroupIndex(initiativeParamBases, passivityParamBases, relation, _PTTContactParam);
                     }
 
                     if (changedArgs.CurrentParamBase.Id.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 5 == x.Index).ParamId))
@@ -1072,7 +1071,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     if (_FavouriteSwitchBase.Value == "1")
                     {
                         var list = GetFavouriteAPList(relation, template, ppb_currentFolderId.UiValue).ToList();
-                        list.ForEach(pair => values.Add(pair.Key.ToString(), pair.Value));
+                        list.ForEach(pair => { if (!values.ContainsKey(pair.Key.ToString())) values.Add(pair.Key.ToString(), pair.Value); });
                     }
 
                     TableParam folder_grouptable = TemplateHelper.Instance.GetTable(template, DgnaFloderHelper.DgnaGroupBlockId);
