@@ -105,7 +105,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     // Only "1" locks the group table. Any other value unlocks all five flags.
                     bool isEnabled = (FolderAssociatedFixedLAPB.Value == "1") ? false : true;
-                    TableParam ToroursTable = BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 0).BlockId, template).Table;  //扭面组区块
+                    TableParam ToroursTable = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection.FirstOrDefault(e => e.Index == 0).BlockId, template).Table;  //扭面组区块
                     ToroursTable.IsAllowEdit = isEnabled;
                     ToroursTable.CanUpdateRow = isEnabled;
                     ToroursTable.CanAdd = isEnabled;
