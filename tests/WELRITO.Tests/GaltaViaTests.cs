@@ -399,6 +399,28 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", (storeKey.Value == storedKey) + " " + (transmitKey.Value == sentKey));
         }
 
+        // Lorbeno (DRANONOFixedLAApplicationRelationRule, link type 4244): a single added row is
+        // the copy source of its group's GPS state, as the first row of a batch add is.
+        [Fact]
+        public void FixedLaRuleCopiesTheGpsStateOfASingleAddedRowToItsGroup()
+        {
+            Assert.Equal("1", RunInOwnDomain(FixedLaSingleAddCase));
+        }
+
+        private static void FixedLaSingleAddCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"4244\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2002\" Index=\"6\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"200\" ParamId=\"2001\" Index=\"2\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001);
+            TableParam groups = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            RowItemParam first = groups.AddDefaultRow(), added = groups.AddDefaultRow();
+            first.GetParamByParamId(2001).Value = "3";
+            added.GetParamByParamId(2001).Value = "3";
+            added.GetParamByParamId(2002).Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new AddRowArgs(added, groups));
+            AppDomain.CurrentDomain.SetData("result", first.GetParamByParamId(2002).Value);
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
