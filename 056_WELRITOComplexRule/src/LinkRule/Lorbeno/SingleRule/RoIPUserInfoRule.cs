@@ -42,8 +42,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
             string alisp1 = LanguagePackage.CurrentLanguageType == "zh-CN" ? par1.AliasCn : par1.AliasEn;
             string alisp2 = LanguagePackage.CurrentLanguageType == "zh-CN" ? par2.AliasCn : par2.AliasEn;
             string alisp3 = LanguagePackage.CurrentLanguageType == "zh-CN" ? par3.AliasCn : par3.AliasEn;
-            // Only ValueChangedArgs are expected here; any other args type leaves agr null.
+            // Only ValueChangedArgs are checked; any other args type changes nothing.
             ValueChangedArgs agr = args as ValueChangedArgs;
+            if (agr == null)
+            {
+                return null;
+            }
             // An empty value skips every check, so clearing a field is accepted.
             if (agr.CurrentParamBase.Value == "")
             {
