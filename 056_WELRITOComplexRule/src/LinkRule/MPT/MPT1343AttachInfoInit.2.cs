@@ -270,8 +270,8 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
         private void SetIdAttachInformation(ParamBase Id ,ParamBase FleetSizePb, ParamBase FleetNumPb)
         {
             MPT1343DialRuleAttachInfo AttachInfo = new MPT1343DialRuleAttachInfo();
-            // Either fleet parameter missing means no change to the ID.
-            if (FleetSizePb == null || FleetNumPb == null)
+            // A missing ID or fleet parameter means no change to the ID.
+            if (Id == null || FleetSizePb == null || FleetNumPb == null)
             {
                 return;
             }
@@ -281,8 +281,6 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             // Fleet size text must match a FleetSize enum name or numeric value; a value like "3"
             // parses even if no member is defined for it.
             AttachInfo.FleetSize = (FleetSize)Enum.Parse(typeof(FleetSize), FleetSizePb.Value);
-            // Id is not null-checked here, so an ID column missing from a row with fleet values
-            // throws.
             Id.UiAttachInformation = AttachInfo;
         }
     }
