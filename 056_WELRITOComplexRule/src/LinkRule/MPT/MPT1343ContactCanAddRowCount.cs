@@ -116,7 +116,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                     {
                         wholeNetData.Table.SetCanAddRowsCount(0);
                     }
-                    else if (totalNum - wholeNetData.Table.RowParams.Count > wholeNetData.Table.MaxRow)
+                    else if (totalNum - wholeNetData.Table.RowParams.Count > wholeNetData.Table.MaxRow - wholeNetData.Table.RowParams.Count)
                     {
                         wholeNetData.Table.SetCanAddRowsCount(wholeNetData.Table.MaxRow - wholeNetData.Table.RowParams.Count);
                     }
@@ -150,7 +150,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                 {
                     wholeNetData.Table.SetCanAddRowsCount(0);
                 }
-                else if (totalNum - wholeNetData.Table.RowParams.Count > wholeNetData.Table.MaxRow)
+                else if (totalNum - wholeNetData.Table.RowParams.Count > wholeNetData.Table.MaxRow - wholeNetData.Table.RowParams.Count)
                 {
                     wholeNetData.Table.SetCanAddRowsCount(wholeNetData.Table.MaxRow - wholeNetData.Table.RowParams.Count);
                 }
