@@ -302,12 +302,11 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             {
                 return;
             }
-            if (lastIndex >= 0 && lastIndex != _noneValue)
+            if (lastIndex >= 0 && lastIndex != _noneValue && raiseRul.RowParams.Any(x => x.GetParamByParamId(StaticGroupPbID).Value.Equals(lastIndex.ToString())))
             {
                 //改变前，若是有效的频组索引，则置成普通频组
                 var lastRow = raiseRul.RowParams.FirstOrDefault(x => x.GetParamByParamId(StaticGroupPbID).Value.Equals(lastIndex.ToString()));
-                // Returning here also skips the second half. When the old index has no trigger
-                // row, the new group is not marked as neighbour either.
+                // The outer check already requires the old index to have a trigger row.
                 if (lastRow == null)
                 {
                     return;//出现这种情况，屏蔽
@@ -368,11 +367,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
 
             foreach (var folderRow in folderListTable)
             {
-                // Only the first row in each sub-table whose group index equals the value is
-                // updated. Further rows pointing at the same group keep their old type until
-                // another call reaches them. The match is textual, so "05" does not match 5.
-                var tegRow = folderRow.RowParams.FirstOrDefault(x => x.GetParamByParamId(paramId).Value.Equals(lastIndex.ToString()));
-                if (tegRow != null)
+                // Every row in each sub-table whose group index equals the value is updated. The
+                // match is textual, so "05" does not match 5.
+                foreach (var tegRow in folderRow.RowParams.Where(x => x.GetParamByParamId(paramId).Value.Equals(lastIndex.ToString())))
                 {
                     tegRow.GetParamByParamId(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == typeParamIndex).ParamId).SetRamValue(typeValue.ToString());
                 }
