@@ -99,6 +99,37 @@ namespace WELRITO.Tests
             Assert.Equal("False True GroupDial", RunInOwnDomain(PdtCase));
         }
 
+        // Lorbeno (GroupAssociatedSubscriberClassRule, link type 4263): an edited start-end range is
+        // compared with the other rows only: a row apart from the rest stays correct, and a row
+        // reaching into another's range is marked as overlapping.
+        [Fact]
+        public void LorbenoRuleMarksOnlyRangesThatOverlapAnotherRow()
+        {
+            Assert.Equal("True True", RunInOwnDomain(SubscriberClassOverlapCase));
+        }
+
+        private static void SubscriberClassOverlapCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"4263\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"100\" ParamId=\"1002\" Index=\"1\" /><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"3\" />" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2002\" Index=\"4\" /></InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001, 1002, 1003);
+            TableParam classes = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            foreach (string range in new[] { "10 20", "30 40" })
+            {
+                RowItemParam row = classes.AddDefaultRow();
+                row.GetParamByParamId(2001).Value = range.Split(' ')[0];
+                row.GetParamByParamId(2002).Value = range.Split(' ')[1];
+            }
+            RowItemParam first = classes.RowParams[0], second = classes.RowParams[1];
+            ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(second, 2001, "25", classes));
+            bool apart = second.GetParamByParamId(2001).ValidationResult.ErrorType == ErrorTypeEnum.OK;
+            first.GetParamByParamId(2002).Value = "35";
+            ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(first, 2002, "20", classes));
+            AppDomain.CurrentDomain.SetData("result", apart + " " + (first.GetParamByParamId(2002).ValidationResult.ErrorType == ErrorTypeEnum.Other));
+        }
+
         private static string RunInOwnDomain(CrossAppDomainDelegate testCase)
         {
             var domain = AppDomain.CreateDomain("GaltaViaTests", null, AppDomain.CurrentDomain.SetupInformation);
