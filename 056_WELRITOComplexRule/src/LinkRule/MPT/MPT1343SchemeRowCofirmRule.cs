@@ -250,7 +250,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
 
                     // This is -1 when the current value is not in the old range; then no row
-                    // matches and the old value is kept.
+                    // matches and the first new entry is used.
                     int sourceRangeIndex = (pdGroupFleetNum.CollectionRange.Values.Select(x => x.Value)).ToList().IndexOf(pdGroupFleetNum.Value);
 
                     //  存储源值
@@ -263,16 +263,14 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                         if (pbFleetNums[i] != null && !String.IsNullOrWhiteSpace(pbFleetNums[i].Value))
                         {
                             // Keys equal values, so ContainsValue also keeps Add from hitting a
-                            // duplicate key. A duplicate skipped at the selected position leaves
-                            // the old value in place.
+                            // duplicate key.
                             if (!range.ContainsValue(pbFleetNums[i].Value))
                             {
                                 range.Add(pbFleetNums[i].Value, pbFleetNums[i].Value);
 
-                                // The match is on row position i, not on the position in the new
-                                // range, so blank or duplicate rows earlier in the list shift the
-                                // two apart.
-                                if (sourceRangeIndex == i)
+                                // The match is on the position in the new range, so blank or
+                                // duplicate rows earlier in the list do not shift it.
+                                if (sourceRangeIndex == range.Count - 1)
                                 {
                                     // 找到源值对应的序列值
                                     stringValue = pbFleetNums[i].Value;
@@ -281,8 +279,10 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                         }
                     }
 
-                    // The old range is replaced entirely; stringValue can still be the old value
-                    // when no position matched.
+                    // The old range is replaced entirely, so the kept value has to be one of the
+                    // new entries.
+                    if (range.Count > 0 && (stringValue == null || !range.ContainsKey(stringValue)))
+                        stringValue = range.Keys.First();
                     pdGroupFleetNum.SetRange(range);
                     pdGroupFleetNum.SetRamValue(stringValue); // 设置当前序列值的值
                     pdGroupFleetNum.SetUiType(ParamUiType.Number);
