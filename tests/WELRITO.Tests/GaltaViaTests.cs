@@ -192,6 +192,31 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", before + " " + WELRITO.Data.DialService.MPT1343Dial.IgnoreScheme);
         }
 
+        // MPT (MPTContactChangedRule, link type 8003): with the scheme off ("1"), the first contact
+        // added to an empty table takes the first valid air ID after 0.
+        [Fact]
+        public void MptContactRuleNumbersTheFirstContactOfAnEmptyTable()
+        {
+            Assert.Equal("1", RunInOwnDomain(MptFirstContactCase));
+        }
+
+        private static void MptFirstContactCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"8003\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1001\" Index=\"1\" /><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"2\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001) }, 1001, 1002);
+            template.GetParamBase(1001).Value = "1";
+            template.GetParamBase(1002).Value = "1";
+            TableParam contacts = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            RowItemParam row = contacts.AddDefaultRow();
+            ParamBase id = row.GetParamByParamId(2001);
+            id.IsIdentity = true;
+            id.Max = "16776415";
+            ComplexLinkService.Instance.TryAppliedLink(template, new AddRowArgs(row, contacts));
+            AppDomain.CurrentDomain.SetData("result", id.Value);
+        }
+
         private static void CommonCase()
         {
             LoadGaltaVia(Relation(11, 1001, 1002));
