@@ -513,7 +513,7 @@ namespace WELRITO.ComplexRule
                 pbPhoneNum.IsDuplication = false;
                 //通知界面刷行实体的属性变化
                 RowValueChangedArgs e1 = args as RowValueChangedArgs;
-                BlockData dataLine = BlockDataFactory.Instance.FindBlockData(e1.GetBlockId(), template, false);
+                BlockData dataLine = e1 != null ? BlockDataFactory.Instance.FindBlockData(e1.GetBlockId(), template, false) : null;
                 if (dataLine != null && dataLine.Table != null)
                 {
                     dataLine.Table.IdentityFlagValueChangedEventRegister(e1.CurrentRow);
