@@ -80,8 +80,7 @@ namespace WELRITO.ComplexRule
             Dictionary<string, string> deparmentdic_1 = new Dictionary<string, string>();
             Dictionary<int, Dictionary<string, string>> ContactList_1 = new Dictionary<int, Dictionary<string, string>>();
             // Each Get call fills only entries not yet in the current folder table, so the rows
-            // built below are the ones still missing. Phone data is never loaded here, so
-            // deparmentdic_4 stays empty and no phone rows are added.
+            // built below are the ones still missing.
             GetConventionData(deparmentdic_1, ContactList_1, relation, template, currentTable);
             //Trunk   
             Dictionary<string, string> deparmentdic_3 = new Dictionary<string,string>();
@@ -90,6 +89,7 @@ namespace WELRITO.ComplexRule
             //PublicPhone
             Dictionary<string, string> deparmentdic_4 = new Dictionary<string, string>();
             Dictionary<int, Dictionary<string, string>> ContactList_4 = new Dictionary<int, Dictionary<string, string>>();
+            GetApData(deparmentdic_4, ContactList_4, relation, template, currentTable);
             //POC
             Dictionary<string, string> deparmentdic_5 = new Dictionary<string, string>();
             Dictionary<int, Dictionary<string, string>> ContactList_5 = new Dictionary<int, Dictionary<string, string>>();
@@ -117,7 +117,7 @@ namespace WELRITO.ComplexRule
                     // Convention rows are given their department (channel block 0, 1 or 2) in the
                     // initiative index 4 column. The label on index 3 is then read from block 3, 4
                     // or 5 at the contact's row number, but only when that row exists.
-                    factorycodeIndex.Value = isGroundPb.Value;
+                    itemParam.GetParamByParamId(factorycodeIndex.ParamId).Value = isGroundPb.Value;
                     //group
                     var projectCodePassivity = relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 3);
                     var virtualBlockData_1 = BlockDataFactory.Instance.FindBlockData(projectCodePassivity.BlockId, template, false);
@@ -571,10 +571,13 @@ namespace WELRITO.ComplexRule
                     ContactPb.SetRamValue(ContactList_2.FirstOrDefault().Value.FirstOrDefault().Key.ToString(), false);
                     break;
                 case NetworkType.MPTT:
-                    DepartmentPb.SetRamValue(deparmentdic_4.FirstOrDefault().Key.ToString(), false);
-                    DepartmentPb.SetRange(deparmentdic_4, true);
-                    ContactPb.SetRange(ContactList_4.FirstOrDefault().Value, true);
-                    ContactPb.SetRamValue(ContactList_4.FirstOrDefault().Value.FirstOrDefault().Key.ToString(), false);
+                    if (deparmentdic_4.Any())
+                    {
+                        DepartmentPb.SetRamValue(deparmentdic_4.FirstOrDefault().Key.ToString(), false);
+                        DepartmentPb.SetRange(deparmentdic_4, true);
+                        ContactPb.SetRange(ContactList_4.FirstOrDefault().Value, true);
+                        ContactPb.SetRamValue(ContactList_4.FirstOrDefault().Value.FirstOrDefault().Key.ToString(), false);
+                    }
                     break;
             }
             return true;
@@ -701,10 +704,8 @@ namespace WELRITO.ComplexRule
                     }
                     if (pocdic_1.Any())
                     {
-                        // The contact list keys are fixed at 0, 1 and 2 here, but the department
-                        // keys added below come from the begin indices. The two line up only when
-                        // the begin index that matched position i equals the key used for that
-                        // block.
+                        // The contact list keys are fixed at 0, 1 and 2 here, and the department
+                        // keys added below are the same keys.
                         ContactList.Add(0, pocdic_1);
                     }
                 }
@@ -740,21 +741,20 @@ namespace WELRITO.ComplexRule
                 }
             }
             // Department names are added only for groups that ended up with at least one unused
-            // channel, so an empty group produces no department entry. A begin index shared by two
-            // blocks would add the same key twice and throw.
+            // channel, so an empty group produces no department entry.
             foreach (var dickey in ContactList)
             {
-                if (dickey.Key == digitalChannelBeginIndex)
+                if (dickey.Key == 0)
                 {
-                    deparmentdic.Add(digitalChannelBeginIndex.ToString(), LanguagePackage.FindKey("DigitalChannel"));
+                    deparmentdic.Add(dickey.Key.ToString(), LanguagePackage.FindKey("DigitalChannel"));
                 }
-                if (dickey.Key == analogChannelBeginIndex)
+                if (dickey.Key == 1)
                 {
-                    deparmentdic.Add(analogChannelBeginIndex.ToString(), LanguagePackage.FindKey("AnalogChannel"));
+                    deparmentdic.Add(dickey.Key.ToString(), LanguagePackage.FindKey("AnalogChannel"));
                 }
-                if (dickey.Key == xptChannelBeginIndex)
+                if (dickey.Key == 2)
                 {
-                    deparmentdic.Add(xptChannelBeginIndex.ToString(), LanguagePackage.FindKey("XPTChannel"));
+                    deparmentdic.Add(dickey.Key.ToString(), LanguagePackage.FindKey("XPTChannel"));
                 }
             }
         }
