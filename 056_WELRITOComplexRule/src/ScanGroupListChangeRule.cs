@@ -191,7 +191,8 @@ namespace WELRITO.ComplexRule
                 
                 // The result is not checked here, because a None choice still needs its choice
                 // list refreshed.
-                UpdateParam(tempParamBase, tempInitiativeParamBlockData.Table2D.TableParams, args);
+                BaseSourceArgs blockArgs = args == null || args.GetBlockId() == tempInitiativeParamBlockData.ID ? args : null;
+                UpdateParam(tempParamBase, tempInitiativeParamBlockData.Table2D.TableParams, blockArgs);
 
                 foreach (var table in passivityBlockData.Table2D.TableParams)
                 {
@@ -200,7 +201,7 @@ namespace WELRITO.ComplexRule
                         ParamBase itemParamBase = itemTable.GetParamByParamId(tempParamBase.Id);
                         if (itemParamBase != null)
                         {
-                            UpdateParam(itemParamBase, tempInitiativeParamBlockData.Table2D.TableParams, args);
+                            UpdateParam(itemParamBase, tempInitiativeParamBlockData.Table2D.TableParams, blockArgs);
                         }
                     }
                 }
@@ -280,12 +281,11 @@ namespace WELRITO.ComplexRule
                 else if (UpdateSource.DeleteBatchTableParam == args.Source)
                 {
                     BatchDeleteTableArgs args1 = args as BatchDeleteTableArgs;
-                    // A deleted table matches the choice after param.Min is added to its index,
-                    // and a match resets the choice to None. Otherwise the choice drops by the
-                    // number of deleted indexes below it. For example, with value 4 and deleted
-                    // {0,1}, the result is 2.
-                    int startSerialNumber=Convert.ToInt32(param.Min);
-                    int count = args1.DeletedIndexs.Count(p => (p+ startSerialNumber).Equals(index));
+                    // A deleted table matches the choice when its index plus one equals it, and a
+                    // match resets the choice to None. Otherwise the choice drops by the number of
+                    // deleted indexes below it. For example, with value 4 and deleted {0,1}, the
+                    // result is 2.
+                    int count = args1.DeletedIndexs.Count(p => (p + 1).Equals(index));
                     if (count > 0)
                     {
                         param.SetRamValue("0", false);
