@@ -292,17 +292,17 @@ namespace WELRITO.ComplexRule
             PriorityChannel2ParamBase.SetRamValue("0");
             string none = LanguagePackage.FindKey("None");
             string CurrentChanel = LanguagePackage.FindKey("CurrentChanel");
-            // In the range, "0" is None and "65535" the current channel. Each row from index 1
-            // adds its position as key, labelled with the value of its first virtual parameter.
-            // Example: rows A, B, C give "1" → B and "2" → C, so row 0 is never offered.
+            // In the range, "0" is None and "65535" the current channel. Each row adds its
+            // one-based position as key, labelled with the value of its first virtual parameter.
+            // Example: rows A, B, C give "1" → A, "2" → B and "3" → C.
             Dictionary<string, string> dic = new Dictionary<string, string>();
             dic.Add("0", none);
             dic.Add("65535", CurrentChanel);
 
-            for (int i = 1; i < CurrSacnTable.RowParams.Count; i++)
+            for (int i = 1; i <= CurrSacnTable.RowParams.Count; i++)
             {
                 CurrSacnTable.RowParams[i - 1].GetParamByParamId(ChannelTypeId);
-                string tableName = CurrSacnTable.RowParams[i].GetVirtualParamList().FirstOrDefault().Value;
+                string tableName = CurrSacnTable.RowParams[i - 1].GetVirtualParamList().FirstOrDefault().Value;
                 // A row whose name is null adds no key, leaving a gap in the numbering.
                 if (!dic.ContainsKey(i.ToString()) && tableName != null)//避免字典中有重复对象插入
                 {
