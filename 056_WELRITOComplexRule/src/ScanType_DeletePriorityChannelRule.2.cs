@@ -195,8 +195,11 @@ namespace WELRITO.ComplexRule
                     ParamBase ListInterval2Param = CurrSacnTable.AttachedData.FirstOrDefault(x => x.Id == relation.PassivityParamCollection.FirstOrDefault(u => u.Index == 3).ParamId);
                     // In the designated-channel path, both slots end up enabled after the rebuild,
                     // even though updatePriorityChannel disabled them.
-                    ListInterval1Param.Enable = true;
-                    ListInterval2Param.Enable = true;
+                    if (ListInterval1Param != null && ListInterval2Param != null)
+                    {
+                        ListInterval1Param.Enable = true;
+                        ListInterval2Param.Enable = true;
+                    }
 
                     //关联通道状态
                     EventHelper.EventHandler(HasRemove);
