@@ -676,6 +676,33 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", string.Join(" ", contacts.RowParams.Select(x => x.GetParamByParamId(2001).Value + ":" + x.GetParamByParamId(2002).Value)));
         }
 
+        // P3 (ConventionalP3DialRule, link type 2001): two contacts repeating an earlier one move to
+        // the same call type and take two different free IDs of it, not the same one.
+        [Fact]
+        public void P3RuleGivesTwoRepeatedContactsDifferentIdsOnTemplateLoad()
+        {
+            Assert.Equal("5:1 10:0 11:0 9:0", RunInOwnDomain(P3TwoRepeatsCase));
+        }
+
+        private static void P3TwoRepeatsCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"2001\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "</InitiativeParamCollection><PassivityBlockCollection><PassivityBlock BlockId=\"300\" ParamId=\"3001\" Index=\"0\" />" +
+                "<PassivityBlock BlockId=\"301\" ParamId=\"3011\" Index=\"2\" /><PassivityBlock BlockId=\"200\" ParamId=\"2001\" Index=\"4\" />" +
+                "<PassivityBlock BlockId=\"200\" ParamId=\"2002\" Index=\"5\" /></PassivityBlockCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001);
+            TableParam contacts = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            foreach (string contact in new[] { "5 1", "5 1", "5 1", "9 0" })
+            {
+                RowItemParam row = contacts.AddDefaultRow();
+                row.GetParamByParamId(2001).Value = contact.Split(' ')[0];
+                row.GetParamByParamId(2001).Max = "16776415";
+                row.GetParamByParamId(2002).Value = contact.Split(' ')[1];
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            AppDomain.CurrentDomain.SetData("result", string.Join(" ", contacts.RowParams.Select(x => x.GetParamByParamId(2001).Value + ":" + x.GetParamByParamId(2002).Value)));
+        }
+
         // Trunking (TrunkingEmergencyRule, link type 3004): an emergency number held as a subscriber ID
         // ("0", 013's Private, as the rule's copy reads it) makes the number a fixed static-group field of that kind.
         [Fact]
