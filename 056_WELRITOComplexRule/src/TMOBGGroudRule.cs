@@ -137,6 +137,7 @@ namespace WELRITO.ComplexRule
                 {
                     var bgfintotable = BlockDataFactory.Instance.FindBlockData(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 3).BlockId, template, false)
                         .Table2D.TableParams.FirstOrDefault(x => x.Name == groupSettingFolderSetPb.UiValue);
+                    if (bgfintotable != null)
                     foreach (var bgfinerow in bgfintotable.RowParams)
                     {
                         var quickmodel = bgfinerow.GetParamByParamId(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 6).ParamId);
@@ -215,7 +216,7 @@ namespace WELRITO.ComplexRule
                             {
                                 var paramBase = r.GetParamByParamId(staticgroupid.ParamId);
                                 return paramBase != null && paramBase.Value == indexPb.Value;
-                            }).GetParamByParamId(aliasConfig.ParamId);
+                            })?.GetParamByParamId(aliasConfig.ParamId);
                     // Hidden rows are not offered in the group choice.
                     if (aliaspb != null && !rowItem.GetParamByParamId(Folder_group_Visiblty).Value.Equals("2"))
                     {
@@ -340,7 +341,8 @@ namespace WELRITO.ComplexRule
 		                if (pb_frome_config != null && pb_frome_config.Value == bgGroupIndexParamBase.Value)
 		                {
 		                    indexCounts.Add(i);
-                            staticIndexCounts.Add(Convert.ToInt32(pb_frome_config.Value));
+                            if (!staticIndexCounts.Contains(Convert.ToInt32(pb_frome_config.Value)))
+                                staticIndexCounts.Add(Convert.ToInt32(pb_frome_config.Value));
 		                }
 		            }
 		            // Rows are removed from the highest index down so that each removal leaves the
