@@ -356,7 +356,7 @@ namespace WELRITO.ComplexRule
             ParamBase cnSameTime = null;
             // This goes from the last row down to count. The first row handled becomes the
             // reference, and later valid rows copy its range.
-            for (int i = maxCount; i >= count; i--)
+            for (int i = maxCount; i >= Math.Max(count, 0); i--)
             {
                 var rparamBases = x.Table.RowParams[i].GetParamList();
                 var paramBase = rparamBases.FirstOrDefault(param => param.Id == relation.PassivityBlockCollection.FirstOrDefault().ParamId);
