@@ -141,7 +141,7 @@ namespace WELRITO.ComplexRule
                 // This is the index of the last row, so AddRow revisits the new row and the one
                 // before it. With 5 rows, indices 4 and 3 are visited.
                 int paramCounts = table.RowParams.Count - 1;
-                int colmunIndex = paramCounts - 1;
+                int colmunIndex = Math.Max(paramCounts - 1, 0);
                 AddControlChannel(relation, ParamValueRange, dic, colmunIndex, TrunkHuntTable, paramCounts);
             }
             else if (args.Source == UpdateSource.BatchAddRow)
@@ -149,7 +149,7 @@ namespace WELRITO.ComplexRule
                 int paramCounts = table.RowParams.Count - 1;
                 // Starting AddCount below the last index covers the added rows plus the row before
                 // them. With 10 rows and AddCount 3, indices 9 down to 6 are visited.
-                int colmunIndex = paramCounts - (args as BatchAddRowArgs).AddCount;
+                int colmunIndex = Math.Max(paramCounts - (args as BatchAddRowArgs).AddCount, 0);
                 AddControlChannel(relation, ParamValueRange, dic, colmunIndex, TrunkHuntTable, paramCounts);
             }
             return RxTxParams;
