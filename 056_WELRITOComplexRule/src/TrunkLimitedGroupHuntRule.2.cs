@@ -129,6 +129,7 @@ namespace WELRITO.ComplexRule
                     enhancedBackgroundHunt.Enable = true;
                     changeParamBases.Add(enhancedBackgroundHunt);
                     ParamBase backgroundHuntTimer = FindBackgroundHuntTimer(passivityParamBases, relation);
+                    backgroundHuntTimer.Enable = true;
                     // The minimum is 540 when Q background hunt is "0" and 180 otherwise. Init
                     // uses the same choice, so opening the form and changing this value give the
                     // same range.
