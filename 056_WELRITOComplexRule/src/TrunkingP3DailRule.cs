@@ -466,7 +466,7 @@ namespace WELRITO.ComplexRule
             var groupCallCallDialSupportParamBase = passivityParamBases.FirstOrDefault(p => p.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 10).ParamId); //组呼拨号支持
             if (groupCallCallDialSupportParamBase != null)
             {
-                var callTypeConfigParamBase = passivityParamBases.FirstOrDefault(x => x.Id == relation.PassivityParamCollection.FirstOrDefault(p => p.Index == 12).ParamId);
+                var callTypeConfigParamBase = passivityParamBases.FirstOrDefault(x => x.Id == relation.PassivityParamCollection.FirstOrDefault(p => p.Index == 12)?.ParamId);
                 if (callTypeConfigParamBase != null)
                 {
                     // Index 10 is enabled unless index 12 holds "0". With no index 12 entry, it
