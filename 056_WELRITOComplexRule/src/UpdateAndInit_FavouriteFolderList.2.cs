@@ -155,6 +155,8 @@ namespace WELRITO.ComplexRule
                passivity1.SetRamValue(LanguageSetting.CurrentLanguage == 0 ? passivity1.DefaultValueCn : passivity1.DefaultValueEn, false);
                //更改Id信息
                var conventionInfo = Block1.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(ConventionContactConfig.ParamId).Value == "0");
+               if (conventionInfo == null)
+                    return;
                // The position in the channel table is stored, not the channel ID. Example: if the
                // first channel flagged "0" is the third row, "2" is stored.
                passivity2.SetRamValue(Block1.Table.RowParams.IndexOf(conventionInfo).ToString());               
