@@ -168,6 +168,10 @@ namespace WELRITO.ComplexRule
             BlockData conventionGroupData = BlockDataFactory.Instance.FindBlockData(conventionData.BlockId, template);
             Type.SetRamValue(LanguageSetting.CurrentLanguage == Language.Chinese ? Type.DefaultValueCn : Type.DefaultValueEn);
             RowItemParam tempRow = conventionGroupData.Table.RowParams.FirstOrDefault(x => x.GetParamByParamId(conventionList.ParamId).Value == "0");
+            if (tempRow == null)
+            {
+                return;
+            }
             ContactId.SetRamValue(conventionGroupData.Table.RowParams.IndexOf(tempRow).ToString());
             GPSPriority.SetRamValue(tempRow.GetParamByParamId(priorityConfig.ParamId).Value);
         }
