@@ -141,9 +141,9 @@ namespace WELRITO.ComplexRule
             table2DData.Table2D.TableParams.FirstOrDefault(x =>
                 x.AttachedData.FirstOrDefault(u => u.Id == foldee_Id).Value.Equals(currentFloderIndex.ToString()));
             List<int> deleteIndexs = new List<int>();
-            // Only deletes from the initiative block at link index 0 contribute indexes. They come
-            // from the deleted row's param at link index 5, and values that are not numeric are
-            // skipped.
+            // Only deletes from the initiative blocks at link indexes 0 and 1 contribute indexes.
+            // They come from the deleted row's param at link index 5 or 0 respectively, and values
+            // that are not numeric are skipped.
             if (args is DeleteRowArgs)//require —— homeGroupParam is in the filtered floder.
             {
                 DeleteRowArgs drArgs = args as DeleteRowArgs;
@@ -157,7 +157,7 @@ namespace WELRITO.ComplexRule
                         deleteIndexs.Add(deleteIndex);
                     }
                 }
-                else if (drArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)
+                else if (drArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1).BlockId)
                 {
                     ParamBase homeFoldParam = drArgs.DeletedRow.GetParamByParamId(
                        relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);    //homeGroupIndex's index
@@ -186,7 +186,7 @@ namespace WELRITO.ComplexRule
                         }
                     });
                 }
-                else if (dArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)
+                else if (dArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1).BlockId)
                 {
                     foreach (RowItemParam row in dArgs.DeletedRows)
                     {
