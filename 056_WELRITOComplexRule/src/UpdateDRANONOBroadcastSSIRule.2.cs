@@ -88,7 +88,7 @@ namespace WELRITO.ComplexRule
                         deleteIndexs.Add(value);
                     }
                 }
-                else if (deletedArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//删除的是bgg_rf表的表格
+                else if (deletedArgs.GetBlockId() == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//删除的是bgg_rf表的表格
                 {
                     var bg_groupIndex = deletedArgs.DeletedRow.GetParamByParamId(relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);
                     // The bg_group row is the one whose static group ID value equals the deleted
@@ -119,7 +119,7 @@ namespace WELRITO.ComplexRule
                         }
                     });
                 }
-                else if (deleteRowArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//删除的是bgg_rf表的表格
+                else if (deleteRowArgs.GetBlockId() == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//删除的是bgg_rf表的表格
                 {
                     foreach (var deletedrow in deleteRowArgs.DeletedRows)
                     {
