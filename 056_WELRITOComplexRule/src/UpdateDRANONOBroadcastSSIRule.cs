@@ -116,7 +116,7 @@ namespace WELRITO.ComplexRule
                         deleteIndexs.Add(deleteIndex);
                     }
                 }
-                else if (drArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//广播组层面
+                else if (drArgs.GetBlockId() == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//广播组层面
                 {
                     ParamBase BGINDEX = drArgs.DeletedRow.GetParamByParamId(
                        relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);    //widebroadgroup's grp index
@@ -150,7 +150,7 @@ namespace WELRITO.ComplexRule
                         }
                     });
                 }
-                else if (dArgs.GetBlockId() == relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//the same as the above block code.
+                else if (dArgs.GetBlockId() == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).BlockId)//the same as the above block code.
                 {
                     foreach (RowItemParam row in dArgs.DeletedRows)
                     {
