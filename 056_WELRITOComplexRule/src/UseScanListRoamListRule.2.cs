@@ -266,7 +266,7 @@ namespace WELRITO.ComplexRule
             }
 
             //// 判断巡游列表数量, 若经关联后，超过范围，将自动选择None
-            if (useScanRoamPB.Value.Equals("2") && int.Parse(pb.Value) >= dic.Count)
+            if (useScanRoamPB.Value.Equals("2") && !dic.ContainsKey(pb.Value))
             {
                 pb.Value = DefaultValue.ToString();
             }
