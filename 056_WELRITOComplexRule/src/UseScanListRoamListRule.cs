@@ -202,9 +202,9 @@ namespace WELRITO.ComplexRule
                     pb.SetRamValue(strKey, false);
                 }
             }
-            // Roam keys run 0..n when all n roam lists are named, so Count is n+1. With 3 roam
-            // lists Count is 4, and a stored 4 or more resets to "0".
-            if (useScanRoamPB.Value.Equals("2") && int.Parse(pb.Value) >= dic.Count)
+            // Roam keys follow list numbers and may have gaps, so a stored number above the
+            // highest key resets to "0".
+            if (useScanRoamPB.Value.Equals("2") && int.Parse(pb.Value) > dic.Keys.Max(k => int.Parse(k)))
             {
                 pb.Value = DefaultValue.ToString();
             }
