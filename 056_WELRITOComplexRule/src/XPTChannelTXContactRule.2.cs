@@ -176,11 +176,12 @@ namespace WELRITO.ComplexRule
             {
                 ParamBase xptContactIDPb = x.GetParamByParamId(CallIDConfig.ParamId);
                 ParamBase nameAliasPb = x.GetParamByParamId(ContactAliasConfig.ParamId);
-                if (xptContactIDPb != null && nameAliasPb != null)
+                int contactId;
+                if (xptContactIDPb != null && nameAliasPb != null && int.TryParse(xptContactIDPb.Value, out contactId) && !TXContactDic.ContainsKey(contactId))
                 {
-                    // Dictionary.Add throws on a duplicate contact ID, and int.Parse throws on an
-                    // empty or non-numeric ID.
-                    TXContactDic.Add(int.Parse(xptContactIDPb.Value), nameAliasPb.Value);
+                    // A repeated contact ID keeps its first entry, and an empty or non-numeric
+                    // ID is skipped.
+                    TXContactDic.Add(contactId, nameAliasPb.Value);
                 }
             });//获取当前通讯录的所有满足条件的联系人和别名
 
