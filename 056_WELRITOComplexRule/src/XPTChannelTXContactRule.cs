@@ -88,6 +88,15 @@ namespace WELRITO.ComplexRule
                 }
                 return null;
             }
+            else if (args.Source == UpdateSource.TableRowValueChanged && args.GetBlockId() == ChannelContactAliasConfig.BlockId)
+            {
+                // An edit in a contact row changes the contacts offered on every channel row.
+                foreach (var ChannelRow in ChannelZoneRows)
+                {
+                    SetChannelTXContactPb(ChannelRow, XPTContactBlock, relation);
+                }
+                return null;
+            }
             else if (args.Source == UpdateSource.TableRow) //主动块行数据变化的事件
             {
                 var rowValueChangedArgs = args as RowValueChangedArgs;
