@@ -129,12 +129,24 @@ namespace WELRITO.ComplexRule
         var batchDeleteArgs = args as BatchDeleteTableArgs;
 
         // A batch delete resets to None only when one of the removed tables is the selected zone;
-        // otherwise the stored key is left as it is.
+        // otherwise the same name is selected again by its new key.
         var deletedTable = batchDeleteArgs.DeletedTables.FirstOrDefault(table => table.Name.Equals(pb.UiValue));
         if (deletedTable != null)
         {
           powerZone = DefaultValue;
           pb.SetRamValue(powerZone.ToString(), false);
+        }
+        else
+        {
+          var lastSelectValue = pb.UiValue;
+          pb.SetUiType(ParamUiType.Combobox);
+          pb.SetRange(dic);
+          var selectedItem = dic.FirstOrDefault(x => x.Value == lastSelectValue);
+          if (!string.IsNullOrEmpty(selectedItem.Key))
+          {
+            pb.SetRamValue(selectedItem.Key, false);
+          }
+          return;
         }
       }
       else if (args is Table2DMoveArgs)
@@ -142,15 +154,19 @@ namespace WELRITO.ComplexRule
         //对于移动操作, 判断移动的Table的名称是否和Pb显示的名称一致
         var sortArgs = args as Table2DMoveArgs;
 
-        // When the selected zone is moved, its new index is written so the same name stays
-        // selected.
-        if (sortArgs.CurrentTable.Name.Equals(pb.UiValue))
+        // Any move can shift the selected zone's index, so its new index is written so the same
+        // name stays selected.
+        if (sortArgs != null)
         {
-          var item = dic.FirstOrDefault(x => x.Value == pb.UiValue);
+          var lastSelectValue = pb.UiValue;
+          pb.SetUiType(ParamUiType.Combobox);
+          pb.SetRange(dic);
+          var item = dic.FirstOrDefault(x => x.Value == lastSelectValue);
           if (!string.IsNullOrEmpty(item.Key))
           {
             pb.SetRamValue(item.Key, false);
           }
+          return;
         }
       }
 
