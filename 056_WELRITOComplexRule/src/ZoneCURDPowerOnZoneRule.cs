@@ -143,18 +143,29 @@ namespace WELRITO.ComplexRule
 				{
 					pb.SetRamValue(DefaultValue);
 				}
+				else
+				{
+					// The name is read before SetRange and then mapped to the zone's new position. An
+					// empty key means the name was not found, and the stored value stays unchanged.
+					var uiValue = pb.UiValue;
+					pb.SetUiType(ParamUiType.ComboBox);
+					pb.SetRange(dic);
+					var item = dic.FirstOrDefault(x => x.Value == uiValue);
+					if (!string.IsNullOrEmpty(item.Key))
+					{
+						pb.SetRamValue(item.Key);
+					}
+					return;
+				}
             }
             else if (args is Table2DMoveArgs)
             {
-                if ((args as Table2DMoveArgs).CurrentTable.Name.Equals(pb.UiValue))
+                // An empty key means the name was not found, and the stored value stays
+                // unchanged.
+                var item = dic.FirstOrDefault(item => item.Value == pb.UiValue);
+                if (!string.IsNullOrEmpty(item.Key))
                 {
-                    // An empty key means the name was not found, and the stored value stays
-                    // unchanged.
-                    var item = dic.FirstOrDefault(item => item.Value == pb.UiValue);
-                    if (!string.IsNullOrEmpty(item.Key))
-                    {
-                        pb.SetRamValue(item.Key);
-                    }
+                    pb.SetRamValue(item.Key);
                 }
             }
             
