@@ -21,10 +21,10 @@ namespace DBService.Common
             {
                 return true;
             }
-            // start is placed into the pattern unescaped, so regex metacharacters in it act as
-            // syntax. The "+" repeats only its last character: "ab" gives "^ab+", which still
+            // start is escaped before it is placed into the pattern, so it matches literally.
+            // The "+" repeats only its last character: "ab" gives "^ab+", which still
             // accepts any text starting "ab".
-            return Regex.IsMatch(value, string.Format(@"^{0}+", start));
+            return Regex.IsMatch(value, string.Format(@"^{0}+", Regex.Escape(start)));
         }
 
         /// <summary>
