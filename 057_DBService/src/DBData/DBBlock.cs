@@ -757,7 +757,7 @@ namespace DBService.DBData
             if (!isBlockAligning)
                 return -1;
             //数据块已对齐
-            var paramCollection = dbParams.OrderBy(x => x.Index);
+            var paramCollection = new ObservableCollection<DBParam>(dbParams.OrderBy(x => x.Index));
 
             int index = 0;
             foreach (var param in paramCollection)
@@ -789,7 +789,7 @@ namespace DBService.DBData
                     // The width comes from GetNextParamTypeSize at this param's own position.
                     // index counts every param, unions included, so it stays in step with the
                     // Index-ordered list that lookup uses.
-                    var size = GetNextParamTypeSize(index++, dbParams);
+                    var size = GetNextParamTypeSize(index++, paramCollection, 1);
                     unitTypeInHex = GetUnitTypeStringInStruct(size);
                 }
 
@@ -1248,9 +1248,9 @@ namespace DBService.DBData
             {
                 foreach (var pair in needChangedToArrayDictionary)
                 {
-                    // The first output line containing the key is rewritten. Everything from its
-                    // first "-" onward is replaced by the array count.
-                    string str = result.FirstOrDefault(k => k.Contains(pair.Key));
+                    // The first output line containing the key followed by "-" is rewritten.
+                    // Everything from its first "-" onward is replaced by the array count.
+                    string str = result.FirstOrDefault(k => k.Contains(pair.Key + "-"));
                     int index = result.IndexOf(str);
                     var strIndex = str.IndexOf("-");
                     var newStr = str.Remove(strIndex).TrimEnd();
