@@ -187,6 +187,11 @@ namespace DBService.DBData
                 OneDimennameparam=new DBParam();
             }
             OneDimennameparam.CopyParam(link.OneDimennameparam);
+            DbTableTwoDIDlink.OneDimenBlockId = OneDimenBlock.Id;
+            DbTableTwoDIDlink.TwoDimenBlockId = TwoDimenBlock.Id;
+            DbTableTwoDIDlink.OneDimenFileId = OneDimenFile.Id;
+            DbTableTwoDIDlink.TwoDimenFileId = TwoDimenFile.Id;
+            DbTableTwoDIDlink.OneDimennameparamid = OneDimennameparam.Id;
         }
     }
 }
