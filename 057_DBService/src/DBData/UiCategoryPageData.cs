@@ -400,11 +400,12 @@ namespace DBService.DBData
             BlockId = group.BlockId;
             CopyParams(group.ChildParams);
             CopyGroups(group.ChildGroups);
-            // For these types Parent is cast to DbUiPage, so such a group must sit directly under
-            // a page.
+            // For these types ParentPageId is taken from the parent page, or copied from the
+            // source group when the parent is not a page.
             if(Type==GroupType.Table || Type==GroupType.Table2D || Type == GroupType.Basic)
             {
-                ParentPageId = ((DbUiPage) Parent).Id;
+                var parentPage = Parent as DbUiPage;
+                ParentPageId = parentPage != null ? parentPage.Id : group.ParentPageId;
             }
             ParamsIndexDic = new Dictionary<int, int>(group.ParamsIndexDic);
         }
@@ -429,7 +430,7 @@ namespace DBService.DBData
             {
                 var group = new DbUiGroup();
                 group.GetData(childGroup);
-                ChildGroups.Add(childGroup);
+                ChildGroups.Add(group);
             }
         }
     }
