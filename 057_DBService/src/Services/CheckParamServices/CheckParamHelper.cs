@@ -134,6 +134,7 @@ namespace DBService.Services.CheckParamServices
                 result += string.Format("参数[{0}]{1}:{2}范围{3}{4}\n", data.DbParam.Id, data.DbParam.AliasEn,
                     data.LanguageDescription, data.DbRangeValue.RangeValue, data.ErrorDescription);
             }
+            if (paramData.ParamRangeDatas != null)
             foreach (RangeErrorData data in paramData.ParamRangeDatas)
             {
                 if (data.RangeErrorTypeItems.Count > 0)
@@ -232,6 +233,7 @@ namespace DBService.Services.CheckParamServices
             }
             // These lines hold only the range description, the range text and the error, without
             // the parameter id or alias.
+            if (checkCollection.ParamErrorData.ParamRangeDatas != null)
             foreach (RangeErrorData data in checkCollection.ParamErrorData.ParamRangeDatas)
             {
                 if (data.RangeErrorTypeItems.Count > 0)
@@ -297,6 +299,7 @@ namespace DBService.Services.CheckParamServices
             CheckCollection checkCollection = new CheckCollection(new ParamErrorData(dbParam));
             checkCollection.CheckAnalysis();
             string msg = string.Empty;
+            bool checkedRange = false;
 
             if (checkCollection.ParamErrorData == null || checkCollection.ParamErrorData.DbParam.DataUnitType == 10 || checkCollection.ParamErrorData.DbParam.DataUnitType == 9 || checkCollection.ParamErrorData.DbParam.DataUnitType == 8)
             {
@@ -306,12 +309,14 @@ namespace DBService.Services.CheckParamServices
             if (checkCollection.ParamErrorData.ParamRangeDatas != null)
             {
                 // A false result from CheckOutOfRange on any range ends the method with true.
-                // Otherwise the answer depends on whether parameter-level errors were recorded.
+                // If ranges were checked and none gave false, the result is false. Otherwise the
+                // answer depends on whether parameter-level errors were recorded.
                 foreach (RangeErrorData rangeData in checkCollection.ParamErrorData.ParamRangeDatas)
                 {
                     if (rangeData.RangeDetail != null)
                     {
                         var result = checkCollection.CheckOutOfRange(value, rangeData.RangeDetail, out msg);
+                        checkedRange = true;
                         if (!result)
                         {
                             return true;
@@ -321,6 +326,7 @@ namespace DBService.Services.CheckParamServices
                 }
                 
             }
+            if (checkedRange) return false;
             if (checkCollection.ParamErrorData == null) return true;
             return checkCollection.ParamErrorData.ParamErrorType.Count <= 0;
         }
