@@ -38,6 +38,7 @@ namespace DBService.Services
 
             currentGroup.ChildGroups.Clear();
             currentGroup.ChildParams.Clear();
+            currentGroup.ParamsIndexDic.Clear();
 
             //普通Group
             if (currentGroup.Type == GroupType.Basic)
@@ -112,9 +113,10 @@ namespace DBService.Services
                     continue;
 
                 childGroup.Index = chlidGroupLinks[index].Index;
-                // Only ChildParams is reset here; the child's ChildGroups and ParamsIndexDic are
+                // Only ChildParams and ParamsIndexDic are reset here; the child's ChildGroups are
                 // left as they are.
                 childGroup.ChildParams.Clear();
+                childGroup.ParamsIndexDic.Clear();
 
                 var paramLinks = allUiGroupParamLinks.Where(x => x.GroupId == childGroup.Id).OrderBy(x => x.Index);
                 foreach (var uiGroupParamLinkEntity in paramLinks)
