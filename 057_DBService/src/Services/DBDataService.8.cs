@@ -296,7 +296,11 @@ namespace DBService.Services
                 {
                     //当前子成员参数ID
                     int memberId = paramParamLinkParent.param_child_id;
-                    Param entityParamMember = Params.FirstOrDefault(x => x.paramType == memberId);
+                    Param entityParamMember = Params.FirstOrDefault(x => x.param_id == memberId);
+                    if (entityParamMember == null)
+                    {
+                        continue;
+                    }
                     DBParam dbMember = DbDataConvert.Convert(entityParamMember);
 
                     var correctRange = DefaultRangeValues.Where(x => x.param_id == dbMember.ParamId);
