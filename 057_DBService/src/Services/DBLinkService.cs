@@ -42,7 +42,7 @@ namespace DBService.Services
             }
 
             var  productFileLink = Entities.Query.QueryAllRecords<ProductFileLink>()
-                .FirstOrDefault(x => x.file_id == fileId && x.file_id == fileId);
+                .FirstOrDefault(x => x.product_id == productId && x.file_id == fileId);
 
 
             return productFileLink;
