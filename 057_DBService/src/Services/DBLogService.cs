@@ -65,7 +65,7 @@ namespace DBService.Services
             }
             foreach (var item in listParam)
             {
-                paramDictionary.Add(type, item);
+                paramDictionary[item] = type;
             }
             return paramDictionary;
         }
