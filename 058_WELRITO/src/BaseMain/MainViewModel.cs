@@ -128,8 +128,8 @@ namespace WELRITO.BaseMain
                 sbInfo.Append("标识符：" + item.Id.ToString());
                 sbInfo.Append("  基本优先级：" + item.BasePriority.ToString());
                 sbInfo.Append("  当前优先级：" + item.CurrentPriority.ToString());
-                // ToInt32 throws on a 64-bit process when the address does not fit in 32 bits.
-                sbInfo.Append("  内存地址：" + item.StartAddress.ToInt32());
+                // ToInt64 holds the full address in both 32-bit and 64-bit processes.
+                sbInfo.Append("  内存地址：" + item.StartAddress.ToInt64());
                 sbInfo.Append("  启动时间：" + item.StartTime.ToString());
                 sbInfo.Append("  使用时间：" + item.UserProcessorTime.ToString());
                 sbInfo.Append("  当前状态：");
