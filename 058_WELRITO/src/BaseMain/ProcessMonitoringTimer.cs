@@ -149,7 +149,7 @@ namespace WELRITO.BaseMain
                 result.Append("标识符：" + thread.Id.ToString());
                 result.Append("  基本优先级：" + thread.BasePriority.ToString());
                 result.Append("  当前优先级：" + thread.CurrentPriority.ToString());
-                result.Append("  内存地址：" + thread.StartAddress.ToInt32().ToString());
+                result.Append("  内存地址：" + thread.StartAddress.ToInt64().ToString());
                 result.Append("  启动时间：" + thread.StartTime.ToString());
                 result.Append("  使用时间：" + thread.UserProcessorTime.ToString());
                 result.Append("  当前状态：");
