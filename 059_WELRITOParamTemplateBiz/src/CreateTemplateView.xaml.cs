@@ -310,7 +310,15 @@ namespace WELRITO.ParamTemplateBiz
                     }
                     catch (Exception ex)
                     {
-                        Logger.ErrorFormat("Intializing Template Eroor :", ex);
+                        Logger.ErrorFormat("Intializing Template Eroor : {0}", ex);
+                        if (_template != null)
+                        {
+                            _template.Dispose();
+                            _template = null;
+                        }
+                        CMessageBox.Show(ex.Message, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Warning);
+                        ShowLoading(false);
+                        return;
                     }
                 }
                 ShowLoading(false);
