@@ -397,10 +397,11 @@ namespace WELRITO.ParamTemplateBiz
                         }
                     }
 
-                    // On failure only the log is written and the write stops.
+                    // On failure the log is written, the result is shown and the write stops.
                     if (!PlugHelper.ExecuteProgramPlug(paramStores, template.RcdbVersion, basicInfo))
                     {
                         Logger.Error(LanguagePackage.FindKey("ExecuteWriteFrequencyPlugFailed"));
+                        SetProcessingResult(false, LanguagePackage.FindKey("ExecuteWriteFrequencyPlugFailed"));
                         return;
                     }
 
@@ -517,9 +518,11 @@ namespace WELRITO.ParamTemplateBiz
             catch (Exception ex) {
                 Logger.Error("Task exception",ex);
                 // The port message is shown only when no device is selected; any other exception
-                // is only logged.
+                // shows its own message.
                 if(CurrentDevice==null)
                 SetProcessingResult(false, string.Format("请先选择端口..."));
+                else
+                SetProcessingResult(false, ex.Message);
             }
         }
 
@@ -1069,6 +1072,8 @@ namespace WELRITO.ParamTemplateBiz
             for (int i = 0; i < dg.Items.Count; i++)
             {
                 var row = dg.ItemContainerGenerator.ContainerFromIndex(i);
+                if (row == null)
+                    continue;
                 bool baContainErrors = Validation.GetHasError(row);
                 if (baContainErrors)
                 {
