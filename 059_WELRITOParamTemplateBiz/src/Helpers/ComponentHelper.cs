@@ -41,7 +41,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
                 { 1055, "trTR" },
                 { 1025, "arSA" },
                 { 1057, "idID" },
-                { 2058, "es-MX" },
+                { 2058, "esMX" },
                 { 1046, "ptPT" },
                 { 1031, "deDE" },
                 { 1043, "nlNL" },
@@ -61,7 +61,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
                 { 1087, "kkKZ" },
                 { 1118, "amET" },
                 { 1037, "heIL" },
-                { 1060, "slSL" },
+                { 1060, "slSI" },
                 { 1062, "lvLV" },
                 { 1063, "ltLT" },
                 { 3081, "enAU" },
@@ -197,7 +197,8 @@ namespace WELRITO.ParamTemplateBiz.Helpers
                 {
                     // The first component whose path contains the name wins, so a name that is a
                     // substring of another folder name can pick the wrong package.
-                    var target = FontVer_components[version].FirstOrDefault(cp => cp.CurPath.Contains(langName));
+                    var target = (string.Compare(version, "V1.1.02.002") <= 0) ? FontVer_components[version].FirstOrDefault()
+                        : FontVer_components[version].FirstOrDefault(cp => cp.CurPath.Contains(langName));
                     if (target != null)
                         return target.CurPath;
                 }
