@@ -38,6 +38,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
             // succeeded.
             if (DataBaseAdapter.Instance.RcdbVersion == rcdbVersion && isAllChanged)
                 return loadResult;
+            isAllChanged = false;
 
             await Task.Factory.StartNew<PlugLoadResult>(() =>
             {
