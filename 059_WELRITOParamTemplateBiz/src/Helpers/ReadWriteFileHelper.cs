@@ -104,7 +104,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
             }
             // The template is built on a worker thread so the UI stays responsive.
             var template = await TaskEx.Run(() => CreateNewDefaultTemplate(basicInfo));
-            if (!PlugHelper.ExecuteProgramPlug(template.ParamStores, basicInfo.RcdbVersion, basicInfo))
+            if (template == null || !PlugHelper.ExecuteProgramPlug(template.ParamStores, basicInfo.RcdbVersion, basicInfo))
             {
                 res.SetRes(false, LanguagePackage.FindKey("ExecuteWriteFrequencyPlugFailed"));
                 return res;
