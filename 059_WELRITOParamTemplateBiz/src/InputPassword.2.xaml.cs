@@ -77,7 +77,8 @@ namespace WELRITO.ParamTemplateBiz
         {
             // Item1 becomes HasInputPwd and Item2 becomes Password.
             HasInputPwd = obj.Item1;
-            _currentPopupWindow.Close();
+            Unloaded -= InputPassword_Unloaded;
+            Close();
             Password = obj.Item2;
         }
 
