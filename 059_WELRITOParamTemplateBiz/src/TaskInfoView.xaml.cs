@@ -70,6 +70,7 @@ namespace WELRITO.ParamTemplateBiz
                 {
                     AutoCloseWindow.ShowDialog(LanguagePackage.FindKey("CloseForbidden"), 100, 300);
                     e.Cancel = true;
+                    return;
                 }
             }
 
