@@ -400,7 +400,7 @@ namespace WELRITO.ParamTemplateBiz
         /// password. Only then does it adjust the stores and write. Each failed check reports and
         /// returns before anything is written. Exceptions are only logged.
         /// </summary>
-        private async void ReadBasicInfomation(DeviceBase dev, List<ParamStore> paramStores)
+        private async Task ReadBasicInfomation(DeviceBase dev, List<ParamStore> paramStores)
         {
             Action sendUiMessage = null, sendUiMessage1 = null, sendUiMessage2 = null;
             //找到对应的原集合对象
@@ -672,7 +672,7 @@ namespace WELRITO.ParamTemplateBiz
                                 {
                                     paramStores.Remove(needRemovePs[x]);
                                 }
-                            WriteRCDBData(device, paramStores, !needCheck);
+                            await WriteRCDBData(device, paramStores, !needCheck);
                         }
                         else
                         {
@@ -841,7 +841,7 @@ namespace WELRITO.ParamTemplateBiz
         /// shows an error dialog and also marks the item. A success marks the item with the result
         /// message.
         /// </summary>
-        private async void WriteRCDBData(DeviceItemViewModel device, List<ParamStore> paramStores, bool hasEnterCpsModel = false)
+        private async Task WriteRCDBData(DeviceItemViewModel device, List<ParamStore> paramStores, bool hasEnterCpsModel = false)
         {
             CommandResult taskResult = CommandResult.OK;
 
@@ -915,10 +915,11 @@ namespace WELRITO.ParamTemplateBiz
                     return;
                 }
 
+                _cts = new CancellationTokenSource();
                 TaskStatus = ExcutingTaskStatus.Excuting;
 
                 //开始任务
-                ReadBasicInfomation(dev.Device, paramStores);
+                ReadBasicInfomation(dev.Device, paramStores).ContinueWith(t => ExcutingAllTasksComplete());
             }
             catch (Exception ex)
             {
@@ -982,8 +983,8 @@ namespace WELRITO.ParamTemplateBiz
                 {
                     tasks.Add(taskFactory.StartNew(() =>
                     {
-                        ReadBasicInfomation(port.Key, port.Value);
-                    }));
+                        return ReadBasicInfomation(port.Key, port.Value);
+                    }).Unwrap());
                 }
 
                 // When every device task has ended, TaskStatus returns to None so the command can
