@@ -657,7 +657,8 @@ namespace WELRITO.ParamTemplateBiz
             else
             {
                 TaskStatus = ExcutingTaskStatus.Stoped;
-                _cts.Cancel();
+                if (_cts != null)
+                    _cts.Cancel();
             }
         }
 
