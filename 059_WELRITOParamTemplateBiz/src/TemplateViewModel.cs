@@ -1461,11 +1461,14 @@ namespace WELRITO.ParamTemplateBiz
             _selectProductType = SubProductType.NONE;
             _filterTemplateName = string.Empty;
 
-            DataCenter.Instance.TemplateHeaderFiles.ForEach(t =>
+            lock (SelectDictionary)
             {
-                if (!SelectDictionary.ContainsKey(t.Guid))
-                    SelectDictionary.Add(t.Guid, false);
-            });
+                DataCenter.Instance.TemplateHeaderFiles.ForEach(t =>
+                {
+                    if (!SelectDictionary.ContainsKey(t.Guid))
+                        SelectDictionary.Add(t.Guid, false);
+                });
+            }
         }
 
         /// <summary>
@@ -1697,10 +1700,13 @@ namespace WELRITO.ParamTemplateBiz
             if (list == null)
                 return;
 
-            foreach (var item in list)
+            lock (SelectDictionary)
             {
-                if (!SelectDictionary.ContainsKey(item.Guid))
-                    SelectDictionary.Add(item.Guid, state);
+                foreach (var item in list)
+                {
+                    if (!SelectDictionary.ContainsKey(item.Guid))
+                        SelectDictionary.Add(item.Guid, state);
+                }
             }
         }
 
