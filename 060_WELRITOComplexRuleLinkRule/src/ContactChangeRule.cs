@@ -89,6 +89,10 @@ namespace WELRITO.ComplexRule.LinkRule
             // As-cast: add-row args pass the type check above but are not RowValueChangedArgs, so
             // this reference is null for them.
             var rowChangedArgs = args as RowValueChangedArgs;
+            if (rowChangedArgs == null)
+            {
+                return passivityParamBases;
+            }
             var changedparambase = rowChangedArgs.CurrentRow.GetParamByParamId(contactTypeIpConfig.ParamId);
             var contactIdParamBase = rowChangedArgs.CurrentRow.GetParamByParamId(contactIdPpConfig.ParamId);
             // Only a change of call type affects the contact ID; other column edits fall through
