@@ -109,10 +109,9 @@ namespace WELRITO.ComplexRule.LinkRule
             Dictionary<string, string> collectionOfTelAll = new Dictionary<string, string>();
             Dictionary<string, string> collectionOfLineProtocol = new Dictionary<string, string>();
 
-            // GetDic takes the alias parameter before the number parameter, so here the Index 2
-            // parameter fills conIdConfig and the Index 1 parameter fills conAliasConfig; the
-            // dictionary keys come from the Index 2 column.
-            GetDic(contactBlock, paramAlias, param, chType, ref collectionOfLine, ref collectionOfTelAll, ref collectionOfLineProtocol);
+            // GetDic takes the type, number and alias parameters in that order; the dictionary
+            // keys come from the Index 1 column.
+            GetDic(contactBlock, chType, param, paramAlias, ref collectionOfLine, ref collectionOfTelAll, ref collectionOfLineProtocol);
 
             // On the initial call every call ID, including the new row template, gets the None
             // text as its end-input regex string.
@@ -249,14 +248,19 @@ namespace WELRITO.ComplexRule.LinkRule
                 ParamBase alias = row.GetParamByParamId(conAliasConfig.ParamId);
                 if (type.Value == "0")
                 {
-                    // Dictionary.Add throws ArgumentException when the key is already present, so
-                    // two contact rows of type 0 with the same number value stop the whole rule; a
-                    // contact value of "0" collides with the None entry added above.
-                    dic0.Add(conId.Value, alias.Value);
+                    // A number already present, including "0" for the None entry added above,
+                    // keeps its first entry.
+                    if (!dic0.ContainsKey(conId.Value))
+                    {
+                        dic0.Add(conId.Value, alias.Value);
+                    }
                 }
                 if (type.Value == "1")
                 {
-                    dic1.Add(conId.Value, alias.Value);
+                    if (!dic1.ContainsKey(conId.Value))
+                    {
+                        dic1.Add(conId.Value, alias.Value);
+                    }
                 }
                 // Type 2 contacts do not list their own numbers; at most one fixed "16777215"
                 // choice is offered however many type 2 rows exist.
