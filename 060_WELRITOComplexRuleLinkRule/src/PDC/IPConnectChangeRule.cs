@@ -82,6 +82,10 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
                         IPConnect.Value = "0";//如果相等的话，设置默认值，并设置不可用
                         IPConnect.Enable = false;
                     }
+                    else
+                    {
+                        IPConnect.Enable = true;
+                    }
                     // The list choices are worked out again after IP connection may have changed.
                     setuseScanRoamListRange(IPConnectConfig, useScanRoamListConfig, scanRoamListConfig, autoScanConfig, autoRoamConfig, rowValueArgs.CurrentRow);
                     // The return here stops the row-changed branch from also running for this
