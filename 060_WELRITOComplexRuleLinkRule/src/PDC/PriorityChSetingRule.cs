@@ -130,7 +130,7 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
 
             var ids = GetChannelIdsInScanList(scanListTable);
             // A table with no row list is treated as holding no channels.
-            if(ids == null || !ids.Contains(priorityCh.Value))
+            if(priorityCh.Value != int.MaxValue.ToString() && (ids == null || !ids.Contains(priorityCh.Value)))
             {
                 prioChSeting.Value = "0";
             }
