@@ -91,6 +91,7 @@ namespace WELRITO.ComplexRule.LinkRule
                     // The default "670" is the shown "67.0" with the decimal point dropped.
                     if(pb0.Value == "0")
                     {
+                        pb1.RegexString = "^(([0-9]{1,}[.][0-9]*)|([0-9]{1,}))$";
                         pb1.UiValue = "67.0";
                         pb1.DefaultValue = "670";
                     }
