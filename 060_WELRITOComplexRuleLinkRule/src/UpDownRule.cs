@@ -83,10 +83,12 @@ namespace WELRITO.ComplexRule.LinkRule
                             var pb = item.AttachedData.FirstOrDefault(x => x.Id == passivityParamConfig.ParamId);
                             //判断两个字典，将原有数据按顺序收集到新的字典的时候，将与指定字典的数据一调的值返回
                             //最后合并字典
-                            Update(pb, dic);
+                            if (pb != null)
+                                Update(pb, dic);
                         }
                         var passiveycb = data.Table2D.AttachDataTemplate.FirstOrDefault(x => x.Id == passivityParamConfig.ParamId);
-                        Update(passiveycb, dic);
+                        if (passiveycb != null)
+                            Update(passiveycb, dic);
                     }
 
                 }
