@@ -92,6 +92,11 @@ namespace WELRITO.ComplexRule.LinkRule
                 param1.Value = 0.ToString();
                 param2.Value = 0.ToString();
             }
+            else
+            {
+                param1.Enable = true;
+                param2.Enable = true;
+            }
         }
         private List<BlockData> SetParamBaseRange(ComplexLink relation, Dictionary<string, string> dicScanList, Dictionary<string, string> dicRoamList, TemplateBase template)
         {
