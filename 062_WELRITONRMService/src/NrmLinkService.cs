@@ -24,6 +24,9 @@ namespace WELRITO.NRMService
 
         private static NrmLinkService _instance;
 
+        [ThreadStatic]
+        private static HashSet<Tuple<ParamBase, string>> adjustedInChain;
+
         public bool IsAppliedRelation
         {
             get
@@ -271,11 +274,27 @@ namespace WELRITO.NRMService
                 if (appliedParams.Count > 0)
                 {
                     // Recursion feeds the params just adjusted back in as new changes, so
-                    // follow-on linkages cascade until a pass adjusts nothing. Termination depends
-                    // on the relation data: if two relations adjust each other's params, every
-                    // pass yields adjustments and the recursion does not stop.
-                    var con = InternalApplyBasicParamChanges(dataSource, isMatchAdjustingRelations, appliedParams.ToArray());
-                    allAppliedChanges.AddRange(con);
+                    // follow-on linkages cascade until a pass adjusts nothing new. Each param is
+                    // fed back at most once per value it takes in a cascade, so relations that
+                    // adjust each other's params still end.
+                    var isOutermost = adjustedInChain == null;
+                    if (isOutermost)
+                    {
+                        adjustedInChain = new HashSet<Tuple<ParamBase, string>>();
+                    }
+                    try
+                    {
+                        var newlyAdjusted = appliedParams.Where(a => adjustedInChain.Add(Tuple.Create(a, a.Value))).ToArray();
+                        var con = InternalApplyBasicParamChanges(dataSource, isMatchAdjustingRelations, newlyAdjusted);
+                        allAppliedChanges.AddRange(con);
+                    }
+                    finally
+                    {
+                        if (isOutermost)
+                        {
+                            adjustedInChain = null;
+                        }
+                    }
                 }
             }
             // The same param can be adjusted by several relations or by several recursion levels;
