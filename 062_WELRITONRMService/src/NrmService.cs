@@ -193,13 +193,17 @@ namespace WELRITO.NRMService
                 plugStarterOrder.ForEach(s =>
                 {
                     LogBuilder.Logger.InfoFormat(string.Format("Start : {0}-{1}", s.GetType().Name, s.Status.ToString()));
+                    int done = 0;
                     s.OnStatusChanged += (object o, StarterEventArgs e) =>
                     {
                         // Only the terminal states Running and Fail advance the counter.
                         // Intermediate status changes are logged nowhere and do not count.
                         if (e.Status == StarterStatus.Running || e.Status == StarterStatus.Fail)
                         {
-                            complexStarter++;
+                            if (Interlocked.Exchange(ref done, 1) == 0)
+                            {
+                                Interlocked.Increment(ref complexStarter);
+                            }
                             if (e.Status == StarterStatus.Fail)
                             {
                                 isFailed = true;
@@ -213,7 +217,7 @@ namespace WELRITO.NRMService
                 // reported a terminal state.
                 while (true)
                 {
-                    if (plugStarterOrder.Count == complexStarter)
+                    if (plugStarterOrder.Count == Thread.VolatileRead(ref complexStarter))
                     {
                         break;
                     }
