@@ -106,6 +106,7 @@ namespace WELRITO.NRMService.Services
 
             cb.SelectionChanged += new SelectionChangedEventHandler(Cb_SelectionChanged);
             cb.Unloaded += new RoutedEventHandler(Cb_Unloaded);
+            cb.Loaded += new RoutedEventHandler(Cb_Loaded);
             cb.Margin = new Thickness(5, 5, 0, 5);
 
             // CPS rules edit the ID as a number; with no rule the parameter shows as an enum
@@ -151,6 +152,19 @@ namespace WELRITO.NRMService.Services
             }
 
             cb.SelectionChanged -= Cb_SelectionChanged;
+        }
+
+        static void Cb_Loaded(object sender, RoutedEventArgs e)
+        {
+            ComboBox cb = sender as ComboBox;
+
+            if (cb == null)
+            {
+                return;
+            }
+
+            cb.SelectionChanged -= Cb_SelectionChanged;
+            cb.SelectionChanged += Cb_SelectionChanged;
         }
 
         static void Cb_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -251,6 +265,7 @@ namespace WELRITO.NRMService.Services
 
             cb.SelectionChanged += new SelectionChangedEventHandler(Trunking_Cb_SelectionChanged);
             cb.Unloaded += new RoutedEventHandler(Trunking_Cb_Unloaded);
+            cb.Loaded += new RoutedEventHandler(Trunking_Cb_Loaded);
             cb.Margin = new Thickness(5, 5, 0, 5);
 
             // Trunking IDs are always edited as numbers, whatever the rule.
@@ -282,6 +297,19 @@ namespace WELRITO.NRMService.Services
             }
 
             cb.SelectionChanged -= Trunking_Cb_SelectionChanged;
+        }
+
+        static void Trunking_Cb_Loaded(object sender, RoutedEventArgs e)
+        {
+            ComboBox cb = sender as ComboBox;
+
+            if (cb == null)
+            {
+                return;
+            }
+
+            cb.SelectionChanged -= Trunking_Cb_SelectionChanged;
+            cb.SelectionChanged += Trunking_Cb_SelectionChanged;
         }
 
         static void Trunking_Cb_SelectionChanged(object sender, SelectionChangedEventArgs e)
