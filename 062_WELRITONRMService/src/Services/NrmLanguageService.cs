@@ -35,8 +35,9 @@ namespace WELRITO.NRMService.Services
                     element.Resources.MergedDictionaries.Remove(_arItem);
                 }
             }
-            // Adds the current pack; if SetTheme never succeeded this adds null.
-            element.Resources.MergedDictionaries.Add(nrmlanguage);
+            // Adds the current pack; if SetTheme never succeeded nothing is added.
+            if (nrmlanguage != null)
+                element.Resources.MergedDictionaries.Add(nrmlanguage);
         }
 
         public ResourceDictionary GetTheme()
