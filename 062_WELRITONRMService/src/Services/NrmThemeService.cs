@@ -58,10 +58,13 @@ namespace WELRITO.NRMService.Services
                 if (control.Resources[styleKey] is DataTemplate && dic[styleKey] != null)
                 {
                     DataTemplate data = dic[styleKey] as DataTemplate;
-                    // The replacement template takes the DataType of the one it replaces, so
-                    // implicit template lookup keeps working; this changes the theme dictionary's
-                    // own template object.
-                    data.DataType = (control.Resources[styleKey] as DataTemplate).DataType;
+                    // While still unsealed, the replacement template takes the DataType of the one
+                    // it replaces, so implicit template lookup keeps working; this changes the theme
+                    // dictionary's own template object.
+                    if (!data.IsSealed)
+                    {
+                        data.DataType = (control.Resources[styleKey] as DataTemplate).DataType;
+                    }
                     control.Resources[styleKey] = dic[styleKey];
                 }
                 else
