@@ -441,7 +441,7 @@ namespace WELRITO.ComplexRule
                         // The static group id must be numeric, because int.Parse throws on
                         // anything else.
                         return paramBase != null && int.Parse(paramBase.Value) == index;
-                    }).GetParamByParamId(aliasConfig.ParamId);
+                    })?.GetParamByParamId(aliasConfig.ParamId);
                 if (aliasParamBase == null)
                 {
                     continue;
