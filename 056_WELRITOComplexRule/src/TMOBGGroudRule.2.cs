@@ -138,6 +138,7 @@ namespace WELRITO.ComplexRule
                         var parambgblock = BlockDataFactory.Instance.FindBlockData(
                             relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 3).BlockId, template, false);
                         var selectedtable = parambgblock.Table2D.TableParams.FirstOrDefault(x => x.Name == groupSettingFolderSetPb.UiValue);
+                        if (selectedtable != null)
                         foreach(var row in selectedtable.RowParams)
                         {
                             var pbused = row.GetParamByParamId(relation.PassivityBlockCollection.FirstOrDefault(e => e.Index == 6).ParamId);
@@ -240,7 +241,7 @@ namespace WELRITO.ComplexRule
                     return staticpb != null && staticpb.Value == indexPb.Value;
                 });
 
-                var aliasPb = listrow.GetParamByParamId(aliasConfig.ParamId);
+                var aliasPb = listrow?.GetParamByParamId(aliasConfig.ParamId);
                 if (aliasPb == null)
                 {
                     continue;
@@ -389,7 +390,8 @@ namespace WELRITO.ComplexRule
                             deletedItemsIndex.Add(i);
                             // Values are parsed with Convert.ToInt32, so a non-numeric group index
                             // throws here.
-                            indexTextCollection.Add(Convert.ToInt32(param.Value));
+                            if (!indexTextCollection.Contains(Convert.ToInt32(param.Value)))
+                                indexTextCollection.Add(Convert.ToInt32(param.Value));
                         }
                     }
 
@@ -500,11 +502,11 @@ namespace WELRITO.ComplexRule
                     // group list must be integers.
                     return paramValue != null && int.Parse(paramValue.Value) == index;
                 });
-                var pb = row.GetParamByParamId(aliasConfig.ParamId);
+                var pb = row?.GetParamByParamId(aliasConfig.ParamId);
                 if (pb != null)
                 {
-                    // Duplicate indices throw in Dictionary.Add, for example when several removed
-                    // rows share one group index.
+                    // Duplicate indices would throw in Dictionary.Add, so the caller passes each
+                    // group index once even when several removed rows share it.
                     dic.Add(index, pb.UiValue);
                 }
             }
