@@ -151,6 +151,7 @@ namespace WELRITO.ComplexRule
                         
                         // The interval setting is the passive entry with Index 3.
                         var passivityParam_qBackgroundHuntStatus = passivityParamBases.FirstOrDefault(p => p.Id == relation.PassivityParamCollection.FirstOrDefault(q => q.Index == 3).ParamId);                    
+                        passivityParam_qBackgroundHuntStatus.Enable = true;
                         passivityParam_qBackgroundHuntStatus.Min = 540;
                         passivityParam_qBackgroundHuntStatus.Max = 10800;
                         passivityParam_qBackgroundHuntStatus.DefaultValue = "540";
@@ -165,6 +166,7 @@ namespace WELRITO.ComplexRule
                     else
                     {
                         var passivityParam_qBackgroundHuntStatus = passivityParamBases.FirstOrDefault(p => p.Id == relation.PassivityParamCollection.FirstOrDefault(q => q.Index == 3).ParamId);                    
+                        passivityParam_qBackgroundHuntStatus.Enable = true;
                         passivityParam_qBackgroundHuntStatus.Min = 180;
                         passivityParam_qBackgroundHuntStatus.Max = 10800;
                         passivityParam_qBackgroundHuntStatus.DefaultValue = "540";
