@@ -332,7 +332,7 @@ namespace WELRITO.ComplexRule
                     }
                     else if (dialRuleType == DialRuleType.Flat)
                     {
-                        ParamBase managerPermitted = passivityParamBases.FirstOrDefault(p => p.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 12).ParamId);//管理允许
+                        ParamBase managerPermitted = passivityParamBases.FirstOrDefault(p => p.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 12)?.ParamId);//管理允许
                         if (managerPermitted != null)
                         {
                             if (managerPermitted.Value != "0")
