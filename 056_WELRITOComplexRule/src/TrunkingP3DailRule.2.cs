@@ -399,7 +399,7 @@ namespace WELRITO.ComplexRule
                         {
                             // In flat mode, index 10 can be edited only when the index 12 value is
                             // not "0". If index 12 is missing, index 10 keeps its current state.
-                            var paramBase3 = passivityParamBases.Where(p => p.Id == relation.PassivityParamCollection.Where(x => x.Index == 12).FirstOrDefault().ParamId).FirstOrDefault();
+                            var paramBase3 = passivityParamBases.Where(p => p.Id == relation.PassivityParamCollection.Where(x => x.Index == 12).FirstOrDefault()?.ParamId).FirstOrDefault();
                             if (paramBase3 != null)
                             {
                                 if (paramBase3.Value == "0")
@@ -550,7 +550,7 @@ namespace WELRITO.ComplexRule
                     {
                         // Index 10 can be edited only when index 12 is non-zero. This is the same
                         // gate used in flat mode in pattern 0.
-                        var valueParam = passivityParamBases.Where(p => p.Id == relation.PassivityParamCollection.Where(x => x.Index == 12).FirstOrDefault().ParamId).FirstOrDefault();
+                        var valueParam = passivityParamBases.Where(p => p.Id == relation.PassivityParamCollection.Where(x => x.Index == 12).FirstOrDefault()?.ParamId).FirstOrDefault();
                         if (valueParam != null)
                         {
                             if (valueParam.Value == "0")
