@@ -722,5 +722,33 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(kind, "1"));
             AppDomain.CurrentDomain.SetData("result", (number.DialIdType == WELRITO.Data.DialService.DialIdType.Private) + " " + (number.UiType == ParamUiType.StaticGroupCall));
         }
+
+        // Favourites (UpdateAndInit_FavouriteFolderList, link type 2065): a favourites table left
+        // empty gets a default row; with every conventional channel flagged as a contact there is
+        // no channel to point it at, and its contact index must keep its default, not become -1.
+        [Fact]
+        public void FavouritesRuleKeepsTheDefaultContactWhenNoChannelCanBeChosen()
+        {
+            Assert.Equal("1 0", RunInOwnDomain(FavouritesNoChannelCase));
+        }
+
+        private static void FavouritesNoChannelCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"2065\"><InitiativeParamCollection><InitiativeParam BlockId=\"300\" ParamId=\"3001\" Index=\"2\" />" +
+                "<InitiativeParam BlockId=\"300\" ParamId=\"3002\" Index=\"3\" /><InitiativeParam BlockId=\"300\" ParamId=\"3003\" Index=\"22\" /></InitiativeParamCollection>" +
+                "<PassivityParamCollection><PassivityParam BlockId=\"102\" ParamId=\"2001\" Index=\"0\" /><PassivityParam BlockId=\"102\" ParamId=\"2002\" Index=\"1\" />" +
+                "<PassivityParam BlockId=\"102\" ParamId=\"2003\" Index=\"2\" /><PassivityParam BlockId=\"102\" ParamId=\"2004\" Index=\"3\" /></PassivityParamCollection></ComplexLink>");
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            DataBaseAdapter.Instance.Load();
+            var template = NewTemplate(new[] { NewBlock(102, BlockType.TwoDimen, 2001, 2002, 2003, 2004), NewBlock(300, BlockType.OneDimen, 3001, 3002, 3003) }, 1001);
+            Table2dParam favourites = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            favourites.DataTemplate.GetParamByParamId(2001).Value = "1";
+            favourites.DeleteAllPages();
+            TableParam folder = favourites.AddPage();
+            TableParam channels = BlockDataFactory.Instance.FindBlockData(300, template).Table;
+            channels.AddDefaultRow().GetParamByParamId(3003).Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new BatchDeleteRowArgs(new List<int>(), new List<RowItemParam>(), channels));
+            AppDomain.CurrentDomain.SetData("result", folder.RowParams.Count + " " + folder.RowParams[0].GetParamByParamId(2003).Value);
+        }
     }
 }
