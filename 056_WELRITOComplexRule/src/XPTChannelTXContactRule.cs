@@ -207,11 +207,12 @@ namespace WELRITO.ComplexRule
                     var TXContactAliasPb = x.GetParamByParamId(CallIDConfig.ParamId);
                     var TXContactPb = x.GetParamByParamId(ContactAliasConfig.ParamId);
 
-                    if (TXContactAliasPb != null && TXContactPb != null)
+                    int contactId;
+                    if (TXContactAliasPb != null && TXContactPb != null && int.TryParse(TXContactAliasPb.Value, out contactId) && !TXContactDic.ContainsKey(contactId))
                     {
-                        // Call IDs must be numeric and unique within one call type. int.Parse
-                        // throws on text, and Dictionary.Add throws on a repeated ID.
-                        TXContactDic.Add(int.Parse(TXContactAliasPb.Value), TXContactPb.Value);
+                        // A repeated call ID keeps its first contact, and an empty or non-numeric
+                        // ID is skipped.
+                        TXContactDic.Add(contactId, TXContactPb.Value);
                     }
                 });
 
