@@ -77,6 +77,15 @@ namespace WELRITO.ComplexRule
 
             if (args.Source == UpdateSource.用户交互)
             {
+                // An edit in a contact row changes the contacts offered on every channel row.
+                if (args.GetBlockId() == callIDConfig.BlockId)
+                {
+                    foreach (RowItemParam item in xptChannelRows)
+                    {
+                        SetChannelTXContactPb(item, xptContactsBlock, relation);
+                    }
+                    return null;
+                }
                 #region 用户修改【信道】TX联系人
                 //当前行的是主动方数据
                 var rowArgs = args as RowValueChangedArgs;
