@@ -750,5 +750,36 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.TryAppliedLink(template, new BatchDeleteRowArgs(new List<int>(), new List<RowItemParam>(), channels));
             AppDomain.CurrentDomain.SetData("result", folder.RowParams.Count + " " + folder.RowParams[0].GetParamByParamId(2003).Value);
         }
+
+        // UseScanListRoamListRule (link type 2006): in roam mode a row keeps its roam list when an
+        // unnamed roam list stands before it, so the list numbers have a gap.
+        [Fact]
+        public void ScanRoamRuleKeepsARoamListAfterAnUnnamedOne()
+        {
+            Assert.Equal("3", RunInOwnDomain(RoamListGapCase));
+        }
+
+        private static void RoamListGapCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"2006\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"102\" ParamId=\"2001\" Index=\"1\" /><InitiativeParam BlockId=\"102\" ParamId=\"2001\" Index=\"2\" />" +
+                "<InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"5\" /><InitiativeParam BlockId=\"100\" ParamId=\"1002\" Index=\"6\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"200\" ParamId=\"2002\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"200\" ParamId=\"2003\" Index=\"1\" /></PassivityParamCollection></ComplexLink>");
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            DataBaseAdapter.Instance.Load();
+            var template = NewTemplate(new[] { NewBlock(102, BlockType.TwoDimen, 2001), NewBlock(200, BlockType.OneDimen, 2001, 2002, 2003) }, 1001, 1002);
+            Table2dParam roamLists = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            foreach (string name in new[] { "", "North", "South" })
+            {
+                roamLists.TableParams.Add(new TableParam(102, 4, 0, 0, true, false) { Name = name });
+            }
+            RowItemParam channel = BlockDataFactory.Instance.FindBlockData(200, template).Table.AddDefaultRow();
+            channel.GetParamByParamId(2001).Value = "2";
+            ParamBase roamList = channel.GetParamByParamId(2002);
+            roamList.Value = "3";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(template.GetParamBase(1001), "1"));
+            AppDomain.CurrentDomain.SetData("result", roamList.Value);
+        }
     }
 }
