@@ -781,5 +781,34 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(template.GetParamBase(1001), "1"));
             AppDomain.CurrentDomain.SetData("result", roamList.Value);
         }
+
+        // XPR (XPTChannelTXContactRule, link type 2067): on template load a channel's transmit
+        // contact list is built even when two group contacts share one call ID.
+        [Fact]
+        public void TxContactRuleBuildsTheChannelListWhenTwoContactsShareAnId()
+        {
+            Assert.Equal("True", RunInOwnDomain(TxContactSharedIdCase));
+        }
+
+        private static void TxContactSharedIdCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"2067\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2002\" Index=\"1\" /><InitiativeParam BlockId=\"200\" ParamId=\"2003\" Index=\"2\" />" +
+                "<InitiativeParam BlockId=\"300\" ParamId=\"3001\" Index=\"3\" /></InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"300\" ParamId=\"3002\" Index=\"0\" /></PassivityParamCollection><PassivityBlockCollection>" +
+                "<PassivityBlock BlockId=\"300\" ParamId=\"3002\" Index=\"0\" /></PassivityBlockCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002, 2003), NewBlock(300, BlockType.OneDimen, 3001, 3002) }, 1001);
+            TableParam contacts = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            for (int i = 0; i < 2; i++)
+            {
+                RowItemParam contact = contacts.AddDefaultRow();
+                contact.GetParamByParamId(2002).Value = "5";
+                contact.GetParamByParamId(2003).Value = "1";
+            }
+            RowItemParam channel = BlockDataFactory.Instance.FindBlockData(300, template).Table.AddDefaultRow();
+            channel.GetParamByParamId(3001).Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            AppDomain.CurrentDomain.SetData("result", (channel.GetParamByParamId(3002).UiType == ParamUiType.ComboEditBoxList).ToString());
+        }
     }
 }
