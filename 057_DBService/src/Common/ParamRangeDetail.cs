@@ -432,11 +432,12 @@ namespace DBService.Common
                     // and "Step:1". Substring(5) drops "RAM:[" and Substring(4) drops "UI:[".
                     StorageRangeMinValue = range[0].Trim().Substring(5);
                     UiRangeMinValue = range[2].Trim().Substring(4);
-                    // A storage max part without ']' gives -1 here and returns false.
+                    // A max part without ']' gives -1 here and returns false.
                     int storagemax = range[1].Trim().IndexOf(']');
                     if (storagemax < 0) return false;
                     StorageRangeMaxValue = range[1].Trim().Substring(0, storagemax);
                     storagemax = range[3].Trim().IndexOf(']');
+                    if (storagemax < 0) return false;
                     UiRangeMaxValue = range[3].Trim().Substring(0, storagemax);
                     string tmpstepvalue = range[4].Trim();
                     int tmplength = tmpstepvalue.IndexOf(':');
@@ -477,8 +478,10 @@ namespace DBService.Common
                     StorageRangeMinValue = range[0].Trim().Substring(5);
                     UiRangeMinValue = range[2].Trim().Substring(4);
                     int storagemax = range[1].Trim().IndexOf(']');
+                    if (storagemax < 0) return false;
                     StorageRangeMaxValue = range[1].Trim().Substring(0, storagemax);
                     storagemax = range[3].Trim().IndexOf(']');
+                    if (storagemax < 0) return false;
                     UiRangeMaxValue = range[3].Trim().Substring(0, storagemax);
                     string tmpstepvalue = range[4].Trim();
                     int tmplength = tmpstepvalue.IndexOf(':');
