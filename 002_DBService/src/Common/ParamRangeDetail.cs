@@ -190,11 +190,12 @@ namespace DBService.Common
                 this.StorageRangeMinValue = splitRange[0].Trim().Substring(5);
                 this.UiRangeMinValue = splitRange[2].Trim().Substring(4);
 
-                // A storage max part without ']' gives -1 here and returns false.
+                // A max part without ']' gives -1 here and returns false.
                 int indexOfSplitRangeSymbol = splitRange[1].Trim().IndexOf("]");
                 if (indexOfSplitRangeSymbol < 0) return false;
                 this.StorageRangeMaxValue = splitRange[1].Trim().Substring(0, indexOfSplitRangeSymbol);
                 indexOfSplitRangeSymbol = splitRange[3].Trim().IndexOf("]");
+                if (indexOfSplitRangeSymbol < 0) return false;
                 this.UiRangeMaxValue = splitRange[3].Trim().Substring(0, indexOfSplitRangeSymbol);
 
                 // UiRangeStepValue is not parsed, and the fields of the other kind are left as
@@ -240,8 +241,10 @@ namespace DBService.Common
                 this.UiRangeMinValue = splitRange[2].Trim().Substring(4);
 
                 int indexOfSplitRangeSymbol = splitRange[1].Trim().IndexOf("]");
+                if (indexOfSplitRangeSymbol < 0) return false;
                 this.StorageRangeMaxValue = splitRange[1].Trim().Substring(0, indexOfSplitRangeSymbol);
                 indexOfSplitRangeSymbol = splitRange[3].Trim().IndexOf("]");
+                if (indexOfSplitRangeSymbol < 0) return false;
                 this.UiRangeMaxValue = splitRange[3].Trim().Substring(0, indexOfSplitRangeSymbol);
 
                 string step = splitRange[4].Trim();
