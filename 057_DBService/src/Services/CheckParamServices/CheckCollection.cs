@@ -513,63 +513,64 @@ namespace DBService.Services.CheckParamServices
         private bool CheckCollectHaveDuplicates(ObservableCollection<RangeErrorData> rangeErrorDatas)
         {
             // Fewer than two ranges cannot overlap. Entries with any non-numeric RAM or UI bound
-            // are left out of both the summed widths and the extremes.
+            // are left out of the comparison.
             if (rangeErrorDatas.Count <= 1)
                 return false;
             //定义存储数据
-            double zdMaxValue = double.MinValue;
-            double zdMinValue = Double.MaxValue;
-            double zdMaxRange = 0;
-            double uiMaxValue = Double.MinValue;
-            double uiMinValue = Double.MaxValue;
-            double uiMaxRange = 0;
+            var zdRanges = new List<Tuple<double, double>>();
+            var uiRanges = new List<Tuple<double, double>>();
 
             //遍历检测范围重复性
             foreach (RangeErrorData rangeData in rangeErrorDatas)
             {
                 if (RegexHelper.IsNumeric(rangeData.RangeDetail.StorageRangeMinValue) && RegexHelper.IsNumeric(rangeData.RangeDetail.StorageRangeMaxValue) && RegexHelper.IsNumeric(rangeData.RangeDetail.UiRangeMinValue) && RegexHelper.IsNumeric(rangeData.RangeDetail.UiRangeMaxValue))
                 {
-                    //取绝对值
-                    zdMaxRange += Math.Abs(Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue) -
-                                           Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue));
-                    uiMaxRange += Math.Abs(Convert.ToDouble(rangeData.RangeDetail.UiRangeMaxValue) -
-                                           Convert.ToDouble(rangeData.RangeDetail.UiRangeMinValue));
                     //范围最大值
                     var zdTempMaxValue = Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue) >
                                          Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue)
                                              ? Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue)
                                              : Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue);
-                    zdMaxValue = zdMaxValue > zdTempMaxValue ? zdMaxValue : zdTempMaxValue;
 
                     //范围最小值
                     var zdTempMinValue = Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue) >
                                          Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue)
                                              ? Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue)
                                              : Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue);
-                    zdMinValue = zdMinValue > zdTempMinValue ? zdTempMinValue : zdMinValue;
 
                     //UI范围最大值
                     var uiTempMaxValue = Convert.ToDouble(rangeData.RangeDetail.UiRangeMaxValue) >
                                          Convert.ToDouble(rangeData.RangeDetail.UiRangeMinValue)
                                              ? Convert.ToDouble(rangeData.RangeDetail.UiRangeMaxValue)
                                              : Convert.ToDouble(rangeData.RangeDetail.UiRangeMinValue);
-                    uiMaxValue = uiMaxValue > uiTempMaxValue ? uiMaxValue : uiTempMaxValue;
 
                     //UI范围最小值
                     var uiTempMinValue = Convert.ToDouble(rangeData.RangeDetail.UiRangeMaxValue) >
                                          Convert.ToDouble(rangeData.RangeDetail.UiRangeMinValue)
                                              ? Convert.ToDouble(rangeData.RangeDetail.UiRangeMinValue)
                                              : Convert.ToDouble(rangeData.RangeDetail.UiRangeMaxValue);
-                    uiMinValue = uiMinValue > uiTempMinValue ? uiTempMinValue : uiMinValue;
+                    zdRanges.Add(Tuple.Create(zdTempMinValue, zdTempMaxValue));
+                    uiRanges.Add(Tuple.Create(uiTempMinValue, uiTempMaxValue));
                 }
             }
-            // Two or more ranges overlap when their summed widths reach the span from the lowest
-            // to the highest bound. For example, [0,10] and [5,20] give 10+15=25 against a span of
-            // 20, which is flagged. [0,10] and [11,20] give 19 against 20, which passes. [0,10]
-            // and [10,20] give exactly 20, so a shared endpoint also counts as a duplicate. The
+            // Two ranges overlap when each one's lower bound is at or below the other's upper
+            // bound. For example, [0,10] and [5,20] are flagged, and [0,10] and [11,20] pass.
+            // [0,10] and [10,20] share an endpoint, which also counts as a duplicate. The
             // RAM test and the UI test are ORed, so either side alone raises the error.
-            if (zdMaxRange >= (zdMaxValue - zdMinValue) || uiMaxRange >= (uiMaxValue - uiMinValue))
+            if (HasOverlap(zdRanges) || HasOverlap(uiRanges))
                 return true;
+            return false;
+        }
+
+        private static bool HasOverlap(List<Tuple<double, double>> ranges)
+        {
+            for (int i = 0; i < ranges.Count; i++)
+            {
+                for (int j = i + 1; j < ranges.Count; j++)
+                {
+                    if (ranges[i].Item1 <= ranges[j].Item2 && ranges[j].Item1 <= ranges[i].Item2)
+                        return true;
+                }
+            }
             return false;
         }
 
@@ -637,13 +638,17 @@ namespace DBService.Services.CheckParamServices
                             // Counts the characters after the '.' on whichever bound has more of
                             // them. For min "0.5" and max "10.25": 3-1=2 against 5-2=3, so
                             // flag=5-2-1=2 and pow=100. A bound without a '.' counts 0, so the
-                            // other bound decides. The step's own decimals are not
-                            // counted.
+                            // other bound decides. The step's decimals raise flag below
+                            // when it has more.
                             flag = (storageMinIndexValue < 0 ? 0 : rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue) >=
                             (storageMaxIndexValue < 0 ? 0 : rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue)
                                 ? (rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue-1)
                                 : (rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue - 1);
                         }
+
+                        var stepIndexValue = rangeData.RangeDetail.RamRangeStepValue.IndexOf(".", StringComparison.Ordinal);
+                        if (stepIndexValue >= 0)
+                            flag = Math.Max(flag, rangeData.RangeDetail.RamRangeStepValue.Length - stepIndexValue - 1);
 
                         var pow =  Math.Pow(10,flag);
 
@@ -652,13 +657,12 @@ namespace DBService.Services.CheckParamServices
                         var stepValue = prStep;
 
                         // Scaled to integers so the modulo is exact. With 0.5..10.25 and step
-                        // 0.25: 1025-50=975, and 975 % 25 = 0, so it passes. A step that scales to
-                        // 0 (step 0.25 with flag 0) makes the integer modulo throw
-                        // DivideByZeroException. The catch absorbs it and the direction check
-                        // below still runs.
-                        var tempValue = (int)(pow * maxValue) - (int)(pow * minValue);
+                        // 0.25: 1025-50=975, and 975 % 25 = 0, so it passes. A zero step makes the
+                        // integer modulo throw DivideByZeroException. The catch absorbs it and the
+                        // direction check below still runs.
+                        var tempValue = Math.Truncate((decimal)pow * (decimal)maxValue) - Math.Truncate((decimal)pow * (decimal)minValue);
 
-                        var steptemValue = (int) (pow*stepValue);
+                        var steptemValue = Math.Truncate((decimal)pow * (decimal)stepValue);
 
                         if (tempValue % steptemValue != 0)
                         {
@@ -725,7 +729,7 @@ namespace DBService.Services.CheckParamServices
         /// maxDifference must be an exact multiple of minDifference. Zero for minDifference throws
         /// DivideByZeroException.
         /// </summary>
-        private bool IsHaveUiRelation(int maxDifference, int minDifference)
+        private bool IsHaveUiRelation(decimal maxDifference, decimal minDifference)
         {
             bool flag = maxDifference % minDifference == 0;
             return flag;
@@ -1078,12 +1082,12 @@ namespace DBService.Services.CheckParamServices
                             // % 2550 = 0, so it passes. A zero span gives a zero divisor.
                             // IsHaveUiRelation then throws, the catch swallows it, and no error is
                             // recorded.
-                            int prDif_MaxResult = prStorageDifference > prUIDifference
-                                ? (int)(Math.Pow(10, prNumber) * prStorageDifference)
-                                : (int)((Math.Pow(10, prNumber)) * prUIDifference);
-                            int prDif_MinResult = prStorageDifference > prUIDifference
-                                ? (int)(Math.Pow(10, prNumber) * prUIDifference)
-                                : (int)((Math.Pow(10, prNumber)) * prStorageDifference);
+                            decimal prDif_MaxResult = prStorageDifference > prUIDifference
+                                ? Math.Truncate((decimal)Math.Pow(10, prNumber) * (decimal)prStorageDifference)
+                                : Math.Truncate((decimal)Math.Pow(10, prNumber) * (decimal)prUIDifference);
+                            decimal prDif_MinResult = prStorageDifference > prUIDifference
+                                ? Math.Truncate((decimal)Math.Pow(10, prNumber) * (decimal)prUIDifference)
+                                : Math.Truncate((decimal)Math.Pow(10, prNumber) * (decimal)prStorageDifference);
 
                             if (!IsHaveUiRelation(prDif_MaxResult, prDif_MinResult))
                             {
@@ -1125,7 +1129,7 @@ namespace DBService.Services.CheckParamServices
                     strResult = strResult + string.Format("范围Key值{0}必须为整数！", rangeDetail.StoragePointValue);
                     isOutOfRange = true;
                 }
-                if (Convert.ToInt32(value) != Convert.ToInt32(rangeDetail.StoragePointValue))
+                if (!isOutOfRange && Convert.ToInt32(value) != Convert.ToInt32(rangeDetail.StoragePointValue))
                 {
                     strResult = strResult + string.Format("值{0}不在Key-Value范围内！", value);
                     isOutOfRange = true;
@@ -1138,6 +1142,7 @@ namespace DBService.Services.CheckParamServices
                 {
                     strResult = strResult + "范围值必须为数字！";
                     isOutOfRange = true;
+                    return isOutOfRange;
                 }
                 // If either bound is negative, the method returns here without testing the value
                 // against the bounds. Bounds are used as given, not swapped, and both ends are
