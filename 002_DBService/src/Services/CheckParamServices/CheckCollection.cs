@@ -781,17 +781,13 @@ namespace DBService.Services.CheckParamServices
 		/// <param name="rangeErrorDatas"></param>
 		private bool CheckCollectHaveDuplicates(System.Collections.ObjectModel.ObservableCollection<RangeErrorData> rangeErrorDatas)
 		{
-			// Fewer than two ranges can never overlap. Entries with any non-numeric bound add
-			// nothing to the sums or extremes.
+			// Fewer than two ranges can never overlap. Entries with any non-numeric bound are
+			// left out of the comparison.
 			if (rangeErrorDatas.Count > 1)
 			{
 				//RAM & UI 他们两个值是连通的，取差值比较
-				double storageMax = System.Double.MinValue;
-				double storageMin = System.Double.MaxValue;
-				double storageSum = 0;
-				double uiMax = System.Double.MinValue;
-				double uiMin = System.Double.MaxValue;
-				double uiSum = 0;
+				var storageRanges = new List<Tuple<double, double>>();
+				var uiRanges = new List<Tuple<double, double>>();
 				foreach (RangeErrorData item in rangeErrorDatas)
 				{
 					if (!(RegexHelper.IsNumeric(item.RangeDetail.StorageRangeMinValue)
@@ -802,30 +798,37 @@ namespace DBService.Services.CheckParamServices
 					{
 						continue;
 					}
-					storageSum += Math.Abs(Convert.ToDouble(item.RangeDetail.StorageRangeMaxValue) - Convert.ToDouble(item.RangeDetail.StorageRangeMinValue));
-					uiSum += Math.Abs(Convert.ToDouble(item.RangeDetail.UiRangeMaxValue) - Convert.ToDouble(item.RangeDetail.UiRangeMinValue));
 					double maxStorageValue = Convert.ToDouble(item.RangeDetail.StorageRangeMaxValue) > Convert.ToDouble(item.RangeDetail.StorageRangeMinValue) ? Convert.ToDouble(item.RangeDetail.StorageRangeMaxValue) : Convert.ToDouble(item.RangeDetail.StorageRangeMinValue);
-					storageMax = storageMax > maxStorageValue ? storageMax : maxStorageValue;
 					double minStorageValue = Convert.ToDouble(item.RangeDetail.StorageRangeMaxValue) > Convert.ToDouble(item.RangeDetail.StorageRangeMinValue) ? Convert.ToDouble(item.RangeDetail.StorageRangeMinValue) : Convert.ToDouble(item.RangeDetail.StorageRangeMaxValue);
-					storageMin = storageMin > minStorageValue ? minStorageValue : storageMin;
 
 					double maxUiValue = Convert.ToDouble(item.RangeDetail.UiRangeMaxValue) > Convert.ToDouble(item.RangeDetail.UiRangeMinValue) ? Convert.ToDouble(item.RangeDetail.UiRangeMaxValue) : Convert.ToDouble(item.RangeDetail.UiRangeMinValue);
-					uiMax = uiMax > maxUiValue ? uiMax : maxUiValue;
 					double minUiValue = Convert.ToDouble(item.RangeDetail.UiRangeMaxValue) > Convert.ToDouble(item.RangeDetail.UiRangeMinValue) ? Convert.ToDouble(item.RangeDetail.UiRangeMinValue) : Convert.ToDouble(item.RangeDetail.UiRangeMaxValue);
-					uiMin = uiMin > minUiValue ? minUiValue : uiMin;
+					storageRanges.Add(Tuple.Create(minStorageValue, maxStorageValue));
+					uiRanges.Add(Tuple.Create(minUiValue, maxUiValue));
 				}
-				// The ranges overlap or touch when the sum of their widths reaches the span from
-				// the lowest bound to the highest. Example: 0..10 and 5..20 give a sum of 25
-				// against a span of 20, so this returns true. 0..10 and 11..20 give 19 against 20
-				// and return false. Storage and UI are tested independently, and either one
+				// Two ranges overlap or touch when each one's lower bound is at or below the
+				// other's upper bound. Example: 0..10 and 5..20 return true, and 0..10 and 11..20
+				// return false. Storage and UI are tested independently, and either one
 				// overlapping is enough.
-				if ((storageSum >= (storageMax - storageMin))
-					|| (uiSum >= (uiMax - uiMin)))
+				if (HasOverlap(storageRanges) || HasOverlap(uiRanges))
 				{
 					return true;
 				}
 				else
 					return false;
+			}
+			return false;
+		}
+
+		private static bool HasOverlap(List<Tuple<double, double>> ranges)
+		{
+			for (int i = 0; i < ranges.Count; i++)
+			{
+				for (int j = i + 1; j < ranges.Count; j++)
+				{
+					if (ranges[i].Item1 <= ranges[j].Item2 && ranges[j].Item1 <= ranges[i].Item2)
+						return true;
+				}
 			}
 			return false;
 		}
@@ -909,10 +912,14 @@ namespace DBService.Services.CheckParamServices
 							rangeData.RangeDetail.StorageRangeMinValue.Length - storageRangeMinValuePointIndex -1
 								: rangeData.RangeDetail.StorageRangeMaxValue.Length - storageRangeMaxValuePointIndex - 1;
 					}
+					// A step with more decimal digits raises maxlength to its count.
+					int stepValuePointIndex = rangeData.RangeDetail.RamRangeStepValue.IndexOf(".", System.StringComparison.Ordinal);
+					if (stepValuePointIndex >= 0)
+						maxlength = Math.Max(maxlength, rangeData.RangeDetail.RamRangeStepValue.Length - stepValuePointIndex - 1);
 					// Scales max, min and step by 10^maxlength so the modulo runs on integers.
 					// Example: storage 0.5..2.5 with step 0.5 gives maxlength 1, so (25 - 5) % 5 =
-					// 0 and no step error is added. Each product is truncated by the int cast.
-					if (((int)(Math.Pow(10, maxlength) * storageRangeMaxValue) - (int)(Math.Pow(10, maxlength) * storageRangeMinValue)) % (int)(Math.Pow(10, maxlength) * stepValue) != 0)
+					// 0 and no step error is added. Each product is truncated to a whole number.
+					if ((Math.Truncate((decimal)Math.Pow(10, maxlength) * (decimal)storageRangeMaxValue) - Math.Truncate((decimal)Math.Pow(10, maxlength) * (decimal)storageRangeMinValue)) % Math.Truncate((decimal)Math.Pow(10, maxlength) * (decimal)stepValue) != 0)
 					{
 						rangeData.RangeErrorTypeItems.Add((int)ParamRangeErrorTypeEnum.CnStepValueError);
 						rangeData.RangeRepairTypeItems.Add((int)ParamRepairTypeEnum.Prompt);
@@ -1025,8 +1032,8 @@ namespace DBService.Services.CheckParamServices
 					// the ratio test. Example: storage 0..100 and UI 0.0..10.0 give perMaxlength
 					// 2, because ".0" has length 2. The widths become 10000 and 1000, and 10000 %
 					// 1000 = 0 passes.
-					int maxDifference = (storageDifference > uiDifference) ? (int)(Math.Pow(10, perMaxlength) * storageDifference) : (int)(Math.Pow(10, perMaxlength) * uiDifference);
-					int minDifference = (storageDifference > uiDifference) ? (int)(Math.Pow(10, perMaxlength) * uiDifference) : (int)(Math.Pow(10, perMaxlength) * storageDifference);
+					decimal maxDifference = (storageDifference > uiDifference) ? Math.Truncate((decimal)Math.Pow(10, perMaxlength) * (decimal)storageDifference) : Math.Truncate((decimal)Math.Pow(10, perMaxlength) * (decimal)uiDifference);
+					decimal minDifference = (storageDifference > uiDifference) ? Math.Truncate((decimal)Math.Pow(10, perMaxlength) * (decimal)uiDifference) : Math.Truncate((decimal)Math.Pow(10, perMaxlength) * (decimal)storageDifference);
 					// A zero minDifference makes the modulo throw. The catch below then swallows
 					// it, so no relation error is recorded.
 					if (!IsHaveUiRelation(maxDifference, minDifference))
@@ -1046,7 +1053,7 @@ namespace DBService.Services.CheckParamServices
 		/// <param name="maxDifference"></param>
 		/// <param name="minDifference"></param>
 		/// <returns></returns>
-		private bool IsHaveUiRelation(int maxDifference, int minDifference)
+		private bool IsHaveUiRelation(decimal maxDifference, decimal minDifference)
 		{
 			// True when the larger scaled width is a whole multiple of the smaller. minDifference
 			// must be non-zero, or the modulo throws DivideByZeroException.
