@@ -298,7 +298,8 @@ namespace DBService.Services.CheckParamServices
 
         /// <summary>
         /// Returns true for a null-free parameter of a composite type without looking at the value,
-        /// and false only when dbParam is null or errors were recorded.
+        /// and false when dbParam is null, the value lies in none of the parsed ranges, or errors
+        /// were recorded.
         /// </summary>
         public static bool IsInRange(string value, DBParam dbParam)
         {
@@ -309,6 +310,7 @@ namespace DBService.Services.CheckParamServices
             // compares against.
             checkCollection.CheckAnalysis();  //检查解析结果
             var msg = string.Empty;
+            bool checkedRange = false;
             if (checkCollection.ParamErrorData == null || checkCollection.ParamErrorData.DbParam.DataUnitType == ParamDataType.Moplex || checkCollection.ParamErrorData.DbParam.DataUnitType == ParamDataType.Complex || checkCollection.ParamErrorData.DbParam.DataUnitType == ParamDataType.Array || checkCollection.ParamErrorData.DbParam.DataUnitType == ParamDataType.Dependence)
                 return true;
             if (checkCollection.ParamErrorData.ParamRangeDatas != null)
@@ -319,15 +321,17 @@ namespace DBService.Services.CheckParamServices
                         continue;
                     // Returns as soon as one range entry gives false from CheckOutOfRange; later
                     // entries are not examined.
+                    checkedRange = true;
                     if (!checkCollection.CheckOutOfRange(value, rangeErrorData.RangeDetail, out msg))
                         return true;
                 }
             }
+            if (checkedRange) return false;
             var errorResult = checkCollection.ParamErrorData;
             if (errorResult == null)
                 return true;
-            // Once no entry has returned early, the result depends only on whether parameter-level
-            // errors were recorded.
+            // With no parsed range, the result depends only on whether parameter-level errors were
+            // recorded.
             return errorResult.ParamErrorType.Count <= 0;
         }
        
