@@ -13,9 +13,9 @@ namespace DBService.Common
         public static bool IsStartWith(string value, string start)
         {
             if (value == null) return true;
-            // start is used as a regex fragment without escaping, and "+" repeats its last
+            // start is escaped before it is used as a regex fragment, and "+" repeats its last
             // element: "/" gives "^/+". A null value counts as a match.
-            return Regex.IsMatch(value, string.Format("^{0}+", start));
+            return Regex.IsMatch(value, string.Format("^{0}+", Regex.Escape(start)));
         }
 
         /// <summary>
