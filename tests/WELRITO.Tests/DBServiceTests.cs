@@ -168,5 +168,15 @@ namespace WELRITO.Tests
             Assert.False(result.IsLoadSuccess);
             Assert.IsType<FormatException>(Assert.Single(result.ExceptionDetails));
         }
+
+        [Fact]
+        public void IsInRange_RefusesValueOutsideEveryRange()
+        {
+            var param = new DBService.DBData.DBParam();
+            param.RangeCns.Add(new DBService.DBData.DbDefaultRangeValue { RangeValue = "RAM:[100,200],UI:[100,200],Step:1" });
+
+            Assert.True(DBService.Services.CheckParamServices.CheckParamHelper.IsInRange("150", param));
+            Assert.False(DBService.Services.CheckParamServices.CheckParamHelper.IsInRange("300", param));
+        }
     }
 }
