@@ -178,5 +178,16 @@ namespace WELRITO.Tests
             Assert.True(DBService.Services.CheckParamServices.CheckParamHelper.IsInRange("150", param));
             Assert.False(DBService.Services.CheckParamServices.CheckParamHelper.IsInRange("300", param));
         }
+
+        [Fact]
+        public void CheckRangeValueList_ReportsRangeWithoutClosingBracket()
+        {
+            var good = new DBService.DBData.DbDefaultRangeValue { RangeValue = "RAM:[0,100],UI:[0,10],Step:1" };
+            var bad = new DBService.DBData.DbDefaultRangeValue { RangeValue = "RAM:[0,100],UI:[0,10,Step:1" };
+
+            var result = new DBService.Common.ParamRangeDetail().CheckRangeValueList(new System.Collections.Generic.List<DBService.DBData.DbDefaultRangeValue> { good, bad });
+
+            Assert.Same(bad, Assert.Single(result));
+        }
     }
 }
