@@ -189,5 +189,20 @@ namespace WELRITO.Tests
 
             Assert.Same(bad, Assert.Single(result));
         }
+
+        [Fact]
+        public void GetData_CopiesChildGroupsOfTableGroup()
+        {
+            var page = new DBService.DBData.DbUiPage { Id = 5 };
+            var table = new DBService.DBData.DbUiGroup(page) { Type = DBService.DBData.GroupType.Table };
+            var child = new DBService.DBData.DbUiGroup(table) { Type = DBService.DBData.GroupType.Basic };
+            table.ChildGroups.Add(child);
+
+            var copy = new DBService.DBData.DbUiGroup();
+            copy.GetData(table);
+
+            Assert.NotSame(child, Assert.Single(copy.ChildGroups));
+            Assert.Equal(5, copy.ChildGroups[0].ParentPageId);
+        }
     }
 }
