@@ -204,6 +204,7 @@ namespace DBService.Services
         {
             var myBlock = Blocks.FirstOrDefault(x => x.Id == blockId);
             DBTableTwoDlink link = null;
+            if (myBlock == null) return null;
             switch (myBlock.BlockType)
             {
                 // A BothBlock is matched on the one-dimensional side of the link table and yields
