@@ -96,9 +96,9 @@ namespace DBService.Services
                 dimenTableList.ForEach(x=> { DimenLinkTable.Add(x.DbTableTwoDIDlink); });
                 
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                
+                LogBuilder.Logger.Error(string.Format("LoadDimensionConfigs Error:\n{0}", e));
             }
             return dimenTableList;
         }
