@@ -84,7 +84,7 @@ namespace DBService.Services.ModelNumberServices
                 return;
             }
             // Blocks are sorted by the Index attribute as text, and blocks without it come first.
-            List<XmlElement> blocks = doc.DocumentElement.ChildNodes.Cast<XmlElement>()
+            List<XmlElement> blocks = doc.DocumentElement.ChildNodes.OfType<XmlElement>()
              .OrderBy(x =>
              {
                  var index = x.GetAttributeNode("Index");
@@ -171,7 +171,7 @@ namespace DBService.Services.ModelNumberServices
                     }
                 }
             }
-            foreach (XmlElement child in element.ChildNodes)
+            foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
             {
                 OptionValue ovl = ConvertToOptionValue(child);
                 if (ovl != null)
@@ -213,7 +213,7 @@ namespace DBService.Services.ModelNumberServices
             }
             // Columns are sorted by StartIndex as a number, and columns without a valid one come first.
             // Elements that are not ModelNumberColumn are dropped.
-            IEnumerable<XmlElement> units = element.ChildNodes.Cast<XmlElement>()
+            IEnumerable<XmlElement> units = element.ChildNodes.OfType<XmlElement>()
              .OrderBy(x =>
              {
                  var startIndex = x.GetAttributeNode("StartIndex");
