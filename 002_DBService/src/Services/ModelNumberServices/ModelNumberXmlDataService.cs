@@ -95,9 +95,9 @@ namespace DBService.Services.ModelNumberServices
             if (null == xmlDocument.DocumentElement)
                 return;
 
-            // Cast<XmlElement> throws if the root holds comments or text nodes. Index is sorted as
+            // Only element nodes are read; comments are skipped. Index is sorted as
             // a string, so "10" comes before "2"; blocks without Index sort first.
-            List<XmlElement> blockElements = xmlDocument.DocumentElement.ChildNodes.Cast<XmlElement>().
+            List<XmlElement> blockElements = xmlDocument.DocumentElement.ChildNodes.OfType<XmlElement>().
                 OrderBy(x => { var att = x.GetAttributeNode("Index"); return att == null ? null : att.Value; }).ToList();
             _modelNumberBlocks.Clear();
             foreach (XmlElement blockElement in blockElements)
@@ -172,8 +172,8 @@ namespace DBService.Services.ModelNumberServices
                         modelNumberUnit.Length = length;
                 }
             }
-            // Iterating ChildNodes as XmlElement throws on comment or text children.
-            foreach (XmlElement elementTemp in element.ChildNodes)
+            // Only element children are read; comments are skipped.
+            foreach (XmlElement elementTemp in element.ChildNodes.OfType<XmlElement>())
             {
                 OptionValue optionValue = ConvertToOptionValue(elementTemp);
                 if (optionValue != null)
@@ -206,7 +206,7 @@ namespace DBService.Services.ModelNumberServices
                 }
             }
             // Units are ordered by StartIndex as a number; units without a valid StartIndex sort first.
-            List<XmlElement> unitElements = element.ChildNodes.Cast<XmlElement>().
+            List<XmlElement> unitElements = element.ChildNodes.OfType<XmlElement>().
                 OrderBy(x => { var att = x.GetAttributeNode("StartIndex"); int value; return att != null && int.TryParse(att.Value, out value) ? value : int.MinValue; }).ToList();
             foreach (XmlElement unitElement in unitElements)
             {
