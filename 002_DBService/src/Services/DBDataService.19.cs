@@ -261,8 +261,7 @@ namespace DBService.Services
         }
 
         /// <summary>
-        /// Every element is added under the same key type, so a list with more than one element
-        /// throws on the second Add.
+        /// Every element is a key whose value is type; a repeated element keeps one entry.
         /// </summary>
         private Dictionary<int, int> ListToDictionary(int type,List<int> listParam)
         {
@@ -271,7 +270,7 @@ namespace DBService.Services
                 return dicData;
             foreach (int key in listParam)
             {
-                dicData.Add(type, key);
+                dicData[key] = type;
             }
             return dicData;
         }
