@@ -149,23 +149,23 @@ namespace DBService.Services
             var block = Blocks.FirstOrDefault(x => x.Id == blockId);
             DBTableTwoDlink result;
             DBTableTwoDlink result2;
-            // block is not null-checked, so an unknown blockId throws here. Dimension and Branch
+            // An unknown blockId returns null. Dimension and Branch
             // blocks map from the link side to CsBlockId, and Link blocks map the other way.
             // FormulaCalc and any other type return null.
+            if (block == null) return null;
             switch (block.BlockType)
             {
                 //Branch & Dimension
                 case (int)EnumRuleType.Dimension:
                 case (int)EnumRuleType.Branch:
-                    // Throws if no row in DimenLinkTable matches, because result is dereferenced
-                    // without a check.
+                    // Returns null if no row in DimenLinkTable matches.
                     result = DimenLinkTable.FirstOrDefault(x => x.LinkBlockId == blockId);
-                    return Blocks.FirstOrDefault(x => x.Id == result.CsBlockId);
+                    return result == null ? null : Blocks.FirstOrDefault(x => x.Id == result.CsBlockId);
 
                 //Link
                 case (int)EnumRuleType.Link:
                     result2 = DimenLinkTable.FirstOrDefault(x => x.CsBlockId == blockId);
-                    return Blocks.FirstOrDefault(x => x.Id == result2.LinkBlockId);
+                    return result2 == null ? null : Blocks.FirstOrDefault(x => x.Id == result2.LinkBlockId);
 
                 case (int)EnumRuleType.FormulaCalc:
                     break;
