@@ -204,5 +204,29 @@ namespace WELRITO.Tests
             Assert.NotSame(child, Assert.Single(copy.ChildGroups));
             Assert.Equal(5, copy.ChildGroups[0].ParentPageId);
         }
+
+        /// <summary>
+        /// A linked param's child members are found by param id; a child id with no param row is
+        /// left out, and the load still succeeds.
+        /// </summary>
+        [Fact]
+        public void Load_FindsChildMembersOfLinkedParamById()
+        {
+            var path = MakeDatabase("V4.0.00.000");
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                Insert(connection, "link_main", new { link_main_id = 1, link_id = 1 });
+                Insert(connection, "link_passivity_param", new { link_passivity_param_id = 1, link_main_id = 1, param_id = 1, param_index = 0 });
+                Insert(connection, "param_param_link", new { param_parent_id = 1, param_child_id = 2, index = 0, param_param_id = 1 });
+                Insert(connection, "param_param_link", new { param_parent_id = 1, param_child_id = 9, index = 1, param_param_id = 2 });
+            }
+
+            var result = Load(path);
+
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+            var linkParam = Assert.Single(Assert.Single(DataBaseAdapter.Instance.LinkRelations).PassivityParams);
+            Assert.Equal(new[] { 1002 }, linkParam.PassivityParam.ChildMembers.Select(p => p.Id));
+        }
     }
 }
