@@ -167,6 +167,7 @@ namespace WELRITO.ParamTemplateBiz
                             _template.Dispose();
                             _template = null;
                         }
+                        string errMsg = null;
                         taskIntialTemplate = () =>
                         {
                             //模型预制
@@ -181,13 +182,26 @@ namespace WELRITO.ParamTemplateBiz
                             }
                             catch (Exception ex)
                             {
-                                // On failure _template may stay null or partly set and nodes stays
-                                // empty. True is still returned and the editor is still shown.
-                                Logger.ErrorFormat("Intializing Template Eroor :", ex);
+                                // On failure the partly built template is released and false is
+                                // returned, so the editor is not shown.
+                                Logger.ErrorFormat("Intializing Template Eroor : {0}", ex);
+                                if (_template != null)
+                                {
+                                    _template.Dispose();
+                                    _template = null;
+                                }
+                                errMsg = ex.Message;
+                                return false;
                             }
                             return true;
                         };
                         bool initialResult = await Task.Factory.StartNew<bool>(taskIntialTemplate);
+                        if (!initialResult)
+                        {
+                            CMessageBox.Show(errMsg, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OK, CMessageBoxImage.Warning);
+                            ShowLoading(false);
+                            return;
+                        }
                     }
 
                     ShowLoading(false);
