@@ -71,6 +71,7 @@ namespace WELRITO.ParamTemplateBiz
         }
         private bool _isSelectAllChecked;
         private CancellationTokenSource _cts;
+        private readonly List<Task> _writeTasks = new List<Task>();
         private String _currentPort;
         private ObservableCollection<DeviceItemViewModel> _deviceCollection;
         private DeviceItemViewModel _selectedDevice;
@@ -739,12 +740,12 @@ namespace WELRITO.ParamTemplateBiz
         }
 
         /// <summary>
-        /// This is async void, so callers can neither await nor catch it, and every failure becomes
+        /// Write-all waits for the returned task, and every failure becomes
         /// a device result here. The checks run in a fixed order: read, RCDB version, model number,
         /// model match, language, plug, password, upgrade state. The first failure ends the call
         /// before anything is written.
         /// </summary>
-        private async void ReadBasicInfomation(DeviceBase dev, List<ParamStore> paramStores)
+        private async Task ReadBasicInfomation(DeviceBase dev, List<ParamStore> paramStores)
         {
             var device = DeviceCollection.Where(x => x.Device == dev).FirstOrDefault();
             if (device == null)
@@ -1275,10 +1276,10 @@ namespace WELRITO.ParamTemplateBiz
                     dev.SetProcessingResult(false, LanguagePackage.FindKey("RcdbError"));
                     return;
                 }
-                this.TaskStatus = ExcutingTaskStatus.Excuting;
                 // This call is not awaited. Reading and writing go on by themselves and report
-                // through the device item, so ExecuteTask returns before the write ends.
-                ReadBasicInfomation(dev.Device, paramStores);
+                // through the device item, so ExecuteTask returns before the write ends; Write-all
+                // waits for the kept task before it ends the run.
+                _writeTasks.Add(ReadBasicInfomation(dev.Device, paramStores));
             }
             catch (Exception ex)
             {
@@ -1311,12 +1312,15 @@ namespace WELRITO.ParamTemplateBiz
         #region 执行任务2
         private async void ExecuteTask2()
         {
+            TaskStatus = ExcutingTaskStatus.Excuting;
+            _writeTasks.Clear();
             foreach (var dev in DeviceCollection.Where(a => a.IsSelected).ToList())
             {
                 if (_cts.IsCancellationRequested)
                     break;
                 await ExecuteTask(dev);
             }
+            await Task.WhenAll(_writeTasks);
             ExcutingAllTasksComplete();
         }
 
