@@ -555,5 +555,26 @@ namespace WELRITO.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        /// <summary>
+        /// A plug of another version (a template of it opened) whose database loads but whose
+        /// configs and rule plug are missing fails, after a full load of the program's version;
+        /// opening it again fails again instead of passing on the earlier load's success.
+        /// </summary>
+        [Fact]
+        public void PlugWhoseRulesFailedToLoadFailsAgainWhenAskedAgain()
+        {
+            Assert.Equal("False False", InProgramFolder(ReloadCase));
+        }
+
+        private static void ReloadCase() => Run(() =>
+        {
+            const string other = "V1.3.00.000";
+            LoadDatabase();
+            Check(PlugHelper.ReloadPlug(Version).Result.Result);
+            string plugs = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CPSPlugins", other)).FullName;
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CPSPlugins", Version, "XMLToolCompactData.sqlite"), Path.Combine(plugs, "XMLToolCompactData.sqlite"));
+            return PlugHelper.ReloadPlug(other).Result.Result + " " + PlugHelper.ReloadPlug(other).Result.Result;
+        });
     }
 }
