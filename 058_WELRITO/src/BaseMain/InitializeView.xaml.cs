@@ -83,15 +83,20 @@ namespace WELRITO.BaseMain
                 plugStarters.ForEach(s =>
                 {
                     DotNet.Log4Net.LogBuilder.Logger.InfoFormat(string.Format("Start : {0}-{1}", s.GetType().Name, s.Status.ToString()));
+                    int done = 0;
                     // The handler is attached before Start, so a status change raised during Start
                     // is still counted.
                     s.OnStatusChanged += new EventHandler<StarterEventArgs>((o, e) =>
                     {
 
-                        // Each Running or Failed event counts once toward completion.
+                        // Each starter counts once toward completion, at its first Running or Failed
+                        // event.
                         if (e.Status == StarterStatus.Running || e.Status == StarterStatus.Failed)
                         {
-                            complexStarter++;
+                            if (Interlocked.Exchange(ref done, 1) == 0)
+                            {
+                                Interlocked.Increment(ref complexStarter);
+                            }
                             if (e.Status == StarterStatus.Failed)
                             {
                                 isFail = true;
@@ -107,7 +112,7 @@ namespace WELRITO.BaseMain
                 // Running or Failed keeps the loading window waiting.
                 while (true)
                 {
-                    if (plugStarters.Count == complexStarter)
+                    if (plugStarters.Count == Thread.VolatileRead(ref complexStarter))
                     {
                         break;
                     }
