@@ -123,5 +123,36 @@ namespace WELRITO.Tests
             store.ProductFiles.Add(new ProductFile(file));
             return store;
         }
+
+        // A row deleted from a scan list whose priority channel holds the selected-channel value
+        // (int.MaxValue, setting "1") runs 060's PriorityChSetingRule (9003): the setting stays "1".
+        [Fact]
+        public void DeletingAScanListRowKeepsTheSelectedChannelPrioritySetting()
+        {
+            Assert.Equal("1", RunInOwnDomain(PrioritySelectedChannelCase));
+        }
+
+        private static void PrioritySelectedChannelCase()
+        {
+            LoadPdcPlug("<ComplexLink LinkType=\"9003\"><InitiativeParamCollection><InitiativeParam BlockId=\"102\" ParamId=\"6002\" Index=\"0\" /><InitiativeParam BlockId=\"102\" ParamId=\"6004\" Index=\"1\" /></InitiativeParamCollection>" +
+                "<PassivityParamCollection><PassivityParam BlockId=\"102\" ParamId=\"6003\" Index=\"0\" /><PassivityParam BlockId=\"102\" ParamId=\"6005\" Index=\"1\" /></PassivityParamCollection></ComplexLink>");
+            // A two-dimensional table is built with its one-dimensional partner, which the database names (DBServiceTests' 101 and 102).
+            WELRITO.DataBaseService.DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            WELRITO.DataBaseService.DataBaseAdapter.Instance.Load();
+            DBBlock block = NewTable(102, 6001, "1");
+            block.BlockType = (int)BlockType.TwoDimen;
+            var template = new TemplateBase { ModelNumber = "M1000000", ParamStores = new List<ParamStore> { NewStore(1, block) } };
+            Table2dParam scanLists = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            var scanList = new TableParam(102, 4, 0, 0) { DataTemplate = scanLists.DataTemplate };
+            foreach (string[] attached in new[] { new[] { "6002", int.MaxValue.ToString() }, new[] { "6003", "1" }, new[] { "6004", "0" }, new[] { "6005", "0" } })
+            {
+                scanList.AttachedData.Add(new ParamBase(new DBParam { Id = int.Parse(attached[0]), DefaultValueCn = attached[1], DefaultValueEn = attached[1] }));
+            }
+            scanLists.TableParams.Add(scanList);
+            RowItemParam row = scanList.AddDefaultRow();
+            scanList.AddDefaultRow();
+            ComplexLinkService.Instance.TryAppliedLink(template, new DeleteRowArgs(0, row, scanList));
+            AppDomain.CurrentDomain.SetData("result", scanList.AttachedData[1].Value);
+        }
     }
 }
