@@ -1,5 +1,5 @@
 // Stand-in for SQL Server Compact 4.0 (System.Data.SqlServerCe), which does not run here: only the
-// members that the DAL (057_DBService/src/DAL) uses, handing on to SQLite through Mono.Data.Sqlite
+// members that the DAL (DBService/src/DAL) uses, handing on to SQLite through Mono.Data.Sqlite
 // (Debian's libsqlite3). The database file is an SQLite file made from DBService.Schema.sql.
 using System.Collections.Generic;
 using System.Data.Common;

@@ -35,10 +35,10 @@ namespace WELRITO.Tests
         public void TheHostComposesTheServiceInitializesItCreatesATemplateAndAppliesItsLinks()
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory, root = bin;
-            while (!Directory.Exists(Path.Combine(root, "062_WELRITONRMService")))
+            while (!Directory.Exists(Path.Combine(root, "WELRITO.NRMService")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             string dir = Path.Combine(Path.GetTempPath(), "welrito-nrm-" + Guid.NewGuid().ToString("N"));
-            StartTests.Copy(Path.Combine(root, "062_WELRITONRMService", "bin", new DirectoryInfo(bin).Name), dir);
+            StartTests.Copy(Path.Combine(root, "WELRITO.NRMService", "bin", new DirectoryInfo(bin).Name), dir);
             // Visible 0: the parameters are shown (and linked) under CPS version 2, which the service sets.
             File.Copy(LinkTests.MakeDatabase(0), Path.Combine(dir, "XMLToolCompactData.sdf"), true);
             foreach (var file in Directory.GetFiles(bin, "*.dll").Where(f => !File.Exists(Path.Combine(dir, Path.GetFileName(f)))))

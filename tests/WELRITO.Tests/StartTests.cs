@@ -22,9 +22,9 @@ namespace WELRITO.Tests
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             string root = bin;
-            while (!Directory.Exists(Path.Combine(root, "058_WELRITO")))
+            while (!Directory.Exists(Path.Combine(root, "WELRITO.BaseMain")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            string program = Path.Combine(root, "058_WELRITO", "bin", new DirectoryInfo(bin).Name);
+            string program = Path.Combine(root, "WELRITO.BaseMain", "bin", new DirectoryInfo(bin).Name);
             string dir = Path.Combine(Path.GetTempPath(), "welrito-start-" + Guid.NewGuid().ToString("N"));
             Copy(program, dir);
             // The template menu plug is all WPF screens: Mono can't load its types, and MEF would then
