@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UtilityHelper;
 
 namespace GenFile
 {
@@ -79,21 +80,21 @@ namespace GenFile
             {
                 if (String.IsNullOrWhiteSpace(this.ModelNumber))
                 {
-                    return 0;
+                    return ModleTypeId.SigleMode;
                 }
                 if (this.ModelNumber.Length != 80)
                 {
-                    return 0;
+                    return ModleTypeId.SigleMode;
                 }
                 string type = this.ModelNumber.Substring(5, 1).ToLower();
-                int outResult = 0;
+                int outResult = ModleTypeId.SigleMode;
                 if (type == "a")
                 {
-                    outResult = 1;
+                    outResult = ModleTypeId.DoubleMode;
                 }
                 else if (type == "b" && digitalFlags.Contains(CustomCode) && !IsS35 || (ModelNumber.Substring(3, 1) == "6" && CustomCode == "11"))
                 {
-                    outResult = 2;
+                    outResult = ModleTypeId.Conventional;
                 }
                 return outResult;
             }
