@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DBService.DBData;
+using UtilityHelper;
 
 namespace GenFile.DefaultData
 {
@@ -712,7 +713,7 @@ namespace GenFile.DefaultData
             {
                 // ModelType 0 lays zones out by ieIndex. An ieIndex other than 0 or 1 leaves both
                 // params at the template values.
-                if (modelNumberArgs.ModelType == 0)
+                if (modelNumberArgs.ModelType == ModleTypeId.SigleMode)
                 {
                     if (ieIndex == 0)
                     {
@@ -768,12 +769,12 @@ namespace GenFile.DefaultData
                 // This is a separate check from the ModelType 0 block above, but the types are
                 // distinct, so only one of them writes per call. Type 2 makes every zone digital
                 // and type 1 every zone analog. Any other type keeps the template values.
-                if (modelNumberArgs.ModelType == 2)
+                if (modelNumberArgs.ModelType == ModleTypeId.Conventional)
                 {
                     numberParam.DefaultValueEn = (currentRow + 1).ToString();
                     analogDigitalParam.DefaultValueEn = "0";
                 }
-                else if (modelNumberArgs.ModelType == 1)
+                else if (modelNumberArgs.ModelType == ModleTypeId.DoubleMode)
                 {
                     numberParam.DefaultValueEn = (currentRow + 1).ToString();
                     analogDigitalParam.DefaultValueEn = "1";
