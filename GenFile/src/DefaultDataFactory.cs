@@ -4,6 +4,7 @@ using DBService.DBData;
 using System;
 using DBService.Services;
 using DBService.Services.CheckParamServices;
+using UtilityHelper;
 
 namespace GenFile
 {
@@ -63,8 +64,8 @@ namespace GenFile
         internal DefaultDataFactory()
         {
             blockParamDic = new Dictionary<int, List<int>>();
-            blockParamDic.Add(1, new List<int>() { 7, 8 });
-            blockParamDic.Add(4, new List<int>() { 84, 85 });
+            blockParamDic.Add((int)BlockId.DigitChannel, new List<int>() { 7, 8 });
+            blockParamDic.Add((int)BlockId.TxChannelAsInseparability, new List<int>() { 84, 85 });
             blockParamDic.Add(561, new List<int>() { 2113 });
 
             BlockDatas = new Dictionary<int, object>();
@@ -341,13 +342,13 @@ namespace GenFile
                 if (effectParams == null) { return BlockDatas; }
                 switch (dic.Key)
                 {
-                    case 1:
+                    case (int)BlockId.DigitChannel:
                         GetDigitalChannel(effectParams);
-                        BlockDatas.Add(1, _ixsanixDigitalFrequenceResult);
+                        BlockDatas.Add((int)BlockId.DigitChannel, _ixsanixDigitalFrequenceResult);
                         break;
-                    case 4:
+                    case (int)BlockId.TxChannelAsInseparability:
                         GetAnalogChannel(effectParams);
-                        BlockDatas.Add(4, _ixsanixAnalogFrequenceResult);
+                        BlockDatas.Add((int)BlockId.TxChannelAsInseparability, _ixsanixAnalogFrequenceResult);
                         break;
                     case 561:
                         GetGroupListFrequence(effectParams);
@@ -356,7 +357,7 @@ namespace GenFile
                 }
             }
             // The zone count is digital plus analog, matching the split in Zone.
-            BlockDatas.Add(7, _ixsanixDigitalFrequenceResult.Count + _ixsanixAnalogFrequenceResult.Count);
+            BlockDatas.Add((int)BlockId.Zone, _ixsanixDigitalFrequenceResult.Count + _ixsanixAnalogFrequenceResult.Count);
             BlockDatas.Add(24, _lorbenoDmoFrequenceResult.Count);
             return BlockDatas;
         }
@@ -422,23 +423,23 @@ namespace GenFile
         internal int GetDataCount(int blockId)
         {
             int count = 0;
-            var obj = BlockDatas.FirstOrDefault(x => x.Key == blockId).Value;
+            var blockData = BlockDatas.FirstOrDefault(x => x.Key == blockId).Value;
             try
             {
                 switch (blockId)
                 {
-                    case 1:
-                    case 4:
-                        var tempIxsanixList = obj as List<Tuple<int, int>>;
+                    case (int)BlockId.DigitChannel:
+                    case (int)BlockId.TxChannelAsInseparability:
+                        var tempIxsanixList = blockData as List<Tuple<int, int>>;
                         if (tempIxsanixList != null) count = tempIxsanixList.Count;
                         break;
                     case 561:
-                        var tempFreq = obj as List<Tuple<int>>;
+                        var tempFreq = blockData as List<Tuple<int>>;
                         if (tempFreq != null) count = tempFreq.Count;
                         break;
-                    case 7:
+                    case (int)BlockId.Zone:
                     case 24:
-                        count = obj as int? ?? 0;
+                        count = blockData as int? ?? 0;
                         break;
                 }
                 return count;
@@ -461,17 +462,17 @@ namespace GenFile
             }
             switch (dbBlock.Id)
             {
-                case 1:
+                case (int)BlockId.DigitChannel:
                     return DigitalChannel(dbBlock, currentRow);
-                case 4:
+                case (int)BlockId.TxChannelAsInseparability:
                     return AnalogChannel(dbBlock, currentRow);
-                case 7:
+                case (int)BlockId.Zone:
                     return Zone(dbBlock, currentRow);
                 case 561:
                     return GroupListFrequence(dbBlock, currentRow);
                 case 24:
                     return DMOFolderMember(dbBlock, currentRow);
-                case 954:
+                case (int)BlockId.CPSX:
                     return EQDeveloperConfig(dbBlock, currentRow);
                 default:
                     return dbBlock;
