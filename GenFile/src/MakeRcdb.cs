@@ -559,9 +559,9 @@ namespace GenFile
             {
                 // This is the number of default records the factory holds for the block id. 0
                 // falls back to a single record built from the block's own defaults.
-                var z = df.GetDataCount(dbBlock.Id);
+                var recordCount = df.GetDataCount(dbBlock.Id);
                 //# 默认值为0，创建空的默认block
-                if (z == 0)
+                if (recordCount == 0)
                 {
                     if (!SetValue(dbBlock, ref byteParams))
                     {
@@ -579,9 +579,9 @@ namespace GenFile
 
 
                 // Records use the loop index k as their IE index, not ieIndex. A null from
-                // SetBlockData skips that record, so with z = 3 and record 1 missing, the IEs are
+                // SetBlockData skips that record, so with 3 records and record 1 missing, the IEs are
                 // 0 and 2.
-                for (var k = 0; k < z; k++)
+                for (var k = 0; k < recordCount; k++)
                 {
                     //must clear otherwise not init
                     byteParams = new byte[blockSize];
@@ -911,8 +911,7 @@ namespace GenFile
                             }
                             var childMemberSize = param.GetTotalByteSize() / param.Len;
                             t = new byte[childMemberSize];
-                            var flag = SetDefaultChildMemberData(childMemberDefaultValue, ref t);
-                            if (!flag) dataPadding = false;
+                            if (!SetDefaultChildMemberData(childMemberDefaultValue, ref t)) dataPadding = false;
                             break;
                         default:
                             result = false;
@@ -1127,8 +1126,7 @@ namespace GenFile
                             }
                             var childMemberSize = param.GetTotalByteSize()/param.Len;
                             t = new byte[childMemberSize];
-                            var flag = SetDefaultChildMemberData(childMemberDefaultValue, ref t);
-                            if (!flag) dataPadding = false;
+                            if (!SetDefaultChildMemberData(childMemberDefaultValue, ref t)) dataPadding = false;
                             break;
                         default:
                             result = false;
@@ -1306,7 +1304,7 @@ namespace GenFile
             // Returns the closing param's Id, or -1 when no BitFlag 2 follows. The list order must
             // match the order SetValue walks, or the opener and closer seen there will not line
             // up.
-            var t = false;
+            var inGroup = false;
             var bitParamID = -1;
             var totalLength = 0;
             var bitParams = new ObservableCollection<DBParam>(dbBlock.Params);
@@ -1314,16 +1312,16 @@ namespace GenFile
             {
                 if (p.Id == paramID)
                 {
-                    t = true;
+                    inGroup = true;
                 }
-                if (t)
+                if (inGroup)
                 {
                     totalLength += p.Len;
                 }
 
-                if (t && p.BitFlag == 2)
+                if (inGroup && p.BitFlag == 2)
                 {
-                    t = false;
+                    inGroup = false;
                     bitParamID = p.Id;
                     break;
                 }
@@ -1357,26 +1355,26 @@ namespace GenFile
             // its width. Example: 1 (Len 1), 0 (Len 1), 3 (Len 2) and 5 (Len 4) give 1 | 0<<1 |
             // 3<<2 | 5<<4 = 0x5D.
             bitByte = 0;
-            var t = 0;
-            var f = false;
+            var shift = 0;
+            var inGroup = false;
             foreach (var p in dbParams)
             {
                 try
                 {
                     if (p.Id == paramID)
                     {
-                        f = true;
+                        inGroup = true;
                     }
 
-                    if (f)
+                    if (inGroup)
                     {
                         var defaultValue = byte.Parse(p.DefaultValueEn);
-                        bitByte = (byte)(bitByte | (defaultValue << t));
-                        t += p.Len;
+                        bitByte = (byte)(bitByte | (defaultValue << shift));
+                        shift += p.Len;
                     }
-                    if (f && p.BitFlag == 2)
+                    if (inGroup && p.BitFlag == 2)
                     {
-                        f = false;
+                        inGroup = false;
                         break;
                     }
                 }
@@ -1393,24 +1391,24 @@ namespace GenFile
         {
             // Same packing as the byte version, into 16 bits.
             bitUShort = 0;
-            var t = 0;
-            var f = false;
+            var shift = 0;
+            var inGroup = false;
             foreach (var p in dbParams)
             {
                 if (p.Id == paramID)
                 {
-                    f = true;
+                    inGroup = true;
                 }
 
-                if (f)
+                if (inGroup)
                 {
                     var defaultValue = ushort.Parse(p.DefaultValueEn);
-                    bitUShort = (ushort)(bitUShort | (defaultValue << t));
-                    t += p.Len;
+                    bitUShort = (ushort)(bitUShort | (defaultValue << shift));
+                    shift += p.Len;
                 }
-                if (f && p.BitFlag == 2)
+                if (inGroup && p.BitFlag == 2)
                 {
-                    f = false;
+                    inGroup = false;
                     break;
                 }
             }
@@ -1419,24 +1417,24 @@ namespace GenFile
         {
             // Same packing as the byte version, into 32 bits.
             bitUInt = 0;
-            var t = 0;
-            var f = false;
+            var shift = 0;
+            var inGroup = false;
             foreach (var p in dbParams)
             {
                 if (p.Id == paramID)
                 {
-                    f = true;
+                    inGroup = true;
                 }
 
-                if (f)
+                if (inGroup)
                 {
                     var defaultValue = uint.Parse(p.DefaultValueEn);
-                    bitUInt = bitUInt | (defaultValue << t);
-                    t += p.Len;
+                    bitUInt = bitUInt | (defaultValue << shift);
+                    shift += p.Len;
                 }
-                if (f && p.BitFlag == 2)
+                if (inGroup && p.BitFlag == 2)
                 { 
-                    f = false;
+                    inGroup = false;
                     break;
                 }
             }
@@ -1563,10 +1561,10 @@ namespace GenFile
                 }
             }
             //other model
-            var d = new Dictionary<int, int>();
-            d.Add((int)BlockId.OneTouchCall, 4);
-            d.Add((int)BlockId.CPSX, 14);
-            if (CommonDefaultDataOutPut(dbBlock, blockSize, byteParams, pCurrentNode, d))
+            var defaultCounts = new Dictionary<int, int>();
+            defaultCounts.Add((int)BlockId.OneTouchCall, 4);
+            defaultCounts.Add((int)BlockId.CPSX, 14);
+            if (CommonDefaultDataOutPut(dbBlock, blockSize, byteParams, pCurrentNode, defaultCounts))
             {
                 return true;
             }
@@ -2096,13 +2094,13 @@ namespace GenFile
 
                 using (var fs = new FileStream(menupath, FileMode.Open, FileAccess.Read))
                 {
-                    var num = fs.Length;
-                    var bytes = new byte[num];
+                    var fileLength = fs.Length;
+                    var bytes = new byte[fileLength];
                     // 把流从0位置开始，后buffer.Length位写入buffer数组中。
-                    fs.Read(bytes, 0, (int)num);
-                    if (blockSize > num)
+                    fs.Read(bytes, 0, (int)fileLength);
+                    if (blockSize > fileLength)
                     {
-                        Buffer.BlockCopy(bytes, 0, byteParams, 0, (int)num);
+                        Buffer.BlockCopy(bytes, 0, byteParams, 0, (int)fileLength);
                     }
                     else
                     {
@@ -2127,7 +2125,7 @@ namespace GenFile
                     if (menu != null)
                     {
                         var i = 0;
-                        foreach (var items in menu.Elements("item"))
+                        foreach (var item in menu.Elements("item"))
                         {
                             var t = new byte[blockSize];
                             var menuFixBlock = new DBBlock();
@@ -2137,7 +2135,7 @@ namespace GenFile
                                 // Each param reads the item attribute named "i_" plus its Id. A
                                 // missing attribute gives an empty default, which SetValueG2
                                 // rejects for numeric types and SetValuePT3 writes as 0.
-                                var attr = items.Attribute("i_" + param.Id);
+                                var attr = item.Attribute("i_" + param.Id);
                                 param.DefaultValueEn = attr == null ? "" : attr.Value;
                             }
                             if (!SetValue(menuFixBlock, ref t))
@@ -2216,12 +2214,12 @@ namespace GenFile
                 var t = new byte[blockSize];
                 var dbBlocks = new DBBlock();
                 dbBlocks.CopyBlock(dbBlock);
-                var param = dbBlocks.Params.FirstOrDefault(x => x.Id == 135);
-                var param1 = dbBlocks.Params.FirstOrDefault(x => x.Id == 136);
+                var numberParam = dbBlocks.Params.FirstOrDefault(x => x.Id == 135);
+                var analogDigitalParam = dbBlocks.Params.FirstOrDefault(x => x.Id == 136);
                 // Param 135 numbers the records 1 + i + 16 * ieIndex, so zone 0 gets 1 to 16 and
                 // zone 1 gets 17 to 32. Param 136 is "1" in every record.
-                param.DefaultValueEn = (i + 1 + 16 * ieIndex).ToString();
-                param1.DefaultValueEn = "1";
+                numberParam.DefaultValueEn = (i + 1 + 16 * ieIndex).ToString();
+                analogDigitalParam.DefaultValueEn = "1";
                 if (dbBlocks == null)
                 {
                     return false;
@@ -2423,9 +2421,9 @@ namespace GenFile
             var t = new byte[blockSize];
             var dbBlocks = new DBBlock();
             dbBlocks.CopyBlock(dbBlock);
-            var param = dbBlocks.Params.FirstOrDefault(x => x.Id == 77);
-            var param1 = dbBlocks.Params.FirstOrDefault(x => x.Id == 84);
-            var param2 = dbBlocks.Params.FirstOrDefault(x => x.Id == 85);
+            var nameParam = dbBlocks.Params.FirstOrDefault(x => x.Id == 77);
+            var rxFrequencyParam = dbBlocks.Params.FirstOrDefault(x => x.Id == 84);
+            var txFrequencyParam = dbBlocks.Params.FirstOrDefault(x => x.Id == 85);
             var param3 = dbBlocks.Params.FirstOrDefault(x => x.Id == 86);
             var param5 = dbBlocks.Params.FirstOrDefault(x => x.Id == 89);
             var param6 = dbBlocks.Params.FirstOrDefault(x => x.Id == 92);
@@ -2433,9 +2431,9 @@ namespace GenFile
             var param8 = dbBlocks.Params.FirstOrDefault(x => x.Id == 91);
             // Records are named "CH A" plus the 1-based row, so row 0 is "CH A1". Params 84 and 85
             // take the rx and tx frequency.
-            param.DefaultValueEn = "CH A" + (i + 1).ToString();
-            param1.DefaultValueEn = rxFrequency;
-            param2.DefaultValueEn = txFrequency;
+            nameParam.DefaultValueEn = "CH A" + (i + 1).ToString();
+            rxFrequencyParam.DefaultValueEn = rxFrequency;
+            txFrequencyParam.DefaultValueEn = txFrequency;
             if (dbBlocks == null)
             {
                 return false;
