@@ -25,12 +25,12 @@ namespace WELRITO.ComplexRule
         {
             for (int i = 0; i < args.ZoneTable2D.TableParams.Count(); i++)
             {
-                var p4 = args.ZoneTable2D.TableParams[i];
+                var zonePage = args.ZoneTable2D.TableParams[i];
                 // Pages 0 to 5 are the fixed public, licensed and custom zones. They stay in the
                 // table but are hidden. Every page, hidden or not, is made read-only below.
                 if (i < 6)
                 {
-                    p4.Visiable = false;
+                    zonePage.Visiable = false;
                 }
                 else
                 {
@@ -41,53 +41,53 @@ namespace WELRITO.ComplexRule
                     string key = LanguagePackage.FindKey("Zone");
                     if (key.Length == 2)
                     {
-                        if (p4.Name.Substring(0, 2) != key)
+                        if (zonePage.Name.Substring(0, 2) != key)
                         {
-                            p4.Name = args.ZoneNameDic[p4.Name];
+                            zonePage.Name = args.ZoneNameDic[zonePage.Name];
                         }
                     }
-                    else if ((key.Length == 4) && (p4.Name.Substring(0, 4) != key))
+                    else if ((key.Length == 4) && (zonePage.Name.Substring(0, 4) != key))
                     {
-                        p4.Name = args.ZoneNameDic[p4.Name];
+                        zonePage.Name = args.ZoneNameDic[zonePage.Name];
                     }
                 }
-                p4.IsAllowEdit = false;
+                zonePage.IsAllowEdit = false;
             }
 
             // Changes to the template reach rows created later. The loop below applies the same
             // settings to rows that already exist.
-            var paramById = args.AnalogTable.DataTemplate.GetParamByParamId(args.AnalogAliasId);
-            var _param2ById = args.AnalogTable.DataTemplate.GetParamByParamId(args.AnalogScanListId);
-            paramById.Value = "CH A1";
-            paramById.HadDefaultValue = false;
-            _param2ById.Enable = false;
+            var analogAliasParam = args.AnalogTable.DataTemplate.GetParamByParamId(args.AnalogAliasId);
+            var analogScanListParam = args.AnalogTable.DataTemplate.GetParamByParamId(args.AnalogScanListId);
+            analogAliasParam.Value = "CH A1";
+            analogAliasParam.HadDefaultValue = false;
+            analogScanListParam.Enable = false;
             // ForEach runs over a copy of the row list, not the table's own list.
-            var list = new List<RowItemParam>(args.AnalogTable.RowParams);
-            list.ForEach(x =>
+            var analogRows = new List<RowItemParam>(args.AnalogTable.RowParams);
+            analogRows.ForEach(x =>
             {
-                var paramById2 = x.GetParamByParamId(args.AnalogScanListId);
-                var paramById3 = x.GetParamByParamId(args.AnalogAliasId);
-                paramById3.HadDefaultValue = false;
-                paramById2.Enable = false;
+                var scanListParam = x.GetParamByParamId(args.AnalogScanListId);
+                var aliasParam = x.GetParamByParamId(args.AnalogAliasId);
+                aliasParam.HadDefaultValue = false;
+                scanListParam.Enable = false;
             });
 
 
-            var paramById4 = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalAliasId);
-            var paramById5 = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalUseScanListId);
-            var paramById6 = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalScanListId);
-            paramById4.Value = "CH D1";
-            paramById4.HadDefaultValue = false;
-            paramById5.Enable = false;
-            paramById6.Enable = false;
-            var list2 = new List<RowItemParam>(args.DigitalTable.RowParams);
-            list2.ForEach(x =>
+            var digitalAliasParam = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalAliasId);
+            var digitalUseScanListParam = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalUseScanListId);
+            var digitalScanListParam = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalScanListId);
+            digitalAliasParam.Value = "CH D1";
+            digitalAliasParam.HadDefaultValue = false;
+            digitalUseScanListParam.Enable = false;
+            digitalScanListParam.Enable = false;
+            var digitalRows = new List<RowItemParam>(args.DigitalTable.RowParams);
+            digitalRows.ForEach(x =>
             {
-                var paramById7 = x.GetParamByParamId(args.DigitalUseScanListId);
-                var paramById8 = x.GetParamByParamId(args.DigitalScanListId);
-                var paramById9 = x.GetParamByParamId(args.DigitalAliasId);
-                paramById9.HadDefaultValue = false;
-                paramById7.Enable = false;
-                paramById8.Enable = false;
+                var useScanListParam = x.GetParamByParamId(args.DigitalUseScanListId);
+                var scanListParam = x.GetParamByParamId(args.DigitalScanListId);
+                var aliasParam = x.GetParamByParamId(args.DigitalAliasId);
+                aliasParam.HadDefaultValue = false;
+                useScanListParam.Enable = false;
+                scanListParam.Enable = false;
             });
         }
 
@@ -97,66 +97,66 @@ namespace WELRITO.ComplexRule
             args.ZoneTable2D.DeleteAllPages();
             // Model "B" gets one more page, the digital zone at index 7. Other models end with the
             // analog zone at index 6.
-            int num = (args.ModelType == "B") ? 8 : 7;
-            for (int i = 0; i < num; i++)
+            int zonePageCount = (args.ModelType == "B") ? 8 : 7;
+            for (int i = 0; i < zonePageCount; i++)
             {
                 args.ZoneTable2D.AddPage(true);
-                TableParam p7 = args.ZoneTable2D.TableParams[i];
-                string str2 = string.Empty;
-                string str3 = string.Empty;
-                string str4 = string.Empty;
+                TableParam zonePage = args.ZoneTable2D.TableParams[i];
+                string zoneName = string.Empty;
+                string zoneType = string.Empty;
+                string indexPrefix = string.Empty;
                 // Chinese has no space before the number. In English, with FindKey("Zone")
                 // returning "Zone", the name becomes "Zone 1-Analog".
-                string str5 = (LanguagePackage.CurrentLanguageType == "zh-CN") ? "" : " ";
+                string separator = (LanguagePackage.CurrentLanguageType == "zh-CN") ? "" : " ";
                 switch (i)
                 {
                     case 0:
-                        str2 = LanguagePackage.FindKey("PublicCHA");
+                        zoneName = LanguagePackage.FindKey("PublicCHA");
                         break;
 
                     case 1:
-                        str2 = LanguagePackage.FindKey("LicensedCHA");
+                        zoneName = LanguagePackage.FindKey("LicensedCHA");
                         break;
 
                     case 2:
-                        str2 = LanguagePackage.FindKey("CustomCHA");
+                        zoneName = LanguagePackage.FindKey("CustomCHA");
                         break;
 
                     case 3:
-                        str2 = LanguagePackage.FindKey("PublicCHD");
+                        zoneName = LanguagePackage.FindKey("PublicCHD");
                         break;
 
                     case 4:
-                        str2 = LanguagePackage.FindKey("LicensedCHD");
+                        zoneName = LanguagePackage.FindKey("LicensedCHD");
                         break;
 
                     case 5:
-                        str2 = LanguagePackage.FindKey("CustomCHD");
+                        zoneName = LanguagePackage.FindKey("CustomCHD");
                         break;
 
                     // Zone type "1" goes with the analog zone and "0" with the digital zone. Both
                     // use the index prefix "Z1".
                     case 6:
-                        str2 = LanguagePackage.FindKey("Zone") + str5 + "1-" + LanguagePackage.FindKey("Analog");
-                        str3 = "1";
-                        str4 = "Z1";
+                        zoneName = LanguagePackage.FindKey("Zone") + separator + "1-" + LanguagePackage.FindKey("Analog");
+                        zoneType = "1";
+                        indexPrefix = "Z1";
                         break;
 
                     case 7:
-                        str2 = LanguagePackage.FindKey("Zone") + str5 + "1-" + LanguagePackage.FindKey("Digital");
-                        str3 = "0";
-                        str4 = "Z1";
+                        zoneName = LanguagePackage.FindKey("Zone") + separator + "1-" + LanguagePackage.FindKey("Digital");
+                        zoneType = "0";
+                        indexPrefix = "Z1";
                         break;
                 }
                 // Only pages above 5 get a type, a prefix and channels. The fixed pages are added
                 // empty.
                 if (i > 5)
                 {
-                    var paramById = p7.AttachedData.First(x => x.Id == args.ZoneTypeId);
-                    var _param2ById = p7.AttachedData.First(x => x.Id == args.ZoneIndexPrefixId);
-                    paramById.Value = str3;
-                    _param2ById.Value = str4;
-                    SetTable2DChannel(args.ZoneTable2D, p7, str2, str3, i, args.ZoneCHTypeId, true);
+                    var zoneTypeParam = zonePage.AttachedData.First(x => x.Id == args.ZoneTypeId);
+                    var indexPrefixParam = zonePage.AttachedData.First(x => x.Id == args.ZoneIndexPrefixId);
+                    zoneTypeParam.Value = zoneType;
+                    indexPrefixParam.Value = indexPrefix;
+                    SetTable2DChannel(args.ZoneTable2D, zonePage, zoneName, zoneType, i, args.ZoneCHTypeId, true);
                 }
             }
 
@@ -177,20 +177,20 @@ namespace WELRITO.ComplexRule
                 // Cloned again on each pass so that no two pages share one row instance.
                 pageFirstRow = pageFirstRow.DeepClone(false);
                 args.ScanListTable2D.AddPage(true);
-                var p3 = args.ScanListTable2D.TableParams[i];
-                p3.RowParams.Add(pageFirstRow);
+                var scanListPage = args.ScanListTable2D.TableParams[i];
+                scanListPage.RowParams.Add(pageFirstRow);
                 rowItems.Add(pageFirstRow);
                 string rowItemName = (LanguagePackage.FindKey("ScanList") + " " + (i + 1));
-                var param2 = p3.AttachedData.First(x => x.Id == args.DesignatedCHTypeId);
+                var designatedChTypeParam = scanListPage.AttachedData.First(x => x.Id == args.DesignatedCHTypeId);
                 if (i < allVisiableZone.Count)
                 {
-                    var param3 = allVisiableZone[i].AttachedData.First(x => x.Id == args.ZoneTypeId);
-                    param2.Value = param3.Value;
-                    rowItems.AddRange(SetTable2DTableParamRows(args.ScanListTable2D, p3, p3.Name, param2.Value, i, args.ScanListCHTypeId, false));
+                    var zoneTypeParam = allVisiableZone[i].AttachedData.First(x => x.Id == args.ZoneTypeId);
+                    designatedChTypeParam.Value = zoneTypeParam.Value;
+                    rowItems.AddRange(SetTable2DTableParamRows(args.ScanListTable2D, scanListPage, scanListPage.Name, designatedChTypeParam.Value, i, args.ScanListCHTypeId, false));
                 }
                 // The row count includes the cloned first row, not just the channel rows.
-                ComplexLinkService.Instance.TryAppliedLink(args.Template, new BatchAddRowArgs(rowItems.Count, p3, rowItems));
-                ComplexLinkService.Instance.TryAppliedLink(args.Template, new AddTableArgs(p3, args.ScanListTable2D));
+                ComplexLinkService.Instance.TryAppliedLink(args.Template, new BatchAddRowArgs(rowItems.Count, scanListPage, rowItems));
+                ComplexLinkService.Instance.TryAppliedLink(args.Template, new AddTableArgs(scanListPage, args.ScanListTable2D));
             }
         }
 
