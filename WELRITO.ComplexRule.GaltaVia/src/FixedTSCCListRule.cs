@@ -45,7 +45,6 @@ namespace WELRITO.ComplexRule
         /// </summary>
         private bool SystemCodeChange(TableParam table, ParamBase sysCode, ParamBase stationNum, ParamBase stationAlias)
         {
-            bool flag = true;
             if (sysCode.Value != sysCode.DefaultValue)
             {
                 // The count includes the current row itself, so "> 1" means at least one other row
@@ -55,8 +54,8 @@ namespace WELRITO.ComplexRule
                 {
                     foreach (RowItemParam rowItem in table.RowParams)
                     {
-                        ParamBase paramByParamId = rowItem.GetParamByParamId(sysCode.Id);
-                        if (paramByParamId.Value == sysCode.Value && paramByParamId.UniqueId != sysCode.UniqueId)
+                        ParamBase rowSysCode = rowItem.GetParamByParamId(sysCode.Id);
+                        if (rowSysCode.Value == sysCode.Value && rowSysCode.UniqueId != sysCode.UniqueId)
                         {
                             stationNum.SetRamValue(rowItem.GetParamByParamId(stationNum.Id).Value, true);
                             stationAlias.SetRamValue(rowItem.GetParamByParamId(stationAlias.Id).Value, false);
@@ -64,13 +63,13 @@ namespace WELRITO.ComplexRule
                             break;
                         }
                     }
-                    return flag;
+                    return true;
                 }
                 this.StationNumHandle(table, stationNum, sysCode);
-                return flag;
+                return true;
             }
             this.StationNumHandle(table, stationNum, sysCode);
-            return flag;
+            return true;
         }
 
         /// <summary>
@@ -80,7 +79,6 @@ namespace WELRITO.ComplexRule
         /// </summary>
         private bool StationNumberChange(TableParam table, ParamBase sysCode, ParamBase stationNum, ParamBase stationAlias)
         {
-            bool flag = true;
             if (stationNum.Value != stationNum.DefaultValue)
             {
                 if ((from x in table.RowParams.ToList<RowItemParam>().FindAll((RowItemParam x) => x.GetParamByParamId(stationNum.Id).Value == stationNum.Value)
@@ -88,21 +86,21 @@ namespace WELRITO.ComplexRule
                 {
                     foreach (RowItemParam rowItem in table.RowParams)
                     {
-                        ParamBase paramByParamId = rowItem.GetParamByParamId(stationNum.Id);
-                        if (paramByParamId.Value == stationNum.Value && paramByParamId.UniqueId != stationNum.UniqueId)
+                        ParamBase rowStationNum = rowItem.GetParamByParamId(stationNum.Id);
+                        if (rowStationNum.Value == stationNum.Value && rowStationNum.UniqueId != stationNum.UniqueId)
                         {
                             sysCode.SetRamValue(rowItem.GetParamByParamId(sysCode.Id).Value, false);
                             stationAlias.SetRamValue(rowItem.GetParamByParamId(stationAlias.Id).Value, false);
                             break;
                         }
                     }
-                    return flag;
+                    return true;
                 }
                 this.SysCodeHandle(table, stationNum, sysCode, stationAlias);
-                return flag;
+                return true;
             }
             this.SysCodeHandle(table, stationNum, sysCode, stationAlias);
-            return flag;
+            return true;
         }
 
         /// <summary>
@@ -111,7 +109,6 @@ namespace WELRITO.ComplexRule
         /// </summary>
         private bool StationAliasChange(TableParam table, ParamBase sysCode, ParamBase stationNum, ParamBase stationAlias)
         {
-            bool flag = true;
             if (stationAlias.Value != stationAlias.DefaultValue)
             {
                 if ((from x in table.RowParams.ToList<RowItemParam>().FindAll((RowItemParam x) => x.GetParamByParamId(stationAlias.Id).Value == stationAlias.Value)
@@ -125,7 +122,7 @@ namespace WELRITO.ComplexRule
             {
                 this.StationAliasHandle(table, stationNum, sysCode, stationAlias);
             }
-            return flag;
+            return true;
         }
 
         /// <summary>
@@ -138,8 +135,8 @@ namespace WELRITO.ComplexRule
             {
                 table.RowParams.ToList<RowItemParam>().ForEach(delegate (RowItemParam row)
                 {
-                    ParamBase paramByParamId = row.GetParamByParamId(stationNum.Id);
-                    if (paramByParamId.Value == stationNum.Value && paramByParamId.UniqueId != stationNum.UniqueId)
+                    ParamBase rowStationNum = row.GetParamByParamId(stationNum.Id);
+                    if (rowStationNum.Value == stationNum.Value && rowStationNum.UniqueId != stationNum.UniqueId)
                     {
                         row.GetParamByParamId(sysCode.Id).SetRamValue(sysCode.Value, false);
                     }
@@ -158,13 +155,13 @@ namespace WELRITO.ComplexRule
             {
                 table.RowParams.ToList<RowItemParam>().ForEach(delegate (RowItemParam row)
                 {
-                    ParamBase paramByParamId = row.GetParamByParamId(sysCode.Id);
-                    if (paramByParamId.Value == sysCode.Value && paramByParamId.UniqueId != sysCode.UniqueId)
+                    ParamBase rowSysCode = row.GetParamByParamId(sysCode.Id);
+                    if (rowSysCode.Value == sysCode.Value && rowSysCode.UniqueId != sysCode.UniqueId)
                     {
-                        ParamBase paramByParamId2 = row.GetParamByParamId(stationNum.Id);
-                        ParamBase paramByParamId3 = row.GetParamByParamId(stationAlias.Id);
-                        paramByParamId2.SetRamValue(stationNum.Value, false);
-                        paramByParamId3.SetRamValue(stationAlias.Value, false);
+                        ParamBase rowStationNum = row.GetParamByParamId(stationNum.Id);
+                        ParamBase rowStationAlias = row.GetParamByParamId(stationAlias.Id);
+                        rowStationNum.SetRamValue(stationNum.Value, false);
+                        rowStationAlias.SetRamValue(stationAlias.Value, false);
                     }
                 });
             }
@@ -179,8 +176,8 @@ namespace WELRITO.ComplexRule
             {
                 table.RowParams.ToList<RowItemParam>().ForEach(delegate (RowItemParam row)
                 {
-                    ParamBase paramByParamId = row.GetParamByParamId(stationNum.Id);
-                    if (paramByParamId.Value == stationNum.Value && paramByParamId.UniqueId != stationNum.UniqueId)
+                    ParamBase rowStationNum = row.GetParamByParamId(stationNum.Id);
+                    if (rowStationNum.Value == stationNum.Value && rowStationNum.UniqueId != stationNum.UniqueId)
                     {
                         row.GetParamByParamId(stationAlias.Id).SetRamValue(stationAlias.Value, false);
                     }
@@ -196,29 +193,26 @@ namespace WELRITO.ComplexRule
         /// </summary>
         private int GetNewIndexValue(List<string> values, int startIndex, int AllowCount = 4)
         {
-            int result = 1;
-            int num = startIndex;
+            int parsed = 1;
+            int candidate = startIndex;
             IEnumerable<int> source = from x in (from x in values
-                                                 where int.TryParse(x, out result)
+                                                 where int.TryParse(x, out parsed)
                                                  select x).Select(delegate (string x)
                                                  {
                                                      return int.Parse(x);
                                                  })
                                       select x;
-            int result2;
             while (true)
             {
                 if ((from x in source
-                     where x == num
+                     where x == candidate
                      select x).Count<int>() < AllowCount)
                 {
                     break;
                 }
-                result2 = num;
-                num = result2 + 1;
+                candidate++;
             }
-            result2 = num;
-            return result2;
+            return candidate;
         }
 
         protected override ICollection<ParamBase> AppliedPassivityParamRule(ICollection<ParamBase> initiativeParamBases, ICollection<ParamBase> passivityParamBases, ComplexLink relation, BaseSourceArgs args, TemplateBase template = null)
@@ -236,16 +230,16 @@ namespace WELRITO.ComplexRule
             // The three fields are taken by position in InitiativeParamCollection: 0 station
             // number, 1 alias, 2 system code. The branches below select by the Index property, so
             // positions and Index values must agree.
-            List<ParamBase> list = initiativeParamBases.ToList<ParamBase>();
-            ParamBase stationNumPB = list.FirstOrDefault(delegate (ParamBase e)
+            List<ParamBase> initiativeParams = initiativeParamBases.ToList<ParamBase>();
+            ParamBase stationNumPB = initiativeParams.FirstOrDefault(delegate (ParamBase e)
             {
                 return e.Id == relation.InitiativeParamCollection[0].ParamId;
             });
-            ParamBase paramBase = list.FirstOrDefault(delegate (ParamBase e)
+            ParamBase stationAliasPB = initiativeParams.FirstOrDefault(delegate (ParamBase e)
             {
                 return e.Id == relation.InitiativeParamCollection[1].ParamId;
             });
-            ParamBase sysCodePB = list.FirstOrDefault(delegate (ParamBase e)
+            ParamBase sysCodePB = initiativeParams.FirstOrDefault(delegate (ParamBase e)
             {
                 return e.Id == relation.InitiativeParamCollection[2].ParamId;
             });
@@ -253,14 +247,14 @@ namespace WELRITO.ComplexRule
             // clears the alias and system code.
             if (stationNumPB.Value == stationNumPB.DefaultValue)
             {
-                paramBase.Enable = false;
-                paramBase.SetRamValue(paramBase.DefaultValue, false);
+                stationAliasPB.Enable = false;
+                stationAliasPB.SetRamValue(stationAliasPB.DefaultValue, false);
                 sysCodePB.Enable = false;
                 sysCodePB.SetRamValue(sysCodePB.DefaultValue, false);
             }
             else
             {
-                paramBase.Enable = true;
+                stationAliasPB.Enable = true;
                 sysCodePB.Enable = true;
             }
             if (this.rowValueChanged.ParamId == relation.InitiativeParamCollection.FirstOrDefault((InitiativeParam x) => x.Index == 0).ParamId)
@@ -268,14 +262,14 @@ namespace WELRITO.ComplexRule
                 // A station number of "0" gets no alias and is exempt from the four-row limit.
                 if (stationNumPB.Value != "0")
                 {
-                    string text = LanguagePackage.FindKey("Station");
+                    string stationText = LanguagePackage.FindKey("Station");
                     // Only en-US puts a space between the localized "Station" text and the number.
-                    string text2 = (LanguagePackage.CurrentLanguageType == "en-US") ? (text + " ") : text;
+                    string stationPrefix = (LanguagePackage.CurrentLanguageType == "en-US") ? (stationText + " ") : stationText;
                     // A value that is not an integer gets no alias.
                     int stationNo;
                     if (int.TryParse(stationNumPB.Value, out stationNo) && stationNo > 0)
                     {
-                        paramBase.SetRamValue(text2 + stationNumPB.Value, false);
+                        stationAliasPB.SetRamValue(stationPrefix + stationNumPB.Value, false);
                     }
                     // The count includes this row, so the check fires on the fifth row with the
                     // same number. That row gets the lowest number from 1 that is used fewer than
@@ -286,12 +280,12 @@ namespace WELRITO.ComplexRule
                         string value = this.GetNewIndexValue((from x in blockData.Table.RowParams.ToList<RowItemParam>()
                                                               select x.GetParamByParamId(stationNumPB.Id).Value).ToList<string>(), 1, 4).ToString();
                         stationNumPB.SetRamValue(value, false);
-                        paramBase.SetRamValue(text2 + value, false);
+                        stationAliasPB.SetRamValue(stationPrefix + value, false);
                         base.OnMessageHandler(new MessageEventArgs(LanguagePackage.FindKey("BaseStationNumberExist"), MessageTypeEnum.Alert));
                         return initiativeParamBases;
                     }
                 }
-                if (!this.StationNumberChange(blockData.Table, sysCodePB, stationNumPB, paramBase))
+                if (!this.StationNumberChange(blockData.Table, sysCodePB, stationNumPB, stationAliasPB))
                 {
                     return null;
                 }
@@ -300,7 +294,7 @@ namespace WELRITO.ComplexRule
             {
                 // A non-default alias on a station number already held by more than four rows
                 // marks the station number as an error and stops further linking.
-                if (paramBase.Value != paramBase.DefaultValue)
+                if (stationAliasPB.Value != stationAliasPB.DefaultValue)
                 {
                     if ((from x in blockData.Table.RowParams.ToList<RowItemParam>().FindAll((RowItemParam x) => x.GetParamByParamId(stationNumPB.Id).Value == stationNumPB.Value)
                          select x).Count<RowItemParam>() > 4)
@@ -312,7 +306,7 @@ namespace WELRITO.ComplexRule
                     }
                     stationNumPB.UIValidateResult.ErrorType = ErrorTypeEnum.Success;
                 }
-                if (!this.StationAliasChange(blockData.Table, sysCodePB, stationNumPB, paramBase))
+                if (!this.StationAliasChange(blockData.Table, sysCodePB, stationNumPB, stationAliasPB))
                 {
                     return null;
                 }
@@ -328,7 +322,7 @@ namespace WELRITO.ComplexRule
                     base.OnMessageHandler(new MessageEventArgs(LanguagePackage.FindKey("CodeExist"), MessageTypeEnum.Alert));
                     return initiativeParamBases;
                 }
-                if (!this.SystemCodeChange(blockData.Table, sysCodePB, stationNumPB, paramBase))
+                if (!this.SystemCodeChange(blockData.Table, sysCodePB, stationNumPB, stationAliasPB))
                 {
                     return null;
                 }
@@ -352,33 +346,33 @@ namespace WELRITO.ComplexRule
             {
                 return null;
             }
-            List<RowItemParam> list = new List<RowItemParam>();
+            List<RowItemParam> rows = new List<RowItemParam>();
             // The data template is included so that newly added rows start with the same enabled
             // state.
-            list.Add(blockData.Table.DataTemplate);
-            list.AddRange(blockData.Table.RowParams);
-            foreach (RowItemParam rowItemParam in list)
+            rows.Add(blockData.Table.DataTemplate);
+            rows.AddRange(blockData.Table.RowParams);
+            foreach (RowItemParam rowItemParam in rows)
             {
-                ParamBase paramByParamId = rowItemParam.GetParamByParamId((from y in relation.PassivityBlockCollection
+                ParamBase stationNumParam = rowItemParam.GetParamByParamId((from y in relation.PassivityBlockCollection
                                                                            where y.Index == 0
                                                                            select y).FirstOrDefault<PassivityBlock>().ParamId);
-                ParamBase paramByParamId2 = rowItemParam.GetParamByParamId((from y in relation.PassivityBlockCollection
+                ParamBase stationAliasParam = rowItemParam.GetParamByParamId((from y in relation.PassivityBlockCollection
                                                                             where y.Index == 1
                                                                             select y).FirstOrDefault<PassivityBlock>().ParamId);
-                ParamBase paramByParamId3 = rowItemParam.GetParamByParamId((from y in relation.PassivityBlockCollection
+                ParamBase sysCodeParam = rowItemParam.GetParamByParamId((from y in relation.PassivityBlockCollection
                                                                             where y.Index == 2
                                                                             select y).FirstOrDefault<PassivityBlock>().ParamId);
-                if (paramByParamId.Value == paramByParamId.DefaultValue)
+                if (stationNumParam.Value == stationNumParam.DefaultValue)
                 {
-                    paramByParamId2.Enable = false;
-                    paramByParamId2.SetRamValue(paramByParamId2.DefaultValue, false);
-                    paramByParamId3.Enable = false;
-                    paramByParamId3.SetRamValue(paramByParamId3.DefaultValue, false);
+                    stationAliasParam.Enable = false;
+                    stationAliasParam.SetRamValue(stationAliasParam.DefaultValue, false);
+                    sysCodeParam.Enable = false;
+                    sysCodeParam.SetRamValue(sysCodeParam.DefaultValue, false);
                 }
                 else
                 {
-                    paramByParamId2.Enable = true;
-                    paramByParamId3.Enable = true;
+                    stationAliasParam.Enable = true;
+                    sysCodeParam.Enable = true;
                 }
             }
             return passivityBlockDatas;
