@@ -25,48 +25,48 @@ namespace WELRITO.ComplexRule
         {
             for (int i = 0; i < args.ZoneTable2D.TableParams.Count(); i++)
             {
-                var p3 = args.ZoneTable2D.TableParams[i];
+                var zonePage = args.ZoneTable2D.TableParams[i];
                 // Pages 0 to 5 are hidden and every page is read-only. A name not starting with
                 // the localized "Zone" word goes through ZoneNameDic, which throws on an unknown
                 // name. Substring throws on a name shorter than the key.
                 if (i < 6)
                 {
-                    p3.Visiable = false;
+                    zonePage.Visiable = false;
                 }
                 else
                 {
                     string key = LanguagePackage.FindKey("Zone");
                     if (key.Length == 2)
                     {
-                        if (p3.Name.Substring(0, 2) != key)
+                        if (zonePage.Name.Substring(0, 2) != key)
                         {
-                            p3.Name = args.ZoneNameDic[p3.Name];
+                            zonePage.Name = args.ZoneNameDic[zonePage.Name];
                         }
                     }
-                    else if ((key.Length == 4) && (p3.Name.Substring(0, 4) != key))
+                    else if ((key.Length == 4) && (zonePage.Name.Substring(0, 4) != key))
                     {
-                        p3.Name = args.ZoneNameDic[p3.Name];
+                        zonePage.Name = args.ZoneNameDic[zonePage.Name];
                     }
                 }
-                p3.IsAllowEdit = false;
+                zonePage.IsAllowEdit = false;
             }
 
-            var paramById = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalAliasId);
-            var paramById2 = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalUseScanListId);
-            var paramById3 = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalScanListId);
-            paramById.Value = "CH D1";
-            paramById.HadDefaultValue = false;
-            paramById2.Enable = false;
-            paramById3.Enable = false;
-            var list = new List<RowItemParam>(args.DigitalTable.RowParams);
-            list.ForEach(x =>
+            var digitalAliasParam = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalAliasId);
+            var digitalUseScanListParam = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalUseScanListId);
+            var digitalScanListParam = args.DigitalTable.DataTemplate.GetParamByParamId(args.DigitalScanListId);
+            digitalAliasParam.Value = "CH D1";
+            digitalAliasParam.HadDefaultValue = false;
+            digitalUseScanListParam.Enable = false;
+            digitalScanListParam.Enable = false;
+            var digitalRows = new List<RowItemParam>(args.DigitalTable.RowParams);
+            digitalRows.ForEach(x =>
             {
-                var paramById4 = x.GetParamByParamId(args.DigitalUseScanListId);
-                var paramById5 = x.GetParamByParamId(args.DigitalScanListId);
-                var paramById6 = x.GetParamByParamId(args.DigitalAliasId);
-                paramById6.HadDefaultValue = false;
-                paramById4.Enable = false;
-                paramById5.Enable = false;
+                var useScanListParam = x.GetParamByParamId(args.DigitalUseScanListId);
+                var scanListParam = x.GetParamByParamId(args.DigitalScanListId);
+                var aliasParam = x.GetParamByParamId(args.DigitalAliasId);
+                aliasParam.HadDefaultValue = false;
+                useScanListParam.Enable = false;
+                scanListParam.Enable = false;
             });
         }
 
@@ -75,57 +75,57 @@ namespace WELRITO.ComplexRule
             CreateChannelData();
             args.ZoneTable2D.DeleteAllPages();
             //默认数据创建时只处理 公开A 授权A 自定义A 公开D 授权D 自定义D 区域1-数字 这些区域的默认值，不创建其他区域
-            int num = 7;
+            int zonePageCount = 7;
             // Always seven pages, whatever the model. Index 6 is the digital zone, with type "0"
             // and prefix "Z1".
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < zonePageCount; i++)
             {
                 args.ZoneTable2D.AddPage(true);
-                TableParam p7 = args.ZoneTable2D.TableParams[i];
-                string str2 = string.Empty;
-                string str3 = string.Empty;
-                string str4 = string.Empty;
+                TableParam zonePage = args.ZoneTable2D.TableParams[i];
+                string zoneName = string.Empty;
+                string zoneType = string.Empty;
+                string indexPrefix = string.Empty;
                 // Chinese has no space before the number; other languages put a space there.
-                string str5 = (LanguagePackage.CurrentLanguageType == "zh-CN") ? "" : " ";
+                string separator = (LanguagePackage.CurrentLanguageType == "zh-CN") ? "" : " ";
                 switch (i)
                 {
                     case 0:
-                        str2 = LanguagePackage.FindKey("PublicCHA");
+                        zoneName = LanguagePackage.FindKey("PublicCHA");
                         break;
 
                     case 1:
-                        str2 = LanguagePackage.FindKey("LicensedCHA");
+                        zoneName = LanguagePackage.FindKey("LicensedCHA");
                         break;
 
                     case 2:
-                        str2 = LanguagePackage.FindKey("CustomCHA");
+                        zoneName = LanguagePackage.FindKey("CustomCHA");
                         break;
 
                     case 3:
-                        str2 = LanguagePackage.FindKey("PublicCHD");
+                        zoneName = LanguagePackage.FindKey("PublicCHD");
                         break;
 
                     case 4:
-                        str2 = LanguagePackage.FindKey("LicensedCHD");
+                        zoneName = LanguagePackage.FindKey("LicensedCHD");
                         break;
 
                     case 5:
-                        str2 = LanguagePackage.FindKey("CustomCHD");
+                        zoneName = LanguagePackage.FindKey("CustomCHD");
                         break;
 
                     case 6:
-                        str2 = LanguagePackage.FindKey("Zone") + str5 + "1-" + LanguagePackage.FindKey("Digital");
-                        str3 = "0";
-                        str4 = "Z1";
+                        zoneName = LanguagePackage.FindKey("Zone") + separator + "1-" + LanguagePackage.FindKey("Digital");
+                        zoneType = "0";
+                        indexPrefix = "Z1";
                         break;
                 }
                 if (i > 5)
                 {
-                    var paramById = p7.AttachedData.First(x => x.Id == args.ZoneTypeId);
-                    var _param2ById = p7.AttachedData.First(x => x.Id == args.ZoneIndexPrefixId);
-                    paramById.Value = str3;
-                    _param2ById.Value = str4;
-                    SetTable2DChannel(args.ZoneTable2D, p7, str2, str3, i, args.ZoneCHTypeId, true);
+                    var zoneTypeParam = zonePage.AttachedData.First(x => x.Id == args.ZoneTypeId);
+                    var indexPrefixParam = zonePage.AttachedData.First(x => x.Id == args.ZoneIndexPrefixId);
+                    zoneTypeParam.Value = zoneType;
+                    indexPrefixParam.Value = indexPrefix;
+                    SetTable2DChannel(args.ZoneTable2D, zonePage, zoneName, zoneType, i, args.ZoneCHTypeId, true);
                 }
             }
 
@@ -145,19 +145,19 @@ namespace WELRITO.ComplexRule
                 // A fresh clone on each pass keeps the pages from sharing one row instance.
                 pageFirstRow = pageFirstRow.DeepClone(false);
                 args.ScanListTable2D.AddPage(true);
-                var p3 = args.ScanListTable2D.TableParams[i];
-                p3.RowParams.Add(pageFirstRow);
+                var scanListPage = args.ScanListTable2D.TableParams[i];
+                scanListPage.RowParams.Add(pageFirstRow);
                 rowItems.Add(pageFirstRow);
                 string rowItemName = (LanguagePackage.FindKey("ScanList") + " " + (i + 1));
-                var param2 = p3.AttachedData.First(x => x.Id == args.DesignatedCHTypeId);
+                var designatedChTypeParam = scanListPage.AttachedData.First(x => x.Id == args.DesignatedCHTypeId);
                 if (i < allVisiableZone.Count)
                 {
-                    var param3 = allVisiableZone[i].AttachedData.First(x => x.Id == args.ZoneTypeId);
-                    param2.Value = param3.Value;
-                    rowItems.AddRange(SetTable2DTableParamRows(args.ScanListTable2D, p3, p3.Name, param2.Value, i, args.ScanListCHTypeId, false));
+                    var zoneTypeParam = allVisiableZone[i].AttachedData.First(x => x.Id == args.ZoneTypeId);
+                    designatedChTypeParam.Value = zoneTypeParam.Value;
+                    rowItems.AddRange(SetTable2DTableParamRows(args.ScanListTable2D, scanListPage, scanListPage.Name, designatedChTypeParam.Value, i, args.ScanListCHTypeId, false));
                 }
-                ComplexLinkService.Instance.TryAppliedLink(args.Template, new BatchAddRowArgs(rowItems.Count, p3, rowItems));
-                ComplexLinkService.Instance.TryAppliedLink(args.Template, new AddTableArgs(p3, args.ScanListTable2D));
+                ComplexLinkService.Instance.TryAppliedLink(args.Template, new BatchAddRowArgs(rowItems.Count, scanListPage, rowItems));
+                ComplexLinkService.Instance.TryAppliedLink(args.Template, new AddTableArgs(scanListPage, args.ScanListTable2D));
             }
         }
 
