@@ -95,12 +95,12 @@ namespace WELRITO.ComplexRule
 
             digitalRows.ForEach(x =>
             {
-                var scanListParam = x.GetParamByParamId(args.DigitalUseScanListId);
-                var scanListParam1 = x.GetParamByParamId(args.DigitalScanListId);
+                var useScanListParam = x.GetParamByParamId(args.DigitalUseScanListId);
+                var scanListParam = x.GetParamByParamId(args.DigitalScanListId);
                 var aliasParam = x.GetParamByParamId(args.DigitalAliasId);
                 aliasParam.HadDefaultValue = false;
+                useScanListParam.Enable = false;
                 scanListParam.Enable = false;
-                scanListParam1.Enable = false;
             });
         }
 
@@ -112,60 +112,60 @@ namespace WELRITO.ComplexRule
             args.ZoneTable2D.DeleteAllPages();
             // Model "B" gets 8 zone pages, with the digital zone at index 7; other models stop at
             // 7 pages. This matches CreateChannelData, which adds a digital channel only for "B".
-            int num = ((args.ModelType == "B") ? 8 : 7);  // 区域符数量
-            for (int index = 0; index < num; index++)
+            int pageCount = ((args.ModelType == "B") ? 8 : 7);  // 区域符数量
+            for (int index = 0; index < pageCount; index++)
             {
                 args.ZoneTable2D.AddPage(true);
                 TableParam tableParam = args.ZoneTable2D.TableParams[index];
-                string text = string.Empty;
-                string text2 = string.Empty;
-                string text3 = string.Empty;
+                string zoneName = string.Empty;
+                string zoneType = string.Empty;
+                string indexPrefix = string.Empty;
                 // Chinese joins the "Zone" word and the number with no space; other languages add
                 // one, giving e.g. "Zone 1-Analog".
-                string text4 = ((LanguagePackage.CurrentLanguageType == "zh-CN") ? "" : " ");
+                string separator = ((LanguagePackage.CurrentLanguageType == "zh-CN") ? "" : " ");
                 switch (index)
                 {
                     case 0:
-                        text = LanguagePackage.FindKey("PublicCHA");
+                        zoneName = LanguagePackage.FindKey("PublicCHA");
                         break;
                     case 1:
-                        text = LanguagePackage.FindKey("LicensedCHA");
+                        zoneName = LanguagePackage.FindKey("LicensedCHA");
                         break;
                     case 2:
-                        text = LanguagePackage.FindKey("CustomCHA");
+                        zoneName = LanguagePackage.FindKey("CustomCHA");
                         break;
                     case 3:
-                        text = LanguagePackage.FindKey("PublicCHD");
+                        zoneName = LanguagePackage.FindKey("PublicCHD");
                         break;
                     case 4:
-                        text = LanguagePackage.FindKey("LicensedCHD");
+                        zoneName = LanguagePackage.FindKey("LicensedCHD");
                         break;
                     case 5:
-                        text = LanguagePackage.FindKey("CustomCHD");
+                        zoneName = LanguagePackage.FindKey("CustomCHD");
                         break;
                     case 6:
-                        text = LanguagePackage.FindKey("Zone") + text4 + "1-" + LanguagePackage.FindKey("Analog");
+                        zoneName = LanguagePackage.FindKey("Zone") + separator + "1-" + LanguagePackage.FindKey("Analog");
                         // Zone type "1" goes with the analog zone and "0" with the digital zone;
                         // both use the "Z1" prefix.
-                        text2 = "1";
-                        text3 = "Z1";
+                        zoneType = "1";
+                        indexPrefix = "Z1";
                         break;
                     case 7:
-                        text = LanguagePackage.FindKey("Zone") + text4 + "1-" + LanguagePackage.FindKey("Digital");
-                        text2 = "0";
-                        text3 = "Z1";
+                        zoneName = LanguagePackage.FindKey("Zone") + separator + "1-" + LanguagePackage.FindKey("Digital");
+                        zoneType = "0";
+                        indexPrefix = "Z1";
                         break;
                 }
                 // Only the pages after the six fixed ones (indexes 6 and 7) get a type, a prefix
                 // and channels.
                 if (index > 5)
                 {
-                    ParamBase paramBase = tableParam.AttachedData.First((ParamBase x) => x.Id == args.ZoneTypeId);
-                    ParamBase paramBase2 = tableParam.AttachedData.First((ParamBase x) => x.Id == args.ZoneIndexPrefixId);
+                    ParamBase zoneTypeParam = tableParam.AttachedData.First((ParamBase x) => x.Id == args.ZoneTypeId);
+                    ParamBase indexPrefixParam = tableParam.AttachedData.First((ParamBase x) => x.Id == args.ZoneIndexPrefixId);
 
-                    paramBase.Value = text2;
-                    paramBase2.Value = text3;
-                    SetTable2DChannel(args.ZoneTable2D, tableParam, text, text2, index, args.ZoneCHTypeId, true);
+                    zoneTypeParam.Value = zoneType;
+                    indexPrefixParam.Value = indexPrefix;
+                    SetTable2DChannel(args.ZoneTable2D, tableParam, zoneName, zoneType, index, args.ZoneCHTypeId, true);
                 }
             }
 
@@ -175,10 +175,10 @@ namespace WELRITO.ComplexRule
             //创建亮机默认扫描列表
 
             args.ScanListTable2D.DeleteAllPages();
-            num = 6;
+            pageCount = 6;
             //可见的常用信道
             List<TableParam> visiableTableParams = args.ZoneTable2D.TableParams.Where(x => x.Visiable).ToList();
-            for (int index = 0; index < num; index++)
+            for (int index = 0; index < pageCount; index++)
             {
                 List<RowItemParam> tRows = new List<RowItemParam>();
                 // Each page gets its own clone, so no two pages share a row object.
@@ -196,8 +196,8 @@ namespace WELRITO.ComplexRule
                 // the number of visible pages keep only the template row.
                 if (index < visiableTableParams.Count)
                 {
-                    var value = visiableTableParams[index].AttachedData.First(x => x.Id == args.ZoneTypeId);
-                    channelParam.Value = value.Value;
+                    var zoneTypeParam = visiableTableParams[index].AttachedData.First(x => x.Id == args.ZoneTypeId);
+                    channelParam.Value = zoneTypeParam.Value;
                     tRows.AddRange(SetTable2DTableParamRows(args.ScanListTable2D, tableParam, tableParam.Name, channelParam.Value, index, args.ScanListCHTypeId, false));
                 }
 
