@@ -66,21 +66,21 @@ namespace WELRITO.ComplexRule
         protected virtual RowItemParam AddAnalogChannel(string rx, string tx, string alias, bool RxOnly = false)
         {
             RowItemParam item = this.args.AnalogTable.DataTemplate.DeepClone(false);
-            ParamBase paramByParamId = item.GetParamByParamId(args.AnalogRXId);
-            ParamBase param2 = item.GetParamByParamId(args.AnalogTXId);
-            ParamBase param3 = item.GetParamByParamId(args.AnalogRXTypeId);
-            ParamBase param4 = item.GetParamByParamId(args.rxSquelchMode);
-            ParamBase param5 = item.GetParamByParamId(args.AnalogAliasId);
-            ParamBase param6 = item.GetParamByParamId(5161);
-            ((ParamBase) item).Tag = "isBackgroundAdded";
-            paramByParamId.Value = rx;
-            param2.Value = tx;
-            param4.Value = (param3.Value == "0") ? "0" : "1";
+            ParamBase rxParam = item.GetParamByParamId(args.AnalogRXId);
+            ParamBase txParam = item.GetParamByParamId(args.AnalogTXId);
+            ParamBase rxTypeParam = item.GetParamByParamId(args.AnalogRXTypeId);
+            ParamBase squelchParam = item.GetParamByParamId(args.rxSquelchMode);
+            ParamBase aliasParam = item.GetParamByParamId(args.AnalogAliasId);
+            ParamBase rxOnlyParam = item.GetParamByParamId(5161);
+            item.Tag = "isBackgroundAdded";
+            rxParam.Value = rx;
+            txParam.Value = tx;
+            squelchParam.Value = (rxTypeParam.Value == "0") ? "0" : "1";
             item.GetParamByParamId(args.rxSquelchMode).Value = (item.GetParamByParamId(args.AnalogRXTypeId).Value == "0") ? "0" : "1";
-            param5.Value = alias;
-            param5.HadDefaultValue = false;
+            aliasParam.Value = alias;
+            aliasParam.HadDefaultValue = false;
             // Parameter 5161 takes "1" only for a receive-only channel.
-            param6.Value = RxOnly ? "1" : "0";
+            rxOnlyParam.Value = RxOnly ? "1" : "0";
             if (RxOnly)
             {
                 Console.WriteLine(alias);
@@ -96,29 +96,29 @@ namespace WELRITO.ComplexRule
         protected virtual RowItemParam AddAnalogChannel(string rx, string tx, string alias, string regionValue, string rxTypeValue = "", string txTypeValue = "", string txValue = "", string rxValue = "")
         {
             RowItemParam item = this.args.AnalogTable.DataTemplate.DeepClone(false);
-            ParamBase paramByParamId = item.GetParamByParamId(args.AnalogRXId);
-            ParamBase param2 = item.GetParamByParamId(args.AnalogTXId);
-            ParamBase param3 = item.GetParamByParamId(args.AnalogRXTypeId);
-            ParamBase param4 = item.GetParamByParamId(args.AnalogTXTypeId);
-            ParamBase param5 = item.GetParamByParamId(args.AnalogAliasId);
-            ParamBase param6 = item.GetParamByParamId(args.AnalogRXValueId);
-            ParamBase param7 = item.GetParamByParamId(args.AnalogTXValueId);
-            ParamBase param8 = item.GetParamByParamId(args.rxSquelchMode);
-            ParamBase param9 = item.GetParamByParamId(7000);
-            ((ParamBase) item).Tag = "isBackgroundAdded";
-            paramByParamId.Value = rx;
-            param2.Value = tx;
-            param3.Value = string.IsNullOrWhiteSpace(rxTypeValue) ? param3.Value : rxTypeValue;
-            param4.Value = string.IsNullOrWhiteSpace(txTypeValue) ? param4.Value : txTypeValue;
+            ParamBase rxParam = item.GetParamByParamId(args.AnalogRXId);
+            ParamBase txParam = item.GetParamByParamId(args.AnalogTXId);
+            ParamBase rxTypeParam = item.GetParamByParamId(args.AnalogRXTypeId);
+            ParamBase txTypeParam = item.GetParamByParamId(args.AnalogTXTypeId);
+            ParamBase aliasParam = item.GetParamByParamId(args.AnalogAliasId);
+            ParamBase rxValueParam = item.GetParamByParamId(args.AnalogRXValueId);
+            ParamBase txValueParam = item.GetParamByParamId(args.AnalogTXValueId);
+            ParamBase squelchParam = item.GetParamByParamId(args.rxSquelchMode);
+            ParamBase regionParam = item.GetParamByParamId(7000);
+            item.Tag = "isBackgroundAdded";
+            rxParam.Value = rx;
+            txParam.Value = tx;
+            rxTypeParam.Value = string.IsNullOrWhiteSpace(rxTypeValue) ? rxTypeParam.Value : rxTypeValue;
+            txTypeParam.Value = string.IsNullOrWhiteSpace(txTypeValue) ? txTypeParam.Value : txTypeValue;
             // This must follow the RX type override above. For example, rxTypeValue "2" gives
             // squelch "1", and an empty rxTypeValue keeps the template's type.
-            param8.Value = (param3.Value == "0") ? "0" : "1";
+            squelchParam.Value = (rxTypeParam.Value == "0") ? "0" : "1";
             item.GetParamByParamId(args.rxSquelchMode).Value = (item.GetParamByParamId(args.AnalogRXTypeId).Value == "0") ? "0" : "1";
-            param5.Value = alias;
-            param5.HadDefaultValue = false;
-            param6.Value = string.IsNullOrWhiteSpace(rxValue) ? param6.Value : rxValue;
-            param7.Value = string.IsNullOrWhiteSpace(txValue) ? param7.Value : txValue;
-            param9.Value = regionValue;
+            aliasParam.Value = alias;
+            aliasParam.HadDefaultValue = false;
+            rxValueParam.Value = string.IsNullOrWhiteSpace(rxValue) ? rxValueParam.Value : rxValue;
+            txValueParam.Value = string.IsNullOrWhiteSpace(txValue) ? txValueParam.Value : txValue;
+            regionParam.Value = regionValue;
             this.args.AnalogTable.RowParams.Add(item);
             return item;
         }
@@ -130,38 +130,38 @@ namespace WELRITO.ComplexRule
         /// </summary>
         protected virtual void AddDigitalChannel(List<RowItemParam> newRows, string rx, string tx, string aliasPrefix, string region, int aliasIndex, bool isCreateGroup2 = true)
         {
-            string str = string.Empty;
-            string str2 = string.Empty;
+            string firstAlias = string.Empty;
+            string secondAlias = string.Empty;
             if (!string.IsNullOrWhiteSpace(aliasPrefix))
             {
-                str = aliasPrefix + aliasIndex.ToString();
-                str2 = aliasPrefix + (aliasIndex + 1).ToString();
+                firstAlias = aliasPrefix + aliasIndex.ToString();
+                secondAlias = aliasPrefix + (aliasIndex + 1).ToString();
             }
-            newRows.Add(AddDigitalChannelRow(rx, tx, str, "1", region));
+            newRows.Add(AddDigitalChannelRow(rx, tx, firstAlias, "1", region));
             if (isCreateGroup2)
             {
-                newRows.Add(AddDigitalChannelRow(rx, tx, str2, "2", region));
+                newRows.Add(AddDigitalChannelRow(rx, tx, secondAlias, "2", region));
             }
         }
 
         protected virtual RowItemParam AddDigitalChannelRow(string rx, string tx, string alias, string groupId, string regionValue)
         {
             RowItemParam item = this.args.DigitalTable.DataTemplate.DeepClone(false);
-            ParamBase paramByParamId = item.GetParamByParamId(args.DigitalRXId);
-            ParamBase param2 = item.GetParamByParamId(args.DigitalTXId);
-            ParamBase param3 = item.GetParamByParamId(args.DigitalColorCodeId);
-            ParamBase param4 = item.GetParamByParamId(args.DigitalTXContactIDId);
-            ParamBase param5 = item.GetParamByParamId(args.DigitalAliasId);
-            ParamBase param6 = item.GetParamByParamId(6999);
-            ((ParamBase) item).Tag = "isBackgroundAdded";
-            paramByParamId.Value = rx;
-            param2.Value = tx;
+            ParamBase rxParam = item.GetParamByParamId(args.DigitalRXId);
+            ParamBase txParam = item.GetParamByParamId(args.DigitalTXId);
+            ParamBase colorCodeParam = item.GetParamByParamId(args.DigitalColorCodeId);
+            ParamBase txContactParam = item.GetParamByParamId(args.DigitalTXContactIDId);
+            ParamBase aliasParam = item.GetParamByParamId(args.DigitalAliasId);
+            ParamBase regionParam = item.GetParamByParamId(6999);
+            item.Tag = "isBackgroundAdded";
+            rxParam.Value = rx;
+            txParam.Value = tx;
             // The color code is always "1" for rows added here.
-            param3.Value = "1";
-            param4.Value = groupId;
-            param5.Value = alias;
-            param5.HadDefaultValue = false;
-            param6.Value = regionValue;
+            colorCodeParam.Value = "1";
+            txContactParam.Value = groupId;
+            aliasParam.Value = alias;
+            aliasParam.HadDefaultValue = false;
+            regionParam.Value = regionValue;
             this.args.DigitalTable.RowParams.Add(item);
             return item;
         }
@@ -175,15 +175,15 @@ namespace WELRITO.ComplexRule
         {
             // Needs a store keyed "18" with at least one product file; otherwise this throws.
             ProductFile product = args.Template.ParamStores.FirstOrDefault<ParamStore>(x => x.Key == "18").ProductFiles.FirstOrDefault<ProductFile>();
-            ParamBase param = product.FindParamById(1103);
-            ParamBase param2 = product.FindParamById(1170);
+            ParamBase radioAliasParam = product.FindParamById(1103);
+            ParamBase languageParam = product.FindParamById(1170);
             ParamBase param3 = product.FindParamById(6901);
-            param.Value = string.Format(LanguagePackage.FindKey("InitRadioAlias"), "1");
+            radioAliasParam.Value = string.Format(LanguagePackage.FindKey("InitRadioAlias"), "1");
             // Parameter 6901 copies 1170 only when that value is one of its range keys. Otherwise
             // it falls back to its default.
-            if (param3.CollectionRange.Values.Keys.Contains(param2.Value))
+            if (param3.CollectionRange.Values.Keys.Contains(languageParam.Value))
             {
-                param3.Value = param2.Value;
+                param3.Value = languageParam.Value;
             }
             else
             {
@@ -200,19 +200,19 @@ namespace WELRITO.ComplexRule
                 for (int i = 1; i <= 10; i++)
                 {
                     item = args.ContactTable.DataTemplate.DeepClone(false);
-                    ParamBase paramByParamId = item.GetParamByParamId(args.CgalsaRexsId);
-                    ParamBase param5 = item.GetParamByParamId(args.CallIDId);
-                    ParamBase param6 = item.GetParamByParamId(args.CallTypeId);
-                    if ((param2.Value == "2052") && (LanguageSetting.CurrentLanguage == LanguageSetting.ChineseSimplified))
+                    ParamBase contactNameParam = item.GetParamByParamId(args.CgalsaRexsId);
+                    ParamBase callIdParam = item.GetParamByParamId(args.CallIDId);
+                    ParamBase callTypeParam = item.GetParamByParamId(args.CallTypeId);
+                    if ((languageParam.Value == "2052") && (LanguageSetting.CurrentLanguage == LanguageSetting.ChineseSimplified))
                     {
-                        paramByParamId.Value = "组" + i.ToString();
+                        contactNameParam.Value = "组" + i.ToString();
                     }
                     else
                     {
-                        paramByParamId.Value = "Group" + i.ToString();
+                        contactNameParam.Value = "Group" + i.ToString();
                     }
-                    param5.Value = i.ToString();
-                    param6.Value = "1";
+                    callIdParam.Value = i.ToString();
+                    callTypeParam.Value = "1";
                     this.args.ContactTable.RowParams.Add(item);
                     newRows.Add(item);
                 }
@@ -229,56 +229,56 @@ namespace WELRITO.ComplexRule
             for (int j = 1; j < 6; j++)
             {
                 item = this.args.DepartmentTable.DataTemplate.DeepClone(false);
-                ParamBase param7 = item.GetParamByParamId(args.DepartmentAliasId);
-                ParamBase param8 = item.GetParamByParamId(args.DepartmentIDId);
+                ParamBase departmentAliasParam = item.GetParamByParamId(args.DepartmentAliasId);
+                ParamBase departmentIdParam = item.GetParamByParamId(args.DepartmentIDId);
                 switch (j)
                 {
                     case 1:
-                        if (param2.Value == "2052")
+                        if (languageParam.Value == "2052")
                         {
-                            param7.Value = "客房部";
+                            departmentAliasParam.Value = "客房部";
                             break;
                         }
-                        param7.Value = "HSKP";
+                        departmentAliasParam.Value = "HSKP";
                         break;
 
                     case 2:
-                        if (param2.Value == "2052")
+                        if (languageParam.Value == "2052")
                         {
-                            param7.Value = "前厅部";
+                            departmentAliasParam.Value = "前厅部";
                             break;
                         }
-                        param7.Value = "FO";
+                        departmentAliasParam.Value = "FO";
                         break;
 
                     case 3:
-                        if (param2.Value == "2052")
+                        if (languageParam.Value == "2052")
                         {
-                            param7.Value = "工程部";
+                            departmentAliasParam.Value = "工程部";
                             break;
                         }
-                        param7.Value = "ENG";
+                        departmentAliasParam.Value = "ENG";
                         break;
 
                     case 4:
-                        if (param2.Value == "2052")
+                        if (languageParam.Value == "2052")
                         {
-                            param7.Value = "餐饮部";
+                            departmentAliasParam.Value = "餐饮部";
                             break;
                         }
-                        param7.Value = "F&B";
+                        departmentAliasParam.Value = "F&B";
                         break;
 
                     case 5:
-                        if (param2.Value == "2052")
+                        if (languageParam.Value == "2052")
                         {
-                            param7.Value = "全员";
+                            departmentAliasParam.Value = "全员";
                             break;
                         }
-                        param7.Value = "ALL";
+                        departmentAliasParam.Value = "ALL";
                         break;
                 }
-                param8.Value = j.ToString();
+                departmentIdParam.Value = j.ToString();
                 this.args.DepartmentTable.RowParams.Add(item);
                 newRows.Add(item);
             }
@@ -290,9 +290,9 @@ namespace WELRITO.ComplexRule
                 args.EQTable.RowParams.Clear();
                 for (int k = 0; k < 14; k++)
                 {
-                    RowItemParam param9 = args.EQTable.DataTemplate.DeepClone(false);
-                    param9.GetParamByParamId(args.RankId).Value = (k + 1).ToString();
-                    args.EQTable.RowParams.Add(param9);
+                    RowItemParam eqRow = args.EQTable.DataTemplate.DeepClone(false);
+                    eqRow.GetParamByParamId(args.RankId).Value = (k + 1).ToString();
+                    args.EQTable.RowParams.Add(eqRow);
                 }
             }
             // Custom data comes before InitUI, so the alias limits set there also reach channel
@@ -308,33 +308,33 @@ namespace WELRITO.ComplexRule
         public virtual void InitUI()
         {
             // First throws if block 598 has no voice-assistant-language parameter.
-            ParamBase param = BlockDataFactory.Instance.FindBlockData(598, args.Template, false).Params.First<ParamBase>(x => x.Id == args.VoiceAssistantLanguage);
-            param.Enable = false;
+            ParamBase voiceAssistantLanguageParam = BlockDataFactory.Instance.FindBlockData(598, args.Template, false).Params.First<ParamBase>(x => x.Id == args.VoiceAssistantLanguage);
+            voiceAssistantLanguageParam.Enable = false;
             this.InitCustomUI();
-            List<RowItemParam> collection = new List<RowItemParam>(args.DigitalTable.RowParams);
+            List<RowItemParam> digitalRows = new List<RowItemParam>(args.DigitalTable.RowParams);
             // The template is included so rows cloned later get the same 10-character alias limit
             // and empty custom ranges.
-            collection.Add(args.DigitalTable.DataTemplate);
-            foreach (RowItemParam param3 in collection)
+            digitalRows.Add(args.DigitalTable.DataTemplate);
+            foreach (RowItemParam row in digitalRows)
             {
-                ParamBase paramByParamId = param3.GetParamByParamId(args.DigitalAliasId);
-                paramByParamId.Len = 10;
-                paramByParamId.CustomRanges = new List<string>();
+                ParamBase aliasParam = row.GetParamByParamId(args.DigitalAliasId);
+                aliasParam.Len = 10;
+                aliasParam.CustomRanges = new List<string>();
             }
-            List<RowItemParam> list2 = new List<RowItemParam>(args.AnalogTable.RowParams);
-            list2.Add(args.AnalogTable.DataTemplate);
-            foreach (RowItemParam param5 in list2)
+            List<RowItemParam> analogRows = new List<RowItemParam>(args.AnalogTable.RowParams);
+            analogRows.Add(args.AnalogTable.DataTemplate);
+            foreach (RowItemParam row in analogRows)
             {
-                ParamBase param6 = param5.GetParamByParamId(args.AnalogAliasId);
-                param6.Len = 10;
-                param6.CustomRanges = new List<string>();
+                ParamBase aliasParam = row.GetParamByParamId(args.AnalogAliasId);
+                aliasParam.Len = 10;
+                aliasParam.CustomRanges = new List<string>();
             }
-            ParamBase param7 = args.ZoneTable2D.AttachDataTemplate.First<ParamBase>(x => x.Id == args.ZoneTypeId);
-            ParamBase param8 = args.ZoneTable2D.DataTemplate.GetParamByParamId(args.ZoneCHTypeId);
+            ParamBase zoneTypeParam = args.ZoneTable2D.AttachDataTemplate.First<ParamBase>(x => x.Id == args.ZoneTypeId);
+            ParamBase zoneChTypeParam = args.ZoneTable2D.DataTemplate.GetParamByParamId(args.ZoneCHTypeId);
             // The zone type on the attached template and the channel type on the row template both
             // follow the work mode.
-            param7.Value = args.WorkMode.Value;
-            param8.Value = args.WorkMode.Value;
+            zoneTypeParam.Value = args.WorkMode.Value;
+            zoneChTypeParam.Value = args.WorkMode.Value;
             BlockData data = BlockDataFactory.Instance.FindBlockData(606, args.Template, false);
             ParamBase param10 = data.Params.First<ParamBase>(x => x.Id == 1741);
             ParamBase param11 = data.Params.First<ParamBase>(x => x.Id == 1742);
@@ -349,10 +349,10 @@ namespace WELRITO.ComplexRule
                 // 1741 takes the index in the full TableParams list, hidden tables included, of
                 // the first visible zone whose 6908 equals the work mode. If a hidden table is at
                 // 0 and the match is at 1, it gets "1". With no match, 1741 is left unchanged.
-                TableParam param12 = args.ZoneTable2D.TableParams.Where<TableParam>(x => x.Visiable).ToList<TableParam>().FirstOrDefault<TableParam>(x => x.AttachedData.First<ParamBase>(m => m.Id == 6908).Value == args.WorkMode.Value);
-                if (param12 != null)
+                TableParam firstMatchingZone = args.ZoneTable2D.TableParams.Where<TableParam>(x => x.Visiable).ToList<TableParam>().FirstOrDefault<TableParam>(x => x.AttachedData.First<ParamBase>(m => m.Id == 6908).Value == args.WorkMode.Value);
+                if (firstMatchingZone != null)
                 {
-                    param10.Value = args.ZoneTable2D.TableParams.IndexOf(param12).ToString();
+                    param10.Value = args.ZoneTable2D.TableParams.IndexOf(firstMatchingZone).ToString();
                 }
                 param11.Value = "0";
             }
@@ -362,14 +362,14 @@ namespace WELRITO.ComplexRule
             // allows fewer than 3. Any other value keeps the refreshed state.
             if (ModelNumberHelper.IsS35U1B7(args.Template.ModelNumber))
             {
-                List<TableParam> list3 = S35Helper.GetZoneTypeTableParams(args.ZoneTable2D, args.WorkMode.Value);
+                List<TableParam> workModeZones = S35Helper.GetZoneTypeTableParams(args.ZoneTable2D, args.WorkMode.Value);
                 if (args.FeatureControl.Value == "1")
                 {
-                    args.ZoneTable2D.CanAddPage = list3.Count < 1;
+                    args.ZoneTable2D.CanAddPage = workModeZones.Count < 1;
                 }
                 else if (args.FeatureControl.Value == "0")
                 {
-                    args.ZoneTable2D.CanAddPage = list3.Count < 3;
+                    args.ZoneTable2D.CanAddPage = workModeZones.Count < 3;
                 }
             }
         }
@@ -384,10 +384,10 @@ namespace WELRITO.ComplexRule
             param.SetRange(ranges, true);
             param.DefaultValue = defaultValue;
             IEnumerable<double> values = from x in ranges select Convert.ToDouble(x.Substring(x.IndexOf("UI:") + 3));
-            double num = values.Min();
-            double num2 = values.Max();
-            param.Min = num;
-            param.Max = num2;
+            double min = values.Min();
+            double max = values.Max();
+            param.Min = min;
+            param.Max = max;
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace WELRITO.ComplexRule
         protected virtual void SetTable2DChannel(Table2dParam table2D, TableParam table, string name, string zoneType, int pageIndex, int fiterId, bool isDeleteAllRows = true)
         {
             List<RowItemParam> rows = this.SetTable2DTableParamRows(table2D, table, name, zoneType, pageIndex, fiterId, isDeleteAllRows);
-            ((ParamBase) table).Tag = "isBackgroundAdded";
+            table.Tag = "isBackgroundAdded";
             ComplexLinkService.Instance.TryAppliedLink(args.Template, new BatchAddRowArgs(rows.Count, table, rows));
             ComplexLinkService.Instance.TryAppliedLink(args.Template, new AddTableArgs(table, table2D));
         }
@@ -415,13 +415,13 @@ namespace WELRITO.ComplexRule
             table.Name = name;
             ObservableCollection<RowItemParam> rowItems = new ObservableCollection<RowItemParam>();
             GetComplexParams(this.args.Template, table, ref rowItems);
-            List<RowItemParam> list = (from x in rowItems
+            List<RowItemParam> matchingRows = (from x in rowItems
                 where x.GetParamByParamId(fiterId).Value == zoneType
                 select x).ToList<RowItemParam>();
-            List<RowItemParam> list2 = this.Get2DTableAddRows(new List<RowItemParam>(list), pageIndex);
-            list2.ForEach(new Action<RowItemParam>(table.RowParams.Add));
+            List<RowItemParam> pageRows = this.Get2DTableAddRows(new List<RowItemParam>(matchingRows), pageIndex);
+            pageRows.ForEach(new Action<RowItemParam>(table.RowParams.Add));
             ComplexLinkService.Instance.TryAppliedLink(args.Template, new UpdateVirtualArgs(table));
-            return list2;
+            return pageRows;
         }
 
         /// <summary>
