@@ -107,15 +107,13 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             }
             else
             {
-                // Mind the case. favouriteGroupIndexParam is passive index 0, the current folder.
-                // FavouriteGroupIndexParam, declared above, is initiative index 125.
-                var favouriteGroupIndexParam =
+                var currentFolderParam =
                     passivityParamBases.FirstOrDefault(u => u.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);
                 // Both 125 and 123 take the folder's display text, and 124 takes the contact's
                 // display text. While locked, the favourite fields therefore mirror the current
                 // selection as text, not as raw keys.
-                FavouriteGroupIndexParam.UiValue = favouriteGroupIndexParam.UiValue;
-                favouriteFolderIndexParam.UiValue = favouriteGroupIndexParam.UiValue;
+                FavouriteGroupIndexParam.UiValue = currentFolderParam.UiValue;
+                favouriteFolderIndexParam.UiValue = currentFolderParam.UiValue;
                 favouriteFolderIndexParam.Enable = false;
                 favouriteGroupIDParam.UiValue = PTTContactParam.UiValue;
                 favouriteGroupIDParam.Enable = false;
@@ -156,9 +154,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 
 
             // Passive index 1 is the contact list and passive index 0 the folder list.
-            // PTTContactParam2 is the folder, despite its name.
             var PTTContactParam = passivityParamBases.FirstOrDefault(u => u.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 1).ParamId);
-            var PTTContactParam2 = passivityParamBases.FirstOrDefault(u => u.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);
+            var CurrentFolderParam = passivityParamBases.FirstOrDefault(u => u.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);
             #region 创建界面
             // No args means the view is being built, so both lists are rebuilt in full. The order
             // is required. The folder list must exist, and isStaticFolderDgnaFloder must be set,
@@ -218,7 +215,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 // contact list holds only None.
                 if (valueChanged.CurrentParamBase.Id.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 121 == x.Index).ParamId))
                 {
-                    PTTContactParam2.SetRamValue(_noneValue.ToString());
+                    CurrentFolderParam.SetRamValue(_noneValue.ToString());
                     PTTContactParam.SetRamValue(_noneValue.ToString());
                 }
 
@@ -289,7 +286,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         {
                             PTTContactParam.SetRamValue(_noneValue.ToString());
                         }
-                        initiativeParamBasesUpdated.Add(PTTContactParam2);
+                        initiativeParamBasesUpdated.Add(CurrentFolderParam);
                         initiativeParamBasesUpdated.Add(PTTContactParam);
                     }
                     // Returns without reaching the common rebuild, so
@@ -332,7 +329,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         {
                             PTTContactParam.SetRamValue(_noneValue.ToString());
                         }
-                        initiativeParamBasesUpdated.Add(PTTContactParam2);
+                        initiativeParamBasesUpdated.Add(CurrentFolderParam);
                         initiativeParamBasesUpdated.Add(PTTContactParam);
                     }
                     return initiativeParamBasesUpdated;
@@ -365,7 +362,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     {
                         PTTContactParam.SetRamValue(_noneValue.ToString());
                     }
-                    initiativeParamBasesUpdated.Add(PTTContactParam2);
+                    initiativeParamBasesUpdated.Add(CurrentFolderParam);
                     initiativeParamBasesUpdated.Add(PTTContactParam);
                     return initiativeParamBasesUpdated;
                 }
@@ -375,7 +372,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                        relation.InitiativeParamCollection.FirstOrDefault(x => 2 == x.Index).
                            BlockId))//文件夹活动
                 {
-                    DeleteDRANONOHomeFloderRow(PTTContactParam2, PTTContactParam, args, relation, template);
+                    DeleteDRANONOHomeFloderRow(CurrentFolderParam, PTTContactParam, args, relation, template);
                     edit = true;
                 }
 
@@ -405,7 +402,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     {
                         PTTContactParam.SetRamValue(_noneValue.ToString());
                     }
-                    initiativeParamBasesUpdated.Add(PTTContactParam2);
+                    initiativeParamBasesUpdated.Add(CurrentFolderParam);
                     initiativeParamBasesUpdated.Add(PTTContactParam);
                     return initiativeParamBasesUpdated;
                 }
@@ -413,7 +410,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         relation.InitiativeParamCollection.FirstOrDefault(x => 2 == x.Index).
                             BlockId))//文件夹活动
                 {
-                    DeleteDRANONOHomeFloderRow(PTTContactParam2, PTTContactParam, args, relation, template);
+                    DeleteDRANONOHomeFloderRow(CurrentFolderParam, PTTContactParam, args, relation, template);
                     edit = true;
                 }
 
@@ -450,7 +447,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     // The folder selection is cleared before the rebuild when the deleted table
                     // was the selected folder. The rebuild then empties the contact list down to
                     // None.
-                    DeleteDRANONOHomeFloderTable(PTTContactParam2, PTTContactParam, args, relation);
+                    DeleteDRANONOHomeFloderTable(CurrentFolderParam, PTTContactParam, args, relation);
                     edit = true;
                 }
                 else if (rowAdded.CurrentTable2dParam.BlockID.Equals(
@@ -468,7 +465,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                         relation.InitiativeParamCollection.FirstOrDefault(x => 2 == x.Index).
                             BlockId))
                 {
-                    DeleteDRANONOHomeFloderTable(PTTContactParam2, PTTContactParam, args, relation);
+                    DeleteDRANONOHomeFloderTable(CurrentFolderParam, PTTContactParam, args, relation);
                     edit = true;
                 }
                 else if (rowAdded.CurrentTable2dParam.BlockID.Equals(
@@ -486,7 +483,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                             BlockId))
                 {
                     // A non-numeric folder value is normalised before the rebuild.
-                    MoveDRANONOHomeFloderTable(PTTContactParam2, PTTContactParam, args);
+                    MoveDRANONOHomeFloderTable(CurrentFolderParam, PTTContactParam, args);
                     edit = true;
                 }
                 else if (tableMoved.CurrentTable2dParam.BlockID.Equals(
@@ -507,14 +504,14 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 UpdateTMOPTTContactParam(initiativeParamBases, passivityParamBases, relation,
                     template);
                 RefreshFolderAndGroup(initiativeParamBases, passivityParamBases, relation, template);
-                if (PTTContactParam2.Value != _noneValue.ToString())
+                if (CurrentFolderParam.Value != _noneValue.ToString())
                 {
                     ChangeSelectedFolderIndexDefaultGroupIndex(
                         initiativeParamBases, passivityParamBases, relation, PTTContactParam);
                 }
                 // Both passive params are always reported, folder first and then contact, even
                 // when only one of them changed.
-                initiativeParamBasesUpdated.Add(PTTContactParam2);
+                initiativeParamBasesUpdated.Add(CurrentFolderParam);
                 initiativeParamBasesUpdated.Add(PTTContactParam);
             }
             #endregion
