@@ -189,37 +189,37 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             // failing any step are skipped.
             foreach (RowItemParam rowItemParam in table14.RowParams)
             {
-                var paramByParamId = rowItemParam.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 6 == x.Index).ParamId);
-                if (paramByParamId != null)
+                var entryParam = rowItemParam.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 6 == x.Index).ParamId);
+                if (entryParam != null)
                 {
                     int result = 0;
                     // The parsed number is not used. Only the raw string takes part in the match
                     // below.
-                    if (int.TryParse(paramByParamId.Value, out result))
+                    if (int.TryParse(entryParam.Value, out result))
                     {
-                        RowItemParam rowItemParam2 = table7.RowParams.FirstOrDefault(r =>
+                        RowItemParam matchedRow = table7.RowParams.FirstOrDefault(r =>
                         {
-                            var paramByParamId2 = r.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 7 == x.Index).ParamId);
-                            return paramByParamId2 != null && paramByParamId2.Value.Equals(paramByParamId.Value);
+                            var matchParam = r.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 7 == x.Index).ParamId);
+                            return matchParam != null && matchParam.Value.Equals(entryParam.Value);
                         });
-                        if (rowItemParam2 != null)
+                        if (matchedRow != null)
                         {
-                            var paramByParamId3 = rowItemParam2.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 5 == x.Index).ParamId);
-                            if (paramByParamId3 != null && paramByParamId3.Value.Equals(this.staticValue.ToString()))
+                            var typeParam = matchedRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 5 == x.Index).ParamId);
+                            if (typeParam != null && typeParam.Value.Equals(this.staticValue.ToString()))
                             {
-                                var paramByParamId4 = rowItemParam2.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 4 == x.Index).ParamId);
+                                var addressParam = matchedRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 4 == x.Index).ParamId);
                                 // When the index-1 option holds the disableCall value, the row
                                 // whose address equals allCallValue is left out. Otherwise every
                                 // static row is kept.
-                                if (paramByParamId4 != null && (!initParam1.Value.Equals(this.disableCall.ToString()) || !paramByParamId4.Value.Equals(this.allCallValue.ToString())))
+                                if (addressParam != null && (!initParam1.Value.Equals(this.disableCall.ToString()) || !addressParam.Value.Equals(this.allCallValue.ToString())))
                                 {
-                                    var paramByParamId5 = rowItemParam2.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 3 == x.Index).ParamId);
-                                    if (paramByParamId5 != null && paramByParamId4.Value != null)
+                                    var nameParam = matchedRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => 3 == x.Index).ParamId);
+                                    if (nameParam != null && addressParam.Value != null)
                                     {
                                         // A repeated address keeps the name from the first static
                                         // row that offered it.
-                                        if (!okDicNameGroupAddress.ContainsKey(paramByParamId4.Value))
-                                            okDicNameGroupAddress.Add(paramByParamId4.Value, paramByParamId5.UiValue);
+                                        if (!okDicNameGroupAddress.ContainsKey(addressParam.Value))
+                                            okDicNameGroupAddress.Add(addressParam.Value, nameParam.UiValue);
                                     }
                                 }
                             }
