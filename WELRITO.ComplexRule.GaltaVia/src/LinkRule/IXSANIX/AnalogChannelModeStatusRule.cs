@@ -369,9 +369,9 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
             if (template != null)
             {
                 RowValueChangedArgs args1 = args as RowValueChangedArgs;
-                IncreaseRangeDatas obj = null;
-                bool val = false;
-                var dic1 = values;//current range
+                IncreaseRangeDatas increaseRanges = null;
+                bool isDoubleType = false;
+                var currentRange = values;//current range
 
                 // From here on, values holds the range used for the final value reset, which may
                 // differ from the range set above.
@@ -387,7 +387,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     if (CTCorCDCTypeParam.Value == "1")
                     {
                         //CTC only support UI value in accord with firmware value, divided by 10 from DB
-                        values = dic1;//CTC
+                        values = currentRange;//CTC
                         // RAM is ten times the UI value: RAM 670 shows as 67.0, 2541 as 254.1.
                         ramMin = "670";
                         ramMax = "2541";
@@ -406,13 +406,13 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                         {
                             ramValue = i.ToString();
                             uiValue = i.ToString("000");
-                            if (dic1.ContainsValue(uiValue))
+                            if (currentRange.ContainsValue(uiValue))
                             {
                                 values.Add(OctalToDecimalism(ramValue), uiValue);
                             }
                         }
                         CTCorCDCValueParam.IsOctalUI = true;
-                        // This replaces the range set from dic1 with the octal-keyed one.
+                        // This replaces the range set from currentRange with the octal-keyed one.
                         CTCorCDCValueParam.SetRange(values);
                         CTCorCDCValueParam.UiValueFormatInfo = new ParamUiValueFormatInfo(UiFormatType.NORMAL, 3);
                         CTCorCDCValueParam.RegexString = "^(0|[1-7])+$";//8进制
@@ -427,7 +427,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                         {
                             ramValue = i.ToString();
                             uiValue = i.ToString("000");
-                            if (dic1.ContainsValue(uiValue))
+                            if (currentRange.ContainsValue(uiValue))
                             {
                                 values.Add(OctalToDecimalism(ramValue), uiValue);
                             }
@@ -445,13 +445,13 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     // contain a dot.
                     var rangeStr = string.Format("RAM:[{0},{1}],UI:[{2},{3}],Step:{4}", ramMin, ramMax, uiMin, uiMax, "1");
                     string incStr = values.FirstOrDefault().Value.Contains(".") ? "0.1" : "1";
-                    // obj is filled through ref and is read straight after, so the parse must
+                    // increaseRanges is filled through ref and is read straight after, so the parse must
                     // produce at least one range.
-                    RangeParser.ParseIncreaseRange(rangeStr, DataUnitType.COUNT, ref obj, ref val);
+                    RangeParser.ParseIncreaseRange(rangeStr, DataUnitType.COUNT, ref increaseRanges, ref isDoubleType);
                     //CTC decimal, other count
                     var dataUnit = values.FirstOrDefault().Value.Contains(".") ? DataUnitType.HZ : DataUnitType.COUNT;
-                    obj.Ranges[0].UiData.Increase = CommonObject.CreateIntObejct(dataUnit, incStr);
-                    CTCorCDCValueParam.IncreaseRangeDatas = obj;
+                    increaseRanges.Ranges[0].UiData.Increase = CommonObject.CreateIntObejct(dataUnit, incStr);
+                    CTCorCDCValueParam.IncreaseRangeDatas = increaseRanges;
 
                     CTCorCDCValueParam.ReSetRange();
                     CTCorCDCValueParam.SetUiType(ParamUiType.SPINEDIT);
@@ -466,7 +466,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     // Type "0" keeps the CTC-shaped range so the disabled field still shows a CTC
                     // value such as 67.0.
                     CTCorCDCTypeParam.IsOctalUI = false;
-                    values = dic1;//CTC
+                    values = currentRange;//CTC
                     ramMin = "670";
                     ramMax = "2541";
                     uiMin = "67.0";
@@ -474,19 +474,19 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
                     CTCorCDCValueParam.IsOctalUI = false;
                     CTCorCDCValueParam.UiValueFormatInfo = new ParamUiValueFormatInfo(UiFormatType.FRACTION, 1);
                     CTCorCDCValueParam.RegexString = null;
-                    var rangeStr1 = string.Format("RAM:[{0},{1}],UI:[{2},{3}],Step:{4}", ramMin, ramMax, uiMin, uiMax, "1");
-                    string incStr1 = values.FirstOrDefault().Value.Contains(".") ? "0.1" : "1";
-                    RangeParser.ParseIncreaseRange(rangeStr1, DataUnitType.COUNT, ref obj, ref val);
+                    var rangeStr = string.Format("RAM:[{0},{1}],UI:[{2},{3}],Step:{4}", ramMin, ramMax, uiMin, uiMax, "1");
+                    string incStr = values.FirstOrDefault().Value.Contains(".") ? "0.1" : "1";
+                    RangeParser.ParseIncreaseRange(rangeStr, DataUnitType.COUNT, ref increaseRanges, ref isDoubleType);
                     //CTC decimal, other count
                     var dataUnit = values.FirstOrDefault().Value.Contains(".") ? DataUnitType.HZ : DataUnitType.COUNT;
-                    obj.Ranges[0].UiData.Increase = CommonObject.CreateIntObejct(dataUnit, incStr1);
-                    CTCorCDCValueParam.IncreaseRangeDatas = obj;
+                    increaseRanges.Ranges[0].UiData.Increase = CommonObject.CreateIntObejct(dataUnit, incStr);
+                    CTCorCDCValueParam.IncreaseRangeDatas = increaseRanges;
 
                     CTCorCDCValueParam.ReSetRange();
                     CTCorCDCValueParam.SetUiType(ParamUiType.SPINEDIT);
                     CTCorCDCValueParam.IsShowPointValueRange = false;
 
-                    CTCorCDCValueParam.RegexString = incStr1 == "0.1" ? "^(\\.\\d+|\\d+(\\.\\d*)?)$" : CTCorCDCValueParam.RegexString;
+                    CTCorCDCValueParam.RegexString = incStr == "0.1" ? "^(\\.\\d+|\\d+(\\.\\d*)?)$" : CTCorCDCValueParam.RegexString;
                 }
                 //set ctc value
                 if (args1 != null && args1.CurrentParamBase.Id == CTCorCDCTypeParam.Id && 
