@@ -85,30 +85,30 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
             {
                 if (item != null)
                 {
-                    Dictionary<string, string> list = new Dictionary<string, string>();
+                    Dictionary<string, string> range = new Dictionary<string, string>();
                     if (item.Id == passivityParam1.ParamId)
                     {
-                        list = dic;
+                        range = dic;
                     }
                     else
                     {
-                        list = dic_all;
+                        range = dic_all;
                     }
                     // Value must be integer text or int.Parse throws. A value
                     // that is a key in the list is kept, any other is reset to "1" (Default). Example:
                     // three table rows give five entries, so 0 to 4 are kept and 5 is reset.
-                    if (list.ContainsKey(int.Parse(item.Value).ToString()))
+                    if (range.ContainsKey(int.Parse(item.Value).ToString()))
                     {
-                        string str = item.Value;
+                        string savedValue = item.Value;
                         // The range is replaced first, then the saved value is set again against
                         // the new list.
-                        item.SetRange(list, true);
-                        item.SetRamValue(str, false);
+                        item.SetRange(range, true);
+                        item.SetRamValue(savedValue, false);
 
                     }
                     else
                     {
-                        item.SetRange(list, true);
+                        item.SetRange(range, true);
                         item.SetRamValue("1", false);
 
                     }
