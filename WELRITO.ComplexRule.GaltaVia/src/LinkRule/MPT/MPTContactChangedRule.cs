@@ -488,14 +488,14 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             while (nextIds.Count < count)
             {
                 nextId++;
-                string num = nextId.ToString();
+                string candidateId = nextId.ToString();
                 // A number that makes CheckAirId throw is skipped, and the search goes on with the
                 // next number.
                 try
                 {
-                    if (QueryMPT1343Scheme.Instance.CheckAirId(num))
+                    if (QueryMPT1343Scheme.Instance.CheckAirId(candidateId))
                     {
-                        nextIds.Add(num);
+                        nextIds.Add(candidateId);
                     }
                 }
                 catch (Exception ex)
@@ -549,10 +549,10 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             while (nextIds.Count < count)
             {
                 nextId++;
-                string num = nextId.ToString();
-                if (QueryCPSXScheme.Instance.JudgeDialNoInFormationPlan(num, dialIdType))
+                string candidateId = nextId.ToString();
+                if (QueryCPSXScheme.Instance.JudgeDialNoInFormationPlan(candidateId, dialIdType))
                 {
-                    nextIds.Add(num);
+                    nextIds.Add(candidateId);
                 }
             }
             return nextIds;
