@@ -94,7 +94,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
 
         private bool IsFrequencyOverflow(TemplateBase template, ParamBase DownlinkFrequencyPb, ParamBase DuplexSpacingPb, ParamBase ChannelNumPb, ParamBase ChannelStepPb, ParamBase ReverseOperation)
         {
-            bool flag = true;
+            bool isOverflow = true;
             double aim_up = 0;
             double aim_down = 0;
             double aim_end = 0;
@@ -130,15 +130,15 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             // 499,975,000 both give 4, but 399,000,000 gives 3 and counts as overflow.
             if ((((int)aim_down / 1000000) / 100) == (((int)aim_end / 1000000) / 100))
             {
-                flag = false;
+                isOverflow = false;
             }
             // Failing the range check overrides the result above. Only the start and the derived
             // uplink frequency are range-checked.
             if (!IsInSameFreqBand(template.ModelNumber, aim_up, aim_down, DownlinkFrequencyPb))
             {
-                flag = true;
+                isOverflow = true;
             }
-            return flag;
+            return isOverflow;
         }
 
         /// <summary>
