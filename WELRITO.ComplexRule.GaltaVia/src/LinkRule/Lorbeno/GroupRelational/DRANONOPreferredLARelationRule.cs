@@ -29,10 +29,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
         private void SetFixedLAListStatus(ICollection<ParamBase> initiativeParamBases, ComplexLink relation, TemplateBase template, ParamBase FolderAssociatedFixedLAPB)
         {
             // Any switch value other than "0" enables the column, not only "1".
-            bool flag = true;
+            bool isEnabled = true;
             if ("0" == FolderAssociatedFixedLAPB.Value)
             {
-                flag = false;
+                isEnabled = false;
             }
             // Passive entry Index 2 gives both the fixed-list block and the column's param id. The
             // flag goes to every existing row and to the DataTemplate used for new rows.
@@ -40,10 +40,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             int fixedLAIndex = relation.PassivityBlockCollection.FirstOrDefault(e => 2 == e.Index).ParamId;
             foreach (RowItemParam row in FixedLATableParam.RowParams)
             {
-                row.GetParamByParamId(fixedLAIndex).Enable = flag;
+                row.GetParamByParamId(fixedLAIndex).Enable = isEnabled;
             }
             ParamBase param = FixedLATableParam.DataTemplate.GetParamByParamId(fixedLAIndex);
-            param.Enable = flag;
+            param.Enable = isEnabled;
             // If there is no CollectionRange, s stays empty, so the default counts as having no UI
             // value.
             string s = "";
