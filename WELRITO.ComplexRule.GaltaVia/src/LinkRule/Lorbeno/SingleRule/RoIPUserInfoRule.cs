@@ -60,8 +60,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                 // Length is taken from the master param's UiValue.
                 if (value.Length < 5 || value.Length > 20)
                 {
-                    string str = string.Format(LanguagePackage.FindKey("UsernameInput"), alisp1);
-                    base.OnMessageHandler(new MessageEventArgs(str, MessageTypeEnum.Error));
+                    string message = string.Format(LanguagePackage.FindKey("UsernameInput"), alisp1);
+                    base.OnMessageHandler(new MessageEventArgs(message, MessageTypeEnum.Error));
                     // Puts agr.ChangedValue back into the edited param and returns it so the
                     // caller refreshes that param.
                     agr.CurrentParamBase.SetRamValue(agr.ChangedValue, false);
@@ -77,8 +77,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                 // Password must be 6 to 54 characters inclusive.
                 if (value.Length < 6 || value.Length > 54)
                 {
-                    string str = string.Format(LanguagePackage.FindKey("passwordInput"), alisp2);
-                    base.OnMessageHandler(new MessageEventArgs(str, MessageTypeEnum.Error));
+                    string message = string.Format(LanguagePackage.FindKey("passwordInput"), alisp2);
+                    base.OnMessageHandler(new MessageEventArgs(message, MessageTypeEnum.Error));
                     agr.CurrentParamBase.SetRamValue(agr.ChangedValue, false);
                     return new List<ParamBase>
                     {
@@ -94,8 +94,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
                 if ((!IsInteger(value)) || Int64.Parse(value) < 0x00000001 || Int64.Parse(value) > 0x00FFFFFE)
                 {
                     // The message text takes the alias and both bounds as placeholders 0, 1 and 2.
-                    string str = string.Format(LanguagePackage.FindKey("RoIPIDInput"), alisp3, 0x00000001, 0x00FFFFFE);
-                    base.OnMessageHandler(new MessageEventArgs(str, MessageTypeEnum.Error));
+                    string message = string.Format(LanguagePackage.FindKey("RoIPIDInput"), alisp3, 0x00000001, 0x00FFFFFE);
+                    base.OnMessageHandler(new MessageEventArgs(message, MessageTypeEnum.Error));
                     agr.CurrentParamBase.SetRamValue(agr.ChangedValue, false);
                     return new List<ParamBase>
                     {
