@@ -62,7 +62,7 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.EncryptRule
                 return null;
             }
 
-            var flag = false;
+            var isFresh = false;
             var list = new List<ParamBase>();
             #region 主动参数
             // Initiative indexes 0, 1 and 2 are the enable flags for the 10-, 32- and 64-character
@@ -112,9 +112,9 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.EncryptRule
             }
 
             //更新表格参数
-            UpdateKeyList(keyListBlock, keyLenDic, keyTypeId, keyLenId, keyValueId, changedArgs, ref flag);
+            UpdateKeyList(keyListBlock, keyLenDic, keyTypeId, keyLenId, keyValueId, changedArgs, ref isFresh);
             // The table is returned only when some row was trimmed, padded or removed.
-            if (flag)
+            if (isFresh)
             {
                 list.Add(keyListBlock.Table);
             }
@@ -179,10 +179,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX.EncryptRule
             {
                 keyLenDic.Add("2", "64");
             }
-            var flag = false;
+            var isFresh = false;
             // With args null, rows marked "1" whose key has the wrong length are padded or trimmed
             // rather than removed. The blocks are returned whether or not anything changed.
-            UpdateKeyList(keyListBlock, keyLenDic, keyTypeId, keyLenId, keyValueId, args, ref flag);
+            UpdateKeyList(keyListBlock, keyLenDic, keyTypeId, keyLenId, keyValueId, args, ref isFresh);
             return passivityBlockDatas;
         }
         #endregion
