@@ -269,23 +269,23 @@ namespace WELRITO.ComplexRule
                 // Only rows whose range is missing or has a different size get updated. The first
                 // such row, counting from the end, gets the new dictionary, and the rest copy its
                 // range.
-                ParamBase paramBase0 = null;
+                ParamBase firstUpdatedParam = null;
                 for (int i = table.RowParams.Count - 1; i >= 0; i--)
                 {
                     var rparamBases = table.RowParams[i].GetParamList();
                     var paramBase = rparamBases.FirstOrDefault(param2 => param2.Id == paramId);
                     if (paramBase.CollectionRange == null || paramBase.CollectionRange.Values.Count != dictionary.Count)
                     {
-                        if (paramBase0 == null)
+                        if (firstUpdatedParam == null)
                         {
                             paramBase.SetRange(dictionary);
-                            paramBase0 = paramBase;
+                            firstUpdatedParam = paramBase;
                         }
                         else
                         {
-                            if (paramBase0.CollectionRange != null)
+                            if (firstUpdatedParam.CollectionRange != null)
                             {
-                                paramBase.SetRange(paramBase0.CollectionRange.Values);
+                                paramBase.SetRange(firstUpdatedParam.CollectionRange.Values);
                             }
                         }
                     }
@@ -301,31 +301,31 @@ namespace WELRITO.ComplexRule
                     stationChannel.Add(paramBase.Value);
                     stationChannel1.Add(paramBase.Value);
                 }
-                List<string> list1 = stationChannel.Distinct().ToList();
-                List<string> list2 = stationChannel1.Distinct().ToList();
+                List<string> channel1Options = stationChannel.Distinct().ToList();
+                List<string> channel2Options = stationChannel1.Distinct().ToList();
                 // This sorts the channel strings as strings, not as numbers.
-                list1.Sort((m, n) => m.CompareTo(n));
-                list2.Sort((m, n) => m.CompareTo(n));
+                channel1Options.Sort((m, n) => m.CompareTo(n));
+                channel2Options.Sort((m, n) => m.CompareTo(n));
                 // The choices for channel 1 (dic1) leave out channel 2's current value, and the
                 // choices for channel 2 leave out channel 1's. If channel 1's value is no longer a
                 // table channel, both are cleared to "0".
-                if (!homeStationChannel1.Value.Equals("0") && !list2.Remove(homeStationChannel1.Value))
+                if (!homeStationChannel1.Value.Equals("0") && !channel2Options.Remove(homeStationChannel1.Value))
                 {
                     homeStationChannel1.Value = "0";
                     homeStationChannel2.Value = "0";
                 }
                 // If channel 2's value is no longer in the table, only channel 2 is cleared.
-                if (!homeStationChannel2.Value.Equals("0") && !list1.Remove(homeStationChannel2.Value))
+                if (!homeStationChannel2.Value.Equals("0") && !channel1Options.Remove(homeStationChannel2.Value))
                 {
                     homeStationChannel2.Value = "0";
                 }
-                for (int i = 0; i < list1.Count; i++)
+                for (int i = 0; i < channel1Options.Count; i++)
                 {
-                    dic1.Add(list1[i], list1[i].ToString());
+                    dic1.Add(channel1Options[i], channel1Options[i].ToString());
                 }
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < channel2Options.Count; i++)
                 {
-                    dic2.Add(list2[i], list2[i].ToString());
+                    dic2.Add(channel2Options[i], channel2Options[i].ToString());
                 }
                 // Channel 2 can only be edited while channel 1 holds a real channel.
                 if (!homeStationChannel1.Value.Equals("0"))
