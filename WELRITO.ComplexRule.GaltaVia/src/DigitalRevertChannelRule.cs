@@ -224,18 +224,18 @@ namespace WELRITO.ComplexRule
             Dictionary<string, string> dic = new Dictionary<string, string>();
 
             string CurrentChanel = LanguagePackage.FindKey("CurrentChanel");
-            foreach (int num in StorageNum)
+            foreach (int storageNum in StorageNum)
             {
-                if (num == 0)
+                if (storageNum == 0)
                 {
                     if (isContainCurrentChannel)
                     {
-                        dic.Add(num.ToString(), CurrentChanel);
+                        dic.Add(storageNum.ToString(), CurrentChanel);
                     }
                     continue;
                 }
-                var p = Rows[num - 1].GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1).ParamId);
-                dic.Add(num.ToString(), p.Value);
+                var p = Rows[storageNum - 1].GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1).ParamId);
+                dic.Add(storageNum.ToString(), p.Value);
             }
 
             // When nothing qualifies, a single "65535" entry labelled None keeps the range from
@@ -270,18 +270,18 @@ namespace WELRITO.ComplexRule
             Dictionary<string, string> dic = new Dictionary<string, string>();
             var none = LanguagePackage.FindKey("None");
             string CurrentChanel = LanguagePackage.FindKey("CurrentChanel");
-            foreach (int num in StorageNum)
+            foreach (int storageNum in StorageNum)
             {
-                if (num == 0)
+                if (storageNum == 0)
                 {
                     if (isContainCurrentChannel)
                     {
-                        dic.Add(num.ToString(), CurrentChanel);
+                        dic.Add(storageNum.ToString(), CurrentChanel);
                     }
                     continue;
                 }
-                var p = Rows[num - 1].GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1).ParamId);
-                dic.Add(num.ToString(), p.Value);
+                var p = Rows[storageNum - 1].GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 1).ParamId);
+                dic.Add(storageNum.ToString(), p.Value);
             }
 
             if (dic.Count == 0)
