@@ -429,7 +429,7 @@ namespace WELRITO.ComplexRule
             int maxH, minH;
             maxH = 0;
             minH = 0;
-            bool flag = true;
+            bool isCorrect = true;
             bool isCorrectFlag = false;
 
             // The extra ranges apply only when the frequency UI value exceeds 800. The frequency
@@ -449,28 +449,28 @@ namespace WELRITO.ComplexRule
                 }
                 if (isCorrectFlag)
                 {
-                    flag = true;
+                    isCorrect = true;
                 }
                 else
                 {
-                    flag = false;
+                    isCorrect = false;
                 }
             }
 
             // The model's band limits in MHz are checked, then the parameter's own Min and Max in
-            // MHz, scaled to Hz. Each check can only clear flag, never set it.
+            // MHz, scaled to Hz. Each check can only clear isCorrect, never set it.
             if (ModelNumberAdapter.Instance.GetModelNumber_NbFrequency(modelNumber, ref minH, ref maxH)
                 && (freqValue < minH * 1000000.0 || freqValue > maxH * 1000000.0))
             {
-                flag = false;
+                isCorrect = false;
             }
             maxH = Convert.ToInt32(freParam.Max.ToString()) * 1000000;
             minH = Convert.ToInt32(freParam.Min.ToString()) * 1000000;
             if (freqValue < minH || freqValue > maxH)
             {
-                flag = false;
+                isCorrect = false;
             }
-            return flag;
+            return isCorrect;
         }
         private bool IsCorrectFre(double freqValue, int max, int min)
         {
