@@ -100,21 +100,21 @@ namespace WELRITO.ComplexRule
                         RowItemParam rowParam = tableParam.RowParams[j];
                         ParamBase selfParamBase = rowParam.GetParamByParamId(block.ParamId);
                         ParamBase monitoringParamBase = rowParam.GetParamByParamId(indexControl);
-                        bool flag = false;
+                        bool isSameParamId = false;
                         if (indexControl == block.ParamId)
                         {
-                            flag = true;
+                            isSameParamId = true;
                         }
                         // A single-row table is left alone unless the type and index parameter ids
                         // are the same.
-                        if (tableParam.Count == 1&&!flag)
+                        if (tableParam.Count == 1&&!isSameParamId)
                         {
                             break;
                         }
                         if (selfParamBase != null&&monitoringParamBase!=null)
                         {
                             // 判断是否是自定义的GPS，如果是和和delete的index一样，并用，则删除该行
-                            if (monitoringParamBase.Value.Equals("0")||flag)
+                            if (monitoringParamBase.Value.Equals("0")||isSameParamId)
                             {
                                 if (IsNeedDelete(selfParamBase, index)) 
                                 {
@@ -161,12 +161,12 @@ namespace WELRITO.ComplexRule
             {
                 ParamBase ChannelList = row.GetParamByParamId(ChannelIndexId);
                 ParamBase ChannelType = row.GetParamByParamId(ChannelTypeId);
-                bool flag = false;
+                bool isSameParamId = false;
                 if (ChannelIndexId == ChannelTypeId)
                 {
-                    flag = true;
+                    isSameParamId = true;
                 }
-                if (ChannelType.Value.Equals("0")&&IsNeedDelete(ChannelList, index)&&!flag)
+                if (ChannelType.Value.Equals("0")&&IsNeedDelete(ChannelList, index)&&!isSameParamId)
                 {
                     return true;
                 }
