@@ -46,7 +46,7 @@ namespace WELRITO.ComplexRule
                                     where u.Id == relation.InitiativeParamCollection.FirstOrDefault<InitiativeParam>(x => 2 == x.Index).ParamId
                                     select u).FirstOrDefault<ParamBase>();
             RowItemParam currentRow = (args as RowValueChangedArgs).CurrentRow;
-            bool flag = false;
+            bool isDuplicate = false;
             foreach (RowItemParam row in table.RowParams)
             {
                 // Skips the edited row so it is not compared with itself. The comparison is by
@@ -62,11 +62,11 @@ namespace WELRITO.ComplexRule
                 // fields is allowed.
                 if (((rowParam0.Value == paramBase0.Value) && (paramBase1.Value == rowParam1.Value)) && (rowParam2.Value == paramBase2.Value))
                 {
-                    flag = true;
+                    isDuplicate = true;
                     break;
                 }
             }
-            if (flag)
+            if (isDuplicate)
             {
                 RowValueChangedArgs rowArgs = args as RowValueChangedArgs;
                 ParamBase changedParam = null;
