@@ -94,7 +94,7 @@ namespace WELRITO.ComplexRule.Helpers
                 return;
             }
             int provinceIndex = -1;
-            bool flag = false;
+            bool isHeaderFound = false;
             int provinceColumnIndex = -1;
             int areaColumnIndex = -1;
             for (int i = sheet.FirstRowNum; i <= sheet.LastRowNum; i++)
@@ -108,7 +108,7 @@ namespace WELRITO.ComplexRule.Helpers
 
                 // Until the header is found, a row with any blank cell up to its last cell is
                 // skipped, so the header row must have no gaps.
-                if (!flag)
+                if (!isHeaderFound)
                 {
                     if (currentRowDatas.Any(p => string.IsNullOrEmpty(p)))
                     {
@@ -117,7 +117,7 @@ namespace WELRITO.ComplexRule.Helpers
                 }
 
                 //寻找标题
-                if (!flag)
+                if (!isHeaderFound)
                 {
                     //省级
                     provinceColumnIndex = currentRowDatas.IndexOf("省级");
@@ -126,7 +126,7 @@ namespace WELRITO.ComplexRule.Helpers
                     // their positions fix the columns used for every later row.
                     if (provinceColumnIndex >= 0 && areaColumnIndex >= 0)
                     {
-                        flag = true;
+                        isHeaderFound = true;
                     }
                 }
                 else
