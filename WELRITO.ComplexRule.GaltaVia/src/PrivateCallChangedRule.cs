@@ -81,18 +81,18 @@ namespace WELRITO.ComplexRule
             {
                 // The id is compared by UiValue, while type and number are compared by Value. All
                 // three must match, so a row with the same id but a different type is left alone.
-                var result2 = tableParam.RowParams.Where(x => x.GetParamByParamId(privateCallIdParamId).UiValue
+                var matchedRows = tableParam.RowParams.Where(x => x.GetParamByParamId(privateCallIdParamId).UiValue
                                                            == oldPrivateCallvalue.UiValue
                                                            && x.GetParamByParamId(privateCallTypeParamId).Value
                                                            == oldParamtypevalue.Value
                                                            && x.GetParamByParamId(privateCallNumParamId).Value
                                                            == oldParamNumvalue.Value
                                          );
-                if (result2.Any())
+                if (matchedRows.Any())
                 {
                     // ToList fixes the set of matched rows before any write. The lazy Where reads
                     // the same params that are being rewritten.
-                    result2.ToList().ForEach(x =>
+                    matchedRows.ToList().ForEach(x =>
                     {
 
                         // Each field is written the same way it was compared: type and number
