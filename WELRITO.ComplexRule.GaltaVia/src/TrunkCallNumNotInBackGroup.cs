@@ -51,10 +51,10 @@ namespace WELRITO.ComplexRule
                 return defaultValue;
             }
            
-            bool flag = true;
+            bool isTaken = true;
             // The loop ends because each step moves past one taken value and the table has
             // finitely many rows.
-            while(flag)
+            while(isTaken)
             {
                 if (IsInBackGroupValue(v.ToString(), template))
                 {
@@ -62,7 +62,7 @@ namespace WELRITO.ComplexRule
                 }
                 else
                 {
-                    flag = false;
+                    isTaken = false;
                 }
             }
             return v.ToString();
