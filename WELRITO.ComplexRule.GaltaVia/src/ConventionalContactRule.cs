@@ -162,11 +162,11 @@ namespace WELRITO.ComplexRule
                             List<RowItemParam> list = gcf_block.Table.RowParams.Where(x => x.GetParamByParamId(contact_type_pb.Id).Value == contactType.Value).ToList();
                             if (list != null && list.Count > 0)
                             {
-                                foreach (var row2 in list)
+                                foreach (var contactRow in list)
                                 {
-                                    var bd = row2.GetParamByParamId(contact_id_pb.Id);
-                                    var @in = row2.GetParamByParamId(contact_alias_pb.Id);
-                                    dic[bd.Value] = @in.Value;
+                                    var contactIdParam = contactRow.GetParamByParamId(contact_id_pb.Id);
+                                    var contactAliasParam = contactRow.GetParamByParamId(contact_alias_pb.Id);
+                                    dic[contactIdParam.Value] = contactAliasParam.Value;
                                 }
                                 // The range is set only when at least one contact matched. A type
                                 // with no contacts keeps its previous range instead of getting a
