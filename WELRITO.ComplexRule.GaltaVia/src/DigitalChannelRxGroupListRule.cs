@@ -121,15 +121,15 @@ namespace WELRITO.ComplexRule
                 // collections must stay in the same order.
                 for (var block = 0; block < passivityBlockList.Count; block++)
                 {
-                    BlockData item1 = passivityBlockList[block];
-                    if (item1.Table != null && item1.Table.RowParams != null)//注意列表是否为模板行和getRow不为Null返回模板行...
+                    BlockData passivityBlock = passivityBlockList[block];
+                    if (passivityBlock.Table != null && passivityBlock.Table.RowParams != null)//注意列表是否为模板行和getRow不为Null返回模板行...
                     {
 
                         List<RowItemParam> rows = new List<RowItemParam>();  //保存某一个模板下的所有行
                         // The data template is included so rows added later start with the same
                         // range.
-                        rows.Add(item1.Table.DataTemplate);
-                        rows.AddRange(item1.Table.RowParams);
+                        rows.Add(passivityBlock.Table.DataTemplate);
+                        rows.AddRange(passivityBlock.Table.RowParams);
                         foreach (RowItemParam rowItemParam in rows)
                         {
                             //遍历该模板（通道）下的所有行
