@@ -141,38 +141,38 @@ namespace WELRITO.ComplexRule
             rowItemParams.Add(XPTChannelBlock.Table.DataTemplate);
             foreach (var item in rowItemParams)
             {
-                var param1 = item.GetParamByParamId(XPTTypeId);
-                var param2 = item.GetParamByParamId(MultikeyDecryptConfig);
-                var param3 = item.GetParamByParamId(RandomKeyEncryptConfig);
-                var param4 = item.GetParamByParamId(EncryptKeyConfig);
+                var xptType = item.GetParamByParamId(XPTTypeId);
+                var multikeyDecryptConfig = item.GetParamByParamId(MultikeyDecryptConfig);
+                var randomKeyEncryptConfig = item.GetParamByParamId(RandomKeyEncryptConfig);
+                var encryptKey = item.GetParamByParamId(EncryptKeyConfig);
 
                 // An encryption type of "1" locks every key field and forces the per-row switch to
                 // "0".
                 if (EncryptType.Value.Equals("1"))
                 {
                     SetXPTEncrySwitchUnable(item, XPTEncryptConfig);
-                    param1.Enable = false;
-                    param2.Enable = false;
-                    param3.Enable = false;
-                    param4.Enable = false;
+                    xptType.Enable = false;
+                    multikeyDecryptConfig.Enable = false;
+                    randomKeyEncryptConfig.Enable = false;
+                    encryptKey.Enable = false;
                 }
                 else
                 {
                     setXPTEncrpySwitchUseable(item, XPTEncryptConfig);
-                    param1.Enable = true;
+                    xptType.Enable = true;
                     // With the per-row type set to "0", multi-key decrypt and random key are reset
                     // to "0" and locked. Values are set before Enable is changed.
-                    if (param1.Value.Equals("0"))
+                    if (xptType.Value.Equals("0"))
                     {
-                        param2.SetRamValue("0", false);
-                        param2.Enable = false;
-                        param3.SetRamValue("0", false);
-                        param3.Enable = false;
+                        multikeyDecryptConfig.SetRamValue("0", false);
+                        multikeyDecryptConfig.Enable = false;
+                        randomKeyEncryptConfig.SetRamValue("0", false);
+                        randomKeyEncryptConfig.Enable = false;
                     }
                     else
                     {
-                        param2.Enable = true;
-                        param3.Enable = true;
+                        multikeyDecryptConfig.Enable = true;
+                        randomKeyEncryptConfig.Enable = true;
                     }
                     //都为1时
                     setXPTEncryptKey(item, MultikeyDecryptConfig, RandomKeyEncryptConfig, EncryptKeyConfig);
