@@ -472,17 +472,17 @@ namespace WELRITO.ComplexRule
             {
                 return dictionary;
             }
-            foreach (RowItemParam current in tableParam.RowParams)
+            foreach (RowItemParam row in tableParam.RowParams)
             {
-                ParamBase paramByParamId = current.GetParamByParamId(GetParamId(ParamId.FavouriteFolderRowID));
+                ParamBase rowIdParam = row.GetParamByParamId(GetParamId(ParamId.FavouriteFolderRowID));
                 int key;
                 // A favourite row is used only if its row id parses as an integer, its group
                 // visibility is not "2" and its number type equals this mode. For a repeated row
                 // id the first row wins.
-                if (paramByParamId != null && int.TryParse(paramByParamId.Value, out key) && !current.GetParamByParamId(GetParamId(ParamId.FavouriteFolderGroupVisibility)).Value.Equals("2") && current.GetParamByParamId(GetParamId(ParamId.FavouriteFolderNumberType)).Value == ((int)mode).ToString() && !dictionary.ContainsKey(key))
+                if (rowIdParam != null && int.TryParse(rowIdParam.Value, out key) && !row.GetParamByParamId(GetParamId(ParamId.FavouriteFolderGroupVisibility)).Value.Equals("2") && row.GetParamByParamId(GetParamId(ParamId.FavouriteFolderNumberType)).Value == ((int)mode).ToString() && !dictionary.ContainsKey(key))
                 {
-                    ParamBase paramByParamId2 = current.GetParamByParamId(GetParamId(ParamId.FavouriteFolderAPID));
-                    dictionary.Add(key, paramByParamId2.UiValue);
+                    ParamBase apIdParam = row.GetParamByParamId(GetParamId(ParamId.FavouriteFolderAPID));
+                    dictionary.Add(key, apIdParam.UiValue);
                 }
             }
             return dictionary;
