@@ -34,7 +34,7 @@ namespace WELRITO.ComplexRule
                 _ = relation.InitiativeParamCollection.FirstOrDefault<InitiativeParam>(x => x.Index == 1).ParamId;
                 // Passive entry 1 gives the alias parameter and the table's block, and entry 3
                 // gives the call type. Both entries must exist.
-                int num = relation.PassivityBlockCollection.FirstOrDefault<PassivityBlock>(x => x.Index == 1).ParamId;
+                int aliasId = relation.PassivityBlockCollection.FirstOrDefault<PassivityBlock>(x => x.Index == 1).ParamId;
                 _ = relation.PassivityBlockCollection.FirstOrDefault<PassivityBlock>(x => x.Index == 2).ParamId;
                 int callTypeId = relation.PassivityBlockCollection.FirstOrDefault<PassivityBlock>(x => x.Index == 3).ParamId;
                 int blockId = relation.PassivityBlockCollection.FirstOrDefault<PassivityBlock>(x => x.Index == 1).BlockId;
@@ -42,7 +42,7 @@ namespace WELRITO.ComplexRule
                 table.DataTemplate.GetParamByParamId(callTypeId).Enable = false;
                 List<RowItemParam> list = table.RowParams.Where<RowItemParam>(x => x.GetParamByParamId(callTypeId).Value == "1").ToList<RowItemParam>();
                 // 0x492 is 1170, the same language parameter InitData reads.
-                ParamBase base3 = template.ParamStores.FirstOrDefault<ParamStore>(x => x.Key == "18").ProductFiles.FirstOrDefault<ProductFile>().FindParamById(0x492);
+                ParamBase languageParam = template.ParamStores.FirstOrDefault<ParamStore>(x => x.Key == "18").ProductFiles.FirstOrDefault<ProductFile>().FindParamById(0x492);
                 if (list != null)
                 {
                     for (int i = 0; i < list.Count; i++)
@@ -50,20 +50,20 @@ namespace WELRITO.ComplexRule
                         list[i].CanRemove = false;
                         list[i].CanEdit = false;
                         list[i].IsHidden = true;
-                        ParamBase paramByParamId = list[i].GetParamByParamId(num);
+                        ParamBase aliasParam = list[i].GetParamByParamId(aliasId);
                         // The old alias is kept so the change event carries the previous value.
-                        string defaultValue = paramByParamId.Value;
-                        if (base3.Value == "2052")
+                        string defaultValue = aliasParam.Value;
+                        if (languageParam.Value == "2052")
                         {
                             // Numbers follow position among the filtered rows, starting at 1, not
                             // the call ID.
-                            paramByParamId.Value = "组" + (i + 1).ToString();
+                            aliasParam.Value = "组" + (i + 1).ToString();
                         }
                         else
                         {
-                            paramByParamId.Value = "Group" + (i + 1).ToString();
+                            aliasParam.Value = "Group" + (i + 1).ToString();
                         }
-                        ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(list[i], paramByParamId.Id, defaultValue, table, false, RowValueChangedOperate.Add)).ForEach(delegate (LinkAffectedCollection x) {
+                        ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(list[i], aliasParam.Id, defaultValue, table, false, RowValueChangedOperate.Add)).ForEach(delegate (LinkAffectedCollection x) {
                             paraBases.AddRange(x.AffectedBlockDatas);
                         });
                     }
