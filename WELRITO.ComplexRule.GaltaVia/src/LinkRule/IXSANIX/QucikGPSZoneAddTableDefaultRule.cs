@@ -51,10 +51,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 			}
 			// The default starts from the param's Min value and assumes the new table has at least
 			// one row.
-			int num = Convert.ToInt32(addTableArgs.AddTable.RowParams[0].GetParamByParamId(passivityParam.ParamId).Min);
-			string rowIndexValue = this.GetRowIndexValue(template, relation, num, addTableArgs.AddTable);
-			ParamBase paramByParamId = addTableArgs.AddTable.RowParams[0].GetParamByParamId(passivityParam.ParamId);
-			paramByParamId.Value = rowIndexValue;
+			int minIndex = Convert.ToInt32(addTableArgs.AddTable.RowParams[0].GetParamByParamId(passivityParam.ParamId).Min);
+			string rowIndexValue = this.GetRowIndexValue(template, relation, minIndex, addTableArgs.AddTable);
+			ParamBase rowIndexParam = addTableArgs.AddTable.RowParams[0].GetParamByParamId(passivityParam.ParamId);
+			rowIndexParam.Value = rowIndexValue;
 			return null;
 		}
 
