@@ -61,8 +61,8 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 						// loop.
 						AimTable.RowParams.ToList().ForEach(delegate(RowItemParam x)
 						{
-							ParamBase paramByParamId = x.GetParamByParamId(AimPb_ParamId);
-							if (paramByParamId != null && paramByParamId.Value.Equals(OldsourcePb_Id.Value))
+							ParamBase aimParam = x.GetParamByParamId(AimPb_ParamId);
+							if (aimParam != null && aimParam.Value.Equals(OldsourcePb_Id.Value))
 							{
 								AimTable.RowParams.Remove(x);
 							}
@@ -75,10 +75,10 @@ namespace WELRITO.ComplexRule.LinkRule.IXSANIX
 					 where x.GetParamByParamId(AimPb_ParamId).Value.Equals(OldsourcePb_Id.Value)
 					 select x).ToList().ForEach(delegate(RowItemParam x)
 					{
-						ParamBase paramByParamId = x.GetParamByParamId(AimPb_ParamId);
-						if (paramByParamId != null)
+						ParamBase aimParam = x.GetParamByParamId(AimPb_ParamId);
+						if (aimParam != null)
 						{
-							paramByParamId.SetRamValue(CurrentSourcePb_Id.Value);
+							aimParam.SetRamValue(CurrentSourcePb_Id.Value);
 						}
 					});
 				}
