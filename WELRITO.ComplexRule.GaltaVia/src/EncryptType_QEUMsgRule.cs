@@ -55,10 +55,10 @@ namespace WELRITO.ComplexRule
                 // passivity "1" raises the warning; the reverse pair does not.
                 if (init.Value.Equals("0") && pass.Value.Equals("1"))
                 {
-                    string str = LanguagePackage.FindKey("ChangeEncryptType_QEUMsg");
+                    string message = LanguagePackage.FindKey("ChangeEncryptType_QEUMsg");
                     // This is reported as an error message, but no parameter value is changed
                     // here.
-                    this.OnMessageHandler(new MessageEventArgs(str, MessageTypeEnum.Error));
+                    this.OnMessageHandler(new MessageEventArgs(message, MessageTypeEnum.Error));
                 } 
             }
             // The warning does not stop processing. The base rule runs in every case, including
