@@ -66,8 +66,8 @@ namespace WELRITO.ComplexRule.LinkRule.AP
                 if (changParamId == initiativeParam.Id && valueChangeArgs.CurrentParamBase.Value == "2")
                 {
                     // 弹出提示对话框
-                    var str = string.Format(LanguagePackage.FindKey("CellularDataControl"));
-                    var messageEventArgs = new MessageEventArgs(str, MessageTypeEnum.YesNo);
+                    var message = string.Format(LanguagePackage.FindKey("CellularDataControl"));
+                    var messageEventArgs = new MessageEventArgs(message, MessageTypeEnum.YesNo);
                     OnMessageHandler(messageEventArgs);
                     // IsCancel is read after the handler returns, so the handler must set it
                     // synchronously for the choice to take effect.
