@@ -135,25 +135,25 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
                     }
                     else if (CurrAccessRow.GetParamByParamId(IsNationalNetIndex).Value.Equals(Province))
                     {
-                        // The range follows the code length in bits: a length of 4 gives val = 16,
+                        // The range follows the code length in bits: a length of 4 gives codeCount = 16,
                         // so the range becomes 0..15 and a stored 20 drops to 15. Only values at
-                        // or above val are clamped; negative values are kept.
-                        int val = (int)System.Math.Pow(2, int.Parse(netcode.Value));
-                        SetParamBaseRangeService(accessCode, GetRangeString(0, val - 1));
-                        if (accessCodeValue >= val)
+                        // or above codeCount are clamped; negative values are kept.
+                        int codeCount = (int)System.Math.Pow(2, int.Parse(netcode.Value));
+                        SetParamBaseRangeService(accessCode, GetRangeString(0, codeCount - 1));
+                        if (accessCodeValue >= codeCount)
                         {
-                            accessCode.Value = (val - 1).ToString();
+                            accessCode.Value = (codeCount - 1).ToString();
                         }
                     }
                     else if (CurrAccessRow.GetParamByParamId(IsNationalNetIndex).Value.Equals(Land))
                     {
                         // Same rule as the Province branch, but the bit count comes from the
                         // initiative parameter with Index 1.
-                        int val = (int)System.Math.Pow(2, int.Parse(netcodecontinue.Value));
-                        SetParamBaseRangeService(accessCode, GetRangeString(0, val - 1));
-                        if (accessCodeValue >= val)
+                        int codeCount = (int)System.Math.Pow(2, int.Parse(netcodecontinue.Value));
+                        SetParamBaseRangeService(accessCode, GetRangeString(0, codeCount - 1));
+                        if (accessCodeValue >= codeCount)
                         {
-                            accessCode.Value = (val - 1).ToString();
+                            accessCode.Value = (codeCount - 1).ToString();
                         }
                     }
                 }
