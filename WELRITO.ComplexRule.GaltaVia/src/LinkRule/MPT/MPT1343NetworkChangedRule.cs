@@ -321,14 +321,14 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             {
                 if (row.GetParamByParamId(Land).Value.Equals(Province))
                 {
-                    // The bit count sets the range: a length of 9 gives val = 512, so 0..511.
-                    int val = (int)System.Math.Pow(2, int.Parse(netCode.Value));
-                    SetParamBaseRangeService(accessCode, GetRangeString(0, val - 1));
+                    // The bit count sets the range: a length of 9 gives codeCount = 512, so 0..511.
+                    int codeCount = (int)System.Math.Pow(2, int.Parse(netCode.Value));
+                    SetParamBaseRangeService(accessCode, GetRangeString(0, codeCount - 1));
                 }
                 else if (row.GetParamByParamId(Land).Value.Equals(MPT1343NetworkChangedRule.Land))
                 {
-                    int val = (int)System.Math.Pow(2, int.Parse(netCodeContinue.Value));
-                    SetParamBaseRangeService(accessCode, GetRangeString(0, val - 1));
+                    int codeCount = (int)System.Math.Pow(2, int.Parse(netCodeContinue.Value));
+                    SetParamBaseRangeService(accessCode, GetRangeString(0, codeCount - 1));
                 }
             }
         }
