@@ -267,14 +267,14 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                 ComplexLink relation, int ChannelNumonfig)
         {
 
-            string str = LanguagePackage.FindKey("None");
+            string noneText = LanguagePackage.FindKey("None");
             List<string> ChannelNumbow1List = new List<string>();
             List<string> ChannelNumbow2List = new List<string>();
             Dictionary<string, string> dic = new Dictionary<string, string>();
             Dictionary<string, string> dic2 = new Dictionary<string, string>();
 
-            dic.Add("0", str);
-            dic2.Add("0", str);
+            dic.Add("0", noneText);
+            dic2.Add("0", noneText);
             foreach (var Item in RowParams)
             {
                 ParamBase HomeStationChannelparammap = Item.GetParamByParamId(ChannelNumonfig);
@@ -333,7 +333,7 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                 ComplexLink relation, int ChannelNumonfig)
         {
 
-            string str = LanguagePackage.FindKey("None");
+            string noneText = LanguagePackage.FindKey("None");
             List<string> ChannelNumbow1List = new List<string>();
             List<string> ChannelNumbow2List = new List<string>();
             Dictionary<string, string> dic = new Dictionary<string, string>();
@@ -369,8 +369,8 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
             }
 
             // Keys must be unique, so a table row with value "0" would make Add throw.
-            dic.Add("0", str);
-            dic2.Add("0", str);
+            dic.Add("0", noneText);
+            dic2.Add("0", noneText);
             for (int i = 0; i < ChannelNumModef.Count; i++)
             {
                 dic.Add(ChannelNumModef[i], ChannelNumModef[i].ToString());
