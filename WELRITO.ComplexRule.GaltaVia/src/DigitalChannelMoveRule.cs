@@ -127,24 +127,24 @@ namespace WELRITO.ComplexRule
             switch (args.Source)
             {
                 case UpdateSource.TableMoveUp:
-                    var source2 = args as TableMoveUpArgs;
-                    if (source2 == null || source2.CurrentTable == null)
+                    var moveUpArgs = args as TableMoveUpArgs;
+                    if (moveUpArgs == null || moveUpArgs.CurrentTable == null)
                     {
                         return;
                     }
                     // Position just below the moved row. Example: a row now at index 2 after
                     // moving up gives 3.
-                    currentRowIndex = source2.CurrentTable.GetIndex(source2.CurrentRow) + 1;
+                    currentRowIndex = moveUpArgs.CurrentTable.GetIndex(moveUpArgs.CurrentRow) + 1;
                     break;
                 case UpdateSource.TableMoveDown:
-                    var source1 = args as TableMoveDownArgs;
-                    if (source1 == null || source1.CurrentTable == null)
+                    var moveDownArgs = args as TableMoveDownArgs;
+                    if (moveDownArgs == null || moveDownArgs.CurrentTable == null)
                     {
                         return;
                     }
                     // Position just above the moved row. Example: a row now at index 3 after
                     // moving down gives 2. A row at index 0 gives -1, and the guard below stops.
-                    currentRowIndex = source1.CurrentTable.GetIndex(source1.CurrentRow) - 1;
+                    currentRowIndex = moveDownArgs.CurrentTable.GetIndex(moveDownArgs.CurrentRow) - 1;
                     break;
                 default:
                     return;
@@ -252,20 +252,20 @@ namespace WELRITO.ComplexRule
             switch (args.Source)
             {
                 case UpdateSource.TableMoveUp:
-                    var source2 = args as TableMoveUpArgs;
-                    if (source2 == null || source2.CurrentTable == null)
+                    var moveUpArgs = args as TableMoveUpArgs;
+                    if (moveUpArgs == null || moveUpArgs.CurrentTable == null)
                     {
                         return;
                     }
-                    currentRowIndex = source2.CurrentTable.GetIndex(source2.CurrentRow) + 1;
+                    currentRowIndex = moveUpArgs.CurrentTable.GetIndex(moveUpArgs.CurrentRow) + 1;
                     break;
                 case UpdateSource.TableMoveDown:
-                    var source1 = args as TableMoveDownArgs;
-                    if (source1 == null || source1.CurrentTable == null)
+                    var moveDownArgs = args as TableMoveDownArgs;
+                    if (moveDownArgs == null || moveDownArgs.CurrentTable == null)
                     {
                         return;
                     }
-                    currentRowIndex = source1.CurrentTable.GetIndex(source1.CurrentRow) - 1;
+                    currentRowIndex = moveDownArgs.CurrentTable.GetIndex(moveDownArgs.CurrentRow) - 1;
                     break;
                 default:
                     return;
