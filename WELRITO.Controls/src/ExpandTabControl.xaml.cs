@@ -432,9 +432,9 @@ namespace WELRITO.Controls
             if (item == null) return;
             // The event is raised only when editing has just ended, with IsEditComplete true.
             // Starting an edit raises nothing.
-            bool b2 = !item.IsEdit;
-            if (TabItemEditEvent != null && b2)
-                TabItemEditEvent(this, new TabItemEditEventArgs(item) { IsEditComplete = b2 });
+            bool isEditComplete = !item.IsEdit;
+            if (TabItemEditEvent != null && isEditComplete)
+                TabItemEditEvent(this, new TabItemEditEventArgs(item) { IsEditComplete = isEditComplete });
         }
 
         void RemoveTabItem()
@@ -628,16 +628,16 @@ namespace WELRITO.Controls
         {
             if (IsDropDownOpen)
             {
-                Point test1 = e.GetPosition(Part_Popup);
-                var x4 = Part_Popup.PlacementRectangle.X;
-                var x3 = Part_Popup.PlacementRectangle.Y;
-                var x2 = Part_Popup.MaxHeight;
-                var x1 = Part_OperateItemsScrollViewer.ActualWidth;
-                var x = test1.X - x4; var y = test1.Y - x3;
+                Point mousePosition = e.GetPosition(Part_Popup);
+                var popupLeft = Part_Popup.PlacementRectangle.X;
+                var popupTop = Part_Popup.PlacementRectangle.Y;
+                var popupMaxHeight = Part_Popup.MaxHeight;
+                var listWidth = Part_OperateItemsScrollViewer.ActualWidth;
+                var x = mousePosition.X - popupLeft; var y = mousePosition.Y - popupTop;
                 // The wheel keeps the drop-down open only inside the area measured from the
                 // popup's placement rectangle, using the list's width and the popup's MaxHeight.
                 // Anywhere else closes it.
-                if (x > 0 && y > 0 && x < x1 && y < x2)
+                if (x > 0 && y > 0 && x < listWidth && y < popupMaxHeight)
                 {
 
                 }
@@ -770,11 +770,11 @@ namespace WELRITO.Controls
             int newIndex = SelectedIndex;
 
             // Raise an optional, cancellable event before adding.
-            CancelEventArgs e1 = new CancelEventArgs();
-            if (TabItemAdding != null) TabItemAdding(this, e1);
+            CancelEventArgs addingArgs = new CancelEventArgs();
+            if (TabItemAdding != null) TabItemAdding(this, addingArgs);
 
             // Whether the addition has been cancelled.
-            if (e1.Cancel) return;
+            if (addingArgs.Cancel) return;
 
             //Actually add the new tab item.
             if (Items.Count < TabItemMaxCount)
@@ -811,11 +811,11 @@ namespace WELRITO.Controls
                     // Raise an optional, cancellable event after adding.
                     if (TabItemAdded != null)
                     {
-                        var e2 = new TabItemEventArgs(newTab);
-                        TabItemAdded(this, e2);
+                        var addedArgs = new TabItemEventArgs(newTab);
+                        TabItemAdded(this, addedArgs);
                         // A cancelled TabItemAdded leaves the tab in place but skips the list
                         // refresh and selection.
-                        if (e2.IsCanceled)
+                        if (addedArgs.IsCanceled)
                         {
                             return;
                         }
