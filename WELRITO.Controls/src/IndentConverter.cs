@@ -36,12 +36,12 @@ namespace WELRITO.Controls
 
         public int GetDepth(TreeViewItem item)
         {
-            int num = 0;
+            int depth = 0;
             while ((item = GetAncestor<TreeViewItem>(item)) != null)
             {
-                num++;
+                depth++;
             }
-            return num;
+            return depth;
         }
 
         /// <summary>
