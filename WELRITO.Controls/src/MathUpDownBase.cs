@@ -645,8 +645,7 @@ namespace WELRITO.Controls
         /// <returns>IntErrorType</returns>
         public virtual ValidationResult CheckText(string text, out double val)
         {
-            long val1 = 0;
-            val = val1;
+            val = 0;
             return ValidationResult.Succeed;
         }
 
@@ -802,18 +801,18 @@ namespace WELRITO.Controls
                     var strVal = text.Substring(changeText.Offset, changeText.AddedLength);
 
                     var strChars = strVal.ToArray();
-                    foreach (var str in strChars)
+                    foreach (var addedChar in strChars)
                     {
                         // A minus sign passes at any position and any number of times. Parsing
                         // later reports a misplaced one as ErrorFormat.
-                        if (str.ToString() == "-")
+                        if (addedChar.ToString() == "-")
                         {
                             continue;
                         }
 
                         // Only '0' through '9' pass, so decimal points, spaces and letters are
                         // rejected as typed.
-                        if (str < 48 || str > 57)
+                        if (addedChar < 48 || addedChar > 57)
                         {
                             return false;
                         }
