@@ -324,12 +324,12 @@ namespace WELRITO.Controls
                 string added = textbox.Text.Substring(change.Offset, change.AddedLength);
                 string last = string.Concat(before, added, after);
 
-                bool checked1 = CheckText(last);
+                bool isTextValid = CheckText(last);
                 // Text is committed only once the control is loaded and the candidate passed
                 // CheckText.
                 if (this.IsLoaded)
                 {
-                    if (checked1)
+                    if (isTextValid)
                     {
                         Text = last;
                     }
