@@ -730,8 +730,8 @@ namespace WELRITO.ParamControls
                 else if (headerWidth >= 800 || headerWidth <= 500)
                 {
                     //计算TABLE INDE X列 的总长度
-                    IEnumerable<DataGridColumn> enumerable1 = dataGrid.Columns.Except(new List<DataGridColumn>() { dataGrid.Columns[0] });
-                    int headerLength = enumerable1.Sum(p => p.Header.ToString().Length);
+                    IEnumerable<DataGridColumn> valueColumns = dataGrid.Columns.Except(new List<DataGridColumn>() { dataGrid.Columns[0] });
+                    int headerLength = valueColumns.Sum(p => p.Header.ToString().Length);
                     for (int i = 1; i < dataGrid.Columns.Count; i++)
                     {
                         if (headerLength != 0)
