@@ -421,8 +421,8 @@ namespace WELRITO.ParamControls
                                 // its partner stays queued and is never shown.
                                 if (copyCtls.Count == 0)
                                 {
-                                    MsgCopyGroupCtl temp = new MsgCopyGroupCtl(ParamsPanel, CurrentTemplate , table , rowItem , rowItem);
-                                    copyCtls.Enqueue(temp);
+                                    MsgCopyGroupCtl newCopyCtl = new MsgCopyGroupCtl(ParamsPanel, CurrentTemplate , table , rowItem , rowItem);
+                                    copyCtls.Enqueue(newCopyCtl);
                                 }
                                 MsgCopyGroupCtl ctl = copyCtls.Peek();
 
@@ -465,9 +465,9 @@ namespace WELRITO.ParamControls
                     }
                     else if (x is MsgCopyGroupCtl)
                     {
-                        MsgCopyGroupCtl tmp = x as MsgCopyGroupCtl;
-                        tmp.LfCtl.ShowGroupName = Visibility.Visible;
-                        tmp.RtCtl.ShowGroupName = Visibility.Visible;
+                        MsgCopyGroupCtl copyCtl = x as MsgCopyGroupCtl;
+                        copyCtl.LfCtl.ShowGroupName = Visibility.Visible;
+                        copyCtl.RtCtl.ShowGroupName = Visibility.Visible;
                     }
                 });
             }
@@ -481,9 +481,9 @@ namespace WELRITO.ParamControls
                     }
                     else if (x is MsgCopyGroupCtl)
                     {
-                        MsgCopyGroupCtl tmp = x as MsgCopyGroupCtl;
-                        tmp.LfCtl.ShowGroupName = Visibility.Collapsed;
-                        tmp.RtCtl.ShowGroupName = Visibility.Collapsed;
+                        MsgCopyGroupCtl copyCtl = x as MsgCopyGroupCtl;
+                        copyCtl.LfCtl.ShowGroupName = Visibility.Collapsed;
+                        copyCtl.RtCtl.ShowGroupName = Visibility.Collapsed;
                     }
                 });
             }
@@ -548,16 +548,16 @@ namespace WELRITO.ParamControls
             usableParams.Sort((m, n) => m.UIindex.CompareTo(n.UIindex));
             usableParams.ToList().ForEach(x =>
             {
-                bool flag = false;
+                bool matchesFilter = false;
                 if (LanguagePackage.CurrentLanguageType == "zh-CN")
                 {
-                    flag = !string.IsNullOrEmpty(filter) && x.AliasCn.ToLower().Contains(filter.ToLower());
+                    matchesFilter = !string.IsNullOrEmpty(filter) && x.AliasCn.ToLower().Contains(filter.ToLower());
                 }
                 else
                 {
-                    flag = !string.IsNullOrEmpty(filter) && x.AliasEn.ToLower().Contains(filter.ToLower());
+                    matchesFilter = !string.IsNullOrEmpty(filter) && x.AliasEn.ToLower().Contains(filter.ToLower());
                 }
-                if (!flag)
+                if (!matchesFilter)
                 {
                     elements.Add(DataUnitControlFactory._Instance.CreateElement(x, ElementMode.Normal, string.Empty));
                 }
