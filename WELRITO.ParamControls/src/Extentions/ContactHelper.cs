@@ -83,8 +83,7 @@ namespace WELRITO.ParamControls.Extentions
         {
             string defaultData = paramBase.Value;
             DialBase dialBase = DialBaseHelper.GetDialBase(paramBase.DialRuleType);
-            bool flag = CheckDialInput(paramBase, UIValue); 
-            if (flag)
+            if (CheckDialInput(paramBase, UIValue))
             {
                 return AdjustDialData(paramBase, dialBase, defaultData);
             }
@@ -112,7 +111,7 @@ namespace WELRITO.ParamControls.Extentions
         /// </summary>
         private static bool CheckDialInput(ParamBase paramBase, string UIValue)
         {
-            bool flag = false;
+            bool isInvalid = false;
             if (paramBase.DialRuleType == DialRuleType.CenterRule_BTS1 || paramBase.DialRuleType == DialRuleType.CenterRule_BTS2)
             {
                 string normalTestString = string.Empty;
@@ -126,7 +125,7 @@ namespace WELRITO.ParamControls.Extentions
                         speicalTestString = "^[0-9]{8}$";
                         if (!System.Text.RegularExpressions.Regex.IsMatch(UIValue, normalTestString) && !System.Text.RegularExpressions.Regex.IsMatch(UIValue, speicalTestString))
                         {
-                            flag = true;
+                            isInvalid = true;
                             string caption = LanguagePackage.FindKey("PromptMessage");
                             CMessageBox.Show(LanguagePackage.FindKey("SingleCallInput"), caption, CMessageBoxImage.Error, false, false);
                         }
@@ -135,7 +134,7 @@ namespace WELRITO.ParamControls.Extentions
                         normalTestString = "^[0-9]{8}$";
                         if (!System.Text.RegularExpressions.Regex.IsMatch(UIValue, normalTestString))
                         {
-                            flag = true;
+                            isInvalid = true;
                             string caption = LanguagePackage.FindKey("PromptMessage");
                             CMessageBox.Show(LanguagePackage.FindKey("GroupCallInput"), caption, CMessageBoxImage.Error, false, false);
                         }
@@ -145,7 +144,7 @@ namespace WELRITO.ParamControls.Extentions
                         normalTestString = @"^\*[0-9]{4}$";
                         if (!System.Text.RegularExpressions.Regex.IsMatch(UIValue, normalTestString))
                         {
-                            flag = true;
+                            isInvalid = true;
                             string caption = LanguagePackage.FindKey("PromptMessage");
                             CMessageBox.Show(LanguagePackage.FindKey("WholeCallInput"), caption, CMessageBoxImage.Error, false, false);
                         }
@@ -166,7 +165,7 @@ namespace WELRITO.ParamControls.Extentions
                         normalTestString = "^[0-9]{7}$";
                         if (!System.Text.RegularExpressions.Regex.IsMatch(UIValue, normalTestString))
                         {
-                            flag = true;
+                            isInvalid = true;
                             string caption = LanguagePackage.FindKey("PromptMessage");
                             CMessageBox.Show(LanguagePackage.FindKey("SingleCallInput2"), caption, CMessageBoxImage.Error, false, false);
                         }
@@ -175,7 +174,7 @@ namespace WELRITO.ParamControls.Extentions
                         normalTestString = "^[0-9]{7}$";
                         if (!System.Text.RegularExpressions.Regex.IsMatch(UIValue, normalTestString))
                         {
-                            flag = true;
+                            isInvalid = true;
                             string caption = LanguagePackage.FindKey("PromptMessage");
                             CMessageBox.Show(LanguagePackage.FindKey("GroupCallInput2"), caption, CMessageBoxImage.Error, false, false);
                         }
@@ -185,14 +184,14 @@ namespace WELRITO.ParamControls.Extentions
                         normalTestString = @"^[0-9]{1}\*{6}$";
                         if (!System.Text.RegularExpressions.Regex.IsMatch(UIValue, normalTestString))
                         {
-                            flag = true;
+                            isInvalid = true;
                             string caption = LanguagePackage.FindKey("PromptMessage");
                             CMessageBox.Show(LanguagePackage.FindKey("WholeCallInput"), caption, CMessageBoxImage.Error, false, false);
                         }
                         break;
                 }
             }
-            return flag;
+            return isInvalid;
         }
 
         /// <summary>
