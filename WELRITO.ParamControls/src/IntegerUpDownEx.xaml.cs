@@ -240,12 +240,12 @@ namespace WELRITO.ParamControls
          
             if (CurrentParam == null)
             {
-                int tempValue = (int)MinValue - 1;
+                int tempValue = MinValue - 1;
                 // TryParse overwrites the initial value with 0 on failure. The fallback comes from
                 // this branch, which here uses MinValue.
                 if (!int.TryParse(this._textBox.Text,out tempValue))
                 {
-                    tempValue = (int)MinValue;
+                    tempValue = MinValue;
                 }
                 string text = tempValue.ToString();
                 if (!_textBox.Text.Equals(text))
@@ -257,13 +257,13 @@ namespace WELRITO.ParamControls
             }
             else
             {
-                int tempValue = (int)MinValue - 1;
+                int tempValue = MinValue - 1;
                 if (!int.TryParse(this._textBox.Text, out tempValue))
                 {
                     // In this branch an entry that does not parse becomes MinValue - 1, one below
                     // the range, e.g. -1 for Min 0. That value is written to the text and to Value
                     // rather than clamped.
-                    tempValue = (int)MinValue - 1;
+                    tempValue = MinValue - 1;
                 }
                 string text = tempValue.ToString();
                 if (!_textBox.Text.Equals(text))
@@ -327,10 +327,10 @@ namespace WELRITO.ParamControls
         {
             // A failing base result is returned first. Only text that passes it reaches the
             // parameter's own check, and a failure there is reported as Big.
-            var flag = base.CheckText(text, out val);
-            if (flag != ValidationResult.Succeed)
+            var baseResult = base.CheckText(text, out val);
+            if (baseResult != ValidationResult.Succeed)
             {
-                return flag;
+                return baseResult;
             }
             //D3343654 3 10a-87500 支持10A路数System Fan rpm，且控件中的值可随意更改
             if (CurrentParam != null && !CurrentParam.CheckUiValue(text))
