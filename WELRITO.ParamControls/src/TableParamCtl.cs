@@ -437,8 +437,7 @@ namespace WELRITO.ParamControls
             else
             {
 				List<DbUiGroup> list = this.CurrentUiGroup.GetChildGroups(GroupType.dgGroup);
-				List<DbUiGroup> list2 = this.CurrentUiGroup.GetChildGroups(GroupType.gridPage);
-				list.AddRange(list2);
+				list.AddRange(this.CurrentUiGroup.GetChildGroups(GroupType.gridPage));
                 if (list.Any() == false)
                 {
                     return false;
