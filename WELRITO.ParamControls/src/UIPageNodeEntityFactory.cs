@@ -277,7 +277,7 @@ namespace WELRITO.ParamControls
             //父 
             var catalog = new UIPageNodeEntity();
             // CurrentLanguage 0 selects the Chinese names, any other value the English ones.
-            catalog.Name = LanguageSetting.CurrentLanguage == 0 ? x.NameCn : x.NameEn;
+            catalog.Name = LanguageSetting.CurrentLanguage == Language.CN ? x.NameCn : x.NameEn;
             if (string.IsNullOrWhiteSpace(fatherPath))
             {
                 catalog.Path = catalog.Name;
@@ -313,22 +313,21 @@ namespace WELRITO.ParamControls
 
                 var node = new UIPageNodeEntity();
                 var parent = t.Parent as DbUiCategory;
-                string parentNameCn = (LanguageSetting.CurrentLanguage == 0) ? parent.NameCn : parent.NameEn;
+                string parentNameCn = (LanguageSetting.CurrentLanguage == Language.CN) ? parent.NameCn : parent.NameEn;
 
                 // A page is attached only when its parent's display name equals this category's
                 // name. Two categories with the same display name will each take the other's
                 // pages.
                 if (parentNameCn == catalog.Name)
                 {
-                    node.Name = (LanguageSetting.CurrentLanguage == 0) ? t.NameCn : t.NameEn;
+                    node.Name = (LanguageSetting.CurrentLanguage == Language.CN) ? t.NameCn : t.NameEn;
                     node.Tag = t;
                     node.Path = string.Format(searchUrlFilter, catalog.Path, node.Name);
 
                     // Only the first group of a page is checked for per-row child nodes.
                     if (t.Groups != null && t.Groups.Count != 0)
                     {
-                        DbUiGroup t1 = t.Groups[0];
-                        SetChildUiPageNodes(template, node, t1);
+                        SetChildUiPageNodes(template, node, t.Groups[0]);
                     }
                     catalog.Nodes.Add(node);
                 }
@@ -378,7 +377,7 @@ namespace WELRITO.ParamControls
 
             //父 
             var catalog = new UIPageNodeEntity();
-            catalog.Name = (LanguageSetting.CurrentLanguage == 0) ? x.NameCn : x.NameEn;
+            catalog.Name = (LanguageSetting.CurrentLanguage == Language.CN) ? x.NameCn : x.NameEn;
 
             if (string.IsNullOrWhiteSpace(fatherPath))
             {
@@ -421,7 +420,7 @@ namespace WELRITO.ParamControls
 
                 var node = new UIPageNodeEntity();
                 var parent = t.Parent as DbUiCategory;
-                string parentNameCn = (LanguageSetting.CurrentLanguage == 0) ? parent.NameCn : parent.NameEn;
+                string parentNameCn = (LanguageSetting.CurrentLanguage == Language.CN) ? parent.NameCn : parent.NameEn;
 
                 // Apply the same "DMR" rename used for the category above, so a page's parent name
                 // still equals the renamed catalog.Name at the next check. Without it, the pages
@@ -432,14 +431,13 @@ namespace WELRITO.ParamControls
                 }
                 if (parentNameCn == catalog.Name)
                 {
-                    node.Name = (LanguageSetting.CurrentLanguage == 0) ? t.NameCn : t.NameEn;
+                    node.Name = (LanguageSetting.CurrentLanguage == Language.CN) ? t.NameCn : t.NameEn;
                     node.Tag = t;
                     node.Path = string.Format(searchUrlFilter, catalog.Path, node.Name);
 
                     if (t.Groups != null && t.Groups.Count != 0)
                     {
-                        DbUiGroup t1 = t.Groups[0];
-                        SetChildUiPageNodes(template, node, t1);
+                        SetChildUiPageNodes(template, node, t.Groups[0]);
                     }
                     catalog.Nodes.Add(node);
                 }
@@ -459,7 +457,7 @@ namespace WELRITO.ParamControls
             }
 
             var node = new UIPageNodeEntity();
-            node.Name = (LanguageSetting.CurrentLanguage == 0) ? t.NameCn : t.NameEn;
+            node.Name = (LanguageSetting.CurrentLanguage == Language.CN) ? t.NameCn : t.NameEn;
             node.Tag = t;
             if (fatherPath == "")
             {
@@ -479,8 +477,7 @@ namespace WELRITO.ParamControls
             // Row child nodes come only from the page's first group.
             if (t.Groups != null && t.Groups.Count != 0)
             {
-                DbUiGroup t1 = t.Groups[0];
-                SetChildUiPageNodes(template, node, t1);
+                SetChildUiPageNodes(template, node, t.Groups[0]);
             }
 
             nodes.Add(node);
