@@ -257,8 +257,8 @@ namespace WELRITO.ParamControls
                 ComplexLinkService.Instance.AuthorizationRelationHandler = null;
                 ComplexLinkService.Instance.AuthorizationRelationHandler += OnAuthorizationRelationHandler;
             });
-            Messenger.Default.Unregister(1048595);
-            Messenger.Default.Register<object>(this, 1048595, obj => { ImportOTAR(); });
+            Messenger.Default.Unregister(MessageId.ImportOTAR);
+            Messenger.Default.Register<object>(this, MessageId.ImportOTAR, obj => { ImportOTAR(); });
             // The authorization handler is also wired at construction, so visibility updates
             // arrive before any page has been opened.
             ComplexLinkService.Instance.AuthorizationRelationHandler = null;
@@ -353,14 +353,14 @@ namespace WELRITO.ParamControls
             {
                 NodeDoubleClick(node);
             }
-            Messenger.Default.Send(new WaitingMessage(true, LanguagePackage.FindKey("DealData")), 1048577);
+            Messenger.Default.Send(new WaitingMessage(true, LanguagePackage.FindKey("DealData")), MessageId.WaitingMessageId);
             // Awaiting a short background task yields the UI thread. The waiting indicator can
             // then render before SelectNodeChanged rebuilds the page synchronously. The
             // continuation resumes on the UI thread, so the rebuild still touches WPF elements
             // safely.
             await Task.Factory.StartNew(() => { Thread.Sleep(10); });
             SelectNodeChanged(node, SelectItem);
-            Messenger.Default.Send(new WaitingMessage(false, LanguagePackage.FindKey("DealData")), 1048577);
+            Messenger.Default.Send(new WaitingMessage(false, LanguagePackage.FindKey("DealData")), MessageId.WaitingMessageId);
             // The timestamp is taken after the rebuild. The double-click window therefore counts
             // from when the previous click finished, not from when it started.
             _click_dt = DateTime.Now;
@@ -406,9 +406,9 @@ namespace WELRITO.ParamControls
                 }
                 else if (node.Nodes.Count > 0)
                 {
-                    var temp = SelectNode(node.Nodes.ToList(), url);
-                    if (temp != null)
-                        return temp;
+                    var foundNode = SelectNode(node.Nodes.ToList(), url);
+                    if (foundNode != null)
+                        return foundNode;
                 }
             }
             return null;
@@ -712,7 +712,7 @@ namespace WELRITO.ParamControls
                     graphics.Dispose();
                     if (sf.Width <= 152.28514099121094)
                     {
-                        AutoCloseWindow.ShowDialog((string)arg.Message);
+                        AutoCloseWindow.ShowDialog(arg.Message);
                     }
                     else
                     {
@@ -721,7 +721,7 @@ namespace WELRITO.ParamControls
                 }
                 else if (arg.MessageType == ComplexRule.MessageTypeEnum.Confirm)
                 {
-                    var result = CMessageBox.Show((string)arg.Message, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OKCancel, CMessageBoxImage.Warning);
+                    var result = CMessageBox.Show(arg.Message, LanguagePackage.FindKey("PromptMessage"), CMessageBoxButton.OKCancel, CMessageBoxImage.Warning);
                     // Both No and Cancel count as cancelling. Only OK lets the rule proceed.
                     arg.IsCancel = result == CMessageBoxResult.No || result == CMessageBoxResult.Cancel;
                 }
@@ -779,22 +779,22 @@ namespace WELRITO.ParamControls
                         }
                         else
                         {
-                            foreach (UIPageNodeEntity item1 in node.Nodes)
+                            foreach (UIPageNodeEntity subNode in node.Nodes)
                             {
                                 if (SelectItem == null) break;
-                                if (SelectItem.Name == item1.Name)
+                                if (SelectItem.Name == subNode.Name)
                                 {
-                                    item1.Checked = true;
+                                    subNode.Checked = true;
                                     node.IsExpand = true;
                                 }
-                                else if (item1.Nodes.Count != 0)
+                                else if (subNode.Nodes.Count != 0)
                                 {
-                                    foreach (UIPageNodeEntity item2 in item1.Nodes)
+                                    foreach (UIPageNodeEntity subSubNode in subNode.Nodes)
                                     {
-                                        if (SelectItem.Name == item2.Name)
+                                        if (SelectItem.Name == subSubNode.Name)
                                         {
-                                            item2.Checked = true;
-                                            item1.IsExpand = true;
+                                            subSubNode.Checked = true;
+                                            subNode.IsExpand = true;
                                             node.IsExpand = true;
                                         }
                                     }
@@ -1252,7 +1252,7 @@ namespace WELRITO.ParamControls
                     return true;
 
                 var valueErrorText = LanguagePackage.FindKey("ValueError");
-                AutoCloseWindow.ShowDialog(string.Format("{0} {1}", LanguageSetting.CurrentLanguage == 0 ? data.AliasCn : data.AliasEn,
+                AutoCloseWindow.ShowDialog(string.Format("{0} {1}", LanguageSetting.CurrentLanguage == Language.CN ? data.AliasCn : data.AliasEn,
                     valueErrorText));
 
                 return false;
@@ -1272,7 +1272,7 @@ namespace WELRITO.ParamControls
                     // The UI validation error is shown in preference to the model validation
                     // error. Checking stops at the first faulty parameter.
                     string errorType = UIValidateResult.IsCorrect ? validateResult.ErrorTypeString : UIValidateResult.ErrorTypeString;
-                    AutoCloseWindow.ShowDialog(string.Format("{0} {1}", LanguageSetting.CurrentLanguage == 0 ? paramBase.AliasCn : paramBase.AliasEn, errorType));
+                    AutoCloseWindow.ShowDialog(string.Format("{0} {1}", LanguageSetting.CurrentLanguage == Language.CN ? paramBase.AliasCn : paramBase.AliasEn, errorType));
                     return true;
                 }
             }
@@ -1359,7 +1359,7 @@ namespace WELRITO.ParamControls
 
         private void ImportOTAR()
         {
-            Messenger.Default.Register<object>(this, 1048597, o =>
+            Messenger.Default.Register<object>(this, MessageId.ImportOTARRefresh, o =>
             {
                 if (SelectItem != null && SelectItem.Tag != null && SelectItem.Tag.Id == 162)
                 {
@@ -1381,7 +1381,7 @@ namespace WELRITO.ParamControls
                     var otarView = new InputPasswordMainView();
                     // The template is broadcast before ShowDialog, because ShowDialog blocks until
                     // the dialog closes.
-                    Messenger.Default.Send(CurrentTemplate, 1048598);
+                    Messenger.Default.Send(CurrentTemplate, MessageId.ImportOTARSetData);
                     otarView.ShowDialog();
                     b_init = true;
                     Logger.Info("InputPasswordMainView Close");
