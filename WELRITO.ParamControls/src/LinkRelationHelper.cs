@@ -150,9 +150,9 @@ namespace WELRITO.ParamControls
                             if (tag.UiType == ParamUiType.CoordinateGroup || tag.UiType == ParamUiType.Coordinate)
                             {
                                 var vp = tag as VirtualParam;
-                                var vps2 = vp.RealParams.Select(p => p.Id);
-                                var types = affectedDatas.Select(p => p.Id);
-                                if ((vps2.Count() - vps2.Except(types).Count()) > 0)
+                                var realIds = vp.RealParams.Select(p => p.Id);
+                                var affectedIds = affectedDatas.Select(p => p.Id);
+                                if ((realIds.Count() - realIds.Except(affectedIds).Count()) > 0)
                                     param = tag;
                                 else
                                     continue;
