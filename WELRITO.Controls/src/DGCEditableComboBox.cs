@@ -151,8 +151,8 @@ namespace WELRITO.Controls
             if (!string.IsNullOrEmpty(Value))
                 return Value;
             // new T() is zero for numeric structs, so this tests whether Step is zero.
-            T temp = new T();
-            if (this.Step.CompareTo(temp) == 0)
+            T zero = new T();
+            if (this.Step.CompareTo(zero) == 0)
             {
                 string str = LanguagePackage.FindKey("MathUpDownTooTip");
                 return string.Format(str, Min, Max);
@@ -161,11 +161,11 @@ namespace WELRITO.Controls
             {
                 // Example: Min 1, Max 10, Step 0.5 gives "1~10 " followed by the step text built
                 // from 0.5 and a trailing space, all formatted in the current culture.
-                string temp2 = "{0}~{1} {2} ";
+                string rangeFormat = "{0}~{1} {2} ";
                 string valueStr = Step.ToString();
                 this.Step = (T)Convert.ChangeType(valueStr, typeof(T));
                 valueStr = string.Format(LanguagePackage.FindKey("MathUpDownStepTooTip"), valueStr);
-                return string.Format(temp2, Min, Max, valueStr);
+                return string.Format(rangeFormat, Min, Max, valueStr);
             }
         }
     }
