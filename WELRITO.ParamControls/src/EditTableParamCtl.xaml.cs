@@ -1060,7 +1060,7 @@ namespace WELRITO.ParamControls
 			{
 				return;
 			}
-			Messenger.Default.Send(new WaitingMessage(isLoding, LanguagePackage.FindKey("DealData")), 1048577);
+			Messenger.Default.Send(new WaitingMessage(isLoding, LanguagePackage.FindKey("DealData")), MessageId.WaitingMessageId);
 		}
 
 		/// <summary>
