@@ -1777,7 +1777,7 @@ namespace WELRITO.ParamControls
                 doubleUpDown.CopyRxToTxFrequency += (o, text) =>
                 {
                     (o as ParamBase).Tag = ParamBase.COPY_VALUE;//锁定写开关量
-                    (o as ParamBase).UiValue = (string)text;
+                    (o as ParamBase).UiValue = text;
                 };
             }
             doubleUpDown.VerticalAlignment = VerticalAlignment.Bottom;
@@ -2570,7 +2570,7 @@ namespace WELRITO.ParamControls
                 {
                     // The message carries no payload; receivers are selected only by the numeric
                     // token.
-                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(null, 1048595);
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(null, MessageId.ImportOTAR);
                 };
 
             return otarbrowseBtn;
