@@ -53,9 +53,7 @@ namespace WELRITO.Controls
         {
             get
             {
-                var str = (string)GetValue(DateTimeStrProperty);
-
-                return str;
+                return (string)GetValue(DateTimeStrProperty);
             }
             set
             {
