@@ -157,9 +157,9 @@ namespace WELRITO.Controls
                 // the end.
                 if (this.SelectedItem != null && this.Text != SelectedItem.ToString())
                 {
-                    string temp = this.Text;
+                    string typedText = this.Text;
                     this.SelectedItem = null;
-                    this.Text = temp;
+                    this.Text = typedText;
                    editBox.SelectionStart = this.Text.Length;
                }
            }
