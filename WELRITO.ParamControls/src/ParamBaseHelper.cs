@@ -46,9 +46,9 @@ namespace WELRITO.ParamControls
         {
             bool result=false;
             if (parambase.Visible == (int)ParameterAvaible.ALL && parambase.Enable
-                      || (LanguageSetting.CurrentCpsVersion == (int)CPSVersion.CPS700 && (int)parambase.Visible == (int)ParameterAvaible.CPS700)
-                      || (int)parambase.Visible == (int)ParameterAvaible.Dynamic
-                      || (int)parambase.Visible == (int)ParameterAvaible.CPS700Dynamic)
+                      || (LanguageSetting.CurrentCpsVersion == (int)CPSVersion.CPS700 && parambase.Visible == (int)ParameterAvaible.CPS700)
+                      || parambase.Visible == (int)ParameterAvaible.Dynamic
+                      || parambase.Visible == (int)ParameterAvaible.CPS700Dynamic)
             {
                 result = true;
             }
