@@ -128,7 +128,7 @@ namespace WELRITO.ParamControls
             // spinner 0 set to 1 becomes "1101", which is Value 13.
             str = str.Remove(index, 1);
             str = str.Insert(index, val.ToString());
-            Value = (UInt32)Convert.ToUInt32(str, 2);
+            Value = Convert.ToUInt32(str, 2);
       }
 
         /// <summary>
