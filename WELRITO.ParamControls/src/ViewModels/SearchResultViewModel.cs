@@ -54,15 +54,15 @@ namespace WELRITO.ParamControls.ViewModels
         /// Does nothing without ParentViewModel. A result with no name and no paramBase clears the
         /// filter before the node is selected by Url.
         /// </summary>
-        private void PathClick(SearchResult obj)
+        private void PathClick(SearchResult searchResult)
         {
             if (this.ParentViewModel != null)
             {
-                if (string.IsNullOrEmpty(obj.Name)&&obj.paramBase ==null)
+                if (string.IsNullOrEmpty(searchResult.Name)&&searchResult.paramBase ==null)
                 {
                     this.ParentViewModel.Filter = "";
                 }
-                this.ParentViewModel.SetNodeChecked(obj.Url);
+                this.ParentViewModel.SetNodeChecked(searchResult.Url);
             }
         }
     }
