@@ -244,7 +244,7 @@ namespace WELRITO.ParamControls
                 // return at once.
                 _isSpitedText = true;
                 int preLen = _everString.Length;
-                Text = DoSpitStringWhitespace(Text, 4);
+                Text = DoSpitStringWhitespace(Text, _len);
                 Text = ConvertString(Text);
                 // Regrouping and padding can add characters in front of the caret. The caret moves
                 // right by that many, counted against the pre-keystroke text.
@@ -328,7 +328,7 @@ namespace WELRITO.ParamControls
                 text = text.Insert(0, "0");
             }
 
-            return DoSpitStringWhitespace(text, 4);
+            return DoSpitStringWhitespace(text, _len);
         }
 
         /// <summary>
