@@ -222,7 +222,7 @@ namespace WELRITO.ParamControls
                 if (!httpResult.IsCorrect || !uiResult.IsCorrect)
                 {
                     string errorString = !uiResult.IsCorrect ? uiResult.ErrorTypeString : httpResult.ErrorTypeString;
-                    AutoCloseWindow.ShowDialog(string.Format("{0} {1}",LanguageSetting.CurrentLanguage == 0? item.AliasCn : item.AliasEn,errorString), 100, 300);
+                    AutoCloseWindow.ShowDialog(string.Format("{0} {1}",LanguageSetting.CurrentLanguage == Language.CN? item.AliasCn : item.AliasEn,errorString), 100, 300);
                     return true;
                 }
             }
