@@ -69,7 +69,7 @@ namespace WELRITO.ParamControls
             }
             // Language 1 selects AliasEn and the EN texts; any other value selects AliasCn and the
             // CN ones.
-            if (LanguageSetting.CurrentLanguage == 1)
+            if (LanguageSetting.CurrentLanguage == Language.English)
             {
                 CurrentParamDoc.ParamName = paramBase.AliasEn;
                 CurrentParamDoc.ParamDesc = paramDoc.DescriptionEN;
@@ -108,7 +108,7 @@ namespace WELRITO.ParamControls
                 this.CurrentParamDoc.ParamDeclare = string.Empty;
                 this.CurrentParamDoc.ParamNotice = string.Empty;
             }
-            if (LanguageSetting.CurrentLanguage == 1)
+            if (LanguageSetting.CurrentLanguage == Language.English)
             {
                 CurrentParamDoc.ParamName = paramBase.AliasEn;
                 CurrentParamDoc.ParamId = paramBase.Id.ToString();
