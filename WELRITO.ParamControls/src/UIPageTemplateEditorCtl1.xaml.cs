@@ -112,7 +112,7 @@ namespace WELRITO.ParamControls
                     // Language 0 selects zh-CN and any other value selects en-US. The decimal
                     // separator is then forced to the invariant "." so numbers parse and format
                     // the same way in both languages.
-                    System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo(Data.Language.LanguageSetting.CurrentLanguage == 0x00 ? "zh-CN" : "en-US");
+                    System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo(Data.Language.LanguageSetting.CurrentLanguage == Data.Language.Language.CN ? "zh-CN" : "en-US");
                     culture.NumberFormat.NumberDecimalSeparator = System.Globalization.NumberFormatInfo.InvariantInfo.NumberDecimalSeparator;
                     System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                     System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
