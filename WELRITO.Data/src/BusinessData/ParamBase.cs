@@ -1890,16 +1890,16 @@ namespace WELRITO.Data.BusinessData
             // get back an earlier Exist error instead of losing it.
             ValidateResult tempValidationResult = new ValidateResult { ErrorType = this.ValidationResult.ErrorType, ErrorTypeString = ValidationResult.ErrorTypeString };
             this.ValidationResult.ErrorType = ErrorTypeEnum.Succeed;
-            bool flag = this.AnalysisParamUiType(newValue, isBroadcastPropertyChanged);
+            bool isValueSet = this.AnalysisParamUiType(newValue, isBroadcastPropertyChanged);
             // A null input is checked after AnalysisParamUiType has already run, so whatever that
             // call stored stays stored. The result is still CannotEmpty and false.
             if (newValue == null)
             {
                 this.ValidationResult.ErrorType = ErrorTypeEnum.CannotEmpty;
-                flag = false;
+                isValueSet = false;
             }
 
-            if (flag)
+            if (isValueSet)
             {
                 // The complex handler fires when the stored text changed (compared after Trim),
                 // when Tag is "CopyValue" (which forces it even for an unchanged value), or when
@@ -1944,9 +1944,9 @@ namespace WELRITO.Data.BusinessData
                 }
 
                 this.ValidationResult.ErrorType = ErrorTypeEnum.OverMax;
-                flag = false;
+                isValueSet = false;
             }
-            return flag;
+            return isValueSet;
         }
 
         /// <summary>
@@ -1956,12 +1956,12 @@ namespace WELRITO.Data.BusinessData
         /// <returns>ture：设置值成功；false：设置值失败。</returns>
         private bool AnalysisParamUiType(string newValue, bool isBroadcastPropertyChanged, bool isImport = false)
         {
-            bool flag = false;
+            bool isValueSet = false;
 
             switch (this.UiType)
             {
                 case ParamUiType.UiIntRangesComboxType:
-                    flag = this.SetMixedRangesValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetMixedRangesValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiHexStringType:
                 case ParamUiType.UiStringType:
@@ -1969,63 +1969,63 @@ namespace WELRITO.Data.BusinessData
                 case ParamUiType.UiOnlyCharOrNumType:
                 case ParamUiType.IPBoxType:
                 case ParamUiType.NoneDisplayType:
-                    flag = this.SetStringValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetStringValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiBoolType:
                 case ParamUiType.UiIntType:
                 case ParamUiType.UiUIntType:
                 case ParamUiType.UiFloatType:
-                    flag = this.SetIntValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetIntValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiStringRangesType:
                 case ParamUiType.UiStringRangesCanEditType:
                 case ParamUiType.FullCallId:
                 case ParamUiType.UiStringRangesEditType:
-                    flag = this.SetStringCollectionValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetStringCollectionValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiIntRangesType:
                 case ParamUiType.UiDoubleType:
                 case ParamUiType.UiFreqType:
                 case ParamUiType.UitoSamMixIntStringRanges:
-                    flag = this.SetMixedRangesValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetMixedRangesValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiIPType:
-                    flag = this.SetIPParamBaseValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetIPParamBaseValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiMixIntStringRanges:
-                    flag = this.SetMixedRangesValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetMixedRangesValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiRegexType:
                 case ParamUiType.UiRegexStarType:
-                    flag = this.SetRegexParamBaseValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetRegexParamBaseValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.PasswordType:
                     // Password input is accepted here without being stored.
-                    flag = true;
+                    isValueSet = true;
                     break;
                 case ParamUiType.UiBinaryType:
-                    flag = this.SetBinaryParamBaseValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetBinaryParamBaseValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiCheckBoxType:
-                    flag = this.SetCheckBoxParamBaseValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetCheckBoxParamBaseValue(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiP3DialType:
                 case ParamUiType.UiTxContactType:
                 case ParamUiType.OneTouchCallId:
-                    flag = this.SetP3ParamBaseValue(newValue, isBroadcastPropertyChanged, isImport);
+                    isValueSet = this.SetP3ParamBaseValue(newValue, isBroadcastPropertyChanged, isImport);
                     break;
                 case ParamUiType.UiPadLeftString0:
-                    flag = this.SetPadLeftString0(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetPadLeftString0(newValue, isBroadcastPropertyChanged);
                     break;
                 case ParamUiType.UiOTARBrowseBtnType:
-                    flag = this.SetRamValue(newValue, isBroadcastPropertyChanged);
+                    isValueSet = this.SetRamValue(newValue, isBroadcastPropertyChanged);
                     break;
                 // Types not listed, including UiHexType, are rejected on this path.
                 default:
                     break;
             }
 
-            return flag;
+            return isValueSet;
         }
 
         /// <summary>
