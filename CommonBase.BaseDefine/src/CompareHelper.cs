@@ -110,12 +110,12 @@ namespace CommonBase.BaseDefine
                     var conditions = val2.Split('|'); //区间
                     if (conditions.Length == 0)
                     {
-                        var conditions2 = val2.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (conditions2.Length == 0)
+                        var rangeBounds = val2.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (rangeBounds.Length == 0)
                         {
                             throw new ArgumentException("无法理解传入的比较内容:" + val2);
                         }
-                        ret = MultiRangeCompare(val1, conditions2);
+                        ret = MultiRangeCompare(val1, rangeBounds);
                     }
                     else if (conditions.Any(str => str.Contains('-')))
                     {
