@@ -106,22 +106,22 @@ namespace WELRITO.Data.Helpers
                 return null;
             }
             Byte[] pBCD = new Byte[b.Length / 2 + 1];
-            byte val1 = 0;
-            byte val2 = 0;
+            byte highDigit = 0;
+            byte lowDigit = 0;
             int i = 0;
             for (; i < b.Length / 2; i++)
             {
-                val1 = b[2 * i];
-                val2 = b[2 * i + 1];
+                highDigit = b[2 * i];
+                lowDigit = b[2 * i + 1];
 
-                pBCD[i] = (byte)((val1 - 0x30) << 4 | (val2 - 0x30));
+                pBCD[i] = (byte)((highDigit - 0x30) << 4 | (lowDigit - 0x30));
             }
 
 
             if ((b.Length % 2) != 0)
             {
-                val1 = b[2 * i];
-                pBCD[i] = (byte)((val1 - 0x30) << 4 | 0x0F);
+                highDigit = b[2 * i];
+                pBCD[i] = (byte)((highDigit - 0x30) << 4 | 0x0F);
             }
             else
             {
@@ -145,7 +145,7 @@ namespace WELRITO.Data.Helpers
             int length = b.Length;
             int size = 0;
             byte value = 0;
-            byte[] str = new byte[length * 2];
+            byte[] digits = new byte[length * 2];
 
             for (; size < length; size++)
             {
@@ -154,16 +154,16 @@ namespace WELRITO.Data.Helpers
                 {
                     break;
                 }
-                str[2 * size] = (byte)(value + 0x30);
+                digits[2 * size] = (byte)(value + 0x30);
                 value = (byte)(b[size] & 0x0F);
                 if (value == 0x0F)
                 {
                     break;
                 }
-                str[2 * size + 1] = (byte)(value + 0x30);
+                digits[2 * size + 1] = (byte)(value + 0x30);
             }
 
-            return str;
+            return digits;
         }
 
 
