@@ -67,8 +67,7 @@ namespace WELRITO.Data.BusinessData
             {
                 // Reverse lookup by scanning values; the first matching key wins, and no match
                 // gives null, the key of the default pair.
-                var result = _values.FirstOrDefault(p => p.Value == uiValue).Key;
-                return result;
+                return _values.FirstOrDefault(p => p.Value == uiValue).Key;
             }
         }
 
