@@ -105,8 +105,7 @@ namespace WELRITO.Data.BusinessData {
                 CanUseItem find = finds.FirstOrDefault();
                 if (find != null)
                 {
-                    int index = _collenction.IndexOf(find);
-                    return index;
+                    return _collenction.IndexOf(find);
                 }
                 return -1;
             }
