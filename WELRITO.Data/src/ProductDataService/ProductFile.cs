@@ -176,8 +176,7 @@ namespace WELRITO.Data.ProductDataService
         protected ParamBase CreateBasicParam(DBParam dbParam)
         {
             if (dbParam == null) return null;
-            var p = new ParamBase(dbParam);
-            return p;
+            return new ParamBase(dbParam);
         }
 
         protected void CreateBasicBlockParams(DBBlock block)
