@@ -51,8 +51,7 @@ namespace WELRITO.Data
             {
                 return null;
             }
-            var result = tables.SelectMany(p => p.Tables).FirstOrDefault(p => p.BlockID == blockId);
-            return result;
+            return tables.SelectMany(p => p.Tables).FirstOrDefault(p => p.BlockID == blockId);
         }
         /// <summary>
         /// 获取二维表
@@ -204,9 +203,9 @@ namespace WELRITO.Data
             {
                 foreach (var item in t2p.TableParams)
                 {
-                    foreach (var item2 in item.AttachedData)
+                    foreach (var attachedParam in item.AttachedData)
                     {
-                        if (item2.UniqueId == pb.UniqueId)
+                        if (attachedParam.UniqueId == pb.UniqueId)
                         {
                             tp = item;
                             // This break leaves only the inner loop, so a later TableParam that
