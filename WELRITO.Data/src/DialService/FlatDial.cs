@@ -300,17 +300,17 @@ namespace WELRITO.Data.DialService
             // digits use ten of the twelve bytes.
             for (int i = 0; i < dl; ++i)
             {
-                byte obj = Convert.ToByte(dialId.Substring(i, 1));
+                byte digitMask = Convert.ToByte(dialId.Substring(i, 1));
                 if (i % 2 == 0)
                 {
-                    obj = (byte)(obj | 0xF0);
-                    airId[i / 2] = (byte)(airId[i / 2] & obj);
+                    digitMask = (byte)(digitMask | 0xF0);
+                    airId[i / 2] = (byte)(airId[i / 2] & digitMask);
                 }
                 else
                 {
-                    obj = (byte)(obj * 16);
-                    obj = (byte)(obj | 0x0F);
-                    airId[i / 2] = (byte)(airId[i / 2] & obj);
+                    digitMask = (byte)(digitMask * 16);
+                    digitMask = (byte)(digitMask | 0x0F);
+                    airId[i / 2] = (byte)(airId[i / 2] & digitMask);
                 }
             }
             return 0;
@@ -344,17 +344,17 @@ namespace WELRITO.Data.DialService
             // Same nibble packing as for PSTN numbers.
             for (int i = 0; i < dl; ++i)
             {
-                byte obj = Convert.ToByte(dialId.Substring(i, 1));
+                byte digitMask = Convert.ToByte(dialId.Substring(i, 1));
                 if (i % 2 == 0)
                 {
-                    obj = (byte)(obj | 0xF0);
-                    airId[i / 2] = (byte)(airId[i / 2] & obj);
+                    digitMask = (byte)(digitMask | 0xF0);
+                    airId[i / 2] = (byte)(airId[i / 2] & digitMask);
                 }
                 else
                 {
-                    obj = (byte)(obj * 16);
-                    obj = (byte)(obj | 0x0F);
-                    airId[i / 2] = (byte)(airId[i / 2] & obj);
+                    digitMask = (byte)(digitMask * 16);
+                    digitMask = (byte)(digitMask | 0x0F);
+                    airId[i / 2] = (byte)(airId[i / 2] & digitMask);
                 }
             }
             return 0;
@@ -435,7 +435,7 @@ namespace WELRITO.Data.DialService
             {
                 return (int)ErrorCode.E_DIALRULE_INVALID_DIALID;
             }
-            string num = "";
+            string digits = "";
             // Undoes the group weighting by taking base-11 digits for the last four positions and
             // base-10 digits for the first three. A base-11 remainder of 10 has no dial digit, so
             // it is written as '*' and the id is rejected below. Air id 10 is one such value.
@@ -461,14 +461,14 @@ namespace WELRITO.Data.DialService
                     }
                     temp_int /= 11;
                 }
-                num = strit + num;
+                digits = strit + digits;
             }
             //校驗一下
-            if(0 <= num.IndexOf('*'))
+            if(0 <= digits.IndexOf('*'))
             {
                 return (int)ErrorCode.E_DIALRULE_INVALID_DIALID;
             }
-            dialId = num;
+            dialId = digits;
             return 0;
         }
 
