@@ -435,15 +435,15 @@ namespace WELRITO.Data.DialService
                     return (int)EResult.CalcIDFailedNotRadioDialId;
                 }
 
-                string str = string.Empty;
-                int result = this.CalcAirId(RadioDialId, DialIdType.Private, true, ref str);
+                string radioAirIdText = string.Empty;
+                int result = this.CalcAirId(RadioDialId, DialIdType.Private, true, ref radioAirIdText);
                 // Only a negative result is treated as failure here.
                 if (0 > result)
                 {
                     return result;
                 }
 
-                int aid = Convert.ToInt32(str);
+                int aid = Convert.ToInt32(radioAirIdText);
 
                 // Zone part in the upper bits plus 0x7fff. Example: radio 32820200 gives air 1048577;
                 // 1048577 >> 15 = 32, and (32 << 15) + 32767 = 1081343.
@@ -850,15 +850,15 @@ namespace WELRITO.Data.DialService
                     return (int)EResult.CalcIDFailedNotRadioDialId;
                 }
 
-                string str = string.Empty;
-                int result = this.CalcAirId(RadioDialId, DialIdType.Private, true, ref str);
+                string radioAirIdText = string.Empty;
+                int result = this.CalcAirId(RadioDialId, DialIdType.Private, true, ref radioAirIdText);
 
                 if (0 > result)
                 {
                     return result;
                 }
 
-                int radioAirId = Convert.ToInt32(str);
+                int radioAirId = Convert.ToInt32(radioAirIdText);
 
                 // Only the local radio's zone part is accepted for *1979.
                 if ((radioAirId >> 15) != (i >> 15))
