@@ -451,9 +451,9 @@ namespace WELRITO.Data.DialService
             try
             {
                 //20位二进制不足的补齐0
-                string a = Convert.ToString(Int32.Parse(airId), 2).PadLeft(20, '0');
+                string airIdBits = Convert.ToString(Int32.Parse(airId), 2).PadLeft(20, '0');
                 //船队号
-                int fleetNum = Convert.ToInt32(a.Substring(0, 7), 2);
+                int fleetNum = Convert.ToInt32(airIdBits.Substring(0, 7), 2);
 
                 //fleetnum必为7位二进制
                 if (fleetNum < 0 || fleetNum > 127)
@@ -462,7 +462,7 @@ namespace WELRITO.Data.DialService
                 }
 
                 //IdNo必为13位二进制
-                int IdNo = Convert.ToInt32(a.Substring(7, 13), 2);
+                int IdNo = Convert.ToInt32(airIdBits.Substring(7, 13), 2);
 
                 if (IdNo < 1 || IdNo > 8100)
                 {
@@ -776,10 +776,10 @@ namespace WELRITO.Data.DialService
             try
             {
                 //20位二进制不足的补齐0
-                string a = Convert.ToString(Int32.Parse(airId), 2).PadLeft(20, '0');
+                string airIdBits = Convert.ToString(Int32.Parse(airId), 2).PadLeft(20, '0');
                 //船队号
-                basedialid = Convert.ToInt32(a.Substring(0, 7), 2);
-                IdNo = Convert.ToInt32(a.Substring(7, 13), 2);
+                basedialid = Convert.ToInt32(airIdBits.Substring(0, 7), 2);
+                IdNo = Convert.ToInt32(airIdBits.Substring(7, 13), 2);
             }
             catch
             {
@@ -814,8 +814,7 @@ namespace WELRITO.Data.DialService
             }
 
             // This is fleet * 8192 + number, the inverse of the split above.
-            int num3 = (basedialid << 13) + calcSnPart;
-            return num3.ToString();
+            return ((basedialid << 13) + calcSnPart).ToString();
         }
 
         /// <summary>
