@@ -164,19 +164,19 @@ namespace CommonBase.BaseDefine.Helpers
                 return;
             }
 
-            var dictionary = new Dictionary<string, string>();
+            var rangeItems = new Dictionary<string, string>();
             foreach (Match match in matches)
             {
                 var key = match.Groups["key"].Value;
                 var val = match.Groups["value"].Value;
                 // When a key repeats, the first occurrence wins.
-                if (key != null && !dictionary.ContainsKey(key))
+                if (key != null && !rangeItems.ContainsKey(key))
                 {
-                    dictionary.Add(key, GetDynamicString(val));
+                    rangeItems.Add(key, GetDynamicString(val));
                 }
             }
 
-            parambase.SetRange(dictionary, true);
+            parambase.SetRange(rangeItems, true);
         }
 
         /// <summary>
