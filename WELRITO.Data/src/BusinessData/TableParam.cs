@@ -286,15 +286,15 @@ namespace WELRITO.Data.BusinessData
                     List<ParamBase> colParams = GetParamBaseListByIndex(i);
                     // Values of column i across all existing rows, in row order; every row is
                     // expected to have a param at i.
-                    int num = colParams.Count;
+                    int rowCount = colParams.Count;
                     // With no rows yet, the new row's own param stands in as the only sample and
-                    // num is 0.
+                    // rowCount is 0.
                     if (!colParams.Any())
                     {
-                        // 如果这一列本来是没有值的，那就添加一个新的数据到里边，并且将num置为0
+                        // 如果这一列本来是没有值的，那就添加一个新的数据到里边，并且将rowCount置为0
                         var param = DataTemplate.GetParamByParamId(pb.Id);
                         colParams.Add(pb);
-                        num = 0;
+                        rowCount = 0;
                     }
                     int tempIndex = 0;
                     if (identityDictionary == null)
@@ -302,9 +302,9 @@ namespace WELRITO.Data.BusinessData
                         // 获取最小index
                         int minIndex = GetValue(pb.Min, 0);
                         int maxIndex = GetValue(pb.Max, int.MaxValue);
-                        tempIndex = GenerateNameRule.GenerateNameIndex(colParams, num, "CurrentValue", minIndex, maxIndex);
+                        tempIndex = GenerateNameRule.GenerateNameIndex(colParams, rowCount, "CurrentValue", minIndex, maxIndex);
 
-                        tempIndex = CorrectIndex(pb, tempIndex, colParams.Select(x => x.CurrentValue.ToString()).ToList(), num);
+                        tempIndex = CorrectIndex(pb, tempIndex, colParams.Select(x => x.CurrentValue.ToString()).ToList(), rowCount);
                     }
                     else
                     {
@@ -318,9 +318,9 @@ namespace WELRITO.Data.BusinessData
                             // 获取最小index
                             int minIndex = GetValue(pb.Min, 0);
                             int maxIndex = GetValue(pb.Max, int.MaxValue);
-                            tempIndex = GenerateNameRule.GenerateNameIndex(colParams, num, "CurrentValue", minIndex, maxIndex);
+                            tempIndex = GenerateNameRule.GenerateNameIndex(colParams, rowCount, "CurrentValue", minIndex, maxIndex);
 
-                            tempIndex = CorrectIndex(pb, tempIndex, colParams.Select(x => x.CurrentValue.ToString()).ToList(), num);
+                            tempIndex = CorrectIndex(pb, tempIndex, colParams.Select(x => x.CurrentValue.ToString()).ToList(), rowCount);
                         }
                         else if (isSuccess)
                         {
@@ -492,21 +492,21 @@ namespace WELRITO.Data.BusinessData
                 if (pb.IsIdentity)
                 {
                     List<ParamBase> colParams = GetParamBaseListByIndex(i);
-                    int num = colParams.Count;
-                    // 如果这一列本来是没有值的，那就添加一个新的数据到里边，并且将num置为0
+                    int rowCount = colParams.Count;
+                    // 如果这一列本来是没有值的，那就添加一个新的数据到里边，并且将rowCount置为0
                     if (!colParams.Any())
                     {
                         DataTemplate.GetParamByParamId(pb.Id);
                         colParams.Add(pb);
-                        num = 0;
+                        rowCount = 0;
                     }
                     colParamDictionary.Add(pb.Id, colParams.Select(x => x.CurrentValue.ToString()).ToList());
-                    paramCountDictionary.Add(pb.Id, num);
+                    paramCountDictionary.Add(pb.Id, rowCount);
 
                     int minIndex = GetValue(pb.Min, 0);
                     int maxIndex = GetValue(pb.Max, int.MaxValue);
-                    int tempIndex = GenerateNameRule.GenerateNameIndex(colParams, num, "CurrentValue", minIndex, maxIndex);
-                    tempIndex = CorrectIndex(pb, tempIndex, colParams.Select(x => x.CurrentValue.ToString()).ToList(), num);
+                    int tempIndex = GenerateNameRule.GenerateNameIndex(colParams, rowCount, "CurrentValue", minIndex, maxIndex);
+                    tempIndex = CorrectIndex(pb, tempIndex, colParams.Select(x => x.CurrentValue.ToString()).ToList(), rowCount);
                     // Dictionary.Add throws if two identity columns share one param Id.
                     identityDictionary.Add(pb.Id, tempIndex);
                 }
