@@ -12,12 +12,12 @@ namespace WELRITO.Data.Helpers
         /// </summary>
         public static byte[] HexStringToByteArray(string s)
         {
-            byte[] array = new byte[s.Length / 2];
+            byte[] bytes = new byte[s.Length / 2];
             for (int i = 0; i < s.Length; i += 2)
             {
-                array[i / 2] = Convert.ToByte(s.Substring(i, 2), 16);
+                bytes[i / 2] = Convert.ToByte(s.Substring(i, 2), 16);
             }
-            return array;
+            return bytes;
         }
 
         /// <summary>
@@ -42,12 +42,12 @@ namespace WELRITO.Data.Helpers
         /// </summary>
         public static string ByteArrayToString(byte[] buf)
         {
-            string str = "";
+            string hex = "";
             foreach (byte b in buf)
             {
-                str += b.ToString("X2");
+                hex += b.ToString("X2");
             }
-            return str;
+            return hex;
         }
     }
 }
