@@ -123,14 +123,14 @@ namespace WELRITO.Data.BusinessData
                 
 
                 List<string> strArr = new List<string>();
-                foreach(string str in range.Split(new char[]{','}))
+                foreach(string field in range.Split(new char[]{','}))
                 {
                     Regex regex = new Regex(@"[+-]?\d+[.]?\d*");
-                    Match ma = regex.Match(str);
+                    Match ma = regex.Match(field);
 
                     strArr.Add(ma.Value);
                     // Any '.' in any field, the raw ones included, makes the UI side double.
-                    if(str.IndexOf('.')!=-1)
+                    if(field.IndexOf('.')!=-1)
                     {
                         isDouleType=true;
                     }
