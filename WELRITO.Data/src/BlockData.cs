@@ -447,24 +447,24 @@ namespace WELRITO.Data
         /// </summary>
         public BlockData Clone()
         {
-            var b = (this as ICloneable).Clone() as BlockData;
+            var clone = (this as ICloneable).Clone() as BlockData;
 
             if (Params != null && Params.Count > 0)
             {
-                b.Params = Params.Select(a => a.DeepClone(false)).ToList();
+                clone.Params = Params.Select(a => a.DeepClone(false)).ToList();
             }
 
             if (Table != null)
             {
-                b.Table = Table.DeepClone(false);
+                clone.Table = Table.DeepClone(false);
             }
 
             if (Table2D != null)
             {
-                b.Table2D = Table2D.DeepClone(false);
+                clone.Table2D = Table2D.DeepClone(false);
             }
 
-            return b;
+            return clone;
         }
 
         object ICloneable.Clone()
