@@ -97,7 +97,7 @@ namespace WELRITO.Data.BusinessData
 
         public static string GetFrequencyRange(string modelNumber)
         {
-            string n = string.Empty;
+            string frequencyCode = string.Empty;
 
             // Anything shorter than 83 characters is not treated as a full model number and yields
             // an empty string.
@@ -106,11 +106,11 @@ namespace WELRITO.Data.BusinessData
                 return string.Empty;
             }
 
-            n = modelNumber.Substring(15, 2);
+            frequencyCode = modelNumber.Substring(15, 2);
 
             // A code missing from FrequencyRangeDic throws KeyNotFoundException instead of
             // returning empty.
-            return FrequencyRangeDic[n];
+            return FrequencyRangeDic[frequencyCode];
         }
 
         /// <summary>
@@ -193,9 +193,9 @@ namespace WELRITO.Data.BusinessData
                 return false;
             }
 
-            int a = int.Parse(modelNumber[1].ToString());
+            int regionDigit = int.Parse(modelNumber[1].ToString());
 
-            List<int> items = RegionLanDic[a];
+            List<int> items = RegionLanDic[regionDigit];
 
             if (items == null || items.Count == 0)
             {
