@@ -202,9 +202,9 @@ namespace WELRITO.Data.DialService
 
             // fn-200 is 0-127, at most 7 bits. It is left unpadded because the fixed 13-bit tail
             // sets its place.
-            string temp1 = Convert.ToString(fn - 200, 2);
-            string temp2;
-            string temp3;
+            string fleetBits = Convert.ToString(fn - 200, 2);
+            string identBits;
+            string airIdBits;
 
             // A team number missing from the plan makes FirstOrDefault return null, and the member
             // access then throws into the catch, giving -21. The caps split each team's capacity
@@ -238,9 +238,9 @@ namespace WELRITO.Data.DialService
             // This is the same as (fn-200) << 13 plus the ident. Example: fn 201 and ident 5 give
             // "1" + "0000000000101" = 8197. The largest value, 127<<13 + 8191 = 1048575, still
             // fits the 7 decimal digits the reverse conversions expect.
-            temp2 = Convert.ToString(int.Parse(VN), 2).PadLeft(13, '0');
-            temp3 = (temp1 + temp2);
-            airId = Convert.ToInt32(temp3, 2).ToString();
+            identBits = Convert.ToString(int.Parse(VN), 2).PadLeft(13, '0');
+            airIdBits = (fleetBits + identBits);
+            airId = Convert.ToInt32(airIdBits, 2).ToString();
             return 0;
         }
 
@@ -289,9 +289,9 @@ namespace WELRITO.Data.DialService
                 return -20;//编队方案异常
             }
 
-            string temp1 = Convert.ToString(fn - 200, 2);
-            string temp2;
-            string temp3;
+            string fleetBits = Convert.ToString(fn - 200, 2);
+            string identBits;
+            string airIdBits;
             // Group caps are: level two 900-950 (51 slots), level three 900-933 (34), level four
             // 900-916 (17). Level one may use all of 900-999. A team number missing from the plan
             // throws on null and returns -21.
@@ -335,9 +335,9 @@ namespace WELRITO.Data.DialService
                 return -21;
             }
             //群组按照900-999计算
-            temp2 = Convert.ToString(int.Parse(VN), 2).PadLeft(13, '0');
-            temp3 = (temp1 + temp2);
-            airId = Convert.ToInt32(temp3, 2).ToString();
+            identBits = Convert.ToString(int.Parse(VN), 2).PadLeft(13, '0');
+            airIdBits = (fleetBits + identBits);
+            airId = Convert.ToInt32(airIdBits, 2).ToString();
             return 0;
         }
 
@@ -543,7 +543,7 @@ namespace WELRITO.Data.DialService
         private int CalcPrivate_DialId(string airId, ref string dialId, List<CPSXSchedule> FormationPlan)
         {
             //计算airId反推dialId
-            string temp1 = string.Empty;
+            string unitId = string.Empty;
             // Padding only lengthens short input, so the length check rejects only airIds longer
             // than 7 characters.
             airId = airId.Trim().PadLeft(7, '0');
@@ -583,7 +583,7 @@ namespace WELRITO.Data.DialService
                 {
                     if (airUI >= teamSchedule.PrivCallStartNo && airUI < teamSchedule.PrivCallStartNo + teamSchedule.PrivCallNumber)
                     {
-                        if (!GetUNGN(teamSchedule, ref temp1, DialIdType.Private, airUI))
+                        if (!GetUNGN(teamSchedule, ref unitId, DialIdType.Private, airUI))
                         {
                             return -17;//转换失败
                         }
@@ -591,7 +591,7 @@ namespace WELRITO.Data.DialService
                         // without padding, so the 8-digit layout holds only for team numbers
                         // 20-79. Example: fn 201, team 25 and a first-level ident 11 give
                         // "201"+"25"+"210".
-                        dialId = FN + teamSchedule.ContractionTeamNO + temp1;
+                        dialId = FN + teamSchedule.ContractionTeamNO + unitId;
                         return 0;
                     }
                 }
@@ -615,7 +615,7 @@ namespace WELRITO.Data.DialService
         {
             //计算airId反推dialId
 
-            string temp1 = string.Empty;
+            string unitId = string.Empty;
             airId = airId.Trim().PadLeft(7, '0');
             if (airId.Length != 7)
             {
@@ -658,11 +658,11 @@ namespace WELRITO.Data.DialService
                         {
                             type = DialIdType.Group;
                         }
-                        if (!GetUNGN(teamSchedule, ref temp1, type, airUI))
+                        if (!GetUNGN(teamSchedule, ref unitId, type, airUI))
                         {
                             return -17;//转换失败
                         }
-                        dialId = FN + teamSchedule.ContractionTeamNO + temp1;
+                        dialId = FN + teamSchedule.ContractionTeamNO + unitId;
                         return 0;
                     }
                 }
