@@ -110,10 +110,10 @@ namespace CommonBase.CommonLib
             }
 
             // Only public properties are searched.
-            var list = type.GetProperties().ToList();
-            if (list.Exists(p => p.Name.Equals(propertyName)) == false)
+            var publicProperties = type.GetProperties().ToList();
+            if (publicProperties.Exists(p => p.Name.Equals(propertyName)) == false)
                 return null;
-            var pro = list.FirstOrDefault(p => p.Name.Equals(propertyName));
+            var pro = publicProperties.FirstOrDefault(p => p.Name.Equals(propertyName));
             _properties[type].Add(pro);
             return pro;
         }
