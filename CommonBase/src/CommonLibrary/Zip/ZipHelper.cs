@@ -85,9 +85,9 @@ namespace CommonLibrary.Zip
                                 // result of 0 marks the end of that entry.
                                 while (true)
                                 {
-                                    int size2 = s.Read(data, 0, data.Length);
-                                    if (size2 <= 0) break;
-                                    streamWriter.Write(data, 0, size2);
+                                    int bytesRead = s.Read(data, 0, data.Length);
+                                    if (bytesRead <= 0) break;
+                                    streamWriter.Write(data, 0, bytesRead);
                                 }
                             }
                         }
