@@ -25,40 +25,40 @@ namespace WELRITO.Data.BusinessData
         /// </summary>
         public List<IncreaseRangeBase> GetUIRanges()
         {
-            List<IncreaseRangeBase> temp = new List<IncreaseRangeBase>();
+            List<IncreaseRangeBase> uiRanges = new List<IncreaseRangeBase>();
             if (_ranges.Count <= 0)
             {
-                return temp;
+                return uiRanges;
             }
 
             foreach (IncreaseRangeData range in _ranges)
             {
                 if (range.UiData != null)
                 {
-                    temp.Add(range.UiData);
+                    uiRanges.Add(range.UiData);
                 }
             }
 
-            return temp;
+            return uiRanges;
         }
 
         public List<IncreaseRangeBase> GetRamRanges()
         {
-            List<IncreaseRangeBase> temp = new List<IncreaseRangeBase>();
+            List<IncreaseRangeBase> ramRanges = new List<IncreaseRangeBase>();
             if (_ranges.Count <= 0)
             {
-                return temp;
+                return ramRanges;
             }
 
             foreach (IncreaseRangeData range in _ranges)
             {
                 if (range.RamData != null)
                 {
-                    temp.Add(range.RamData);
+                    ramRanges.Add(range.RamData);
                 }
             }
 
-            return temp;
+            return ramRanges;
         }
 
         /// <summary>
@@ -95,8 +95,8 @@ namespace WELRITO.Data.BusinessData
             }
 
             string value = string.Empty;
-            IncreaseRangeBase UIDataRange = findRange.RamData;
-            if (UIDataRange == null)
+            IncreaseRangeBase ramDataRange = findRange.RamData;
+            if (ramDataRange == null)
             {
                 return value;
             }
@@ -109,22 +109,22 @@ namespace WELRITO.Data.BusinessData
             {
                 if (findRange.UiData.IsSigned)//有正负之分的UI,如果Max小于Min
                 {
-                    value = UIDataRange.Max.Value.ToString();
+                    value = ramDataRange.Max.Value.ToString();
                 }
                 else
                 {
-                    value = UIDataRange.Min.Value.ToString();
+                    value = ramDataRange.Min.Value.ToString();
                 }               
             }
             else if (findRange.UiData.Max == UiObject)//如果是最大值按最大值算
             {
                 if (findRange.UiData.IsSigned)//有正负之分的UI,如果Max小于Min
                 {
-                    value = UIDataRange.Min.Value.ToString();
+                    value = ramDataRange.Min.Value.ToString();
                 }
                 else
                 {
-                    value = UIDataRange.Max.Value.ToString();
+                    value = ramDataRange.Max.Value.ToString();
                 }
             }
             else
@@ -151,7 +151,7 @@ namespace WELRITO.Data.BusinessData
                 // The step count worked out on the UI range is the input for the raw range's
                 // GetIncreaseValue.
                 CommonObject IncreaseOjbect = new CommonObject(findRange.UiData.GetIncreaseNum(UiObject));
-                CommonObject valueOjbect = UIDataRange.GetIncreaseValue(IncreaseOjbect);
+                CommonObject valueOjbect = ramDataRange.GetIncreaseValue(IncreaseOjbect);
                 if (valueOjbect != null)
                 {
                     value = valueOjbect.Value.ToString();
@@ -192,24 +192,24 @@ namespace WELRITO.Data.BusinessData
             }
 
             string value = string.Empty;
-            IncreaseRangeBase UIDataRange = findRange.RamData;
-            if (UIDataRange == null)
+            IncreaseRangeBase ramDataRange = findRange.RamData;
+            if (ramDataRange == null)
             {
                 return value;
             }
 
             if (findRange.UiData.Min == newUIValue)//如果是最小值按最小值算
             {
-                value = findRange.UiData.IsSigned ? UIDataRange.Max.Value.ToString() : UIDataRange.Min.Value.ToString();
+                value = findRange.UiData.IsSigned ? ramDataRange.Max.Value.ToString() : ramDataRange.Min.Value.ToString();
             }
             else if (findRange.UiData.Max == newUIValue)//如果是最大值按最大值算
             {
-                value = findRange.UiData.IsSigned ? UIDataRange.Min.Value.ToString() : UIDataRange.Max.Value.ToString();
+                value = findRange.UiData.IsSigned ? ramDataRange.Min.Value.ToString() : ramDataRange.Max.Value.ToString();
             }
             else
             {
                 CommonObject IncreaseOjbect = new CommonObject(findRange.UiData.GetIncreaseNum(newUIValue));
-                CommonObject valueOjbect = UIDataRange.GetIncreaseValue(IncreaseOjbect);
+                CommonObject valueOjbect = ramDataRange.GetIncreaseValue(IncreaseOjbect);
                 if (valueOjbect != null)
                 {
                     value = valueOjbect.Value.ToString();
