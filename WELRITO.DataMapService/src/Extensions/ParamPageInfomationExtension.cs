@@ -17,14 +17,14 @@ namespace WELRITO.DataMapService.Extensions
         {
           return  pages.SelectMany(x => x.GroupData).Any(x =>
             {
-                var result1 = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.Chinese);
-                var result2 = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.English);
-                if (result2.HasValue && result2.Value == TerminalDataAliasType.TerminalInformation)
+                var chineseAliasType = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.Chinese);
+                var englishAliasType = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.English);
+                if (englishAliasType.HasValue && englishAliasType.Value == TerminalDataAliasType.TerminalInformation)
                 {
                     return true;
                 }
 
-                if (result1.HasValue && result1.Value == TerminalDataAliasType.TerminalInformation)
+                if (chineseAliasType.HasValue && chineseAliasType.Value == TerminalDataAliasType.TerminalInformation)
                 {
                     return true;
                 }
@@ -45,14 +45,14 @@ namespace WELRITO.DataMapService.Extensions
             // read and removed; any later match stays in the pages.
             var terminalDataGroup = paramGroupInfo.FirstOrDefault(x =>
            {
-               var result1 = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.Chinese);
-               var result2 = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.English);
-               if (result2.HasValue && result2.Value == TerminalDataAliasType.TerminalInformation)
+               var chineseAliasType = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.Chinese);
+               var englishAliasType = AliasMapHelper.Instance.GetTerminalDataType(x.GroupName, LanguageType.English);
+               if (englishAliasType.HasValue && englishAliasType.Value == TerminalDataAliasType.TerminalInformation)
                {
                    return true;
                }
 
-               if (result1.HasValue && result1.Value == TerminalDataAliasType.TerminalInformation)
+               if (chineseAliasType.HasValue && chineseAliasType.Value == TerminalDataAliasType.TerminalInformation)
                {
                    return true;
                }
@@ -65,14 +65,14 @@ namespace WELRITO.DataMapService.Extensions
             }
             var languagePropertyInfo = terminalDataGroup.ParamsData.FirstOrDefault(x =>
             {
-                var result1 = AliasMapHelper.Instance.GetTerminalDataType(x.Name, LanguageType.Chinese);
-                var result2 = AliasMapHelper.Instance.GetTerminalDataType(x.Name, LanguageType.English);
-                if (result2.HasValue && result2.Value == TerminalDataAliasType.Language)
+                var chineseAliasType = AliasMapHelper.Instance.GetTerminalDataType(x.Name, LanguageType.Chinese);
+                var englishAliasType = AliasMapHelper.Instance.GetTerminalDataType(x.Name, LanguageType.English);
+                if (englishAliasType.HasValue && englishAliasType.Value == TerminalDataAliasType.Language)
                 {
                     return true;
                 }
 
-                if (result1.HasValue && result1.Value == TerminalDataAliasType.Language)
+                if (chineseAliasType.HasValue && chineseAliasType.Value == TerminalDataAliasType.Language)
                 {
                     return true;
                 }
@@ -96,14 +96,14 @@ namespace WELRITO.DataMapService.Extensions
             //根据语言获取相应的属性信息
             foreach (var item in terminalDataGroup.ParamsData)
             {
-                var result1 = AliasMapHelper.Instance.GetTerminalDataType(item.Name, languageType);
+                var aliasType = AliasMapHelper.Instance.GetTerminalDataType(item.Name, languageType);
                 // Parameters with no alias in the chosen language are ignored. A field with no
                 // matching parameter stays unset.
-                if (result1 == null)
+                if (aliasType == null)
                 {
                     continue;
                 }
-                switch (result1)
+                switch (aliasType)
                 {
                     case TerminalDataAliasType.DeviceType:
                         result.DeviceType = item.Value;
