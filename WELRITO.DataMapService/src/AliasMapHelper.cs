@@ -167,11 +167,11 @@ namespace WELRITO.DataMapService
 
             // A name matches when the entry is not limited to a template type or is limited to the
             // requested one. With the default None, only unlimited entries match.
-            var ps = LanguageType.Chinese == languageType
+            var aliasMatches = LanguageType.Chinese == languageType
                            ? _paramAliasItems.Where(p => p.Value.AliasesCn.Contains(alias) && (p.Value.MapTemplateType == TemplateType.None || templateType == p.Value.MapTemplateType)).ToList()
                            : _paramAliasItems.Where(p => p.Value.AliasesEn.Contains(alias) && (p.Value.MapTemplateType == TemplateType.None || templateType == p.Value.MapTemplateType)).ToList();
 
-            if (!ps.Any())
+            if (!aliasMatches.Any())
             {
                 return null;
             }
@@ -179,7 +179,7 @@ namespace WELRITO.DataMapService
             {
                 // Without a block, the first match of the enumeration wins. Names shared by
                 // several ids then resolve to only one of them.
-                return ps.FirstOrDefault().Key;
+                return aliasMatches.FirstOrDefault().Key;
             }
 
             // Operator precedence makes this (Key < 0) == isInTable. It is only used when
@@ -187,27 +187,27 @@ namespace WELRITO.DataMapService
             // ids -5 and 12 give 12.
             Func<KeyValuePair<int, AliasItem>, bool> condition = keyValuePair => keyValuePair.Key < 0 == isInTable;
 
-            var p1 = ps.Where(p => p.Value.BlockId == blockId.Value);
-            if (p1 == null || !alias.Any())
+            var blockMatches = aliasMatches.Where(p => p.Value.BlockId == blockId.Value);
+            if (blockMatches == null || !alias.Any())
             {
                 return null;
             }
             var paramMapItem = new KeyValuePair<int, AliasItem>();
-            if (p1.Count() == 1)
+            if (blockMatches.Count() == 1)
             {
-                paramMapItem = p1.FirstOrDefault();
+                paramMapItem = blockMatches.FirstOrDefault();
             }
-            else if (p1.Count() > 1)
+            else if (blockMatches.Count() > 1)
             {
                 // Inside a table, several params in the same block can share a name. The one not
                 // flagged IsAttach is preferred.
                 if (isInTable)
                 {
-                    paramMapItem = p1.FirstOrDefault(x => !x.Value.IsAttach);
+                    paramMapItem = blockMatches.FirstOrDefault(x => !x.Value.IsAttach);
                 }
                 else
                 {
-                    paramMapItem = p1.FirstOrDefault(x => condition(x));
+                    paramMapItem = blockMatches.FirstOrDefault(x => condition(x));
                 }
             }
             // With no single match, paramMapItem keeps its default of Key 0 and Value null, so
@@ -392,34 +392,34 @@ namespace WELRITO.DataMapService
         /// </summary>
         private bool LoadConfig()
         {
-            string filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AliasConfigPath_CN);
-            string filePath2 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AliasConfigPath_EU);
+            string chineseFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AliasConfigPath_CN);
+            string englishFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AliasConfigPath_EU);
             // Both files must exist before either is read. If one is missing, nothing is loaded
             // and every lookup returns empty or null.
-            if (!File.Exists(filePath))
+            if (!File.Exists(chineseFilePath))
             {
-                Logger.Error(string.Format("Can not find the '{0}' file!", filePath));
+                Logger.Error(string.Format("Can not find the '{0}' file!", chineseFilePath));
                 return false;
             }
-            if (!File.Exists(filePath2))
+            if (!File.Exists(englishFilePath))
             {
-                Logger.Error(string.Format("Can not find the '{0}' file!", filePath2));
+                Logger.Error(string.Format("Can not find the '{0}' file!", englishFilePath));
                 return false;
             }
             // Errors are logged and not thrown, so the singleton is still created. If the English
             // file fails, the Chinese entries already loaded remain.
             try
             {
-                using (var reader = new StreamReader(filePath))
+                using (var reader = new StreamReader(chineseFilePath))
                 {
                     var serializer = new XmlSerializer(typeof(AliasMapConfig));
                     var config = (AliasMapConfig)serializer.Deserialize(reader);
                     LoadAlias(config,LanguageType.Chinese);
                 }
-                using (var reader2 = new StreamReader(filePath2))
+                using (var reader = new StreamReader(englishFilePath))
                 {
                     var serializer = new XmlSerializer(typeof(AliasMapConfig));
-                    var config = (AliasMapConfig)serializer.Deserialize(reader2);
+                    var config = (AliasMapConfig)serializer.Deserialize(reader);
                     LoadAlias(config, LanguageType.English);
                 }
             }
