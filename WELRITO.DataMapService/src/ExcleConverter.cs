@@ -76,8 +76,8 @@ namespace WELRITO.DataMapService
                 var groups = (Groups)item.SheetData;
                 ParamPageInformation info = new ParamPageInformation();
                 info.PageName = item.Name;
-                var gs=groups.ToParamGroups();
-                info.GroupData.AddRange(gs);
+                var paramGroups=groups.ToParamGroups();
+                info.GroupData.AddRange(paramGroups);
             }
             return result;
         }
