@@ -18,8 +18,8 @@ namespace WELRITO.DataMapService.Extensions
             var result = new List<ParamPageInformation>();
             foreach (var sheetInfo in sheets)
             {
-                var group = sheetInfo.ConvertGroupSheet();
-                result.Add(group);
+                var page = sheetInfo.ConvertGroupSheet();
+                result.Add(page);
             }
             return result;
         }
