@@ -406,24 +406,24 @@ namespace DBService.Services.CheckParamServices
             {
                 ParamErrorData.ParamErrorType.Add(ParamErrorTypes.Range_Key_Value_Duplicates_CN);
                 ParamErrorData.ParamRepairType.Add(ParamRepairTypes.UserRepair);
-                List<string> list1 =
+                List<string> duplicateValues =
                     pointCnDatas.GroupBy(x => x.RangeDetail.StoragePointValue).Where(i => i.Count() > 1).Select(
                         o => o.Key).ToList();
 
-                string str1 = string.Empty;
-                foreach (string s in list1)
+                string duplicatesText = string.Empty;
+                foreach (string s in duplicateValues)
                 {
                     // Builds "和[1]和[3]" for keys 1 and 3. The Substring(1) below drops the leading
                     // "和" to give "[1]和[3]".
-                    str1 = str1 + "和[" + s + "]";
+                    duplicatesText = duplicatesText + "和[" + s + "]";
                 }
-                if (str1.Length > 1)
+                if (duplicatesText.Length > 1)
                 {
-                    str1 = str1.Substring(1);
+                    duplicatesText = duplicatesText.Substring(1);
                 }
                 // DuplicatesDes is appended to, never reset, so messages from all three DifVersion
                 // groups accumulate.
-                ParamErrorData.DuplicatesDes += string.Format("中文键值对的RAM值为{0}的有重复设置!", str1);
+                ParamErrorData.DuplicatesDes += string.Format("中文键值对的RAM值为{0}的有重复设置!", duplicatesText);
             }
 
             // UI values must be unique as well as RAM values, so two keys cannot share one
@@ -432,20 +432,20 @@ namespace DBService.Services.CheckParamServices
             {
                 ParamErrorData.ParamErrorType.Add(ParamErrorTypes.Range_Key_Value_Duplicates_ui_CN);
                 ParamErrorData.ParamRepairType.Add(ParamRepairTypes.UserRepair);
-                List<string> list2 =
+                List<string> duplicateValues =
                     pointCnDatas.GroupBy(x => x.RangeDetail.UiPointValue).Where(i => i.Count() > 1).Select(o => o.Key).
                         ToList();
 
-                string str2 = string.Empty;
-                foreach (string s in list2)
+                string duplicatesText = string.Empty;
+                foreach (string s in duplicateValues)
                 {
-                    str2 = str2 + "和[" + s + "]";
+                    duplicatesText = duplicatesText + "和[" + s + "]";
                 }
-                if (str2.Length > 1)
+                if (duplicatesText.Length > 1)
                 {
-                    str2 = str2.Substring(1);
+                    duplicatesText = duplicatesText.Substring(1);
                 }
-                ParamErrorData.DuplicatesDes += string.Format("中文键值对的UI值为{0}的有重复设置!", str2);
+                ParamErrorData.DuplicatesDes += string.Format("中文键值对的UI值为{0}的有重复设置!", duplicatesText);
             }
 
             //2
@@ -453,40 +453,40 @@ namespace DBService.Services.CheckParamServices
             {
                 ParamErrorData.ParamErrorType.Add(ParamErrorTypes.Range_Key_Value_Duplicates_EN);
                 ParamErrorData.ParamRepairType.Add(ParamRepairTypes.UserRepair);
-                List<string> list3 =
+                List<string> duplicateValues =
                     pointEnDatas.GroupBy(x => x.RangeDetail.StoragePointValue).Where(i => i.Count() > 1).Select(
                         o => o.Key).ToList();
 
-                string str3 = string.Empty;
-                foreach (string s in list3)
+                string duplicatesText = string.Empty;
+                foreach (string s in duplicateValues)
                 {
-                    str3 = str3 + "和[" + s + "]";
+                    duplicatesText = duplicatesText + "和[" + s + "]";
                 }
-                if (str3.Length > 1)
+                if (duplicatesText.Length > 1)
                 {
-                    str3 = str3.Substring(1);
+                    duplicatesText = duplicatesText.Substring(1);
                 }
-                ParamErrorData.DuplicatesDes += string.Format("英文键值对的RAM值为{0}的有重复设置!", str3);
+                ParamErrorData.DuplicatesDes += string.Format("英文键值对的RAM值为{0}的有重复设置!", duplicatesText);
             }
 
             if (pointEnDatas.GroupBy(x => x.RangeDetail.UiPointValue).Any(i => i.Count() > 1))
             {
                 ParamErrorData.ParamErrorType.Add(ParamErrorTypes.Range_Key_Value_Duplicates_ui_EN);
                 ParamErrorData.ParamRepairType.Add(ParamRepairTypes.UserRepair);
-                List<string> list4 =
+                List<string> duplicateValues =
                     pointEnDatas.GroupBy(x => x.RangeDetail.UiPointValue).Where(i => i.Count() > 1).Select(o => o.Key).
                         ToList();
 
-                string str4 = string.Empty;
-                foreach (string s in list4)
+                string duplicatesText = string.Empty;
+                foreach (string s in duplicateValues)
                 {
-                    str4 = str4 + "和[" + s + "]";
+                    duplicatesText = duplicatesText + "和[" + s + "]";
                 }
-                if (str4.Length > 1)
+                if (duplicatesText.Length > 1)
                 {
-                    str4 = str4.Substring(1);
+                    duplicatesText = duplicatesText.Substring(1);
                 }
-                ParamErrorData.DuplicatesDes += string.Format("英文键值对的UI值为{0}的有重复设置!", str4);
+                ParamErrorData.DuplicatesDes += string.Format("英文键值对的UI值为{0}的有重复设置!", duplicatesText);
             }
 
             //3
@@ -517,7 +517,7 @@ namespace DBService.Services.CheckParamServices
             if (rangeErrorDatas.Count <= 1)
                 return false;
             //定义存储数据
-            var zdRanges = new List<Tuple<double, double>>();
+            var storageRanges = new List<Tuple<double, double>>();
             var uiRanges = new List<Tuple<double, double>>();
 
             //遍历检测范围重复性
@@ -526,13 +526,13 @@ namespace DBService.Services.CheckParamServices
                 if (RegexHelper.IsNumeric(rangeData.RangeDetail.StorageRangeMinValue) && RegexHelper.IsNumeric(rangeData.RangeDetail.StorageRangeMaxValue) && RegexHelper.IsNumeric(rangeData.RangeDetail.UiRangeMinValue) && RegexHelper.IsNumeric(rangeData.RangeDetail.UiRangeMaxValue))
                 {
                     //范围最大值
-                    var zdTempMaxValue = Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue) >
+                    var storageTempMaxValue = Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue) >
                                          Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue)
                                              ? Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue)
                                              : Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue);
 
                     //范围最小值
-                    var zdTempMinValue = Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue) >
+                    var storageTempMinValue = Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue) >
                                          Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue)
                                              ? Convert.ToDouble(rangeData.RangeDetail.StorageRangeMinValue)
                                              : Convert.ToDouble(rangeData.RangeDetail.StorageRangeMaxValue);
@@ -548,7 +548,7 @@ namespace DBService.Services.CheckParamServices
                                          Convert.ToDouble(rangeData.RangeDetail.UiRangeMinValue)
                                              ? Convert.ToDouble(rangeData.RangeDetail.UiRangeMinValue)
                                              : Convert.ToDouble(rangeData.RangeDetail.UiRangeMaxValue);
-                    zdRanges.Add(Tuple.Create(zdTempMinValue, zdTempMaxValue));
+                    storageRanges.Add(Tuple.Create(storageTempMinValue, storageTempMaxValue));
                     uiRanges.Add(Tuple.Create(uiTempMinValue, uiTempMaxValue));
                 }
             }
@@ -556,7 +556,7 @@ namespace DBService.Services.CheckParamServices
             // bound. For example, [0,10] and [5,20] are flagged, and [0,10] and [11,20] pass.
             // [0,10] and [10,20] share an endpoint, which also counts as a duplicate. The
             // RAM test and the UI test are ORed, so either side alone raises the error.
-            if (HasOverlap(zdRanges) || HasOverlap(uiRanges))
+            if (HasOverlap(storageRanges) || HasOverlap(uiRanges))
                 return true;
             return false;
         }
@@ -630,17 +630,17 @@ namespace DBService.Services.CheckParamServices
                         var storageMinIndexValue = rangeData.RangeDetail.StorageRangeMinValue.IndexOf(".", StringComparison.Ordinal);
                         var storageMaxIndexValue = rangeData.RangeDetail.StorageRangeMaxValue.IndexOf(".", StringComparison.Ordinal);
 
-                        var flag = 0;
+                        var decimalPlaces = 0;
                         // A '.' at index 0 (e.g. ".5") is not > 0, so it does not raise the
                         // precision.
                         if (storageMaxIndexValue > 0 || storageMinIndexValue > 0)
                         {
                             // Counts the characters after the '.' on whichever bound has more of
                             // them. For min "0.5" and max "10.25": 3-1=2 against 5-2=3, so
-                            // flag=5-2-1=2 and pow=100. A bound without a '.' counts 0, so the
-                            // other bound decides. The step's decimals raise flag below
+                            // decimalPlaces=5-2-1=2 and pow=100. A bound without a '.' counts 0, so the
+                            // other bound decides. The step's decimals raise decimalPlaces below
                             // when it has more.
-                            flag = (storageMinIndexValue < 0 ? 0 : rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue) >=
+                            decimalPlaces = (storageMinIndexValue < 0 ? 0 : rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue) >=
                             (storageMaxIndexValue < 0 ? 0 : rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue)
                                 ? (rangeData.RangeDetail.StorageRangeMinValue.Length - storageMinIndexValue-1)
                                 : (rangeData.RangeDetail.StorageRangeMaxValue.Length - storageMaxIndexValue - 1);
@@ -648,9 +648,9 @@ namespace DBService.Services.CheckParamServices
 
                         var stepIndexValue = rangeData.RangeDetail.RamRangeStepValue.IndexOf(".", StringComparison.Ordinal);
                         if (stepIndexValue >= 0)
-                            flag = Math.Max(flag, rangeData.RangeDetail.RamRangeStepValue.Length - stepIndexValue - 1);
+                            decimalPlaces = Math.Max(decimalPlaces, rangeData.RangeDetail.RamRangeStepValue.Length - stepIndexValue - 1);
 
-                        var pow =  Math.Pow(10,flag);
+                        var pow =  Math.Pow(10,decimalPlaces);
 
                         var minValue = prSMinValue;
                         var maxValue = prSMaxValue;
@@ -731,8 +731,7 @@ namespace DBService.Services.CheckParamServices
         /// </summary>
         private bool IsHaveUiRelation(decimal maxDifference, decimal minDifference)
         {
-            bool flag = maxDifference % minDifference == 0;
-            return flag;
+            return maxDifference % minDifference == 0;
         }
 
 
