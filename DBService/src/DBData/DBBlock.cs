@@ -471,20 +471,17 @@ namespace DBService.DBData
         public ObservableCollection<DBParam> GetParams()
         {
             var sourceList = Params.ToList();
-            var returnList = new ObservableCollection<DBParam>(sourceList);
-            return returnList;
+            return new ObservableCollection<DBParam>(sourceList);
         }
 
         public List<string> OutPutStruct()
         {
-            List<string> result = OutPutCommenStruct();
-            return result;
+            return OutPutCommenStruct();
         }
 
         public List<string> OutPutStructForPT3()
         {
-            List<string> result = OutPutCommenStructWithNoCheck();
-            return result;
+            return OutPutCommenStructWithNoCheck();
         }
 
         /// <summary>
@@ -572,17 +569,17 @@ namespace DBService.DBData
             // widest is 4, so the result is 8. Returns -1 when the bit total is not whole bytes.
             // At least one non-bit, non-assist param is required, or Max throws
             // InvalidOperationException.
-            var list = new List<int>();
+            var paramSizes = new List<int>();
             //一个块里面的最大值
-            var listType = new List<int>();
+            var typeSizes = new List<int>();
             foreach (var param in Params.Where(x => !x.IsBit() && !x.IsAssistParam))
             {
                 //排除OId和O结构频道数
                 if (!param.IsAssistParam)
                 {
                     int size = PublicHelper.TypetoSize(param.DataUnitType) * param.Len;
-                    list.Add(size);
-                    listType.Add(PublicHelper.TypetoSize(param.DataUnitType));
+                    paramSizes.Add(size);
+                    typeSizes.Add(PublicHelper.TypetoSize(param.DataUnitType));
                 }
             }
             int bits = 0;
@@ -594,8 +591,8 @@ namespace DBService.DBData
             {
                 return -1;
             }
-            int totalSize = list.Sum() + bits / 8;
-            int type = listType.Max();
+            int totalSize = paramSizes.Sum() + bits / 8;
+            int type = typeSizes.Max();
             int residue = totalSize % type;
             if (residue != 0)
                 totalSize += type - residue;
@@ -672,11 +669,10 @@ namespace DBService.DBData
                 int outIndex;
                 if (paramCollection[index].IsBit())
                 {
-                    int i = index;
                     outIndex = 0;
                     // size becomes the group's byte count and outIndex the index past the group.
                     // index is set so that the loop increment lands on outIndex.
-                    CheckTotalBit(paramCollection, i, ref outIndex, ref size);
+                    CheckTotalBit(paramCollection, index, ref outIndex, ref size);
                     if (outIndex >= 0 && outIndex != paramsCount)
                     {
                         index = outIndex - 1;
@@ -915,7 +911,7 @@ namespace DBService.DBData
             }
             int count = paramSizes.Count;
             
-            int no8 = 0;
+            int bitCount = 0;
             int i = 0;
             nextIndex = i;
 
@@ -938,7 +934,7 @@ namespace DBService.DBData
                     else
                     {
                         i++;
-                        no8 += member.Len;
+                        bitCount += member.Len;
                         continue;
                     }
                 }
@@ -960,13 +956,13 @@ namespace DBService.DBData
                         }
                         else if (member.BitFlag == 2)
                         {
-                            no8 += member.Len;
+                            bitCount += member.Len;
                             nextIndex = i + 1;
                             break;
                         }
                         else
                         {
-                            no8 += member.Len;
+                            bitCount += member.Len;
                             i++;
                             continue;
                         }
@@ -981,9 +977,9 @@ namespace DBService.DBData
             {
                 nextIndex = count;
             }
-            if (no8 % 8 != 0)
+            if (bitCount % 8 != 0)
                 return -1;
-            totalByte = no8 / 8;
+            totalByte = bitCount / 8;
             if (totalByte == 1 || totalByte == 4 || totalByte == 2)
                 return 0;
             return -2;
@@ -1008,18 +1004,18 @@ namespace DBService.DBData
 
             for (int index = 0; index < paramCount; index++)
             {
-                int i = index;
+                int beginIndex = index;
                 if (!paramCollection[index].IsBit()) continue;
                 //一个或多个无符号整型
-                int result = CheckTotalBit(paramCollection, i, ref nextIndex, ref totalByte);
+                int result = CheckTotalBit(paramCollection, beginIndex, ref nextIndex, ref totalByte);
                 if (nextIndex > 0) index = nextIndex - 1;
                 //非正常对齐策略
-                if (result != 0 && i < paramCount)
+                if (result != 0 && beginIndex < paramCount)
                 {
-                    int idTmp = paramCollection[i].Id;
-                    if (!notAlignDictionary.Keys.Contains(idTmp))
+                    int paramId = paramCollection[beginIndex].Id;
+                    if (!notAlignDictionary.Keys.Contains(paramId))
                     {
-                        notAlignDictionary.Add(idTmp, result);
+                        notAlignDictionary.Add(paramId, result);
                     }
                 }
             }
@@ -1062,9 +1058,8 @@ namespace DBService.DBData
                 {
                     if (dbParamsNew[index].BitFlag == 1)
                     {
-                        int i = index;
                         int outIndex = 0, totalByte = 0;
-                        int result = CheckTotalBit(dbParamsNew, i, ref outIndex, ref totalByte);
+                        int result = CheckTotalBit(dbParamsNew, index, ref outIndex, ref totalByte);
                         if (result == 0)
                         {
                             return totalByte;
@@ -1132,8 +1127,7 @@ namespace DBService.DBData
                         var ordeResult = param.ChildMembers.OrderBy(x => x.ParamMemberIndex);
                         foreach (var childParam in ordeResult)
                         {
-                            var str = childParam.OutPutToStruct();
-                            result.Add(str);
+                            result.Add(childParam.OutPutToStruct());
                         }
                         var trimAliasEn = StringTextHelper.TrimAllWhiteSpace(param.AliasEn);
                         string unionBlockEnd = "}" + trimAliasEn + _commonSuffix + ";\n";
@@ -1157,8 +1151,7 @@ namespace DBService.DBData
             {
                 if (param.Len != 0 && !param.IsAssistParam)
                 {
-                    var str = param.OutPutToStruct();
-                    result.Add(str);
+                    result.Add(param.OutPutToStruct());
                 }
             }
             string blockEnd = "}" + trimResult + _commonSuffix + ";\n";
@@ -1188,8 +1181,7 @@ namespace DBService.DBData
                     var ordeResult = param.ChildMembers.OrderBy(x => x.ParamMemberIndex);
                     foreach (var childParam in ordeResult)
                     {
-                        var str = childParam.OutPutToStructForPT3();
-                        result.Add(str);
+                        result.Add(childParam.OutPutToStructForPT3());
                     }
                     var trimAliasEn = StringTextHelper.TrimAllWhiteSpace(param.AliasEn);
                     string unionBlockEnd = "}" + trimAliasEn + ";\n";
@@ -1209,7 +1201,7 @@ namespace DBService.DBData
             
             var paramCollectionNew = Params;
             Dictionary<string, int> needChangedToArrayDictionary = new Dictionary<string, int>();
-            string str_temp = string.Empty;
+            string firstElementLine = string.Empty;
             // The PT3 layout folds numbered params into arrays. A "name-0" param is written and
             // starts a count at 1. Each later "name-n" adds one to that count and is not written.
             // Names without "-" are written as they are. A "-n" name seen before its "-0", or with
@@ -1226,8 +1218,8 @@ namespace DBService.DBData
                         {
                             needChangedToArrayDictionary.Add(key, 1);
                         }
-                        str_temp = param.OutPutToStructForPT3();
-                        result.Add(str_temp);
+                        firstElementLine = param.OutPutToStructForPT3();
+                        result.Add(firstElementLine);
                     }
                     else if (!param.ParamName.Contains("-"))
                     {
@@ -1236,10 +1228,10 @@ namespace DBService.DBData
                     }
                     else
                     {
-                        var paramsName_temp = param.ParamName.Substring(0, param.ParamName.IndexOf("-"));
-                        if (needChangedToArrayDictionary.ContainsKey(paramsName_temp))
+                        var baseName = param.ParamName.Substring(0, param.ParamName.IndexOf("-"));
+                        if (needChangedToArrayDictionary.ContainsKey(baseName))
                         {
-                            needChangedToArrayDictionary[paramsName_temp] += 1;
+                            needChangedToArrayDictionary[baseName] += 1;
                         }
                     }
                 }              
