@@ -423,18 +423,18 @@ namespace DBService.DBData
             // with spaces turned into underscores and then upper-cased: "My Cfg.h" gives
             // _MY_CFG_H_. Without a dot Substring throws here, outside the try, so the exception
             // reaches the caller.
-            var tempFileName = headFileName.IndexOf(".", StringComparison.Ordinal);
-            var fileName = headFileName.Substring(0, tempFileName);
+            var dotIndex = headFileName.IndexOf(".", StringComparison.Ordinal);
+            var fileName = headFileName.Substring(0, dotIndex);
             var headFileDefine = fileName.Replace(" ","_");
             var checkResult = 0;
 
-            int outPutHeadFile;
+            int alignResult;
 
             // Alignment is checked before anything is touched. A -3 or -4 result stops the export
             // and leaves any existing header in place.
-            if ((outPutHeadFile = CheckAlignBlocks(checkResult)) < 0) 
+            if ((alignResult = CheckAlignBlocks(checkResult)) < 0) 
             {
-                return outPutHeadFile;
+                return alignResult;
             }
 
             try
@@ -465,17 +465,17 @@ namespace DBService.DBData
                     // A '%' anywhere in a line, or a line exactly equal to "[Conflict]", counts as
                     // an English alias conflict. List.Contains compares whole lines only, not
                     // substrings.
-                    var flag = false;
+                    var hasPercentSign = false;
                     foreach (var s in listHeadStructString)
                     {
                         if (s.Contains("%"))
                         {
-                            flag = true;
+                            hasPercentSign = true;
                         }
                     }
 
-                    var flag2 = listHeadStructString.Contains("[Conflict]");
-                    if (flag2 || flag)
+                    var hasConflictLine = listHeadStructString.Contains("[Conflict]");
+                    if (hasConflictLine || hasPercentSign)
                     {
                         MessageBox.Show(string.Format("在文件ID={0}中,模块名={1},存在参数英文别名冲突.", Id, dbBlock.AliasEn), "导出失败"); 
                         return -6;
@@ -516,8 +516,8 @@ namespace DBService.DBData
         public int OutPutHeadFileForPT3(string outputPath, string headFileName)
         {
 
-            var tempFileName = headFileName.IndexOf(".", StringComparison.Ordinal);
-            var fileName = headFileName.Substring(0, tempFileName);
+            var dotIndex = headFileName.IndexOf(".", StringComparison.Ordinal);
+            var fileName = headFileName.Substring(0, dotIndex);
             var headFileDefine = fileName.Replace(" ", "_");
 
             var checkResult = 0;
@@ -548,10 +548,10 @@ namespace DBService.DBData
                     }
                     // Reorders the block's own Params in place before output, and the model keeps
                     // that order after the export.
-                    var param = dbBlock.GetOrderDbParams(1);
+                    var orderedParams = dbBlock.GetOrderDbParams(1);
 
                     dbBlock.Params.Clear();
-                    param.ForEach(p =>
+                    orderedParams.ForEach(p =>
                     {
                         dbBlock.Params.Add(p);
                     });
@@ -564,17 +564,17 @@ namespace DBService.DBData
                         continue;
                     }
 
-                    var flag = false;
+                    var hasPercentSign = false;
                     foreach (var s in listHeadStructString)
                     {
                         if (s.Contains("%"))
                         {
-                            flag = true;
+                            hasPercentSign = true;
                         }
                     }
 
-                    var flag2 = listHeadStructString.Contains("[Conflict]");
-                    if (flag2 || flag)
+                    var hasConflictLine = listHeadStructString.Contains("[Conflict]");
+                    if (hasConflictLine || hasPercentSign)
                     {
                         MessageBox.Show(string.Format("在文件ID={0}中,模块名={1},存在参数英文别名冲突.", Id, dbBlock.AliasEn), "导出失败");
                         return -6;
@@ -614,7 +614,7 @@ namespace DBService.DBData
         /// The argument is only the starting result. A block reporting key -255 sets -3, and key
         /// -254 sets -4. Later blocks overwrite earlier ones, and within one block -4 wins over -3.
         /// </summary>
-        private int CheckAlignBlocks(int outPutHeadFile)
+        private int CheckAlignBlocks(int result)
         {
             var notAligningBlocks = GetNotAligningBlocks();
             foreach (var notAligningBlock in notAligningBlocks)
@@ -622,20 +622,20 @@ namespace DBService.DBData
                var notAligningParams = notAligningBlock.Value;
                if (notAligningParams != null && notAligningParams.Any())
                {
-                  var ex1 = notAligningParams.Keys.Where(c => c == -255);
-                   if (ex1.Any())
+                  var zeroIdKeys = notAligningParams.Keys.Where(c => c == -255);
+                   if (zeroIdKeys.Any())
                    {
-                       outPutHeadFile = -3;
+                       result = -3;
                    }
-                  var ex2 = notAligningParams.Keys.Where(c => c == -254);
-                   if (ex2.Any())
+                  var noParamKeys = notAligningParams.Keys.Where(c => c == -254);
+                   if (noParamKeys.Any())
                    {
-                       outPutHeadFile = -4;                
+                       result = -4;                
                    }
                }
 
             }
-            return outPutHeadFile;
+            return result;
         }
 
 
@@ -647,8 +647,7 @@ namespace DBService.DBData
                 var notAligningParams = new Dictionary<int, int>();
                 // Only blocks whose CheckAligning returns false are recorded, keyed by block Id.
                 // Two such blocks sharing an Id make Add throw ArgumentException.
-                var result = block.CheckAligning(ref notAligningParams);
-                if (!result)
+                if (!block.CheckAligning(ref notAligningParams))
                 {
                     _notAligningBlocks.Add(block.Id, notAligningParams);
                 }
