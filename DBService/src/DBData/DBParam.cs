@@ -482,13 +482,13 @@ namespace DBService.DBData
                 foreach (DBParam childMember in ChildMembers)
                 {
                     total = childMember.GetTotalByteSize();
-                    int c = 0;
+                    int padding = 0;
                     if (total%memberMaxByteSize!=0)
                     {
-                        c = memberMaxByteSize - total%memberMaxByteSize;
+                        padding = memberMaxByteSize - total%memberMaxByteSize;
                     }
-                    int reamin = total + c;
-                    totals.Add(reamin);
+                    int paddedTotal = total + padding;
+                    totals.Add(paddedTotal);
                 }
                 return Len*(totals.Any() ? totals.Max() : 0);
             }
@@ -592,8 +592,8 @@ namespace DBService.DBData
             string ret = "";
             string paramName = StringTextHelper.TrimAllWhiteSpace(AliasEn);
             string paramUnitType = UnitTypeInStruct;
-            // Every DataUnitType value except 4 gets "_t" appended to UnitTypeInStruct.
-            if (_dataUnitType != 4)
+            // Every DataUnitType value except Float gets "_t" appended to UnitTypeInStruct.
+            if (_dataUnitType != (int) EnumsDefine.DataUnitType.Float)
             {
                 paramUnitType = paramUnitType + "_t";
             }
@@ -640,7 +640,7 @@ namespace DBService.DBData
             string rowSpace = "    ";
             string paramName = StringTextHelper.TrimAllWhiteSpace(ParamName);
             string paramUnitType = UnitTypeInStruct;
-            if (_dataUnitType != 4) paramUnitType = paramUnitType + "_t";
+            if (_dataUnitType != (int) EnumsDefine.DataUnitType.Float) paramUnitType = paramUnitType + "_t";
 
 
             int count = Len;
