@@ -293,10 +293,10 @@ namespace DBService.Common
         {
             TrimProperties();
             string mMin, mMax, uiMin, uiMax, ramStep;
-            var hasEmpty = CheckRangeFieldNullOrEmpty(out mMin, out mMax, out uiMin, out uiMax, out ramStep);
+            var isFilled = CheckRangeFieldNullOrEmpty(out mMin, out mMax, out uiMin, out uiMax, out ramStep);
             // The check returns true only when all five fields are filled. An empty result means
             // the range was incomplete, and those fields have already been set to null.
-            if (!hasEmpty)
+            if (!isFilled)
             {
                 return string.Empty;
             }
@@ -318,8 +318,8 @@ namespace DBService.Common
             string sPoint, uiPoint;
             // If either point value is blank, this shows a warning box and sets both to null
             // before the empty result is returned.
-            var hasEmpty = CheckPointFieldNullOrEmpty(out sPoint, out uiPoint);
-            if (!hasEmpty)
+            var isFilled = CheckPointFieldNullOrEmpty(out sPoint, out uiPoint);
+            if (!isFilled)
             {
                 return string.Empty;
             }
@@ -421,11 +421,11 @@ namespace DBService.Common
                     // and " UI:Five", giving "5" and "Five". A part shorter than "RAM:" returns false.
                     if (range[0].Trim().Length < 4) return false;
                     StoragePointValue = range[0].Trim().Substring(4);
-                    string tmpui = range[1].Trim();
-                    int tmpuilength = tmpui.IndexOf(':');
+                    string uiPart = range[1].Trim();
+                    int uiColonIndex = uiPart.IndexOf(':');
                     // Keeps everything after the first colon, so the UI value may itself contain
                     // colons.
-                    UiPointValue = tmpui.Substring(tmpuilength + 1, tmpui.Length - tmpuilength - 1);
+                    UiPointValue = uiPart.Substring(uiColonIndex + 1, uiPart.Length - uiColonIndex - 1);
                     break;
                 case RangeType.Range:
                     // "RAM:[0,100],UI:[0,10],Step:1" splits into "RAM:[0", "100]", "UI:[0", "10]"
@@ -433,17 +433,17 @@ namespace DBService.Common
                     StorageRangeMinValue = range[0].Trim().Substring(5);
                     UiRangeMinValue = range[2].Trim().Substring(4);
                     // A max part without ']' gives -1 here and returns false.
-                    int storagemax = range[1].Trim().IndexOf(']');
-                    if (storagemax < 0) return false;
-                    StorageRangeMaxValue = range[1].Trim().Substring(0, storagemax);
-                    storagemax = range[3].Trim().IndexOf(']');
-                    if (storagemax < 0) return false;
-                    UiRangeMaxValue = range[3].Trim().Substring(0, storagemax);
-                    string tmpstepvalue = range[4].Trim();
-                    int tmplength = tmpstepvalue.IndexOf(':');
+                    int bracketIndex = range[1].Trim().IndexOf(']');
+                    if (bracketIndex < 0) return false;
+                    StorageRangeMaxValue = range[1].Trim().Substring(0, bracketIndex);
+                    bracketIndex = range[3].Trim().IndexOf(']');
+                    if (bracketIndex < 0) return false;
+                    UiRangeMaxValue = range[3].Trim().Substring(0, bracketIndex);
+                    string stepPart = range[4].Trim();
+                    int stepColonIndex = stepPart.IndexOf(':');
                     // UiRangeStepValue is not set from the text, because the format carries only
                     // the RAM step.
-                    RamRangeStepValue = range[4].Trim().Substring(tmplength + 1, tmpstepvalue.Length - tmplength - 1);
+                    RamRangeStepValue = range[4].Trim().Substring(stepColonIndex + 1, stepPart.Length - stepColonIndex - 1);
                     break;
                 default:
                     successFlag = false;
@@ -469,23 +469,23 @@ namespace DBService.Common
             {
                 case RangeType.Point:
                     StoragePointValue = range[0].Trim().Substring(4);
-                    string tmpui = range[1].Trim();
-                    int tmpuilength = tmpui.IndexOf(':');
-                    UiPointValue = tmpui.Substring(tmpuilength + 1, tmpui.Length - tmpuilength - 1);
+                    string uiPart = range[1].Trim();
+                    int uiColonIndex = uiPart.IndexOf(':');
+                    UiPointValue = uiPart.Substring(uiColonIndex + 1, uiPart.Length - uiColonIndex - 1);
                     LanguageType = languageType;
                     break;
                 case RangeType.Range:
                     StorageRangeMinValue = range[0].Trim().Substring(5);
                     UiRangeMinValue = range[2].Trim().Substring(4);
-                    int storagemax = range[1].Trim().IndexOf(']');
-                    if (storagemax < 0) return false;
-                    StorageRangeMaxValue = range[1].Trim().Substring(0, storagemax);
-                    storagemax = range[3].Trim().IndexOf(']');
-                    if (storagemax < 0) return false;
-                    UiRangeMaxValue = range[3].Trim().Substring(0, storagemax);
-                    string tmpstepvalue = range[4].Trim();
-                    int tmplength = tmpstepvalue.IndexOf(':');
-                    RamRangeStepValue = range[4].Trim().Substring(tmplength + 1, tmpstepvalue.Length - tmplength - 1);
+                    int bracketIndex = range[1].Trim().IndexOf(']');
+                    if (bracketIndex < 0) return false;
+                    StorageRangeMaxValue = range[1].Trim().Substring(0, bracketIndex);
+                    bracketIndex = range[3].Trim().IndexOf(']');
+                    if (bracketIndex < 0) return false;
+                    UiRangeMaxValue = range[3].Trim().Substring(0, bracketIndex);
+                    string stepPart = range[4].Trim();
+                    int stepColonIndex = stepPart.IndexOf(':');
+                    RamRangeStepValue = range[4].Trim().Substring(stepColonIndex + 1, stepPart.Length - stepColonIndex - 1);
                     LanguageType = languageType;
                     break;
                 default:
@@ -582,8 +582,8 @@ namespace DBService.Common
             if (range.Trim().ToLower().Contains("step"))
             {
                 string mMin, mMax, uiMin, uiMax, ramStep;
-                var hasEmpty = CheckRangeFieldNullOrEmpty(out mMin, out mMax, out uiMin, out uiMax, out ramStep);
-                if (!hasEmpty)
+                var isFilled = CheckRangeFieldNullOrEmpty(out mMin, out mMax, out uiMin, out uiMax, out ramStep);
+                if (!isFilled)
                 {
                     HasNull = true;
                 }
@@ -591,8 +591,8 @@ namespace DBService.Common
             else
             {
                 string sPoint, uiPoint;
-                var hasEmpty = CheckPointFieldNullOrEmpty(out sPoint, out uiPoint);
-                if (!hasEmpty)
+                var isFilled = CheckPointFieldNullOrEmpty(out sPoint, out uiPoint);
+                if (!isFilled)
                 {
                     HasNull = true;
                 }
