@@ -47,12 +47,12 @@ namespace DBService.DBData.ModelNumberOnly
             }
 
             //将处理好的字符串列表转为返回值对象的机型序列机型，没有发生异常则返回该对象
-            var temp = String2ModelNumberObject(strList, result);
-            if (temp == null)
+            var modelNumbers = String2ModelNumberObject(strList, result);
+            if (modelNumbers == null)
             {
                 return default(T);
             }
-            return temp;
+            return modelNumbers;
         }
 
   
@@ -73,8 +73,7 @@ namespace DBService.DBData.ModelNumberOnly
             }
 
             var type = typeof(T);
-            var result=ModelNumber2String(type, modelNumber);
-            return result;
+            return ModelNumber2String(type, modelNumber);
         }
 
         /// <summary>
