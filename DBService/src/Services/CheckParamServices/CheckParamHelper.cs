@@ -153,22 +153,22 @@ namespace DBService.Services.CheckParamServices
             // child are not reported.
             foreach (DBParam param in dbParam.ChildMembers)
             {
-                ParamErrorData paramData2 = CheckAllParamValue(param);
-                if (paramData2 == null)
+                ParamErrorData childErrorData = CheckAllParamValue(param);
+                if (childErrorData == null)
                 {
                     continue;
                 }
-                if (paramData2.ParamErrorType.Count > 0)
+                if (childErrorData.ParamErrorType.Count > 0)
                 {
-                    result += string.Format("子成员[{0}]{1} 内容错误详情:{2}\n", paramData2.DbParam.Id,
-                        paramData2.DbParam.AliasEn, paramData2.ErrorDescription);
+                    result += string.Format("子成员[{0}]{1} 内容错误详情:{2}\n", childErrorData.DbParam.Id,
+                        childErrorData.DbParam.AliasEn, childErrorData.ErrorDescription);
                 }
-                foreach (RangeErrorData data in paramData2.ErrorParamRangeDatas)
+                foreach (RangeErrorData data in childErrorData.ErrorParamRangeDatas)
                 {
                     result += string.Format("子成员[{0}]{1}:{2}范围{3}{4}\n", data.DbParam.Id, data.DbParam.AliasEn,
                     data.LanguageDescription, data.DbRangeValue.RangeValue, data.ErrorDescription);
                 }
-                foreach (RangeErrorData data in paramData2.ParamRangeDatas)
+                foreach (RangeErrorData data in childErrorData.ParamRangeDatas)
                 {
                     if (data.RangeErrorTypeItems.Count > 0)
                     {
@@ -315,9 +315,9 @@ namespace DBService.Services.CheckParamServices
                 {
                     if (rangeData.RangeDetail != null)
                     {
-                        var result = checkCollection.CheckOutOfRange(value, rangeData.RangeDetail, out msg);
+                        var isOutOfRange = checkCollection.CheckOutOfRange(value, rangeData.RangeDetail, out msg);
                         checkedRange = true;
-                        if (!result)
+                        if (!isOutOfRange)
                         {
                             return true;
                         }
