@@ -78,8 +78,7 @@ namespace DBService.Services
             // Passes the call to the ProductFileLinkOperator instance and returns its result
             // unchanged.
             IProductFileLinkOperator productFileLinkOperator = ProductFileLinkOperator.GetInstance();
-            var result = productFileLinkOperator.UpdateProductFileLink(productId, dbFile);
-            return result;
+            return productFileLinkOperator.UpdateProductFileLink(productId, dbFile);
         }
     }
 }
