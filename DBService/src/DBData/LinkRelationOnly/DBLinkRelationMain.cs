@@ -244,10 +244,9 @@ namespace DBService.DBData.LinkRelationOnly
         /// </summary>
         public List<DbUnionLink> GetUnionLinks()
         {
-            if (LinkRelationType != 2) return null;
+            if (LinkRelationType != (int)DBService.Common.EnumsDefine.LinkRelationType.UnionLink) return null;
 
-            var results = new List<DbUnionLink>();
-            return results;
+            return new List<DbUnionLink>();
 
         }
         /// <summary>
