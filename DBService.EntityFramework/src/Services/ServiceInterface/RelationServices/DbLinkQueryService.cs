@@ -137,9 +137,9 @@ namespace DBService.Services.ServiceInterface.RelationServices
 			if (findDbParam == null) return result;
 			var entities = _entities.LinkPassivityParamEntities
 				.Where(x => x.param_id == findDbParam.ParamId);
-			foreach (var linkInitiativeParamEntity in entities)
+			foreach (var linkPassivityParamEntity in entities)
 			{
-				var find = _dbLinkRelations.FirstOrDefault(x => x.LinkMainId == linkInitiativeParamEntity.link_main_id);
+				var find = _dbLinkRelations.FirstOrDefault(x => x.LinkMainId == linkPassivityParamEntity.link_main_id);
 				if (find == null) continue;
 				result.Add(find);
 			}
@@ -163,11 +163,11 @@ namespace DBService.Services.ServiceInterface.RelationServices
 				if (find == null) continue;
 				result.Add(find);
 			}
-			var entities1 = _entities.LinkPassivityParamEntities
+			var passivityEntities = _entities.LinkPassivityParamEntities
 				.Where(x => x.param_id == findDbParam.ParamId);
-			foreach (var linkInitiativeParamEntity in entities1)
+			foreach (var linkPassivityParamEntity in passivityEntities)
 			{
-				var find = _dbLinkRelations.FirstOrDefault(x => x.LinkMainId == linkInitiativeParamEntity.link_main_id);
+				var find = _dbLinkRelations.FirstOrDefault(x => x.LinkMainId == linkPassivityParamEntity.link_main_id);
 				if (find == null) continue;
 				result.Add(find);
 			}
@@ -199,11 +199,11 @@ namespace DBService.Services.ServiceInterface.RelationServices
 			_dbLinkRelations = _dbLinkRelationOperator.GetAllLinkRelations();
 			var findDbParam = _dbDataService.Params.FirstOrDefault(x => x.Id == id);
 			if (findDbParam == null) return result;
-			var initiativeParamsCollection = _dbLinkRelations.Select(x => x.PassivityParams);
+			var passivityParamsCollection = _dbLinkRelations.Select(x => x.PassivityParams);
 			var list = new List<DbLinkPassivityParam>();
-			foreach (var eachInitiativeParamsCollection in initiativeParamsCollection)
+			foreach (var eachPassivityParamsCollection in passivityParamsCollection)
 			{
-				list.AddRange(eachInitiativeParamsCollection);
+				list.AddRange(eachPassivityParamsCollection);
 			}
 			result = list.Where(x => x.PassivityParam.Id == id).ToList();
 			return result;
