@@ -150,10 +150,10 @@ namespace DBService.Services.ParamLinkCheckServices
             foreach (var range in ranges)
             {
                 var detail = new ParamRangeDetail();
-                var istrue = detail.Range2ParamRangeDetail(range);
+                var isParsed = detail.Range2ParamRangeDetail(range);
                 // Entries that fail to parse are dropped, and only point-type entries are
                 // returned.
-                if (!istrue) continue;
+                if (!isParsed) continue;
                 allDetails.Add(detail);
             }
             return allDetails.Where(x => x.Type == ParamRangeDetail.RangeType.Point).ToList();
