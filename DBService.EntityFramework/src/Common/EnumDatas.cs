@@ -251,7 +251,7 @@ namespace DBService.Common
         {
             // Each entry pairs same-named members of the two enums. A DataUnitType member not
             // listed here gets no mapping.
-            var result = new Dictionary<DataUnitType, ParamDataType>
+            return new Dictionary<DataUnitType, ParamDataType>
                              {
                                  {DataUnitType.Bit, ParamDataType.Bit},
                                  {DataUnitType.Char, ParamDataType.Char},
@@ -266,7 +266,6 @@ namespace DBService.Common
                                  {DataUnitType.Union, ParamDataType.Union},
                                  {DataUnitType.Utf8, ParamDataType.Utf8}
                              };
-            return result;
         }
     }
 }
