@@ -85,11 +85,11 @@ namespace DBService.Services
             {
                 return format;
             }
-            int index = paramList.Count - 1;
+            int lastIndex = paramList.Count - 1;
             foreach (T item in paramList)
             {
                 format = format + "'" + Convert.ToString(item).Replace("'", "''") + "'";
-                if (paramList.IndexOf(item) != index)
+                if (paramList.IndexOf(item) != lastIndex)
                 {
                     format += ",";
                 }
