@@ -131,9 +131,9 @@ namespace WELRITO.DataViewService.ViewModels
                     subPage.ValidationResult.Result = false;
                     break;
                 }
-                foreach (var item1 in item.ParamsData)
+                foreach (var param in item.ParamsData)
                 {
-                    if (item1.ValidationResult.ValidationErrors.Any())
+                    if (param.ValidationResult.ValidationErrors.Any())
                     {
                         subPage.ValidationResult.Result = false;
                         break;
@@ -259,9 +259,9 @@ namespace WELRITO.DataViewService.ViewModels
                         tableInfo.ValidationResult.Result = false;
                         break;
                     }
-                    foreach (var item2 in group.ParamsData)
+                    foreach (var param in group.ParamsData)
                     {
-                        if (item2.ValidationResult.ValidationErrors.Any())
+                        if (param.ValidationResult.ValidationErrors.Any())
                         {
                             tableInfo.ValidationResult.Result = false;
                             break;
