@@ -431,13 +431,13 @@ namespace WELRITO.Office
 
             foreach (DataRow row in tableDataModel.Table.Rows)
             {
-                DataRow item1 = tableExtend.TableInfo.TableData.NewRow();
+                DataRow newRow = tableExtend.TableInfo.TableData.NewRow();
 
                 foreach (var item in columns)
                 {
-                    item1[item.Key.ID.ToString()] = row[item.Value];
+                    newRow[item.Key.ID.ToString()] = row[item.Value];
                 }
-                tableExtend.TableInfo.TableData.Rows.Add(item1);
+                tableExtend.TableInfo.TableData.Rows.Add(newRow);
             }
             return tableExtend;
         }
