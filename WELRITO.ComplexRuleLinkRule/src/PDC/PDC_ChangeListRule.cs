@@ -103,25 +103,25 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
 
         private void UpdateData(int ScanchTypeId, int yyScanModeId, int PrioCh1TypeId, int PrioCh2TypeId, List<ParamBase> attachedData)
         {
-            ParamBase item223 = attachedData.FirstOrDefault(x => x.Id == ScanchTypeId);
-            ParamBase item225 = attachedData.FirstOrDefault(x => x.Id == yyScanModeId);
-            ParamBase item242 = attachedData.FirstOrDefault(x => x.Id == PrioCh1TypeId);
-            ParamBase item246 = attachedData.FirstOrDefault(x => x.Id == PrioCh2TypeId);
+            ParamBase scanChType = attachedData.FirstOrDefault(x => x.Id == ScanchTypeId);
+            ParamBase scanMode = attachedData.FirstOrDefault(x => x.Id == yyScanModeId);
+            ParamBase prioCh1Type = attachedData.FirstOrDefault(x => x.Id == PrioCh1TypeId);
+            ParamBase prioCh2Type = attachedData.FirstOrDefault(x => x.Id == PrioCh2TypeId);
 
             // 给操作数据赋值
             // 扫描列表通道类型发生改变
-            if (item223.Value == "0")
+            if (scanChType.Value == "0")
             {
-                item225.Enable = false;
-                item225.Value = "0";
-                item242.Value = "0";
-                item246.Value = "0";
+                scanMode.Enable = false;
+                scanMode.Value = "0";
+                prioCh1Type.Value = "0";
+                prioCh2Type.Value = "0";
             }
             else
             {
-                item225.Enable = true;
-                item242.Value = "1";
-                item246.Value = "1";
+                scanMode.Enable = true;
+                prioCh1Type.Value = "1";
+                prioCh2Type.Value = "1";
             }
         }
     }
@@ -172,51 +172,51 @@ namespace WELRITO.ComplexRule.LinkRule.PDC
             }
 
             // 静噪开门滑块范围是2-15 a 静噪正常滑块范围：a-15 静噪紧滑块范围：a-9
-            ParamBase item272 = initiativeParamBases.FirstOrDefault(x => x.Id == SqOpenLevelConfig.ParamId);
-            ParamBase item273 = initiativeParamBases.FirstOrDefault(x => x.Id == SqNormalLevelConfig.ParamId);
-            ParamBase item274 = initiativeParamBases.FirstOrDefault(x => x.Id == SqTightLevelConfig.ParamId);
+            ParamBase openLevel = initiativeParamBases.FirstOrDefault(x => x.Id == SqOpenLevelConfig.ParamId);
+            ParamBase normalLevel = initiativeParamBases.FirstOrDefault(x => x.Id == SqNormalLevelConfig.ParamId);
+            ParamBase tightLevel = initiativeParamBases.FirstOrDefault(x => x.Id == SqTightLevelConfig.ParamId);
 
-            if (item272 == null || item273 == null || item274 == null)
+            if (openLevel == null || normalLevel == null || tightLevel == null)
             {
                 return null;
             }
 
-            Dictionary<string, string> setRange = new Dictionary<string, string>();
-            Dictionary<string, string> setRange2 = new Dictionary<string, string>();
-            Dictionary<string, string> setRange3 = new Dictionary<string, string>();
+            Dictionary<string, string> openRange = new Dictionary<string, string>();
+            Dictionary<string, string> normalRange = new Dictionary<string, string>();
+            Dictionary<string, string> tightRange = new Dictionary<string, string>();
             //// 解析范围值
-            for (int i = 0; i <= keys.IndexOf(int.Parse(item273.Value)); i++)
+            for (int i = 0; i <= keys.IndexOf(int.Parse(normalLevel.Value)); i++)
             {
-                setRange.Add(keys[i].ToString() , (i + 1).ToString());
+                openRange.Add(keys[i].ToString() , (i + 1).ToString());
             }
 
             // The open range is narrowed first, so the normal range below starts at the open value
             // as it stands after this call.
-            item272.SetRange(setRange, true);
+            openLevel.SetRange(openRange, true);
 
             // The tight level is clamped to 15 before the lookup, since keys ends at 15 and a
             // larger value has no index.
-            if (int.Parse(item274.Value) > 15)
+            if (int.Parse(tightLevel.Value) > 15)
             {
-                item274.Value = "15";
+                tightLevel.Value = "15";
             }
             // The normal level runs from the current open level up to the current tight level;
             // with open 4 and tight 10, the choices are 4, 6, 8, 9 and 10.
-            for (int i = keys.IndexOf(int.Parse(item272.Value)); i <= keys.IndexOf(int.Parse(item274.Value)); i++)
+            for (int i = keys.IndexOf(int.Parse(openLevel.Value)); i <= keys.IndexOf(int.Parse(tightLevel.Value)); i++)
             {
-                setRange2.Add(keys[i].ToString(), (i + 1).ToString());
+                normalRange.Add(keys[i].ToString(), (i + 1).ToString());
             }
 
-            item273.SetRange(setRange2, true);
+            normalLevel.SetRange(normalRange, true);
 
             // The upper bound 9 is the length of keys, so the tight level runs from the normal
             // level to 15, the last key.
-            for (int i = keys.IndexOf(int.Parse(item273.Value)); i < 9; i++)
+            for (int i = keys.IndexOf(int.Parse(normalLevel.Value)); i < 9; i++)
             {
-                setRange3.Add(keys[i].ToString(), (i + 1).ToString());
+                tightRange.Add(keys[i].ToString(), (i + 1).ToString());
             }
 
-            item274.SetRange(setRange3, true);
+            tightLevel.SetRange(tightRange, true);
 
             return passivityParamBases;
         }
