@@ -74,7 +74,7 @@ namespace WELRITO.BaseMain
                 message = DotNet.Language.LanguagePackage.FindKey("StartIntilize");
                 SetMessage(message);
             }
-            bool flag = false;
+            bool starterFailed = false;
             try
             {
                 foreach (IPlugStarter item in startes)
@@ -120,11 +120,11 @@ namespace WELRITO.BaseMain
                     }
                     if (item.Status == StarterStatus.Fail && !item.IsExistsIfFail)
                     {
-                        flag = true;
+                        starterFailed = true;
                         break;
                     }
                 }
-                if (flag)
+                if (starterFailed)
                 {
                     // Stops every plugin in the list, including those never started after the
                     // failing one.
