@@ -25,17 +25,17 @@ namespace WELRITO.DataValidationService
             {
                 if (!x.IsAbstract)
                 {
-                    var temp = Activator.CreateInstance(x) as DialIdValidationBase;
+                    var validation = Activator.CreateInstance(x) as DialIdValidationBase;
                     // A block ID takes precedence over a parameter ID. For a duplicate ID, the
                     // first type enumerated wins, and GetTypes does not fix that order.
-                    if (temp != null && temp.BlockId != null && !_blockDialIdValidation.ContainsKey(temp.BlockId.Value))
+                    if (validation != null && validation.BlockId != null && !_blockDialIdValidation.ContainsKey(validation.BlockId.Value))
                     {
-                        _blockDialIdValidation.Add(temp.BlockId.Value, temp);
+                        _blockDialIdValidation.Add(validation.BlockId.Value, validation);
                         return;
                     }
-                    if (temp != null)
-                        if (temp.ParamId != null && !_paramDialIdValidation.ContainsKey(temp.ParamId.Value))
-                            _paramDialIdValidation.Add(temp.ParamId.Value, temp);
+                    if (validation != null)
+                        if (validation.ParamId != null && !_paramDialIdValidation.ContainsKey(validation.ParamId.Value))
+                            _paramDialIdValidation.Add(validation.ParamId.Value, validation);
                 }
             });
             _commonDialIdValidation = new DialIdValidationBase();
