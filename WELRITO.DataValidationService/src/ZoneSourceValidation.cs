@@ -114,14 +114,14 @@ namespace WELRITO.DataValidationService
                     }
 
                     // A typed row with no channel parameter is cleared but not flagged.
-                    var temp = paramGroup.ParamsData.FirstOrDefault(p => p.Id == _zoneChannelAliaseParamId);
-                    if (temp == null) continue;
+                    var channelAliasParam = paramGroup.ParamsData.FirstOrDefault(p => p.Id == _zoneChannelAliaseParamId);
+                    if (channelAliasParam == null) continue;
 
                     //数字信道
                     if ((LanguagePackage.CurrentLanguageType == "zh-CN" && _digitalAliaseCn == typeParamInfo.Value)
                         || (LanguagePackage.CurrentLanguageType == "en-US" && _digitalAliaseEn == typeParamInfo.Value))
                     {
-                        if (!digitalChannelAliases.Contains(temp.Value))
+                        if (!digitalChannelAliases.Contains(channelAliasParam.Value))
                         {
                             var item = new ValidationItem
                             {
@@ -136,7 +136,7 @@ namespace WELRITO.DataValidationService
                     if ((LanguagePackage.CurrentLanguageType == "zh-CN" && _analogAliaseCn == typeParamInfo.Value)
                         || (LanguagePackage.CurrentLanguageType == "en-US" && _analogAliaseEn == typeParamInfo.Value))
                     {
-                        if (!analogChannelAliases.Contains(temp.Value))
+                        if (!analogChannelAliases.Contains(channelAliasParam.Value))
                         {
                             var item = new ValidationItem
                             {
@@ -151,7 +151,7 @@ namespace WELRITO.DataValidationService
                     if ((LanguagePackage.CurrentLanguageType == "zh-CN" && _noneAliaseCn == typeParamInfo.Value)
                         || (LanguagePackage.CurrentLanguageType == "en-US" && _noneAliaseEn == typeParamInfo.Value))
                     {
-                        if (noneValue != temp.Value)
+                        if (noneValue != channelAliasParam.Value)
                         {
                             var item = new ValidationItem
                             {
@@ -205,10 +205,10 @@ namespace WELRITO.DataValidationService
                     {
                         // A channel with no quick GPS parameter is never listed, so a zone that
                         // refers to it fails.
-                        var param1 = item.GetParamInformation(_digitalChannelAliasParamId);
-                        if (param1 != null)
+                        var aliasParam = item.GetParamInformation(_digitalChannelAliasParamId);
+                        if (aliasParam != null)
                         {
-                            aliases.Add(param1.Value);
+                            aliases.Add(aliasParam.Value);
                         }
                     }
                 }
