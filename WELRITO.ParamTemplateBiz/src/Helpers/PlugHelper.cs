@@ -107,10 +107,10 @@ namespace WELRITO.ParamTemplateBiz.Helpers
                             IEnumerable<Assembly> loadedAsses = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.GetName().Name == "WELRITO.ComplexRule.GaltaVia");
                             foreach (Assembly _ass in loadedAsses)
                             {
-                                ILinkRulePlug temp = (ILinkRulePlug)_ass.CreateInstance("WELRITO.ComplexRule.GaltaViaPlug");
-                                if (temp.Version == rcdbVersion)
+                                ILinkRulePlug loadedPlug = (ILinkRulePlug)_ass.CreateInstance("WELRITO.ComplexRule.GaltaViaPlug");
+                                if (loadedPlug.Version == rcdbVersion)
                                 {
-                                    plug = temp;
+                                    plug = loadedPlug;
                                     break;
                                 }
                             }
@@ -194,10 +194,10 @@ namespace WELRITO.ParamTemplateBiz.Helpers
                 IEnumerable<Assembly> loadedAsses = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.GetName().Name == "WELRITO.PlugService");
                 foreach (Assembly _ass in loadedAsses)
                 {
-                    IWriteFrequencyPlug<bool> temp = (IWriteFrequencyPlug<bool>)_ass.CreateInstance("WELRITO.PlugService.WriteFrequencyVerificationPlug");
-                    if (temp.Version == rcdbVersion)
+                    IWriteFrequencyPlug<bool> loadedPlug = (IWriteFrequencyPlug<bool>)_ass.CreateInstance("WELRITO.PlugService.WriteFrequencyVerificationPlug");
+                    if (loadedPlug.Version == rcdbVersion)
                     {
-                        plug = temp;
+                        plug = loadedPlug;
                         break;
                     }
                 }
