@@ -21,13 +21,13 @@ namespace WELRITO.DataViewService.Helpers
         public ObservableCollection<TreeNodeBase> ConvertListItemsToTreeNodes(IEnumerable<ExportItem> items)
         {
             ObservableCollection<TreeNodeBase> treenodes = new ObservableCollection<TreeNodeBase>();
-            foreach (var temp in items)
+            foreach (var item in items)
             {
                 TreeNodeBase treenode = new TreeNodeBase
                 {
-                    Name = FindNameKey(temp.NameKey),
+                    Name = FindNameKey(item.NameKey),
                     IsSelected = false,
-                    TreeData = temp
+                    TreeData = item
                 };
                 treenodes.Add(treenode);
             }
@@ -119,9 +119,9 @@ namespace WELRITO.DataViewService.Helpers
         public IEnumerable<ParamPageInformation> ConvertToPages(TemplateBase template, IEnumerable<ParamPage> paramPages)
         {
             List<ParamPageInformation> pages = new List<ParamPageInformation>();
-            foreach (var temp in paramPages)
+            foreach (var paramPage in paramPages)
             {
-                ParamPageInformation p = ConvertToPage(template, temp);
+                ParamPageInformation p = ConvertToPage(template, paramPage);
                 if (p != null)
                 {
                     pages.Add(p);
@@ -174,17 +174,17 @@ namespace WELRITO.DataViewService.Helpers
             {
                 throw new Exception("");
             }
-            var b = BlockDataFactory.Instance.FindBlockData(paramTable.BlockId, template, false);
-            switch(b.BlockType)
+            var block = BlockDataFactory.Instance.FindBlockData(paramTable.BlockId, template, false);
+            switch(block.BlockType)
             {
                 case DBService.Common.EnumsDefine.BlockType.OneDimen:
                 case DBService.Common.EnumsDefine.BlockType.FixedOneDimen:
-                    AddTable(b, paramTable, ref data);
+                    AddTable(block, paramTable, ref data);
                     break;
                 case DBService.Common.EnumsDefine.BlockType.Basic:
                     break;
                 default :
-                    AddTable2d(b, paramTable, ref data);
+                    AddTable2d(block, paramTable, ref data);
                     break;
             }
         }
@@ -251,8 +251,8 @@ namespace WELRITO.DataViewService.Helpers
             tableinfo.Name = tableName;
             {
                 //添加附加参数
-                IEnumerable<ParamBase> array = tableParam.AttachedData.Where(x=>x.Visiable);
-                ParamGroupInformation paramgroup = GetGroup(array);
+                IEnumerable<ParamBase> visibleParams = tableParam.AttachedData.Where(x=>x.Visiable);
+                ParamGroupInformation paramgroup = GetGroup(visibleParams);
                 if (paramgroup != null)
                 {
                     paramgroup.GroupName = string.IsNullOrEmpty(paramgroup.GroupName) ? tableinfo.Name : paramgroup.GroupName; 
@@ -319,12 +319,12 @@ namespace WELRITO.DataViewService.Helpers
                 return null;
             }
             List<ParamGroupInformation> rowGroups = new List<ParamGroupInformation>();
-            foreach (var temp in rows)
+            foreach (var row in rows)
             {
                 // Real parameters come first and virtual ones after. A row with no visible
                 // parameter adds a null entry, so row positions still match the source.
-                var list = temp.GetParamList();
-                list.AddRange(temp.GetVirtualParamList());
+                var list = row.GetParamList();
+                list.AddRange(row.GetVirtualParamList());
                 var group = GetGroup(list);
 
                 rowGroups.Add(group);
