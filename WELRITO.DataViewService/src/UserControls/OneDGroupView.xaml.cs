@@ -96,14 +96,14 @@ namespace WELRITO.DataViewService.UserControls
             }
 
 
-            var temp = datacontext.TableData.Skip((pager.CurrentPage - 1) * pageShowCount).Take(pageShowCount);
-            if (temp.Count() == 0)
+            var pageItems = datacontext.TableData.Skip((pager.CurrentPage - 1) * pageShowCount).Take(pageShowCount);
+            if (pageItems.Count() == 0)
             {
                 datacontext.ShowItems = datacontext.TableData;
                 return;
             }
 
-            var items = ConvertToTs(temp);
+            var items = ConvertToTs(pageItems);
 
             datacontext.ShowItems = items;
         }
