@@ -1112,15 +1112,15 @@ namespace WELRITO.ParamTemplateBiz
                         Logger.Debug("GetTemplateDetail：template is null");
                         return;
                     }
-                    var temp = model.ToTemplateBase();
-                    var bOk = TemplateFile.Save(temp, filePath);
+                    var templateBase = model.ToTemplateBase();
+                    var bOk = TemplateFile.Save(templateBase, filePath);
                     if (bOk)
                     {
                         Messenger.Default.Send(LanguagePackage.FindKey("TemplateExportSucc"), ModelMessengerTokens.ShowMessageToken);
                     }
                     else
                         ShowMessageBox(LanguagePackage.FindKey("TemplateExportFailed"));
-                    temp.Dispose();
+                    templateBase.Dispose();
                 }
                 catch (Exception e)
                 {
@@ -1151,10 +1151,10 @@ namespace WELRITO.ParamTemplateBiz
             {
                 try
                 {
-                    var temp = await ConvertToDataTable(guid);
-                    if (temp != null)
+                    var dataTable = await ConvertToDataTable(guid);
+                    if (dataTable != null)
                     {
-                        CSVFileHelper.SaveCSV(temp, filePath);
+                        CSVFileHelper.SaveCSV(dataTable, filePath);
                         Messenger.Default.Send(LanguagePackage.FindKey("TemplateParamsExportSucc"), ModelMessengerTokens.ShowMessageToken);
                     }
                 }
@@ -1307,15 +1307,15 @@ namespace WELRITO.ParamTemplateBiz
                         return;
                     }
 
-                    var temp = model.ToTemplateBase();
-                    var bOk = TemplateFile.Save(temp, filePath);
+                    var templateBase = model.ToTemplateBase();
+                    var bOk = TemplateFile.Save(templateBase, filePath);
                     if (bOk)
                     {
                         Messenger.Default.Send(LanguagePackage.FindKey("TemplateExportSucc"), ModelMessengerTokens.ShowMessageToken);
                     }
                     else
                         ShowMessageBox(LanguagePackage.FindKey("TemplateExportFailed"));
-                    temp.Dispose();
+                    templateBase.Dispose();
                 }
                 catch (Exception e)
                 {
@@ -1419,10 +1419,10 @@ namespace WELRITO.ParamTemplateBiz
 
             if (dione == CMessageBoxResult.OK)
             {
-                var temp = Templates.FirstOrDefault(x => x.Guid.Equals(guid));
-                DataCenter.Instance.RemoveTemplateHeaderFile(temp.Guid);
-                TemplateFile.Delete(temp.ToTemplateBase());
-                Templates.Remove(temp);
+                var templateModel = Templates.FirstOrDefault(x => x.Guid.Equals(guid));
+                DataCenter.Instance.RemoveTemplateHeaderFile(templateModel.Guid);
+                TemplateFile.Delete(templateModel.ToTemplateBase());
+                Templates.Remove(templateModel);
                 TemplateHeaderFile.IntialHeaderXML();
 
                 await RefreshDataGrid();
@@ -1496,9 +1496,9 @@ namespace WELRITO.ParamTemplateBiz
 
             if (match.Success)
             {
-                string str = match.Groups[1].Value;
+                string baseName = match.Groups[1].Value;
                 string number = match.Groups[2].Value;
-                return new System.Tuple<bool, System.Tuple<string,string>>(true, new System.Tuple<string,string>(str, number));
+                return new System.Tuple<bool, System.Tuple<string,string>>(true, new System.Tuple<string,string>(baseName, number));
             }
             else
                 return new System.Tuple<bool, System.Tuple<string, string>>(false, new System.Tuple<string,string>(input, "2"));
@@ -1530,8 +1530,8 @@ namespace WELRITO.ParamTemplateBiz
                     if (UpdataTemplateNameIndexDic.ContainsKey(name))
                     {
                         //分割括号类型字符串  添加到字典,  key中是去除括号以后的名字，如猫(2) 猫猫(3)， key中是猫和猫猫
-                        int temp = number + 1;  //括号之前到的最大数  +1
-                        UpdataTemplateNameIndexDic[name] = temp > UpdataTemplateNameIndexDic[name] ? temp : UpdataTemplateNameIndexDic[name];
+                        int nextIndex = number + 1;  //括号之前到的最大数  +1
+                        UpdataTemplateNameIndexDic[name] = nextIndex > UpdataTemplateNameIndexDic[name] ? nextIndex : UpdataTemplateNameIndexDic[name];
                     }
                 }
                 else
@@ -1571,8 +1571,7 @@ namespace WELRITO.ParamTemplateBiz
             }
 
             var tempTemplate = model.ToTemplateBase();
-            var temp = GetParamBases(tempTemplate);
-            return temp;
+            return GetParamBases(tempTemplate);
         }
 
         /// <summary>
@@ -2054,10 +2053,10 @@ namespace WELRITO.ParamTemplateBiz
 
                     template = TemplateFile.LoadFromFilePath(filePath, TemplateOperatePermission.Inside);
                     string templateFileName = Path.GetFileNameWithoutExtension(filePath);
-                    var temp = DataCenter.Instance.TemplateHeaderFiles.FirstOrDefault(x => x.Name == templateFileName);
-                    if (temp != null)
+                    var existingHeader = DataCenter.Instance.TemplateHeaderFiles.FirstOrDefault(x => x.Name == templateFileName);
+                    if (existingHeader != null)
                     {
-                        ShowMessageBox(LanguagePackage.FindKey("ImportTemplateExist") + temp.Name);
+                        ShowMessageBox(LanguagePackage.FindKey("ImportTemplateExist") + existingHeader.Name);
                         return;
                     }
 
