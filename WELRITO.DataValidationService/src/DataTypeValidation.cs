@@ -449,11 +449,11 @@ namespace WELRITO.DataValidationService
             // The value must lie on the Min + k*Increase grid. Example: Min 0, Increase 5 gives 12
             // % 5 = 2, which is rejected, while 15 is accepted. An Increase of 0 throws
             // DivideByZeroException, which ends as ValidationFailed.
-            int num = (TempSumPb_val - PbMin) % PbIncre;
+            int stepRemainder = (TempSumPb_val - PbMin) % PbIncre;
 
 
             // Out of range and off the step grid both report OutOfRange.
-            if (TempSumPb_val > PbMax || TempSumPb_val < PbMin || num != 0)
+            if (TempSumPb_val > PbMax || TempSumPb_val < PbMin || stepRemainder != 0)
             {
                 ErrType = false;
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
@@ -513,10 +513,10 @@ namespace WELRITO.DataValidationService
             // The step check uses decimal so values like 0.1 divide exactly. Example: Min 0.5,
             // Increase 0.25 gives 1.25 -> 3, accepted, and 1.3 -> 3.2, rejected. An Increase of 0
             // throws, which ends as ValidationFailed.
-            decimal temp = (Convert.ToDecimal(TempSumPb_val) - Convert.ToDecimal(PbMin)) / Convert.ToDecimal(PbIncre);
+            decimal stepCount = (Convert.ToDecimal(TempSumPb_val) - Convert.ToDecimal(PbMin)) / Convert.ToDecimal(PbIncre);
             // Out of range and off step both record FromCptEepromFailed. A value below Min gives a
             // negative fraction, but the Min test already rejects it.
-            if (TempSumPb_val > PbMax || TempSumPb_val < PbMin || temp % 1 > 0)
+            if (TempSumPb_val > PbMax || TempSumPb_val < PbMin || stepCount % 1 > 0)
             {
                 ErrType = false;
                 FilePb.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
@@ -543,14 +543,14 @@ namespace WELRITO.DataValidationService
             long PbMin  = Convert.ToInt64(param.Min);
             long PbIncre= Convert.ToInt64(param.Increase);
 
-            long val = 0;
-            if(!long.TryParse(paramInfo.Value, out val))
+            long parsedValue = 0;
+            if(!long.TryParse(paramInfo.Value, out parsedValue))
             {
                 // Text that is neither a collection entry nor a number records
                 // FromCptEepromFailed.
                 paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
-            else if (val > PbMax || val < PbMin)
+            else if (parsedValue > PbMax || parsedValue < PbMin)
             {
                 paramInfo.ValidationResult.ValidationErrors.Add(DataValidationResultType.OutRange);
             }
