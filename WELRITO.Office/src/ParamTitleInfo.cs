@@ -18,10 +18,10 @@ namespace WELRITO.Office
         {
             get
             {
-                int o = 0;
-                if (int.TryParse(this.IDStr, out o))
+                int id = 0;
+                if (int.TryParse(this.IDStr, out id))
                 {
-                    return o;
+                    return id;
                 }
                 return int.Parse(this.IDStr.Substring(1, this.IDStr.Length - 1));
             }
