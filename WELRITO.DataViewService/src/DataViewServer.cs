@@ -68,7 +68,7 @@ namespace WELRITO.DataViewService
         /// <returns></returns>
         public string OpenFileDialog(bool isSave = false)
         {
-            string str = null;
+            string fileName = null;
             // On the UI thread the dialog runs directly, because waiting on the event there would
             // block the dispatcher that has to run the dialog.
             if (System.Windows.Application.Current.Dispatcher.Thread.ManagedThreadId == System.Threading.Thread.CurrentThread.ManagedThreadId)
@@ -77,14 +77,14 @@ namespace WELRITO.DataViewService
             }
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                str = OpenFileDialogHander(isSave);
+                fileName = OpenFileDialogHander(isSave);
                 _autoResetEvent.Set();
             }), null);
             // Reset is called after BeginInvoke is queued; if the dialog has already finished and
             // set the event, this reset clears it and WaitOne blocks.
             _autoResetEvent.Reset();
             _autoResetEvent.WaitOne();
-            return str;
+            return fileName;
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace WELRITO.DataViewService
 
         string OpenFileDialogHander(bool isSave = false)
         {
-            string str = null;
+            string fileName = null;
             FileDialog fileDialog;
             if (isSave)
             {
@@ -265,10 +265,10 @@ namespace WELRITO.DataViewService
             fileDialog.Filter = "Excel|*.xls;*.xlsx";
             if (fileDialog.ShowDialog() == true)
             {
-                str = fileDialog.FileName;
+                fileName = fileDialog.FileName;
             }
             Win32Helper.EnableWindowByHandle(hwnd, true);
-            return str;
+            return fileName;
         }
 
         /// <summary>
