@@ -34,15 +34,15 @@ namespace WELRITO.DataValidationService
             var idList = new List<string>();
             foreach (var paramGroup in dest1dTable.TableData)
             {
-                var param1 = paramGroup.GetParamInformation(_callTypeParamId);
+                var callTypeParam = paramGroup.GetParamInformation(_callTypeParamId);
                 // The first row missing a key parameter stops collection. Later rows are not
                 // checked for duplicates.
-                if (param1 == null) break;
-                var param2 = paramGroup.GetParamInformation(_callIdParamId);
-                if (param2 == null) break;
-                var param3 = paramGroup.GetParamInformation(_phoneNumParamId);
-                if (param3 == null) break;
-                idList.Add(param1.Value + "-" + param2.Value + "-" + param3.Value);
+                if (callTypeParam == null) break;
+                var callIdParam = paramGroup.GetParamInformation(_callIdParamId);
+                if (callIdParam == null) break;
+                var phoneNumParam = paramGroup.GetParamInformation(_phoneNumParamId);
+                if (phoneNumParam == null) break;
+                idList.Add(callTypeParam.Value + "-" + callIdParam.Value + "-" + phoneNumParam.Value);
             }
             var repeatItems = idList.Distinct().ToList();
             // Two or more repeats still add just one RepeatAll item.
