@@ -42,17 +42,17 @@ namespace WELRITO.DataValidationService
                 var idList = new List<string>();
                 foreach (var paramGroup in tableData.TableData)
                 {
-                    var param1 = paramGroup.GetParamInformation(_callTypeParamId);
+                    var callTypeParam = paramGroup.GetParamInformation(_callTypeParamId);
                     // A row missing any of the three parameters ends collection for this page.
                     // Rows after it are not compared.
-                    if (param1 == null) break;
-                    var param2 = paramGroup.GetParamInformation(_callIdParamId);
-                    if (param2 == null) break;
-                    var param3 = paramGroup.GetParamInformation(_phoneNumParamId);
-                    if (param3 == null) break;
+                    if (callTypeParam == null) break;
+                    var callIdParam = paramGroup.GetParamInformation(_callIdParamId);
+                    if (callIdParam == null) break;
+                    var phoneNumParam = paramGroup.GetParamInformation(_phoneNumParamId);
+                    if (phoneNumParam == null) break;
                     // Key example: values "1", "23" and "456" give "1-23-456". Values are joined
                     // as stored, untrimmed.
-                    idList.Add(param1.Value + "-" + param2.Value + "-" + param3.Value);
+                    idList.Add(callTypeParam.Value + "-" + callIdParam.Value + "-" + phoneNumParam.Value);
                 }
                 var repeatItems = idList.Distinct().ToList();
                 if (repeatItems.Count == idList.Count) continue;
