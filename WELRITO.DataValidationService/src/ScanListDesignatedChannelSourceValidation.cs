@@ -184,12 +184,12 @@ namespace WELRITO.DataValidationService
                 // GPS off does not make that alias valid.
                 if (aliases.Contains(param.Value)) continue;
 
-                var param1 = item.GetParamInformation(_quickGPSParamId);
-                if(param1 != null)
+                var quickGpsParam = item.GetParamInformation(_quickGPSParamId);
+                if(quickGpsParam != null)
                 {
                     //快捷GPS处于关闭状态时，加入有效别名集合
-                    if (param1.Value.Equals(_offAliaseCn)
-                        || param1.Value.Equals(_offAliaseEn))
+                    if (quickGpsParam.Value.Equals(_offAliaseCn)
+                        || quickGpsParam.Value.Equals(_offAliaseEn))
                     {
                         aliases.Add(param.Value);
                     }
