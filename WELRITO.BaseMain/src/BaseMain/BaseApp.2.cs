@@ -93,10 +93,10 @@ namespace WELRITO.BaseMain
                     if (currentProcessName.Contains("vshost"))//disable vshost compile
                     {
                         int lastindex = item.MainModule.FileName.LastIndexOf('\\');
-                        var fPath1 = item.MainModule.FileName.Substring(0, lastindex + 1);
-                        var lastindex2 = currentProcess.MainModule.FileName.LastIndexOf('\\');
-                        var fPath2 = currentProcess.MainModule.FileName.Substring(0, lastindex2 + 1);
-                        if (fPath1 == fPath2)
+                        var processFolder = item.MainModule.FileName.Substring(0, lastindex + 1);
+                        var currentLastIndex = currentProcess.MainModule.FileName.LastIndexOf('\\');
+                        var currentFolder = currentProcess.MainModule.FileName.Substring(0, currentLastIndex + 1);
+                        if (processFolder == currentFolder)
                         {
                             var msg = LanguagePackage.FindKey("CompileError");
                             AutoCloseWindow.ShowDialog(msg, 100, 300);
