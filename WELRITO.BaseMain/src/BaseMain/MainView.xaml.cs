@@ -247,7 +247,7 @@ namespace WELRITO.BaseMain
         {
             // The view is swapped after SetBizMenu returns, so exceptions here are not caught by
             // its handler.
-            var d = System.Threading.Tasks.Task.Factory.StartNew(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
