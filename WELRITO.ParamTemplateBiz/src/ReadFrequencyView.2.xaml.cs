@@ -48,9 +48,9 @@ namespace WELRITO.ParamTemplateBiz
 
 		private void MessageRegister()
 		{
-			Messenger.Default.Register<ReadFrequencyStep>(this, 513, new Action<ReadFrequencyStep>(this.Close));
-			Messenger.Default.Register<CMessage>(this, 532, new Action<CMessage>(this.ShowMessage));
-			Messenger.Default.Register<Tuple<bool, string>>(this, 544, new Action<Tuple<bool, string>>(this.ShowSaveLoading));
+			Messenger.Default.Register<ReadFrequencyStep>(this, TemplateMessageId.ClosedReadFreQuencyWindow, new Action<ReadFrequencyStep>(this.Close));
+			Messenger.Default.Register<CMessage>(this, TemplateMessageId.CMessage, new Action<CMessage>(this.ShowMessage));
+			Messenger.Default.Register<Tuple<bool, string>>(this, TemplateMessageId.ReadFrequencyShowLoadingWindow, new Action<Tuple<bool, string>>(this.ShowSaveLoading));
 		}
 
 		private void ShowMessage(CMessage e)
@@ -98,9 +98,9 @@ namespace WELRITO.ParamTemplateBiz
 		{
 			// Each Unregister must use the same message type and token as its Register call, or
 			// that handler stays subscribed.
-			Messenger.Default.Unregister<ReadFrequencyStep>(this, 513, new Action<ReadFrequencyStep>(this.Close));
-			Messenger.Default.Unregister<CMessage>(this, 532, new Action<CMessage>(this.ShowMessage));
-			Messenger.Default.Unregister<Tuple<bool, string>>(this, 544, new Action<Tuple<bool, string>>(this.ShowSaveLoading));
+			Messenger.Default.Unregister<ReadFrequencyStep>(this, TemplateMessageId.ClosedReadFreQuencyWindow, new Action<ReadFrequencyStep>(this.Close));
+			Messenger.Default.Unregister<CMessage>(this, TemplateMessageId.CMessage, new Action<CMessage>(this.ShowMessage));
+			Messenger.Default.Unregister<Tuple<bool, string>>(this, TemplateMessageId.ReadFrequencyShowLoadingWindow, new Action<Tuple<bool, string>>(this.ShowSaveLoading));
 		}
 
 		public void Dispose()
