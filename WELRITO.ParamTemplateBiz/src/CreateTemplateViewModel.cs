@@ -186,7 +186,7 @@ namespace WELRITO.ParamTemplateBiz
 
                     // Only recipients registered for this Tuple type with token 770 receive it;
                     // the "edit" string travels with the template.
-                    Messenger.Default.Send(Tuple.Create(new TemplateModel(dialog.CurrentTemplate), "edit"), 770);
+                    Messenger.Default.Send(Tuple.Create(new TemplateModel(dialog.CurrentTemplate), "edit"), MessengerToken.SendTaskInfo);
                     view.Show();
                 }
             }
