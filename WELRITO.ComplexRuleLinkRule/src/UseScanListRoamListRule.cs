@@ -54,7 +54,7 @@ namespace WELRITO.ComplexRule.LinkRule
         {
             var rowItemParam = args.CurrentRow;
             var dicNone = new Dictionary<string, string>();
-            dicNone.Add(0.ToString(), LanguagePackage.FindKey("None"));
+            dicNone.Add(DefaultValue.ToString(), LanguagePackage.FindKey("None"));
             var block1 = rowItemParam.GetParamByParamId(relation.InitiativeParamCollection[0].ParamId);
             var param1 = rowItemParam.GetParamByParamId(relation.PassivityParamCollection[1].ParamId);
             var param2 = rowItemParam.GetParamByParamId(relation.PassivityParamCollection[2].ParamId);
@@ -74,23 +74,23 @@ namespace WELRITO.ComplexRule.LinkRule
             else
             {
 
-                pb.Value = 0.ToString();
+                pb.Value = DefaultValue.ToString();
                 pb.SetRange(dicNone, true);
             }
             // When the list type itself was changed, the selection resets to None because the old
             // choice belongs to the other list.
             if (args.CurrentParamBase.Id == block1.Id)
             {
-                pb.Value = 0.ToString();
+                pb.Value = DefaultValue.ToString();
             }
             // With no list chosen the two dependent parameters are disabled and zeroed; they are
             // assumed present in the row.
-            if (pb.Value == 0.ToString())
+            if (pb.Value == DefaultValue.ToString())
             {
                 param1.Enable = false;
                 param2.Enable = false;
-                param1.Value = 0.ToString();
-                param2.Value = 0.ToString();
+                param1.Value = DefaultValue.ToString();
+                param2.Value = DefaultValue.ToString();
             }
             else
             {
@@ -101,7 +101,7 @@ namespace WELRITO.ComplexRule.LinkRule
         private List<BlockData> SetParamBaseRange(ComplexLink relation, Dictionary<string, string> dicScanList, Dictionary<string, string> dicRoamList, TemplateBase template)
         {
             var dicNone = new Dictionary<string, string>();
-            dicNone.Add(0.ToString(), LanguagePackage.FindKey("None"));
+            dicNone.Add(DefaultValue.ToString(), LanguagePackage.FindKey("None"));
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(relation.InitiativeParamCollection[0].BlockId, template);
             
             if (blockData is not null && blockData.Table is not null && blockData.Table.RowParams is not null)
@@ -137,7 +137,7 @@ namespace WELRITO.ComplexRule.LinkRule
                     }
                     else
                     {
-                        pb.Value = 0.ToString();
+                        pb.Value = DefaultValue.ToString();
                         pb.SetRange(dicNone, true);
                     }
                     
@@ -145,14 +145,14 @@ namespace WELRITO.ComplexRule.LinkRule
                     // branch.
                     if (!pb.CollectionRange.Values.ContainsKey(pb.Value))
                     {
-                        pb.Value = 0.ToString();
+                        pb.Value = DefaultValue.ToString();
                     }
-                    if (pb.Value == 0.ToString())
+                    if (pb.Value == DefaultValue.ToString())
                     {
                         param1.Enable = false;
                         param2.Enable = false;
-                        param1.Value = 0.ToString();
-                        param2.Value = 0.ToString();
+                        param1.Value = DefaultValue.ToString();
+                        param2.Value = DefaultValue.ToString();
                     }
                 }
             }
@@ -165,7 +165,7 @@ namespace WELRITO.ComplexRule.LinkRule
             // parameter never shows an invalid item.
             if (!dic.ContainsKey(pb.Value))
             {
-                pb.Value = 0.ToString();
+                pb.Value = DefaultValue.ToString();
             }
             pb.SetRange(dic, true);
         }
@@ -177,7 +177,7 @@ namespace WELRITO.ComplexRule.LinkRule
         private Dictionary<string, string> GetDictionary(InitiativeParam blockConfig, ComplexLink relation, TemplateBase template)
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Add(0.ToString(), LanguagePackage.FindKey("None"));
+            dic.Add(DefaultValue.ToString(), LanguagePackage.FindKey("None"));
             BlockData blockData = BlockDataFactory.Instance.FindBlockData(blockConfig.BlockId, template);
             if ((blockData is not null) && (blockData.Table2D is not null) && (blockData.Table2D.TableParams is not null))
             {
