@@ -882,10 +882,10 @@ namespace WELRITO.DataValidationService
             // unfiltered. Rows lacking that parameter add nothing.
             foreach (var tmpTableColInfo in table.TableData)
             {
-                ParamInformation pb2 = tmpTableColInfo.GetParamInformation(dependencyItem.LinkSource.LinkParams.FirstOrDefault(x => x.LinkIndex == dependencyItem.ShowData.LinkIndex).ParamId);
-                if (pb2 != null)
+                ParamInformation linkParam = tmpTableColInfo.GetParamInformation(dependencyItem.LinkSource.LinkParams.FirstOrDefault(x => x.LinkIndex == dependencyItem.ShowData.LinkIndex).ParamId);
+                if (linkParam != null)
                 {
-                    Values.Add(pb2.Value);
+                    Values.Add(linkParam.Value);
                 }
             }
 
