@@ -43,12 +43,12 @@ namespace WELRITO.Protocol.AppProtocol
             char[] cc = appVersionStr.ToCharArray();
 
             // A version longer than the 20-byte field yields no payload at all.
-            if (cc.Length > 20)
+            if (cc.Length > HRCPP_Verinfo_Length)
             {
                 return null;
             }
 
-            byte[] ascArray = new byte[20];
+            byte[] ascArray = new byte[HRCPP_Verinfo_Length];
 
             // whether it's 7 bit ASCII?
             for (int i = 0; i < cc.Length && i < ascArray.Length; i++)
@@ -81,7 +81,7 @@ namespace WELRITO.Protocol.AppProtocol
             memStream.Write(data, 0, data.Length);
             data = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(_componentId));
             memStream.Write(data, 0, data.Length);
-            data = BitConverter.GetBytes(IPAddress.HostToNetworkOrder((Int32)_fileSize));
+            data = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(_fileSize));
             memStream.Write(data, 0, data.Length);
             // These 28 zero bytes bring the header to its 64-byte total: 1+1+20+2+4+2+4+28+2.
             data = new byte[HRCPP_Verinfo_Length + 8];
@@ -149,13 +149,13 @@ namespace WELRITO.Protocol.AppProtocol
             int checkSum = 0;
             for (int i = 0; i < _fileData.Length; i += 2)
             {
-                byte b1 = _fileData[i];
-                byte b2;
+                byte lowByte = _fileData[i];
+                byte highByte;
                 if ((i + 1) < _fileData.Length)
-                    b2 = _fileData[i + 1];
+                    highByte = _fileData[i + 1];
                 else
-                    b2 = 0;
-                checkSum += (b1 + b2 * 256);
+                    highByte = 0;
+                checkSum += (lowByte + highByte * 256);
                 // Folds any carry above 16 bits back into the low word, so 0xFFFF + 0x0001 becomes
                 // 0x0001.
                 checkSum = (checkSum & 0xFFFF) + (checkSum >> 16);
