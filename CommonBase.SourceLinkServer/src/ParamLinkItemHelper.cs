@@ -423,14 +423,14 @@ namespace CommonBase.SourceLinkServer
                         {
                             return false;
                         }
-                        var blockItems1 = linkItem.TableOrientateItems.FirstOrDefault(
+                        var tableOrientate = linkItem.TableOrientateItems.FirstOrDefault(
                             p => p.GetOrientateBlockItems().Exists(q => q.BlockId.Equals(blockItem.BlockId)));
-                        if (blockItems1 == null)
+                        if (tableOrientate == null)
                         {
                             return false;
                         }
-                        var paramIds1 = blockItems1.GetOrientateParamIds();
-                        if (paramIds1.Contains(linkItem.ParamId.Value))
+                        var tableParamIds = tableOrientate.GetOrientateParamIds();
+                        if (tableParamIds.Contains(linkItem.ParamId.Value))
                         {
                             return false;
                         }
@@ -539,9 +539,9 @@ namespace CommonBase.SourceLinkServer
                 return null;
             }
             // RowCollection 这里的行集合在下面赋值
-            var result1 = new RowCollection(subTable, null);
-            result1.Rows.Add(rowParam);
-            return result1;
+            var rowCollection = new RowCollection(subTable, null);
+            rowCollection.Rows.Add(rowParam);
+            return rowCollection;
         }
     }
 }
