@@ -1098,16 +1098,16 @@ namespace CommonBase.SourceLinkServer
                 {
                     return false;
                 }
-                bool b1 = linkItem.TableOrientateItems != null &&
+                bool isInTableLocator = linkItem.TableOrientateItems != null &&
                     linkItem.TableOrientateItems.Exists(p => 
                         p.GetOrientateBlockItems().Exists(q => q.BlockId == sourceItem.BlockId));
 
-                bool b2 = linkItem.RowOrientateItems != null &&
+                bool isInRowLocator = linkItem.RowOrientateItems != null &&
                     linkItem.RowOrientateItems.Exists(p => 
                         p.GetOrientateBlockItems().Exists(q => q.BlockId == sourceItem.BlockId));
 
                 // Every source block must be covered by at least one table or row locator.
-                if (!b1 && !b2)
+                if (!isInTableLocator && !isInRowLocator)
                 {
                     return false;
                 }
