@@ -45,10 +45,10 @@ namespace WELRITO.FileDataReadService
         /// </summary>
         private string GetTableDataAlias(string text)
         {
-            int idx1 = text.LastIndexOf('-');
-            string str = text.Substring(0, idx1);
-            idx1 = str.LastIndexOf(':');
-            return str.Substring(idx1 + 1, str.Length - idx1 - 1);
+            int separatorIndex = text.LastIndexOf('-');
+            string str = text.Substring(0, separatorIndex);
+            separatorIndex = str.LastIndexOf(':');
+            return str.Substring(separatorIndex + 1, str.Length - separatorIndex - 1);
         }
 
 
@@ -58,23 +58,23 @@ namespace WELRITO.FileDataReadService
         /// </summary>
         private int GetTableDataNum(List<string> rowValues)
         {
-            int num = 0;
+            int dataNum = 0;
             switch (rowValues.Count())
             {
                 case 0:
-                    num = 0;
+                    dataNum = 0;
                     break;
                 case 1:
-                    num = GetTableDataNum(rowValues[0]);
+                    dataNum = GetTableDataNum(rowValues[0]);
                     break;
                 default:
                     {
-                        num = Int32.Parse(rowValues[1]);
+                        dataNum = Int32.Parse(rowValues[1]);
                     }
                     break;
             }
 
-            return num;
+            return dataNum;
         }
 
         /// <summary>
@@ -83,8 +83,8 @@ namespace WELRITO.FileDataReadService
         /// </summary>
         private int GetTableDataNum(string text)
         {
-            int idx1 = text.LastIndexOf(':');
-            string str = text.Substring(idx1 + 1, text.Length - idx1 - 1);
+            int separatorIndex = text.LastIndexOf(':');
+            string str = text.Substring(separatorIndex + 1, text.Length - separatorIndex - 1);
             int val = 0;
             Int32.TryParse(str, out val);
             return val;
