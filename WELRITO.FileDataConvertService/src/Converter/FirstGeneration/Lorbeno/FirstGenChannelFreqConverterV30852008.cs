@@ -139,9 +139,9 @@ namespace WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno
         /// Codes: 0 → 0, 1 → +0.00625, 2 → -0.00625, 3 → +0.0125, others → -1. ramValue always
         /// receives the returned value.
         /// </summary>
-        private double GetOffset(int val, ref double ramValue)
+        private double GetOffset(int offsetCode, ref double ramValue)
         {
-            switch (val)
+            switch (offsetCode)
             {
                 case 0:
                     {
@@ -189,9 +189,9 @@ namespace WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno
             // steps wins. Example: 15.01875 + 0.00625 = 15.025 = 601 steps, so the code is 2.
             for (int i = 0; i <= maxnum - 1; i++)
             {
-                double num = ((initValueFreq2 - fceiling_fld * 100 - GetOffset(i, ref offsetram)) / 0.0250);
+                double stepCount = ((initValueFreq2 - fceiling_fld * 100 - GetOffset(i, ref offsetram)) / 0.0250);
                 // Rounding to 6 decimals absorbs floating-point noise in the division.
-                if (System.Math.Round(num,6) == System.Convert.ToInt32(System.Math.Round(num)))
+                if (System.Math.Round(stepCount,6) == System.Convert.ToInt32(System.Math.Round(stepCount)))
                 {
                     infromat = i;
                     break;
@@ -220,10 +220,10 @@ namespace WELRITO.FileDataConvertService.Converter.FirstGeneration.Lorbeno
             var netrowk = GetParamInformation(group, namelist, namelistV35, 6);
             // Keeps only the text after the first '-', e.g. "1-ABC" → "ABC". Text without '-' is
             // left unchanged.
-            int sdd= netrowk.Value.IndexOf("-");
-            if (sdd > -1)
+            int dashIndex= netrowk.Value.IndexOf("-");
+            if (dashIndex > -1)
             {
-                netrowk.Value = netrowk.Value.Substring(sdd + 1);
+                netrowk.Value = netrowk.Value.Substring(dashIndex + 1);
             }
         }
 
