@@ -56,8 +56,7 @@ namespace WELRITO.Archives
                 {
                     try
                     {
-                        object obj = xmlSerializer.Deserialize(xmlReader);
-                        result = (T)obj;
+                        result = (T)xmlSerializer.Deserialize(xmlReader);
                     }
                     catch
                     {
