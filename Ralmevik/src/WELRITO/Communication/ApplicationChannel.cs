@@ -142,10 +142,10 @@ namespace WELRITO.Communication
             }
             Logger.Debug("ApplicationChannel Stop-e");
         }
-        private void RecieveProc(object obj)
+        private void RecieveProc(object state)
         {
             Logger.Debug("ApplicationChannel RecieveProc-s");
-            ApplicationChannel appChannel = obj as ApplicationChannel;
+            ApplicationChannel appChannel = state as ApplicationChannel;
             if (appChannel == null)
                 return;
 
@@ -671,7 +671,7 @@ namespace WELRITO.Communication
         }
 
 
-        private void ProcessReceivedData(object obj)
+        private void ProcessReceivedData(object state)
         {
             try
             {
