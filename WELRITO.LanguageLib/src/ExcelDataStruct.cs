@@ -324,12 +324,12 @@ namespace WELRITO.LanguageLib
                 // The five files are read in parallel. Each task replaces a different property, so
                 // they share no collection. A missing file is only logged, and that collection
                 // keeps its cleared, empty state.
-                var t1 = Task.Factory.StartNew(() => ConvertParamData(path));
-                var t2 = Task.Factory.StartNew(() => ConvertRangeData(path));
-                var t3 = Task.Factory.StartNew(() => ConvertModelNumberData(path));
-                var t4 = Task.Factory.StartNew(() => ConvertRelationData(path));
-                var t5 = Task.Factory.StartNew(() => ConvertUINodeData(path));
-                Task.WaitAll(t1, t2, t3, t4, t5);
+                var paramTask = Task.Factory.StartNew(() => ConvertParamData(path));
+                var rangeTask = Task.Factory.StartNew(() => ConvertRangeData(path));
+                var modelNumberTask = Task.Factory.StartNew(() => ConvertModelNumberData(path));
+                var relationTask = Task.Factory.StartNew(() => ConvertRelationData(path));
+                var uiNodeTask = Task.Factory.StartNew(() => ConvertUINodeData(path));
+                Task.WaitAll(paramTask, rangeTask, modelNumberTask, relationTask, uiNodeTask);
                 watch.Stop();
                 Logger.Info("ConsumeDocument:" + watch.Elapsed.ToString());
             }
