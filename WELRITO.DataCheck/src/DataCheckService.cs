@@ -130,20 +130,20 @@ namespace WELRITO.DataCheck
             {
                 var paramsId = data.GetAllBasicParamsId();
                 
-                var p1 = possibleRules.Where(u => IsContain(paramsId, u.CheckParamCollection.Select(x => x.ParamId).ToList())).ToList();                
-                result.AddRange(p1);
+                var matchedRules = possibleRules.Where(u => IsContain(paramsId, u.CheckParamCollection.Select(x => x.ParamId).ToList())).ToList();                
+                result.AddRange(matchedRules);
             }
             if (data.TablesData != null)
             {
                 List<int> blockIds = data.TablesData.Select(x => x.Key).ToList();
-                var p1 = possibleRules.Where(x => blockIds.Contains(x.BlockId)).ToList();
-                result.AddRange(p1);
+                var matchedRules = possibleRules.Where(x => blockIds.Contains(x.BlockId)).ToList();
+                result.AddRange(matchedRules);
             }
             if (data.Table2DsData != null)
             {
                 List<int> blockIds = data.Table2DsData.Select(x => x.Key).ToList();
-                var p1 = possibleRules.Where(x => blockIds.Contains(x.BlockId)).ToList();
-                result.AddRange(p1);
+                var matchedRules = possibleRules.Where(x => blockIds.Contains(x.BlockId)).ToList();
+                result.AddRange(matchedRules);
             }
 
             // Sort runs before Distinct so duplicates from several sections drop out while
@@ -162,20 +162,20 @@ namespace WELRITO.DataCheck
             {
                 var paramsId = data.GroupResult.SelectMany(x => x.Params).Select(x => x.Id).ToList();
                
-                var p1 = possibleRules.Where(u => IsContain(paramsId, u.ApplyParamCollection.Select(x => x.ParamId).ToList())).ToList();
-                result.AddRange(p1);
+                var matchedRules = possibleRules.Where(u => IsContain(paramsId, u.ApplyParamCollection.Select(x => x.ParamId).ToList())).ToList();
+                result.AddRange(matchedRules);
             }
             if (data.TableResult != null)
             {
                 List<int> blockIds = data.TableResult.Select(x => x.BlockId).ToList();
-                var p2 = possibleRules.Where(u => IsContain(blockIds, u.ApplyBlockCollection.Select(x => x.BlockId).ToList())).ToList();
-                result.AddRange(p2);
+                var matchedRules = possibleRules.Where(u => IsContain(blockIds, u.ApplyBlockCollection.Select(x => x.BlockId).ToList())).ToList();
+                result.AddRange(matchedRules);
             }
             if (data.Table2DResult != null)
             {
                 List<int> blockIds = data.Table2DResult.Select(x => x.BlockId).ToList();
-                var p1 = possibleRules.Where(u => IsContain(blockIds, u.ApplyBlockCollection.Select(x => x.BlockId).ToList())).ToList();
-                result.AddRange(p1);
+                var matchedRules = possibleRules.Where(u => IsContain(blockIds, u.ApplyBlockCollection.Select(x => x.BlockId).ToList())).ToList();
+                result.AddRange(matchedRules);
             }
 
             result.Sort((m, n) => m.Priority.CompareTo(n.Priority));
