@@ -190,8 +190,8 @@ namespace Rcdb2CLR
                         return (int)-5;
                     }
                     UInt16* idl = (UInt16*)Module1.malloc((uint)(r * sizeof(UInt16)));
-                    int r2 = Module1.RCDB_GetBlockIdList(_regionData, idl);
-                    if (0 > r2)
+                    int idListResult = Module1.RCDB_GetBlockIdList(_regionData, idl);
+                    if (0 > idListResult)
                     {
                         // The scratch buffer is freed on this failure path as well as on success.
                         Module1.free(idl);
