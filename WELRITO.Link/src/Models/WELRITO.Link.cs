@@ -229,12 +229,11 @@ namespace WELRITO.Link.Services
         /// <returns>过滤后的链接关系集合</returns>
         private static System.Collections.Generic.IEnumerable<DbLinkRelationMain> FilterDbLinkRelations()
         {
-            var modelNumber = DataBaseAdapter.Instance.LinkRelations;
+            var linkRelations = DataBaseAdapter.Instance.LinkRelations;
             // Adjusting relations are excluded here, so every query and ID lookup in this class
             // sees only non-adjusting relations. ToList takes a snapshot of the adapter's current
             // relations.
-            var params1 = modelNumber.Where(a => a.LinkRelationType != (int)LinkRelationType.UnionLink).ToList();
-            return params1;
+            return linkRelations.Where(a => a.LinkRelationType != (int)LinkRelationType.UnionLink).ToList();
         }
 
         /// <summary>
