@@ -173,8 +173,8 @@ namespace WELRITO.FileDataConvertService
                 return null;
             }
                 
-            var params1 = dranonoFolder.Tables.FirstOrDefault().Params;
-            if (params1 == null || !params1.Any())
+            var firstTableParams = dranonoFolder.Tables.FirstOrDefault().Params;
+            if (firstTableParams == null || !firstTableParams.Any())
             {
                 return null;
             }
@@ -189,7 +189,7 @@ namespace WELRITO.FileDataConvertService
                 seletFolderAlias = _dranonoFolderSeletFolderAliasEn;
             }
 
-            var selectFolderAliasData = params1.FirstOrDefault(p=> p.Alias == seletFolderAlias);
+            var selectFolderAliasData = firstTableParams.FirstOrDefault(p=> p.Alias == seletFolderAlias);
             if (selectFolderAliasData == null)
             {
                 return null;
@@ -198,7 +198,7 @@ namespace WELRITO.FileDataConvertService
             // The column position is taken from the first folder table and reused for every table,
             // so all folder tables must list their columns in the same order and be at least that
             // long.
-            var index = params1.IndexOf(selectFolderAliasData);
+            var index = firstTableParams.IndexOf(selectFolderAliasData);
             foreach(var table in dranonoFolder.Tables)
             {
                 var selectFolderData = table.Params[index];
@@ -225,8 +225,8 @@ namespace WELRITO.FileDataConvertService
                 return null;
             }
 
-            var params1 = dranonoFolder.Rows.FirstOrDefault();
-            if (params1 == null || !params1.Any())
+            var firstRow = dranonoFolder.Rows.FirstOrDefault();
+            if (firstRow == null || !firstRow.Any())
             {
                 return null;
             }
@@ -244,7 +244,7 @@ namespace WELRITO.FileDataConvertService
                 groupAlias = _dranonoFolderGroupAliasEn;
             }
 
-            var defaultGroupData = params1.FirstOrDefault(p => p.Alias == defaultGroupAlias);
+            var defaultGroupData = firstRow.FirstOrDefault(p => p.Alias == defaultGroupAlias);
             if (defaultGroupData == null)
             {
                 return null;
@@ -252,7 +252,7 @@ namespace WELRITO.FileDataConvertService
 
             // The column position comes from the first row and is reused for every row, so all
             // rows must share that column order.
-            var index = params1.IndexOf(defaultGroupData);
+            var index = firstRow.IndexOf(defaultGroupData);
             foreach (var d in dranonoFolder.Rows)
             {
                 var groupData = d[index];
@@ -284,8 +284,8 @@ namespace WELRITO.FileDataConvertService
                 return null;
             }
 
-            var params1 = dranonoFolder.Tables.FirstOrDefault().Params;
-            if (params1 == null || !params1.Any())
+            var firstTableParams = dranonoFolder.Tables.FirstOrDefault().Params;
+            if (firstTableParams == null || !firstTableParams.Any())
             {
                 return null;
             }
@@ -300,13 +300,13 @@ namespace WELRITO.FileDataConvertService
                 scanFolderAlias = _dranonoFolderScanFolderAliasEn;
             }
 
-            var scanFolderAliasData = params1.FirstOrDefault(p => p.Alias == scanFolderAlias);
+            var scanFolderAliasData = firstTableParams.FirstOrDefault(p => p.Alias == scanFolderAlias);
             if (scanFolderAliasData == null)
             {
                 return null;
             }
 
-            var index = params1.IndexOf(scanFolderAliasData);
+            var index = firstTableParams.IndexOf(scanFolderAliasData);
             // Only the first 64 folder tables are checked. A scan folder marked at position 64 or
             // later leaves the scan list as none.
             for (int i = 0; i < dranonoFolder.Tables.Count && i < 64; i++)
