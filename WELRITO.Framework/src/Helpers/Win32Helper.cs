@@ -52,8 +52,7 @@ namespace WELRITO.Framework.Helpers
         /// </summary>
         public static IntPtr FindWindowByTitle(string lpWindowName)
         {
-            var handle = FindWindow(null, lpWindowName);
-            return handle;
+            return FindWindow(null, lpWindowName);
         }
 
         public static bool EnableWindowByHandle(IntPtr windowHandle, bool isEnable)
