@@ -384,8 +384,7 @@ namespace WELRITO.Plug.Excle.Service
                 var cols = ReadRow(currentRow);
                 rows.Add(cols);
             }
-            var sheetInfo = ConvertRowColumn(rows);
-            return sheetInfo;
+            return ConvertRowColumn(rows);
         }
 
         /// <summary>
