@@ -63,8 +63,7 @@ namespace WELRITO.Plug.Excle.Service
         public List<SheetInfo> Import(string filePath)
         {
             var excleReadHelper = new ExcleReadHelper();
-            var fromValue = excleReadHelper.ReadExcle(filePath);
-            return fromValue;
+            return excleReadHelper.ReadExcle(filePath);
         }
     }
 }
