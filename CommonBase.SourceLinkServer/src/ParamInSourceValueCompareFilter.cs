@@ -130,8 +130,7 @@ namespace CommonBase.SourceLinkServer
                 {
                     ThrowFilterDataError();
                 }
-                var res = InstanceBase<ParamValueHelper>.Instance.IsMatchCondition(tableparam1, tableparam2, FilterType);
-                if (!res)
+                if (!InstanceBase<ParamValueHelper>.Instance.IsMatchCondition(tableparam1, tableparam2, FilterType))
                 {
                     tableCollection.Tables.RemoveAt(i);
                 }
@@ -154,8 +153,7 @@ namespace CommonBase.SourceLinkServer
                 {
                     ThrowFilterDataError();
                 }
-                var res = InstanceBase<ParamValueHelper>.Instance.IsMatchCondition(rowparam1, rowparam2, FilterType);
-                if (!res)
+                if (!InstanceBase<ParamValueHelper>.Instance.IsMatchCondition(rowparam1, rowparam2, FilterType))
                 {
                     rowCollection.Rows.RemoveAt(i);
                 }
