@@ -117,8 +117,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
 
             // Conditions are judged against the given row, so table conditions read that row's
             // values.
-            var res = ConditionHelper.CheckConditions(template, trigger.Conditions, rowItem, isInit);
-            if (!res) { return passvityParambases; }
+            if (!ConditionHelper.CheckConditions(template, trigger.Conditions, rowItem, isInit)) { return passvityParambases; }
 
             //传递进来的RowItem是处理的entity
             passvityParambases = SetterHelper.ApplyRowSetters(template, trigger.ParamBaseSetters, rowItem, isInit);
@@ -212,9 +211,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
 
             // Basic conditions are always judged with no row and isInit false; isInit only affects
             // the setters.
-            var res = ConditionHelper.CheckConditions(template, trigger.Conditions, null, false);
-
-            if (!res)//如果判断说不符合条件直接返回，避免匹配计算的额外效率消耗
+            if (!ConditionHelper.CheckConditions(template, trigger.Conditions, null, false))//如果判断说不符合条件直接返回，避免匹配计算的额外效率消耗
                 return passvityParambases;
 
             Logger.Info(string.Format("TriggerId = {0}", trigger.TriggerID));
@@ -256,8 +253,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
 
                 if (conditionType == ConditionParamType.Template || ConditionParamType.Basic == conditionType)
                 {
-                    var res = ConditionHelper.CheckCondition(template, condition, null);
-                    if (!res)
+                    if (!ConditionHelper.CheckCondition(template, condition, null))
                     {
                         needChangeToBasic = false;
                         break;
@@ -304,8 +300,7 @@ namespace WELRITO.ComplexRule.Helpers.SimpleRule
             {
                 // Only the remaining table conditions are checked against each row, including the
                 // data-template row that GetBlockRows appends last.
-                var res = ConditionHelper.CheckConditions(template, Conditions, tabRow.TargetRow, false);
-                if (res)
+                if (ConditionHelper.CheckConditions(template, Conditions, tabRow.TargetRow, false))
                 {
                     //传递进来的RowItem是处理的entity
                     List<ParamBase> paramBases = SetterHelper.ApplyRowSetters(template, setters, tabRow.TargetRow, isInit);
