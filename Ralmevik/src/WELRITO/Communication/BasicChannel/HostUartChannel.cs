@@ -139,8 +139,8 @@ namespace WELRITO.Communication.BasicChannel
                 // first four bytes of the shared receive buffer, read little-endian.
                 if (!_hasReadStartAddr)
                 {
-                    bool bret = ReadAddressMemory(SerialPort, 1, (uint)0x81C00270, 2);
-                    if (bret)
+                    bool isRead = ReadAddressMemory(SerialPort, 1, 0x81C00270, 2);
+                    if (isRead)
                     {
                         using (MemoryStream ms = new MemoryStream(HostIO.Instance.ReceiveData))
                         {
@@ -155,8 +155,8 @@ namespace WELRITO.Communication.BasicChannel
                         return -4;
                     }
 
-                    bret = ReadAddressMemory(SerialPort, 1, (uint)0x81C0026C, 2);
-                    if(bret)
+                    isRead = ReadAddressMemory(SerialPort, 1, 0x81C0026C, 2);
+                    if(isRead)
                     {
                         using (MemoryStream ms = new MemoryStream(HostIO.Instance.ReceiveData))
                         {
