@@ -69,7 +69,7 @@ namespace Ralmevik.Host
                         frameID = this.ReadIDGen;
                         readIDGen = this.ReadIDGen;
                         //每轮计算所发次数
-                        thisLength = (len > DUMP_BURST_SIZE) ? (int)DUMP_BURST_SIZE : (int)len;
+                        thisLength = (len > DUMP_BURST_SIZE) ? DUMP_BURST_SIZE : len;
                         len -= thisLength;
                         //按对应的读内存数量发出数据
                         for (int i = 0; i < thisLength; i++, addr += 4)
