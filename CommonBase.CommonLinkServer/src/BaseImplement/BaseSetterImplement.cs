@@ -175,10 +175,10 @@ namespace CommonBase.CommonLinkServer.BaseImplement
                     {
                         DoCommonSetter(item, actionTableRow);
 
-                        var param2 = item.DataTemplate.GetParamList().Find(x => x.Id == this.ParamId);
-                        if (param2 != null && actionDataTemplate != null)
+                        var templateParam = item.DataTemplate.GetParamList().Find(x => x.Id == this.ParamId);
+                        if (templateParam != null && actionDataTemplate != null)
                         {
-                            actionDataTemplate(param2);
+                            actionDataTemplate(templateParam);
                         }
                     }
                 }
@@ -190,10 +190,10 @@ namespace CommonBase.CommonLinkServer.BaseImplement
                         // A non-2D block with ParamId 0 gets no change here.
                         DoCommonSetter(bo.Table, actionTableRow);
 
-                        var param2 = bo.Table.DataTemplate.GetParamList().Find(x => x.Id == this.ParamId);
-                        if (param2 != null && actionDataTemplate != null)
+                        var templateParam = bo.Table.DataTemplate.GetParamList().Find(x => x.Id == this.ParamId);
+                        if (templateParam != null && actionDataTemplate != null)
                         {
-                            actionDataTemplate(param2);
+                            actionDataTemplate(templateParam);
                         }
                     }
                 }
