@@ -79,8 +79,8 @@ namespace WELRITO.DataConvertService
                     ChangeGroupType(ntg, "1", template);
                     foreach (ParamGroupInformation pi in atgTable.TableData)
                     {
-                        var atg2 = pi.ParamsData.FirstOrDefault(p => p.Id == _atggrpIDParamId);
-                        ChangeGroupType(atg2, "2", template);
+                        var atgGroupIdParam = pi.ParamsData.FirstOrDefault(p => p.Id == _atggrpIDParamId);
+                        ChangeGroupType(atgGroupIdParam, "2", template);
                     }
                 }
             }
