@@ -93,30 +93,30 @@ namespace WELRITO.FileDataPretreatmentService
                     return false;
                 }
 
-                double checkValue1 = 0;
-                if (!double.TryParse(checkValue, out checkValue1))
+                double numericCheckValue = 0;
+                if (!double.TryParse(checkValue, out numericCheckValue))
                 {
                     return false;
                 }
 
                 // The configured value is on the left. MoreThan with check value 10 and parameter
                 // 5 matches.
-                if (ValueCheckType.MoreThan == CheckType && checkValue1 > paramValue)
+                if (ValueCheckType.MoreThan == CheckType && numericCheckValue > paramValue)
                 {
                     return true;
                 }
 
-                if (ValueCheckType.MoreThanAndEqual == CheckType && checkValue1 >= paramValue)
+                if (ValueCheckType.MoreThanAndEqual == CheckType && numericCheckValue >= paramValue)
                 {
                     return true;
                 }
 
-                if (ValueCheckType.LessThan == CheckType && checkValue1 < paramValue)
+                if (ValueCheckType.LessThan == CheckType && numericCheckValue < paramValue)
                 {
                     return true;
                 }
 
-                if (ValueCheckType.LessThanAndEqual == CheckType && checkValue1 <= paramValue)
+                if (ValueCheckType.LessThanAndEqual == CheckType && numericCheckValue <= paramValue)
                 {
                     return true;
                 }
