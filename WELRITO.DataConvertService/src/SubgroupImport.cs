@@ -178,16 +178,16 @@ namespace WELRITO.DataConvertService
             if (outSubNetIdParam == null) return;
 
             // Key "0" is None and scan group i gets key i+1. E.g. three groups give keys 0 to 3.
-            var range1 = new Dictionary<string, string>();
-            range1.Add("0", LanguagePackage.FindKey("None"));
+            var scanGroupRange = new Dictionary<string, string>();
+            scanGroupRange.Add("0", LanguagePackage.FindKey("None"));
             var scanGroupListParams = scanGroupListBlock.Table2D.TableParams;
             for (int i = 0; i < scanGroupListParams.Count; i++)
             {
-                range1.Add((i + 1).ToString(), scanGroupListParams[i].Name);
+                scanGroupRange.Add((i + 1).ToString(), scanGroupListParams[i].Name);
             }
 
             outSubNetIdParam.SetUiType(ParamUiType.UiIntRangesType);
-            outSubNetIdParam.SetRange(range1, true);
+            outSubNetIdParam.SetRange(scanGroupRange, true);
             outSubNetIdParam.SetUIValue(inSubNetIdParam.Value, false);
         }
     }
