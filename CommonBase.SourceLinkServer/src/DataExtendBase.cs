@@ -21,10 +21,10 @@ namespace CommonBase.SourceLinkServer
 
         public List<CommonBase.LinkBase.TriggerBase> GetTriggers()
         {
-            var t = new List<CommonBase.LinkBase.TriggerBase>();
+            var triggers = new List<CommonBase.LinkBase.TriggerBase>();
             // Flattens the triggers of every filter, kept in filter order.
-            FilterItems.ForEach((p) => t.AddRange(p.GetTriggers()));
-            return t;
+            FilterItems.ForEach((p) => triggers.AddRange(p.GetTriggers()));
+            return triggers;
         }
 
         /// <summary>
