@@ -66,10 +66,10 @@ namespace WELRITO.Special
             {
                 if (!x.IsAbstract)
                 {
-                    var t = Activator.CreateInstance(x) as HideItemBase;
-                    if (null != t && !_hideUiItems.Contains(t))
+                    var hideItem = Activator.CreateInstance(x) as HideItemBase;
+                    if (null != hideItem && !_hideUiItems.Contains(hideItem))
                     {
-                        _hideUiItems.Add(t);
+                        _hideUiItems.Add(hideItem);
                     }
                 }
             });
