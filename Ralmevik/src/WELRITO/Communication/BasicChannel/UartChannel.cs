@@ -165,11 +165,11 @@ namespace WELRITO.Communication.BasicChannel
                 {
                     // The handle value is captured before Close so it can still be logged
                     // afterwards.
-                    string s = _portHandle.DangerousGetHandle().ToString();
+                    string handleText = _portHandle.DangerousGetHandle().ToString();
                     _portHandle.Close();
                     _portHandle.Dispose();
                     _portHandle = null;
-                    Logger.Debug("UartChannel Close " + _serialPort.PortName + " _portHandle " + s + " Closed");
+                    Logger.Debug("UartChannel Close " + _serialPort.PortName + " _portHandle " + handleText + " Closed");
                 }
             }
 
