@@ -47,14 +47,14 @@ namespace CommonBase.CommonLinkServer.Setters
             var cond = Config.CommonLinkItems.Find(x => x.LinkId == LinkIndex).MultiConditions.MultiConditions.Find(x => x.CheckCondition(template, args));
             if (cond is CommonParamEqualCondition)
             {
-                var temp = cond as CommonParamEqualCondition;
+                var equalCondition = cond as CommonParamEqualCondition;
                 // If the changed parameter matches neither side, nothing is set.
-                if (temp.ParamId == curParam.Id)
+                if (equalCondition.ParamId == curParam.Id)
                 {
                     curParamId = ParamId;
                     curProperty = Property;
                 }
-                else if (temp.CmpParamId == curParam.Id)
+                else if (equalCondition.CmpParamId == curParam.Id)
                 {
                     curParamId = CmpParamId;
                     curProperty = CmpProperty;
