@@ -242,9 +242,9 @@ namespace WELRITO.TableAddHandle
                 return repeatedRowIds;
             }
             // This is the union of the ids of all groups, each id taken once.
-            var temp = uniqueItems.SelectMany(p => p);
+            var allIds = uniqueItems.SelectMany(p => p);
             HashSet<int> ids = new HashSet<int>();
-            temp.ToList().ForEach(p =>
+            allIds.ToList().ForEach(p =>
             {
                 if (!ids.Contains(p))
                 {
