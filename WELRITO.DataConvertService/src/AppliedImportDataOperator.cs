@@ -292,9 +292,9 @@ namespace WELRITO.DataConvertService
                     {
 
                         // The attach param value must be an integer string, or Int32.Parse throws.
-                        int temp = Int32.Parse(orientateAttachParam.Value);
+                        int attachValue = Int32.Parse(orientateAttachParam.Value);
                         var keyValues = dependencyParam.CollectionRange == null ? new Dictionary<string, string>() : new Dictionary<string, string>(dependencyParam.CollectionRange.Values);
-                        keyValues.Add(temp.ToString(), sourceTable.Name);
+                        keyValues.Add(attachValue.ToString(), sourceTable.Name);
                         dependencyParam.SetRange(keyValues, true);
                     }
                     dependencyParam.SetRamValue(orientateAttachParam.Value, false);
