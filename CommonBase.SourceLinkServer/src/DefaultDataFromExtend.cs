@@ -49,12 +49,12 @@ namespace CommonBase.SourceLinkServer
                 }
 
                 // The entry is copied out before Clear below, which would otherwise remove it.
-                var temp = cvc.Values.ToList()[ExtendIndex];
+                var entry = cvc.Values.ToList()[ExtendIndex];
 
                 // The collection is trimmed in place so it holds only the entry at ExtendIndex,
                 // keeping its original key and value.
                 cvc.Values.Clear();
-                cvc.Values.Add(temp.Key, temp.Value);
+                cvc.Values.Add(entry.Key, entry.Value);
 
                 _defaultData = cvc;
                 return _defaultData;
