@@ -330,8 +330,8 @@ namespace WELRITO.TableAddHandle
             }
             else
             {
-                int temp = value.IndexOf(head);
-                if (temp != 0)
+                int headIndex = value.IndexOf(head);
+                if (headIndex != 0)
                 {
                     return -1;
                 }
