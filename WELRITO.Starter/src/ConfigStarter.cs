@@ -55,10 +55,9 @@ namespace WELRITO.Starter {
         private void LoadData() {
             Status = StarterStatus.Loading;
             try {
-                var res = SerializeConfig.Instance.IsSuccessLoaded;
                 // A false result sets no status, so Status stays Loading, and that is what
                 // OnStatusChanged reports. Only an exception sets Fail.
-                if (res) Status = StarterStatus.Running;
+                if (SerializeConfig.Instance.IsSuccessLoaded) Status = StarterStatus.Running;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
