@@ -27,10 +27,10 @@ namespace WELRITO.ModuleManager
         /// <param name="NoneCallBack"></param>
         public static void Send<T>(T data, Action NoneCallBack)
         {
-            var hander = ModuleHandle<T>.Hander(data);
+            var isHandled = ModuleHandle<T>.Hander(data);
 
             // NoneCallBack runs only when no listener exists, and must then be non-null.
-            if (!hander)
+            if (!isHandled)
             {
                 //无处理动作
                 NoneCallBack();
