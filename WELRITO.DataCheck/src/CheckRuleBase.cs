@@ -224,9 +224,7 @@ namespace WELRITO.DataCheck
         /// </returns>
         public bool ApplyRule(TemplateBase template, CheckResult data, DataCheckRule rule)
         {
-            bool result = true;
-
-            return result;
+            return true;
         }
 
         /// <summary>
