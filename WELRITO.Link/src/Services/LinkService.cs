@@ -673,9 +673,7 @@ namespace WELRITO.Link.Services
             List<TableParam> allTableParams = store.GetUseableTableParams();
             // Only each table's attached data is processed here. Row params are handled through
             // TryAdjustSingleTableParams.
-            var allParams = TryAdjustTableParams(template, store, isMatchAdjustingRelations, allTableParams);
-
-            return allParams;
+            return TryAdjustTableParams(template, store, isMatchAdjustingRelations, allTableParams);
         }
 
         private List<ParamBase> TryAdjustTableParams(TemplateBase template, ParamStore store, bool isMatchAdjustingRelations, ICollection<TableParam> allTableParams)
