@@ -28,9 +28,7 @@ namespace WELRITO.FileDataPretreatmentService.Pretreatment.PretreatmenterView
             bool isSelected = System.Convert.ToBoolean(value);
             // A new brush is created on every call, so instances are never shared between
             // bindings.
-            SolidColorBrush brush = isSelected ? new SolidColorBrush(Colors.Red) : new SolidColorBrush(Colors.White);
-
-            return brush;
+            return isSelected ? new SolidColorBrush(Colors.Red) : new SolidColorBrush(Colors.White);
         }
 
         #endregion
