@@ -625,8 +625,7 @@ namespace WELRITO.NRMService
             }
 
             var changes = dataStore.GetAllBasicParams();
-            var appliedChanges = this.InternalApplyBasicParamChanges(dataStore, false, changes.ToArray());
-            return appliedChanges;
+            return this.InternalApplyBasicParamChanges(dataStore, false, changes.ToArray());
         }
 
         private ICollection<ParamBase> TryAdjustTableParamsForNrm(ILinkMemoryDataSource dataStore, bool isMatchAdjustingRelations)
