@@ -424,7 +424,7 @@ namespace WELRITO.Special
 			}
 			// The ident is the low 13 bits of the air ID taken as a 20-bit number. A non-numeric
 			// air ID throws.
-			var binary32 = Convert.ToInt32(Convert.ToString(Int32.Parse(airId), 2).PadLeft(20, '0').Substring(7, 13), 2);
+			var ident = Convert.ToInt32(Convert.ToString(Int32.Parse(airId), 2).PadLeft(20, '0').Substring(7, 13), 2);
 			string unitId = string.Empty;
 			CallType calltype = dialIdType == DialIdType.PrivateCall ? CallType.Private : CallType.Group;
 			//"在编队计划中存在" 且 "不忽略编队计划"
@@ -439,7 +439,7 @@ namespace WELRITO.Special
 				{
 					//根据id计算出unitId
 					string fleetNumber = rowItem.GetParamByParamId(MPT1343Scheme_FleetNumber).Value;
-					if (GetUnitId(rowItem, binary32, ref unitId, dialIdType) && FN.Equals(fleetNumber))
+					if (GetUnitId(rowItem, ident, ref unitId, dialIdType) && FN.Equals(fleetNumber))
 					{
 						return true;
 					}
