@@ -95,9 +95,9 @@ namespace WELRITO.DataConvertService
 	    /// <summary>
 	    /// The return value and the out value are always the same offset.
 	    /// </summary>
-	    private double GetOffset(int val, out double ramValue)
+	    private double GetOffset(int offsetCode, out double ramValue)
 	    {
-            switch (val)
+            switch (offsetCode)
             {
                 case 0:
                     ramValue = 0;
