@@ -210,12 +210,12 @@ namespace WELRITO.DataCheck
         {
             int indexOfGroupList = 0;
             int columnsBreak = 0;
-            int old = GetColoumIndex(groupTable, groupNameParamId);
+            int groupNameColumn = GetColoumIndex(groupTable, groupNameParamId);
             for (int j = 0; j < groupTable.Rows.Count; j++)
             {
                 // Names are compared after trimming, with an ordinal, case-sensitive match. The
                 // first matching row wins.
-                string groupName = groupTable.Rows[j][old].ToString();
+                string groupName = groupTable.Rows[j][groupNameColumn].ToString();
                 if (value.Trim().Equals(groupName.Trim()))
                 {
                     indexOfGroupList = columnsBreak + j;
