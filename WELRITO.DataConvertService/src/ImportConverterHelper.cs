@@ -341,9 +341,9 @@ namespace WELRITO.DataConvertService
 
                 TableInformation paramTable = fileTables.FirstOrDefault(delegate (TableInformation p)
                 {
-                    int pg = p.BlockId;
+                    int tableBlockId = p.BlockId;
                     int? blockId = converter.BlockId;
-                    return (pg == blockId.GetValueOrDefault() && blockId != null);
+                    return (tableBlockId == blockId.GetValueOrDefault() && blockId != null);
                 });
                 if (paramTable != null)
                 {
@@ -352,9 +352,9 @@ namespace WELRITO.DataConvertService
 
                 Table2DInformation paramTable2D = fileTable2ds.FirstOrDefault(delegate (Table2DInformation p)
                 {
-                    int pi = p.BlockId;
+                    int tableBlockId = p.BlockId;
                     int? blockId = converter.BlockId;
-                    return (pi == blockId.GetValueOrDefault() && blockId != null);
+                    return (tableBlockId == blockId.GetValueOrDefault() && blockId != null);
                 });
                 if (paramTable2D != null)
                 {
