@@ -25,7 +25,7 @@ namespace Rcdb2CLR
             FreeData();
             _regionDataLen = 0;
             if (null == data)
-                return (int)-58;
+                return (int)RcdbOpResult.Rcdb_Param_NotNew;
             int capacity;
             fixed (byte* p = data)
             {
@@ -34,12 +34,12 @@ namespace Rcdb2CLR
             if (0 > capacity)
             {
                 _errorCode = RcdbOpResult.Load_File_Fial_DataEx;
-                return (int)-1;
+                return (int)RcdbOpResult.Load_File_Fial_DataEx;
             }
             if (capacity > MaxRegionSize)
             {
                 _errorCode = RcdbOpResult.Load_File_Fial_DataTooLong;
-                return (int)-2;
+                return (int)RcdbOpResult.Load_File_Fial_DataTooLong;
             }
             _regionData = (byte*)Module1.malloc((uint)capacity);
             _mirrorData = (byte*)Module1.malloc((uint)capacity);
@@ -70,7 +70,7 @@ namespace Rcdb2CLR
                 return size;
             }
             _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-            return (int)-3;
+            return (int)RcdbOpResult.Rcdb_Not_initailed;
         }
 
         /// <summary>
@@ -84,10 +84,10 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (null == ieDatas)
-                return (int)-58;
+                return (int)RcdbOpResult.Rcdb_Param_NotNew;
             int count = GetBlockIeCount(blockId);
             if (0 > count) return count;
             int max = GetBlockMaxIeCount(blockId);
@@ -97,29 +97,29 @@ namespace Rcdb2CLR
             if (count >= max && 0 < ieDatas.Length)
             {
                 _errorCode = RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_BlockFull;
-                return (int)-42;
+                return (int)RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_BlockFull;
             }
             if (count + ieDatas.Length > max)
             {
                 _errorCode = RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_TooManyData;
-                return (int)-44;
+                return (int)RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_TooManyData;
             }
             if (!SameSize(ieDatas, size))
             {
                 _errorCode = 1 == ieDatas.Length ? RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_BufferLenNotEqualIeSize : RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_SomeBufferLenNotEqualIeSize;
-                return 1 == ieDatas.Length ? (int)-43 : (int)-45;
+                return 1 == ieDatas.Length ? (int)RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_BufferLenNotEqualIeSize : (int)RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail_SomeBufferLenNotEqualIeSize;
             }
             if (0 == ieDatas.Length) return 0;
             int r;
             fixed (byte* p = Join(ieDatas, size))
             {
-                r = Module1.RCDB_AddOneNode(_regionData, p, (Int32)blockId, (Int32)count, (Int32)ieDatas.Length);
+                r = Module1.RCDB_AddOneNode(_regionData, p, blockId, count, ieDatas.Length);
             }
             if (0 > r)
             {
                 ReviseData();
                 _errorCode = 1 == ieDatas.Length ? RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail : RcdbOpResult.Rcdb_AddOneNode_1dMulteIe_Fail;
-                return 1 == ieDatas.Length ? (int)-21 : (int)-22;
+                return 1 == ieDatas.Length ? (int)RcdbOpResult.Rcdb_AddOneNode_1dIe_Fail : (int)RcdbOpResult.Rcdb_AddOneNode_1dMulteIe_Fail;
             }
             SynData();
             return r;
@@ -137,10 +137,10 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (null == ieDatas)
-                return (int)-58;
+                return (int)RcdbOpResult.Rcdb_Param_NotNew;
             int count = GetBlockIeCount(blockId, oe);
             if (0 > count) return count;
             int max = GetBlockMaxIeCount(blockId, oe);
@@ -150,29 +150,29 @@ namespace Rcdb2CLR
             if (count >= max && 0 < ieDatas.Length)
             {
                 _errorCode = RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_OeFull;
-                return (int)-51;
+                return (int)RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_OeFull;
             }
             if (count + ieDatas.Length > max)
             {
                 _errorCode = RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_TooManyData;
-                return (int)-53;
+                return (int)RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_TooManyData;
             }
             if (!SameSize(ieDatas, size))
             {
                 _errorCode = 1 == ieDatas.Length ? RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_BufferLenNotEqualIeSize : RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_SomeBufferLenNotEqualIeSize;
-                return 1 == ieDatas.Length ? (int)-52 : (int)-54;
+                return 1 == ieDatas.Length ? (int)RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_BufferLenNotEqualIeSize : (int)RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail_SomeBufferLenNotEqualIeSize;
             }
             if (0 == ieDatas.Length) return 0;
             int r;
             fixed (byte* p = Join(ieDatas, size))
             {
-                r = Module1.RCDB_AddOneNode(_regionData, p, (Int32)blockId, (Int32)oe, (Int32)count, (Int32)ieDatas.Length);
+                r = Module1.RCDB_AddOneNode(_regionData, p, blockId, oe, count, ieDatas.Length);
             }
             if (0 > r)
             {
                 ReviseData();
                 _errorCode = 1 == ieDatas.Length ? RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail : RcdbOpResult.Rcdb_AddOneNode_2dMulteIe_Fail;
-                return 1 == ieDatas.Length ? (int)-35 : (int)-36;
+                return 1 == ieDatas.Length ? (int)RcdbOpResult.Rcdb_AddOneNode_2dIe_Fail : (int)RcdbOpResult.Rcdb_AddOneNode_2dMulteIe_Fail;
             }
             SynData();
             return r;
@@ -187,17 +187,17 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (0 > offset || 0 > len)
             {
                 _errorCode = RcdbOpResult.Rcdb_GetBlockData_ParamError;
-                return (int)-9;
+                return (int)RcdbOpResult.Rcdb_GetBlockData_ParamError;
             }
             if (0 > Read(blockId, -1, -1, offset, len, ref data))
             {
                 _errorCode = RcdbOpResult.Rcdb_ReadNodePtr_BasicBlock_Fail;
-                return (int)-10;
+                return (int)RcdbOpResult.Rcdb_ReadNodePtr_BasicBlock_Fail;
             }
             return len;
         }
@@ -211,17 +211,17 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (null == data || 0 > offset || 0 > len || data.Length < len)
             {
                 _errorCode = RcdbOpResult.Rcdb_SetBlockData_ParamError;
-                return (int)-11;
+                return (int)RcdbOpResult.Rcdb_SetBlockData_ParamError;
             }
             if (0 > Write(blockId, -1, -1, offset, len, data))
             {
                 _errorCode = RcdbOpResult.Rcdb_WriteNodePtr_Fail;
-                return (int)-12;
+                return (int)RcdbOpResult.Rcdb_WriteNodePtr_Fail;
             }
             return len;
         }
@@ -235,24 +235,24 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (0 > ie || 0 > offset || 0 > len)
             {
                 _errorCode = RcdbOpResult.Rcdb_GetBlockIeData_ParamError;
-                return (int)-16;
+                return (int)RcdbOpResult.Rcdb_GetBlockIeData_ParamError;
             }
             int iecount = GetBlockIeCount(blockId);
             if (0 > iecount) return iecount;
             if (ie >= iecount)
             {
                 _errorCode = RcdbOpResult.Rcdb_GetBlockIeData_ParamError_ieOverCount;
-                return (int)-37;
+                return (int)RcdbOpResult.Rcdb_GetBlockIeData_ParamError_ieOverCount;
             }
             if (0 > Read(blockId, ie, -1, offset, len, ref data))
             {
                 _errorCode = RcdbOpResult.Rcdb_ReadNodePtr_1dIe_Fail;
-                return (int)-17;
+                return (int)RcdbOpResult.Rcdb_ReadNodePtr_1dIe_Fail;
             }
             return len;
         }
@@ -266,24 +266,24 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (0 > oe || 0 > ie || 0 > offset || 0 > len)
             {
                 _errorCode = RcdbOpResult.Rcdb_GetBlockIeData_2dIe_ParamError;
-                return (int)-28;
+                return (int)RcdbOpResult.Rcdb_GetBlockIeData_2dIe_ParamError;
             }
             int iecount = GetBlockIeCount(blockId, oe);
             if (0 > iecount) return iecount;
             if (ie >= iecount)
             {
                 _errorCode = RcdbOpResult.Rcdb_GetBlockIeData_2dIe_Fail_ieOverCount;
-                return (int)-47;
+                return (int)RcdbOpResult.Rcdb_GetBlockIeData_2dIe_Fail_ieOverCount;
             }
             if (0 > Read(blockId, oe, ie, offset, len, ref data))
             {
                 _errorCode = RcdbOpResult.Rcdb_ReadNodePtr_2dIe_Fail;
-                return (int)-30;
+                return (int)RcdbOpResult.Rcdb_ReadNodePtr_2dIe_Fail;
             }
             return len;
         }
@@ -297,17 +297,17 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (null == data || 0 > ie || 0 > offset || 0 > len || data.Length < len)
             {
                 _errorCode = RcdbOpResult.Rcdb_SetBlockIeData_ParamError;
-                return (int)-18;
+                return (int)RcdbOpResult.Rcdb_SetBlockIeData_ParamError;
             }
             if (0 > Write(blockId, ie, -1, offset, len, data))
             {
                 _errorCode = RcdbOpResult.Rcdb_WriteNodePtr_1dIe_Fail;
-                return (int)-19;
+                return (int)RcdbOpResult.Rcdb_WriteNodePtr_1dIe_Fail;
             }
             return len;
         }
@@ -321,24 +321,24 @@ namespace Rcdb2CLR
             if (_regionData == null || 0 == _regionDataLen)
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
             if (null == data || 0 > oe || 0 > ie || 0 > offset || 0 > len || data.Length < len)
             {
                 _errorCode = RcdbOpResult.Rcdb_SetBlockIeData_2dIe_ParamError;
-                return (int)-31;
+                return (int)RcdbOpResult.Rcdb_SetBlockIeData_2dIe_ParamError;
             }
             int iecount = GetBlockIeCount(blockId, oe);
             if (0 > iecount) return iecount;
             if (ie >= iecount)
             {
                 _errorCode = RcdbOpResult.Rcdb_SetBlockIeData_2dIe_Fail_ieOverCount;
-                return (int)-48;
+                return (int)RcdbOpResult.Rcdb_SetBlockIeData_2dIe_Fail_ieOverCount;
             }
             if (0 > Write(blockId, oe, ie, offset, len, data))
             {
                 _errorCode = RcdbOpResult.Rcdb_WriteNodePtr_2dIe_Fail;
-                return (int)-32;
+                return (int)RcdbOpResult.Rcdb_WriteNodePtr_2dIe_Fail;
             }
             return len;
         }
