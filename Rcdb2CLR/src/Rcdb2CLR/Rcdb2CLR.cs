@@ -119,7 +119,7 @@ namespace Rcdb2CLR
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetRegionID_Fail;
-                        return (int)-4;
+                        return (int)RcdbOpResult.Rcdb_GetRegionID_Fail;
                     }
                     else
                         return r;
@@ -136,7 +136,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -153,7 +153,7 @@ namespace Rcdb2CLR
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetBlockCount_Fail;
-                        return (int)-5;
+                        return (int)RcdbOpResult.Rcdb_GetBlockCount_Fail;
                     }
                     else
                         return r;
@@ -167,7 +167,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -187,7 +187,7 @@ namespace Rcdb2CLR
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetBlockCount_Fail;
-                        return (int)-5;
+                        return (int)RcdbOpResult.Rcdb_GetBlockCount_Fail;
                     }
                     UInt16* idl = (UInt16*)Module1.malloc((uint)(r * sizeof(UInt16)));
                     int idListResult = Module1.RCDB_GetBlockIdList(_regionData, idl);
@@ -196,7 +196,7 @@ namespace Rcdb2CLR
                         // The scratch buffer is freed on this failure path as well as on success.
                         Module1.free(idl);
                         _errorCode = RcdbOpResult.Rcdb_GetBlockIdList_Fail;
-                        return (int)-6;
+                        return (int)RcdbOpResult.Rcdb_GetBlockIdList_Fail;
                     }
 
                     // The caller's array is reused in place when its length already equals r. A
@@ -225,7 +225,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -239,7 +239,7 @@ namespace Rcdb2CLR
             {
                 try
                 {
-                    int r = Module1.RCDB_GetBlockType(_regionData, (Int32)blockId);
+                    int r = Module1.RCDB_GetBlockType(_regionData, blockId);
                     if (0 > r) return r;
                     // The native type only separates 0 from the rest. A type-0 block counts as 1d
                     // when its maximum child count exceeds 1, and as basic otherwise. For example,
@@ -266,7 +266,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -286,7 +286,7 @@ namespace Rcdb2CLR
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetBlockSize_Fail;
-                        return (int)-7;
+                        return (int)RcdbOpResult.Rcdb_GetBlockSize_Fail;
                     }
                     else
                         return r;
@@ -300,7 +300,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -335,13 +335,13 @@ namespace Rcdb2CLR
             int r = GetBlockSize(blockId);
             if (0 >= r) return r;
             if (null == data)
-                return (int)-58;
+                return (int)RcdbOpResult.Rcdb_Param_NotNew;
             else if (data.Length != r)
             {
                 // The buffer must match the block size exactly. Shorter and longer buffers are
                 // both rejected, e.g. a 12-byte buffer for a 16-byte block returns -40.
                 _errorCode = RcdbOpResult.Rcdb_SetBlockData_ParamError_BufferLenNotEqualBlockSize;
-                return (int)-40;
+                return (int)RcdbOpResult.Rcdb_SetBlockData_ParamError_BufferLenNotEqualBlockSize;
             }
             return SetBlockData(blockId, 0, r, data);
         }
@@ -363,15 +363,15 @@ namespace Rcdb2CLR
                 if (oe >= oeCount)
                 {
                     _errorCode = RcdbOpResult.Rcdb_2dBlockOp_Fail_oeOverCount;
-                    return (int)-46;
+                    return (int)RcdbOpResult.Rcdb_2dBlockOp_Fail_oeOverCount;
                 }
                 try
                 {
-                    int r = Module1.RCDB_GetChildCount(_regionData, (Int32)blockId, (Int32)oe);
+                    int r = Module1.RCDB_GetChildCount(_regionData, blockId, oe);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.RCDB_GetChildCount_2dIe_Fail;
-                        return (int)-24;
+                        return (int)RcdbOpResult.RCDB_GetChildCount_2dIe_Fail;
                     }
                     else
                         return r;
@@ -385,7 +385,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -401,11 +401,11 @@ namespace Rcdb2CLR
                 {
                     // This is the same native call and arguments as GetBlockOeCount. Only the
                     // reported error differs: -13 here, -23 there.
-                    int r = Module1.RCDB_GetChildCount(_regionData, (Int32)blockId, (Int32)(-1));
+                    int r = Module1.RCDB_GetChildCount(_regionData, blockId, -1);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetChildCount_Fail;
-                        return (int)-13;
+                        return (int)RcdbOpResult.Rcdb_GetChildCount_Fail;
                     }
                     else
                         return r;
@@ -419,7 +419,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -441,13 +441,13 @@ namespace Rcdb2CLR
                     if (oe >= oeCount)
                     {
                         _errorCode = RcdbOpResult.Rcdb_2dBlockOp_Fail_oeOverCount;
-                        return (int)-46;
+                        return (int)RcdbOpResult.Rcdb_2dBlockOp_Fail_oeOverCount;
                     }
-                    int r = Module1.RCDB_GetMaxChildCount(_regionData, (Int32)blockId, (Int32)oe);
+                    int r = Module1.RCDB_GetMaxChildCount(_regionData, blockId, oe);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetMaxChildCount_2dIe_Fail;
-                        return (int)-26;
+                        return (int)RcdbOpResult.Rcdb_GetMaxChildCount_2dIe_Fail;
                     }
                     else
                         return r;
@@ -461,7 +461,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -477,11 +477,11 @@ namespace Rcdb2CLR
                 {
                     // This is the same native call as GetBlockMaxOeCount. Only the error differs:
                     // -14 here, -25 there.
-                    int r = Module1.RCDB_GetMaxChildCount(_regionData, (Int32)blockId, (Int32)(   - 1));
+                    int r = Module1.RCDB_GetMaxChildCount(_regionData, blockId, -1);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetMaxChildCount_Fail;
-                        return (int)-14;
+                        return (int)RcdbOpResult.Rcdb_GetMaxChildCount_Fail;
                     }
                     else
                         return r;
@@ -495,7 +495,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -513,11 +513,11 @@ namespace Rcdb2CLR
                 {
                     // This is the three-index form of the native size call. Its failures map to
                     // -27, distinct from the -15 of the two-index form.
-                    int r = Module1.RCDB_GetRcdbNodeDataSize(_regionData, (Int32)blockId, (Int32)oe, (Int32)ie);
+                    int r = Module1.RCDB_GetRcdbNodeDataSize(_regionData, blockId, oe, ie);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetRcdbNodeDataSize_2dIe_Fail;
-                        return (int)-27;
+                        return (int)RcdbOpResult.Rcdb_GetRcdbNodeDataSize_2dIe_Fail;
                     }
                     else
                         return r;
@@ -531,7 +531,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -546,11 +546,11 @@ namespace Rcdb2CLR
             {
                 try
                 {
-                    int r = Module1.RCDB_GetRcdbNodeDataSize(_regionData, (Int32)blockId, (Int32)ie);
+                    int r = Module1.RCDB_GetRcdbNodeDataSize(_regionData, blockId, ie);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetRcdbNodeDataSize_Fail;
-                        return (int)-15;
+                        return (int)RcdbOpResult.Rcdb_GetRcdbNodeDataSize_Fail;
                     }
                     else
                         return r;
@@ -564,7 +564,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -612,11 +612,11 @@ namespace Rcdb2CLR
             int r = GetBlockIeSize(blockId, oe, ie);
             if (0 > r) return r;
             if (null == data)
-                return (int)-58;
+                return (int)RcdbOpResult.Rcdb_Param_NotNew;
             else if (data.Length != r)
             {
                 _errorCode = RcdbOpResult.Rcdb_SetBlockIeData_ParamError_BufferLenNotEqualBlockSize;
-                return (int)-41;
+                return (int)RcdbOpResult.Rcdb_SetBlockIeData_ParamError_BufferLenNotEqualBlockSize;
             }
             return SetBlockIeData(blockId, oe, ie, 0, r, data);
         }
@@ -633,11 +633,11 @@ namespace Rcdb2CLR
             int r = GetBlockIeSize(blockId, ie);
             if (0 > r) return r;
             if (null == data)
-                return (int)-58;
+                return (int)RcdbOpResult.Rcdb_Param_NotNew;
             else if (data.Length != r)
             {
                 _errorCode = RcdbOpResult.Rcdb_SetBlockIeData_ParamError_BufferLenNotEqualBlockSize;
-                return (int)-41;
+                return (int)RcdbOpResult.Rcdb_SetBlockIeData_ParamError_BufferLenNotEqualBlockSize;
             }
             return SetBlockIeData(blockId, ie, 0, r, data);
         }
@@ -667,17 +667,17 @@ namespace Rcdb2CLR
                         if (ieIndex + count > iecount)
                         {
                             _errorCode = RcdbOpResult.Rcdb_DeleteNode_2dIe_ParamError_ieOverCount;
-                            return (int)-50;
+                            return (int)RcdbOpResult.Rcdb_DeleteNode_2dIe_ParamError_ieOverCount;
                         }
                         // Every mutating method here runs ReviseData after a failed native call
                         // and SynData after a successful one. New mutations should keep that
                         // pairing.
-                        int r = Module1.RCDB_DeleteNode(_regionData, (Int32)blockId, (Int32)oeIndex, (Int32)ieIndex, (Int32)count);
+                        int r = Module1.RCDB_DeleteNode(_regionData, blockId, oeIndex, ieIndex, count);
                         if (0 > r)
                         {
                             ReviseData();
                             _errorCode = RcdbOpResult.Rcdb_DeleteNode_2dIe_Fail;
-                            return (int)-34;
+                            return (int)RcdbOpResult.Rcdb_DeleteNode_2dIe_Fail;
                         }
                         else
                         {
@@ -694,13 +694,13 @@ namespace Rcdb2CLR
                 else
                 {
                     _errorCode = RcdbOpResult.Rcdb_DeleteNode_2dIe_ParamError;
-                    return (int)-56;
+                    return (int)RcdbOpResult.Rcdb_DeleteNode_2dIe_ParamError;
                 }
             }
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -727,14 +727,14 @@ namespace Rcdb2CLR
                         if (ieIndex + count > iecount)
                         {
                             _errorCode = RcdbOpResult.Rcdb_DeleteNode_1dIe_ParamError_ieOverCount;
-                            return (int)-39;
+                            return (int)RcdbOpResult.Rcdb_DeleteNode_1dIe_ParamError_ieOverCount;
                         }
-                        int r = Module1.RCDB_DeleteNode(_regionData, (Int32)blockId, (Int32)ieIndex, (Int32)count);
+                        int r = Module1.RCDB_DeleteNode(_regionData, blockId, ieIndex, count);
                         if (0 > r)
                         {
                             ReviseData();
                             _errorCode = RcdbOpResult.Rcdb_DeleteNode_1dIe_Fail;
-                            return (int)-20;
+                            return (int)RcdbOpResult.Rcdb_DeleteNode_1dIe_Fail;
                         }
                         else
                         {
@@ -751,13 +751,13 @@ namespace Rcdb2CLR
                 else
                 {
                     _errorCode = RcdbOpResult.Rcdb_DeleteNode_1dIe_ParamError;
-                    return (int)-38;
+                    return (int)RcdbOpResult.Rcdb_DeleteNode_1dIe_ParamError;
                 }
             }
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -771,11 +771,11 @@ namespace Rcdb2CLR
             {
                 try
                 {
-                    int r = Module1.RCDB_GetChildCount(_regionData, (Int32)blockId, (Int32)(   - 1));
+                    int r = Module1.RCDB_GetChildCount(_regionData, blockId, -1);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetChildCount_Oe_Fail;
-                        return (int)-23;
+                        return (int)RcdbOpResult.Rcdb_GetChildCount_Oe_Fail;
                     }
                     else
                         return r;
@@ -789,7 +789,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -803,11 +803,11 @@ namespace Rcdb2CLR
             {
                 try
                 {
-                    int r = Module1.RCDB_GetMaxChildCount(_regionData, (Int32)blockId, (Int32)(-1));
+                    int r = Module1.RCDB_GetMaxChildCount(_regionData, blockId, -1);
                     if (0 > r)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetMaxChildCount_2dOe_Fail;
-                        return (int)-25;
+                        return (int)RcdbOpResult.Rcdb_GetMaxChildCount_2dOe_Fail;
                     }
                     else
                         return r;
@@ -821,7 +821,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -848,14 +848,14 @@ namespace Rcdb2CLR
                         if (oeIndex + count > oecount)
                         {
                             _errorCode = RcdbOpResult.Rcdb_DeleteNode_2dOe_ParamError_oeOverCount;
-                            return (int)-55;
+                            return (int)RcdbOpResult.Rcdb_DeleteNode_2dOe_ParamError_oeOverCount;
                         }
-                        int r = Module1.RCDB_DeleteNode(_regionData, (Int32)blockId, (Int32)oeIndex, (Int32)count);
+                        int r = Module1.RCDB_DeleteNode(_regionData, blockId, oeIndex, count);
                         if (0 > r)
                         {
                             ReviseData();
                             _errorCode = RcdbOpResult.Rcdb_DeleteNode_2dOe_Fail;
-                            return (int)-33;
+                            return (int)RcdbOpResult.Rcdb_DeleteNode_2dOe_Fail;
                         }
                         else
                         {
@@ -866,7 +866,7 @@ namespace Rcdb2CLR
                     else
                     {
                         _errorCode = RcdbOpResult.Rcdb_DeleteNode_2dOe_ParamError;
-                        return (int)-49;
+                        return (int)RcdbOpResult.Rcdb_DeleteNode_2dOe_ParamError;
                     }
                 }
                 catch (ApplicationException ex)
@@ -878,7 +878,7 @@ namespace Rcdb2CLR
             else
             {
                 _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-                return (int)-3;
+                return (int)RcdbOpResult.Rcdb_Not_initailed;
             }
         }
         /// <summary>
@@ -895,44 +895,44 @@ namespace Rcdb2CLR
                     int oe = 0;//0号oe默认存在
                     // The count doubles as the insert position, so the new node is added after the
                     // last existing oe.
-                    int oeCount = Module1.RCDB_GetChildCount(_regionData, (Int32)blockId, (Int32)(   - 1));
+                    int oeCount = Module1.RCDB_GetChildCount(_regionData, blockId, -1);
                     if (0 > oeCount)
                     {
                         _errorCode = RcdbOpResult.Rcdb_GetChildCount_Oe_Fail;
-                        return (int)-23;
+                        return (int)RcdbOpResult.Rcdb_GetChildCount_Oe_Fail;
                     }
                     // id buffer
                     byte* tempID = (byte*)Module1.malloc(4);
                     // The native call writes an id into this 4-byte scratch buffer. The buffer is
                     // freed straight away and its contents are never read.
-                    int r = Module1.RCDB_AddOneNode(_regionData, tempID, (Int32)blockId, (Int32)oeCount, (Int32)1);
+                    int r = Module1.RCDB_AddOneNode(_regionData, tempID, blockId, oeCount, (Int32)1);
                     Module1.free(tempID);
                     tempID = null;
                     if (0 > r)
                     {
                         ReviseData();
                         _errorCode = RcdbOpResult.Rcdb_AddOneNode_2dOe_Fail;
-                        return (int)-57;
+                        return (int)RcdbOpResult.Rcdb_AddOneNode_2dOe_Fail;
                     }
                     // The count is re-read instead of assuming oeCount + 1, and the last index is
                     // taken as the new oe. For example, 3 oes before the add gives a count of 4
                     // and a return of 3.
-                    oeCount = Module1.RCDB_GetChildCount(_regionData, (Int32)blockId, (Int32)(   - 1));
+                    oeCount = Module1.RCDB_GetChildCount(_regionData, blockId, -1);
                     if (0 > oeCount)
                     {
                         ReviseData();
                         _errorCode = RcdbOpResult.Rcdb_GetChildCount_Oe_Fail;
-                        return (int)-23;
+                        return (int)RcdbOpResult.Rcdb_GetChildCount_Oe_Fail;
                     }
                     oe = oeCount - 1;
                     // This removes one ie at index 0 of the new oe. If that fails, ReviseData runs
                     // and -34 is returned instead of the index.
-                    r = Module1.RCDB_DeleteNode(_regionData, (Int32)blockId, (Int32)oe, (Int32)0, (Int32)1);
+                    r = Module1.RCDB_DeleteNode(_regionData, blockId, oe, (Int32)0, (Int32)1);
                     if (0 > r)
                     {
                         ReviseData();
                         _errorCode = RcdbOpResult.Rcdb_DeleteNode_2dIe_Fail;
-                        return (int)-34;
+                        return (int)RcdbOpResult.Rcdb_DeleteNode_2dIe_Fail;
                     }
                     // SynData runs only after both native steps have succeeded.
                     SynData();
@@ -947,7 +947,7 @@ namespace Rcdb2CLR
             // This is reached only when the initialised check fails, because every path inside the
             // if returns or throws.
             _errorCode = RcdbOpResult.Rcdb_Not_initailed;
-            return (int)-3;
+            return (int)RcdbOpResult.Rcdb_Not_initailed;
         }
         /// <summary>
         /// 获取最近一次操作的错误代码
