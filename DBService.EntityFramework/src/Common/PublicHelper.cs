@@ -21,7 +21,7 @@ namespace DBService.Common
         /// <returns>1表示char 2表示short 4表示int 0表示不支持 </returns>
         public static int TypetoSize(int i_type)
         {
-            // Float counts as 1 byte here, the same as the byte and string types.
+            // Float counts as 4 bytes, the size of the C float it is emitted as.
             switch (i_type)
             {
                 case (int)EnumsDefine.DataUnitType.AsciiString:
@@ -29,7 +29,6 @@ namespace DBService.Common
                 case (int)EnumsDefine.DataUnitType.UnicodeString:
                 case (int)EnumsDefine.DataUnitType.Utf8:
                 case (int)EnumsDefine.DataUnitType.Char:
-                case (int)EnumsDefine.DataUnitType.Float:
                     return 1;
 
                 case (int)EnumsDefine.DataUnitType.Short:
@@ -38,6 +37,7 @@ namespace DBService.Common
 
                 case (int)EnumsDefine.DataUnitType.Uint:
                 case (int)EnumsDefine.DataUnitType.Int:
+                case (int)EnumsDefine.DataUnitType.Float:
                     return 4;
 
                 // Union and any unknown type give 0, meaning unsupported.
