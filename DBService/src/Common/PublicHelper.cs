@@ -17,8 +17,8 @@ namespace DBService.Common
         /// <returns></returns>
         public static int TypetoSize(int i_type)
         {
-            // Returns the size in bytes of one unit. String types count one byte per unit. Float
-            // and unlisted types return 0.
+            // Returns the size in bytes of one unit. String types count one byte per unit, Float
+            // counts the 4 bytes of a C float, and unlisted types return 0.
             switch (i_type)
             {
                 case (int)EnumsDefine.DataUnitType.Char:
@@ -32,6 +32,8 @@ namespace DBService.Common
                 case (int)EnumsDefine.DataUnitType.Int:
                 case (int)EnumsDefine.DataUnitType.Uint:
                     return sizeof(uint);
+                case (int)EnumsDefine.DataUnitType.Float:
+                    return sizeof(float);
             }
             return 0;
         }
