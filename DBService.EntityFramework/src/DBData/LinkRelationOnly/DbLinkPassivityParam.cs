@@ -92,11 +92,11 @@ namespace DBService.DBData.LinkRelationOnly
         {
             LinkPassivityParamId = sourceLinkPassivityParam.LinkPassivityParamId;
             LinkMainId = sourceLinkPassivityParam.LinkMainId;
-            // The result list is a new list, but it holds the same result objects as the source.
+            // The result list is a new list of copies of the source's results.
             PassivityParam = new DBParam(sourceLinkPassivityParam.PassivityParam);
             LinkResultsLogicType = sourceLinkPassivityParam.LinkResultsLogicType;
             ParamIndex = sourceLinkPassivityParam.ParamIndex;
-            LinkResults = new List<DbLinkPassivityResult>(sourceLinkPassivityParam.LinkResults.ToList());
+            LinkResults = sourceLinkPassivityParam.LinkResults.Select(x => new DbLinkPassivityResult(x)).ToList();
         }
 
         /// <summary>
