@@ -116,9 +116,8 @@ namespace DBService.DBData.LinkRelationOnly
             PassivityParam = new DBParam(sourceLinkPassivityParam.PassivityParam);
             LinkResultsLogicType = sourceLinkPassivityParam.LinkResultsLogicType;
             ParamIndex = sourceLinkPassivityParam.ParamIndex;
-            // A new list is made, but it holds the same result objects as the source. Editing a
-            // result here changes it in the source too.
-            LinkResults = new List<DbLinkPassivityResult>(sourceLinkPassivityParam.LinkResults.ToList());
+            // Each result is copied too, so editing a result here leaves the source unchanged.
+            LinkResults = sourceLinkPassivityParam.LinkResults.Select(x => new DbLinkPassivityResult(x)).ToList();
         }
         #endregion
         /// <summary>
