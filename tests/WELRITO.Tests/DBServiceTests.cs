@@ -191,6 +191,12 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void TypetoSize_SizesFloatAsFourBytes()
+        {
+            Assert.Equal(4, DBService.Common.PublicHelper.TypetoSize((int)DBService.Common.EnumsDefine.DataUnitType.Float));
+        }
+
+        [Fact]
         public void GetData_CopiesChildGroupsOfTableGroup()
         {
             var page = new DBService.DBData.DbUiPage { Id = 5 };
