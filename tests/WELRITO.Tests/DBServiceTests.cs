@@ -197,6 +197,20 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void CopyOfPassivityParam_HasItsOwnResults()
+        {
+            var source = new DBService.DBData.LinkRelationOnly.DbLinkPassivityParam { LinkPassivityParamId = 1 };
+            source.LinkResults.Add(new DBService.DBData.LinkRelationOnly.DbLinkPassivityResult { PassivityId = 1, LinkResult = "5" });
+
+            var copy = new DBService.DBData.LinkRelationOnly.DbLinkPassivityParam(source) { LinkPassivityParamId = 2 };
+            copy.LinkResults[0].LinkResult = "6";
+            copy.SetLinkPropertyLinkPassivityId();
+
+            Assert.Equal("5", source.LinkResults[0].LinkResult);
+            Assert.Equal(1, source.LinkResults[0].PassivityId);
+        }
+
+        [Fact]
         public void GetData_CopiesChildGroupsOfTableGroup()
         {
             var page = new DBService.DBData.DbUiPage { Id = 5 };
