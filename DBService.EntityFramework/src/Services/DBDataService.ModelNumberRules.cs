@@ -100,9 +100,13 @@ namespace DBService.Services
             var query = from x in _entities.UiPageGroupLinkEntities
                         where x.PageId == page.Id
                         select x;
-            // The header already ends with a comma, so group keys add the group name and two
-            // commas, and child-group keys add the parent name, the child name and one comma; all
-            // three shapes have the same number of fields.
+            // The header is a category key padded to full width ("A,B,,,,," or "A,B,C,,,,"). Its
+            // last three commas pad the page, group and child-group fields, so they are cut and
+            // the page name put in their place: page "P" gives "A,B,C,P,,,", group "G" gives
+            // "A,B,C,P,G,," and child group "H" gives "A,B,C,P,G,H,"; all have the same number
+            // of fields.
+            header = header.Substring(0, header.Length - 3) + page.NameCn + ",";
+            Update(uiNodeDataCollection, header + ",,", page.Id);
             foreach (var dbuigrouplink in query)
             {
                 var id = dbuigrouplink.GroupId;
