@@ -105,7 +105,7 @@ namespace DBService.Services.ServiceInterface
                 }
 
                 // One save for the whole batch: either every staged row is written, or the
-                // exception is logged and nothing from this batch is saved.
+                // exception is logged, nothing from this batch is saved and its rows are dropped.
                 _entities.SaveChanges();
 
                 return DBErrorCode.DB_SUCCESSFULLY;
@@ -113,6 +113,16 @@ namespace DBService.Services.ServiceInterface
             catch (Exception e)
             {
                 Logger.Error($"Error:\n{e}");
+                // Drop the unsaved parameter and I/O definition rows, this batch's among them, from
+                // the shared context so later saves do not retry them.
+                foreach (var added in _entities.ParamEntities.Local.Where(x => _entities.Entry(x).State == System.Data.Entity.EntityState.Added).ToList())
+                {
+                    _entities.ParamEntities.Remove(added);
+                }
+                foreach (var added in _entities.IODefineEntities.Local.Where(x => _entities.Entry(x).State == System.Data.Entity.EntityState.Added).ToList())
+                {
+                    _entities.IODefineEntities.Remove(added);
+                }
             }
 
             return DBErrorCode.DB_UNKNON_EXCEPTION;
