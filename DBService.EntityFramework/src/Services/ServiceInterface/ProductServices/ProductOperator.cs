@@ -273,10 +273,13 @@ namespace DBService.Services.ServiceInterface.ProductServices
                 var folderProductEntity = _entities.ProductFolderLinkEntities
                     .FirstOrDefault(x => x.product_id == dbProduct.ProductId);
                 // A product with no folder link fails here after the basic fields are set but
-                // before anything is saved, so those edits stay pending in the shared context and
-                // go out with the next SaveChanges.
+                // before anything is saved, so those edits are undone in the shared context and
+                // do not go out with the next SaveChanges.
                 if (folderProductEntity == null)
+                {
+                    _entities.Entry(updateProduct).CurrentValues.SetValues(_entities.Entry(updateProduct).OriginalValues);
                     return DBErrorCode.DB_FAILED;
+                }
                 folderProductEntity.index = dbProduct.FolderIndex;
                 _entities.SaveChanges();
 
