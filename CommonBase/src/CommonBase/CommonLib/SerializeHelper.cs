@@ -17,7 +17,7 @@ namespace CommonBase.CommonLib
         /// <param name="text">XML内容</param>
         /// <param name="obj">反序列化到的对象</param>
         /// <exception cref="ErrorCodeException">反序列化XML时抛出的异常</exception>
-        public void Deserialize<T>(string text, T obj)
+        public void Deserialize<T>(string text, ref T obj)
         {
             try
             {
