@@ -57,6 +57,14 @@ namespace WELRITO.Tests
             }
         }
 
+        [Fact]
+        public void SerializeHelperDeserializesIntoTheCallersObject()
+        {
+            var config = new LinkConfig();
+            CommonBase.CommonLib.SerializeHelper.Instance.Deserialize("<LinkConfig><Links><Link BlockId=\"12\" Name=\"Channel\" /></Links></LinkConfig>", ref config);
+            Assert.Equal(12, config.Links.Single().BlockId);
+        }
+
         public enum LinkMode { Slow, Fast }
 
         public class XLink
