@@ -410,10 +410,11 @@ namespace WELRITO.Data
                 return null;
             }
 
-            // Every link entry's file is loaded, not only those tied to this block. The block's
+            // The one-dimensional files linked to this block's file are loaded. The block's
             // own file goes first in the list.
             var linkFileIds = from x in DataBaseAdapter.Instance.Table2DLinkDatas
-                              select x.TwoDimenFileId;
+                              where x.TwoDimenFileId == file.Id
+                              select x.OneDimenFileId;
 
             var f = new ProductFile(file);
             var rfs = new List<ProductFile> { f };
