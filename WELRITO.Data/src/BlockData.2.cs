@@ -352,7 +352,7 @@ namespace WELRITO.Data
             {
                 return null;
             }
-            var linkFileIds = DataBaseAdapter.Instance.Table2DLinkDatas.Select(x => x.TwoDimenFileId);
+            var linkFileIds = DataBaseAdapter.Instance.Table2DLinkDatas.Where(x => x.TwoDimenFileId == file.Id).Select(x => x.OneDimenFileId);
 
             // The current file and every linked file are parsed together. Table2D of the current
             // file is filled by that parse and then returned.
