@@ -18,8 +18,10 @@ namespace WELRITO.Tests
     /// </summary>
     public class DataTests
     {
-        /// <summary>floatDefault given: block 101 also holds the Float param 1004 with that default.</summary>
-        private static void LoadDatabase(string floatDefault = null)
+        /// <summary>floatDefault given: block 101 also holds the Float param 1004 with that default.
+        /// linked2D: file 202 holds the two-dimensional block 102 (param 1005), linked to block 101
+        /// with the name param 1003.</summary>
+        private static void LoadDatabase(string floatDefault = null, bool linked2D = false)
         {
             var path = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N") + ".sdf");
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
@@ -43,6 +45,15 @@ namespace WELRITO.Tests
                     Insert(connection, "param", new { param_id = 4, id = 1004, alias_en = "Gain", alias_cn = "增益", len = 1, data_unit_type = 4, default_value_en = floatDefault, default_value_cn = floatDefault });
                 for (int i = 1; i <= (floatDefault != null ? 4 : 3); i++)
                     Insert(connection, "block_param_link", new { block_id = 1, param_id = i, index = i - 1 });
+                if (linked2D)
+                {
+                    Insert(connection, "file", new { file_id = 2, id = 202, name = "Zones", visible = 1 });
+                    Insert(connection, "block", new { block_id = 2, id = 102, alias_en = "Zone", alias_cn = "区域", block_type = 2 });
+                    Insert(connection, "file_block_link", new { file_id = 2, block_id = 2, index = 0 });
+                    Insert(connection, "param", new { param_id = 5, id = 1005, alias_en = "Member", alias_cn = "成员", len = 1, data_unit_type = 5, default_value_en = "0", default_value_cn = "0" });
+                    Insert(connection, "block_param_link", new { block_id = 2, param_id = 5, index = 0 });
+                    Insert(connection, "table_two_d_link_data", new { table_two_dlink_data_id = 1, one_dimen_file_id = 1, two_dimen_file_id = 2, one_dimen_block_id = 1, two_dimen_block_id = 2, one_dimen_name_param_id = 3 });
+                }
             }
             DataBaseAdapter.SetDataBasePath(path);
             var result = DataBaseAdapter.Instance.Load();
@@ -94,6 +105,20 @@ namespace WELRITO.Tests
             Assert.Equal("0", gain.Value);
             Assert.True(gain.SetUIValueWithoutLink("2.5"));
             Assert.Equal("2.5", gain.Value);
+        }
+
+        // A two-dimensional block whose file is linked to a one-dimensional file takes that file's
+        // row template as its attached template, the name param (1003) hidden.
+        [Fact]
+        public void Linked2DBlock_TakesTheAttachedTemplateOfItsOneDimensionalFile()
+        {
+            LoadDatabase(linked2D: true);
+
+            var table2D = new BlockData(DataBaseAdapter.Instance.Blocks.Single(b => b.Id == 102)).Table2D;
+
+            Assert.Equal(new[] { 1001, 1002, 1003 }, table2D.AttachDataTemplate.Select(p => p.Id));
+            Assert.False(table2D.AttachDataTemplate[2].Visiable);
+            Assert.Equal(8, table2D.MaxNameLen);
         }
     }
 }
