@@ -230,7 +230,7 @@ namespace CommonBase.CommonLinkServer.BaseImplement
                 : config.MultiConditions;
             if (conLinkItem.ConditionType == 0)//满足任意
             {
-                if (conLinkItem.MultiConditions.Any(con => con.CheckCondition(template)))
+                if (conLinkItem.MultiConditions.Any(con => con != null && con.CheckCondition(template)))
                 {
                     return true;
                 }
