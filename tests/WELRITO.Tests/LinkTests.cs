@@ -244,5 +244,24 @@ namespace WELRITO.Tests
             Assert.False(passivity.Enable);
             Assert.Contains(passivity, applied);
         }
+
+        [Fact]
+        public void ParamAttributeSetter_OfALinkItemWithoutConditionsSetsNothingAtInit()
+        {
+            RunIsolated(SetterWithoutConditions);
+        }
+
+        private static void SetterWithoutConditions()
+        {
+            LoadDatabase();
+            TemplateBase template = Template();
+            CommonBase.CommonLib.InstanceBase<CommonBase.CommonLinkServer.CommonLinkConfigHelper>.Instance.Config.CommonLinkItems.Add(new CommonBase.CommonLinkServer.CommonLinkItem { LinkId = 2 });
+            var setter = new CommonBase.CommonLinkServer.Setters.ParamAttributeSetterImpl { LinkIndex = 2, ParamId = 1002, Property = "Value", Value = "1", IsInit = false };
+            string before = template.GetParamBase(1002).Value;
+
+            setter.ApplySetter(template, null);
+
+            Assert.Equal(before, template.GetParamBase(1002).Value);
+        }
     }
 }
