@@ -84,10 +84,10 @@ namespace WELRITO.DataValidationService
                         if (tmpScanTypeParam == null)
                             continue;
 
-                        // A row already carrying the mark is skipped, so repeated runs never add a
-                        // second one.
+                        // A mark from an earlier run is cleared before the row is checked again, so
+                        // a corrected row loses it and repeated runs never add a second one.
                         if (row.ValidationItems.Exists(p => p.Result == DataValidationResultType.NotFindSourceData))
-                            continue;
+                            row.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.NotFindSourceData);
 
                         // Scan types are stored as display text, so the match depends on the
                         // current UI language. Any other scan type value leaves the row unchecked.
