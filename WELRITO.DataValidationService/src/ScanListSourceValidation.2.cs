@@ -122,6 +122,9 @@ namespace WELRITO.DataValidationService
                             // With no scan type parameter, non-current rows are left as they are.
                             if (scanTypeParam != null)
                             {
+                                // An Error from an earlier run is cleared before the row is
+                                // checked again, so a corrected row loses it.
+                                items.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.Error);
                                 //数字优选扫描
                                 if (!items.ValidationItems.Exists(p => p.Result == DataValidationResultType.Error))
                                 {
