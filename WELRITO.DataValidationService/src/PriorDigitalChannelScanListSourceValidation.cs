@@ -112,6 +112,10 @@ namespace WELRITO.DataValidationService
                 return;
             }
 
+            // A mark from an earlier run is cleared before the row is checked again, so a corrected
+            // row loses it.
+            targetRow.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.ValueWrong);
+
             // 不在数字信道中
             if (!digitalChannelAliases.Contains(aliases.Value))
             {
