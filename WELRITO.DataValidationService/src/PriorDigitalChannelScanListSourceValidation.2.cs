@@ -116,6 +116,10 @@ namespace WELRITO.DataValidationService
             var roamListAliaseParam = targetRow.ParamsData.FirstOrDefault(p => p.Id == _roamListAliaseParamId);
             if (roamListAliaseParam == null) return;
 
+            // A FormatError from an earlier run is cleared before the row is checked again, so a
+            // corrected row loses it.
+            targetRow.ValidationItems.RemoveAll(p => p.Result == DataValidationResultType.FormatError);
+
             if (!digitalChannelAliases.Contains(roamListAliaseParam.Value))
             {
                 // At most one FormatError item is kept per row, whatever number of checks fail.
