@@ -404,6 +404,79 @@ namespace WELRITO.Tests
             Assert.Equal(1, channel2.Count(x => x == "6"));
             Assert.DoesNotContain("5", channel2);
         }
+
+        /// <summary>
+        /// Runs one of 028's internal block validators, with a rule object standing in for the
+        /// configured table rule that it needs to run at all.
+        /// </summary>
+        private static void RunSourceValidation(string name, FileBusinessData data)
+        {
+            var type = typeof(DataValidationServer).Assembly.GetType("WELRITO.DataValidationService." + name);
+            type.GetMethod("ValidationDataSource").Invoke(Activator.CreateInstance(type, true), new object[] { data, null, new object() });
+        }
+
+        /// <summary>
+        /// A vote scan list row (block 619, alias -7) naming no analog channel (block 4, alias 77)
+        /// is flagged; once its alias is corrected to a channel, the next run clears the flag.
+        /// </summary>
+        [Fact]
+        public void Validation_ClearsAScanListFlagOnceTheRowNamesAChannel()
+        {
+            var channel = new ParamGroupInformation();
+            channel.ParamsData.Add(new ParamInformation { Id = 77, Value = "Analog 1" });
+            var channels = new TableInformation { BlockId = 4 };
+            channels.TableData.Add(channel);
+            var alias = new ParamInformation { Id = -7, Value = "Analog 2" };
+            var row = new ParamGroupInformation();
+            row.ParamsData.Add(alias);
+            var scanType = new ParamGroupInformation();
+            scanType.ParamsData.Add(new ParamInformation { Id = 1186, Value = "Vote" });
+            var scanList = new TableInformation();
+            scanList.AttachParams.Add(scanType);
+            scanList.TableData.Add(row);
+            var scanLists = new Table2DInformation { BlockId = 619 };
+            scanLists.TablesData.Add(scanList);
+            var data = new FileBusinessData();
+            data.TablesData.Add(channels);
+            data.Table2DsData.Add(scanLists);
+
+            RunSourceValidation("ScanListSourceValidation", data);
+            Assert.Contains(row.ValidationItems, x => x.Result == DataValidationResultType.NotFindSourceData);
+
+            alias.Value = "Analog 1";
+            RunSourceValidation("ScanListSourceValidation", data);
+            Assert.Empty(row.ValidationItems);
+        }
+
+        /// <summary>
+        /// The same for a prior digital channel scan list row (block 869, alias -100) naming no
+        /// digital channel (block 1, alias 1).
+        /// </summary>
+        [Fact]
+        public void Validation_ClearsAPriorScanListFlagOnceTheRowNamesAChannel()
+        {
+            var channel = new ParamGroupInformation();
+            channel.ParamsData.Add(new ParamInformation { Id = 1, Value = "Digital 1" });
+            var channels = new TableInformation { BlockId = 1 };
+            channels.TableData.Add(channel);
+            var alias = new ParamInformation { Id = -100, Value = "Digital 2" };
+            var row = new ParamGroupInformation();
+            row.ParamsData.Add(alias);
+            var scanList = new TableInformation();
+            scanList.TableData.Add(row);
+            var scanLists = new Table2DInformation { BlockId = 869 };
+            scanLists.TablesData.Add(scanList);
+            var data = new FileBusinessData();
+            data.TablesData.Add(channels);
+            data.Table2DsData.Add(scanLists);
+
+            RunSourceValidation("PriorDigitalChannelScanListSourceValidation", data);
+            Assert.Contains(row.ValidationItems, x => x.Result == DataValidationResultType.ValueWrong);
+
+            alias.Value = "Digital 1";
+            RunSourceValidation("PriorDigitalChannelScanListSourceValidation", data);
+            Assert.Empty(row.ValidationItems);
+        }
         /// <summary>
         /// The import's data check (037) with the test's rules file (static constructor): the
         /// conventional parameter rule (1001) takes parameter 1001 (here the template's Volume) as
