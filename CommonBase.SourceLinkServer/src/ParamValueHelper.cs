@@ -120,21 +120,22 @@ namespace CommonBase.SourceLinkServer
                     {
                         return true;
                     }
-                    // The filter value is the left operand: MoreThan holds when the filter exceeds
-                    // the parameter value. Example: filter "10", value "3" gives true.
-                    if (ValueFilterType.MoreThan == filterType && dFilter > dValue)
+                    // The parameter value is the left operand, as in the two-parameter overload:
+                    // MoreThan holds when the value exceeds the filter. Example: filter "10",
+                    // value "15" gives true.
+                    if (ValueFilterType.MoreThan == filterType && dValue > dFilter)
                     {
                         return true;
                     }
-                    if (ValueFilterType.MoreThanAndEqual == filterType && dFilter >= dValue)
+                    if (ValueFilterType.MoreThanAndEqual == filterType && dValue >= dFilter)
                     {
                         return true;
                     }
-                    if (ValueFilterType.LessThan == filterType && dFilter < dValue)
+                    if (ValueFilterType.LessThan == filterType && dValue < dFilter)
                     {
                         return true;
                     }
-                    if (ValueFilterType.LessThanAndEqual == filterType && dFilter <= dValue)
+                    if (ValueFilterType.LessThanAndEqual == filterType && dValue <= dFilter)
                     {
                         return true;
                     }
