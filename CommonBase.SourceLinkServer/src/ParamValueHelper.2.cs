@@ -50,7 +50,7 @@ namespace CommonBase.SourceLinkServer
                 }
 
                 // 在范围集合中
-                if (ValueFilterType.Include == filterType && rangeValues.Contains(param.Value))
+                if (ValueFilterType.InCollection == filterType && rangeValues.Contains(param.Value))
                 {
                     return true;
                 }
@@ -85,7 +85,7 @@ namespace CommonBase.SourceLinkServer
 
                 // The set filters use only rangeValues and ignore filterValue. Every entry is
                 // parsed first, so one bad entry throws even if another entry would match.
-                if (ValueFilterType.Include == filterType || ValueFilterType.OutCollection == filterType)
+                if (ValueFilterType.InCollection == filterType || ValueFilterType.OutCollection == filterType)
                 {
                     List<double> rangeValue = new List<double>();
                     foreach (var item in rangeValues)
@@ -102,7 +102,7 @@ namespace CommonBase.SourceLinkServer
                     }
 
                     // 在范围集合中
-                    if (ValueFilterType.Include == filterType && rangeValue.Contains(value))
+                    if (ValueFilterType.InCollection == filterType && rangeValue.Contains(value))
                     {
                         return true;
                     }
@@ -136,25 +136,25 @@ namespace CommonBase.SourceLinkServer
                     }
 
                     // 大于
-                    if (ValueFilterType.MoreThan == filterType && tmpValue2 > value)
+                    if (ValueFilterType.MoreThan == filterType && value > tmpValue2)
                     {
                         return true;
                     }
 
                     // 大于等于
-                    if (ValueFilterType.MoreThanAndEqual == filterType && tmpValue2 >= value)
+                    if (ValueFilterType.MoreThanAndEqual == filterType && value >= tmpValue2)
                     {
                         return true;
                     }
 
                     // 小于
-                    if (ValueFilterType.LessThan == filterType && tmpValue2 < value)
+                    if (ValueFilterType.LessThan == filterType && value < tmpValue2)
                     {
                         return true;
                     }
 
                     // 小于等于
-                    if (ValueFilterType.LessThanAndEqual == filterType && tmpValue2 <= value)
+                    if (ValueFilterType.LessThanAndEqual == filterType && value <= tmpValue2)
                     {
                         return true;
                     }
@@ -184,7 +184,7 @@ namespace CommonBase.SourceLinkServer
 
             // The set filters have no meaning between two single values. Both parameters must
             // share a unit type so that both are compared as strings or both as numbers.
-            if (filterType == ValueFilterType.Include || filterType == ValueFilterType.OutCollection || param1.ParamDataUnitType != param2.ParamDataUnitType)
+            if (filterType == ValueFilterType.InCollection || filterType == ValueFilterType.OutCollection || param1.ParamDataUnitType != param2.ParamDataUnitType)
             {
                 throw new ErrorCodeException(ParseDataErrorCode, "IsMatchCondition2 ParseDataError error(1)!");
             }
