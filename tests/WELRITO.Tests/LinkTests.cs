@@ -216,6 +216,49 @@ namespace WELRITO.Tests
             }
         }
 
+        /// <summary>
+        /// A program folder whose source block 102 keeps only rows whose parameter 1003 is more
+        /// than 5: of the rows 5 and 6, parameter 1004's range holds 6 alone.
+        /// </summary>
+        [Fact]
+        public void SourceLink_AMoreThanFilterKeepsTheRowsAboveItsValue()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(bin))
+            {
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            }
+            string config = Path.Combine(dir, "SourceLinkConfig.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("<SourceBlock BlockId=\"102\" />",
+                "<SourceBlock BlockId=\"102\"><FilterItems><FilterItem TypeName=\"ParamInSourceValueFilter\" ParamId=\"1003\" FilterType=\"MoreThan\" FilterValue=\"5\" /></FilterItems></SourceBlock>"));
+            AppDomain domain = AppDomain.CreateDomain("links", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.Tests.dll.config") });
+            try
+            {
+                domain.DoCallBack(new Isolated { Body = MoreThanFilter }.Run);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>The rows' 1003 is made a Short, so the filter compares numbers.</summary>
+        private static void MoreThanFilter()
+        {
+            TemplateBase template = LinkedTemplate();
+            TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            foreach (string value in new[] { "5", "6" })
+            {
+                ParamBase param = list.AddDefaultRow().GetParamByParamId(1003);
+                param.DataUnitType = (int)DBService.Common.EnumsDefine.DataUnitType.Short;
+                param.Value = value;
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            Assert.Equal(new[] { "6" }, template.GetParamBase(1004).CollectionRange.Values.Values);
+        }
+
         [Fact]
         public void ContainConditionHoldsForAValueInAnyOfItsRanges()
         {
