@@ -38,9 +38,9 @@ namespace CommonBase.SourceLinkServer
                 try
                 {
                     // 逻辑全部转移到ParamSourceLink或者RowSourceLink
-                    if (SourceLinkType.ParamInCommon == type.Value)
+                    if (SourceLinkType.ParamLink == type.Value)
                     {
-                        // A type other than ParamInCommon or RowLink produces no link.
+                        // A type other than ParamLink or RowLink produces no link.
                         links.Add(new ParamSourceLink(item));
                     }
                     else if (SourceLinkType.RowLink == type.Value)
