@@ -118,8 +118,8 @@ namespace CommonBase.SourceLinkServer
             {
                 SourceLinkType? type = SourceLinkItemHelper.Instance.GetSourceLinkType(item);
                 // First match wins; ParamId.Value is read only after the type check, so
-                // ParamInCommon items are expected to carry a ParamId.
-                if (type.HasValue && SourceLinkType.ParamInCommon == type.Value && item.ParamId.Value == paramId)
+                // ParamLink items are expected to carry a ParamId.
+                if (type.HasValue && SourceLinkType.ParamLink == type.Value && item.ParamId.Value == paramId)
                 {
                     result = item;
                     break;
