@@ -29,9 +29,9 @@ namespace CommonBase.SourceLinkServer
                 throw new ArgumentNullException("GetOrientateSourcedData Argument null!");
             }
 
-            // linkType必须为ParamSourceLink
+            // linkType必须为ParamLink
             SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamSourceLink)
+            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "GetOrientateSourcedData");
             }
@@ -145,9 +145,9 @@ namespace CommonBase.SourceLinkServer
                 throw new ArgumentNullException("GetTargetParam Argument null!");
             }
 
-            // linkType必须为ParamSourceLink
+            // linkType必须为ParamLink
             SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamSourceLink)
+            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "GetTargetParam");
             }
@@ -207,7 +207,7 @@ namespace CommonBase.SourceLinkServer
             }
 
             SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamSourceLink)
+            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "GetSourceData");
             }
@@ -277,9 +277,9 @@ namespace CommonBase.SourceLinkServer
         /// </summary>
         public bool VerifyParamSourceLink(SourceLinkItem linkItem)
         {
-            // linkType必须为ParamSourceLink
+            // linkType必须为ParamLink
             SourceLinkType? linkType = InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem);
-            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamSourceLink)
+            if (!linkType.HasValue || linkType.Value != SourceLinkType.ParamLink)
             {
                 return false;
             }
