@@ -35,9 +35,9 @@ namespace CommonBase.SourceLinkServer
                 throw new ArgumentNullException("ApplyLink Argument null!");
             }
 
-            // Only links of the Param kind are handled by this processor. Other kinds are reported
+            // Only links of the ParamLink kind are handled by this processor. Other kinds are reported
             // as configuration errors.
-            if (InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem) != SourceLinkType.Param)
+            if (InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem) != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "ApplyLink");
             }
@@ -73,7 +73,7 @@ namespace CommonBase.SourceLinkServer
                 throw new ArgumentNullException("InitData Argument null!");
             }
 
-            if (InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem) != SourceLinkType.Param)
+            if (InstanceBase<SourceLinkItemHelper>.Instance.GetSourceLinkType(linkItem) != SourceLinkType.ParamLink)
             {
                 InstanceBase<LinkHelper>.Instance.ThrowLinkConfigError(linkItem, "InitData");
             }
