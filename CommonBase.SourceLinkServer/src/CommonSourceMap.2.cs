@@ -108,7 +108,7 @@ namespace CommonBase.SourceLinkServer
             if (linkType == null) ThrowParseDataError();
             switch (linkType)
             {
-                case SourceLinkType.ColumnLink:
+                case SourceLinkType.ParamLink:
                     ParamId = linkItem.ParamId;
                     MapParamIds.Add(ParamId.Value);
                     break;
