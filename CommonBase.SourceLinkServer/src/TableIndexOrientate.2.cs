@@ -192,9 +192,9 @@ namespace CommonBase.SourceLinkServer
             {
                 ThrowParseDataError();
             }
-            // For a table link with no explicit ParamId the link's own parameter is used; for
+            // For a param link with no explicit ParamId the link's own parameter is used; for
             // other link types ParamId must already be set or line 625 fails.
-            if (linkType.Value == SourceLinkType.TableLink && ParamId == null)
+            if (linkType.Value == SourceLinkType.ParamLink && ParamId == null)
             {
                 ParamId = sourceLinkItem.ParamId;
             }
