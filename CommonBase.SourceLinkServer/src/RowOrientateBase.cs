@@ -332,8 +332,8 @@ namespace CommonBase.SourceLinkServer
         }
 
         /// <summary>
-        /// A ParamId set beforehand takes precedence over the link's. For links that are not block
-        /// parameter links, it must already be set, or adding it to OrientateParamIds below throws.
+        /// A ParamId set beforehand takes precedence over the link's. For links that are not ParamLink
+        /// links, it must already be set, or adding it to OrientateParamIds below throws.
         /// </summary>
         public override void ParseData(SourceLinkItem sourceLinkItem)
         {
@@ -354,7 +354,7 @@ namespace CommonBase.SourceLinkServer
                 ThrowParseDataError();
             }
 
-            if (type == SourceLinkType.BlockParam)
+            if (type == SourceLinkType.ParamLink)
             {
                 if (!ParamId.HasValue)
                 {
