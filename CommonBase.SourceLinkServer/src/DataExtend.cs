@@ -234,8 +234,8 @@ namespace CommonBase.SourceLinkServer
             LinkItem = linkItem;
 
             var linkType = SourceLinkItemHelper.Instance.GetSourceLinkType(linkItem);
-            // Only a Bridge1To2 link is accepted.
-            if (linkType == null || linkType != SourceLinkType.Bridge1To2)
+            // Only a RowLink link is accepted.
+            if (linkType == null || linkType != SourceLinkType.RowLink)
             {
                 ThrowParseDataError();
             }
