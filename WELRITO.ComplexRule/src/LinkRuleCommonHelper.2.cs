@@ -340,11 +340,11 @@ namespace WELRITO.ComplexRule
                     // of the raw value.
                     if (indexParam.UiAttachInformation != null)
                     {
-                        FindSourceRowAccordUiValue(ref foundRows, relateBlock, indexParam.UiValue, targetPhoneNum, sourceBlockData, phoneParam_source, typeParam = null);
+                        FindSourceRowAccordUiValue(ref foundRows, relateBlock, indexParam.UiValue, targetPhoneNum, sourceBlockData, phoneParam_source, null);
                     }
                     else
                     {
-                        FindSourceRowAccordValue(ref foundRows, relateBlock, targetIndexValue, targetPhoneNum, sourceBlockData, phoneParam_source, typeParam = null);
+                        FindSourceRowAccordValue(ref foundRows, relateBlock, targetIndexValue, targetPhoneNum, sourceBlockData, phoneParam_source, null);
                     }
                     RowItemParam targetRow = null;
                     if (typeParam != null)
