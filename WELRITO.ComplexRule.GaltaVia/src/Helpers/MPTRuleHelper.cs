@@ -545,10 +545,9 @@ namespace WELRITO.ComplexRule.Helpers
       }
       getOwnFleetGroupNumParam.SetRange(reslutsOwnFleeNum);
       getOwnFleetGroupNumParam.SetUiType(ParamUiType.CString_choiceReadable);
-      if (!reslutsOwnFleeNum.ContainsValue(getOwnFleetGroupNumParam.Value))
+      // With no fleet numbers in the scheme the current value is kept.
+      if (reslutsOwnFleeNum.Count > 0 && !reslutsOwnFleeNum.ContainsValue(getOwnFleetGroupNumParam.Value))
       {
-        // This needs at least one non-blank fleet number in the scheme rows. With an empty
-        // dictionary, First() throws InvalidOperationException.
         getOwnFleetGroupNumParam.SetRamValue(reslutsOwnFleeNum.First().Key.ToString());
       }
       getOwnFleetGroupNumParam.Enable = true;
