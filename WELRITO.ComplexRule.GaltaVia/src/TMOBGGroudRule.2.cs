@@ -395,10 +395,9 @@ namespace WELRITO.ComplexRule
                         }
                     }
 
-                    // Indices are collected in ascending order and removed one by one, so each
-                    // RemoveAt shifts the later rows down; with two or more matches, later
-                    // removals land one position past the intended row.
-                    deletedItemsIndex.ForEach(x => table.RowParams.RemoveAt(x));
+                    // Indices are collected in ascending order and removed from the highest down,
+                    // so each RemoveAt leaves the lower indices pointing at the same rows.
+                    deletedItemsIndex.OrderByDescending(x => x).ToList().ForEach(x => table.RowParams.RemoveAt(x));
 
                     // handle table alias
                     var aliasIndexs = GetAlias(aliasParamConfig, staticgroupid, template, indexTextCollection);
