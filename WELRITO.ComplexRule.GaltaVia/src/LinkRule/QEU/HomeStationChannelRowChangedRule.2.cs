@@ -107,8 +107,8 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                 // Two copies of the same distinct, ordinal-sorted list are built because each
                 // passive parameter loses a different entry. Example: rows 3, 1, 3 give the list
                 // 1, 3.
-                List<string> ChannelNumModef = ChannelNumbow1List.Distinct().ToList();
-                List<string> HomeStationChannTemp = ChannelNumbow2List.Distinct().ToList();
+                List<string> ChannelNumModef = ChannelNumbow1List.Where(x => !x.Equals("0")).Distinct().ToList();
+                List<string> HomeStationChannTemp = ChannelNumbow2List.Where(x => !x.Equals("0")).Distinct().ToList();
                 ChannelNumModef.Sort(delegate(string m, string n) { return m.CompareTo(n); });
                 HomeStationChannTemp.Sort(delegate(string m, string n) { return m.CompareTo(n); });
 
@@ -136,8 +136,8 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                     }
                 }
 
-                // "0" is the "None" entry and is added first. A table value of "0" would throw on
-                // the duplicate key.
+                // "0" is the "None" entry and is added first; a table value of "0" was left out of
+                // the lists above, so it does not repeat the key.
                 dic.Add("0", str);
                 dic2.Add("0", str);
                 for (int i = 0; i < ChannelNumModef.Count; i++)
@@ -166,8 +166,8 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                 }
 
 
-                List<string> ChannelNumModef = ChannelNumbow1List.Distinct().ToList();
-                List<string> HomeStationChannTemp = ChannelNumbow2List.Distinct().ToList();
+                List<string> ChannelNumModef = ChannelNumbow1List.Where(x => !x.Equals("0")).Distinct().ToList();
+                List<string> HomeStationChannTemp = ChannelNumbow2List.Where(x => !x.Equals("0")).Distinct().ToList();
                 ChannelNumModef.Sort(delegate(string m, string n) { return m.CompareTo(n); });
                 HomeStationChannTemp.Sort(delegate(string m, string n) { return m.CompareTo(n); });
 
