@@ -114,10 +114,10 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                     tempPssiveList2.Add(tempParam.Value);//取本地中继代码用于计算传真直接拍发中继代码
                 }
 
-                // Duplicates are dropped so the Dictionary.Add calls below do not throw on a
-                // repeated key.
-                var Channel1 = tempPssiveList1.Distinct().ToList();
-                var ChannelList1 = tempPssiveList2.Distinct().ToList();//当前列表
+                // Duplicates and "0" (the "None" key) are dropped so the Dictionary.Add calls below
+                // do not throw on a repeated key.
+                var Channel1 = tempPssiveList1.Where(x => !x.Equals("0")).Distinct().ToList();
+                var ChannelList1 = tempPssiveList2.Where(x => !x.Equals("0")).Distinct().ToList();//当前列表
 
 
                 //字典排序
@@ -182,8 +182,8 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                     tempPssiveList2.Add(tempParam.Value);//取本地中继代码用于计算传真直接拍发中继代码
                 }
 
-                var Channel1 = tempPssiveList1.Distinct().ToList();
-                var ChannelList1 = tempPssiveList2.Distinct().ToList();//当前列表
+                var Channel1 = tempPssiveList1.Where(x => !x.Equals("0")).Distinct().ToList();
+                var ChannelList1 = tempPssiveList2.Where(x => !x.Equals("0")).Distinct().ToList();//当前列表
 
 
                 //字典排序
