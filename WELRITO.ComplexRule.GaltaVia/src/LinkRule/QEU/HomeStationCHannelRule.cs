@@ -281,8 +281,8 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                 ChannelNumbow1List.Add(HomeStationChannelparammap.Value);
                 ChannelNumbow2List.Add(HomeStationChannelparammap.Value);   
             }
-            List<string> ChannelNumModef = ChannelNumbow1List.Distinct().ToList();
-            List<string> ChannelNumTemp = ChannelNumbow2List.Distinct().ToList();
+            List<string> ChannelNumModef = ChannelNumbow1List.Where(x => !x.Equals("0")).Distinct().ToList();
+            List<string> ChannelNumTemp = ChannelNumbow2List.Where(x => !x.Equals("0")).Distinct().ToList();
             ChannelNumModef.Sort(delegate(string m, string n) { return m.CompareTo(n); });
             ChannelNumTemp.Sort(delegate(string m, string n) { return m.CompareTo(n); });
 
@@ -346,8 +346,8 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                 ChannelNumbow2List.Add(HomeStationChannelparammap.Value);
             }
 
-            List<string> ChannelNumModef = ChannelNumbow1List.Distinct().ToList();
-            List<string> ChannelNumTemp = ChannelNumbow2List.Distinct().ToList();
+            List<string> ChannelNumModef = ChannelNumbow1List.Where(x => !x.Equals("0")).Distinct().ToList();
+            List<string> ChannelNumTemp = ChannelNumbow2List.Where(x => !x.Equals("0")).Distinct().ToList();
             ChannelNumModef.Sort(delegate(string m, string n) { return m.CompareTo(n); });
             ChannelNumTemp.Sort(delegate(string m, string n) { return m.CompareTo(n); });
 
@@ -368,7 +368,7 @@ namespace WELRITO.ComplexRule.LinkRule.QEU
                 HomeStationChannel2.Enable = false;
             }
 
-            // Keys must be unique, so a table row with value "0" would make Add throw.
+            // Keys must be unique, so a table row with value "0" (the "None" key) was left out above.
             dic.Add("0", noneText);
             dic2.Add("0", noneText);
             for (int i = 0; i < ChannelNumModef.Count; i++)
