@@ -284,6 +284,52 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", home.Value + " " + farEnd.Value + " " + string.Join(",", home.CollectionRange.Values.Keys) + " " + farEnd.Enable);
         }
 
+        // QEU (HomeStationChannelRowChangedRule, link type 3024): an edited channel table holding a
+        // channel "0" still offers its channels, with the one "0" as none.
+        [Fact]
+        public void QeuRowChangedRuleOffersTheChannelsWhenARowHoldsChannelZero()
+        {
+            Assert.Equal("0,5", RunInOwnDomain(QeuRowChangedZeroCase));
+        }
+
+        private static void QeuRowChangedZeroCase()
+        {
+            LoadGaltaVia(QeuRelation(3024));
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001), NewBlock(300, BlockType.OneDimen, 3001) }, 1001, 1002, 1003);
+            TableParam channels = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            RowItemParam edited = channels.AddDefaultRow();
+            channels.AddDefaultRow().GetParamByParamId(2001).Value = "5";
+            ComplexLinkService.Instance.TryAppliedLink(template, new RowChangedArgs(channels, edited, edited));
+            AppDomain.CurrentDomain.SetData("result", string.Join(",", template.GetParamBase(1002).CollectionRange.Values.Keys));
+        }
+
+        // QEU (HomeStationCHannelRule, link type 3025): a row added with channel "0" beside channel 5
+        // still offers the channels, with the one "0" as none.
+        [Fact]
+        public void QeuRuleOffersTheChannelsWhenAnAddedRowHoldsChannelZero()
+        {
+            Assert.Equal("0,5", RunInOwnDomain(QeuAddZeroCase));
+        }
+
+        private static void QeuAddZeroCase()
+        {
+            LoadGaltaVia(QeuRelation(3025));
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001), NewBlock(300, BlockType.OneDimen, 3001) }, 1001, 1002, 1003);
+            TableParam channels = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            channels.AddDefaultRow().GetParamByParamId(2001).Value = "5";
+            ComplexLinkService.Instance.TryAppliedLink(template, new AddRowArgs(channels.AddDefaultRow(), channels));
+            AppDomain.CurrentDomain.SetData("result", string.Join(",", template.GetParamBase(1002).CollectionRange.Values.Keys));
+        }
+
+        // The QEU channel relation: hunt plan 1001 (index 0), channel tables 200 and 300 (indexes 1 and 2), home and far-end channels 1002 and 1003.
+        private static string QeuRelation(int linkType)
+        {
+            return "<ComplexLink LinkType=\"" + linkType + "\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"1\" /><InitiativeParam BlockId=\"300\" ParamId=\"3001\" Index=\"2\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"1\" /></PassivityParamCollection></ComplexLink>";
+        }
+
         private static void PdtCase()
         {
             LoadGaltaVia("<ComplexLink LinkType=\"2041\"><PassivityParamCollection><PassivityParam BlockId=\"102\" ParamId=\"2001\" Index=\"0\" />" +
