@@ -250,7 +250,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                     var homeGroupParam = passivityParamBases.FirstOrDefault(u =>
                          u.Id == relation.PassivityParamCollection.FirstOrDefault(x => 0 == x.Index).ParamId);
 
-                    DeleteDRANONOHomeFloderTable(homeFloderParam, homeGroupParam, args);
+                    DeleteDRANONOHomeFloderTable(homeFloderParam, homeGroupParam, args, relation);
                     needUpdate = true;
                 }
                 else if (deleteTableArgs.CurrentTable2dParam.BlockID.Equals(
@@ -270,7 +270,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                     var homeGroupParam = passivityParamBases.FirstOrDefault(u =>
                          u.Id == relation.PassivityParamCollection.FirstOrDefault(x => 0 == x.Index).ParamId);
 
-                    DeleteDRANONOHomeFloderTable(homeFloderParam, homeGroupParam, args);
+                    DeleteDRANONOHomeFloderTable(homeFloderParam, homeGroupParam, args, relation);
                     needUpdate = true;
                 }
                 else if (batchDeleteTableArgs.CurrentTable2dParam.BlockID.Equals(
@@ -348,7 +348,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
         /// <param name="homeFloderParam"></param>
         /// <param name="homeGroupParam"></param>
         /// <param name="args"></param>
-        private void DeleteDRANONOHomeFloderTable(ParamBase homeFloderParam, ParamBase homeGroupParam, BaseSourceArgs args)
+        /// <param name="relation"></param>
+        private void DeleteDRANONOHomeFloderTable(ParamBase homeFloderParam, ParamBase homeGroupParam, BaseSourceArgs args, Config.ComplexLink relation)
         {
             if (args == null)
             {
@@ -374,9 +375,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                     return;
                 }
 
-                // Clears the folder selection only when the deleted table is the selected one;
-                // selections of other tables keep their value.
-                if (_args.DeletedIndex == staticID)
+                // Clears the folder selection only when the deleted table is the selected one (its
+                // static folder id, index 6, equals the selection); selections of other tables keep
+                // their value.
+                if (_args.DeletedTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == 6).ParamId && int.Parse(p.Value) == staticID))
                 {
                     homeFloderParam.SetRamValue(this._noneValue.ToString(), false);
                     return;
@@ -392,8 +394,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                     return;
                 }
 
-                // In a batch, the selection is cleared when any of the deleted indices equals it.
-                if (_batchArg.DeletedIndexs.Contains(staticID))
+                // In a batch, the selection is cleared when any of the deleted tables is the
+                // selected one.
+                if (_batchArg.DeletedTables.Any(t => t.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == 6).ParamId && int.Parse(p.Value) == staticID)))
                 {
                     homeFloderParam.SetRamValue(this._noneValue.ToString(), false);
                     return;
