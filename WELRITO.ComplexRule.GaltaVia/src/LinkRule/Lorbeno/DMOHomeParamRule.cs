@@ -171,7 +171,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                 {
                     ParamBase sourceHomGroupParam = initiativeParamBases.FirstOrDefault(u => u.Id == relation.InitiativeParamCollection.FirstOrDefault(x => (int)(InitiativeIndex.HomeFolderParam) == x.Index).ParamId);
                     ParamBase targetHomeFloderParam = passivityParamBases.FirstOrDefault(u => u.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == (int)PassivityIndex.DRANONOHomeFloderParam).ParamId);
-                    DeleteDRANONOHomeFloderTable(sourceHomGroupParam, targetHomeFloderParam, args);
+                    DeleteDRANONOHomeFloderTable(sourceHomGroupParam, targetHomeFloderParam, args, relation);
                     isRelatedEvent = true;
                 }
                 else if (source.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => (int)(InitiativeIndex.HomeFavourite) == x.Index).BlockId))
@@ -186,7 +186,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                 {
                     ParamBase sourceHomGroupParam = initiativeParamBases.FirstOrDefault(u => u.Id == relation.InitiativeParamCollection.FirstOrDefault(x => (int)(InitiativeIndex.HomeFolderParam) == x.Index).ParamId);
                     ParamBase targetHomeFloderParam = passivityParamBases.FirstOrDefault(u => u.Id == relation.PassivityParamCollection.FirstOrDefault(x => x.Index == (int)PassivityIndex.DRANONOHomeFloderParam).ParamId);
-                    DeleteDRANONOHomeFloderTable(sourceHomGroupParam, targetHomeFloderParam, args);
+                    DeleteDRANONOHomeFloderTable(sourceHomGroupParam, targetHomeFloderParam, args, relation);
                     isRelatedEvent = true;
                 }
                 else if (source.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => (int)(InitiativeIndex.HomeFavourite) == x.Index).BlockId))
@@ -239,11 +239,12 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
             }
         }
         /// <summary>
-        /// A folder table was deleted. If the home folder value equals the deleted position (or any
-        /// of the batch positions), it is cleared to -1, and a non-numeric value is also cleared.
-        /// Other values are left for UpdateDMOHomeFloderParam to check against the rebuilt list.
+        /// A folder table was deleted. If the home folder value equals the deleted table's (or any
+        /// of the batch tables') StaticFolderID, it is cleared to -1, and a non-numeric value is
+        /// also cleared. Other values are left for UpdateDMOHomeFloderParam to check against the
+        /// rebuilt list.
         /// </summary>
-        private void DeleteDRANONOHomeFloderTable(ParamBase homeFloderParam, ParamBase homeGroupParam, BaseSourceArgs args)
+        private void DeleteDRANONOHomeFloderTable(ParamBase homeFloderParam, ParamBase homeGroupParam, BaseSourceArgs args, ComplexLink relation)
         {
             if (args == null)
             { return; }
@@ -258,7 +259,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                     homeFloderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
                 }
-                else if (source.DeletedIndex == currentFloderIndex)
+                else if (source.DeletedTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == (int)(InitiativeIndex.StaticFolderID)).ParamId && int.Parse(p.Value) == currentFloderIndex))
                 {
                     homeFloderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
@@ -273,7 +274,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno
                     homeFloderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
                 }
-                else if (source.DeletedIndexs.Contains(currentFloderIndex))
+                else if (source.DeletedTables.Any(t => t.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == (int)(InitiativeIndex.StaticFolderID)).ParamId && int.Parse(p.Value) == currentFloderIndex)))
                 {
                     homeFloderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
