@@ -321,6 +321,49 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", string.Join(",", template.GetParamBase(1002).CollectionRange.Values.Keys));
         }
 
+        // Lorbeno (DMOHomeParamRule, link type 4022): deleting the folder table at position 1 keeps
+        // the home folder selection of folder static id 1, which is another, still existing table.
+        [Fact]
+        public void DmoHomeRuleKeepsAnotherFoldersSelectionWhenAFolderTableIsDeleted()
+        {
+            Assert.Equal("1", RunInOwnDomain(DmoFolderDeleteCase));
+        }
+
+        private static void DmoFolderDeleteCase()
+        {
+            string initiative = "";
+            foreach (string link in new[] { "0 200 2001", "1 102 3001", "3 100 1001", "4 102 6004", "6 102 6006", "7 200 2002", "110 102 6110", "111 102 6111", "120 100 1002", "151 102 6151" })
+            {
+                string[] part = link.Split(' ');
+                initiative += "<InitiativeParam BlockId=\"" + part[1] + "\" ParamId=\"" + part[2] + "\" Index=\"" + part[0] + "\" />";
+            }
+            LoadGaltaVia("<ComplexLink LinkType=\"4022\"><InitiativeParamCollection>" + initiative + "</InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1003\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            DataBaseAdapter.Instance.Load();
+            var template = NewTemplate(new[] { NewBlock(102, BlockType.TwoDimen, 3001), NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001, 1002, 1003);
+            Table2dParam folders = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            folders.DeleteAllPages();
+            // Visible folders (6004) without a parent (6151) with static ids (6006) 1 and 2.
+            foreach (string staticId in new[] { "1", "2" })
+            {
+                var folder = new TableParam(102, 4, 0, 0, true, false) { Name = "Folder" + staticId };
+                foreach (string attached in new[] { "6004 1", "6006 " + staticId, "6151 -1" })
+                {
+                    var pb = new ParamBase(new DBParam { Id = int.Parse(attached.Split(' ')[0]), DefaultValueCn = "0", DefaultValueEn = "0" });
+                    pb.Value = attached.Split(' ')[1];
+                    folder.AttachedData.Add(pb);
+                }
+                folders.TableParams.Add(folder);
+            }
+            ParamBase homeFolder = template.GetParamBase(1001);
+            homeFolder.Value = "1";
+            TableParam deleted = folders.TableParams[1];
+            folders.TableParams.RemoveAt(1);
+            ComplexLinkService.Instance.TryAppliedLink(template, new DeleteTableArgs(1, deleted, folders));
+            AppDomain.CurrentDomain.SetData("result", homeFolder.Value);
+        }
+
         // The QEU channel relation: hunt plan 1001 (index 0), channel tables 200 and 300 (indexes 1 and 2), home and far-end channels 1002 and 1003.
         private static string QeuRelation(int linkType)
         {
