@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using DBService.Common;
 
 namespace DBService.DBData.LinkRelationOnly
@@ -219,11 +220,11 @@ namespace DBService.DBData.LinkRelationOnly
 
         /// <summary>
         /// Produces "version@shortdate". Version V1.2 becomes "V1.2@" followed by the short date.
-        /// The time of day is dropped, and the date format follows the current culture.
+        /// The time of day is dropped, and the date is written in the invariant culture's format.
         /// </summary>
         public string GetStoreString()
         {
-            var dateTimeString = Time.ToShortDateString();
+            var dateTimeString = Time.ToString("d", CultureInfo.InvariantCulture);
             var cpsVersionString = string.Format("{0}@{1}", CpsVersion, dateTimeString);
             return cpsVersionString;
         }
@@ -237,12 +238,10 @@ namespace DBService.DBData.LinkRelationOnly
                 // parse. A string with no '@' throws IndexOutOfRangeException, and a null string
                 // throws NullReferenceException.
                 var gropStrings = cpsVersionString.Split('@');
-                // CpsVersion is assigned before the date is parsed, so a parse failure leaves the
-                // new version paired with the old Time.
+                // Parsed in the invariant culture GetStoreString writes, before CpsVersion is
+                // assigned, so a parse failure leaves both the version and Time unchanged.
+                var dateTime = DateTime.Parse(gropStrings[1], CultureInfo.InvariantCulture);
                 CpsVersion = gropStrings[0];
-                // Parsed with the current culture, so the text must be read back under the culture
-                // that wrote it in GetStoreString.
-                var dateTime = DateTime.Parse(gropStrings[1]);
                 Time = dateTime;
             }
             catch (Exception e)
