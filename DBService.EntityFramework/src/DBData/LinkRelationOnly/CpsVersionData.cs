@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using DBService.Common;
 using LogBuilder = DotNet.Log4Net.LogBuilder;
 
@@ -56,9 +57,9 @@ namespace DBService.DBData.LinkRelationOnly
         /// <returns></returns>
         public string GetStoreString()
         {
-            // Only the short date is stored, in the current culture's format, so the time of day
+            // Only the short date is stored, in the invariant culture's format, so the time of day
             // is lost on a save and read cycle.
-            string dataString = Time.ToShortDateString();
+            string dataString = Time.ToString("d", CultureInfo.InvariantCulture);
             // A version containing '@' would split wrongly when read back, since SetCpsVersionData
             // takes only the text before the first '@' as the version.
             string result = string.Format("{0}@{1}", CpsVersion, dataString);
@@ -76,10 +77,10 @@ namespace DBService.DBData.LinkRelationOnly
                 // Text with no '@' leaves one part, so indexing the second part throws and is
                 // logged and rethrown; a null string throws the same way.
                 string[] splitString = cpsVersionString.Split('@');
-                // CpsVersion is already set when the date parse fails, so a bad date leaves the
-                // version changed but the time unchanged.
+                // The date is parsed in the culture GetStoreString writes before CpsVersion is set,
+                // so a bad date leaves both the version and the time unchanged.
+                DateTime time = DateTime.Parse(splitString[1], CultureInfo.InvariantCulture);
                 CpsVersion = splitString[0];
-                DateTime time = DateTime.Parse(splitString[1]);
                 Time = time;
             }
             catch (Exception exception)
