@@ -93,12 +93,12 @@ namespace DBService.DBData.LinkRelationOnly
 
             LinkInitiativeParamId = sourceInitiativeParam.LinkInitiativeParamId;
             LinkMainId = sourceInitiativeParam.LinkMainId;
-            // The parameter is copied into a new DBParam, but the list copy below still holds the
-            // source's condition objects, so edits to one condition show in both.
+            // The parameter is copied into a new DBParam, and the list below holds copies of the
+            // source's conditions.
             InitiativeParam = new DBParam(sourceInitiativeParam.InitiativeParam);
             ConditionsLogicType = sourceInitiativeParam.ConditionsLogicType;
             ParamIndex = sourceInitiativeParam.ParamIndex;
-            Conditions = new List<DbLinkInitiativeCondition>(sourceInitiativeParam.Conditions.ToList());
+            Conditions = sourceInitiativeParam.Conditions.Select(x => new DbLinkInitiativeCondition(x)).ToList();
         }
 
         /// <summary>
