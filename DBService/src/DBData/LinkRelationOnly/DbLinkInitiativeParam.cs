@@ -115,9 +115,8 @@ namespace DBService.DBData.LinkRelationOnly
             InitiativeParam = new DBParam(sourceInitiativeParam.InitiativeParam);
             ConditionsLogicType = sourceInitiativeParam.ConditionsLogicType;
             ParamIndex = sourceInitiativeParam.ParamIndex;
-            // A new list is made, but it holds the same condition objects as the source. Editing a
-            // condition here changes it in the source too.
-            Conditions = new List<DbLinkInitiativeCondition>(sourceInitiativeParam.Conditions.ToList());
+            // Each condition is copied too, so editing a condition here leaves the source unchanged.
+            Conditions = sourceInitiativeParam.Conditions.Select(x => new DbLinkInitiativeCondition(x)).ToList();
         }
 
         #endregion
