@@ -303,8 +303,8 @@ namespace DBService.Services
         /// <returns>主动参数</returns>
         public DBParam CpsGetResultParam(int linkPassivityParamId)
         {
-            // Throws if no passive-param entry matches the given id.
-            var result = LinkRelations.SelectMany(x => x.PassivityParams).FirstOrDefault(x => x.LinkPassivityParamId == linkPassivityParamId).PassivityParam;
+            // Null if no passive-param entry matches the given id.
+            var result = LinkRelations.SelectMany(x => x.PassivityParams).FirstOrDefault(x => x.LinkPassivityParamId == linkPassivityParamId)?.PassivityParam;
             return result;
         }
 
