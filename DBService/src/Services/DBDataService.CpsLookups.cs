@@ -311,7 +311,7 @@ namespace DBService.Services
 
         public DBParam CpsGetResultParam(int linkPassivityParamId)
         {
-            var param = LinkRelations.SelectMany(x => x.PassivityParams).FirstOrDefault(r => r.LinkPassivityParamId == linkPassivityParamId).PassivityParam;
+            var param = LinkRelations.SelectMany(x => x.PassivityParams).FirstOrDefault(r => r.LinkPassivityParamId == linkPassivityParamId)?.PassivityParam;
             return param;
         }
 
