@@ -136,7 +136,7 @@ namespace DBService.DBData
             {
                 _subBussinessType = value;
                 this.RaisePropertyChanged(()=>SubBussinessType);
-               this.BussinessTypeDisplay = EnumDatas.LogBusinessTypeDirDictionary[this.BussinessType];
+               this.SubBussinessTypeDisplay = EnumDatas.LogBusinessTypeDirDictionary.TryGetValue(this.SubBussinessType, out var display) ? display : null;
             }
         }
 
