@@ -123,12 +123,12 @@ namespace DBService.DBData
             {
                 _subBussinessType = value;
                 RaisePropertyChanged(() => SubBussinessType);
-                BussinessTypeDisplay = EnumDatas.LogBusinessTypeDirDictionary[BussinessType];
+                SubBussinessTypeDisplay = EnumDatas.LogBusinessTypeDirDictionary.TryGetValue(SubBussinessType, out var display) ? display : null;
             }
         }
 
         /// <summary>
-        /// Changes only through its own setter.
+        /// Set through its own setter and each time SubBussinessType is set.
         /// </summary>
         public string SubBussinessTypeDisplay
         {
