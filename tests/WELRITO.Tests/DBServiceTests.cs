@@ -170,6 +170,24 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void GetResultParam_GivesNullForPassiveParamIdWithoutLink()
+        {
+            var result = Load(MakeDatabase("V4.0.00.000"));
+
+            Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+            Assert.Null(DataBaseAdapter.Instance.GetResultParam(1));
+        }
+
+        [Fact]
+        public void ConvertOperateLog_ShowsMainAndSubBusinessType()
+        {
+            var log = DBService.DBData.DbDataConvert.Convert(new XMLStudio.DBService.DAL.Entities.OperateLog { business_type = 1, su_business_type = 2 });
+
+            Assert.Equal("参数", log.BussinessTypeDisplay);
+            Assert.Equal("模块", log.SubBussinessTypeDisplay);
+        }
+
+        [Fact]
         public void IsInRange_RefusesValueOutsideEveryRange()
         {
             var param = new DBService.DBData.DBParam();
@@ -211,6 +229,18 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void CopyOfInitiativeParam_HasItsOwnConditions()
+        {
+            var source = new DBService.DBData.LinkRelationOnly.DbLinkInitiativeParam { LinkInitiativeParamId = 1 };
+            source.Conditions.Add(new DBService.DBData.LinkRelationOnly.DbLinkInitiativeCondition { InitiativeId = 1, Condition = "5" });
+
+            var copy = new DBService.DBData.LinkRelationOnly.DbLinkInitiativeParam(source);
+            copy.Conditions[0].Condition = "6";
+
+            Assert.Equal("5", source.Conditions[0].Condition);
+        }
+
+        [Fact]
         public void GetData_CopiesChildGroupsOfTableGroup()
         {
             var page = new DBService.DBData.DbUiPage { Id = 5 };
@@ -247,6 +277,39 @@ namespace WELRITO.Tests
             Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
             var linkParam = Assert.Single(Assert.Single(DataBaseAdapter.Instance.LinkRelations).PassivityParams);
             Assert.Equal(new[] { 1002 }, linkParam.PassivityParam.ChildMembers.Select(p => p.Id));
+        }
+
+        /// <summary>
+        /// A link record's version stamp written under one date format is loaded under another.
+        /// </summary>
+        [Fact]
+        public void Load_ReadsLinkRecordVersionDateWrittenUnderOtherCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+                var stored = new DBService.DBData.LinkRelationOnly.CpsVersionData { CpsVersion = "V1.2", Time = new DateTime(2024, 3, 5) }.GetStoreString();
+                var path = MakeDatabase("V4.0.00.000");
+                using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+                {
+                    connection.Open();
+                    Insert(connection, "link_main", new { link_main_id = 1, link_id = 1 });
+                    Insert(connection, "link_record", new { link_record_id = 1, link_main_id = 1, cps_version = stored });
+                }
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+
+                var result = Load(path);
+
+                Assert.True(result.IsLoadSuccess, string.Join("; ", result.ExceptionDetails));
+                var version = Assert.Single(Assert.Single(DataBaseAdapter.Instance.LinkRelations).LinkRecords).CpsVersionData;
+                Assert.Equal("V1.2", version.CpsVersion);
+                Assert.Equal(new DateTime(2024, 3, 5), version.Time);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
