@@ -55,9 +55,9 @@ namespace WELRITO.Starter {
         private void LoadData() {
             Status = StarterStatus.Loading;
             try {
-                // A false result sets no status, so Status stays Loading, and that is what
-                // OnStatusChanged reports. Only an exception sets Fail.
-                if (SerializeConfig.Instance.IsSuccessLoaded) Status = StarterStatus.Running;
+                // A false result sets Fail, as an exception does; that is what OnStatusChanged
+                // reports.
+                Status = SerializeConfig.Instance.IsSuccessLoaded ? StarterStatus.Running : StarterStatus.Fail;
             }
             catch (Exception ex) {
                 Logger.Error("LoadData error : " + ex.Message,ex);
