@@ -31,7 +31,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
             };
             // Keys are device language register values and values are matched as substrings of
             // package paths. A duplicate key throws while the singleton is built; a repeated
-            // value, such as the two keys giving "ptPT", is allowed.
+            // value is allowed.
             FontLangName = new Dictionary<int, string>()
             {
                 { 1041, "jaJP" },
@@ -42,7 +42,7 @@ namespace WELRITO.ParamTemplateBiz.Helpers
                 { 1025, "arSA" },
                 { 1057, "idID" },
                 { 2058, "esMX" },
-                { 1046, "ptPT" },
+                { 1046, "ptBR" },
                 { 1031, "deDE" },
                 { 1043, "nlNL" },
                 { 1036, "frFR" },
