@@ -32,8 +32,8 @@ namespace WELRITO.BaseMain
 
         public static void Cleanup()
         {
-            SimpleIoc.Default.Unregister<MainViewViewModel>();
             ServiceLocator.Current.GetInstance<MainViewViewModel>().Cleanup();
+            SimpleIoc.Default.Unregister<MainViewViewModel>();
         }
     }
 }
