@@ -27,13 +27,13 @@ namespace WELRITO.BaseMain
         }
 
         /// <summary>
-        /// Unregisters first, so the following lookup can create a new instance and clean that one
-        /// instead of the old one.
+        /// Cleans the registered instance first, then unregisters it, since afterwards the container
+        /// no longer holds it.
         /// </summary>
         public static void Cleanup()
         {
-            SimpleIoc.Default.Unregister<MainViewViewModel>();
             ServiceLocator.Current.GetInstance<MainViewViewModel>().Cleanup();
+            SimpleIoc.Default.Unregister<MainViewViewModel>();
         }
 
     }
