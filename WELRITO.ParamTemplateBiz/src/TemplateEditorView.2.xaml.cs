@@ -106,7 +106,6 @@ namespace WELRITO.ParamTemplateBiz
             // LoadTemplateData is async void and returns as soon as its background task starts. It
             // shows and hides its own indicator around the real work.
             LoadTemplateData(e);
-            ShowLoading(false, LanguagePackage.FindKey("TemplateLoading"));
         }
         /// <summary>
         /// 保存模板
