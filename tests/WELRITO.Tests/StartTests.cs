@@ -20,19 +20,7 @@ namespace WELRITO.Tests
         [Fact]
         public void EveryStarterOfThePlugFolderRunsInIndexOrder()
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            string root = bin;
-            while (!Directory.Exists(Path.Combine(root, "WELRITO.BaseMain")))
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            string program = Path.Combine(root, "WELRITO.BaseMain", "bin", new DirectoryInfo(bin).Name);
-            string dir = Path.Combine(Path.GetTempPath(), "welrito-start-" + Guid.NewGuid().ToString("N"));
-            Copy(program, dir);
-            // The template menu plug is all WPF screens: Mono can't load its types, and MEF would then
-            // compose nothing from the folder. The starters are what this test runs.
-            File.Delete(Path.Combine(dir, "plug", "WELRITO.ParamTemplateBiz.dll"));
-            foreach (var file in Directory.GetFiles(bin, "*.dll").Where(f => !File.Exists(Path.Combine(dir, Path.GetFileName(f)))))
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-
+            string dir = ProgramCopy();
             var setup = new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.BaseMain.exe.config") };
             var domain = AppDomain.CreateDomain("StartTests", null, setup);
             try
@@ -52,6 +40,36 @@ namespace WELRITO.Tests
                 AppDomain.Unload(domain);
                 Directory.Delete(dir, true);
             }
+        }
+
+        // A program folder whose ParamTemplate.config is missing: SerializeConfig's load fails without
+        // throwing, and ConfigStarter reports Fail, which stops InitializeView's start.
+        [Fact]
+        public void ConfigStarterFailsWhenItsConfigDoesNotLoad()
+        {
+            string dir = ProgramCopy();
+            File.Delete(Path.Combine(dir, "ParamTemplate.config"));
+            var setup = new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.BaseMain.exe.config") };
+            var domain = AppDomain.CreateDomain("StartTests", null, setup);
+            try
+            {
+                domain.DoCallBack(StartConfig);
+                Assert.Equal("ConfigStarter Fail", domain.GetData("result"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static void StartConfig()
+        {
+            IPlugStarter starter = PlugCollector._Instance.StarterPlugs.Single(s => s.GetType().Name == "ConfigStarter");
+            starter.Start();
+            for (int i = 0; i < 50 && (starter.Status == StarterStatus.Initing || starter.Status == StarterStatus.Loading); i++)
+                Thread.Sleep(100);
+            AppDomain.CurrentDomain.SetData("result", "ConfigStarter " + starter.Status);
         }
 
         private static void StartAll()
@@ -95,6 +113,24 @@ namespace WELRITO.Tests
                 result = e.ToString();
             }
             AppDomain.CurrentDomain.SetData("result", result);
+        }
+
+        // A copy of the program folder that a build of 058 lays out, with the test's assemblies beside it.
+        private static string ProgramCopy()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string root = bin;
+            while (!Directory.Exists(Path.Combine(root, "WELRITO.BaseMain")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            string program = Path.Combine(root, "WELRITO.BaseMain", "bin", new DirectoryInfo(bin).Name);
+            string dir = Path.Combine(Path.GetTempPath(), "welrito-start-" + Guid.NewGuid().ToString("N"));
+            Copy(program, dir);
+            // The template menu plug is all WPF screens: Mono can't load its types, and MEF would then
+            // compose nothing from the folder. The starters are what these tests run.
+            File.Delete(Path.Combine(dir, "plug", "WELRITO.ParamTemplateBiz.dll"));
+            foreach (var file in Directory.GetFiles(bin, "*.dll").Where(f => !File.Exists(Path.Combine(dir, Path.GetFileName(f)))))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            return dir;
         }
 
         internal static void Copy(string from, string to)
