@@ -576,5 +576,28 @@ namespace WELRITO.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CPSPlugins", Version, "XMLToolCompactData.sqlite"), Path.Combine(plugs, "XMLToolCompactData.sqlite"));
             return PlugHelper.ReloadPlug(other).Result.Result + " " + PlugHelper.ReloadPlug(other).Result.Result;
         });
+
+        /// <summary>
+        /// TaskInfoView's write to a radio whose language register is Brazilian Portuguese (1046) sends the
+        /// font and fixed-string packages of DeviceLanguagePackages/ that ComponentHelper picks: the ptBR ones,
+        /// beside which the ptPT ones lie.
+        /// </summary>
+        [Fact]
+        public void LanguagePackagesOfABrazilianRadioAreThePtBROnes()
+        {
+            Assert.Equal("ptBR_Font.bin ptBR_FixedString.bin", InProgramFolder(LanguagePackageCase));
+        }
+
+        private static void LanguagePackageCase() => Run(() =>
+        {
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceLanguagePackages");
+            foreach (var lang in new[] { "ptPT", "ptBR" })
+            {
+                File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(root, "FontPackage", "V1.1.03.000", "S35", lang)).FullName, lang + "_Font.bin"), new byte[64]);
+                File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(root, "FixedStringPackage", "V1.1.03.000", lang)).FullName, lang + "_FixedString.bin"), new byte[64]);
+            }
+            return Path.GetFileName(ComponentHelper.Instance.GetLangPkgFilePath("1046", "V1.1.03.000", LangPkgType.Font)) + " " +
+                Path.GetFileName(ComponentHelper.Instance.GetLangPkgFilePath("1046", "V1.1.03.000", LangPkgType.FixedString));
+        });
     }
 }
