@@ -176,7 +176,7 @@ namespace WELRITO.Data.BusinessData
                 }
 
                 // Files are added only after every one has been parsed. An exception thrown
-                // earlier leaves the returned copy with no files.
+                // earlier is rethrown below, so no copy is returned.
                 pfList.ForEach(x =>
                 {
                     newParamStore.ProductFiles.Add(x);
@@ -184,9 +184,10 @@ namespace WELRITO.Data.BusinessData
             }
             catch (Exception exe)
             {
-                // Exceptions are logged, with only their source, and never rethrown, so callers
-                // always receive a copy.
+                // Exceptions are logged, with only their source, and rethrown, so callers never
+                // receive a copy without its files.
                 LogBuilder.Logger.Error("[Exception]:ParamStore DeepClone exception. " + exe.Source);
+                throw;
             }
 
 
