@@ -174,7 +174,7 @@ namespace WELRITO.Data.BusinessData
                 }
 
                // Files join the new store only after every step has succeeded. On an exception
-               // none are added.
+               // none are added and it is rethrown.
                pfList.ForEach(x=>
                 {
                     newParamStore.ProductFiles.Add(x);
@@ -184,9 +184,10 @@ namespace WELRITO.Data.BusinessData
             }
             catch (Exception e)
             {
-                // The exception is logged and not rethrown. The caller gets a store with the
-                // copied fields and no product files.
+                // The exception is logged and rethrown, so the caller gets no store without its
+                // product files.
                 LogBuilder.Logger.Error("[Exception]:ParamStore DeepClone exception. " + e.Source);
+                throw;
             }
 
             return newParamStore;
