@@ -111,12 +111,12 @@ namespace CommonBase.CommonLinkServer.BaseImplement
             {
                 var blockType = InstanceBase<TemplateHelper>.Instance.GetBlockType(this.BlockId);
                 // A nonzero ParamId targets one table column. Otherwise the property applies to
-                // the whole 2D table or to the rows of any other block type.
+                // the whole 2D table or to the rows of any other known block type.
                 if (ParamId != 0)
                 {
                     list.Add(new TableParamPropertyAffect(BlockId, ParamId, this.Property));
                 }
-                else
+                else if (blockType != null)
                 {
                     if (blockType.Value == BlockType.TwoDimen)
                     {
