@@ -124,11 +124,15 @@ namespace WELRITO.Data.BusinessData
                 return null;
             }
 
-            // Stepping past the end is clamped to Min here, and to Max in GetNext, rather than
-            // rejected.
+            // Stepping past either end is clamped to it rather than rejected. A signed range's
+            // negative step moves GetPrevious up toward Max and GetNext down toward Min.
             if (retData < this.Min)
             {
                 retData = this.Min;
+            }
+            else if (retData > this.Max)
+            {
+                retData = this.Max;
             }
             return retData;
         }
@@ -144,6 +148,10 @@ namespace WELRITO.Data.BusinessData
             if (retData > this.Max)
             {
                 retData = this.Max;
+            }
+            else if (retData < this.Min)
+            {
+                retData = this.Min;
             }
             return retData;
         }
