@@ -164,8 +164,8 @@ namespace WELRITO.Data.BusinessData {
         /// <returns></returns>
         public CommonObject GetPrevious(CommonObject data)
         {
-            // Steps back one Increase and clamps to Min. The result is not snapped to the step
-            // grid.
+            // Steps back one Increase and clamps to Min and Max (a signed range's step is
+            // negative). The result is not snapped to the step grid.
             CommonObject result = data - Increase;
             if (result == null)
             {
@@ -175,6 +175,10 @@ namespace WELRITO.Data.BusinessData {
             if (result < Min)
             {
                 result = Min;
+            }
+            else if (result > Max)
+            {
+                result = Max;
             }
 
             return result;
@@ -187,7 +191,7 @@ namespace WELRITO.Data.BusinessData {
         /// <returns></returns>
         public CommonObject GetNext(CommonObject data)
         {
-            // Steps forward one Increase and clamps to Max.
+            // Steps forward one Increase and clamps to Max and Min.
             CommonObject result = data + Increase;
             if (result == null)
             {
@@ -197,6 +201,10 @@ namespace WELRITO.Data.BusinessData {
             if (result > Max)
             {
                 result = Max;
+            }
+            else if (result < Min)
+            {
+                result = Min;
             }
 
             return result;
