@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using CommonBase.CommonLinkServer.Setters;
 using Mono.Data.Sqlite;
 using WELRITO.Data;
 using WELRITO.Data.BusinessData;
 using WELRITO.Data.DataParseService;
 using WELRITO.DataBaseService;
+using WELRITO.DataManager;
 using Xunit;
+using static DBService.Common.EnumsDefine;
 using static WELRITO.Tests.DBServiceTests;
 
 namespace WELRITO.Tests
@@ -119,6 +122,41 @@ namespace WELRITO.Tests
             Assert.Equal(new[] { 1001, 1002, 1003 }, table2D.AttachDataTemplate.Select(p => p.Id));
             Assert.False(table2D.AttachDataTemplate[2].Visiable);
             Assert.Equal(8, table2D.MaxNameLen);
+        }
+        // A file that cannot be re-encoded (a byte param holding 300) fails the deep clone instead
+        // of giving a copy with no files.
+        [Fact]
+        public void DeepClone_FailsWhenAFileCannotBeConverted()
+        {
+            DeviceTests.LoadModelDatabase(201, Tuple.Create(1001, "5"), Tuple.Create(1002, "1"), Tuple.Create(1003, "513"));
+            var store = TemplateFactory.Instance.CreateTemplate("PD-100").ParamStores.Single(x => x.Key == "201");
+            Assert.Single(store.DeepClone().ProductFiles);
+
+            store.ProductFiles[0].Params.Single(x => x.Id == 1001).Value = "300";
+            Assert.ThrowsAny<Exception>(() => store.DeepClone());
+        }
+
+        // A signed range (both ends negative) steps down from Max, yet neither step leaves it.
+        [Fact]
+        public void SignedIncreaseRange_StepsStayBetweenMinAndMax()
+        {
+            IncreaseRangeDatas ranges = null;
+            bool isDouble = false;
+            Assert.True(RangeParser.ParseIncreaseRange("-20,-10,-20,-10,2", DataUnitType.Int, ref ranges, ref isDouble));
+            var range = ranges.GetRamRanges()[0];
+
+            Assert.Equal("-10", range.GetPrevious(CommonObject.CreateIntObejct(DataUnitType.Int, "-11")).Value.ToString());
+            Assert.Equal("-20", range.GetNext(CommonObject.CreateIntObejct(DataUnitType.Int, "-19")).Value.ToString());
+        }
+
+        // A setter on the whole of a block the database does not hold lists no init affect.
+        [Fact]
+        public void SetterOnAnUnknownBlock_ListsNoInitAffect()
+        {
+            LoadDatabase();
+
+            Assert.Single(new ParamAttributeSetterImpl { BlockId = 101, Property = "Visiable" }.GetInitAffectData());
+            Assert.Empty(new ParamAttributeSetterImpl { BlockId = 4711, Property = "Visiable" }.GetInitAffectData());
         }
     }
 }
