@@ -57,7 +57,7 @@ namespace WELRITO.Protocol.AppProtocol
         /// </summary>
         public override uint GetReplyOpcode()
         {
-            return 0x10036002;
+            return 0x10030002;
         }
 
         /// <summary>
