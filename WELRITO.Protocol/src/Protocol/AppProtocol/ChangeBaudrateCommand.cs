@@ -55,7 +55,7 @@ namespace WELRITO.Protocol.AppProtocol
         /// <summary> GetReplyOpcode </summary>
         public override uint GetReplyOpcode()
         {
-            return 0x10036006;
+            return 0x10030006;
         }
 
         /// <summary> CheckResonse </summary>
