@@ -41,7 +41,7 @@ namespace WELRITO.Protocol.AppProtocol
         /// <summary> GetReplyOpcode </summary>
         public override uint GetReplyOpcode()
         {
-            return 0x10036007;
+            return 0x10030007;
         }
 
         /// <summary> CheckResonse </summary>
