@@ -76,5 +76,19 @@ namespace WELRITO.Tests
             Assert.True(host.IsConnectRequestAccepted(accept, ref sid));
             Assert.Equal(0x42, sid);
         }
+
+        // The radio answers a request of the 0x0003 family with its opcode with bit 28 set
+        // (0x0003001B gives 0x1003001B); the channel takes any other reply opcode for an event.
+        [Fact]
+        public void RadioInformationRepliesAreTheRequestWithBit28Set()
+        {
+            CommandBase[] commands =
+            {
+                new GetRadioIdCommand(), new BaseInforCommand(BaseInforItem.ModelNumber), new GetRadioAliasCommand(),
+                new ChangeBaudrateCommand(Baud.Baud_115200, Databit.Databit_8, Parity.Parity_NONE, Stopbit.Stopbit_1),
+            };
+            foreach (CommandBase command in commands)
+                Assert.Equal(command.GetOpcode() | 0x10000000, command.GetReplyOpcode());
+        }
     }
 }
