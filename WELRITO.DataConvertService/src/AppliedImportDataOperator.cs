@@ -194,7 +194,7 @@ namespace WELRITO.DataConvertService
                 {
                     ParamInformation importParamInfo = importTableData.TableData[i].ParamsData.FirstOrDefault(x => x.Id == dependencyParam.Id);
 
-                    SetDependencyParamByImportData(importParamInfo, dependencyParam, paramDependencyItem, null);
+                    SetDependencyParamByImportData(importParamInfo, dependencyParam, paramDependencyItem, importTableData);
                 }
             }
         }
@@ -214,8 +214,8 @@ namespace WELRITO.DataConvertService
             }
             LinkSource linkSources = tableDependencyItem.LinkSource;
             // For the same-block CurrentTable case, the source row is searched in the passed
-            // import table. Only the 2D attach-param path passes one. With null,
-            // GetParamSourceTableRow returns null and nothing is set.
+            // import table. The table row and 2D attach-param paths pass one. With the null of a
+            // page param, GetParamSourceTableRow returns null and nothing is set.
             if (tableDependencyItem.BlockId == linkSources.BlockId && tableDependencyItem.ShowData.ShowType == ShowType.TableName)
             {
                 ParamGroupInformation tableSource = GetParamSourceTableRow(tableDependencyItem, importParamInfo, table);
@@ -521,7 +521,7 @@ namespace WELRITO.DataConvertService
             foreach (int noraml2DTableId in _allImport2DTableIds)
             {
                 var normalTable2DTable = BlockDataFactory.Instance.FindBlockData(noraml2DTableId, _template, false);
-                if (normalTable2DTable == null || normalTable2DTable.BlockType == BlockType.OneDimen || normalTable2DTable.BlockType ==
+                if (normalTable2DTable == null || normalTable2DTable.BlockType == BlockType.Basic || normalTable2DTable.BlockType == BlockType.OneDimen || normalTable2DTable.BlockType ==
                     BlockType.FixedOneDimen)
                 {
                     Logger.Debug("Convert import data Error:AppliedNormal2DTables cannot find block,blockId is " + noraml2DTableId);
