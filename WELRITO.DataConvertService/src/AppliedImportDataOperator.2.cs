@@ -208,9 +208,9 @@ namespace WELRITO.DataConvertService
             foreach (var noraml2DTableId in _allImport2DTableIds)
             {
                 var currentBlock = BlockDataFactory.Instance.FindBlockData(noraml2DTableId, _template,false);
-                // Only Table2D blocks are handled here. One-dimensional block types are logged and
-                // skipped.
-                if (currentBlock == null || currentBlock.BlockType==BlockType.Table || currentBlock.BlockType == BlockType.ParamTable)
+                // Only Table2D blocks are handled here. Param and one-dimensional block types are
+                // logged and skipped.
+                if (currentBlock == null || currentBlock.BlockType == BlockType.Param || currentBlock.BlockType==BlockType.Table || currentBlock.BlockType == BlockType.ParamTable)
                 {
                     LogBuilder.Logger.Debug(string.Format("Convert import data Error:AppliedNormal2DTables cannot find block,blockId is {0}", noraml2DTableId));
                     continue;
@@ -502,7 +502,7 @@ namespace WELRITO.DataConvertService
                 {
                     var paramInfo = importTableData.TableData[i].ParamsData.FirstOrDefault(x => x.Id == dependencyParam.Id);
 
-                    SetDependencyParamByImportData(paramInfo, dependencyParam, paramDependencyItem);
+                    SetDependencyParamByImportData(paramInfo, dependencyParam, paramDependencyItem, importTableData);
                 }
             }
         }
