@@ -1,10 +1,19 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using DBService.DBData;
+using WELRITO.BusinessData;
 using WELRITO.Config;
 using WELRITO.Data.BusinessData;
+using WELRITO.Data.ProductDataService;
+using WELRITO.DataConvertService;
+using WELRITO.DataConvertService.ConvertResult;
+using WELRITO.DataValidationService;
 using Xunit;
+using static DBService.Common.EnumsDefine;
+using LinkType = WELRITO.DataValidationService.LinkType;
 
 namespace WELRITO.Tests
 {
@@ -30,6 +39,78 @@ namespace WELRITO.Tests
             var names = list.Cast<object>().Select(e => ((ExportType)e.GetType()
                 .GetProperty("ExportType", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(e)).NameKey).ToList();
             Assert.Equal(new[] { "Trunk" }, names);
+        }
+
+        /// <summary>
+        /// A template of one file holding the given block, each parameter a short defaulting to 0.
+        /// </summary>
+        private static TemplateBase MakeTemplate(int blockId, int blockType, params int[] paramIds)
+        {
+            var block = new DBBlock { Id = blockId, BlockType = blockType, XLength = 16 };
+            foreach (var id in paramIds)
+            {
+                block.Params.Add(new DBParam { Id = id, ParamId = id, AliasEn = "P" + id, AliasCn = "P" + id, Len = 1,
+                    DataUnitType = (int)DataUnitType.Short, DefaultValueEn = "0", DefaultValueCn = "0", Visible = 1 });
+            }
+            var file = new DBFile { Id = 201, Name = "File 201" };
+            file.Blocks.Add(block);
+            var store = new ParamStore("AB-12", "201");
+            store.ProductFiles.Add(new ProductFile(file));
+            var template = new TemplateBase { Name = "Import" };
+            template.ParamStores.Add(store);
+            return template;
+        }
+
+        [Fact]
+        public void Import_SkipsA2DTableWhoseIdNamesABasicBlock()
+        {
+            var template = MakeTemplate(100, 0, 1001);
+            var table2D = new Table2DInformation { BlockId = 100 };
+            table2D.TablesData.Add(new TableInformation { Name = "T1" });
+            var data = new FileBusinessData();
+            data.Table2DsData.Add(table2D);
+
+            Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+        }
+
+        /// <summary>
+        /// A row param linked to the row of its own 1D table whose key holds its imported value
+        /// gets that row's number (StartIndex 1).
+        /// </summary>
+        [Fact]
+        public void Import_LinksARowParamToARowOfItsOwnTable()
+        {
+            var template = MakeTemplate(101, 1, 1101, 1102);
+            var table = new TableInformation { BlockId = 101 };
+            foreach (var values in new[] { new[] { "10", "20" }, new[] { "20", "10" } })
+            {
+                var row = new ParamGroupInformation();
+                row.ParamsData.Add(new ParamInformation { Id = 1101, Value = values[0] });
+                row.ParamsData.Add(new ParamInformation { Id = 1102, Value = values[1] });
+                table.TableData.Add(row);
+            }
+            var data = new FileBusinessData();
+            data.TablesData.Add(table);
+            var item = new ParamDependencyItem
+            {
+                ParamId = 1102, BlockId = 101, ExtendValues = new List<ExtendValue>(),
+                ShowData = new ShowData { ShowType = ShowType.TableName, LinkIndex = 0 },
+                OrientateData = new OrientateData { LinkType = LinkType.RowIndex, StartIndex = 1 },
+                LinkSource = new LinkSource { BlockId = 101, LinkParams = new List<LinkParam> { new LinkParam { ParamId = 1101, LinkIndex = 0 } } },
+            };
+            var items = DataValidationConfigHelper.Instance.Config.ParamDependencyItems;
+            items.Add(item);
+            try
+            {
+                Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+            }
+            finally
+            {
+                items.Remove(item);
+            }
+
+            var rows = template.ParamStores[0].ProductFiles[0].Tables.Single().RowParams;
+            Assert.Equal(new[] { "2", "1" }, rows.Select(x => x.GetParamByParamId(1102).Value));
         }
     }
 }
