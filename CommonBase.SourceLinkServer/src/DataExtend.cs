@@ -297,7 +297,7 @@ namespace CommonBase.SourceLinkServer
 
         private void InitExtendRows(TemplateBase template)
         {
-            _rows = new List<RowItemParam>();
+            var rows = new List<RowItemParam>();
             _currentLanguageType = LinkHelper.Instance.GetCurrentLanguageType();
             var tableDataTemplate = TemplateHelper.Instance.GetTableDataTemplate(template, LinkItem.BlockId.Value);
             if (tableDataTemplate == null)
@@ -356,8 +356,10 @@ namespace CommonBase.SourceLinkServer
                     }
                     attachParam.SetRamValue(GetRealValue(paramTemp.RamValues[i]), false);
                 }
-                _rows.Add(row);
+                rows.Add(row);
             }
+            // The cache is set only once every row is built, so a failed build is retried.
+            _rows = rows;
         }
 
         private void ThrowParseDataError()
