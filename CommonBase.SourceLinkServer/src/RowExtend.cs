@@ -197,7 +197,7 @@ namespace CommonBase.SourceLinkServer
         private void InitExtendRows(TemplateBase template)
         {
             //没有获取过数据
-            _rows = new List<RowItemParam>();
+            List<RowItemParam> rows = new List<RowItemParam>();
             _currentLanguageType = InstanceBase<LinkHelper>.Instance.GetCurrentLanguageType();
 
             //获取临期表的行模版
@@ -270,8 +270,11 @@ namespace CommonBase.SourceLinkServer
                 }
 
                 //加入扩充的行
-                _rows.Add(newRow);
+                rows.Add(newRow);
             }
+
+            // The cache is set only once every row is built, so a failed build is retried.
+            _rows = rows;
         }
 
         private void ThrowParseDataError()
