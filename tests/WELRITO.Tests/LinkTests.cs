@@ -260,6 +260,38 @@ namespace WELRITO.Tests
         }
 
         [Fact]
+        public void RowExtend_BuildsItsRowsAgainAfterAFailedBuild()
+        {
+            RunIsolated(RowExtendAfterFailure);
+        }
+
+        /// <summary>
+        /// A row extend of table 102 adding one row with 1003 = 7: asked of a template without the
+        /// table it fails, then asked of one with the table it gives that row.
+        /// </summary>
+        private static void RowExtendAfterFailure()
+        {
+            LoadDatabase();
+            var extend = new CommonBase.SourceLinkServer.RowExtend
+            {
+                RowParamExtendItems = new System.Collections.Generic.List<CommonBase.SourceLinkServer.RowParamExtendItem>
+                {
+                    new CommonBase.SourceLinkServer.RowParamExtendItem { ParamId = 1003, RamValues = new System.Collections.Generic.List<string> { "7" } },
+                },
+            };
+            extend.ParseData(new CommonBase.SourceLinkServer.SourceLinkItem { BlockId = 102 });
+            Assert.Throws<WELRITO.ErrorService.ErrorCodeException>(() => extend.GetExtendDatas(new TemplateBase(), false));
+
+            // The row link wraps the table's row template before it asks its extends.
+            TemplateBase template = Template();
+            TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            list.DataTemplate = new CommonBase.SourceLinkServer.SourceRowItemParam(list.DataTemplate, new VirtualParam[0]);
+            var rows = (CommonBase.SourceLinkServer.RowCollection)extend.GetExtendDatas(template, false);
+
+            Assert.Equal("7", Assert.Single(rows.Rows).GetParamByParamId(1003).Value);
+        }
+
+        [Fact]
         public void ContainConditionHoldsForAValueInAnyOfItsRanges()
         {
             Assert.True(CompareHelper.CompareValue("2", "1-3|7-9", CompareType.Contain));
