@@ -150,14 +150,14 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
         }
 
         /// <summary>
-        /// Every row must hold both the MCC and MNC parameters with integer values, otherwise Find
-        /// or Convert throws.
+        /// A row with an empty MCC or MNC is skipped. Every other row must hold both parameters with
+        /// integer values, otherwise Find or Convert throws.
         /// </summary>
         private void AdjustTableParam(TableParam table, int mccId, int mncId)
         {
             //Table中的mcc和mnc值
             var mnccValue = new List<InnerTableParam>();
-            table.RowParams.ToList().ForEach(u =>
+            table.RowParams.Where(u => u.GetParamList().Find(x => x.Id == mccId).Value != "" && u.GetParamList().Find(x => x.Id == mncId).Value != "").ToList().ForEach(u =>
             {
                 mnccValue.Add(new InnerTableParam(table.GetIndex(u),
                     u.GetParamList().Find(x => x.Id == mccId),
