@@ -228,14 +228,14 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.SingleRule
         }
 
         /// <summary>
-        /// Every row must hold both params with numeric text, or building the snapshot throws
-        /// before any repair starts.
+        /// A row with an empty MCC or MNC is left out. Every other row must hold both params with
+        /// numeric text, or building the snapshot throws before any repair starts.
         /// </summary>
         private void AdjustTableParam(TableParam table, int mccId, int mncId)
         {
 
             List<InnerTableParam> mnccValue = new List<InnerTableParam>();
-            table.RowParams.ToList().ForEach(u =>
+            table.RowParams.Where(u => u.GetParamList().Find(x => x.Id == mccId).Value != "" && u.GetParamList().Find(x => x.Id == mncId).Value != "").ToList().ForEach(u =>
             {
                 mnccValue.Add(new InnerTableParam(table.GetIndex(u),
                     u.GetParamList().Find(x => x.Id == mccId),
