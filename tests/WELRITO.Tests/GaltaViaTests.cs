@@ -130,6 +130,34 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", apart + " " + (first.GetParamByParamId(2002).ValidationResult.ErrorType == ErrorTypeEnum.Other));
         }
 
+        // Lorbeno (RoIPMCCAndMNCRule, link type 4233): on data loading a repeated MCC/MNC pair
+        // takes the next free MNC even when another row's MCC cell is still empty.
+        [Fact]
+        public void RoIPRuleRenumbersARepeatedPairBesideARowWithAnEmptyMcc()
+        {
+            Assert.Equal("460:1 460:2 :1", RunInOwnDomain(RoIPEmptyMccCase));
+        }
+
+        private static void RoIPEmptyMccCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"4233\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"200\" ParamId=\"2002\" Index=\"1\" /></InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"200\" ParamId=\"2002\" Index=\"0\" /></PassivityParamCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001);
+            TableParam networks = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            foreach (string pair in new[] { "460 1", "460 1", " 1" })
+            {
+                RowItemParam row = networks.AddDefaultRow();
+                row.GetParamByParamId(2001).Max = "999";
+                row.GetParamByParamId(2001).Value = pair.Split(' ')[0];
+                row.GetParamByParamId(2002).Min = "1";
+                row.GetParamByParamId(2002).Max = "99";
+                row.GetParamByParamId(2002).Value = pair.Split(' ')[1];
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template, new TemplateSavedArgs(template) { Source = UpdateSource.DataLoading });
+            AppDomain.CurrentDomain.SetData("result", string.Join(" ", networks.RowParams.Select(x => x.GetParamByParamId(2001).Value + ":" + x.GetParamByParamId(2002).Value)));
+        }
+
         private static string RunInOwnDomain(CrossAppDomainDelegate testCase)
         {
             var domain = AppDomain.CreateDomain("GaltaViaTests", null, AppDomain.CurrentDomain.SetupInformation);
