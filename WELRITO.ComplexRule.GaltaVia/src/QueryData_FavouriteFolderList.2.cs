@@ -417,10 +417,15 @@ namespace WELRITO.ComplexRule
                         this.OnMessageHandler(eventArgs);
                         if (!eventArgs.IsCancel)
                         {
-                            // On this path the switch only clears the flag; existing push-to-talk
-                            // rows stay in the folder, unlike the select-box path above.
+                            // As on the select-box path above, the flag is cleared and the existing
+                            // push-to-talk rows are removed from the folder.
                             isContainPOC = false;
+                            ClearPOCDataInFolder(initiativeParamBases, relation, template);
                         } 
+                    }
+                    else if (ParamBase.Id == PocPb.Id && ParamBase.Value == "0")
+                    {
+                        isContainPOC = true;
                     }
                 }
                 return initiativeParamBases;
@@ -445,7 +450,7 @@ namespace WELRITO.ComplexRule
             var ContactPb = FolderDataTemplate.GetParamByParamId(ContactindexConfig.ParamId);
             // Only trunking ("0") and convention ("1") rows depend on the department. The lists
             // are rebuilt excluding entries already in the folder, so a department whose contacts
-            // are all used has no key and the lookup throws.
+            // are all used has no key and the contact is then left as it was.
             if (ModeTypePb.Value.Equals("0"))
             {
                 Dictionary<string, string> deparmentdic_3 = new Dictionary<string, string>();
@@ -453,16 +458,22 @@ namespace WELRITO.ComplexRule
                 GetTrunkingData(deparmentdic_3, ContactList_3, relation, template, CurrentFolderTable);
                 // The contact range is replaced with the new department's free contacts, and the
                 // first of them is selected.
-                ContactPb.SetRange(ContactList_3[int.Parse(DepartmentPb.Value)], true);
-                ContactPb.SetRamValue(ContactList_3[int.Parse(DepartmentPb.Value)].FirstOrDefault().Key.ToString(), false);
+                if (ContactList_3.ContainsKey(int.Parse(DepartmentPb.Value)))
+                {
+                    ContactPb.SetRange(ContactList_3[int.Parse(DepartmentPb.Value)], true);
+                    ContactPb.SetRamValue(ContactList_3[int.Parse(DepartmentPb.Value)].FirstOrDefault().Key.ToString(), false);
+                }
             }
             else if (ModeTypePb.Value.Equals("1"))
             {
                 Dictionary<string, string> deparmentdic_1 = new Dictionary<string, string>();
                 Dictionary<int, Dictionary<string, string>> ContactList_1 = new Dictionary<int, Dictionary<string, string>>();
                 GetConventionData(deparmentdic_1, ContactList_1, relation, template, CurrentFolderTable);
-                ContactPb.SetRange(ContactList_1[int.Parse(DepartmentPb.Value)], true);
-                ContactPb.SetRamValue(ContactList_1[int.Parse(DepartmentPb.Value)].FirstOrDefault().Key.ToString(), false);
+                if (ContactList_1.ContainsKey(int.Parse(DepartmentPb.Value)))
+                {
+                    ContactPb.SetRange(ContactList_1[int.Parse(DepartmentPb.Value)], true);
+                    ContactPb.SetRamValue(ContactList_1[int.Parse(DepartmentPb.Value)].FirstOrDefault().Key.ToString(), false);
+                }
             }
         }
         /// <summary>
@@ -547,28 +558,35 @@ namespace WELRITO.ComplexRule
             {
                 case NetworkType.Convention:
                     // In each case, the department takes the first key before its range is set,
-                    // then the contact range and value come from that department's list. An empty
-                    // source makes int.Parse on a null key or the dictionary lookup throw, so a
-                    // type is only safe to pick when its source is non-empty, which init mode
-                    // ensures.
-                    DepartmentPb.SetRamValue(deparmentdic_1.FirstOrDefault().Key.ToString(), false);
-                    DepartmentPb.SetRange(deparmentdic_1, true);
-                    ContactPb.SetRange(ContactList_1[int.Parse(deparmentdic_1.FirstOrDefault().Key)], true);
-                    ContactPb.SetRamValue(ContactList_1[int.Parse(deparmentdic_1.FirstOrDefault().Key)].FirstOrDefault().Key.ToString(), false);
+                    // then the contact range and value come from that department's list. A type
+                    // whose source is empty leaves the department and contact as they were.
+                    if (deparmentdic_1.Any())
+                    {
+                        DepartmentPb.SetRamValue(deparmentdic_1.FirstOrDefault().Key.ToString(), false);
+                        DepartmentPb.SetRange(deparmentdic_1, true);
+                        ContactPb.SetRange(ContactList_1[int.Parse(deparmentdic_1.FirstOrDefault().Key)], true);
+                        ContactPb.SetRamValue(ContactList_1[int.Parse(deparmentdic_1.FirstOrDefault().Key)].FirstOrDefault().Key.ToString(), false);
+                    }
                     break;
                 case NetworkType.Trunking:
-                    DepartmentPb.SetRamValue(deparmentdic_3.FirstOrDefault().Key.ToString(), false);
-                    DepartmentPb.SetRange(deparmentdic_3, true);
-                    ContactPb.SetRange(ContactList_3[int.Parse(deparmentdic_3.FirstOrDefault().Key)], true);
-                    ContactPb.SetRamValue(ContactList_3[int.Parse(deparmentdic_3.FirstOrDefault().Key)].FirstOrDefault().Key.ToString(), false);
+                    if (deparmentdic_3.Any())
+                    {
+                        DepartmentPb.SetRamValue(deparmentdic_3.FirstOrDefault().Key.ToString(), false);
+                        DepartmentPb.SetRange(deparmentdic_3, true);
+                        ContactPb.SetRange(ContactList_3[int.Parse(deparmentdic_3.FirstOrDefault().Key)], true);
+                        ContactPb.SetRamValue(ContactList_3[int.Parse(deparmentdic_3.FirstOrDefault().Key)].FirstOrDefault().Key.ToString(), false);
+                    }
                     break;
                 case NetworkType.PublicPhone:
-                    DepartmentPb.SetRamValue(deparmentdic_2.FirstOrDefault().Key.ToString(), false);
-                    DepartmentPb.SetRange(deparmentdic_2, true);
-                    // Phone and push-to-talk keep all their contacts under one group, so the first
-                    // contact list is taken directly without a keyed lookup.
-                    ContactPb.SetRange(ContactList_2.FirstOrDefault().Value, true);
-                    ContactPb.SetRamValue(ContactList_2.FirstOrDefault().Value.FirstOrDefault().Key.ToString(), false);
+                    if (deparmentdic_2.Any())
+                    {
+                        DepartmentPb.SetRamValue(deparmentdic_2.FirstOrDefault().Key.ToString(), false);
+                        DepartmentPb.SetRange(deparmentdic_2, true);
+                        // Phone and push-to-talk keep all their contacts under one group, so the first
+                        // contact list is taken directly without a keyed lookup.
+                        ContactPb.SetRange(ContactList_2.FirstOrDefault().Value, true);
+                        ContactPb.SetRamValue(ContactList_2.FirstOrDefault().Value.FirstOrDefault().Key.ToString(), false);
+                    }
                     break;
                 case NetworkType.MPTT:
                     if (deparmentdic_4.Any())
