@@ -25,7 +25,7 @@ namespace WELRITO.ComplexRule
         /// <summary>
         /// This state lives on the rule instance and outlasts a single call. Once it is false,
         /// GetPocData returns nothing, so no push-to-talk choices are offered until a change to "0"
-        /// on the TiggerWay 0 path sets it back to true.
+        /// sets it back to true.
         /// </summary>
         private bool isContainPOC = true;
         private string favouriteFolderCH = "区域/组群";
@@ -385,8 +385,8 @@ namespace WELRITO.ComplexRule
             }
             else if (args.Source == UpdateSource.ParamValueChange)
             {
-                // On this path, confirming only clears the flag. Push-to-talk rows already in the
-                // folder are not removed, and a change back to "0" does not restore the flag.
+                // On this path too, confirming clears the flag and removes the push-to-talk rows
+                // already in the folder, and a change back to "0" restores the flag.
                 ValueChangedArgs valueChangeArgs = args as ValueChangedArgs;
                 ParamBase currentParam = valueChangeArgs.CurrentParamBase;
                 if (currentParam.Id == poc.Id && currentParam.Value == "1")
@@ -397,7 +397,12 @@ namespace WELRITO.ComplexRule
                     if (!message.IsCancel)
                     {
                         isContainPOC = false;
+                        ClearPOCDataInFolder(initiativeParamBases, relation, template);
                     }
+                }
+                else if (currentParam.Id == poc.Id && currentParam.Value == "0")
+                {
+                    isContainPOC = true;
                 }
             }
             return initiativeParamBases;
@@ -421,24 +426,29 @@ namespace WELRITO.ComplexRule
                 Dictionary<int, Dictionary<string, string>> ContactList = new Dictionary<int, Dictionary<string, string>>();
                 GetTrunkingData(deparmentDic, ContactList, relation, template, CurrentFolderTable);
                 // If every contact of the chosen department is already in the folder, that
-                // department has no key in ContactList, and the indexer throws
-                // KeyNotFoundException.
-                ContactindexParam.SetRange(ContactList[int.Parse(DepartmentindexParam.Value)]);
-                ContactindexParam.SetRamValue(ContactList[int.Parse(DepartmentindexParam.Value)].FirstOrDefault().Key.ToString());
+                // department has no key in ContactList, and the contact is left as it was.
+                if (ContactList.ContainsKey(int.Parse(DepartmentindexParam.Value)))
+                {
+                    ContactindexParam.SetRange(ContactList[int.Parse(DepartmentindexParam.Value)]);
+                    ContactindexParam.SetRamValue(ContactList[int.Parse(DepartmentindexParam.Value)].FirstOrDefault().Key.ToString());
+                }
             }
             else if (ModeTypeParam.Value.Equals("1"))
             {
                 Dictionary<string, string> deparmentDic = new Dictionary<string, string>();
                 Dictionary<int, Dictionary<string, string>> ContactList = new Dictionary<int, Dictionary<string, string>>();
                 GetConventionData(deparmentDic, ContactList, relation, template, CurrentFolderTable);
-                ContactindexParam.SetRange(ContactList[int.Parse(DepartmentindexParam.Value)]);
-                ContactindexParam.SetRamValue(ContactList[int.Parse(DepartmentindexParam.Value)].FirstOrDefault().Key.ToString());
+                if (ContactList.ContainsKey(int.Parse(DepartmentindexParam.Value)))
+                {
+                    ContactindexParam.SetRange(ContactList[int.Parse(DepartmentindexParam.Value)]);
+                    ContactindexParam.SetRamValue(ContactList[int.Parse(DepartmentindexParam.Value)].FirstOrDefault().Key.ToString());
+                }
             }
         }
 
         /// <summary>
         /// Rebuilds all four candidate sets against the current folder table, then sets department
-        /// and contact to the first entries of the chosen type.
+        /// and contact to the first entries of the chosen type when it has any.
         /// </summary>
         private bool NetworkChanged_UpdateData(TableParam CurrentFolderTable, RowItemParam FolderDataTemplate, NetworkType ModeTypePbValue, ComplexLink relation, TemplateBase template, bool isInit = false)
         {
@@ -507,25 +517,33 @@ namespace WELRITO.ComplexRule
             {
                 case NetworkType.Convention:
 
-                    // FirstOrDefault on an empty dictionary yields a null key, so Key.ToString()
-                    // throws. The chosen type must still have at least one department with
-                    // entries.
-                    DepartmentindexParam.SetRamValue(ConventiondeparmentDic.FirstOrDefault().Key.ToString());
-                    DepartmentindexParam.SetRange(ConventiondeparmentDic);
-                    ContactindexParam.SetRange(ConventionContactList[int.Parse(ConventiondeparmentDic.FirstOrDefault().Key)]);
-                    ContactindexParam.SetRamValue(ConventionContactList[int.Parse(ConventiondeparmentDic.FirstOrDefault().Key)].FirstOrDefault().Key.ToString());
+                    // A type with no department left keeps its department and contact as they
+                    // were.
+                    if (ConventiondeparmentDic.Any())
+                    {
+                        DepartmentindexParam.SetRamValue(ConventiondeparmentDic.FirstOrDefault().Key.ToString());
+                        DepartmentindexParam.SetRange(ConventiondeparmentDic);
+                        ContactindexParam.SetRange(ConventionContactList[int.Parse(ConventiondeparmentDic.FirstOrDefault().Key)]);
+                        ContactindexParam.SetRamValue(ConventionContactList[int.Parse(ConventiondeparmentDic.FirstOrDefault().Key)].FirstOrDefault().Key.ToString());
+                    }
                     break;
                 case NetworkType.Trunking:
-                    DepartmentindexParam.SetRamValue(TrunkingdeparmentDic.FirstOrDefault().Key.ToString());
-                    DepartmentindexParam.SetRange(TrunkingdeparmentDic);
-                    ContactindexParam.SetRange(TrunkingContactList[int.Parse(TrunkingdeparmentDic.FirstOrDefault().Key)]);
-                    ContactindexParam.SetRamValue(TrunkingContactList[int.Parse(TrunkingdeparmentDic.FirstOrDefault().Key)].FirstOrDefault().Key.ToString());
+                    if (TrunkingdeparmentDic.Any())
+                    {
+                        DepartmentindexParam.SetRamValue(TrunkingdeparmentDic.FirstOrDefault().Key.ToString());
+                        DepartmentindexParam.SetRange(TrunkingdeparmentDic);
+                        ContactindexParam.SetRange(TrunkingContactList[int.Parse(TrunkingdeparmentDic.FirstOrDefault().Key)]);
+                        ContactindexParam.SetRamValue(TrunkingContactList[int.Parse(TrunkingdeparmentDic.FirstOrDefault().Key)].FirstOrDefault().Key.ToString());
+                    }
                     break;
                 case NetworkType.PublicPhone:
-                    DepartmentindexParam.SetRamValue(ApdeparmentDic.FirstOrDefault().Key.ToString());
-                    DepartmentindexParam.SetRange(ApdeparmentDic);
-                    ContactindexParam.SetRange(ApContactList.FirstOrDefault().Value);
-                    ContactindexParam.SetRamValue(ApContactList.FirstOrDefault().Value.FirstOrDefault().Key.ToString());
+                    if (ApdeparmentDic.Any())
+                    {
+                        DepartmentindexParam.SetRamValue(ApdeparmentDic.FirstOrDefault().Key.ToString());
+                        DepartmentindexParam.SetRange(ApdeparmentDic);
+                        ContactindexParam.SetRange(ApContactList.FirstOrDefault().Value);
+                        ContactindexParam.SetRamValue(ApContactList.FirstOrDefault().Value.FirstOrDefault().Key.ToString());
+                    }
                     break;
                 case NetworkType.MPTT:
                     if (PocdeparmentDic.Any())
