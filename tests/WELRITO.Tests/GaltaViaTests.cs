@@ -393,6 +393,52 @@ namespace WELRITO.Tests
         }
 
         // The QEU channel relation: hunt plan 1001 (index 0), channel tables 200 and 300 (indexes 1 and 2), home and far-end channels 1002 and 1003.
+        // Favourites (QueryData_FavouriteFolderList, link type 2064): a trunking folder row switched
+        // to a subgroup whose one contact is already in the folder keeps its contact, and the linking
+        // ends with the row's parameters instead of failing on the missing subgroup.
+        [Fact]
+        public void FolderListRuleKeepsTheContactWhenTheNewSubgroupIsFull()
+        {
+            Assert.Equal("True", RunInOwnDomain(FolderListFullSubgroupCase));
+        }
+
+        private static void FolderListFullSubgroupCase()
+        {
+            TemplateBase template = FolderListTemplate();
+            Table2dParam pages = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            TableParam folder = pages.AddPage();
+            pages.AddPage().AddDefaultRow();
+            BlockDataFactory.Instance.FindBlockData(400, template).Table.AddDefaultRow().GetParamByParamId(4001).Value = "1";
+            RowItemParam held = folder.AddDefaultRow(), edited = folder.AddDefaultRow();
+            held.GetParamByParamId(2002).Value = "1";
+            edited.GetParamByParamId(2002).Value = "1";
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(edited, 2002, "0", folder) { Source = UpdateSource.ParamValueChanged });
+            AppDomain.CurrentDomain.SetData("result", affected.Any(x => x.AffectedParamBases.Contains(edited.GetParamByParamId(2003))).ToString());
+        }
+
+        // The favourites folder relation (link type 2064, TiggerWay 1): folder rows in 2D block 102
+        // (type 2001, department 2002, contact 2003), the push-to-talk switch 1001, empty channel and
+        // phone sources in block 200, the subgroup list in 400 (subgroup pages of 102) and the
+        // push-to-talk contacts in 600. The rule reads a row edit under the source it names
+        // ParamValueChanged and the switch under Undefined.
+        private static TemplateBase FolderListTemplate()
+        {
+            string[] initiative = { "0 102 2001", "1 102 2002", "2 102 2003", "3 102 2004", "4 102 2005", "5 100 1001", "6 102 2006" };
+            string[] passivity = { "0 100 1002", "3 200 2101", "4 200 2101", "5 200 2101", "6 102 2001", "7 200 2101", "8 200 2101", "9 200 2102",
+                "10 200 2102", "11 200 2102", "12 600 6002", "13 600 6001", "14 400 4001", "15 600 6002" };
+            Func<string[], string, string> links = (list, kind) => string.Concat(list.Select(x => "<" + kind + " BlockId=\"" + x.Split(' ')[1] +
+                "\" ParamId=\"" + x.Split(' ')[2] + "\" Index=\"" + x.Split(' ')[0] + "\" />"));
+            LoadGaltaVia("<ComplexLink LinkType=\"2064\" TiggerWay=\"1\"><InitiativeParamCollection>" + links(initiative, "InitiativeParam") +
+                "</InitiativeParamCollection><PassivityParamCollection>" + links(passivity, "PassivityParam") + "</PassivityParamCollection>" +
+                "<PassivityBlockCollection><PassivityBlock BlockId=\"600\" ParamId=\"6001\" Index=\"0\" /></PassivityBlockCollection></ComplexLink>");
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            DataBaseAdapter.Instance.Load();
+            var template = NewTemplate(new[] { NewBlock(102, BlockType.TwoDimen, 2001, 2002, 2003, 2004, 2005, 2006), NewBlock(200, BlockType.OneDimen, 2101, 2102),
+                NewBlock(400, BlockType.OneDimen, 4001), NewBlock(600, BlockType.OneDimen, 6001, 6002) }, 1001, 1002);
+            BlockDataFactory.Instance.FindBlockData(102, template).Table2D.DeleteAllPages();
+            return template;
+        }
+
         private static string QeuRelation(int linkType)
         {
             return "<ComplexLink LinkType=\"" + linkType + "\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
