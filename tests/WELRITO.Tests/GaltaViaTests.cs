@@ -416,6 +416,25 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", affected.Any(x => x.AffectedParamBases.Contains(edited.GetParamByParamId(2003))).ToString());
         }
 
+        // Favourites (QueryData_FavouriteFolderList, link type 2064): a folder row switched to the
+        // phone type while there is no phone contact ends the linking with the row's parameters
+        // instead of failing on the empty source.
+        [Fact]
+        public void FolderListRuleHandlesATypeWithNoFreeEntries()
+        {
+            Assert.Equal("True", RunInOwnDomain(FolderListEmptyTypeCase));
+        }
+
+        private static void FolderListEmptyTypeCase()
+        {
+            TemplateBase template = FolderListTemplate();
+            TableParam folder = BlockDataFactory.Instance.FindBlockData(102, template).Table2D.AddPage();
+            RowItemParam row = folder.AddDefaultRow();
+            row.GetParamByParamId(2001).Value = "3";
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(row, 2001, "0", folder) { Source = UpdateSource.ParamValueChanged });
+            AppDomain.CurrentDomain.SetData("result", affected.Any(x => x.AffectedParamBases.Contains(row.GetParamByParamId(2002))).ToString());
+        }
+
         // The favourites folder relation (link type 2064, TiggerWay 1): folder rows in 2D block 102
         // (type 2001, department 2002, contact 2003), the push-to-talk switch 1001, empty channel and
         // phone sources in block 200, the subgroup list in 400 (subgroup pages of 102) and the
