@@ -435,6 +435,33 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", affected.Any(x => x.AffectedParamBases.Contains(row.GetParamByParamId(2002))).ToString());
         }
 
+        // Favourites (QueryData_FavouriteFolderList, link type 2064, not triggered directly): the
+        // push-to-talk switch confirmed on removes the folder's push-to-talk rows, and switched off
+        // again offers the push-to-talk contacts once more.
+        [Fact]
+        public void FolderListRuleClearsAndOffersPushToTalkAsTheSwitchFollows()
+        {
+            Assert.Equal("1 1", RunInOwnDomain(FolderListPushToTalkCase));
+        }
+
+        private static void FolderListPushToTalkCase()
+        {
+            TemplateBase template = FolderListTemplate();
+            TableParam folder = BlockDataFactory.Instance.FindBlockData(102, template).Table2D.AddPage();
+            folder.AddDefaultRow().GetParamByParamId(2001).Value = "4";
+            folder.AddDefaultRow().GetParamByParamId(2001).Value = "1";
+            BlockDataFactory.Instance.FindBlockData(600, template).Table.AddDefaultRow();
+            ComplexLinkService.Instance.MessageHandler = e => e.IsCancel = false;
+            ParamBase poc = template.GetParamBase(1001);
+            poc.Value = "1";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(poc, "0") { Source = UpdateSource.Undefined });
+            string kept = folder.RowParams.Count.ToString();
+            poc.Value = "0";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(poc, "1") { Source = UpdateSource.Undefined });
+            int offered = ComplexLinkService.Instance.TryAppliedLink(template, new QueryTableDataArgs(folder, null)).Sum(x => x.AffectedRowDatas.Count);
+            AppDomain.CurrentDomain.SetData("result", kept + " " + offered);
+        }
+
         // The favourites folder relation (link type 2064, TiggerWay 1): folder rows in 2D block 102
         // (type 2001, department 2002, contact 2003), the push-to-talk switch 1001, empty channel and
         // phone sources in block 200, the subgroup list in 400 (subgroup pages of 102) and the
