@@ -344,7 +344,7 @@ namespace WELRITO.ComplexRule
             }
             if (relation.TiggerWay == 0)//选框
             {
-                if (args.Source == UpdateSource.Undefined)
+                if (args.Source == UpdateSource.ParamValueChanged)
                 {
                     ValueChangedArgs EventArgs = ((ValueChangedArgs)args);
                     var ParamBase = EventArgs.CurrentParamBase;
@@ -379,7 +379,7 @@ namespace WELRITO.ComplexRule
             //更新
             if (args.Source != UpdateSource.Refresh)
             {
-                if (args.Source == UpdateSource.ParamValueChanged)//行
+                if (args.Source == UpdateSource.RowValueChanged)//行
                 {
                     var rowargs = ((RowValueChangedArgs)args);
                     var ModeType = rowargs.CurrentRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(x => x.Index == 0).ParamId);
@@ -404,7 +404,7 @@ namespace WELRITO.ComplexRule
                         DepartentChanged_UpdateData(rowargs.CurrentTable, rowargs.CurrentRow, relation, template);
                     }
                 }
-                else if (args.Source == UpdateSource.Undefined)//系统
+                else if (args.Source == UpdateSource.ParamValueChanged)//系统
                 {
                     ValueChangedArgs EventArgs = ((ValueChangedArgs)args);
                     var ParamBase = EventArgs.CurrentParamBase;
