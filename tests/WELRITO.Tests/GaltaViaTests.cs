@@ -392,7 +392,6 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", homeFolder.Value);
         }
 
-        // The QEU channel relation: hunt plan 1001 (index 0), channel tables 200 and 300 (indexes 1 and 2), home and far-end channels 1002 and 1003.
         // Favourites (QueryData_FavouriteFolderList, link type 2064): a trunking folder row switched
         // to a subgroup whose one contact is already in the folder keeps its contact, and the linking
         // ends with the row's parameters instead of failing on the missing subgroup.
@@ -412,7 +411,7 @@ namespace WELRITO.Tests
             RowItemParam held = folder.AddDefaultRow(), edited = folder.AddDefaultRow();
             held.GetParamByParamId(2002).Value = "1";
             edited.GetParamByParamId(2002).Value = "1";
-            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(edited, 2002, "0", folder) { Source = UpdateSource.ParamValueChanged });
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(edited, 2002, "0", folder));
             AppDomain.CurrentDomain.SetData("result", affected.Any(x => x.AffectedParamBases.Contains(edited.GetParamByParamId(2003))).ToString());
         }
 
@@ -431,7 +430,7 @@ namespace WELRITO.Tests
             TableParam folder = BlockDataFactory.Instance.FindBlockData(102, template).Table2D.AddPage();
             RowItemParam row = folder.AddDefaultRow();
             row.GetParamByParamId(2001).Value = "3";
-            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(row, 2001, "0", folder) { Source = UpdateSource.ParamValueChanged });
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new RowValueChangedArgs(row, 2001, "0", folder));
             AppDomain.CurrentDomain.SetData("result", affected.Any(x => x.AffectedParamBases.Contains(row.GetParamByParamId(2002))).ToString());
         }
 
@@ -454,10 +453,10 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.MessageHandler = e => e.IsCancel = false;
             ParamBase poc = template.GetParamBase(1001);
             poc.Value = "1";
-            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(poc, "0") { Source = UpdateSource.Undefined });
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(poc, "0"));
             string kept = folder.RowParams.Count.ToString();
             poc.Value = "0";
-            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(poc, "1") { Source = UpdateSource.Undefined });
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(poc, "1"));
             int offered = ComplexLinkService.Instance.TryAppliedLink(template, new QueryTableDataArgs(folder, null)).Sum(x => x.AffectedRowDatas.Count);
             AppDomain.CurrentDomain.SetData("result", kept + " " + offered);
         }
@@ -465,8 +464,7 @@ namespace WELRITO.Tests
         // The favourites folder relation (link type 2064, TiggerWay 1): folder rows in 2D block 102
         // (type 2001, department 2002, contact 2003), the push-to-talk switch 1001, empty channel and
         // phone sources in block 200, the subgroup list in 400 (subgroup pages of 102) and the
-        // push-to-talk contacts in 600. The rule reads a row edit under the source it names
-        // ParamValueChanged and the switch under Undefined.
+        // push-to-talk contacts in 600.
         private static TemplateBase FolderListTemplate()
         {
             string[] initiative = { "0 102 2001", "1 102 2002", "2 102 2003", "3 102 2004", "4 102 2005", "5 100 1001", "6 102 2006" };
@@ -485,6 +483,7 @@ namespace WELRITO.Tests
             return template;
         }
 
+        // The QEU channel relation: hunt plan 1001 (index 0), channel tables 200 and 300 (indexes 1 and 2), home and far-end channels 1002 and 1003.
         private static string QeuRelation(int linkType)
         {
             return "<ComplexLink LinkType=\"" + linkType + "\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
