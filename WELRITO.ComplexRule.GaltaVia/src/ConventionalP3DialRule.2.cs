@@ -978,9 +978,10 @@ namespace WELRITO.ComplexRule
                         return;
                     }
 
-                    // Dictionary.Add throws on a duplicate key, so two contact rows with the same
-                    // ID and the same call type stop the whole refresh at this point.
-                    dic.Add(callIDParamBase.Value, cgalsaRexsParamBase.Value);
+                    // Two contact rows with the same ID and the same call type offer the first
+                    // row's alias.
+                    if (!dic.ContainsKey(callIDParamBase.Value))
+                        dic.Add(callIDParamBase.Value, cgalsaRexsParamBase.Value);
                 });
 
                 // The pick list maps each call ID to its alias. The control is then switched to a
@@ -1102,8 +1103,9 @@ namespace WELRITO.ComplexRule
                     }
 
                     // As with the digital call ID list, a repeated call ID among the type "1" rows
-                    // makes Dictionary.Add throw.
-                    dic.Add(callIDParamBase.Value, cgalsaRexsParamBase.Value);
+                    // offers the first row's alias.
+                    if (!dic.ContainsKey(callIDParamBase.Value))
+                        dic.Add(callIDParamBase.Value, cgalsaRexsParamBase.Value);
                 });
 
                 paramBaseIsDemG.SetRange(dic);
