@@ -758,8 +758,8 @@ namespace WELRITO.ComplexRule
                         Dictionary<string, string> dic = new Dictionary<string, string>();
                         // Only contacts whose call code (index 5) equals this row's call type are
                         // offered. The comparison is text against the enum's integer, so a stored
-                        // code must be that exact integer string. Dictionary.Add throws
-                        // ArgumentException when two matching contacts share one call id. A
+                        // code must be that exact integer string. When two matching contacts
+                        // share one call id, the first one's alias is offered. A
                         // contact row without the call-code parameter throws
                         // NullReferenceException.
                         blockData4.Table.RowParams.Where(a => a.GetParamByParamId(call_code_Index).Value == ((int)dialIdType).ToString()).ToList().ForEach(r =>
@@ -768,7 +768,7 @@ namespace WELRITO.ComplexRule
                             var callIdParam = r.GetParamByParamId(call_Id_Index);
                             //别名
                             var aliasParam = r.GetParamByParamId(call_alias_Index);
-                            if (callIdParam != null && aliasParam != null)
+                            if (callIdParam != null && aliasParam != null && !dic.ContainsKey(callIdParam.Value))
                             {
                                 dic.Add(callIdParam.Value, aliasParam.Value);
                             }
@@ -856,14 +856,14 @@ namespace WELRITO.ComplexRule
                         //获取被动设置下拉字典
                         Dictionary<string, string> dic = new Dictionary<string, string>();
                         // Emergency call ids always list ZonePhoneDial contacts only, whatever a
-                        // row's own call type. Duplicate call ids throw ArgumentException.
+                        // row's own call type. A repeated call id keeps the first alias.
                         blockData4.Table.RowParams.Where(a => a.GetParamByParamId(call_code_Index01).Value == ((int)DialIdType.ZonePhoneDial).ToString()).ToList().ForEach(r =>
                         {
                             //被动设置参数 转发号码
                             var callIdParam = r.GetParamByParamId(call_Id_Index01);
                             //别名
                             var aliasParam = r.GetParamByParamId(call_alias_Index01);
-                            if (callIdParam != null && aliasParam != null)
+                            if (callIdParam != null && aliasParam != null && !dic.ContainsKey(callIdParam.Value))
                             {
                                 dic.Add(callIdParam.Value, aliasParam.Value);
                             }
