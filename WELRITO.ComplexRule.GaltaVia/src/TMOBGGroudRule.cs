@@ -217,8 +217,9 @@ namespace WELRITO.ComplexRule
                                 var paramBase = r.GetParamByParamId(staticgroupid.ParamId);
                                 return paramBase != null && paramBase.Value == indexPb.Value;
                             })?.GetParamByParamId(aliasConfig.ParamId);
-                    // Hidden rows are not offered in the group choice.
-                    if (aliaspb != null && !rowItem.GetParamByParamId(Folder_group_Visiblty).Value.Equals("2"))
+                    // Hidden rows are not offered in the group choice, and a group held by two
+                    // rows is offered once.
+                    if (aliaspb != null && !rowItem.GetParamByParamId(Folder_group_Visiblty).Value.Equals("2") && !dic.ContainsKey(indexPb.Value))
                     {
                         dic.Add(indexPb.Value, aliaspb.UiValue);
                     }
@@ -400,7 +401,7 @@ namespace WELRITO.ComplexRule
                     continue;
                 }
                 var aliasPb = alias.GetParamByParamId(aliasConfig.ParamId);
-                if (aliasPb == null || row.GetParamByParamId(Folder_group_Visiblty).Value.Equals("2"))
+                if (aliasPb == null || row.GetParamByParamId(Folder_group_Visiblty).Value.Equals("2") || dic.ContainsKey(rowIndexPb.Value))
                 {
                     continue;
                 }
