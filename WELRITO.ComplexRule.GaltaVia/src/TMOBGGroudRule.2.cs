@@ -255,9 +255,9 @@ namespace WELRITO.ComplexRule
                     continue;
                 }
 
-                // Dictionary.Add throws on a duplicate key, so each group index may appear only
-                // once in a folder table.
-                folderfilter.Add(indexPb.Value, aliasPb.UiValue);
+                // A group index held by two rows of a folder table is offered once.
+                if (!folderfilter.ContainsKey(indexPb.Value))
+                    folderfilter.Add(indexPb.Value, aliasPb.UiValue);
             }
 
             var preValue = attachParamPb.UiValue; // For handling multi-language,saving changed language value
@@ -457,8 +457,9 @@ namespace WELRITO.ComplexRule
                     continue;
                 }
 
-                // Dictionary.Add throws if two rows in this table carry the same alias index.
-                folderfilter.Add(aliasIndexPb.Value, aliasPb.UiValue);
+                // An alias index carried by two rows in this table is offered once.
+                if (!folderfilter.ContainsKey(aliasIndexPb.Value))
+                    folderfilter.Add(aliasIndexPb.Value, aliasPb.UiValue);
 
             }
 
