@@ -685,6 +685,36 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", first.GetParamByParamId(2002).Value);
         }
 
+        // P3 (ConventionalP3DialRule, link type 2001): a contact added with the call ID and type of
+        // an existing contact leaves the digital call ID list of that type built, with the ID once.
+        [Fact]
+        public void P3RuleBuildsTheCallIdListWhenTwoContactsShareAnIdAndType()
+        {
+            Assert.Equal("5", RunInOwnDomain(P3SharedContactCase));
+        }
+
+        private static void P3SharedContactCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"2001\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "</InitiativeParamCollection><PassivityBlockCollection><PassivityBlock BlockId=\"301\" ParamId=\"3012\" Index=\"1\" />" +
+                "<PassivityBlock BlockId=\"301\" ParamId=\"3011\" Index=\"2\" /><PassivityBlock BlockId=\"200\" ParamId=\"2001\" Index=\"4\" />" +
+                "<PassivityBlock BlockId=\"200\" ParamId=\"2002\" Index=\"5\" /><PassivityBlock BlockId=\"200\" ParamId=\"2003\" Index=\"6\" />" +
+                "</PassivityBlockCollection></ComplexLink>");
+            var template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001, 2002, 2003), NewBlock(301, BlockType.OneDimen, 3011, 3012) }, 1001);
+            RowItemParam channel = BlockDataFactory.Instance.FindBlockData(301, template).Table.AddDefaultRow();
+            channel.GetParamByParamId(3012).Value = "1";
+            TableParam contacts = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            RowItemParam added = null;
+            for (int i = 0; i < 2; i++)
+            {
+                added = contacts.AddDefaultRow();
+                added.GetParamByParamId(2001).Value = "5";
+                added.GetParamByParamId(2002).Value = "1";
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template, new AddRowArgs(added, contacts));
+            AppDomain.CurrentDomain.SetData("result", string.Join(",", channel.GetParamByParamId(3011).CollectionRange.Values.Keys));
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
