@@ -232,8 +232,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 else if (deleteRowArgs.CurrentTable.BlockID.Equals(
                     relation.InitiativeParamCollection.FirstOrDefault(x => 1 == x.Index).BlockId))
                 {
-                    // This runs before the rebuild so it compares the contact with the row indexes
-                    // as they were before the delete.
+                    // This runs before the rebuild so it compares the contact with the group the
+                    // deleted row named.
                     DeleteDRANONOHomeFloderRow(passivityParam, PTTContactParam, args, relation, template);
                     needCalculatedParse = true;
                 }
@@ -292,7 +292,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     // The folder is cleared before the rebuild, so the rebuild does not keep a
                     // value that named the deleted table.
-                    DeleteDRANONOHomeFloderTable(passivityParam, PTTContactParam, args);
+                    DeleteDRANONOHomeFloderTable(passivityParam, PTTContactParam, args, relation);
                     needCalculatedParse = true;
                 }
                 else if (deleteTableArgs.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 110 == x.Index).BlockId))
@@ -305,7 +305,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 var batcheleteTableArgs = args as BatchDeleteTableArgs;
                 if (batcheleteTableArgs.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 1 == x.Index).BlockId))
                 {
-                    DeleteDRANONOHomeFloderTable(passivityParam, PTTContactParam, args);
+                    DeleteDRANONOHomeFloderTable(passivityParam, PTTContactParam, args, relation);
                     needCalculatedParse = true;
                 }
                 else if (batcheleteTableArgs.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => 110 == x.Index).BlockId))
@@ -368,10 +368,10 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             }
         }
         /// <summary>
-        /// Clears the folder selection when its value is among the deleted table indexes. Other
-        /// values are not renumbered.
+        /// Clears the folder selection when its value is the static folder id (index 6) of a deleted
+        /// table. Other values are not renumbered.
         /// </summary>
-        private void DeleteDRANONOHomeFloderTable(ParamBase CurrentFolderParam, ParamBase PTTContactParam, BaseSourceArgs args)
+        private void DeleteDRANONOHomeFloderTable(ParamBase CurrentFolderParam, ParamBase PTTContactParam, BaseSourceArgs args, ComplexLink relation)
         {
             if (args == null)
             {
@@ -390,7 +390,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     CurrentFolderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
                 }
-                if (deleteTableArgs.DeletedIndex == CurrentFolderIndex)
+                if (deleteTableArgs.DeletedTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == 6).ParamId && int.Parse(p.Value) == CurrentFolderIndex))
                 {
                     CurrentFolderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
@@ -405,7 +405,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     CurrentFolderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
                 }
-                if (batchDeleteTableArgs.DeletedIndexs.Contains(currentindex))
+                if (batchDeleteTableArgs.DeletedTables.Any(t => t.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == 6).ParamId && int.Parse(p.Value) == currentindex)))
                 {
                     CurrentFolderParam.SetRamValue(_noneValue.ToString(), false);
                     return;
@@ -414,9 +414,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             }
         }
         /// <summary>
-        /// Clears the contact when the deleted row was the contact, but only when the row belongs
-        /// to the table at the position equal to the folder value. Example: with a folder value of
-        /// "2", only deletions in the third table of the folder block count.
+        /// Clears the contact when the deleted row named the contact's group, but only when the row
+        /// belongs to the table whose static folder id (index 6) equals the folder value. Example:
+        /// with a folder value of "2", only deletions in the folder with static id 2 count.
         /// </summary>
         private void DeleteDRANONOHomeFloderRow(ParamBase CurrentFolderParam, ParamBase PTTContactParam, BaseSourceArgs args, ComplexLink relation, TemplateBase template)
         {
@@ -439,7 +439,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     return;
                 }
-                if (!CurrentFolderParam.Value.Equals(CurrentHomeFolderIndex.ToString()))
+                if (!deleteRowArgs.CurrentTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == 6).ParamId && CurrentFolderParam.Value.Equals(p.Value)))
                 {
                     return;
                 }
@@ -447,8 +447,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     return;
                 }
-                // The contact value is compared with the row index that was deleted.
-                if (PTTContactParam.Value.Equals(deleteRowArgs.DeletedIndex.ToString()))//选中值已经被删除
+                // The contact value is compared with the group (index 1 value) the deleted row named.
+                if (PTTContactParam.Value.Equals(deleteRowArgs.DeletedRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(e => 1 == e.Index).ParamId)?.Value))//选中值已经被删除
                 {
                     PTTContactParam.SetRamValue(_noneValue.ToString(), false);
                     return;
@@ -471,7 +471,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     return;
                 }
-                if (!CurrentFolderParam.Value.Equals(CurrentHomeFolderIndex.ToString()))
+                if (!deleteRowArgs.CurrentTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == 6).ParamId && CurrentFolderParam.Value.Equals(p.Value)))
                 {
                     return;
                 }
@@ -479,8 +479,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     return;
                 }
-                // If any of the deleted row indexes matches the contact, the contact is cleared.
-                if (deleteRowArgs.DeletedIndexs.ToList().Exists(p => PTTContactParam.Value.Equals(p.ToString())))
+                // If any of the deleted rows named the contact's group, the contact is cleared.
+                if (deleteRowArgs.DeletedRows.Exists(r => PTTContactParam.Value.Equals(r.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(e => 1 == e.Index).ParamId)?.Value)))
                 {
                     PTTContactParam.SetRamValue(_noneValue.ToString(), false);
                     return;
