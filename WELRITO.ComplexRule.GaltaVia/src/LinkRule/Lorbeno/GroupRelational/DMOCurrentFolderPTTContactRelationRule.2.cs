@@ -278,8 +278,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 if (table.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => GenericInitiativeParam.LORBENO_GROUP_FOLDERTABLE == (GenericInitiativeParam)x.Index).BlockId))
                 {
                     // This is a whole folder deleted. The current folder is cleared if it was the
-                    // deleted index, and the rebuild below then drops the stale contact.
-                    DeleteDRANONOHomeFloderTable(DMO_FloderParam, PTT_ContactParam, args);
+                    // deleted table, and the rebuild below then drops the stale contact.
+                    DeleteDRANONOHomeFloderTable(DMO_FloderParam, PTT_ContactParam, args, relation);
                     needChange = true;
                 }
                 else if (table.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => GenericInitiativeParam.LORBENO_APOCFavouriteFOLDER == (GenericInitiativeParam)x.Index).BlockId))
@@ -292,7 +292,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 BatchDeleteTableArgs table = args as BatchDeleteTableArgs;
                 if (table.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => GenericInitiativeParam.LORBENO_GROUP_FOLDERTABLE == (GenericInitiativeParam)x.Index).BlockId))
                 {
-                    DeleteDRANONOHomeFloderTable(DMO_FloderParam, PTT_ContactParam, args);
+                    DeleteDRANONOHomeFloderTable(DMO_FloderParam, PTT_ContactParam, args, relation);
                     needChange = true;
                 }
                 else if (table.CurrentTable2dParam.BlockID.Equals(relation.InitiativeParamCollection.FirstOrDefault(x => GenericInitiativeParam.LORBENO_APOCFavouriteFOLDER == (GenericInitiativeParam)x.Index).BlockId))
@@ -360,7 +360,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
         /// <param name="CurrentFolderParam">DMO当前目录【DRANONO Home Folders.mo6_index】</param>
         /// <param name="PTTContactParam">DMO当前目录下的联系人</param>
         /// <param name="args"></param>
-        private void DeleteDRANONOHomeFloderTable(ParamBase CurrentFolderParam, ParamBase PTTContactParam, BaseSourceArgs args)
+        private void DeleteDRANONOHomeFloderTable(ParamBase CurrentFolderParam, ParamBase PTTContactParam, BaseSourceArgs args, ComplexLink relation)
         {
 
             if (null == args)//没有操作项目不需要监控
@@ -381,9 +381,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     CurrentFolderParam.SetRamValue(_noneValue.ToString());
                     return;
                 }                
-                // Only an exact match on the deleted index clears the folder. Other indexes are
-                // left for the rebuild to validate against the new list.
-                if (deleteArgs.DeletedIndex == folderIndex)
+                // Only a deleted table whose static folder id equals the folder clears it. Other
+                // values are left for the rebuild to validate against the new list.
+                if (deleteArgs.DeletedTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == (int)GenericInitiativeParam.LORBENO_GROUP_THEFOLDERID).ParamId && int.Parse(p.Value) == folderIndex))
                 {
                     CurrentFolderParam.SetRamValue(_noneValue.ToString());
                     return;
@@ -398,9 +398,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     CurrentFolderParam.SetRamValue(_noneValue.ToString());
                     return;
                 }
-                // With a batch delete, the folder is cleared if its index is any one of the
-                // deleted indexes.
-                if (deleteArgs.DeletedIndexs.Contains(folderindex) )
+                // With a batch delete, the folder is cleared if it is the static folder id of any
+                // one of the deleted tables.
+                if (deleteArgs.DeletedTables.Any(t => t.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == (int)GenericInitiativeParam.LORBENO_GROUP_THEFOLDERID).ParamId && int.Parse(p.Value) == folderindex)))
                 {
                     CurrentFolderParam.SetRamValue(_noneValue.ToString());
                 }
@@ -430,8 +430,8 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 DeleteRowArgs deleteArgs = args as DeleteRowArgs;
                 int curPos = folderTable.TableParams.IndexOf(deleteArgs.CurrentTable);
                 // curPos is the table's position in the folder block. The method acts only when
-                // that position equals the stored current folder value.
-                if (curPos<0 ||  !CurrentFolderParam.Value.Equals(curPos.ToString()))
+                // the table's static folder id equals the stored current folder value.
+                if (curPos<0 ||  !deleteArgs.CurrentTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == (int)GenericInitiativeParam.LORBENO_GROUP_THEFOLDERID).ParamId && CurrentFolderParam.Value.Equals(p.Value)))
                 {
                     return;
                 }
@@ -440,9 +440,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                 {
                     return;
                 }
-                // The contact value is compared with the deleted row index as text. For example,
-                // contact "3" with deleted row 3 resets to -1.
-                if (PTTContactParam.Value.Equals( deleteArgs.DeletedIndex.ToString()) )
+                // The contact value is compared as text with the group the deleted row named. For
+                // example, contact "3" with a deleted row naming group 3 resets to -1.
+                if (PTTContactParam.Value.Equals( deleteArgs.DeletedRow.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(e => GenericInitiativeParam.LORBENO_GROUP_FOLDERTABLE == (GenericInitiativeParam)e.Index).ParamId)?.Value) )
                 {
                     PTTContactParam.SetRamValue(_noneValue.ToString());
                     return;
@@ -460,7 +460,7 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
             {
                 BatchDeleteRowArgs deleteArgs = args as BatchDeleteRowArgs;
                 int curPos = folderTable.TableParams.IndexOf(deleteArgs.CurrentTable);
-                if (curPos < 0 || !CurrentFolderParam.Value.Equals(curPos.ToString()))
+                if (curPos < 0 || !deleteArgs.CurrentTable.AttachedData.Any(p => p.Id == relation.InitiativeParamCollection.FirstOrDefault(y => y.Index == (int)GenericInitiativeParam.LORBENO_GROUP_THEFOLDERID).ParamId && CurrentFolderParam.Value.Equals(p.Value)))
                 {
                     return;
                 }
@@ -470,9 +470,9 @@ namespace WELRITO.ComplexRule.LinkRule.Lorbeno.GroupRelational
                     return;
                 }
                 List<int> deletedindexs = deleteArgs.DeletedIndexs.ToList();
-                // With a batch delete, the contact is reset if its value matches any one of the
-                // deleted row indexes.
-                if ( deletedindexs.Exists(p=>PTTContactParam.Value.Equals(p.ToString()) ) )
+                // With a batch delete, the contact is reset if its value matches the group any one
+                // of the deleted rows named.
+                if ( deleteArgs.DeletedRows.Exists(r=>PTTContactParam.Value.Equals(r.GetParamByParamId(relation.InitiativeParamCollection.FirstOrDefault(e => GenericInitiativeParam.LORBENO_GROUP_FOLDERTABLE == (GenericInitiativeParam)e.Index).ParamId)?.Value) ) )
                 {
                     PTTContactParam.SetRamValue(_noneValue.ToString());
                     return;
