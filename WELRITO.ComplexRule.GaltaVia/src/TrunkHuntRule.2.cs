@@ -266,7 +266,7 @@ namespace WELRITO.ComplexRule
             }
             else
             {
-                // Only rows whose range is missing or has a different size get updated. The first
+                // Only rows whose range is missing or holds other channels get updated. The first
                 // such row, counting from the end, gets the new dictionary, and the rest copy its
                 // range.
                 ParamBase firstUpdatedParam = null;
@@ -274,7 +274,7 @@ namespace WELRITO.ComplexRule
                 {
                     var rparamBases = table.RowParams[i].GetParamList();
                     var paramBase = rparamBases.FirstOrDefault(param2 => param2.Id == paramId);
-                    if (paramBase.CollectionRange == null || paramBase.CollectionRange.Values.Count != dictionary.Count)
+                    if (paramBase.CollectionRange == null || !paramBase.CollectionRange.Values.Keys.SequenceEqual(dictionary.Keys))
                     {
                         if (firstUpdatedParam == null)
                         {
