@@ -226,10 +226,10 @@ namespace WELRITO.ComplexRule
                 for (int i = table.RowParams.Count - 1; i >= 0; --i)
                 {
                     var param = table.RowParams[i].GetParamList().FirstOrDefault(e => e.Id == paramId);
-                    // Only the number of range entries is compared, so a row whose range has the
-                    // same count is left alone. The first such row from the end gets dic, and the
-                    // rest copy its range.
-                    if (param.CollectionRange == null || param.CollectionRange.Values.Count != dic.Count)
+                    // The range entries are compared, so a row whose range holds the same channels
+                    // is left alone. The first other row from the end gets dic, and the rest copy
+                    // its range.
+                    if (param.CollectionRange == null || !param.CollectionRange.Values.Keys.SequenceEqual(dic.Keys))
                     {
                         if (DefaultParam == null)
                         {
