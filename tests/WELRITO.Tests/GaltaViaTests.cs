@@ -1048,5 +1048,54 @@ namespace WELRITO.Tests
             ComplexLinkService.Instance.TryAppliedLink(template);
             AppDomain.CurrentDomain.SetData("result", (channel.GetParamByParamId(3002).UiType == ParamUiType.ComboEditBoxList).ToString());
         }
+
+        // Lorbeno (DMOCurrentFolderPTTContactRelationRule, link type 4252): deleting the folder row
+        // at position 1, which names group 2, keeps the PTT contact of group id 1 that row 0 names.
+        [Fact]
+        public void DmoCurrentFolderRuleKeepsTheContactWhenARowNamingAnotherGroupIsDeleted()
+        {
+            Assert.Equal("1", RunInOwnDomain(DmoContactRowDeleteCase));
+        }
+
+        private static void DmoContactRowDeleteCase()
+        {
+            string initiative = "";
+            foreach (string link in new[] { "0 200 2001", "7 200 2002", "1 102 3001", "5 102 3002", "4 102 6004", "6 102 6006", "151 102 6151", "110 102 6110", "111 102 6111", "120 100 1003", "121 100 1004", "123 100 1005", "124 100 1006" })
+            {
+                string[] part = link.Split(' ');
+                initiative += "<InitiativeParam BlockId=\"" + part[1] + "\" ParamId=\"" + part[2] + "\" Index=\"" + part[0] + "\" />";
+            }
+            LoadGaltaVia("<ComplexLink LinkType=\"4252\"><InitiativeParamCollection>" + initiative + "</InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" /><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"1\" /></PassivityParamCollection></ComplexLink>");
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            DataBaseAdapter.Instance.Load();
+            var template = NewTemplate(new[] { NewBlock(102, BlockType.TwoDimen, 3001, 3002), NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001, 1002, 1003, 1004, 1005, 1006);
+            TableParam groups = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            Table2dParam folders = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            folders.DeleteAllPages();
+            // A visible folder (6004) without a parent (6151) with static id (6006) 0, whose rows (3001) name groups (2002) 1 and 2.
+            TableParam folder = folders.AddPage();
+            foreach (string attached in new[] { "6004 1", "6006 0", "6151 -1" })
+            {
+                var pb = new ParamBase(new DBParam { Id = int.Parse(attached.Split(' ')[0]), DefaultValueCn = "0", DefaultValueEn = "0" });
+                pb.Value = attached.Split(' ')[1];
+                folder.AttachedData.Add(pb);
+            }
+            foreach (string id in new[] { "1", "2" })
+            {
+                RowItemParam group = groups.AddDefaultRow();
+                group.GetParamByParamId(2001).Value = "Group" + id;
+                group.GetParamByParamId(2002).Value = id;
+                folder.AddDefaultRow().GetParamByParamId(3001).Value = id;
+            }
+            template.GetParamBase(1001).Value = "0";
+            ParamBase contact = template.GetParamBase(1002);
+            contact.Value = "1";
+            RowItemParam deleted = folder.RowParams[1];
+            folder.RowParams.RemoveAt(1);
+            ComplexLinkService.Instance.TryAppliedLink(template, new DeleteRowArgs(1, deleted, folder));
+            AppDomain.CurrentDomain.SetData("result", contact.Value);
+        }
+
     }
 }
