@@ -1097,5 +1097,54 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", contact.Value);
         }
 
+        // Lorbeno (DMOCurrentFolderPTTContactRelationRule, link type 4252): deleting the row and then
+        // the table of the folder at position 1 (static id 2) keeps the selected folder of static id 1
+        // and its contact, group id 0, which both folders name.
+        [Fact]
+        public void DmoCurrentFolderRuleKeepsTheSelectionWhenAnotherFoldersRowAndTableAreDeleted()
+        {
+            Assert.Equal("1 0", RunInOwnDomain(DmoOtherFolderDeleteCase));
+        }
+
+        private static void DmoOtherFolderDeleteCase()
+        {
+            string initiative = "";
+            foreach (string link in new[] { "0 200 2001", "7 200 2002", "1 102 3001", "5 102 3002", "4 102 6004", "6 102 6006", "151 102 6151", "110 102 6110", "111 102 6111", "120 100 1003", "121 100 1004", "123 100 1005", "124 100 1006" })
+            {
+                string[] part = link.Split(' ');
+                initiative += "<InitiativeParam BlockId=\"" + part[1] + "\" ParamId=\"" + part[2] + "\" Index=\"" + part[0] + "\" />";
+            }
+            LoadGaltaVia("<ComplexLink LinkType=\"4252\"><InitiativeParamCollection>" + initiative + "</InitiativeParamCollection><PassivityParamCollection>" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" /><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"1\" /></PassivityParamCollection></ComplexLink>");
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            DataBaseAdapter.Instance.Load();
+            var template = NewTemplate(new[] { NewBlock(102, BlockType.TwoDimen, 3001, 3002), NewBlock(200, BlockType.OneDimen, 2001, 2002) }, 1001, 1002, 1003, 1004, 1005, 1006);
+            BlockDataFactory.Instance.FindBlockData(200, template).Table.AddDefaultRow().GetParamByParamId(2001).Value = "Group0";
+            Table2dParam folders = BlockDataFactory.Instance.FindBlockData(102, template).Table2D;
+            folders.DeleteAllPages();
+            // Visible folders (6004) without a parent (6151) with static ids (6006) 1 and 2, each with a row naming group 0.
+            foreach (string staticId in new[] { "1", "2" })
+            {
+                TableParam folder = folders.AddPage();
+                foreach (string attached in new[] { "6004 1", "6006 " + staticId, "6151 -1" })
+                {
+                    var pb = new ParamBase(new DBParam { Id = int.Parse(attached.Split(' ')[0]), DefaultValueCn = "0", DefaultValueEn = "0" });
+                    pb.Value = attached.Split(' ')[1];
+                    folder.AttachedData.Add(pb);
+                }
+                folder.AddDefaultRow();
+            }
+            ParamBase homeFolder = template.GetParamBase(1001), contact = template.GetParamBase(1002);
+            homeFolder.Value = "1";
+            contact.Value = "0";
+            TableParam other = folders.TableParams[1];
+            RowItemParam deleted = other.RowParams[0];
+            other.RowParams.RemoveAt(0);
+            ComplexLinkService.Instance.TryAppliedLink(template, new DeleteRowArgs(0, deleted, other));
+            folders.TableParams.RemoveAt(1);
+            ComplexLinkService.Instance.TryAppliedLink(template, new DeleteTableArgs(1, other, folders));
+            AppDomain.CurrentDomain.SetData("result", homeFolder.Value + " " + contact.Value);
+        }
+
     }
 }
