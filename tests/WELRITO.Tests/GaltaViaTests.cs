@@ -1146,5 +1146,38 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", homeFolder.Value + " " + contact.Value);
         }
 
+        // Trunkair (TrunkHuntRule, link type 3002): a base frequency change that shifts the ten valid
+        // channels of the 400-401 MHz band from 5..14 to 6..15 gives a kept row the new channels.
+        [Fact]
+        public void TrunkHuntRuleGivesARowTheShiftedChannelsWhenTheBaseFrequencyChanges()
+        {
+            Assert.Equal("6,7,8,9,10,11,12,13,14,15", RunInOwnDomain(TrunkHuntShiftCase));
+        }
+
+        private static void TrunkHuntShiftCase()
+        {
+            LoadGaltaVia("<ComplexLink LinkType=\"3002\" Mode=\"1\"><InitiativeParamCollection><InitiativeParam BlockId=\"100\" ParamId=\"1001\" Index=\"0\" />" +
+                "<InitiativeParam BlockId=\"100\" ParamId=\"1002\" Index=\"1\" /><InitiativeParam BlockId=\"100\" ParamId=\"1003\" Index=\"2\" />" +
+                "<InitiativeParam BlockId=\"100\" ParamId=\"1004\" Index=\"3\" /><InitiativeParam BlockId=\"100\" ParamId=\"1005\" Index=\"4\" /></InitiativeParamCollection>" +
+                "<PassivityParamCollection><PassivityParam BlockId=\"100\" ParamId=\"1006\" Index=\"0\" /><PassivityParam BlockId=\"100\" ParamId=\"1007\" Index=\"1\" /></PassivityParamCollection>" +
+                "<PassivityBlockCollection><PassivityBlock BlockId=\"300\" ParamId=\"3001\" Index=\"0\" /><PassivityBlock BlockId=\"100\" ParamId=\"1006\" Index=\"1\" />" +
+                "<PassivityBlock BlockId=\"100\" ParamId=\"1007\" Index=\"2\" /></PassivityBlockCollection></ComplexLink>");
+            // The model number's 17th character, the unit the rule reads the band from, gives 400-401 MHz.
+            var unit = new DBService.DBData.ModelNumber.ModelNumberUnit { StartIndex = 17, Length = 1 };
+            unit.OptionValues.Add(new DBService.DBData.ModelNumber.OptionValue { Value = "B", ValueMeaningEn = "400-401" });
+            DBService.Services.ModelNumberServices.ModelNumberXmlDataService.GetInstance().GetModelNumberBlocks().Add(new DBService.DBData.ModelNumber.ModelNumberBlock { ModelNumberUnits = { unit } });
+            var template = NewTemplate(new[] { NewBlock(300, BlockType.OneDimen, 3001) }, 1001, 1002, 1003, 1004, 1005, 1006, 1007);
+            template.ModelNumber = new string('A', 16) + "B" + new string('A', 64);
+            // Spacing (1004) 100 kHz; Rx and Tx bases (1001, 1002) 399.55 MHz.
+            template.GetParamBase(1004).Value = "100";
+            ParamBase rxBase = template.GetParamBase(1001), txBase = template.GetParamBase(1002);
+            rxBase.Value = txBase.Value = "399550000";
+            RowItemParam row = BlockDataFactory.Instance.FindBlockData(300, template).Table.AddDefaultRow();
+            row.GetParamByParamId(3001).Value = "6";
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            rxBase.Value = txBase.Value = "399450000";
+            ComplexLinkService.Instance.TryAppliedLink(template, new ValueChangedArgs(rxBase, "399550000"));
+            AppDomain.CurrentDomain.SetData("result", string.Join(",", row.GetParamByParamId(3001).CollectionRange.Values.Keys));
+        }
     }
 }
