@@ -34,14 +34,18 @@ namespace DBService.Services
                     if (!query.Any())
                     {
                         // Returns at the first bad param, which skips SaveChanges, so conversions
-                        // already made to earlier params stay pending in the context until a later
-                        // save.
+                        // already made to earlier params are set back before returning, and no
+                        // later save writes part of the batch.
+                        DiscardParamsBasicProperty(dbParams);
                         return DBErrorCode.DB_OBJECT_NOEXIST;
                     }
 
                     ParamEntity paramEntity = query.FirstOrDefault();
                     if (paramEntity == null)
+                    {
+                        DiscardParamsBasicProperty(dbParams);
                         return DBErrorCode.DB_OBJECT_INVALID;
+                    }
 
                     DbDataConvert.Convert(dbParam, paramEntity);
 
@@ -49,7 +53,10 @@ namespace DBService.Services
                     // gets the new index in one of them only.
                     BlockParamLinkEntity blockParamLinkEntities = _entities.BlockParamLinkEntities.FirstOrDefault(x => x.param_id == dbParam.ParamId);
                     if (blockParamLinkEntities == null)
+                    {
+                        DiscardParamsBasicProperty(dbParams);
                         return DBErrorCode.DB_UNKNON_EXCEPTION;
+                    }
                     blockParamLinkEntities.index = dbParam.Index;
 
                     //b. Update param in list for ui
@@ -77,12 +84,30 @@ namespace DBService.Services
             {
                 Logger.Error($"Error:\n{e}");
                 errCode = DBErrorCode.DB_UNKNON_EXCEPTION;
+                DiscardParamsBasicProperty(dbParams);
                 // The exception is created but not thrown, so callers only ever see the error
                 // code.
                 new ArgumentException("[Error]UpdateParam exception: " + e.Message);
             }
 
             return errCode;
+        }
+
+        /// <summary>
+        /// Sets the modified param and block-link rows of these params back to their stored
+        /// values, so edits of a failed update are not written by a later SaveChanges.
+        /// </summary>
+        private void DiscardParamsBasicProperty(List<DBParam> dbParams)
+        {
+            var paramIds = (dbParams ?? new List<DBParam>()).Where(x => x != null).Select(x => x.ParamId).ToList();
+            foreach (var entry in _entities.ChangeTracker.Entries<ParamEntity>().Where(x => x.State == System.Data.Entity.EntityState.Modified && paramIds.Contains(x.Entity.param_id)).ToList())
+            {
+                entry.CurrentValues.SetValues(entry.OriginalValues);
+            }
+            foreach (var entry in _entities.ChangeTracker.Entries<BlockParamLinkEntity>().Where(x => x.State == System.Data.Entity.EntityState.Modified && paramIds.Contains(x.Entity.param_id)).ToList())
+            {
+                entry.CurrentValues.SetValues(entry.OriginalValues);
+            }
         }
 
         /// <summary>
@@ -109,7 +134,10 @@ namespace DBService.Services
 
                 BlockParamLinkEntity blockParamLinkEntities = _entities.BlockParamLinkEntities.FirstOrDefault(x => x.param_id == dbParam.ParamId);
                 if (blockParamLinkEntities == null)
+                {
+                    DiscardParamsBasicProperty(new List<DBParam> { dbParam });
                     return -1;
+                }
                 blockParamLinkEntities.index = dbParam.Index;
 
                 // Notes, members and default ranges each call SaveChanges themselves, so the steps
