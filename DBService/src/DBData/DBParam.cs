@@ -89,11 +89,11 @@ namespace DBService.DBData
             ParamId = sourceParam.ParamId;
             Id = sourceParam.Id;
             DeleteFlag = sourceParam.DeleteFlag;
-            // Each collection is a new container, but the range items and child params inside it
-            // are the same objects as in the source. Editing one, for example through
-            // ResetRangeDefaultsId, changes both params.
-            RangeCns = new ObservableCollection<DbDefaultRangeValue>(sourceParam.RangeCns.ToList());
-            RangeIxsanix = new ObservableCollection<DbDefaultRangeValue>(sourceParam.RangeIxsanix.ToList());
+            // Each collection is a new container. The range items are copied too, so
+            // ResetRangeDefaultsId on this param leaves the source's ranges alone; the notes and
+            // child params inside are still the same objects as in the source.
+            RangeCns = new ObservableCollection<DbDefaultRangeValue>(sourceParam.RangeCns.Select(x => { var range = new DbDefaultRangeValue(); range.Copy(x); return range; }));
+            RangeIxsanix = new ObservableCollection<DbDefaultRangeValue>(sourceParam.RangeIxsanix.Select(x => { var range = new DbDefaultRangeValue(); range.Copy(x); return range; }));
             Len = sourceParam.Len;
             ParamUnit = sourceParam.ParamUnit;
             DataUnitType = sourceParam.DataUnitType;
@@ -338,8 +338,8 @@ namespace DBService.DBData
         /// </summary>
         public void ResetRangeDefaultsId()
         {
-            // Ids are cleared in place on the items themselves. After CopyParam these items are
-            // shared with the source param, so the source's range ids become 0 as well.
+            // Ids are cleared in place on the items themselves. CopyParam gives this param its own
+            // copies of the source's range items, so the source's range ids are kept.
             foreach (DbDefaultRangeValue rangeCn in RangeCns)
             {
                 if (rangeCn.DefaultRangeValuId != 0)
