@@ -526,11 +526,14 @@ namespace DBService.Services
                     }
 
                     // Splits the stored text after the first "UI:" and replaces only the part
-                    // after it. Example: "A UI:Old" with name "New" becomes "A UI:New". If "UI:"
-                    // is absent, IndexOf returns -1 and name1 becomes the first two characters, so
-                    // the prefix is not preserved as intended.
+                    // after it. Example: "A UI:Old" with name "New" becomes "A UI:New". A value
+                    // without "UI:" has no part to replace and is left as it is.
                     var str = "UI:";
                     var index = defaultRangeValueEntity.range_value.IndexOf(str);
+                    if (index < 0)
+                    {
+                        continue;
+                    }
                     var name1 = defaultRangeValueEntity.range_value.Substring(0, index + str.Length);
                     var name2 = defaultRangeValueEntity.range_value.Substring(index + str.Length);
                     if (name2 != commondata.NameCnCom && string.IsNullOrEmpty(commondata.NameCnCom) == false)
@@ -571,9 +574,10 @@ namespace DBService.Services
 
                     // Same "UI:" split as in UpdateUiRanges, applied to the model-number link
                     // row's range_value. The text before and including the marker is kept
-                    // unchanged.
+                    // unchanged, and a value without the marker is left as it is.
                     var str = "UI:";
                     var index = defaultRangeValueEntity.range_value.IndexOf(str);
+                    if (index < 0) continue;
                     var name1 = defaultRangeValueEntity.range_value.Substring(0, index + str.Length);
                     var name2 = defaultRangeValueEntity.range_value.Substring(index + str.Length);
                     if (name2 != commondata.NameCnCom && string.IsNullOrEmpty(commondata.NameCnCom) == false)
