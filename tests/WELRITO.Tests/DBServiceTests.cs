@@ -311,5 +311,18 @@ namespace WELRITO.Tests
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void ResetRangeDefaultsId_OnCopyKeepsSourceRangeIds()
+        {
+            var source = new DBService.DBData.DBParam();
+            source.RangeCns.Add(new DBService.DBData.DbDefaultRangeValue { DefaultRangeValuId = 7 });
+            source.RangeIxsanix.Add(new DBService.DBData.DbDefaultRangeValue { DefaultRangeValuId = 8 });
+
+            new DBService.DBData.DBParam(source).ResetRangeDefaultsId();
+
+            Assert.Equal(7, source.RangeCns[0].DefaultRangeValuId);
+            Assert.Equal(8, source.RangeIxsanix[0].DefaultRangeValuId);
+        }
     }
 }
