@@ -110,22 +110,22 @@ namespace WELRITO.FileDataConvertService
                     return false;
                 }
 
-                if (ValueFilterType.MoreThan == FilterType && filterValue > paramValue)
+                if (ValueFilterType.MoreThan == FilterType && paramValue > filterValue)
                 {
                     return true;
                 }
 
-                if (ValueFilterType.MoreThanAndEqual == FilterType && filterValue >= paramValue)
+                if (ValueFilterType.MoreThanAndEqual == FilterType && paramValue >= filterValue)
                 {
                     return true;
                 }
 
-                if (ValueFilterType.LessThan == FilterType && filterValue < paramValue)
+                if (ValueFilterType.LessThan == FilterType && paramValue < filterValue)
                 {
                     return true;
                 }
 
-                if (ValueFilterType.LessThanAndEqual == FilterType && filterValue <= paramValue)
+                if (ValueFilterType.LessThanAndEqual == FilterType && paramValue <= filterValue)
                 {
                     return true;
                 }
