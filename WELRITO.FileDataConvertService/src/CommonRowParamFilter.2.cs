@@ -163,33 +163,32 @@ namespace WELRITO.FileDataConvertService
                     return false;
                 }
 
-                // The configured value is the left operand in each comparison below. For example,
-                // with MoreThan, a filter value of 10 and a cell value of 5, the comparison is
-                // true.
+                // The cell value is the left operand in each comparison below. For example, with
+                // MoreThan, a filter value of 10 and a cell value of 15, the comparison is true.
                 if (ValueFilterType.MoreThan == FilterType)
                 {
-                    if (doubleComparedValue > doubleValue)
+                    if (doubleValue > doubleComparedValue)
                     {
                         return true;
                     }
                 }
                 else if (ValueFilterType.MoreThanAndEqual == FilterType)
                 {
-                    if (doubleComparedValue >= doubleValue)
+                    if (doubleValue >= doubleComparedValue)
                     {
                         return true;
                     }
                 }
                 else if (ValueFilterType.LessThan == FilterType)
                 {
-                    if (doubleComparedValue < doubleValue)
+                    if (doubleValue < doubleComparedValue)
                     {
                         return true;
                     }
                 }
                 else if (ValueFilterType.LessThanAndEqual == FilterType)
                 {
-                    if (doubleComparedValue <= doubleValue)
+                    if (doubleValue <= doubleComparedValue)
                     {
                         return true;
                     }
