@@ -250,5 +250,17 @@ namespace WELRITO.Tests
             error = null;
             Assert.True(DataIntegrityServer.Instance.CheckDataIntegrity(data, null, ref error));
         }
+
+        [Fact]
+        public void RowFilterMoreThanKeepsRowsAboveItsValue()
+        {
+            // 033's row filter: with MoreThan 10 a row whose value is 15 is kept and one of 5 is dropped.
+            var filter = new CommonRowParamFilter { AliasEn = new List<string> { "Power" }, FilterValueEn = "10", FilterType = ValueFilterType.MoreThan };
+            var fileData = new FileData { LanguageType = WELRITO.FileDataDefine.LanguageType.English };
+            var table = new TableData();
+
+            Assert.False(filter.RowBeFiltered(fileData, table, new List<ParamData> { new ParamData { Alias = "Power", DisplayValue = "15" } }));
+            Assert.True(filter.RowBeFiltered(fileData, table, new List<ParamData> { new ParamData { Alias = "Power", DisplayValue = "5" } }));
+        }
     }
 }
