@@ -183,9 +183,9 @@ namespace WELRITO.DataConvertService
             {
                 return;
             }
-            // Template row i is paired with import row i. The import table must have at least as
-            // many rows as the template table.
-            for (int i = 0; i < table.RowParams.Count; i++)
+            // Template row i is paired with import row i. Default rows past the imported ones are
+            // left as they are.
+            for (int i = 0; i < table.RowParams.Count && i < importTableData.TableData.Count; i++)
             {
                 RowItemParam rowItemParam = table.RowParams[i];
                 ParamBase dependencyParam = rowItemParam.GetParamByParamId(paramDependencyItem.ParamId);
@@ -758,9 +758,9 @@ namespace WELRITO.DataConvertService
 
             if (dialParamsInRow.Any())
             {
-                // Template row i reads import row i. The import therefore needs at least as many
-                // rows as RowParams, including any default rows added during the normal import.
-                for (int i = 0; i < currentTable.RowParams.Count; i++)
+                // Template row i reads import row i. Default rows that the normal import added past
+                // the imported ones are left as they are.
+                for (int i = 0; i < currentTable.RowParams.Count && i < tableInfo.TableData.Count; i++)
                 {
                     List<ParamBase> rowParams = currentTable.RowParams[i].GetParamList();
 
@@ -824,8 +824,12 @@ namespace WELRITO.DataConvertService
             foreach (RowItemParam rowItemParam in table.RowParams)
             {
                 rowIndex += 1;
-                // Template row n reads import row n. The import table must have at least as many
-                // rows as the template.
+                // Template row n reads import row n. Default rows past the imported ones have no
+                // import row to link from.
+                if (rowIndex > tableImportData.TableData.Count)
+                {
+                    break;
+                }
                 ParamGroupInformation importRowData = tableImportData.TableData[rowIndex - 1];
                 if (rowItemParam != null)
                 {
@@ -1014,6 +1018,11 @@ namespace WELRITO.DataConvertService
             {
                 rowIndex += 1;
 
+                // Default rows past the imported ones have no import row to link from.
+                if (rowIndex > tableImportData.TableData.Count)
+                {
+                    break;
+                }
                 ParamGroupInformation importRowData = tableImportData.TableData[rowIndex - 1];
 
                 if (rowItemParam != null)
