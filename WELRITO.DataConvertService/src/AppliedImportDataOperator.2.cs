@@ -493,8 +493,9 @@ namespace WELRITO.DataConvertService
                 return;
 
             // Import rows are paired with template rows by position, so row i of the template
-            // reads row i of the imported table.
-            for (var i = 0; i < table.RowParams.Count; i++)
+            // reads row i of the imported table. Default rows past the imported ones are left as
+            // they are.
+            for (var i = 0; i < table.RowParams.Count && i < importTableData.TableData.Count; i++)
             {
                 var rowItemParam = table.RowParams[i];
                 var dependencyParam = rowItemParam.GetParamByParamId(paramDependencyItem.ParamId);
@@ -857,9 +858,9 @@ namespace WELRITO.DataConvertService
             //表内部
             if (dialParamsInRow.Any())
             {
-                // The template row i reads imported row i, so the imported table is expected to
-                // have at least as many rows as the template table.
-                for (int i = 0; i < currentTable.RowParams.Count; i++)
+                // The template row i reads imported row i. Default rows that the normal import
+                // added past the imported ones are left as they are.
+                for (int i = 0; i < currentTable.RowParams.Count && i < tableInfo.TableData.Count; i++)
                 {
                     var rowParam = currentTable.RowParams[i];
                     var rowData = rowParam.GetParamList();
@@ -942,6 +943,9 @@ namespace WELRITO.DataConvertService
                 index++;
                 //遍历该表内的每行
 
+                // Default rows past the imported ones have no import row to link from.
+                if (index > tableImportData.TableData.Count)
+                    break;
                 importRowData = tableImportData.TableData[index - 1];
                 if (rowItemParam == null)
                     continue;
@@ -1143,6 +1147,9 @@ namespace WELRITO.DataConvertService
                 index++;
                 //遍历该表内的每行
                
+                // Default rows past the imported ones have no import row to link from.
+                if (index > tableImportData.TableData.Count)
+                    break;
                 importRowData = tableImportData.TableData[index - 1];
                 if (rowItemParam == null)
                     continue;
