@@ -112,5 +112,41 @@ namespace WELRITO.Tests
             var rows = template.ParamStores[0].ProductFiles[0].Tables.Single().RowParams;
             Assert.Equal(new[] { "2", "1" }, rows.Select(x => x.GetParamByParamId(1102).Value));
         }
+
+        /// <summary>
+        /// A 1D table left empty when its rows were not built gets MaxRow default rows; linking its
+        /// rows to a source table stops at the last imported row.
+        /// </summary>
+        [Fact]
+        public void Import_LinksOnlyTheImportedRowsOfAPaddedTable()
+        {
+            var template = MakeTemplate(102, 1, 1201);
+            var row = new ParamGroupInformation();
+            row.ParamsData.Add(new ParamInformation { Id = 1201, Value = "5" });
+            var table = new TableInformation { BlockId = 102 };
+            table.TableData.Add(null);
+            table.TableData.Add(row);
+            var data = new FileBusinessData();
+            data.TablesData.Add(table);
+            var item = new TableDependencyItem
+            {
+                BlockId = 102, DependencyParams = new List<DependencyParam>(),
+                LinkSources = new List<LinkSource> { new LinkSource { BlockId = 102, LinkParams = new List<LinkParam>() } },
+            };
+            var items = DataValidationConfigHelper.Instance.Config.TableMultiParamDependencyItems;
+            items.Add(item);
+            try
+            {
+                Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+            }
+            finally
+            {
+                items.Remove(item);
+            }
+
+            var rows = template.ParamStores[0].ProductFiles[0].Tables.Single().RowParams;
+            Assert.True(rows.Count > 2);
+            Assert.Equal("5", rows[0].GetParamByParamId(1201).Value);
+        }
     }
 }
