@@ -120,19 +120,19 @@ namespace WELRITO.FileDataConvertService
 						{
 							return false;
 						}
-						if (ValueFilterType.MoreThan == this.FilterType && filterValueNumValue > srcParamValueNumValue)
+						if (ValueFilterType.MoreThan == this.FilterType && srcParamValueNumValue > filterValueNumValue)
 						{
 							return true;
 						}
-						if (ValueFilterType.MoreThanAndEqual == this.FilterType && filterValueNumValue >= srcParamValueNumValue)
+						if (ValueFilterType.MoreThanAndEqual == this.FilterType && srcParamValueNumValue >= filterValueNumValue)
 						{
 							return true;
 						}
-						if (ValueFilterType.LessThan == this.FilterType && filterValueNumValue < srcParamValueNumValue)
+						if (ValueFilterType.LessThan == this.FilterType && srcParamValueNumValue < filterValueNumValue)
 						{
 							return true;
 						}
-						if (ValueFilterType.LessThanAndEqual == this.FilterType && filterValueNumValue <= srcParamValueNumValue)
+						if (ValueFilterType.LessThanAndEqual == this.FilterType && srcParamValueNumValue <= filterValueNumValue)
 						{
 							return true;
 						}
