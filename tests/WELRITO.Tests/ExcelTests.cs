@@ -262,5 +262,18 @@ namespace WELRITO.Tests
             Assert.False(filter.RowBeFiltered(fileData, table, new List<ParamData> { new ParamData { Alias = "Power", DisplayValue = "15" } }));
             Assert.True(filter.RowBeFiltered(fileData, table, new List<ParamData> { new ParamData { Alias = "Power", DisplayValue = "5" } }));
         }
+
+        [Fact]
+        public void ParamFilterMoreThanKeepsValuesAboveItsValue()
+        {
+            // 033's parameter filter: with MoreThan 10 a business value of 15 is kept.
+            var filter = new CommonParamFilter { DestAliasEn = "Power", FilterValueEn = "10", FilterType = ValueFilterType.MoreThan };
+            var group = new ParamGroupInformation();
+            group.ParamsData.Add(new ParamInformation { Name = "Power", Value = "15" });
+            var data = new FileBusinessData();
+            data.ParamPagesData.Add(new ParamPageInformation { GroupData = { group } });
+
+            Assert.False(filter.ParamBeFiltered(new FileData { LanguageType = WELRITO.FileDataDefine.LanguageType.English }, data, null));
+        }
     }
 }
