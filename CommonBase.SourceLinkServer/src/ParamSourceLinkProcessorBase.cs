@@ -775,8 +775,9 @@ namespace CommonBase.SourceLinkServer
         }
 
         /// <summary>
-        /// The data template is converted for both row types. Row instances are converted only for
-        /// RowAttachParam, so a RowParam's rows keep their current type here.
+        /// The two-dimension data template is converted for both row types where its param list
+        /// holds the parameter. Table templates and row instances are converted only for a RowParam,
+        /// so a virtual parameter's rows keep their current type here.
         /// </summary>
         private void SetRowParamToSourceParam(ProductFile file, int paramId)
         {
@@ -795,7 +796,12 @@ namespace CommonBase.SourceLinkServer
                     if (null != tempParam && !(tempParam is SourceParam))
                     {
                         int index = file.Table2D.DataTemplate.GetParamList().IndexOf(tempParam);
-                        file.Table2D.DataTemplate.GetParamList()[index] = new SourceParam(tempParam);
+                        // A virtual parameter is found in the template's virtual list, not in its
+                        // param list, and is left unconverted, as the tables below leave it.
+                        if (-1 != index)
+                        {
+                            file.Table2D.DataTemplate.GetParamList()[index] = new SourceParam(tempParam);
+                        }
                     }
 
                     if (null != file.Table2D.TableParams)
