@@ -843,7 +843,12 @@ namespace CommonBase.SourceLinkServer
                     if (paramBase != null && !(paramBase is SourceParam))
                     {
                         var index = file.Table2D.DataTemplate.GetParamList().IndexOf(paramBase);
-                        file.Table2D.DataTemplate.GetParamList()[index] = new SourceParam(paramBase);
+                        // A virtual parameter is found in the template's virtual list, not in its
+                        // param list, and is left unconverted, as the tables below leave it.
+                        if (-1 != index)
+                        {
+                            file.Table2D.DataTemplate.GetParamList()[index] = new SourceParam(paramBase);
+                        }
                     }
 
                     if (file.Table2D.TableParams != null)
