@@ -338,5 +338,69 @@ namespace WELRITO.Tests
 
             Assert.Equal(before, template.GetParamBase(1002).Value);
         }
+
+        /// <summary>
+        /// A program folder whose param link targets virtual parameter -5 of the two-dimension block
+        /// 103 (mapped there by the parameter block map), as a row link leaves it in the block's row
+        /// template: the load pass gives it the values of 102's rows as its range.
+        /// </summary>
+        [Fact]
+        public void SourceLink_AParamLinkToAVirtualParamOfATwoDimensionBlockGetsItsRange()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(bin))
+            {
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            }
+            string config = Path.Combine(dir, "SourceLinkConfig.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("ParamId=\"1004\"", "ParamId=\"-5\""));
+            File.WriteAllText(Path.Combine(dir, "ParamBlockMapConfig.config"), "<ParamBlockMapConfig><ParamBlockMapItems><MapItem ParamId=\"-5\" BlockId=\"103\" /></ParamBlockMapItems></ParamBlockMapConfig>");
+            AppDomain domain = AppDomain.CreateDomain("links", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.Tests.dll.config") });
+            try
+            {
+                domain.DoCallBack(new Isolated { Body = VirtualTargetOfATwoDimensionBlock }.Run);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static void VirtualTargetOfATwoDimensionBlock()
+        {
+            string plugDir = Path.Combine(Path.GetTempPath(), "welrito-links-" + Guid.NewGuid().ToString("N"), "plug");
+            Directory.CreateDirectory(plugDir);
+            foreach (var plug in new[] { "CommonBase.CommonLinkServer.dll", "CommonBase.SourceLinkServer.dll" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plug), Path.Combine(plugDir, plug));
+            }
+            PlugCollector.PlugsDirectory = plugDir;
+            string path = MakeDatabase();
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                Insert(connection, "block", new { block_id = 3, id = 103, alias_en = "Zones", alias_cn = "区域", block_type = 2, visible = 1, size = 8, x_length = 2, y_length = 2 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 3, index = 1 });
+                Insert(connection, "param", new { param_id = 2001, id = 2001, alias_en = "P2001", alias_cn = "P2001", default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible = 1 });
+                Insert(connection, "block_param_link", new { block_id = 3, param_id = 2001, index = 0 });
+            }
+            DataBaseAdapter.SetDataBasePath(path);
+            Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
+            TemplateBase template = Template();
+            Table2dParam zones = template.ParamStores[0].ProductFiles[0].Table2D;
+            zones.DataTemplate.VirtualParams.Add(new VirtualParam { Id = -5 });
+            zones.AddPage();
+            TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            foreach (string value in new[] { "5", "6" })
+            {
+                list.AddDefaultRow().GetParamByParamId(1003).Value = value;
+            }
+
+            ComplexLinkService.Instance.TryAppliedLink(template);
+
+            Assert.Equal(new[] { "5", "6" }, zones.DataTemplate.GetParamByParamId(-5).CollectionRange?.Values.Values);
+        }
     }
 }
