@@ -86,14 +86,20 @@ namespace DBService.Services
                 {
                     // Every child of this parameter is removed through DeleteMemberParam, which
                     // calls SaveChanges itself, so parts of the work are written while this loop
-                    // is still running.
+                    // is still running. A child that fails, other than one already gone, stops
+                    // the delete: the removals still pending are set back and its error returned.
                     foreach (var item in paramParamQuery.ToList())
                     {
                         int paramChildId = item.param_child_id;
                         _entities.ParamParamLinkEntities.Remove(item);
                         // The child id is copied before Remove so it can still be used after the
                         // link entity is marked deleted.
-                        DeleteMemberParam(paramChildId);
+                        int childResult = DeleteMemberParam(paramChildId);
+                        if (childResult != DBErrorCode.DB_SUCCESSFULLY && childResult != DBErrorCode.DB_OBJECT_NOEXIST)
+                        {
+                            DiscardParamRemovals();
+                            return childResult;
+                        }
                     }
                 }
 
@@ -158,7 +164,20 @@ namespace DBService.Services
             {
                 Logger.Error(string.Format("Error:\n{0}", ex));
                 Logger.Error(string.Format("DeleteParam Error:\n{0}", ex));
+                DiscardParamRemovals();
                 return DBErrorCode.DB_UNKNON_EXCEPTION;
+            }
+        }
+
+        /// <summary>
+        /// Sets the rows still marked for removal back to unchanged in the shared context, so the
+        /// removals of a failed delete are not written by a later SaveChanges.
+        /// </summary>
+        private void DiscardParamRemovals()
+        {
+            foreach (var entry in _entities.ChangeTracker.Entries().Where(x => x.State == System.Data.Entity.EntityState.Deleted).ToList())
+            {
+                entry.State = System.Data.Entity.EntityState.Unchanged;
             }
         }
 
