@@ -309,13 +309,13 @@ namespace DBService.Services
                 _entities.SaveChanges();
                 block.BlockId = newBlockEntity.block_id;
 
-                // On a null or failing parameter the method returns early, leaving the block and
-                // any earlier params saved and the block not cached.
+                // On a null or failing parameter the block and the params already linked to it
+                // are deleted again before the error is returned, so a retry can add it anew.
                 foreach (var Param in block.Params)
                 {
-                    if (Param == null) return DBErrorCode.DB_OBJECT_INVALID;
+                    if (Param == null) { DeleteBlock(block.Id); return DBErrorCode.DB_OBJECT_INVALID; }
                     var err = AddParam(block.Id, Param);
-                    if (err != DBErrorCode.DB_SUCCESSFULLY) return err;
+                    if (err != DBErrorCode.DB_SUCCESSFULLY) { DeleteBlock(block.Id); return err; }
                 }
                 foreach (var x in block.Notes)
                 {
