@@ -504,10 +504,10 @@ namespace DBService.Services.ServiceInterface.RelationServices
                     continue;
                 var param = _dbDataService.CreateParam(linkInitiativeParamEntity.param_id);
 
-                // A parameter the data service cannot create stops the fill, so this relation
-                // keeps the collections already cleared and only partly refilled.
+                // A link to a parameter the data service cannot create is skipped, as in
+                // LoadDbLinkRelations, and the rest of the relation is still filled.
                 if (param == null)
-                    return;
+                    continue;
 
                 linkInitiative.InitiativeParam = param;
                 foreach (var linkConditionEntity in linkInitiativeParamEntity.LinkInitiativeConditions)
@@ -529,7 +529,7 @@ namespace DBService.Services.ServiceInterface.RelationServices
                     continue;
                 var param = _dbDataService.CreateParam(linkPassivityParamEntity.param_id);
                 if (param == null)
-                    return;
+                    continue;
                 passivity.PassivityParam = param;
                 foreach (var linkResultEntity in linkPassivityParamEntity.LinkPassivityResults)
                 {
