@@ -45,14 +45,29 @@ namespace DBService.Services.ModelNumberServices
         }
 
         /// <summary>
-        /// Replaces all stored descriptions. The delete runs immediately and is not in the same
-        /// transaction as the inserts, so a failed insert leaves the table empty.
+        /// Replaces all stored descriptions. The delete and the inserts run in one transaction, so
+        /// a failed insert keeps the old rows, and its unsaved rows are dropped from the context.
         /// </summary>
         public void UpdateModelNumber(List<DbModelNumberDescription> modelNumberDescriptions)
         {
-            ClearModelNumber();
+            using (var transaction = Entities.Database.BeginTransaction())
+            {
+                try
+                {
+                    ClearModelNumber();
 
-            InsertModelNumber(modelNumberDescriptions);
+                    InsertModelNumber(modelNumberDescriptions);
+                    transaction.Commit();
+                }
+                catch
+                {
+                    foreach (var added in Entities.ModelNumberDescriptionEntities.Local.Where(x => Entities.Entry(x).State == System.Data.Entity.EntityState.Added).ToList())
+                    {
+                        Entities.ModelNumberDescriptionEntities.Remove(added);
+                    }
+                    throw;
+                }
+            }
         }
 
         #endregion
