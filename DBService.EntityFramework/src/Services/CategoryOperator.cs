@@ -206,8 +206,14 @@ namespace DBService.Services
             }
             catch
             {
-                // Any failure is reported as an error code. Pending changes may stay in the
-                // context.
+                // Any failure is reported as an error code, and the pending removals and index
+                // shifts are set back in the shared context so a later SaveChanges does not
+                // commit them.
+                foreach (var entry in _entities.ChangeTracker.Entries().Where(x => x.State == System.Data.Entity.EntityState.Deleted
+                    || (x.State == System.Data.Entity.EntityState.Modified && (x.Entity is UiCategoriesLinkEntity || x.Entity is UiModelCategoryLinkEntity))).ToList())
+                {
+                    entry.State = System.Data.Entity.EntityState.Unchanged;
+                }
                 return Common.DBErrorCode.DB_UNKNON_EXCEPTION;
             }
 
