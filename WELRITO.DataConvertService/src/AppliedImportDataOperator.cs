@@ -535,8 +535,12 @@ namespace WELRITO.DataConvertService
                         int index = 0;
                         foreach (TableInformation tableInformation in currentTable2DInformation.TablesData)
                         {
-                            // Import sub-tables map to template sub-tables by position. The import
-                            // must not hold more sub-tables than the template.
+                            // Import sub-tables map to template sub-tables by position. Import
+                            // sub-tables past the template's last one are skipped.
+                            if (index == normalTable2DTable.Table2D.TableParams.Count)
+                            {
+                                break;
+                            }
                             TableParam currentTable = normalTable2DTable.Table2D.TableParams[index];
 
                             ImportNormalTableDatas(tableInformation, currentTable);
@@ -583,8 +587,9 @@ namespace WELRITO.DataConvertService
                             DataValidationConfigHelper.Instance.Config.DialRuleItems.SelectMany(x => x.DialParams).Where(x => x.BlockId == dialItemTableId)
                             .Select(x => x.ParamId).ToList().FindAll(x => (rowParamList.Select(p => p.Id)).Contains(x));
 
-                        // Import sub-table i feeds template sub-table i.
-                        for (int i = 0; i < currentDataTable.TablesData.Count; i++)
+                        // Import sub-table i feeds template sub-table i. Import sub-tables past the
+                        // template's last one are skipped.
+                        for (int i = 0; i < currentDataTable.TablesData.Count && i < currentBlock.Table2D.TableParams.Count; i++)
                         {
                             TableInformation table = currentDataTable.TablesData[i];
 
@@ -653,7 +658,7 @@ namespace WELRITO.DataConvertService
                         {
                             List<TableInformation> tablesData = table2DImportData.TablesData;
 
-                            for (int i = 0; i < tablesData.Count; i++)
+                            for (int i = 0; i < tablesData.Count && i < blockData.Table2D.TableParams.Count; i++)
                             {
                                 SetDependencyTable(tableDependencyItem, blockData.Table2D.TableParams[i], tablesData[i]);
                             }
@@ -977,10 +982,10 @@ namespace WELRITO.DataConvertService
             {
                 // The index comes from the template row's own value, already written by the row
                 // import, minus StartIndex. A value of "3" with StartIndex 1 selects tables[2].
-                // Only the upper bound is checked, so the value must not be below StartIndex.
+                // A value below StartIndex, such as a default 0, selects none.
                 int index = Convert.ToInt32(rowItemParam.GetParamByParamId(indexKeyParams.ParamId).Value) - indexKeyParams.StartIndex;
 
-                if (index < tables.Count)
+                if (index >= 0 && index < tables.Count)
                 {
                     sourceTable = tables[index];
                 }
@@ -1190,10 +1195,10 @@ namespace WELRITO.DataConvertService
             if (indexKeyParams != null)
             {
                 // This follows the same rule as for sub-tables. Value "3" with StartIndex 1 picks
-                // RowParams[2], and the value must not be below StartIndex.
+                // RowParams[2], and a value below StartIndex picks none.
                 int index = Convert.ToInt32(currentRow.GetParamByParamId(indexKeyParams.ParamId).Value) - indexKeyParams.StartIndex;
 
-                if (index < sourceTable.RowParams.Count)
+                if (index >= 0 && index < sourceTable.RowParams.Count)
                 {
                     sourceRow = sourceTable.RowParams[index];
                 }
