@@ -225,6 +225,9 @@ namespace WELRITO.DataConvertService
                 {
                     // Imported sub-tables are matched to the template's TableParams by position,
                     // not by name. The first imported table fills TableParams[0], and so on.
+                    // Imported sub-tables past the template's last one are skipped.
+                    if (tableIndex == currentBlock.Table2D.TableParams.Count)
+                        break;
                     var currentTable = currentBlock.Table2D.TableParams[tableIndex];
 
                     ImportNormalTableDatas(tableData, currentTable);
@@ -285,8 +288,9 @@ namespace WELRITO.DataConvertService
                                              .FindAll(x => rowParamList.Select(p => p.Id).Contains(x));
 
                     // Each imported sub-table is paired by position with the template's
-                    // TableParams entry of the same index.
-                    for (var i = 0; i < table2DData.TablesData.Count; i++)
+                    // TableParams entry of the same index. Imported sub-tables past the template's
+                    // last one are skipped.
+                    for (var i = 0; i < table2DData.TablesData.Count && i < currentBlock.Table2D.TableParams.Count; i++)
                     {
                         var tableData = table2DData.TablesData[i];
                         var currentTable = currentBlock.Table2D.TableParams[i];
@@ -371,7 +375,7 @@ namespace WELRITO.DataConvertService
                     {
                         var tables = table2D.TablesData;
 
-                        for (var i = 0; i < tables.Count; i++)
+                        for (var i = 0; i < tables.Count && i < blockData.Table2D.TableParams.Count; i++)
                         {
                             // The imported sub-table and the template table are paired by the same
                             // index i.
@@ -1099,7 +1103,7 @@ namespace WELRITO.DataConvertService
                 //得到表索引
                 var rowIndex = Convert.ToInt32(keyParamEntity.Value) - keyParam.StartIndex;
 
-                if (rowIndex < tables.Count)
+                if (rowIndex >= 0 && rowIndex < tables.Count)
                 {
                     sourceTable = tables[rowIndex];
                 }
@@ -1345,7 +1349,7 @@ namespace WELRITO.DataConvertService
                 //得到行索引
                 var rowIndex = Convert.ToInt32(keyParamEntity.Value) - indexKeyParam.StartIndex;
 
-                if (rowIndex < sourceTable.RowParams.Count)
+                if (rowIndex >= 0 && rowIndex < sourceTable.RowParams.Count)
                 {
                     sourceRow = sourceTable.RowParams[rowIndex];
                 }
