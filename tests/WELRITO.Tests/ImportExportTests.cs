@@ -148,5 +148,27 @@ namespace WELRITO.Tests
             Assert.True(rows.Count > 2);
             Assert.Equal("5", rows[0].GetParamByParamId(1201).Value);
         }
+
+        /// <summary>
+        /// A 2D table imported with more sub-tables than its block holds (XLength 16) fills the
+        /// block's sub-tables in order and skips the rest.
+        /// </summary>
+        [Fact]
+        public void Import_SkipsTheSubTablesPastTheLastOneOfA2DBlock()
+        {
+            var template = MakeTemplate(103, 2, 1301);
+            var table2D = new Table2DInformation { BlockId = 103 };
+            for (var i = 1; i <= 17; i++)
+            {
+                table2D.TablesData.Add(new TableInformation { Name = "T" + i });
+            }
+            var data = new FileBusinessData();
+            data.Table2DsData.Add(table2D);
+
+            Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+
+            var pages = template.ParamStores[0].ProductFiles[0].Table2D.TableParams;
+            Assert.Equal(Enumerable.Range(1, 16).Select(i => "T" + i), pages.Select(x => x.Name));
+        }
     }
 }
