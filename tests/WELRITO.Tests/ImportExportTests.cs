@@ -170,5 +170,39 @@ namespace WELRITO.Tests
             var pages = template.ParamStores[0].ProductFiles[0].Table2D.TableParams;
             Assert.Equal(Enumerable.Range(1, 16).Select(i => "T" + i), pages.Select(x => x.Name));
         }
+
+        /// <summary>
+        /// Linking the sub-tables of a 2D table imported with more sub-tables than its block holds
+        /// (XLength 16) stops at the block's last sub-table.
+        /// </summary>
+        [Fact]
+        public void Import_LinksOnlyTheSubTablesThatA2DBlockHolds()
+        {
+            var template = MakeTemplate(106, 2, 1601);
+            var table2D = new Table2DInformation { BlockId = 106 };
+            for (var i = 1; i <= 17; i++)
+            {
+                table2D.TablesData.Add(new TableInformation { Name = "T" + i });
+            }
+            var data = new FileBusinessData();
+            data.Table2DsData.Add(table2D);
+            var item = new TableDependencyItem
+            {
+                BlockId = 106, DependencyParams = new List<DependencyParam>(),
+                LinkSources = new List<LinkSource> { new LinkSource { BlockId = 106, LinkParams = new List<LinkParam>() } },
+            };
+            var items = DataValidationConfigHelper.Instance.Config.TableMultiParamDependencyItems;
+            items.Add(item);
+            try
+            {
+                Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+            }
+            finally
+            {
+                items.Remove(item);
+            }
+
+            Assert.Equal(16, template.ParamStores[0].ProductFiles[0].Table2D.TableParams.Count);
+        }
     }
 }
