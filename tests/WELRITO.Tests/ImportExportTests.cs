@@ -204,5 +204,43 @@ namespace WELRITO.Tests
 
             Assert.Equal(16, template.ParamStores[0].ProductFiles[0].Table2D.TableParams.Count);
         }
+
+        /// <summary>
+        /// A row of a 1D table whose row number is 0, below StartIndex 1, links to no row, while
+        /// the other rows still link.
+        /// </summary>
+        [Fact]
+        public void Import_LinksNoRowForARowNumberBelowTheStartIndex()
+        {
+            var template = MakeTemplate(104, 1, 1401);
+            var table = new TableInformation { BlockId = 104 };
+            foreach (var value in new[] { "2", "0" })
+            {
+                var row = new ParamGroupInformation();
+                row.ParamsData.Add(new ParamInformation { Id = 1401, Value = value });
+                table.TableData.Add(row);
+            }
+            var data = new FileBusinessData();
+            data.TablesData.Add(table);
+            var item = new TableDependencyItem
+            {
+                BlockId = 104,
+                DependencyParams = new List<DependencyParam> { new DependencyParam { ParamId = 1401, IsKeyParam = true, LinkType = LinkType.RowIndex, StartIndex = 1 } },
+                LinkSources = new List<LinkSource> { new LinkSource { BlockId = 104, LinkParams = new List<LinkParam>() } },
+            };
+            var items = DataValidationConfigHelper.Instance.Config.TableMultiParamDependencyItems;
+            items.Add(item);
+            try
+            {
+                Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+            }
+            finally
+            {
+                items.Remove(item);
+            }
+
+            var rows = template.ParamStores[0].ProductFiles[0].Tables.Single().RowParams;
+            Assert.Equal(new[] { "2", "0" }, rows.Select(x => x.GetParamByParamId(1401).Value));
+        }
     }
 }
