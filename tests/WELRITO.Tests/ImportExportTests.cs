@@ -242,5 +242,46 @@ namespace WELRITO.Tests
             var rows = template.ParamStores[0].ProductFiles[0].Tables.Single().RowParams;
             Assert.Equal(new[] { "2", "0" }, rows.Select(x => x.GetParamByParamId(1401).Value));
         }
+
+        /// <summary>
+        /// A row of a 2D sub-table whose sub-table number is 0, below StartIndex 1, links to no
+        /// sub-table, while the other sub-table's row still links.
+        /// </summary>
+        [Fact]
+        public void Import_LinksNoSubTableForASubTableNumberBelowTheStartIndex()
+        {
+            var template = MakeTemplate(105, 2, 1501);
+            template.ParamStores[0].ProductFiles[0].Table2D.SetMaxRow(4);
+            var table2D = new Table2DInformation { BlockId = 105 };
+            foreach (var value in new[] { "2", "0" })
+            {
+                var row = new ParamGroupInformation();
+                row.ParamsData.Add(new ParamInformation { Id = 1501, Value = value });
+                var table = new TableInformation { Name = "T" + value };
+                table.TableData.Add(row);
+                table2D.TablesData.Add(table);
+            }
+            var data = new FileBusinessData();
+            data.Table2DsData.Add(table2D);
+            var item = new TableDependencyItem
+            {
+                BlockId = 105,
+                DependencyParams = new List<DependencyParam> { new DependencyParam { ParamId = 1501, IsKeyParam = true, LinkType = LinkType.TableIndex, StartIndex = 1 } },
+                LinkSources = new List<LinkSource> { new LinkSource { BlockId = 105, LinkParams = new List<LinkParam>() } },
+            };
+            var items = DataValidationConfigHelper.Instance.Config.TableMultiParamDependencyItems;
+            items.Add(item);
+            try
+            {
+                Assert.Equal(ConvertResultCode.Success, DataConvertServer.Instance.ConvertToTemplate(data, ref template));
+            }
+            finally
+            {
+                items.Remove(item);
+            }
+
+            var pages = template.ParamStores[0].ProductFiles[0].Table2D.TableParams;
+            Assert.Equal(new[] { "2", "0" }, pages.Select(x => x.RowParams.Single().GetParamByParamId(1501).Value));
+        }
     }
 }
