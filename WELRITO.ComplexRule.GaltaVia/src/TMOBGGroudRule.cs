@@ -207,8 +207,9 @@ namespace WELRITO.ComplexRule
             foreach (var rowItem in configTable.RowParams)
             {
                 var indexPb = rowItem.GetParamByParamId(folderBlockConfig.ParamId);
-                // Index values at or beyond the group list row count are skipped.
-                if (indexPb != null && Convert.ToInt32(indexPb.Value) < groupListBlock.Table.RowParams.Count)
+                // The index is a static group id, not a row position, so it is only looked up;
+                // an index with no such group is skipped.
+                if (indexPb != null)
                 {
                     var aliaspb =
                         groupListBlock.Table.RowParams.FirstOrDefault(
