@@ -228,13 +228,8 @@ namespace WELRITO.ComplexRule
                     continue;
                 }
 
-                // Rows whose group index is not below the group list's row count are skipped
-                // before the lookup by static group id.
-                if (Convert.ToInt32(indexPb.Value) >= groupListBlock.Table.RowParams.Count)
-                {
-                    continue;
-                }
-
+                // The group index is a static group id, not a row position, so it is only looked
+                // up; an index with no such group is skipped below.
                 var listrow = groupListBlock.Table.RowParams.FirstOrDefault(r => {
 
                     var staticpb = r.GetParamByParamId(staticgroupid.ParamId);
