@@ -294,8 +294,13 @@ namespace WELRITO.Controls
         protected void OnTextChanged(object sender, TextChangedEventArgs e)
         {
             // With the eye disabled the mask is a fixed eight characters, unrelated to Text's
-            // length. Offsets cannot be mapped back, so edits are not applied to Text.
-            if (!IsEyeEnable) return;
+            // length. Offsets cannot be mapped back, so edits are not applied to Text; the fixed
+            // mask is written back, so typed characters are not left showing.
+            if (!IsEyeEnable)
+            {
+                if (this.textbox.Text != GetPwdChars(0)) this.textbox.Text = GetPwdChars(0);
+                return;
+            }
             if (IsShowText) return;
 
             TextBox textbox = sender as TextBox;
