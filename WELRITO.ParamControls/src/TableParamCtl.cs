@@ -1773,8 +1773,9 @@ namespace WELRITO.ParamControls
                     })); 
 				});
 				// _hasAddCount must hold an entry for every group block on the page except 819, or
-				// the dictionary lookup throws. The batch popup in ShowCustomAddView fills it.
-				if (this.CurrentUiGroup.ParentPageId == 74 || this.CurrentUiGroup.ParentPageId == 210)
+				// the dictionary lookup throws. The batch popup in ShowCustomAddView fills it; a
+				// single add shows no popup, so it adds no linked rows.
+				if (isBatchAdd && (this.CurrentUiGroup.ParentPageId == 74 || this.CurrentUiGroup.ParentPageId == 210))
 				{
 					Dictionary<int, int> dictBlockIDs2Ids = new Dictionary<int, int>() { { 885, 5966 }, { 886, 5969 }, { 887, 5974 }, { 888, 5979 }, { 889, 5984 } };
 					Dictionary<int, int> dictBlockIDs2Ids_Channel = new Dictionary<int, int>() { { 885,5965}, { 886,5968}, { 887,5973}, { 888,5978},{889,5983} };
