@@ -1800,8 +1800,8 @@ namespace WELRITO.ParamTemplateBiz
         private void SearchTemplate(bool ischangePage = true)
         {
             var templateDatas = GetFilterTemplates();
-            RefreshDataGrid(templateDatas).Wait();
             if (ischangePage) CurrentPage = 1;
+            RefreshDataGrid(templateDatas).Wait();
         }
 
         /// <summary>
