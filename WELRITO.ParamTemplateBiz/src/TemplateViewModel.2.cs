@@ -1548,12 +1548,12 @@ namespace WELRITO.ParamTemplateBiz
         private void SearchTemplate(bool ischangePage = true)
         {
             var templates = GetFilterTemplates();
-            // This blocks the calling thread until the refresh task completes.
-            RefreshDataGrid(templates).Wait(); 
             // A new search always returns to page 1; internal refreshes pass false to keep the
             // page.
             if (ischangePage)
                 CurrentPage = 1;
+            // This blocks the calling thread until the refresh task completes.
+            RefreshDataGrid(templates).Wait(); 
         }
 
         #region 导入导出模板
