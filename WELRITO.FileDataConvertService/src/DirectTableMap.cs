@@ -332,7 +332,7 @@ namespace WELRITO.FileDataConvertService
             }
             // Only combobox parameters are rewritten. The value becomes the first word of the same
             // on/off list, in the set's sort order, that the template offers. If the template
-            // offers none, the value becomes null.
+            // offers none, the value is kept.
             if (ParamUiType.UiIntRangesComboxType == paramBase.UiType || ParamUiType.UiStringRangesCanEditType == paramBase.UiType)
             {
                 bool isOnParam = false;
@@ -352,7 +352,7 @@ namespace WELRITO.FileDataConvertService
                 {
                     destParamUIValue = _offValues.FirstOrDefault(p => uiValues.Contains(p));
                 }
-                param.Value = destParamUIValue;
+                param.Value = destParamUIValue ?? param.Value;
             }
         }
 
