@@ -267,7 +267,7 @@ namespace WELRITO.FileDataConvertService
         /// Leaves the value unchanged unless it is a known on/off word and the template parameter
         /// found through the table and parameter aliases is a switch. In that case the value
         /// becomes the first word of the same polarity, in sorted order, that the parameter's UI
-        /// values allow. If none of those words is allowed, the value becomes null.
+        /// values allow. If none of those words is allowed, the value is kept.
         /// </summary>
         private void MapSwitchParamValue(ParamInformation param, LanguageType languageType, TemplateBase template)
         {
@@ -318,7 +318,7 @@ namespace WELRITO.FileDataConvertService
                 {
                     value = _offValues.FirstOrDefault(p => uiValues.Contains(p));
                 }
-                param.Value = value;
+                param.Value = value ?? param.Value;
             }
         }
         /// <summary>
