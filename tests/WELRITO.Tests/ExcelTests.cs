@@ -275,5 +275,50 @@ namespace WELRITO.Tests
 
             Assert.False(filter.ParamBeFiltered(new FileData { LanguageType = WELRITO.FileDataDefine.LanguageType.English }, data, null));
         }
+
+        [Fact]
+        public void DirectTableMapKeepsASwitchWordThatTheTemplatesComboDoesNotOffer()
+        {
+            // 033's direct table map turns a file's on/off word into the one the template's editable combo offers ("ON" to
+            // "On"); a combo that offers no such word keeps the file's value.
+            DataBaseAdapter.SetDataBasePath(DBServiceTests.MakeDatabase("V4.0.00.000"));
+            Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
+            var block = new DBService.DBData.DBBlock { Id = 101, BlockType = 1, XLength = 16, AliasEn = "Channel", AliasCn = "信道" };
+            foreach (var param in new[] { new { Id = 1001, Alias = "Volume" }, new { Id = 1002, Alias = "Squelch" } })
+            {
+                block.Params.Add(new DBService.DBData.DBParam { Id = param.Id, ParamId = param.Id, AliasEn = param.Alias, AliasCn = param.Alias, Len = 1,
+                    DataUnitType = (int)DBService.Common.EnumsDefine.DataUnitType.Short, DefaultValueEn = "0", DefaultValueCn = "0", Visible = 1 });
+            }
+            var file = new DBService.DBData.DBFile { Id = 201, Name = "Config" };
+            file.Blocks.Add(block);
+            var store = new ParamStore("AB-12", "201");
+            store.ProductFiles.Add(new WELRITO.Data.ProductDataService.ProductFile(file));
+            var template = new TemplateBase { Type = "Radio", RcdbVersion = "V4.0.00.000" };
+            template.ParamStores.Add(store);
+            var ranges = new Dictionary<int, Dictionary<string, string>>
+            {
+                { 1001, new Dictionary<string, string> { { "0", "Off" }, { "1", "On" } } },
+                { 1002, new Dictionary<string, string> { { "0", "Low" }, { "1", "High" } } },
+            };
+            foreach (var range in ranges)
+            {
+                var param = template.GetParamBase(range.Key);
+                param.SetUiType(WELRITO.Data.BusinessData.ParamUiType.UiStringRangesCanEditType);
+                param.SetRange(range.Value);
+            }
+            // The import steps load the template's aliases before its maps run.
+            AliasMapHelper.Instance.LoadTemplateAliasData(template);
+            var table = new TableData { Alias = "Channel" };
+            table.Rows.Add(new List<ParamData> { new ParamData { Alias = "Volume", DisplayValue = "ON" }, new ParamData { Alias = "Squelch", DisplayValue = "Off" } });
+            var fileData = new FileData { LanguageType = WELRITO.FileDataDefine.LanguageType.English };
+            fileData.Tables.Add(table);
+            var data = new FileBusinessData();
+
+            new DirectTableMap { TableType = TableDataType.OneDimensional, AliasEn = new List<string> { "Channel" } }.MapTableData(fileData, data, template);
+
+            var row = data.TablesData.Single(x => x.Name == "Channel").TableData.Single().ParamsData;
+            Assert.Equal("On", row.Single(x => x.Name == "Volume").Value);
+            Assert.Equal("Off", row.Single(x => x.Name == "Squelch").Value);
+        }
     }
 }
