@@ -313,7 +313,7 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
                     if (temp.Count < errorParams.Count)
                     {
-                        errorParams = errorParams.Skip(errorParams.Count - temp.Count).ToList();
+                        errorParams = errorParams.Skip(temp.Count).ToList();
                         batchAddRowArgs.CurrentTable.RowParams.Where(r => errorParams.Exists(p => p.UniqueId == r.GetParamByParamId(errorParams.FirstOrDefault().Id).UniqueId)).ToList().ForEach(x =>
                         {
                             batchAddRowArgs.CurrentTable.RowParams.Remove(x);
@@ -532,7 +532,8 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
 
         /// <summary>
         /// This walks upward from the current maximum and keeps only the numbers the CPSX plan
-        /// accepts, until count numbers are found.
+        /// accepts, until count numbers are found or the largest CPSX dial id is reached. Fewer
+        /// than count numbers come back when the plan has no more above the maximum.
         /// </summary>
         private List<string> GetNextIdsMPTCPSX(TemplateBase template, int blockId, int paramId, int count, DialIdType dialIdType)
         {
@@ -546,7 +547,8 @@ namespace WELRITO.ComplexRule.LinkRule.MPT
             // Unlike the MPT1314 helpers, the maximum here covers every row, including those just
             // added, and the search starts one above it.
             var nextId = blockData.Table.RowParams.Select(x => x.GetParamByParamId(paramId)).Select(x => long.Parse(x.UiValue)).Max();
-            while (nextIds.Count < count)
+            var maxId = long.Parse(CPSXDial.Instance.GetMaxDialId(DialRuleType.CPSX, dialIdType));
+            while (nextIds.Count < count && nextId < maxId)
             {
                 nextId++;
                 string candidateId = nextId.ToString();
