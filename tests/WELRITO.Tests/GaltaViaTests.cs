@@ -715,6 +715,78 @@ namespace WELRITO.Tests
             AppDomain.CurrentDomain.SetData("result", string.Join(",", channel.GetParamByParamId(3011).CollectionRange.Values.Keys));
         }
 
+        // MPT (MPTContactChangedRule, link type 8003) on a CPSX system ("0"), private contacts, with
+        // the plan L = M = S = 1, whose last private number is 32779317: a contact added after it
+        // finds no number left; the add ends and the row keeps the number it came with.
+        [Fact]
+        public void MptContactRuleEndsTheCpsxNumberingAtThePlansLastNumber()
+        {
+            Assert.Equal("0", RunInOwnDomainWithin(MptCpsxLastNumberCase));
+        }
+
+        private static void MptCpsxLastNumberCase()
+        {
+            TemplateBase template;
+            TableParam contacts = CpsxContacts("32779317", out template);
+            RowItemParam row = contacts.AddDefaultRow();
+            ComplexLinkService.Instance.TryAppliedLink(template, new AddRowArgs(row, contacts));
+            AppDomain.CurrentDomain.SetData("result", row.GetParamByParamId(2001).UiValue);
+        }
+
+        // The contact table of a CPSX system with one contact; the plan (L = M = S = 1) loaded as
+        // the scheme list rule (CPSXSchemeListRule) loads it.
+        private static TableParam CpsxContacts(string number, out TemplateBase template)
+        {
+            ILinkRulePlug plug = LoadGaltaVia("<ComplexLink LinkType=\"8003\"><InitiativeParamCollection><InitiativeParam BlockId=\"200\" ParamId=\"2001\" Index=\"1\" />" +
+                "</InitiativeParamCollection><PassivityParamCollection><PassivityParam BlockId=\"200\" ParamId=\"2001\" Index=\"0\" />" +
+                "<PassivityParam BlockId=\"100\" ParamId=\"1001\" Index=\"1\" /><PassivityParam BlockId=\"100\" ParamId=\"1002\" Index=\"2\" /></PassivityParamCollection></ComplexLink>");
+            Type scheme = plug.GetType().Assembly.GetType("WELRITO.ComplexRule.Helpers.QueryCPSXScheme");
+            scheme.GetMethod("LoadCPSXScheme").Invoke(scheme.GetProperty("Instance").GetValue(null), new object[] { 1, 1, 1 });
+            template = NewTemplate(new[] { NewBlock(200, BlockType.OneDimen, 2001) }, 1001, 1002);
+            template.GetParamBase(1001).Value = "0";
+            template.GetParamBase(1002).Value = "0";
+            TableParam contacts = BlockDataFactory.Instance.FindBlockData(200, template).Table;
+            ParamBase contact = contacts.AddDefaultRow().GetParamByParamId(2001);
+            contact.Value = number;
+            // Under Mono the first read of a UiValue fails to load ParamUiValueFormatInfo, whose
+            // CharacterCasing field is WPF's; later reads go through. The rule reads UiValue, so
+            // that first read is taken here.
+            try
+            {
+                contact.UiValue.ToString();
+            }
+            catch (TypeLoadException)
+            {
+            }
+            return contacts;
+        }
+
+        // RunInOwnDomain on a thread of its own, so that a case that never ends fails after a
+        // minute instead of holding the run.
+        private static string RunInOwnDomainWithin(CrossAppDomainDelegate testCase)
+        {
+            string result = null;
+            Exception error = null;
+            var run = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    result = RunInOwnDomain(testCase);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            }) { IsBackground = true };
+            run.Start();
+            Assert.True(run.Join(TimeSpan.FromMinutes(1)), "the case did not end within a minute");
+            if (error != null)
+            {
+                throw error;
+            }
+            return result;
+        }
+
         // A relation of the basic block: initiative parameter (index 0), passivity parameter (index 0).
         private static string Relation(int linkType, int initiativeId, int passivityId)
         {
