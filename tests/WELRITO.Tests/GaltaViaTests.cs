@@ -724,6 +724,14 @@ namespace WELRITO.Tests
             Assert.Equal("0", RunInOwnDomainWithin(MptCpsxLastNumberCase));
         }
 
+        // Three contacts added at once after 32779315: the first two take the plan's last numbers,
+        // the third, left without one, is taken out.
+        [Fact]
+        public void MptContactRuleKeepsTheNumberedContactsOfABatchThatOutrunsTheCpsxPlan()
+        {
+            Assert.Equal("32779315,32779316,32779317", RunInOwnDomainWithin(MptCpsxBatchCase));
+        }
+
         private static void MptCpsxLastNumberCase()
         {
             TemplateBase template;
@@ -731,6 +739,18 @@ namespace WELRITO.Tests
             RowItemParam row = contacts.AddDefaultRow();
             ComplexLinkService.Instance.TryAppliedLink(template, new AddRowArgs(row, contacts));
             AppDomain.CurrentDomain.SetData("result", row.GetParamByParamId(2001).UiValue);
+        }
+
+        private static void MptCpsxBatchCase()
+        {
+            TemplateBase template;
+            TableParam contacts = CpsxContacts("32779315", out template);
+            for (int i = 0; i < 3; i++)
+            {
+                contacts.AddDefaultRow();
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template, new BatchAddRowArgs(3, contacts));
+            AppDomain.CurrentDomain.SetData("result", string.Join(",", contacts.RowParams.Select(x => x.GetParamByParamId(2001).UiValue)));
         }
 
         // The contact table of a CPSX system with one contact; the plan (L = M = S = 1) loaded as
