@@ -190,11 +190,14 @@ namespace WELRITO.Data.DialService
                 }
             }
 
-            // Fixed positions SSS DD XXX. A non-digit part makes int.Parse throw FormatException
-            // instead of returning a code.
-            int zueno = int.Parse(dialId.Substring(0, 3));
-            int zuid = int.Parse(dialId.Substring(3, 2));
-            int id = int.Parse(dialId.Substring(5, 3));
+            // Fixed positions SSS DD XXX. A non-digit part returns a code, as for dispatcher numbers.
+            int zueno = 0;
+            int zuid = 0;
+            int id = 0;
+            if (!int.TryParse(dialId.Substring(0, 3), out zueno) || !int.TryParse(dialId.Substring(3, 2), out zuid) || !int.TryParse(dialId.Substring(5, 3), out id))
+            {
+                return (int)EResult.InputRule_DialIdTypeNotMatchIdType;
+            }
 
             if (328 > zueno || 806 < zueno)
             {
@@ -287,10 +290,14 @@ namespace WELRITO.Data.DialService
                 return (int)EResult.InputRule_IDLengthError;
             }
 
-            // Same SSS DD XXX layout as private numbers; int.Parse throws on non-digits.
-            int idZone = int.Parse(dialId.Substring(0, 3));
-            int idZuId = int.Parse(dialId.Substring(3, 2));
-            int iId = int.Parse(dialId.Substring(5, 3));
+            // Same SSS DD XXX layout as private numbers; a non-digit part returns a code.
+            int idZone = 0;
+            int idZuId = 0;
+            int iId = 0;
+            if (!int.TryParse(dialId.Substring(0, 3), out idZone) || !int.TryParse(dialId.Substring(3, 2), out idZuId) || !int.TryParse(dialId.Substring(5, 3), out iId))
+            {
+                return (int)EResult.InputRule_DialIdTypeNotMatchIdType;
+            }
 
             if (328 > idZone || 806 < idZone)
             {
