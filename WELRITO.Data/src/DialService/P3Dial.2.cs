@@ -95,9 +95,13 @@ return CalcDispatcher_AirId(dialId, ref airId);
 }
 return -1;
 }
-int adress = int.Parse(dialId.Substring(0, 3));
-int sector = int.Parse(dialId.Substring(3, 2));
-int sectorAdress = int.Parse(dialId.Substring(5, 3));
+int adress = 0;
+int sector = 0;
+int sectorAdress = 0;
+if (!int.TryParse(dialId.Substring(0, 3), out adress) || !int.TryParse(dialId.Substring(3, 2), out sector) || !int.TryParse(dialId.Substring(5, 3), out sectorAdress))
+{
+return -22;
+}
 if (328 > adress || 806 < adress)
 return -2;
 if (20 > sector || 89 < sector)
@@ -147,9 +151,13 @@ private int CalcGroup_AirId(string dialId, ref string airId)
 {
 if (8 != dialId.Length)
 return -1;
-int adress = int.Parse(dialId.Substring(0, 3));
-int granularity = int.Parse(dialId.Substring(3, 2));
-int subGranularity = int.Parse(dialId.Substring(5, 3));
+int adress = 0;
+int granularity = 0;
+int subGranularity = 0;
+if (!int.TryParse(dialId.Substring(0, 3), out adress) || !int.TryParse(dialId.Substring(3, 2), out granularity) || !int.TryParse(dialId.Substring(5, 3), out subGranularity))
+{
+return -22;
+}
 if (328 > adress || 806 < adress)
 return -2;
 if (20 <= granularity && 89 >= granularity)
