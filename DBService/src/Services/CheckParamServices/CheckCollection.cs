@@ -1143,12 +1143,7 @@ namespace DBService.Services.CheckParamServices
                     isOutOfRange = true;
                     return isOutOfRange;
                 }
-                // If either bound is negative, the method returns here without testing the value
-                // against the bounds. Bounds are used as given, not swapped, and both ends are
-                // inclusive.
-                if (Convert.ToDouble(rangeDetail.StorageRangeMinValue) < 0 ||
-                    Convert.ToDouble(rangeDetail.StorageRangeMaxValue) < 0)
-                    return isOutOfRange;
+                // Bounds are used as given, not swapped, and both ends are inclusive.
                 if (Convert.ToDouble(rangeDetail.StorageRangeMinValue) > Convert.ToDouble(value) ||
                     Convert.ToDouble(value) > Convert.ToDouble(rangeDetail.StorageRangeMaxValue))
                 {
