@@ -1121,12 +1121,6 @@ namespace DBService.Services.CheckParamServices
 					result = true;
 					return result;
 				}
-				// When either storage bound is negative, the method returns early and the value is
-				// not compared against the range.
-				if ((Convert.ToDouble(rangeDetail.StorageRangeMinValue) < 0 || Convert.ToDouble(rangeDetail.StorageRangeMaxValue) < 0))
-				{
-					return result;
-				}
 				// The bounds are inclusive and are taken in their stored order, with no swap. When
 				// min is greater than max, every value is reported as out of range.
 				if (Convert.ToDouble(rangeDetail.StorageRangeMinValue) > Convert.ToDouble(value)
