@@ -279,7 +279,10 @@ namespace CommonBase.SourceLinkServer
             {
                 // The first orientate param id is taken as the index param of the target row.
                 BaseSourceArgs change = AsynIndexParamValueAfterSourceDataDeleted(row, tableOrientate.GetOrientateParamIds().FirstOrDefault(), args, orientateBlockItem.StartIndex, orientateBlockItem.EndIndex);
-                changes.Add(change);
+                if (null != change)
+                {
+                    changes.Add(change);
+                }
             }
 
             return changes;
@@ -331,7 +334,10 @@ namespace CommonBase.SourceLinkServer
             foreach (RowItemParam row in rows)
             {
                 BaseSourceArgs change = AsynIndexParamValueAfterSourceDataMoved(row, tableOrientate.GetOrientateParamIds().FirstOrDefault(), args, orientateBlockItem.StartIndex, orientateBlockItem.EndIndex);
-                changes.Add(change);
+                if (null != change)
+                {
+                    changes.Add(change);
+                }
             }
 
             return changes;
@@ -382,7 +388,10 @@ namespace CommonBase.SourceLinkServer
             foreach (RowItemParam row in needAsynTargetRows)
             {
                 BaseSourceArgs change = AsynIndexParamValueAfterSourceDataDeleted(row, rowOrientate.GetOrientateParamIds().FirstOrDefault(), args, orientateBlockItem.StartIndex, orientateBlockItem.EndIndex);
-                changes.Add(change);
+                if (null != change)
+                {
+                    changes.Add(change);
+                }
             }
 
             return changes;
