@@ -229,7 +229,10 @@ namespace CommonBase.SourceLinkServer
             {
                 // Only the first orientation parameter id is treated as the index parameter.
                 BaseSourceArgs changeArgs = AsynIndexParamValueAfterSourceDataDeleted(row, orientate.GetOrientateParamIds().FirstOrDefault(), args, orientateBlockItem.StartIndex, orientateBlockItem.EndIndex);
-                resultArgs.Add(changeArgs);
+                if (changeArgs != null)
+                {
+                    resultArgs.Add(changeArgs);
+                }
             }
             return resultArgs;
         }
@@ -267,7 +270,10 @@ namespace CommonBase.SourceLinkServer
             foreach (RowItemParam row in asynRows)
             {
                 BaseSourceArgs changeArgs = AsynIndexParamValueAfterSourceDataMoved(row, orientate.GetOrientateParamIds().FirstOrDefault(), args, orientateBlockItem.StartIndex, orientateBlockItem.EndIndex);
-                resultArgs.Add(changeArgs);
+                if (changeArgs != null)
+                {
+                    resultArgs.Add(changeArgs);
+                }
             }
             return resultArgs;
         }
@@ -305,7 +311,10 @@ namespace CommonBase.SourceLinkServer
             foreach (RowItemParam row in asynRows)
             {
                 BaseSourceArgs changeArgs = AsynIndexParamValueAfterSourceDataDeleted(row, orientate.GetOrientateParamIds().FirstOrDefault(), args, orientateBlockItem.StartIndex, orientateBlockItem.EndIndex);
-                resultArgs.Add(changeArgs);
+                if (changeArgs != null)
+                {
+                    resultArgs.Add(changeArgs);
+                }
             }
             return resultArgs;
         }
