@@ -158,5 +158,18 @@ namespace WELRITO.Tests
             Assert.Single(new ParamAttributeSetterImpl { BlockId = 101, Property = "Visiable" }.GetInitAffectData());
             Assert.Empty(new ParamAttributeSetterImpl { BlockId = 4711, Property = "Visiable" }.GetInitAffectData());
         }
+
+        // An eight-character P3 private or group dial ID with a letter in it is refused with a
+        // code, as a six-character dispatcher ID is, rather than throwing.
+        [Fact]
+        public void P3DialId_WithALetterIsRefusedWithACode()
+        {
+            var dial = new WELRITO.Data.DialService.P3Dial("");
+            string airId = string.Empty;
+            int refused = (int)WELRITO.Data.DialService.EResult.InputRule_DialIdTypeNotMatchIdType;
+
+            Assert.Equal(refused, dial.CalcAirId("3282020A", WELRITO.Data.DialService.DialIdType.Private, false, ref airId));
+            Assert.Equal(refused, dial.CalcAirId("3282090A", WELRITO.Data.DialService.DialIdType.Group, false, ref airId));
+        }
     }
 }
