@@ -565,5 +565,19 @@ namespace WELRITO.Tests
             Assert.False(File.Exists(Path.Combine(folder, "in", "tpHeader.data")));
             Assert.False(File.Exists(Path.Combine(folder, "outside.data")));
         }
+
+        /// <summary>
+        /// A range whose lower bound is negative holds the values between its bounds and no value
+        /// far above them.
+        /// </summary>
+        [Fact]
+        public void RangeCheck_WithANegativeLowerBoundRefusesAValueAboveIt()
+        {
+            var param = new DBParam();
+            param.RangeCns.Add(new DbDefaultRangeValue { RangeValue = "RAM:[-20,100],UI:[-20,100],Step:1" });
+
+            Assert.True(DBService.Services.CheckParamServices.CheckParamHelper.IsInRange("50", param));
+            Assert.False(DBService.Services.CheckParamServices.CheckParamHelper.IsInRange("500", param));
+        }
     }
 }
