@@ -402,5 +402,99 @@ namespace WELRITO.Tests
 
             Assert.Equal(new[] { "5", "6" }, zones.DataTemplate.GetParamByParamId(-5).CollectionRange?.Values.Values);
         }
+
+        /// <summary>
+        /// A program folder with a row link instead (RunWithRowLink): moving the first table of
+        /// block 103 behind the second renumbers the rows of table 102 that name those two, leaves
+        /// the row that names the third, and tells the editor that table 102 changed.
+        /// </summary>
+        [Fact]
+        public void SourceLink_ATableMoveReportsTheRowsOfARowLinkItRenumbers()
+        {
+            RunWithRowLink(TableMoveOfARowLinkSource);
+        }
+
+        private static void TableMoveOfARowLinkSource()
+        {
+            TemplateBase template = RowLinkTemplate();
+            Table2dParam zones = template.ParamStores[0].ProductFiles[0].Table2D;
+            TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            TableParam first = zones.TableParams[0];
+            zones.MovePage(first, 1);
+
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new Table2DMoveArgs(zones, first, 0));
+
+            Assert.Equal(new[] { "2", "1", "0" }, list.RowParams.Select(x => x.GetParamByParamId(1003).Value));
+            Assert.Contains(affected, x => x.AffectedBlockDatas.Any(b => b.ID == 102));
+        }
+
+        /// <summary>
+        /// Runs the body in a program folder whose one source link is a row link: each row of table
+        /// 102 names a table of the two-dimension block 103 by its index in parameter 1003.
+        /// </summary>
+        private static void RunWithRowLink(CrossAppDomainDelegate body)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(bin))
+            {
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            }
+            File.WriteAllText(Path.Combine(dir, "SourceLinkConfig.config"), "<SourceLinkConfig><SourceLinkItems><SourceLinkItem BlockId=\"102\">" +
+                "<SourceBlocks><SourceBlock BlockId=\"103\" /></SourceBlocks><TableOrientateItems><TableOrientateItem TypeName=\"TableIndexOrientate\" ParamId=\"1003\">" +
+                "<OrientateBlockItems><OrientateBlockItem BlockId=\"103\" OrientateType=\"Index\" StartIndex=\"0\" /></OrientateBlockItems></TableOrientateItem></TableOrientateItems>" +
+                "<DataMapItems><MapItem TypeName=\"CommonSourceMap\" ParamId=\"-7\" NeedAsynData=\"false\"><MapBlockItems><BlockItem BlockId=\"103\" ParamIds=\"2001\" /></MapBlockItems></MapItem></DataMapItems>" +
+                "</SourceLinkItem></SourceLinkItems></SourceLinkConfig>");
+            File.WriteAllText(Path.Combine(dir, "VirtualParamAliasConfig.config"), "<VirtualParamAliasConfig><BlockItems><BlockItem BlockId=\"102\"><VirtualParams /></BlockItem></BlockItems></VirtualParamAliasConfig>");
+            AppDomain domain = AppDomain.CreateDomain("links", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.Tests.dll.config") });
+            try
+            {
+                domain.DoCallBack(new Isolated { Body = body }.Run);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// The template of that folder after its load pass: block 103 (in file 201) with three
+        /// tables, table 102 with rows that name tables 2, 0 and 1.
+        /// </summary>
+        private static TemplateBase RowLinkTemplate()
+        {
+            string plugDir = Path.Combine(Path.GetTempPath(), "welrito-links-" + Guid.NewGuid().ToString("N"), "plug");
+            Directory.CreateDirectory(plugDir);
+            foreach (var plug in new[] { "CommonBase.CommonLinkServer.dll", "CommonBase.SourceLinkServer.dll" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plug), Path.Combine(plugDir, plug));
+            }
+            PlugCollector.PlugsDirectory = plugDir;
+            string path = MakeDatabase();
+            using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
+            {
+                connection.Open();
+                Insert(connection, "block", new { block_id = 3, id = 103, alias_en = "Zones", alias_cn = "区域", block_type = 2, visible = 1, size = 8, x_length = 4, y_length = 2 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 3, index = 1 });
+                Insert(connection, "param", new { param_id = 2001, id = 2001, alias_en = "P2001", alias_cn = "P2001", default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible = 1 });
+                Insert(connection, "block_param_link", new { block_id = 3, param_id = 2001, index = 0 });
+            }
+            DataBaseAdapter.SetDataBasePath(path);
+            Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
+            TemplateBase template = Template();
+            Table2dParam zones = template.ParamStores[0].ProductFiles[0].Table2D;
+            for (int i = 0; i < 3; i++)
+            {
+                zones.AddPage();
+            }
+            TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            foreach (string value in new[] { "2", "0", "1" })
+            {
+                list.AddDefaultRow().GetParamByParamId(1003).Value = value;
+            }
+            ComplexLinkService.Instance.TryAppliedLink(template);
+            return template;
+        }
     }
 }
