@@ -429,6 +429,31 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
+        /// In the same folder, deleting the last table of block 103 deletes the row of table 102
+        /// that names it, leaves the rows that name the tables before it, and tells the editor that
+        /// table 102 changed.
+        /// </summary>
+        [Fact]
+        public void SourceLink_ATableDeleteReportsTheRowsOfARowLinkItDeletes()
+        {
+            RunWithRowLink(TableDeleteOfARowLinkSource);
+        }
+
+        private static void TableDeleteOfARowLinkSource()
+        {
+            TemplateBase template = RowLinkTemplate();
+            Table2dParam zones = template.ParamStores[0].ProductFiles[0].Table2D;
+            TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            TableParam last = zones.TableParams[2];
+            zones.TableParams.Remove(last);
+
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new DeleteTableArgs(2, last, zones));
+
+            Assert.Equal(new[] { "0", "1" }, list.RowParams.Select(x => x.GetParamByParamId(1003).Value));
+            Assert.Contains(affected, x => x.AffectedBlockDatas.Any(b => b.ID == 102));
+        }
+
+        /// <summary>
         /// Runs the body in a program folder whose one source link is a row link: each row of table
         /// 102 names a table of the two-dimension block 103 by its index in parameter 1003.
         /// </summary>
