@@ -404,14 +404,14 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
-        /// A program folder with a row link instead (RunWithRowLink): moving the first table of
+        /// A program folder with a row link instead (TableRowLink): moving the first table of
         /// block 103 behind the second renumbers the rows of table 102 that name those two, leaves
         /// the row that names the third, and tells the editor that table 102 changed.
         /// </summary>
         [Fact]
         public void SourceLink_ATableMoveReportsTheRowsOfARowLinkItRenumbers()
         {
-            RunWithRowLink(TableMoveOfARowLinkSource);
+            RunWithRowLink(TableRowLink, 102, TableMoveOfARowLinkSource);
         }
 
         private static void TableMoveOfARowLinkSource()
@@ -436,7 +436,7 @@ namespace WELRITO.Tests
         [Fact]
         public void SourceLink_ATableDeleteReportsTheRowsOfARowLinkItDeletes()
         {
-            RunWithRowLink(TableDeleteOfARowLinkSource);
+            RunWithRowLink(TableRowLink, 102, TableDeleteOfARowLinkSource);
         }
 
         private static void TableDeleteOfARowLinkSource()
@@ -454,10 +454,50 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
-        /// Runs the body in a program folder whose one source link is a row link: each row of table
-        /// 102 names a table of the two-dimension block 103 by its index in parameter 1003.
+        /// In a folder whose row link makes each row of table 104 name a row of a table of block 103
+        /// (the table's index in parameter 4001, the row's in 4002), deleting the last row of the
+        /// first table deletes the row of 104 that names it, leaves the rows that name the rows
+        /// before it, and tells the editor that table 104 changed.
         /// </summary>
-        private static void RunWithRowLink(CrossAppDomainDelegate body)
+        [Fact]
+        public void SourceLink_ARowDeleteReportsTheRowsOfARowLinkItDeletes()
+        {
+            RunWithRowLink(RowRowLink, 104, RowDeleteOfARowLinkSource);
+        }
+
+        private static void RowDeleteOfARowLinkSource()
+        {
+            TemplateBase template = RowLinkTemplate();
+            TableParam zone = template.ParamStores[0].ProductFiles[0].Table2D.TableParams[0];
+            TableParam links = template.ParamStores[0].ProductFiles[0].Tables.Single();
+
+            var affected = ComplexLinkService.Instance.TryAppliedLink(template, new DeleteRowArgs(2, zone.RowParams[2], zone));
+
+            Assert.Equal(new[] { "0", "1" }, links.RowParams.Select(x => x.GetParamByParamId(4002).Value));
+            Assert.Contains(affected, x => x.AffectedBlockDatas.Any(b => b.ID == 104));
+        }
+
+        /// <summary>Each row of table 102 names a table of the two-dimension block 103 by its index in parameter 1003.</summary>
+        private const string TableRowLink = "<SourceLinkItem BlockId=\"102\"><SourceBlocks><SourceBlock BlockId=\"103\" /></SourceBlocks>" +
+            "<TableOrientateItems><TableOrientateItem TypeName=\"TableIndexOrientate\" ParamId=\"1003\"><OrientateBlockItems>" +
+            "<OrientateBlockItem BlockId=\"103\" OrientateType=\"Index\" StartIndex=\"0\" /></OrientateBlockItems></TableOrientateItem></TableOrientateItems>" +
+            "<DataMapItems><MapItem TypeName=\"CommonSourceMap\" ParamId=\"-7\" NeedAsynData=\"false\"><MapBlockItems><BlockItem BlockId=\"103\" ParamIds=\"2001\" /></MapBlockItems></MapItem></DataMapItems>" +
+            "</SourceLinkItem>";
+
+        /// <summary>Each row of table 104 names a row of a table of block 103: the table by its index in parameter 4001, the row by its index in 4002.</summary>
+        private const string RowRowLink = "<SourceLinkItem BlockId=\"104\"><SourceBlocks><SourceBlock BlockId=\"103\" /></SourceBlocks>" +
+            "<TableOrientateItems><TableOrientateItem TypeName=\"TableIndexOrientate\" ParamId=\"4001\"><OrientateBlockItems>" +
+            "<OrientateBlockItem BlockId=\"103\" OrientateType=\"Index\" StartIndex=\"0\" /></OrientateBlockItems></TableOrientateItem></TableOrientateItems>" +
+            "<RowOrientateItems><RowOrientateItem TypeName=\"RowIndexOrientate\" ParamId=\"4002\"><OrientateBlockItems>" +
+            "<OrientateBlockItem BlockId=\"103\" OrientateType=\"Index\" StartIndex=\"0\" /></OrientateBlockItems></RowOrientateItem></RowOrientateItems>" +
+            "<DataMapItems><MapItem TypeName=\"CommonSourceMap\" ParamId=\"-7\" NeedAsynData=\"false\"><MapBlockItems><BlockItem BlockId=\"103\" ParamIds=\"2001\" /></MapBlockItems></MapItem></DataMapItems>" +
+            "</SourceLinkItem>";
+
+        /// <summary>
+        /// Runs the body in a program folder whose one source link is the given row link, onto the
+        /// target block targetBlockId.
+        /// </summary>
+        private static void RunWithRowLink(string linkItem, int targetBlockId, CrossAppDomainDelegate body)
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -465,12 +505,8 @@ namespace WELRITO.Tests
             {
                 File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
             }
-            File.WriteAllText(Path.Combine(dir, "SourceLinkConfig.config"), "<SourceLinkConfig><SourceLinkItems><SourceLinkItem BlockId=\"102\">" +
-                "<SourceBlocks><SourceBlock BlockId=\"103\" /></SourceBlocks><TableOrientateItems><TableOrientateItem TypeName=\"TableIndexOrientate\" ParamId=\"1003\">" +
-                "<OrientateBlockItems><OrientateBlockItem BlockId=\"103\" OrientateType=\"Index\" StartIndex=\"0\" /></OrientateBlockItems></TableOrientateItem></TableOrientateItems>" +
-                "<DataMapItems><MapItem TypeName=\"CommonSourceMap\" ParamId=\"-7\" NeedAsynData=\"false\"><MapBlockItems><BlockItem BlockId=\"103\" ParamIds=\"2001\" /></MapBlockItems></MapItem></DataMapItems>" +
-                "</SourceLinkItem></SourceLinkItems></SourceLinkConfig>");
-            File.WriteAllText(Path.Combine(dir, "VirtualParamAliasConfig.config"), "<VirtualParamAliasConfig><BlockItems><BlockItem BlockId=\"102\"><VirtualParams /></BlockItem></BlockItems></VirtualParamAliasConfig>");
+            File.WriteAllText(Path.Combine(dir, "SourceLinkConfig.config"), "<SourceLinkConfig><SourceLinkItems>" + linkItem + "</SourceLinkItems></SourceLinkConfig>");
+            File.WriteAllText(Path.Combine(dir, "VirtualParamAliasConfig.config"), "<VirtualParamAliasConfig><BlockItems><BlockItem BlockId=\"" + targetBlockId + "\"><VirtualParams /></BlockItem></BlockItems></VirtualParamAliasConfig>");
             AppDomain domain = AppDomain.CreateDomain("links", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "WELRITO.Tests.dll.config") });
             try
             {
@@ -484,8 +520,9 @@ namespace WELRITO.Tests
         }
 
         /// <summary>
-        /// The template of that folder after its load pass: block 103 (in file 201) with three
-        /// tables, table 102 with rows that name tables 2, 0 and 1.
+        /// The template of that folder after its load pass: in file 201 block 103 with three tables,
+        /// the first with three rows, and table 104 with rows that name table 0 (4001) and rows 2, 0
+        /// and 1 (4002); in file 202 table 102 with rows that name tables 2, 0 and 1.
         /// </summary>
         private static TemplateBase RowLinkTemplate()
         {
@@ -500,10 +537,17 @@ namespace WELRITO.Tests
             using (var connection = new SqliteConnection("Data Source=" + path + ";Version=3;"))
             {
                 connection.Open();
-                Insert(connection, "block", new { block_id = 3, id = 103, alias_en = "Zones", alias_cn = "区域", block_type = 2, visible = 1, size = 8, x_length = 4, y_length = 2 });
+                Insert(connection, "block", new { block_id = 3, id = 103, alias_en = "Zones", alias_cn = "区域", block_type = 2, visible = 1, size = 8, x_length = 4, y_length = 4 });
                 Insert(connection, "file_block_link", new { file_id = 1, block_id = 3, index = 1 });
                 Insert(connection, "param", new { param_id = 2001, id = 2001, alias_en = "P2001", alias_cn = "P2001", default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible = 1 });
                 Insert(connection, "block_param_link", new { block_id = 3, param_id = 2001, index = 0 });
+                Insert(connection, "block", new { block_id = 4, id = 104, alias_en = "Links", alias_cn = "链接", block_type = 1, visible = 1, size = 8, x_length = 8 });
+                Insert(connection, "file_block_link", new { file_id = 1, block_id = 4, index = 2 });
+                foreach (int id in new[] { 4001, 4002 })
+                {
+                    Insert(connection, "param", new { param_id = id, id, alias_en = "P" + id, alias_cn = "P" + id, default_value_en = "0", default_value_cn = "0", len = 8, data_unit_type = 3, visible = 1 });
+                    Insert(connection, "block_param_link", new { block_id = 4, param_id = id, index = id - 4001 });
+                }
             }
             DataBaseAdapter.SetDataBasePath(path);
             Assert.True(DataBaseAdapter.Instance.Load().IsLoadSuccess);
@@ -513,10 +557,15 @@ namespace WELRITO.Tests
             {
                 zones.AddPage();
             }
+            zones.TableParams[0].AddDefaultRows(3);
             TableParam list = template.ParamStores[1].ProductFiles[0].Tables.Single();
+            TableParam links = template.ParamStores[0].ProductFiles[0].Tables.Single();
             foreach (string value in new[] { "2", "0", "1" })
             {
                 list.AddDefaultRow().GetParamByParamId(1003).Value = value;
+                RowItemParam link = links.AddDefaultRow();
+                link.GetParamByParamId(4001).Value = "0";
+                link.GetParamByParamId(4002).Value = value;
             }
             ComplexLinkService.Instance.TryAppliedLink(template);
             return template;
